@@ -1,0 +1,6 @@
+namespace CalbeZo
+{
+    public partial class calbeZo
+ 	{
+ 	}
+}

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace GetDirectorySize
+{
+    public class GetDirectorySize
+    {
+        public static string AppendBS(string s)
+        {
+            if(!s.EndsWith("\\"))
+            {
+                s += "\\";
+            }
+            return s;
+        }
+
+        public string ThreadStatus
+        {
+            get
+            {
+                return this.strThreadStatus;
+            }
+            set
+            {
+                this.strThreadStatus = value;
+            }
+        }
+
+        public void StartDirectoryThread(string parentDirectory, string BitDirectory)
+        {
+            try
+            {
+                this.ThreadStatus = "Running";
+                // Both arguments are captured by the delegate and read when the thread runs.
+                this.SR_TransferThread = new Thread(delegate ()
+                {
+                    this.GetTempDirectorySize(parentDirectory, BitDirectory);
+                });
+                // A background thread does not keep the process alive, so the work can be cut off
+                // at exit.
+                this.SR_TransferThread.IsBackground = true;
+                this.SR_TransferThread.Start();
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        public void GetTempDirectorySize(string TempDirectory, string BitDirectory)
+        {
+            try
+            {
+                long num = 0L;
+                long num2 = 0L;
+                Scripting.FileSystemObject fileSystemObject = (Scripting.FileSystemObject)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("0D43FE01-F093-11CF-8940-00A0C9054228")));
+                try
+                {
+                    Scripting.Folder folder = fileSystemObject.GetFolder(TempDirectory);
+                    num = (long)folder.Size;
+                }
+                catch (Exception ex)
+                {
+                    num = 0L;
+                }
+                string s = "";
+                try
+                {
+                    // Empty entries are dropped, so a leading or doubled separator does not add an
+                    // empty segment; the parent is rebuilt from every segment except the last,
+                    // each followed by a separator.
+                    string[] array = BitDirectory.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+                    // A single-segment BitDirectory has no parent, so the comparison below only
+                    // matches if TempDirectory is empty.
+                    if(array.Length == 1)
+                    {
+                        s = string.Empty;
+                    }
+                    else
+                    {
+                        for (int i = 0; i < array.Length - 1; i++)
+                        {
+                            s = s + array[i] + Path.DirectorySeparatorChar;
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    num = 0L;
+                    s = BitDirectory;
+                }
+                // The excluded folder is subtracted only when its parent path, rebuilt from
+                // BitDirectory, matches TempDirectory case-insensitively, ignoring a trailing
+                // backslash; so "C:\Temp\Bit" under "C:\Temp" is subtracted, while a deeper or
+                // unrelated path is not.
+                if (AppendBS(s.ToLower()) != AppendBS(TempDirectory.ToLower()))
+                {
+                    num2 = 0L;
+                }
+                else
+                {
+                    try
+                    {
+                        Scripting.Folder folder2 = fileSystemObject.GetFolder(BitDirectory);
+                        num2 = (long)folder2.Size;
+                    }
+                    catch (Exception)
+                    {
+                        num2 = 0L;
+                    }
+                }
+                // A zero total means the folder was empty or unreadable; that wins over any
+                // subtraction.
+                if (num == 0L)
+                {
+                    this.DirSize = 0L;
+                }
+                else if (num2 > num)
+                {
+                    this.DirSize = 0L;
+                }
+                else
+                {
+                    this.DirSize = num - num2;
+                }
+                // Only set on the normal path; if the outer catch runs, the status stays "Running"
+                // while DirSize is zero.
+                this.ThreadStatus = "Completed";
+            }
+            catch (Exception ex2)
+            {
+                this.DirSize = 0L;
+            }
+        }
+
+        private Thread SR_TransferThread = null;
+        public string strThreadStatus = "Ready";
+        public long DirSize = 0L;
+    }
+}

@@ -1,0 +1,20 @@
+using rbSysLibNet82;
+using rbSysLibNet82.Software;
+using System.Windows.Forms;
+
+namespace garleRix
+{
+    public partial class frmEncryptionKey : Form
+    {
+        /// <summary>
+        /// Registry subkey paths; none includes a hive.
+        /// </summary>
+        private const string REMOTE_BACKUP_SETTINGS = @"FennoVik, Inc.\Remote Backup\Settings";
+        private const string RBS_SERVER_UTILITY = @"FennoVik, Inc.\RBSServer\Utility";
+        private const string RBS_SERVER_SETTINGS = @"FennoVik, Inc.\RBSServer\Settings";
+        /// <summary>
+        /// Static, so every instance of this form shares one flag, false until set.
+        /// </summary>
+        private static bool NO_CATALOG_FOUND = false;
+    }
+}

@@ -1,0 +1,878 @@
+namespace garleRix
+{
+    using Dart.PowerTCP.Ftp;
+    using Microsoft.Experimental.IO;
+    using System;
+    using System.Data;
+    using System.Data.OleDb;
+    using System.IO;
+    using System.Runtime.InteropServices.ComTypes;
+    using System.Threading;
+    using System.Windows.Forms;
+    using Xceed.FileSystem;
+    using Xceed.Zip;
+
+    public partial class frmEncryptionKey : Form
+    {
+        /// <summary>
+        /// Static, so it is shared by every instance of the form. The latest-folder lookup reads it
+        /// to decide whether to retry the search from an empty root.
+        /// </summary>
+        private static bool NO_CATALOG_FOUND;
+
+        /// <summary>
+        /// Runs the whole recovery flow: log in, find the latest catalog, download it, decrypt it
+        /// and decompress it. If it is a patch, the base catalog is then fetched and processed too,
+        /// and the two are merged. Returns the path of the finished catalog, or the literal "Error"
+        /// on any failure. It never returns null.
+        /// </summary>
+        public string DoDisaster_Access(string sTemPath, string sRootFolder, string sEncrypKey, bool chkTextKey, int cmbMethodIndex, string FTPTimeout, bool bForcePassie, string FTPUrl, string Port, string Username, string Password, string AccGroup, string strOrgKey)
+        {
+            bool flag9 = false;
+            bool flag11;
+            string str = null;
+            string str2 = null;
+            string sFileName = null;
+            string sSearchFile = "";
+            string sMdbFile = null;
+            bool flag5 = false;
+            string str7 = null;
+            int iIndex = 0;
+            string strDecryptedFile = null;
+            string str10 = null;
+            string sBackupMDB = null;
+            string str12 = null;
+            string str13 = null;
+            bool flag7 = false;
+            bool flag8 = false;
+            bool bOKToRun = false;
+            // This second form instance is created but never used below.
+            frmEncryptionKey key = new frmEncryptionKey();
+            this.ProgressMax = 100;
+            int num3 = 0;
+            this.frmMyServer.txtTempLocation.Text = sTemPath;
+            sSearchFile = this.frmMyServer.txtTempLocation.Text;
+            try
+            {
+                // The temp path is read back from the parameter, so later steps do not depend on
+                // the text box.
+                sSearchFile = sTemPath;
+                // Index 0 means "try every method" in the decryption step. Any override is applied
+                // later, from iOverrideEncMethod.
+                this.frmMyServer.cmbMethod.SelectedIndex = 0;
+                almeLia.WriteLog("Calling DoDisaster_Access()...", 0);
+                this.ftpClient = new Ftp();
+                this.strFTPURL = FTPUrl;
+                this.strFTPPort = Port;
+                this.sUsername = Username;
+                this.sPassword = Password;
+                this.sAccount = AccGroup;
+                if (Manager.sCommArg == "DR")
+                {
+                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg104", "Contacting Server ..."));
+                }
+                else
+                {
+                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg104", "Contacting Server ..."));
+                }
+                if (Manager.bsDRLog)
+                {
+                    almeLia.WriteLog("DoDisaster_Access() => FTPTimeout : " + FTPTimeout.ToString(), 0);
+                    almeLia.WriteLog("DoDisaster_Access() => bForcePassie : " + bForcePassie.ToString(), 0);
+                }
+                // Login is tried up to five times in total. The retries are separated by 3000 ms
+                // pauses. DoEvents runs around each pause so the window keeps painting during the
+                // wait.
+                bool bFlagServerConnection = this.DoLogin_DR(true, ref bOKToRun, FTPTimeout, bForcePassie);
+                if (!bFlagServerConnection)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(0xbb8);
+                    Application.DoEvents();
+                    bFlagServerConnection = this.DoLogin_DR(true, ref bOKToRun, FTPTimeout, bForcePassie);
+                    if (!bFlagServerConnection)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(0xbb8);
+                        Application.DoEvents();
+                        bFlagServerConnection = this.DoLogin_DR(true, ref bOKToRun, FTPTimeout, bForcePassie);
+                        if (!bFlagServerConnection)
+                        {
+                            Application.DoEvents();
+                            Thread.Sleep(0xbb8);
+                            Application.DoEvents();
+                            bFlagServerConnection = this.DoLogin_DR(true, ref bOKToRun, FTPTimeout, bForcePassie);
+                            if (!bFlagServerConnection)
+                            {
+                                Application.DoEvents();
+                                Thread.Sleep(0xbb8);
+                                Application.DoEvents();
+                                bFlagServerConnection = this.DoLogin_DR(true, ref bOKToRun, FTPTimeout, bForcePassie);
+                            }
+                        }
+                    }
+                }
+                // Progress moves on even when login fails, so the bar still reaches 100 on the
+                // failure path.
+                this.IncrementProgress(10);
+                if (Manager.bsDRLog)
+                {
+                    almeLia.WriteLog("Login - " + bFlagServerConnection.ToString(), 0);
+                }
+                if (bFlagServerConnection)
+                {
+                    if (bOKToRun)
+                    {
+                        // With no override root, the latest folder read from the INI becomes the
+                        // override. The search loop below then treats it like a user-supplied
+                        // root.
+                        if ((almeLia.strOverrideRoot == null) || (almeLia.strOverrideRoot == ""))
+                        {
+                            str = this.GetServerLatestFolderfromINI(ref sFileName, str);
+                            almeLia.strOverrideRoot = str;
+                        }
+                        // This loop runs at most twice. If the override root yields nothing, the
+                        // override is cleared and the default search is tried once. num3 stops a
+                        // third pass.
+                        while (true)
+                        {
+                            if ((almeLia.strOverrideRoot == null) || (almeLia.strOverrideRoot == ""))
+                            {
+                                Application.DoEvents();
+                                str = this.GetServerLatestFolderForAccess(ref sFileName);
+                                // str is trimmed without a null check. The latest-folder lookup
+                                // must return a string, not null, or this throws into the outer
+                                // catch.
+                                if (string.IsNullOrEmpty(str.Trim()))
+                                {
+                                    almeLia.WriteLog("strLatestFolder(1) - " + str.ToString(), 0);
+                                    // NO_CATALOG_FOUND is set by the lookup methods. When it is
+                                    // set, the search is repeated with an empty file name and an
+                                    // empty folder.
+                                    if (NO_CATALOG_FOUND)
+                                    {
+                                        sFileName = "";
+                                        str = "";
+                                        str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                Application.DoEvents();
+                                str = almeLia.strOverrideRoot;
+                                // The override root is passed as both folder and file name. The
+                                // lookup then overwrites sFileName through ref.
+                                sFileName = almeLia.strOverrideRoot;
+                                str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                if (NO_CATALOG_FOUND)
+                                {
+                                    sFileName = "";
+                                    str = "";
+                                    str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                }
+                            }
+                            if (!string.IsNullOrEmpty(str))
+                            {
+                                break;
+                            }
+                            if (num3 != 0)
+                            {
+                                break;
+                            }
+                            almeLia.strOverrideRoot = "";
+                            num3++;
+                        }
+                        this.IncrementProgress(20);
+                        // Only null is checked here, not empty. After both loop passes, an empty
+                        // folder still goes on to the download.
+                        if (str != null)
+                        {
+                            almeLia.WriteLog("strLatestMDB - " + sFileName, 0);
+                            almeLia.WriteLog("Calling DoDisaster_Access()..." + sSearchFile, 0);
+                            almeLia.WriteLog("strTempPath - " + sSearchFile, 0);
+                            almeLia.WriteLog("strLatestFolder - " + str, 0);
+                            almeLia.WriteLog("Step 1 - " + this.bCancelled.ToString(), 0);
+                            almeLia.WriteLog("Downloading Latest Catalog", 0);
+                            // The catalog is saved under its own file name inside the temp folder.
+                            // Any server-side directory part of sFileName is dropped.
+                            bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName)), sFileName, str);
+                            almeLia.WriteLog("Downloading Latest Catalog - rtn - " + bFlagServerConnection.ToString(), 0);
+                            if (Manager.sCommArg == "DR")
+                            {
+                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
+                            }
+                            else
+                            {
+                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
+                            }
+                            if (bFlagServerConnection)
+                            {
+                                this.IncrementProgress(30);
+                                // From here on, sFileName holds the local path of the downloaded
+                                // catalog, not the server path.
+                                sFileName = Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName));
+                                almeLia.WriteLog("Step 3 - Latest MDB : " + sFileName, 0);
+                                if (this.isPatch(sFileName))
+                                {
+                                    // flag5 marks a patch catalog. The branch after decompression
+                                    // uses it to fetch and merge the base catalog.
+                                    flag5 = true;
+                                    if (Manager.sCommArg == "DR")
+                                    {
+                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
+                                    }
+                                    else
+                                    {
+                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
+                                    }
+                                    almeLia.WriteLog("Downloading Session File...", 0);
+                                    // The session info file has a fixed name and sits in the same
+                                    // server folder as the patch. It records where the base
+                                    // catalog lives.
+                                    bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"), "%session$info.ini", str);
+                                    almeLia.WriteLog("Downloading Session Info - rtn - " + bFlagServerConnection.ToString(), 0);
+                                    if (bFlagServerConnection)
+                                    {
+                                        almeLia.WriteLog("Calling ReadBaseInfo()...", 0);
+                                        sMdbFile = this.ReadBaseInfo(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"));
+                                        if (Manager.bsDRLog)
+                                        {
+                                            almeLia.WriteLog("strBaseMDB : " + sMdbFile.ToString(), 0);
+                                        }
+                                        // The session file is deleted as soon as it has been read,
+                                        // so a stale copy cannot be picked up on the next run.
+                                        if (File.Exists(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini")))
+                                            File.Delete(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"));
+                                        // ReadBaseInfo is expected to return "folder/file", for
+                                        // example "F1/base.mdb", giving str12 = "F1" and str13 =
+                                        // "base.mdb". With no slash, Split yields one element and
+                                        // strArray[1] throws.
+                                        string[] strArray = sMdbFile.Split('/');
+                                        if (strArray.Length > 0)
+                                        {
+                                            str12 = strArray[0];
+                                            str13 = strArray[1];
+                                        }
+                                        almeLia.WriteLog("Downloading Base Catalog...", 0);
+                                        // flag7 records whether the base download succeeded. The
+                                        // later File.Exists check on sMdbFile is what actually
+                                        // gates use of the base catalog.
+                                        bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(str13)), str13, str12);
+                                        if (bFlagServerConnection)
+                                        {
+                                            flag7 = true;
+                                        }
+                                        // sMdbFile is set to the expected local path even if the
+                                        // download failed. File.Exists below then decides.
+                                        sMdbFile = Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(str13));
+                                    }
+                                }
+                                sBackupMDB = Path.Combine(sSearchFile, "dec1backup.mdb");
+                                this.IncrementProgress(40);
+                                if (Manager.bsDRLog)
+                                {
+                                    almeLia.WriteLog("Step 4 - Decrypted File" + sBackupMDB, 0);
+                                }
+                                // The combo box was set to 0 earlier in this method, so
+                                // selectedIndex is 0 unless iOverrideEncMethod is greater than 0.
+                                int selectedIndex = this.frmMyServer.cmbMethod.SelectedIndex;
+                                try
+                                {
+                                    // Convert.ToInt16 throws if the override does not fit in a
+                                    // short. The empty catch then keeps the combo value, which is
+                                    // 0.
+                                    if (almeLia.iOverrideEncMethod > 0)
+                                        selectedIndex = Convert.ToInt16(almeLia.iOverrideEncMethod);
+                                }
+                                catch
+                                {
+                                }
+                                almeLia.WriteLog("Decrypting Catalog...", 0);
+                                almeLia.WriteLog("Step 5 - " + selectedIndex.ToString(), 0);
+                                // With index 0, each method is tried in turn until one decrypts.
+                                // The combo positions map to method codes as follows: position 1
+                                // maps to code 0, and position j of 2 or more maps to code j. On
+                                // success, the combo shows that position and cmbMethodIndex holds
+                                // the code, so the base catalog later uses the same method.
+                                if (selectedIndex == 0)
+                                {
+                                    for (int j = 1; j < this.frmMyServer.cmbMethod.Items.Count; j++)
+                                    {
+                                        if (j == 1)
+                                        {
+                                            iIndex = 0;
+                                        }
+                                        else
+                                        {
+                                            iIndex = j;
+                                        }
+                                        flag9 = almeLia.DecryptFile(sFileName, sBackupMDB, sEncrypKey, iIndex, chkTextKey, true, strOrgKey);
+                                        if (flag9)
+                                        {
+                                            almeLia.WriteLog("Decryption successful", 0);
+                                            this.frmMyServer.cmbMethod.SelectedIndex = j;
+                                            cmbMethodIndex = iIndex;
+                                            break;
+                                        }
+                                    }
+                                    // flag8 skips the single-method decrypt below, even when no
+                                    // method in the loop succeeded. In that case flag9 stays false
+                                    // and the error branch handles it.
+                                    flag8 = true;
+                                }
+                                else if (selectedIndex == 1)
+                                {
+                                    // Combo position 1 stands for method code 0. This matches the
+                                    // mapping used in the loop above.
+                                    cmbMethodIndex = 0;
+                                }
+                                else
+                                {
+                                    cmbMethodIndex = selectedIndex;
+                                }
+                                if (!flag8)
+                                {
+                                    flag9 = almeLia.DecryptFile(sFileName, sBackupMDB, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                    // This line is logged whatever the result. flag9 is what
+                                    // decides success.
+                                    almeLia.WriteLog("Decryption successful.", 0);
+                                }
+                                this.IncrementProgress(50);
+                                if (Manager.bsDRLog)
+                                {
+                                    almeLia.WriteLog("Step 6 - Decryption : " + flag9.ToString(), 0);
+                                }
+                                if (flag9)
+                                {
+                                    // The encrypted download is removed once it has decrypted. On
+                                    // failure it stays in the temp folder.
+                                    if (File.Exists(sFileName))
+                                        File.Delete(sFileName);
+                                    strDecryptedFile = Path.Combine(sSearchFile, "backup.mdb");
+                                    // Any earlier backup.mdb is cleared first, so the decompressor
+                                    // writes a fresh file.
+                                    if (File.Exists(strDecryptedFile))
+                                        File.Delete(strDecryptedFile);
+                                    almeLia.WriteLog("Decompressing Catalog...", 0);
+                                    if (Manager.bsDRLog)
+                                    {
+                                        almeLia.WriteLog("Patch : strDecryptedFile : " + sBackupMDB.ToString(), 0);
+                                    }
+                                    // The last argument is false for the patch or single catalog
+                                    // and true for the base catalog below. DecompressFileDR is
+                                    // assumed to set strDecompFile, which the patch branch then
+                                    // renames.
+                                    bFlagServerConnection = this.DecompressFileDR(sBackupMDB, strDecryptedFile, sEncrypKey, chkTextKey, false);
+                                    this.IncrementProgress(60);
+                                    if (bFlagServerConnection)
+                                    {
+                                        if (flag5)
+                                        {
+                                            // The patch output is renamed to backup-patch.mdb.
+                                            // This frees backup.mdb, which the base decompression
+                                            // writes to next.
+                                            strDecryptedFile = this.File_Rename(this.strDecompFile, Path.Combine(sSearchFile, "backup-patch.mdb"));
+                                            if (Manager.bsDRLog)
+                                            {
+                                                almeLia.WriteLog("Patch : strDecompressedFile : " + strDecryptedFile.ToString(), 0);
+                                                almeLia.WriteLog("Patch : strDecompFile : " + this.strDecompFile.ToString(), 0);
+                                            }
+                                            // sMdbFile is null only when the session file download
+                                            // failed. In that case the last unzip output is used
+                                            // as the base catalog path.
+                                            if (sMdbFile == null)
+                                            {
+                                                sMdbFile = this.sUnZipFile;
+                                            }
+                                            if (!string.IsNullOrEmpty(strDecryptedFile))
+                                            {
+                                                if (Manager.sCommArg == "DR")
+                                                {
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
+                                                }
+                                                else
+                                                {
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
+                                                }
+                                            }
+                                            if (File.Exists(sMdbFile))
+                                            {
+                                                if (Manager.sCommArg == "DR")
+                                                {
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
+                                                }
+                                                else
+                                                {
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
+                                                }
+                                                almeLia.WriteLog("Decrypting Base Catalog...", 0);
+                                                str10 = Path.Combine(sSearchFile, "dec2backup.mdb");
+                                                // The base catalog is decrypted with the method that
+                                                // worked for the patch, so both must share the same
+                                                // key and method.
+                                                flag11 = almeLia.DecryptFile(sMdbFile, str10, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                                if (flag11)
+                                                {
+                                                    if (File.Exists(sMdbFile))
+                                                        File.Delete(sMdbFile);
+                                                    almeLia.WriteLog("Decrypting base file successful.", 0);
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg97", "Decrypting base file successful."));
+                                                    str7 = Path.Combine(sSearchFile, "backup.mdb");
+                                                    almeLia.WriteLog("Decompressing Base Catalog...", 0);
+                                                    // backup.mdb is cleared again, because the base
+                                                    // decompression writes to the same name the patch
+                                                    // used before its rename.
+                                                    if (File.Exists(str7))
+                                                        File.Delete(str7);
+                                                    bFlagServerConnection = this.DecompressFileDR(str10, str7, sEncrypKey, chkTextKey, true);
+                                                    this.IncrementProgress(70);
+                                                    if (bFlagServerConnection)
+                                                    {
+                                                        // The base output is renamed to backup-base.mdb,
+                                                        // which leaves backup.mdb free as the merge target
+                                                        // str15.
+                                                        str7 = this.File_Rename(str7, Path.Combine(sSearchFile, "backup-base.mdb"));
+                                                        string str15 = Path.Combine(sSearchFile, "backup.mdb");
+                                                        if (File.Exists(str15))
+                                                            File.Delete(str15);
+                                                        almeLia.WriteLog("Applying DrateRel...", 0);
+                                                        if (Manager.sCommArg == "DR")
+                                                        {
+                                                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                        }
+                                                        else
+                                                        {
+                                                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                        }
+                                                        if (Manager.bsDRLog)
+                                                        {
+                                                            almeLia.WriteLog("strBaseDecompressedFile : " + str7.ToString(), 0);
+                                                            almeLia.WriteLog("strDecompressedFile : " + strDecryptedFile.ToString(), 0);
+                                                        }
+                                                        // Merges the base and patch catalogs into
+                                                        // backup.mdb. That path becomes the return value on
+                                                        // success.
+                                                        bFlagServerConnection = this.ApplyDraterel(str7, strDecryptedFile, str15);
+                                                        if (bFlagServerConnection)
+                                                        {
+                                                            if (Manager.sCommArg == "DR")
+                                                            {
+                                                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg110", "RECOVERY COMPLETED SUCCESSFULLY"));
+                                                            }
+                                                            else
+                                                            {
+                                                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg111", "COMPLETED SUCCESSFULLY"));
+                                                            }
+                                                            this.IncrementProgress(90);
+                                                            str2 = str15;
+                                                        }
+                                                        else
+                                                        {
+                                                            str2 = "Error";
+                                                            this.ShowDisplay(true);
+                                                            almeLia.WriteLog("Error in integrating catalog file, delete files in your temp path and try again", 0);
+                                                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg31", "Error in integrating catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg32", "DrateRel"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        str2 = "Error";
+                                                        this.ShowDisplay(true);
+                                                        almeLia.WriteLog("Error in decompressing base catalog file, delete files in your temp path and try again", 0);
+                                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg101", "Error in decompressing base catalog file, delete files in your temp path and try again."));
+                                                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg33", "Error in decompressing base catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    str2 = "Error";
+                                                    this.ShowDisplay(true);
+                                                    almeLia.WriteLog("Error in decrypting base catalog file, Please enter the correct Encryption Key and Method", 0);
+                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg102", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method."));
+                                                    MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg35", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method"), getcultureText(almeLia.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                }
+                                            }
+                                            else
+                                            {
+                                                // In this path str2 stays null and is turned into
+                                                // "Error" at the end of the method.
+                                                almeLia.WriteLog("Base catalog file doesn't exists", 0);
+                                                MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg37", "Base Catalog File not found"), getcultureText(almeLia.langfile, "DR", "sMsg38", "File Not Found"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                this.ShowDisplay(true);
+                                            }
+                                        }
+                                        else
+                                        {
+                                            this.IncrementProgress(90);
+                                            // A non-patch catalog needs no merge. The decompressed
+                                            // backup.mdb is returned as is.
+                                            str2 = strDecryptedFile;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        str2 = "Error";
+                                        almeLia.WriteLog("Error in decompressing catalog file, delete files in your temp path and try again", 0);
+                                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg39", "Error in decompressing catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                        this.ShowDisplay(true);
+                                    }
+                                }
+                                else
+                                {
+                                    str2 = "Error";
+                                    almeLia.WriteLog("Error in decrypting catalog file, Please enter the correct Encryption Key and Method", 0);
+                                    MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg40", "Error in decrypting catalog file, Please enter the correct Encryption Key and Method"), getcultureText(almeLia.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    this.ShowDisplay(true);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            str2 = "Error";
+                            this.ShowDisplay(true);
+                            almeLia.WriteLog("Unable to get latest folder", 0);
+                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg65", "Unable to get latest folder."), getcultureText(almeLia.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg103", "Unable to get latest folder."));
+                        }
+                    }
+                    else
+                    {
+                        str2 = "Error";
+                        this.ShowDisplay(true);
+                        almeLia.WriteLog("The server is not authrorized to run the Restore Agent, Please contact your provider.", 0);
+                        // sLoginError, when set during login, replaces the generic not-authorized
+                        // text.
+                        if (string.IsNullOrEmpty(this.sLoginError))
+                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg41", "The server is not authrorized to run the Restore Agent, Please contact your provider."), getcultureText(almeLia.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        else
+                            MessageBox.Show(this.sLoginError, getcultureText(almeLia.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        almeLia.WriteLog("Logging out...", 0);
+                        this.Logout();
+                    }
+                }
+                else
+                {
+                    // The message depends on the stage. During the initial web-restore stage it
+                    // suggests a different key file. Otherwise it points to the server address and
+                    // port settings.
+                    if (this.bWebRestoreInitialStage)
+                    {
+                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg43", "Connection to Server could not be Established, Please try a different key file."), getcultureText(almeLia.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }
+                    else
+                    {
+                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg45", "Connection to Server could not be Established, Please check the Server Address and Port by clicking on the Advanced button."), getcultureText(almeLia.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }
+                    str2 = "Error";
+                    this.ShowDisplay(true);
+                }
+            }
+            catch (Exception exception)
+            {
+                str2 = "Error";
+                almeLia.WriteLog("Error in DoDisaster_Access() - " + exception.Message.ToString(), 0);
+                MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg1", "Error: ") + exception.Message, getcultureText(almeLia.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                this.ShowDisplay(true);
+            }
+            // Progress is always finished, and a null result is normalized to "Error". Callers
+            // only need to compare against "Error".
+            this.IncrementProgress(100);
+            if (str2 == null)
+            {
+                str2 = "Error";
+            }
+            return str2;
+        }
+
+        /// <summary>
+        /// Older login routine. Unlike DoLogin_DR, it does not reuse an open connection, sets a
+        /// fixed 300 timeout, and does not pause before connecting. FTPTimeout and bForcePassie are
+        /// not used.
+        /// </summary>
+        public bool DoLogin_DR_Old(bool bPrompt, ref bool bOKToRun, string FTPTimeout, bool bForcePassie)
+        {
+            string[] strArray;
+            string str = null;
+            string str2 = null;
+            string item = null;
+            bool flag = false;
+            try
+            {
+                this.miFailsafeIX = 0;
+                if (this.gbForcePassive)
+                    this.ftpClient.Passive = true;
+                if (Manager.bsDRLog)
+                {
+                    almeLia.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
+                }
+                // This fixed value replaces any timeout configured elsewhere. The gFTPTimeout
+                // value logged above is not applied.
+                this.ftpClient.Timeout = 300;
+                almeLia.WriteLog("Connecting to server...", 0);
+                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg117", "Connecting to server..."));
+                string item2 = this.CurrentServer(false);
+                Application.DoEvents();
+                int num = 0;
+                while (!flag)
+                {
+                    num++;
+                    if (Manager.bsDRLog)
+                    {
+                        almeLia.WriteLog("DoLogin_DR() => while", 0);
+                        almeLia.WriteLog("DoLogin_DR() => inti : " + num.ToString(), 0);
+                    }
+                    if ((item2 != null) && (item2 != ""))
+                    {
+                        // "host:port" is split at the colon. Without a colon, or with a colon at
+                        // index 0, the whole entry is used as the host together with the
+                        // configured port.
+                        if (item2.IndexOf(":") <= 0)
+                        {
+                            str = item2;
+                            str2 = this.strFTPPort;
+                        }
+                        else
+                        {
+                            strArray = item2.Split(':');
+                            if (strArray.Length > 0)
+                            {
+                                str = strArray.GetValue(0).ToString();
+                                str2 = strArray.GetValue(1).ToString();
+                            }
+                        }
+                    }
+                    else
+                    {
+                        str = item2;
+                        str2 = this.strFTPPort;
+                    }
+                    if (Manager.bsDRLog)
+                    {
+                        almeLia.WriteLog("Connecting to server..." + str, 0);
+                        almeLia.WriteLog("Connecting to Server, Address: " + str + " ,Port: " + str2, 0);
+                    }
+                    Application.DoEvents();
+                    // Convert.ToInt32 throws on an empty or non-numeric port. The catch then ends
+                    // the attempt as not connected.
+                    flag = this.ConnectToServer(str, Convert.ToInt32(str2), ref bOKToRun);
+                    if (Manager.bsDRLog)
+                    {
+                        almeLia.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                    }
+                    if (!flag)
+                    {
+                        // CurrentServer(true) is taken to return the next configured server, or
+                        // null when none is left.
+                        item = this.CurrentServer(true);
+                        // Reply code 530 is an FTP login failure. Changing servers would not help,
+                        // so the loop stops at once. sFTPError must be at least 3 characters long,
+                        // or Substring throws.
+                        if (this.sFTPError.Substring(0, 3) == "530")
+                        {
+                            if (bPrompt)
+                                almeLia.WriteLog("Connection Failed", 0);
+                            else
+                                almeLia.WriteLog(this.sFTPError, 0);
+                            break;
+                        }
+                        if (item != null)
+                        {
+                            // These prompt strings are built but never shown. With bPrompt, the
+                            // loop simply stops.
+                            string text2 = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                            text2 = text2 + "Would you like to connect to the next configured server? \n\n";
+                            text2 = text2 + "Select Yes to connect to the next configured server, \n";
+                            text2 = text2 + "Select No to try the connection again to the current server\n";
+                            text2 = text2 + "Select Cancel to stop connecting to the server";
+                            if (bPrompt)
+                            {
+                                almeLia.WriteLog("Connection Failed", 0);
+                                break;
+                            }
+                            almeLia.WriteLog(this.sFTPError, 0);
+                            item2 = item;
+                            continue;
+                        }
+                        string text = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                        text = text + "Would you like to try the connection again? \n";
+                        if (!bPrompt)
+                        {
+                            almeLia.WriteLog(this.sFTPError, 0);
+                            // Without a prompt and with no further server, the same server is
+                            // retried with no limit.
+                            continue;
+                        }
+                        almeLia.WriteLog("Connection Failed", 0);
+                    }
+                    break;
+                }
+            }
+            catch (Exception exception)
+            {
+                almeLia.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
+            }
+            if (flag)
+            {
+                almeLia.WriteLog("Connected to server", 0);
+                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg118", "Connected to server"));
+                return flag;
+            }
+            almeLia.WriteLog("Failed to connect to server", 0);
+            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg119", "Failed to connect to server"));
+            return flag;
+        }
+
+        /// <summary>
+        /// Current login routine. An already-open connection counts as success, so repeated calls
+        /// from the retry loop are cheap once connected. FTPTimeout and bForcePassie are not used
+        /// here. Passive mode follows gbForcePassive only.
+        /// </summary>
+        public bool DoLogin_DR(bool bPrompt, ref bool bOKToRun, string FTPTimeout, bool bForcePassie)
+        {
+            bool flag = false;
+            try
+            {
+                if (this.ftpClient.Connected)
+                {
+                    flag = true;
+                }
+                else
+                {
+                    this.miFailsafeIX = 0;
+                    if (this.gbForcePassive)
+                    {
+                        this.ftpClient.Passive = true;
+                    }
+                    if (Manager.bsDRLog)
+                    {
+                        almeLia.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
+                    }
+                    almeLia.WriteLog("Connecting to server...", 0);
+                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg117", "Connecting to server..."));
+                    string str = this.CurrentServer(false);
+                    string str2 = null;
+                    string str3 = null;
+                    while (!flag)
+                    {
+                        if (Manager.bsDRLog)
+                        {
+                            almeLia.WriteLog("ConnectHSFTP() --> While Begin()", 0);
+                        }
+                        if ((str != null) && (str != ""))
+                        {
+                            // "host:port" is split at the colon. Without a colon, or with a colon
+                            // at index 0, the configured port is used.
+                            if (str.IndexOf(":") > 0)
+                            {
+                                string[] strArray = str.Split(':');
+                                if (strArray.Length > 0)
+                                {
+                                    str2 = strArray.GetValue(0).ToString();
+                                    str3 = strArray.GetValue(1).ToString();
+                                }
+                            }
+                            else
+                            {
+                                str2 = str;
+                                str3 = this.strFTPPort;
+                            }
+                        }
+                        else
+                        {
+                            str2 = str;
+                            str3 = this.strFTPPort;
+                        }
+                        if (Manager.bsDRLog)
+                        {
+                            almeLia.WriteLog("Connecting to server..." + str2, 0);
+                            almeLia.WriteLog("Connecting to Server, Address: " + str2 + " ,Port: " + str3, 0);
+                        }
+                        bool flag2 = true;
+                        int num = 0;
+                        // This waits a fixed 3 × 1000 ms before every connect attempt, including
+                        // those made after switching servers. The UI does not pump messages during
+                        // the wait.
+                        while (flag2)
+                        {
+                            Thread.Sleep(0x3e8);
+                            num++;
+                            if (num >= 3)
+                            {
+                                flag2 = false;
+                            }
+                            if (!flag2)
+                            {
+                                break;
+                            }
+                        }
+                        Application.DoEvents();
+                        flag = this.ConnectToServer(str2, Convert.ToInt32(str3), ref bOKToRun);
+                        if (Manager.bsDRLog)
+                        {
+                            almeLia.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                        }
+                        if (!flag)
+                        {
+                            string str4 = this.CurrentServer(true);
+                            // Reply code 530 is an FTP login failure, so no other server is tried.
+                            // This assumes sFTPError holds at least 3 characters.
+                            if (this.sFTPError.Substring(0, 3) == "530")
+                            {
+                                if (bPrompt)
+                                    almeLia.WriteLog("Connection Failed", 0);
+                                else
+                                    almeLia.WriteLog(this.sFTPError, 0);
+                                break;
+                            }
+                            if (str4 != null)
+                            {
+                                string text2 = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                                text2 = text2 + "Would you like to connect to the next configured server? \n\n";
+                                text2 = text2 + "Select Yes to connect to the next configured server, \n";
+                                text2 = text2 + "Select No to try the connection again to the current server\n";
+                                text2 = text2 + "Select Cancel to stop connecting to the server";
+                                // With bPrompt, a failure stops the loop instead of moving on to
+                                // the next server. DoDisaster_Access always passes true.
+                                if (bPrompt)
+                                {
+                                    almeLia.WriteLog("Connection Failed", 0);
+                                    break;
+                                }
+                                almeLia.WriteLog(this.sFTPError, 0);
+                                str = str4;
+                                continue;
+                            }
+                            string text = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                            text = text + "Would you like to try the connection again? \n";
+                            // Without a prompt and with no servers left, this retries the last
+                            // server with no limit, pausing 3 seconds each time.
+                            if (!bPrompt)
+                            {
+                                almeLia.WriteLog(this.sFTPError, 0);
+                                continue;
+                            }
+                            almeLia.WriteLog("Connection Failed", 0);
+                        }
+                        break;
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                almeLia.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
+            }
+            if (flag)
+            {
+                almeLia.WriteLog("Connected to server", 0);
+                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg118", "Connected to server"));
+            }
+            else
+            {
+                almeLia.WriteLog("Failed to connect to server", 0);
+                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg119", "Failed to connect to server"));
+            }
+            return flag;
+        }
+    }
+}

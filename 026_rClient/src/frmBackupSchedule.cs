@@ -1,0 +1,369 @@
+namespace rClient {
+    using Microsoft.VisualBasic;
+    using Microsoft.Win32.TaskScheduler;
+    using RBSecurity;
+    using System;
+    using System.Data;
+    using System.Drawing;
+    using System.Drawing.Drawing2D;
+    using System.Windows.Forms;
+    using System.Xml.Serialization;
+    using Win32;
+
+    public partial class frmBackupSchedule : Form
+    {
+        public bool TaskCreation(string strTaskName, int intTaskStatus, bool bSilent)
+        {
+            bool flag = false;
+            int num = 0;
+            string str = null;
+            int taskStatus = 0;
+            bool flag2 = false;
+            string locationID = "QuadaVio.TaskScheduler.TaskCreation";
+            try
+            {
+                flag2 = false;
+                // Preset to 1, the value treated as failure below.
+                taskStatus = 1;
+                Logs.WriteLog("TaskCreation() => TaskName: " + strTaskName + ": TS-" + Conversions.ToString(intTaskStatus), 0, 0);
+                if ((intTaskStatus == 0) || (intTaskStatus == 1))
+                {
+                    num = createTask(strTaskName);
+                    Logs.WriteLog("TaskCreation() => TS-" + Conversions.ToString(intTaskStatus), 0, 0);
+                    if (num == 1)
+                    {
+                        // After a successful create, a status of 1 counts as failure and the
+                        // method returns false. Any other status counts as success.
+                        str = Common.GetTaskStatus(strTaskName, ref taskStatus);
+                        Logs.WriteLog("TaskCreation() => Status-" + str, 0, 0);
+                        if (taskStatus == 1)
+                        {
+                            if (bSilent)
+                            {
+                                Logs.WriteLog("[Failure] in Module: " + locationID + " : Error in creating Scheduled Task, Name: " + strTaskName, 0, 0);
+                            }
+                            else
+                            {
+                                Logs.WriteLog("[Failure] in Module: " + locationID + " : Error in creating Scheduled Task, Name: " + strTaskName, 0, 0);
+                            }
+                        }
+                        else
+                        {
+                            flag2 = true;
+                        }
+                    }
+                    else
+                    {
+                        // A createTask result other than 1 is still reported as success.
+                        flag2 = true;
+                    }
+                }
+                else
+                {
+                    // Statuses other than 0 or 1 need no task, so the call succeeds without
+                    // creating one.
+                    flag2 = true;
+                }
+                // Stays false if an exception is thrown, so false means either the failure status
+                // or an exception.
+                flag = flag2;
+            }
+            catch (Exception exception1)
+            {
+                Exception exception = exception1;
+                Logs.WriteLog("Excp(TaskCreation()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("TaskCreation() => strTaskName : " + strTaskName.ToString(), 0, 0);
+                Logs.WriteLog("TaskCreation() => intTaskStatus : " + intTaskStatus.ToString(), 0, 0);
+                Logs.WriteLog("TaskCreation() => bSilent : " + bSilent.ToString(), 0, 0);
+            }
+            return flag;
+        }
+        public int UpdateForceFull(int lngSetId, string strForceFull)
+        {
+            int num = 0;
+            try
+            {
+                string str2 = "";
+                // The flag is stored as text. The return value is update_Data's result, or 0 if an
+                // exception was thrown.
+                str2 = "Update [Schedule] Set [Forcefull] = '" + EscapeSqlText(strForceFull) + "' WHERE [SetNameid] = " + Conversions.ToString(lngSetId);
+                num = this.objDB.update_Data(str2);
+            }
+            catch (Exception exception1)
+            {
+                Exception exception = exception1;
+                Logs.WriteLog("Excp(UpdateForceFull()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("UpdateForceFull() => lngSetId : " + lngSetId.ToString(), 0, 0);
+                Logs.WriteLog("UpdateForceFull() => strForceFull : " + strForceFull.ToString(), 0, 0);
+            }
+            finally
+            {
+                
+            }
+            return num;
+        }
+
+
+        public void DesignatePermanentBackupSet(int lngSetId, bool bSetPermanent)
+        {
+            try
+            {
+                string str2 = "";
+                string extension = "";
+                bool flag = false;
+                DataTable tbl = new DataTable();
+                int num3 = 0;
+                // Rows are ordered by DateStamp, so row 0 is the oldest backup of the set and its
+                // Extension is the one the second pass keeps.
+                str2 = "SELECT BackupAudit.Extension, BackupAudit.SetNameID, BackupAudit.DateStamp, BackupAudit.Status, BackupAudit.Permanent From BackupAudit Where (((BackupAudit.SetNameID) = " + Conversions.ToString(lngSetId) + ")) ORDER BY BackupAudit.DateStamp;";
+                tbl = this.objDB.get_Data(str2);
+                if ((tbl != null) && (tbl.Rows.Count > 0))
+                {
+                    int num = tbl.Rows.Count - 1;
+                    for (int i = 0; i <= num; i++)
+                    {
+                        // Reached on the second row only. Every row of the set whose Extension
+                        // differs from the oldest row's is reset to '0', then the loop ends. With
+                        // one row the set-wide update above is the final state.
+                        if (flag)
+                        {
+                            str2 = "Update BackupAudit Set Permanent = '0' ";
+                            str2 = str2 + "Where SetNameID = " + Conversions.ToString(lngSetId);
+                            str2 = str2 + " AND Extension <> '" + EscapeSqlText(extension) + "'";
+                            num3 = this.objDB.update_Data(str2);
+                            extension = "";
+                            break;
+                        }
+                        // The first pass writes the flag to every row of the set. With three rows
+                        // and bSetPermanent true, all three become '1', then the second pass
+                        // leaves '1' only on rows sharing the oldest row's extension.
+                        if (Conversions.ToString(bSetPermanent) == "True")
+                        {
+                            str2 = "Update BackupAudit Set Permanent = '1' ";
+                        }
+                        else
+                        {
+                            str2 = "Update BackupAudit Set Permanent  = '0' ";
+                        }
+                        str2 = str2 + "Where SetNameID = " + Conversions.ToString(lngSetId);
+                        num3 = this.objDB.update_Data(str2);
+                        extension = tbl.Rows[i]["Extension"].ToString();
+                        flag = true;
+                    }
+                }
+            }
+            catch (Exception exception1)
+            {
+                Exception exception = exception1;
+                Logs.WriteLog("Excp(DesignatePermanentBackupSet()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("DesignatePermanentBackupSet() => lngSetId : " + lngSetId.ToString(), 0, 0);
+                Logs.WriteLog("DesignatePermanentBackupSet() => bSetPermanent : " + bSetPermanent.ToString(), 0, 0);
+            }
+            finally
+            {
+                
+            }
+        }
+
+        
+
+        public void SaveScheduleCtls_BMR(long buSetID, string setImageType, string setPartitioning, string setImageMode)
+        {
+            int num = 0;
+            try
+            {
+                {
+                    string str2 = "";
+                    DataTable tbl = new DataTable();
+                    str2 = "Select * From Schedule Where SetNameID = " + Conversions.ToString(buSetID);
+                    tbl = this.objDB.get_Data(str2);
+                    // Upsert: the existing Schedule row is updated, otherwise a row holding only
+                    // these four columns is inserted.
+                    if ((tbl != null) && (tbl.Rows.Count > 0))
+                    {
+                        str2 = "Update Schedule Set ImageType = '" + EscapeSqlText(setImageType) + "', Partitioning = '" + EscapeSqlText(setPartitioning) + "', ImageMode = '" + EscapeSqlText(setImageMode) + "'";
+                        str2 = str2 + " Where SetNameID = " + Conversions.ToString(buSetID);
+                        num = this.objDB.update_Data(str2);
+                    }
+                    else
+                    {
+                        str2 = "Insert Into Schedule(SetNameID, ImageType, Partitioning, ImageMode) ";
+                        str2 = (((str2 + "Values(" + Conversions.ToString(buSetID) + ", '" + EscapeSqlText(setImageType) + "', '" + EscapeSqlText(setPartitioning) + "', '" + EscapeSqlText(setImageMode) + "')")));
+                        num = this.objDB.update_Data(str2);
+                    }
+                }
+            }
+            catch (Exception exception1)
+            {
+                Exception exception = exception1;
+                Logs.WriteLog("Excp(SaveScheduleCtls_BMR()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("SaveScheduleCtls_BMR() => buSetID : " + buSetID.ToString(), 0, 0);
+                Logs.WriteLog("SaveScheduleCtls_BMR() => setImageType : " + setImageType.ToString(), 0, 0);
+                Logs.WriteLog("SaveScheduleCtls_BMR() => setPartitioning : " + setPartitioning.ToString(), 0, 0);
+                // Callers get no signal of a failure here; the error is only logged.
+                Logs.WriteLog("SaveScheduleCtls_BMR() => setImageMode : " + setImageMode.ToString(), 0, 0);
+            }
+            finally
+            {
+            }
+        }
+
+        private static string EscapeSqlText(string value)
+        {
+            // Doubling single quotes keeps the value inside one SQL string literal. A null result
+            // concatenates as empty text, so the column receives ''.
+            return value == null ? null : value.Replace("'", "''");
+        }
+
+        public void Cloud_Activated()
+        {
+            try
+            {
+                bool flag = false;
+                // bCldActivated is true while the checkboxes are being reset, so a call made
+                // during that time skips the reset and only recomputes the purge option.
+                if (!bCldActivated)
+                {
+                    bCldActivated = true;
+                    try
+                    {
+                        chkAmazonS3.Checked = false;
+                        chkDropbox.Checked = false;
+                        chkGoogleDrive.Checked = false;
+                        chkWasabi.Checked = false;
+                        // The location string needs at least five characters, because Substring
+                        // throws on shorter input. Positions: 0 = Amazon S3, 1 = Google Drive, 3 =
+                        // Wasabi, 4 = Dropbox.
+                        if (!string.IsNullOrEmpty(Global.stCloudBackupLocation))
+                        {
+                            // Because of the else-if, S3 and Wasabi are never both checked, and S3
+                            // wins when both positions are "1".
+                            if (Global.stCloudBackupLocation.Substring(0, 1) == "1")
+                            {
+                                chkAmazonS3.Checked = true;
+                            }
+                            else if (Global.stCloudBackupLocation.Substring(3, 1) == "1")
+                            {
+                                chkWasabi.Checked = true;
+                            }
+                            if (Global.stCloudBackupLocation.Substring(4, 1) == "1")
+                            {
+                                chkDropbox.Checked = true;
+                            }
+                            if (Global.stCloudBackupLocation.Substring(1, 1) == "1")
+                            {
+                                chkGoogleDrive.Checked = true;
+                            }
+                            if (bLoading)
+                            {
+                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && getBackupLoc(Global.sBackupLoc, 3))
+                                {
+                                    chkMapDrive.Checked = true;
+                                }
+                                else chkMapDrive.Checked = false;
+                            }
+                            else
+                            {
+                                // chkMapDrive is always set while bLoading is true. bLoading is
+                                // cleared again only if this method turned it on.
+                                bLoading = true;
+                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && getBackupLoc(Global.sBackupLoc, 3))
+                                {
+                                    chkMapDrive.Checked = true;
+                                }
+                                else chkMapDrive.Checked = false;
+                                bLoading = false;
+                            }
+                        }
+                        bCldActivated = false;
+                        // Copying to disk is not offered together with the server destination, so
+                        // it is cleared as well as disabled.
+                        if (chkServer.Checked)
+                        {
+                            chkC2D.Checked = false;
+                            chkC2D.Enabled = false;
+                        }
+                        else
+                        {
+                            chkC2D.Enabled = true;
+                        }
+
+                        if (Global.LocalMirror & (Global.LocalMirrorPath != ""))
+                        {
+                            chkLocal.Enabled = true;
+                        }
+                        else
+                        {
+                            chkLocal.Enabled = false;
+                        }
+
+                        if (chkLocal.Checked)
+                            chkLocal.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                        else chkLocal.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                        if (chkC2D.Checked == true)
+                        {
+                            chkC2D.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                        }
+                        else
+                        {
+                            chkC2D.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                    }
+                }
+                flag = false;
+                // flag is true when any cloud target or the mapped drive is chosen.
+                if (chkMapDrive.Checked | (chkAmazonS3.Checked | (chkDropbox.Checked | (chkGoogleDrive.Checked | chkWasabi.Checked))))
+                {
+                    flag = true;
+                }
+
+                // Server alone: purge is forced to index 0 and locked.
+                if ((((chkServer.Checked == true) & (chkLocal.Checked == false)) & (flag == false)))
+                {
+                    cmbpurge.SelectedIndex = 0;
+                    cmbpurge.Enabled = false;
+                }
+                else if (((chkServer.Checked == false) & ((chkLocal.Checked == true) | flag)))
+                {
+                    cmbpurge.SelectedIndex = 1;
+                    cmbpurge.Enabled = false;
+                }
+                else if ((((chkServer.Checked == false) & (chkLocal.Checked == false)) & (flag == false)))
+                {
+                    cmbpurge.SelectedIndex = 0;
+                    cmbpurge.Enabled = false;
+                }
+                else cmbpurge.Enabled = true;
+
+                if (cmbpurge.Enabled)
+                {
+                    cmbpurge.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                    lblPurge.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                }
+                else
+                {
+                    cmbpurge.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                    lblPurge.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                }
+            }
+            catch (Exception exc)
+            {
+            }
+        }
+
+        private void chkC2DLocation()
+        {
+            try
+            {
+            }
+            catch (Exception exc)
+            {
+                Logs.WriteLog("Excp(chkC2DLocation()) - Ex : " + exc.Message.ToString(), 0, 0);
+
+            }
+        }
+    }
+}
