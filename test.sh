@@ -8,7 +8,7 @@ dotnet build All.sln -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 mkdir -p out/test-results
 dlls=()
-for proj in tests/*/*.Tests.csproj; do
+for proj in $(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.csproj$'); do
   name=$(basename "$proj" .csproj)
   dlls+=("$(dirname "$proj")/bin/Debug/net48/$name.dll")
 done

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Starts one program of out/ under Mono:  bash run.sh <Program.exe> [arguments...]
+# First seeds the Settings values that an installer would have written, where they are absent:
+# ApplicationFolder and ClientDB (out/), DBType 0 (local catalog) and Culture "English US".
+# Under no display it runs inside xvfb-run.
+set -u
+cd "$(dirname "$0")"
+out="$(pwd)/out"
+python3 - "$out" <<'PY'
+import os, sys, xml.etree.ElementTree as ET
+key = "/etc/mono/registry/LocalMachine/software/quantum tech, inc./remote backup/settings"
+if not os.access("/etc/mono/registry", os.W_OK) and os.geteuid() != 0:
+    key = os.path.expanduser("~/.mono/registry/LocalMachine/software/quantum tech, inc./remote backup/settings")
+os.makedirs(key, exist_ok=True)
+path = os.path.join(key, "values.xml")
+root = ET.parse(path).getroot() if os.path.exists(path) else ET.Element("values")
+have = {v.get("name") for v in root}
+seed = {"ApplicationFolder": sys.argv[1] + "/", "ClientDB": sys.argv[1] + "/", "DBType": "0", "Culture": "English US"}
+for name, value in seed.items():
+    if name not in have:
+        e = ET.SubElement(root, "value", name=name, type="string"); e.text = value
+ET.ElementTree(root).write(path)
+PY
+export MONO_IOMAP=all
+if [ -z "${DISPLAY:-}" ]; then exec xvfb-run -a mono "out/$1" "${@:2}"; fi
+exec mono "out/$1" "${@:2}"
