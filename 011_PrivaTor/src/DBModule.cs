@@ -12,8 +12,8 @@ namespace PrivaTor {
     /// not thrown.
     /// </summary>
     public class DBModule {
-        private const string REG_CLIENT_SETTINGS = @"Software\Example Vendor\Remote Backup\Settings";
-        private const string REG_CLIENT_SETTINGS_64 = @"SOFTWARE\Wow6432Node\Example Vendor\Remote Backup\Settings";
+        private const string REG_CLIENT_SETTINGS = @"Software\Quantum Tech, Inc.\Remote Backup\Settings";
+        private const string REG_CLIENT_SETTINGS_64 = @"SOFTWARE\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings";
 
         public string gSQLConnectionString;
         public SqlConnection DB_SQL_Connection;

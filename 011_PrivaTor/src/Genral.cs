@@ -217,14 +217,14 @@ namespace PrivaTor
 			{
 				WriteLog("Calling Initialize()...");
                 RegistryKey crkey;
-                string key = "SOFTWARE\\\\Quantum Tech, Inc.\\\\Remote Backup\\\\Settings";
+                string key = "SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Settings";
                 // Tries the native registry view first, then the Wow6432Node view, so a 32-bit
                 // install is found from a 64-bit process. If neither key exists, crkey stays null
                 // and the outer catch logs the failure.
                 crkey = Registry.LocalMachine.OpenSubKey(key, true);
                 if (crkey == null)
                 {
-                    key = "SOFTWARE\\\\Wow6432Node\\\\Quantum Tech, Inc.\\\\Remote Backup\\\\Settings";
+                    key = "SOFTWARE\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings";
                     crkey = Registry.LocalMachine.OpenSubKey(key, true);
                 }
 

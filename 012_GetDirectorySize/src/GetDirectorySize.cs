@@ -9,9 +9,9 @@ namespace GetDirectorySize
     {
         public static string AppendBS(string s)
         {
-            if(!s.EndsWith("\\"))
+            if(!s.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                s += "\\";
+                s += Path.DirectorySeparatorChar;
             }
             return s;
         }
@@ -54,7 +54,7 @@ namespace GetDirectorySize
             {
                 long num = 0L;
                 long num2 = 0L;
-                Scripting.FileSystemObject fileSystemObject = (Scripting.FileSystemObject)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("0D43FE01-F093-11CF-8940-00A0C9054228")));
+                Scripting.FileSystemObject fileSystemObject = (Scripting.FileSystemObject)Microsoft.VisualBasic.Interaction.CreateObject("Scripting.FileSystemObject");
                 try
                 {
                     Scripting.Folder folder = fileSystemObject.GetFolder(TempDirectory);
@@ -79,6 +79,8 @@ namespace GetDirectorySize
                     }
                     else
                     {
+                        // A rooted path keeps its root, which the split drops as an empty entry.
+                        if (BitDirectory.StartsWith(Path.DirectorySeparatorChar.ToString())) s = Path.DirectorySeparatorChar.ToString();
                         for (int i = 0; i < array.Length - 1; i++)
                         {
                             s = s + array[i] + Path.DirectorySeparatorChar;
@@ -92,7 +94,7 @@ namespace GetDirectorySize
                 }
                 // The excluded folder is subtracted only when its parent path, rebuilt from
                 // BitDirectory, matches TempDirectory case-insensitively, ignoring a trailing
-                // backslash; so "C:\Temp\Bit" under "C:\Temp" is subtracted, while a deeper or
+                // separator; so "C:\Temp\Bit" under "C:\Temp" is subtracted, while a deeper or
                 // unrelated path is not.
                 if (AppendBS(s.ToLower()) != AppendBS(TempDirectory.ToLower()))
                 {

@@ -2,7 +2,7 @@ namespace System.Management.HyperV.Model.Msvm.CIM
 {
     public abstract class ManagedSystemElement : ManagedElement
     {
-        protected internal ManagedSystemElement(System.Management.ManagementObject wmiInstance) : base(wmiInstance)
+        protected internal ManagedSystemElement(global::System.Management.ManagementObject wmiInstance) : base(wmiInstance)
         {
         }
 

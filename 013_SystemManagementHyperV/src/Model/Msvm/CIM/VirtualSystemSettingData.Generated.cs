@@ -1,6 +1,6 @@
 namespace System.Management.HyperV.Model.Msvm.CIM
 {
-    using System.Management;
+    using global::System.Management;
     
     
     /// <summary>
