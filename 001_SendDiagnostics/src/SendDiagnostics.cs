@@ -33,10 +33,10 @@ namespace SendDiagnostics
         private const string gREGVALSYSINFOLOC = "MSINFO";
         private const string gREGKEYSYSINFO = @"SOFTWARE\Microsoft\Shared Tools\MSINFO";
         private const string gREGVALSYSINFO = "PATH";
-        private const string gVersion = @"SOFTWARE\Contoso, Inc.\Versions";
-        private const string REG_INSTALL = @"Software\Contoso, Inc.\Install";
-        private const string REG_CLIENT_SETTINGS = @"Software\Contoso, Inc.\Remote Backup\Settings";
-        private const string REG_CLIENT_SETTINGS_64 = @"Software\Wow6432Node\Contoso, Inc.\Remote Backup\Settings";
+        private const string gVersion = @"SOFTWARE\Quantum Tech, Inc.\Versions";
+        private const string REG_INSTALL = @"Software\Quantum Tech, Inc.\Install";
+        private const string REG_CLIENT_SETTINGS = @"Software\Quantum Tech, Inc.\Remote Backup\Settings";
+        private const string REG_CLIENT_SETTINGS_64 = @"Software\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings";
         private const string CSessionININame = "Schedule.ini";
 
         private struct PROCESS_INFORMATION

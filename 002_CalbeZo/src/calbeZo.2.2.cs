@@ -76,7 +76,7 @@ namespace CalbeZo
             // The culture is read from the local machine's client settings key. A missing key or a
             // missing "Culture" value throws here, before the try blocks below, so the whole
             // handler fails.
-            RegistryKey keyMachine = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+            RegistryKey keyMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
             RegistryKey keyBkUP = keyMachine.OpenSubKey(REG_CLIENT_SETTINGS);
             gCulture = keyBkUP.GetValue("Culture").ToString();
             // bLoadCustom is only set for cultures other than "English US", so for that culture it

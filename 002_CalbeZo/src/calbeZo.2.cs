@@ -143,7 +143,7 @@ namespace CalbeZo
                 tmrProgress.Enabled = true;
                 Manager.FRestart = false;
 
-                RegistryKey registryKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
                 // On 32-bit systems the settings are read from REG_CLIENT_SETTINGS instead of
                 // REMOTE_BACKUP_SETTINGS.
@@ -191,7 +191,7 @@ namespace CalbeZo
 
                 Manager.DisAES256 = "False";
 
-                RegistryKey key = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
                 RegistryKey key2 = key.OpenSubKey(REG_CLIENT_SETTINGS_64, true);
 

@@ -816,8 +816,8 @@ namespace CalbeZo
         private static bool bResumePrompt = true;
         private static string sStatusMain = "";
         private static string sStatusSub = "";
-        private static string REMOTE_BACKUP_VERSION = "FennoVik, Inc.\\Versions";
-        private static string REMOTE_BACKUP_SETTINGS = "Software\\Wow6432Node\\FennoVik, Inc.\\Remote Backup\\Settings";
+        private static string REMOTE_BACKUP_VERSION = "Quantum Tech, Inc.\\Versions";
+        private static string REMOTE_BACKUP_SETTINGS = "Software\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings";
         private static System.Data.DataTable dsLongPaths = new System.Data.DataTable();
         private static System.Data.DataTable dsVMs = new System.Data.DataTable();
         private static System.Data.DataTable dsLPaths256 = new System.Data.DataTable();

@@ -21,7 +21,7 @@ namespace CalbeZo
             {
 
                 // An empty machine name opens the local machine's registry.
-                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
                 RegistryKey objKey = objHKLM_SubKeys.OpenSubKey(REG_CLIENT_SETTINGS);
 
                 // ToString throws when the value is missing, and the method then returns false.
@@ -436,7 +436,7 @@ namespace CalbeZo
             // returned.
             try
             {
-                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
                 RegistryKey objKey = objHKLM_SubKeys.OpenSubKey(REG_CLIENT_SETTINGS);
 
                 try
@@ -471,7 +471,7 @@ namespace CalbeZo
 
             try
             {
-                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                RegistryKey objHKLM_SubKeys = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
                 RegistryKey objKey = objHKLM_SubKeys.OpenSubKey(REG_CLIENT_SETTINGS);
 
                 try

@@ -15,8 +15,8 @@ namespace CalbeZo
     {
         private bool bSilentInterface;// Silent Process
         private bool bRestoreFinished; // To Validate whether the ReSTORE is complete so as to exit the Program.
-        private const string REG_CLIENT_SETTINGS = @"Software\FennoVik, Inc.\Remote Backup\Settings";
-        private const string REG_CLIENT_SETTINGS_64 = @"Software\Wow6432Node\FennoVik, Inc.\Remote Backup\Settings";
+        private const string REG_CLIENT_SETTINGS = @"Software\Quantum Tech, Inc.\Remote Backup\Settings";
+        private const string REG_CLIENT_SETTINGS_64 = @"Software\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings";
         private System.ComponentModel.IContainer components;
         private Restore.UIControls.NGRestoreUI NGrestoreUI;
         private Dart.PowerTCP.Ftp.Ftp ftp1;
@@ -88,10 +88,10 @@ namespace CalbeZo
                 {
                     throw ex;
                 }
-                // OpenRemoteBaseKey with an empty machine name opens the local HKLM hive; the
+                // OpenBaseKey opens the local HKLM hive; the
                 // 32-bit settings path is tried first and the Wow6432Node path only when that key
                 // is absent.
-                Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
                 Microsoft.Win32.RegistryKey RemoteBackKey = hklm.OpenSubKey(REG_CLIENT_SETTINGS);
                 string sTemp = "";
                 if (RemoteBackKey == null)
@@ -217,7 +217,7 @@ namespace CalbeZo
                 {
                     InitializeComponent();
                 }
-                Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+                Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
                 Microsoft.Win32.RegistryKey RemoteBackKey = hklm.OpenSubKey(REG_CLIENT_SETTINGS);
                 // Any failure while reading settings is swallowed here, leaving Manager with
                 // whatever values were set before the failure; the constructor carries on

@@ -80,13 +80,13 @@ namespace DBConvert
         {
             try
             {
-                sDBPath = GetRegKeyValue(@"FennoVik, Inc.\Remote Backup\Settings", "ApplicationFolder");
+                sDBPath = GetRegKeyValue(@"Quantum Tech, Inc.\Remote Backup\Settings", "ApplicationFolder");
                 if (System.String.IsNullOrEmpty(sDBPath))
-                    sDBPath = GetRegKeyValue(@"FennoVik, Inc.\Remote Backup\Settings", "ClientDB");
+                    sDBPath = GetRegKeyValue(@"Quantum Tech, Inc.\Remote Backup\Settings", "ClientDB");
                 if (System.String.IsNullOrEmpty(sDBPath))
                     sDBPath = Application.StartupPath;
 
-                strCulture = GetRegKeyValue(@"FennoVik, Inc.\Remote Backup\Settings", "Culture");
+                strCulture = GetRegKeyValue(@"Quantum Tech, Inc.\Remote Backup\Settings", "Culture");
                 inifile = new INIFile(AppendBS(sDBPath) + AppendBS("Culture") + strCulture + ".ini");
                 LoadCustomizedText();
                 ChangeCulture();
@@ -1826,11 +1826,11 @@ namespace DBConvert
                 log.WriteLog("CALLING UpdateRegKeys() . . . - " + lblError.Text);
                 if (lblError.Text == "")
                 {
-                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", "DBType", "1");
-                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", "DBName", sSQLDBName);
-                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", "DBServer", cmbServerName.Text);
-                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", "DBUser", txtUsername.Text);
-                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", "DBPass", txtPassword.Text);
+                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", "DBType", "1");
+                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", "DBName", sSQLDBName);
+                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", "DBServer", cmbServerName.Text);
+                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", "DBUser", txtUsername.Text);
+                    WriteRegistry(Registry.LocalMachine, @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", "DBPass", txtPassword.Text);
                 }
             }
             catch (Exception ex)

@@ -185,10 +185,10 @@ namespace ZalroVel
                 // keeps the defaults: differentials allowed, no count or percentage limit.
                 if (strExt == "rbexvss")
                 {
-                    RegistryKey regkey5 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
+                    RegistryKey regkey5 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
                     if (regkey5 == null)
                     {
-                        regkey5 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
+                        regkey5 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
                     }
                     try { if (regkey5 != null) { sAllowDiff = Convert.ToString(regkey5.GetValue("AllowDifferential", "True")); } }
                     catch { }
@@ -271,10 +271,10 @@ namespace ZalroVel
                             {
                                 try
                                 {
-                                    RegistryKey regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                    RegistryKey regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     if (regkey4 == null)
                                     {
-                                        regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                        regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     }
                                     if (regkey4 != null)
                                     { regkey4.SetValue("AllowDifferential", "False"); }
@@ -287,10 +287,10 @@ namespace ZalroVel
                             {
                                 try
                                 {
-                                    RegistryKey regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                    RegistryKey regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     if (regkey3 == null)
                                     {
-                                        regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                        regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     }
                                     if (regkey3 != null)
                                     { regkey3.SetValue("AllowDifferential", "True"); }
@@ -326,10 +326,10 @@ namespace ZalroVel
                             {
                                 try
                                 {
-                                    RegistryKey regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                    RegistryKey regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     if (regkey2 == null)
                                     {
-                                        regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                        regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     }
                                     if (regkey2 != null)
                                     { regkey2.SetValue("AllowDifferential", "False"); }
@@ -342,10 +342,10 @@ namespace ZalroVel
                             {
                                 try
                                 {
-                                    RegistryKey regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                    RegistryKey regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     if (regkey2 == null)
                                     {
-                                        regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
+                                        regkey2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\SQL Server", true);
                                     }
                                     if (regkey2 != null)
                                     { regkey2.SetValue("AllowDifferential", "True"); }
@@ -431,10 +431,10 @@ namespace ZalroVel
 
                 XceedZipLib.xcdError IncrExchVssExcpCount;
 
-                RegistryKey regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
+                RegistryKey regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
                 if (regkey3 == null)
                 {
-                    regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
+                    regkey3 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server(VSS)", true);
                 }
                 try { if (regkey3 != null) { sComp = Convert.ToString(regkey3.GetValue("IncrComponent", "")); } }
                 catch { }
@@ -477,10 +477,10 @@ namespace ZalroVel
                     if (strBackupType == "Full")
                         strSubfolder = "Full"; //only for full backup, so set the initial folder name
 
-                    RegistryKey regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server", true);
+                    RegistryKey regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server", true);
                     if (regkey4 == null)
                     {
-                        regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\FennoVik, Inc.\\Remote Backup\\Plugins\\Exchange Server", true);
+                        regkey4 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Plugins\\Exchange Server", true);
                     }
                     //Extra exchTmp folder is created to mount Exchange DB while backup.
                     string exchTempPath = "";

@@ -54,7 +54,7 @@ namespace RBDeleteControl
             String BackupLocation = string.Empty;
             DataTable dtgetLPath = new DataTable();
 
-            RegistryKey objReg0 = RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
+            RegistryKey objReg0 = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
             RegistryKey objRegSubKey0 = objReg0.OpenSubKey("Software\\Quantum Tech, Inc.\\Remote Backup\\Settings");
             // Only a culture other than "English US" that has an existing language file turns on
             // custom strings. For "English US" or a null culture, bLoadCustom keeps its earlier

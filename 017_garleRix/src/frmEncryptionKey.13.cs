@@ -61,10 +61,10 @@ namespace garleRix
                             // ServerConfig.ini next to the executable.
                             if (Manager.sCommArg == "DR")
                             {
-                                // OpenRemoteBaseKey with an empty machine name opens the local
+                                // OpenBaseKey opens the local
                                 // machine's hive.
-                                RegistryKey LocMachineHive = RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
-                                RegistryKey MainKey = LocMachineHive.OpenSubKey(@"Software\FennoVik, Inc.\Remote Backup\Settings");
+                                RegistryKey LocMachineHive = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
+                                RegistryKey MainKey = LocMachineHive.OpenSubKey(@"Software\Quantum Tech, Inc.\Remote Backup\Settings");
                                 string sFolder = "";
                                 // If MainKey is null or ClientDB is missing, the exception is
                                 // swallowed and sFolder stays empty. The path then becomes just
@@ -452,8 +452,8 @@ namespace garleRix
                                     // back to DoServerDisaster.
                                     if (Manager.sCommArg == "DR" || Manager.sCommArg == "" || Manager.sCommArg == "Web" || Manager.sCommArg == "Disk" || Manager.sCommArg == "Ser")
                                     {
-                                        RegistryKey LocMachineHive = RegistryKey.OpenRemoteBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, "");
-                                        RegistryKey MainKey = LocMachineHive.OpenSubKey(@"Software\FennoVik, Inc.\Remote Backup\Settings");
+                                        RegistryKey LocMachineHive = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, RegistryView.Default);
+                                        RegistryKey MainKey = LocMachineHive.OpenSubKey(@"Software\Quantum Tech, Inc.\Remote Backup\Settings");
                                         string sFolder = "";
                                         try
                                         {

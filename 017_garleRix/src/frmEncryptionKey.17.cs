@@ -9,9 +9,9 @@ namespace garleRix
         /// <summary>
         /// Registry subkey paths; none includes a hive.
         /// </summary>
-        private const string REMOTE_BACKUP_SETTINGS = @"FennoVik, Inc.\Remote Backup\Settings";
-        private const string RBS_SERVER_UTILITY = @"FennoVik, Inc.\RBSServer\Utility";
-        private const string RBS_SERVER_SETTINGS = @"FennoVik, Inc.\RBSServer\Settings";
+        private const string REMOTE_BACKUP_SETTINGS = @"Quantum Tech, Inc.\Remote Backup\Settings";
+        private const string RBS_SERVER_UTILITY = @"Quantum Tech, Inc.\RBSServer\Utility";
+        private const string RBS_SERVER_SETTINGS = @"Quantum Tech, Inc.\RBSServer\Settings";
         /// <summary>
         /// Static, so every instance of this form shares one flag, false until set.
         /// </summary>

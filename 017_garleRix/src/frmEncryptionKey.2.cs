@@ -177,8 +177,8 @@ namespace garleRix
             // settings instead of ConfigDB.ini. A missing value only leaves the defaults in place.
             if (Manager.sCommArg == "DR")
             {
-                RegistryKey rk = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
-                RegistryKey sk1 = rk.OpenSubKey("Software\\FennoVik, Inc.\\Remote Backup\\Settings");
+                RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+                RegistryKey sk1 = rk.OpenSubKey("Software\\Quantum Tech, Inc.\\Remote Backup\\Settings");
                 try
                 {
                     gLogFolder = sk1.GetValue("LogFolder").ToString();

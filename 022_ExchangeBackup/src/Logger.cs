@@ -9,8 +9,8 @@ namespace ExchangeBackup
 {
   public class Logger
   {
-    public static string LANRERO_CLIENT_SETTINGS = @"FennoVik, Inc.\Remote Backup\Settings";
-    public static string LANRERO_CLIENT_EXCH2007 = @"FennoVik, Inc.\Remote Backup\Plugins\Exchange Server";
+    public static string LANRERO_CLIENT_SETTINGS = @"Quantum Tech, Inc.\Remote Backup\Settings";
+    public static string LANRERO_CLIENT_EXCH2007 = @"Quantum Tech, Inc.\Remote Backup\Plugins\Exchange Server";
     public static string strLogLevel = "0";
     public static bool bAllowMultiple = false;
 

@@ -11,8 +11,8 @@ namespace Exchange.Mailbox.Backup
         /// <summary>
         /// The 32-bit key path; the 64-bit variant reads the same settings under Wow6432Node.
         /// </summary>
-        const string REG_CLIENT_SETTINGS = "Software\\Fabrikam Systems, Inc.\\Remote Backup\\Settings";
-        const string REG_CLIENT_SETTINGS_64 = "Software\\Wow6432Node\\Fabrikam Systems, Inc.\\Remote Backup\\Settings";
+        const string REG_CLIENT_SETTINGS = "Software\\Quantum Tech, Inc.\\Remote Backup\\Settings";
+        const string REG_CLIENT_SETTINGS_64 = "Software\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings";
         private PSObject m_Result;
         public Mailbox(PSObject cmdResult)
         {

@@ -1186,12 +1186,12 @@ namespace ScanLibrary
                     if (_ConnString_MainDB == null)
                     {
                         RegistryKey reg = null;
-                        reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\FennoVik, Inc.\Remote Backup\Settings", true);
+                        reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", true);
                         if (reg == null)
                         {
                             // The Wow6432Node key is tried when the main key is missing, so both
                             // 32-bit and 64-bit registry layouts are found.
-                            reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\FennoVik, Inc.\Remote Backup\Settings", true);
+                            reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings", true);
                         }
                         _DBPath = AppendBS(Convert.ToString(reg.GetValue("ClientDB"))) + "backup.mdb";
                         if (_DBPath == null)

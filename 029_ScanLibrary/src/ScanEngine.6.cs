@@ -78,10 +78,10 @@ namespace ScanLibrary
 
             // Tries the native registry view first, then the 32-bit view under Wow6432Node. Every
             // value below is read from whichever key opened.
-            bR = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Example Vendor\\Remote Backup\\Settings", true);
+            bR = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Quantum Tech, Inc.\\Remote Backup\\Settings", true);
             if (bR == null)
             {
-                bR = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Example Vendor\\Remote Backup\\Settings", true);
+                bR = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings", true);
             }
 
             // A PrepType value that is absent, or a key that cannot be opened, falls back to "1",

@@ -90,7 +90,7 @@ namespace PrineRel
                 try { InitializeComponent(); }
                 catch (Exception) { }
 
-                RegistryKey rkTemp = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                RegistryKey rkTemp = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
                 // The non-Wow6432Node path is tried first. If it is absent, the shared
                 // REMOTE_BACKUP_SETTINGS path is tried. That path may already have been changed by
                 // GetLangFilePath.
@@ -655,7 +655,7 @@ namespace PrineRel
             string langfile = null;
             try
             {
-                RegistryKey rkTemp = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
+                RegistryKey rkTemp = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
                 // This changes the static shared with the constructor, not just a local value, so
                 // later registry reads in the process use the non-Wow6432Node path.
                 if (!Manager.Is64Bit)
