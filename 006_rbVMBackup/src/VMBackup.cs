@@ -16,7 +16,7 @@ namespace rbVMBackup
 
 			objVM = new global::VMBackup.vmwaretasks();
 			x = 0;
-			AppFolder = "C:\\Program Files (x86)\\Remote Backup";
+			AppFolder = new RKey().GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "ApplicationFolder", "C:\\Program Files (x86)\\Remote Backup");
 
 			//This call is required by the designer.
 			InitializeComponent();

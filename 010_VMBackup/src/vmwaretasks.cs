@@ -133,13 +133,14 @@ namespace VMBackup
 			objINI = new INIFile(strTempPath + @"\VMInstances.ini");
 			// The first INIFile, on the fixed install folder, is used only to read ClientDB from
 			// the registry. The second one, in that folder, is the file written.
-			strTempPath = objINI.GetRegKeyValue(objReg.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
+			strTempPath = objINI.GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
 			
 			objINI = new INIFile(strTempPath + @"\VMInstances.ini");
 			
 			try {
 				virtualHost.ConnectToVMWareWorkstation();
 				int i = 0;
+				string sInstances = "";
 				foreach (var vm in virtualHost.RunningVirtualMachines) {
 					pathName = vm.PathName;
 					displayName = ReadvmxFileforRunningVirtualMachines(pathName);
@@ -152,8 +153,9 @@ namespace VMBackup
 					i = i + 1;
 					// Each running VM is stored as "displayName@&#&@pathName", so readers of the
 					// Instances section must split on that exact separator.
-					objINI.WriteSection("Instances", displayName + "@&#&@" + pathName);
+					sInstances += displayName + "@&#&@" + pathName + "\0";
 				}
+				objINI.WriteSection("Instances", sInstances);
 				
 				virtualHost.Disconnect();
 				Coleccion = new string[(int)(Convert.ToInt32(dt.Rows.Count - 1) + 1)];
@@ -339,7 +341,7 @@ namespace VMBackup
 			RKey objReg = new RKey();
 			strTempPath = @"C:\Program Files (x86)\Remote Backup";
 			INIFile objINI = new INIFile(strTempPath + @"\VMInstances.ini");
-			strTempPath = objINI.GetRegKeyValue(objReg.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
+			strTempPath = objINI.GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
 			
 			objINI = new INIFile(strTempPath + @"\VMInstances.ini");
 			
@@ -715,7 +717,7 @@ namespace VMBackup
 			try {
 				string AppPath = @"C:\Program Files (x86)\Remote Backup";
 				INIFile objIni = new INIFile(AppPath + @"\VMInstances.ini");
-				AppPath = objIni.GetRegKeyValue(objReg.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
+				AppPath = objIni.GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
 				objIni = new INIFile(AppPath + @"\VMInstances.ini");
 				string[] VmNames;
 				VmNames = GetVMInstances();
@@ -761,7 +763,7 @@ namespace VMBackup
 				
 				string AppPath = @"C:\Program Files (x86)\Remote Backup";
 				INIFile objIni = new INIFile(AppPath + @"\VMInstances.ini");
-				AppPath = objIni.GetRegKeyValue(objReg.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
+				AppPath = objIni.GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "ClientDB", "");
 				objIni = new INIFile(AppPath + @"\VMInstances.ini");
 				// This only marks the status and disconnects the shared virtualHost. A running
 				// FullSnapshotClone uses its own host and keeps going, and its next status write
