@@ -6,7 +6,7 @@ using System.Management.Automation;
 
 namespace Exchange.Mailbox.Backup
 {
-    public class Mailbox
+    public partial class Mailbox
     {        
         /// <summary>
         /// The 32-bit key path; the 64-bit variant reads the same settings under Wow6432Node.

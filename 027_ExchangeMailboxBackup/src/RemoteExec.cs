@@ -950,10 +950,12 @@ namespace Exchange.Mailbox.Backup
                 {
                     dv = dtMailbox.DefaultView;
                     dv.Sort = "MailboxName Desc";
+                    string sMailboxes = "";
                     for (int i = 0; i < dv.Count; i++)
                     {
-                        Ini.WriteSection("Mailboxes", dv[i][0].ToString());
+                        sMailboxes += dv[i][0].ToString() + "\0";
                     }
+                    Ini.WriteSection("Mailboxes", sMailboxes);
                 }
               
                

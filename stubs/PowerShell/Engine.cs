@@ -20,6 +20,7 @@ namespace System.Management.Automation
         {
             RegisterCore();
             RegisterHyperV();
+            RegisterExchange();
         }
 
         // spec: "<positional names>|<named names>", a name ending in '!' is a switch
@@ -72,7 +73,7 @@ namespace System.Management.Automation
             return output;
         }
 
-        internal static List<object> RunCommand(string name, List<Tok> args, List<object> input, Runspace rs, PSDataStreams streams)
+        internal static List<object> RunCommand(string name, List<Tok> args, List<object> input, Runspace rs, PSDataStreams streams, List<KeyValuePair<string, object>> bound = null)
         {
             Cmdlets.Info info;
             if (!Cmdlets.Table.TryGetValue(name, out info))
@@ -95,6 +96,13 @@ namespace System.Management.Automation
                     if (pos >= info.Positional.Length) throw new RuntimeException("A positional parameter cannot be found that accepts argument '" + v + "'.");
                     c.Params[info.Positional[pos++]] = v;
                 }
+            }
+            // parameters given as objects (PSCommand.AddParameter/AddArgument); a switch takes the bool it is given
+            foreach (KeyValuePair<string, object> b in bound ?? new List<KeyValuePair<string, object>>())
+            {
+                string p = b.Key == null ? (pos < info.Positional.Length ? info.Positional[pos++] : null) : info.Named.Concat(info.Positional).Concat(new[] { "ErrorAction", "Confirm!" }).FirstOrDefault(n => string.Equals(n.TrimEnd('!'), b.Key, StringComparison.OrdinalIgnoreCase));
+                if (p == null) throw new RuntimeException(b.Key == null ? "A positional parameter cannot be found that accepts argument '" + b.Value + "'." : "A parameter cannot be found that matches parameter name '" + b.Key + "'.");
+                c.Params[p.TrimEnd('!')] = p.EndsWith("!") ? (object)(!(b.Value is bool) || (bool)b.Value) : b.Value;
             }
             info.Body(c);
             return c.Output;

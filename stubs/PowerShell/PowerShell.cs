@@ -13,26 +13,64 @@ namespace System.Management.Automation
     public sealed class PowerShell : IDisposable
     {
         // each AddScript/AddCommand is one element of one pipeline: only the last element's output comes back
-        private readonly List<KeyValuePair<string, bool>> commands = new List<KeyValuePair<string, bool>>();
-
         private PowerShell() { }
         public static PowerShell Create() { return new PowerShell(); }
         public Runspace Runspace { get; set; }
+        public PSCommand Commands { get; set; } = new PSCommand();
+        public PSInvocationStateInfo InvocationStateInfo { get; } = new PSInvocationStateInfo();
         public PSDataStreams Streams { get; } = new PSDataStreams();
 
-        public PowerShell AddScript(string script) { commands.Add(new KeyValuePair<string, bool>(script, true)); return this; }
-        public PowerShell AddCommand(string cmdlet) { commands.Add(new KeyValuePair<string, bool>(cmdlet, false)); return this; }
+        public PowerShell AddScript(string script) { Commands.Add(script, true); return this; }
+        public PowerShell AddCommand(string cmdlet) { Commands.AddCommand(cmdlet); return this; }
 
         public Collection<PSObject> Invoke()
         {
+            if (InvocationStateInfo.State == PSInvocationState.Running) throw new InvalidPowerShellStateException(InvocationStateInfo.State);
             if (Runspace == null) Runspace = RunspaceFactory.CreateRunspace();
             List<object> data = new List<object>();
-            foreach (KeyValuePair<string, bool> c in commands)
-                data = c.Value ? Engine.RunScript(c.Key, Runspace, Streams) : Engine.RunCommand(c.Key, new List<Engine.Tok>(), data, Runspace, Streams);
+            InvocationStateInfo.State = PSInvocationState.Running;
+            try
+            {
+                foreach (PSCommand.Element c in Commands.Elements)
+                    data = c.Script ? Engine.RunScript(c.Text, Runspace, Streams) : Engine.RunCommand(c.Text, new List<Engine.Tok>(), data, Runspace, Streams, c.Parameters);
+            }
+            finally { InvocationStateInfo.State = PSInvocationState.Completed; }
             return new Collection<PSObject>(data.Select(o => o == null ? null : o as PSObject ?? new PSObject(o)).ToList());
         }
 
         public void Dispose() { }
+    }
+
+    // a pipeline of commands, each with its parameters (a null name is a positional argument)
+    public sealed class PSCommand
+    {
+        internal sealed class Element { internal string Text; internal bool Script; internal List<KeyValuePair<string, object>> Parameters = new List<KeyValuePair<string, object>>(); }
+        internal readonly List<Element> Elements = new List<Element>();
+
+        internal void Add(string text, bool script) { Elements.Add(new Element { Text = text, Script = script }); }
+        public PSCommand AddCommand(string command) { Add(command, false); return this; }
+        public PSCommand AddParameter(string parameterName, object value) { Last().Parameters.Add(new KeyValuePair<string, object>(parameterName, value)); return this; }
+        public PSCommand AddArgument(object value) { return AddParameter(null, value); }
+        public void Clear() { Elements.Clear(); }
+
+        private Element Last()
+        {
+            if (Elements.Count == 0 || Elements[Elements.Count - 1].Script) throw new InvalidOperationException("A command is required to add a parameter. A command must be added to the PowerShell instance before adding a parameter.");
+            return Elements[Elements.Count - 1];
+        }
+    }
+
+    public enum PSInvocationState { NotStarted, Running, Stopping, Stopped, Completed, Failed, Disconnected }
+
+    public sealed class PSInvocationStateInfo
+    {
+        public PSInvocationState State { get; internal set; }
+    }
+
+    public class InvalidPowerShellStateException : Exception
+    {
+        internal InvalidPowerShellStateException(PSInvocationState state) : base("The pipeline is already running. Concurrent invocations are not allowed.") { CurrentState = state; }
+        public PSInvocationState CurrentState { get; }
     }
 
     public sealed class PSDataStreams
@@ -40,11 +78,14 @@ namespace System.Management.Automation
         public PSDataCollection<ErrorRecord> Error { get; } = new PSDataCollection<ErrorRecord>();
     }
 
-    public class PSDataCollection<T>
+    public class PSDataCollection<T> : IEnumerable<T>
     {
         private readonly List<T> items = new List<T>();
         public int Count { get { lock (items) return items.Count; } }
         public void Add(T item) { lock (items) items.Add(item); }
+        public void Clear() { lock (items) items.Clear(); }
+        public IEnumerator<T> GetEnumerator() { lock (items) return items.ToList().GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
         // hands back every item and empties the collection
         public Collection<T> ReadAll() { lock (items) { Collection<T> all = new Collection<T>(items.ToList()); items.Clear(); return all; } }
     }
@@ -121,13 +162,16 @@ namespace System.Management.Automation.Runspaces
     {
         // session state: the variables that scripts set stay for the next script on this runspace
         internal readonly Dictionary<string, object> Variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        internal RunspaceConnectionInfo ConnectionInfo;
         internal Runspace() { }
-        public void Open() { }
+        // a remote runspace logs on to its server when it opens (Cmdlets.Exchange.cs)
+        public void Open() { if (ConnectionInfo != null) Cmdlets.Connect(ConnectionInfo); }
         public void Dispose() { }
     }
 
     public static class RunspaceFactory
     {
         public static Runspace CreateRunspace() { return new Runspace(); }
+        public static Runspace CreateRunspace(RunspaceConnectionInfo connectionInfo) { return new Runspace { ConnectionInfo = connectionInfo }; }
     }
 }

@@ -1,0 +1,248 @@
+// Stand-in for System.Data.SqlClient and System.Data.Sql (SQL Server): the classes the product uses. A database is
+// one SQLite file <name>.mdf in the folder Engine.SqlServerFolder (RB_SQLSERVER_DIR); master lists them. T-SQL
+// batches and the stored procedures the product creates run through the interpreter in Core.cs, which hands on to
+// Mono.Data.Sqlite.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using DataStandIn;
+using Mono.Data.Sqlite;
+
+namespace System.Data.SqlClient
+{
+    public sealed class SqlConnection : StandInConnection, ICloneable
+    {
+        public SqlConnection() { }
+        public SqlConnection(string connectionString) { ConnectionString = connectionString; }
+
+        internal override Exception Error(string message, int number) => new SqlException(message, number);
+        internal override StandInTransaction NewTransaction(SqliteTransaction t, IsolationLevel level) => new SqlTransaction(this, t, level);
+
+        internal override void Parse(DbConnectionStringBuilder b, out bool jet, out string file, out string server, out string db)
+        {
+            jet = false;
+            file = null;
+            server = new[] { "Data Source", "Server", "Address", "Addr", "Network Address" }.Select(k => b.TryGetValue(k, out object v) ? Convert.ToString(v) : null).FirstOrDefault(v => v != null) ?? "";
+            db = b.TryGetValue("Initial Catalog", out object d) || b.TryGetValue("Database", out d) ? Convert.ToString(d) : "";
+        }
+
+        public new SqlTransaction BeginTransaction() => (SqlTransaction)base.BeginTransaction();
+        public new SqlTransaction BeginTransaction(IsolationLevel iso) => (SqlTransaction)base.BeginTransaction(iso);
+        public new SqlCommand CreateCommand() => new SqlCommand("", this);
+        protected override DbCommand CreateDbCommand() => CreateCommand();
+        object ICloneable.Clone() => new SqlConnection(ConnectionString);
+    }
+
+    public sealed class SqlTransaction : StandInTransaction
+    {
+        internal SqlTransaction(SqlConnection c, SqliteTransaction t, IsolationLevel level) : base(c, t, level) { }
+        public new SqlConnection Connection => (SqlConnection)base.Connection;
+    }
+
+    public sealed class SqlCommand : StandInCommand, ICloneable
+    {
+        readonly SqlParameterCollection parameters = new SqlParameterCollection();
+        public SqlCommand() { }
+        public SqlCommand(string cmdText) { CommandText = cmdText; }
+        public SqlCommand(string cmdText, SqlConnection connection) { CommandText = cmdText; Conn = connection; }
+        public SqlCommand(string cmdText, SqlConnection connection, SqlTransaction transaction) : this(cmdText, connection) { Transaction = transaction; }
+
+        internal override StandInParameterCollection Params => parameters;
+        internal override bool Positional => false;
+        internal override object Value(StandInParameter p) => ((SqlParameter)p).Typed();
+        public new SqlConnection Connection { get => (SqlConnection)Conn; set => Conn = value; }
+        public new SqlTransaction Transaction { get => (SqlTransaction)base.Transaction; set => base.Transaction = value; }
+        public new SqlParameterCollection Parameters => parameters;
+        public new SqlDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
+        public new SqlDataReader ExecuteReader(CommandBehavior behavior) => new SqlDataReader(Run(behavior, true));
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
+        protected override DbParameter CreateDbParameter() => new SqlParameter();
+        public new SqlParameter CreateParameter() => new SqlParameter();
+        object ICloneable.Clone()
+        {
+            var c = new SqlCommand(CommandText, Connection) { CommandType = CommandType, CommandTimeout = CommandTimeout };
+            foreach (SqlParameter p in parameters) c.Parameters.Add(new SqlParameter(p.ParameterName, p.Value) { Direction = p.Direction, SourceColumn = p.SourceColumn });
+            return c;
+        }
+    }
+
+    public sealed class SqlParameter : StandInParameter
+    {
+        SqlDbType? type;
+        public SqlParameter() { }
+        public SqlParameter(string parameterName, object value) { ParameterName = parameterName; Value = value; }
+        public SqlParameter(string parameterName, SqlDbType dbType) { ParameterName = parameterName; type = dbType; }
+        public SqlParameter(string parameterName, SqlDbType dbType, int size) : this(parameterName, dbType) { Size = size; }
+        public SqlDbType SqlDbType { get => type ?? SqlDbType.NVarChar; set => type = value; }
+
+        /// <summary>The value as SQL Server takes it for the declared SqlDbType.</summary>
+        internal object Typed()
+        {
+            var v = Value;
+            if (type == null || v == null || v is DBNull) return v;
+            switch (type.Value)
+            {
+                case SqlDbType.Int: case SqlDbType.BigInt: case SqlDbType.SmallInt: case SqlDbType.TinyInt: return Convert.ToInt64(v, CultureInfo.InvariantCulture);
+                case SqlDbType.Bit: return Convert.ToBoolean(v, CultureInfo.InvariantCulture);
+                case SqlDbType.Float: case SqlDbType.Real: case SqlDbType.Decimal: case SqlDbType.Money: return Convert.ToDouble(v, CultureInfo.InvariantCulture);
+                case SqlDbType.DateTime: case SqlDbType.Date: case SqlDbType.SmallDateTime: case SqlDbType.DateTime2: return Convert.ToDateTime(v, CultureInfo.InvariantCulture);
+                default: return v;
+            }
+        }
+    }
+
+    public sealed class SqlParameterCollection : StandInParameterCollection
+    {
+        internal override StandInParameter Check(object value) => value as SqlParameter
+            ?? throw new InvalidCastException("The SqlParameterCollection only accepts non-null SqlParameter type objects, not " + (value?.GetType().Name ?? "null") + " objects.");
+        public new SqlParameter this[int index] { get => (SqlParameter)List[index]; set => SetParameter(index, value); }
+        public new SqlParameter this[string parameterName] { get => (SqlParameter)GetParameter(parameterName); set => SetParameter(parameterName, value); }
+        public SqlParameter Add(SqlParameter value) { Add((object)value); return value; }
+        public SqlParameter Add(string parameterName, SqlDbType sqlDbType) => Add(new SqlParameter(parameterName, sqlDbType));
+        public SqlParameter Add(string parameterName, SqlDbType sqlDbType, int size) => Add(new SqlParameter(parameterName, sqlDbType, size));
+        public SqlParameter AddWithValue(string parameterName, object value) => Add(new SqlParameter(parameterName, value));
+    }
+
+    public sealed class SqlDataReader : StandInReader
+    {
+        internal SqlDataReader(StandInReader r) : base(r, null, null, r.RecordsAffected) { }
+    }
+
+    public sealed class SqlDataAdapter : DbDataAdapter
+    {
+        public SqlDataAdapter() { GC.SuppressFinalize(this); }
+        public SqlDataAdapter(SqlCommand selectCommand) : this() { SelectCommand = selectCommand; }
+        public SqlDataAdapter(string selectCommandText, SqlConnection selectConnection) : this(new SqlCommand(selectCommandText, selectConnection)) { }
+        public SqlDataAdapter(string selectCommandText, string selectConnectionString) : this(selectCommandText, new SqlConnection(selectConnectionString)) { }
+        public new SqlCommand SelectCommand { get => (SqlCommand)base.SelectCommand; set => base.SelectCommand = value; }
+        public new SqlCommand InsertCommand { get => (SqlCommand)base.InsertCommand; set => base.InsertCommand = value; }
+        public new SqlCommand UpdateCommand { get => (SqlCommand)base.UpdateCommand; set => base.UpdateCommand = value; }
+        public new SqlCommand DeleteCommand { get => (SqlCommand)base.DeleteCommand; set => base.DeleteCommand = value; }
+    }
+
+    public sealed class SqlException : DbException
+    {
+        internal SqlException(string message, int number) : base(message)
+        {
+            Number = number;
+            Errors = new SqlErrorCollection(new SqlError(message, number));
+        }
+        public int Number { get; }
+        public SqlErrorCollection Errors { get; }
+    }
+
+    public sealed class SqlError
+    {
+        internal SqlError(string message, int number) { Message = message; Number = number; }
+        public string Message { get; }
+        public int Number { get; }
+        public override string ToString() => typeof(SqlError).FullName + ": " + Message;
+    }
+
+    public sealed class SqlErrorCollection : ICollection
+    {
+        readonly List<SqlError> errors;
+        internal SqlErrorCollection(params SqlError[] e) { errors = e.ToList(); }
+        public int Count => errors.Count;
+        public SqlError this[int index] => errors[index];
+        object ICollection.SyncRoot => errors;
+        bool ICollection.IsSynchronized => false;
+        public void CopyTo(Array array, int index) => ((ICollection)errors).CopyTo(array, index);
+        public IEnumerator GetEnumerator() => errors.GetEnumerator();
+    }
+
+    public sealed class SqlBulkCopyColumnMapping
+    {
+        public SqlBulkCopyColumnMapping(string sourceColumn, string destinationColumn) { SourceColumn = sourceColumn; DestinationColumn = destinationColumn; }
+        public string SourceColumn { get; set; }
+        public string DestinationColumn { get; set; }
+    }
+
+    public sealed class SqlBulkCopyColumnMappingCollection : CollectionBase
+    {
+        public SqlBulkCopyColumnMapping Add(string sourceColumn, string destinationColumn)
+        {
+            var m = new SqlBulkCopyColumnMapping(sourceColumn, destinationColumn);
+            List.Add(m);
+            return m;
+        }
+        public SqlBulkCopyColumnMapping this[int index] => (SqlBulkCopyColumnMapping)List[index];
+    }
+
+    /// <summary>Copies rows into a table of the database as INSERTs, in one savepoint.</summary>
+    public sealed class SqlBulkCopy : IDisposable
+    {
+        readonly SqlConnection conn;
+        readonly bool own;
+        readonly SqlBulkCopyOptions options;
+        public SqlBulkCopy(string connectionString, SqlBulkCopyOptions copyOptions) { conn = new SqlConnection(connectionString); own = true; options = copyOptions; }
+        public SqlBulkCopy(SqlConnection connection, SqlBulkCopyOptions copyOptions, SqlTransaction externalTransaction) { conn = connection; options = copyOptions; }
+        public SqlBulkCopy(SqlConnection connection) : this(connection, SqlBulkCopyOptions.Default, null) { }
+        public string DestinationTableName { get; set; }
+        public int BulkCopyTimeout { get; set; } = 30;
+        public int BatchSize { get; set; }
+        public SqlBulkCopyColumnMappingCollection ColumnMappings { get; } = new SqlBulkCopyColumnMappingCollection();
+
+        public void WriteToServer(DataTable table) => WriteToServer(table.CreateDataReader());
+
+        public void WriteToServer(IDataReader reader)
+        {
+            if (conn.State != ConnectionState.Open) conn.Open();
+            string table = Engine.ProcName(DestinationTableName ?? "");
+            var cols = new List<string>();
+            string key = null;
+            using (var info = new SqliteCommand("PRAGMA table_info(\"" + table.Replace("\"", "\"\"") + "\")", conn.Db))
+            using (var r = info.ExecuteReader())
+                while (r.Read())
+                {
+                    cols.Add(r.GetString(1));
+                    if (Convert.ToInt32(r.GetValue(5)) == 1 && string.Equals(r.GetString(2), "INTEGER", StringComparison.OrdinalIgnoreCase)) key = r.GetString(1);
+                }
+            if (cols.Count == 0) throw new InvalidOperationException("Cannot access destination table '" + DestinationTableName + "'.");
+            var map = ColumnMappings.Count > 0
+                ? ColumnMappings.Cast<SqlBulkCopyColumnMapping>().Select(m => (src: reader.GetOrdinal(m.SourceColumn), dst: cols.First(c => string.Equals(c, m.DestinationColumn, StringComparison.OrdinalIgnoreCase)))).ToList()
+                : Enumerable.Range(0, Math.Min(reader.FieldCount, cols.Count)).Select(k => (src: k, dst: cols[k])).ToList();
+            if ((options & SqlBulkCopyOptions.KeepIdentity) == 0) map.RemoveAll(m => m.dst == key);
+            string sql = "INSERT INTO \"" + table + "\" (" + string.Join(", ", map.Select(m => "\"" + m.dst + "\"")) + ") VALUES (" + string.Join(", ", map.Select((m, k) => "@b" + k)) + ")";
+            try
+            {
+                Engine.Run(conn.Db, "SAVEPOINT bulkcopy");
+                while (reader.Read())
+                    using (var cmd = new SqliteCommand(sql, conn.Db))
+                    {
+                        for (int k = 0; k < map.Count; k++) cmd.Parameters.Add(new SqliteParameter("@b" + k, Engine.ToDb(reader.GetValue(map[k].src), false)));
+                        cmd.ExecuteNonQuery();
+                    }
+                Engine.Run(conn.Db, "RELEASE bulkcopy");
+            }
+            catch (SqliteException e)
+            {
+                Engine.Run(conn.Db, "ROLLBACK TO bulkcopy; RELEASE bulkcopy");
+                throw new SqlException(e.Message.Substring(e.Message.IndexOf('\n') + 1).Trim(), e.Message.Contains("FOREIGN KEY") ? 547 : 2627);
+            }
+        }
+
+        public void Close() { if (own) conn.Close(); }
+        void IDisposable.Dispose() => Close();
+    }
+}
+
+namespace System.Data.Sql
+{
+    /// <summary>The one server there is here: this machine, holding the stand-in's databases.</summary>
+    public sealed class SqlDataSourceEnumerator
+    {
+        public static SqlDataSourceEnumerator Instance { get; } = new SqlDataSourceEnumerator();
+        public DataTable GetDataSources()
+        {
+            var t = new DataTable("SqlDataSources");
+            foreach (var c in new[] { "ServerName", "InstanceName", "IsClustered", "Version" }) t.Columns.Add(c);
+            t.Rows.Add(Environment.MachineName, "", "No", SqliteConnection.SQLiteVersion);
+            return t;
+        }
+    }
+}
