@@ -82,7 +82,7 @@ namespace LogicNP
                 try { return d.IsReady && (d.DriveType == DriveType.Fixed || d.DriveType == DriveType.Removable || d.DriveType == DriveType.Network || d.DriveType == DriveType.CDRom); }
                 catch { return false; }
             }).Select(d => d.Name).ToArray();
-            return drives.Length > 0 ? drives : new[] { System.IO.Path.GetPathRoot(Environment.SystemDirectory) ?? "/" };
+            return drives.Length > 0 ? drives : new[] { System.IO.Path.GetPathRoot(System.IO.Path.GetTempPath()) };
         }
 
         public static string[] Folders(string path)

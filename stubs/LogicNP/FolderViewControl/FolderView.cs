@@ -260,8 +260,13 @@ namespace LogicNP.FolderViewControl
         {
             if (node.filled) return;
             node.filled = true;
-            foreach (var t in node.Nodes.Cast<TreeNode>().Where(t => !(t is FOVTreeNode)).ToList()) t.Remove();
-            foreach (var p in Folders(node)) AddFolder(node, p);
+            BeginUpdate();
+            try
+            {
+                foreach (var t in node.Nodes.Cast<TreeNode>().Where(t => !(t is FOVTreeNode)).ToList()) t.Remove();
+                foreach (var p in Folders(node)) AddFolder(node, p);
+            }
+            finally { EndUpdate(); }
         }
 
         static string[] Folders(FOVTreeNode node) => node.Path == IconStore.ComputerPath ? Shell.Drives() : Shell.Folders(node.Path);
