@@ -22,5 +22,7 @@ for name, value in seed.items():
 ET.ElementTree(root).write(path)
 PY
 export MONO_IOMAP=all
+# programs start each other as <ClientDB>\X.exe: let Mono find their libraries in out/ whatever the path
+export MONO_PATH="$out${MONO_PATH:+:$MONO_PATH}"
 if [ -z "${DISPLAY:-}" ]; then exec xvfb-run -a mono "out/$1" "${@:2}"; fi
 exec mono "out/$1" "${@:2}"

@@ -128,7 +128,7 @@ namespace SendDiagnostics
             frPassword.Controls.Add(cmdOK);
             frPassword.Controls.Add(txtPassword);
             frPassword.Controls.Add(lblPassword);
-            frPassword.Controls.Add(frSendFile);
+            pnlMain.Controls.Add(frSendFile);
             frPassword.Font = new System.Drawing.Font("Arial", 8.0f, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, Conversions.ToByte(0));
             frPassword.ForeColor = System.Drawing.SystemColors.ControlText;
             frPassword.Location = new System.Drawing.Point(20, 7);

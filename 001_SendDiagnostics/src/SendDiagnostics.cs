@@ -124,7 +124,7 @@ namespace SendDiagnostics
         private string strINIPassword;
         private string strINIServer;
         private int intINIPort;
-        private SendDiag.IniReadWrite objINI;
+        private IniReadWrite objINI;
         private string strSMTPUser;
         private string strSMTPpw;
         private string strSMTPHost;
@@ -169,74 +169,74 @@ namespace SendDiagnostics
         {
             try
             {
-                lblHeader.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lblHeader.Font = SendDiag.Colors.FONT_TOPBAR;
-                lblHeader.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-                pnltopPanel.BackColor = SendDiag.Colors.PANEL_BACK_COLOR_RGB;
+                lblHeader.ForeColor = Colors.FORE_COLOR_WHITE;
+                lblHeader.Font = Colors.FONT_TOPBAR;
+                lblHeader.BackColor = Colors.BACK_COLOR_RGB;
+                pnltopPanel.BackColor = Colors.PANEL_BACK_COLOR_RGB;
                 pnltopPanel.BorderStyle = BorderStyle.None;
-                btnClose.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-                btnClose.Font = SendDiag.Colors.FONT_CLOSE_BTN;
-                btnClose.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                btnMinimize.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-                btnMinimize.Font = SendDiag.Colors.FONT_CLOSE_BTN;
-                btnMinimize.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lbtnClose.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-                lbtnClose.Font = SendDiag.Colors.FONT_CLOSE_BTN;
-                lbtnClose.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lbtnClose.LinkColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lbtnClose.ActiveLinkColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                frPassword.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                frPassword.Font = SendDiag.Colors.FONT_LABEL;
-                frPassword.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-                frTicketID.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                frTicketID.Font = SendDiag.Colors.FONT_LABEL;
-                frTicketID.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-                frSendDiagnostics.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                frSendDiagnostics.Font = SendDiag.Colors.FONT_LABEL;
-                frSendDiagnostics.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-                lblwait.ForeColor = SendDiag.Colors.FORE_COLOR_RED;
-                lblwait.Font = SendDiag.Colors.FONT_LABEL;
-                lblwait.BackColor = SendDiag.Colors.BACK_COLOR_WHITE;
-                cmdCancel.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                cmdCancel.Font = SendDiag.Colors.FONT_LABEL;
-                cmdCancel.ForeColor = SendDiag.Colors.BACK_COLOR_RGB;
-                cmdCancel.FlatAppearance.MouseOverBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                cmdCancel.FlatAppearance.MouseDownBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                cmdCancel.FlatAppearance.BorderColor = SendDiag.Colors.FORE_COLOR_RGB;
-                cmdOK.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                cmdOK.Font = SendDiag.Colors.FONT_LABEL;
-                cmdOK.ForeColor = SendDiag.Colors.BACK_COLOR_RGB;
-                cmdOK.FlatAppearance.MouseOverBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                cmdOK.FlatAppearance.MouseDownBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                cmdOK.FlatAppearance.BorderColor = SendDiag.Colors.FORE_COLOR_RGB;
-                Command1.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                Command1.Font = SendDiag.Colors.FONT_LABEL;
-                Command1.ForeColor = SendDiag.Colors.BACK_COLOR_RGB;
-                Command1.FlatAppearance.MouseOverBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                Command1.FlatAppearance.MouseDownBackColor = SendDiag.Colors.FORE_COLOR_RGB;
-                Command1.FlatAppearance.BorderColor = SendDiag.Colors.FORE_COLOR_RGB;
-                lblPassword.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lblPassword.Font = SendDiag.Colors.FONT_LABEL;
-                lblPassword.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                txtPassword.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                txtPassword.Font = SendDiag.Colors.FONT_LABEL;
-                txtPassword.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                lblInfo.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lblInfo.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                lblexample.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lblexample.Font = SendDiag.Colors.FONT_LABEL;
-                lblexample.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                txtTicketNumber.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                txtTicketNumber.Font = SendDiag.Colors.FONT_LABEL;
-                txtTicketNumber.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                lblTechnician.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                lblTechnician.Font = SendDiag.Colors.FONT_LABEL;
-                lblTechnician.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                txtTechnicianName.BackColor = SendDiag.Colors.FORE_COLOR_WHITE;
-                txtTechnicianName.Font = SendDiag.Colors.FONT_LABEL;
-                txtTechnicianName.ForeColor = SendDiag.Colors.FORE_COLOR_BLACK;
-                pnlMain.BackColor = SendDiag.Colors.BACK_COLOR_WHITE;
-                BackColor = SendDiag.Colors.BACK_COLOR_RGB;
+                btnClose.BackColor = Colors.BACK_COLOR_RGB;
+                btnClose.Font = Colors.FONT_CLOSE_BTN;
+                btnClose.ForeColor = Colors.FORE_COLOR_WHITE;
+                btnMinimize.BackColor = Colors.BACK_COLOR_RGB;
+                btnMinimize.Font = Colors.FONT_CLOSE_BTN;
+                btnMinimize.ForeColor = Colors.FORE_COLOR_WHITE;
+                lbtnClose.BackColor = Colors.BACK_COLOR_RGB;
+                lbtnClose.Font = Colors.FONT_CLOSE_BTN;
+                lbtnClose.ForeColor = Colors.FORE_COLOR_WHITE;
+                lbtnClose.LinkColor = Colors.FORE_COLOR_WHITE;
+                lbtnClose.ActiveLinkColor = Colors.FORE_COLOR_WHITE;
+                frPassword.BackColor = Colors.FORE_COLOR_WHITE;
+                frPassword.Font = Colors.FONT_LABEL;
+                frPassword.ForeColor = Colors.FORE_COLOR_RGB;
+                frTicketID.BackColor = Colors.FORE_COLOR_WHITE;
+                frTicketID.Font = Colors.FONT_LABEL;
+                frTicketID.ForeColor = Colors.FORE_COLOR_RGB;
+                frSendDiagnostics.BackColor = Colors.FORE_COLOR_WHITE;
+                frSendDiagnostics.Font = Colors.FONT_LABEL;
+                frSendDiagnostics.ForeColor = Colors.FORE_COLOR_RGB;
+                lblwait.ForeColor = Colors.FORE_COLOR_RED;
+                lblwait.Font = Colors.FONT_LABEL;
+                lblwait.BackColor = Colors.BACK_COLOR_WHITE;
+                cmdCancel.BackColor = Colors.FORE_COLOR_WHITE;
+                cmdCancel.Font = Colors.FONT_LABEL;
+                cmdCancel.ForeColor = Colors.BACK_COLOR_RGB;
+                cmdCancel.FlatAppearance.MouseOverBackColor = Colors.FORE_COLOR_RGB;
+                cmdCancel.FlatAppearance.MouseDownBackColor = Colors.FORE_COLOR_RGB;
+                cmdCancel.FlatAppearance.BorderColor = Colors.FORE_COLOR_RGB;
+                cmdOK.BackColor = Colors.FORE_COLOR_WHITE;
+                cmdOK.Font = Colors.FONT_LABEL;
+                cmdOK.ForeColor = Colors.BACK_COLOR_RGB;
+                cmdOK.FlatAppearance.MouseOverBackColor = Colors.FORE_COLOR_RGB;
+                cmdOK.FlatAppearance.MouseDownBackColor = Colors.FORE_COLOR_RGB;
+                cmdOK.FlatAppearance.BorderColor = Colors.FORE_COLOR_RGB;
+                Command1.BackColor = Colors.FORE_COLOR_WHITE;
+                Command1.Font = Colors.FONT_LABEL;
+                Command1.ForeColor = Colors.BACK_COLOR_RGB;
+                Command1.FlatAppearance.MouseOverBackColor = Colors.FORE_COLOR_RGB;
+                Command1.FlatAppearance.MouseDownBackColor = Colors.FORE_COLOR_RGB;
+                Command1.FlatAppearance.BorderColor = Colors.FORE_COLOR_RGB;
+                lblPassword.BackColor = Colors.FORE_COLOR_WHITE;
+                lblPassword.Font = Colors.FONT_LABEL;
+                lblPassword.ForeColor = Colors.FORE_COLOR_BLACK;
+                txtPassword.BackColor = Colors.FORE_COLOR_WHITE;
+                txtPassword.Font = Colors.FONT_LABEL;
+                txtPassword.ForeColor = Colors.FORE_COLOR_BLACK;
+                lblInfo.BackColor = Colors.FORE_COLOR_WHITE;
+                lblInfo.ForeColor = Colors.FORE_COLOR_BLACK;
+                lblexample.BackColor = Colors.FORE_COLOR_WHITE;
+                lblexample.Font = Colors.FONT_LABEL;
+                lblexample.ForeColor = Colors.FORE_COLOR_BLACK;
+                txtTicketNumber.BackColor = Colors.FORE_COLOR_WHITE;
+                txtTicketNumber.Font = Colors.FONT_LABEL;
+                txtTicketNumber.ForeColor = Colors.FORE_COLOR_BLACK;
+                lblTechnician.BackColor = Colors.FORE_COLOR_WHITE;
+                lblTechnician.Font = Colors.FONT_LABEL;
+                lblTechnician.ForeColor = Colors.FORE_COLOR_BLACK;
+                txtTechnicianName.BackColor = Colors.FORE_COLOR_WHITE;
+                txtTechnicianName.Font = Colors.FONT_LABEL;
+                txtTechnicianName.ForeColor = Colors.FORE_COLOR_BLACK;
+                pnlMain.BackColor = Colors.BACK_COLOR_WHITE;
+                BackColor = Colors.BACK_COLOR_RGB;
             }
             catch (Exception)
             {
@@ -251,9 +251,11 @@ namespace SendDiagnostics
                 TransState = 1;       // Update Status for Registry Backup
                 argLogEntry = "Fabrikam Registry Backup - Started";
                 SessionLogEntry(ref argLogEntry);
+                BackupRegistrySettings(REG_REMOTE_BACKUP, My.MyProject.Application.Info.DirectoryPath);
                 TransState = 2;  // Update Status for Zipping File
                 argLogEntry = "File Zip - Started";
                 SessionLogEntry(ref argLogEntry);
+                ZipSupportPack();
                 argLogEntry = "File Zip - End";
                 SessionLogEntry(ref argLogEntry);
                 TransState = 3;  // Update Status for Zip File Transfer
@@ -323,7 +325,7 @@ namespace SendDiagnostics
                     if (dsPref != null)
                     {
                         if (dsPref.Tables[0].Rows.Count > 0)
-                            Username = SendDiag.DESBytes.DecryptStringNew(Conversions.ToString(RuntimeHelpers.GetObjectValue(Interaction.IIf(!object.ReferenceEquals(dsPref.Tables[0].Rows[0]["FtpLogin"], DBNull.Value), RuntimeHelpers.GetObjectValue(dsPref.Tables[0].Rows[0]["FtpLogin"]), ""))));
+                            Username = new DESBytes.clsDESBytes().DecryptBYTES(Conversions.ToString(RuntimeHelpers.GetObjectValue(Interaction.IIf(!object.ReferenceEquals(dsPref.Tables[0].Rows[0]["FtpLogin"], DBNull.Value), RuntimeHelpers.GetObjectValue(dsPref.Tables[0].Rows[0]["FtpLogin"]), ""))));
                     }
                     string sPathx = SendDiag.DBModule.AppendBS(My.MyProject.Application.Info.DirectoryPath) + "SupportPack.zip";
                     string uploadFileName = strSerialNo + Username + DateAndTime.Now.Ticks.ToString() + ".zip";
@@ -519,7 +521,7 @@ namespace SendDiagnostics
                     System.IO.File.Delete(regFile);
 
                 // for the .ini file
-                var regIni = new SendDiag.IniReadWrite(regFile);
+                var regIni = new IniReadWrite(regFile);
 
                 bytype = "O";
                 WriteInfo(" ------------ Registry Info -----------", ref bytype);
@@ -628,7 +630,7 @@ namespace SendDiagnostics
         public void getRegistryValue(string regKeySection, string regKeyName, string strPath)
         {
             string regFile;
-            SendDiag.IniReadWrite objINI2;
+            IniReadWrite objINI2;
             Microsoft.Win32.RegistryKey regKey;
             string regKey_Section;
             string regVal_Name;
@@ -639,7 +641,7 @@ namespace SendDiagnostics
                 string strFile = strPath;
                 regFile = string.Empty;
                 regFile = SendDiag.DBModule.AppendBS(strFile) + "RegInfo.txt";
-                objINI2 = new SendDiag.IniReadWrite(regFile);
+                objINI2 = new IniReadWrite(regFile);
 
                 regKey_Section = regKeySection;
                 regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regKey_Section);
@@ -871,14 +873,8 @@ namespace SendDiagnostics
 
         public string INIRead(string INIPath, string SectionName, string KeyName, string DefaultValue)
         {
-            int RetVal;
-            string mString;
-            mString = Strings.Space(255);
-            RetVal = GetPrivateProfileString(ref SectionName, ref KeyName, ref DefaultValue, ref mString, mString.Length, ref INIPath);
-            if (RetVal > 0)
-                return Strings.Left(mString, RetVal);
-            else
-                return "";
+            // kernel32 GetPrivateProfileString is Windows-only: the shared INI reader does the same read
+            return new INIFile(INIPath).IniReadValue(SectionName, KeyName, DefaultValue);
         }
 
         // Retrieves settings from .lcs file that are set on Auth server
@@ -1011,7 +1007,7 @@ namespace SendDiagnostics
         {
             // Read ini
             string cultureINI = SendDiag.DBModule.AppendBS(gClientDB) + SendDiag.DBModule.AppendBS("Culture") + gCulture + ".ini";
-            var objIni2 = new SendDiag.IniReadWrite(cultureINI);
+            var objIni2 = new IniReadWrite(cultureINI);
             lblHeader.Text = objIni2.IniReadValue("SendDiagLogon2", "lblHeader", "Send Diagnostics");
 
             frTicketID.Text = objIni2.IniReadValue("SendDiagLogon2", "frTicketID", "Ticket ID");
@@ -1148,54 +1144,54 @@ namespace SendDiagnostics
 
         private void cmdCancel_MouseEnter(object sender, EventArgs e)
         {
-            cmdCancel.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-            cmdCancel.Font = SendDiag.Colors.FONT_LABEL;
-            cmdCancel.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
+            cmdCancel.BackColor = Colors.BACK_COLOR_RGB;
+            cmdCancel.Font = Colors.FONT_LABEL;
+            cmdCancel.ForeColor = Colors.FORE_COLOR_WHITE;
         }
 
         private void cmdCancel_MouseLeave(object sender, EventArgs e)
         {
-            cmdCancel.BackColor = SendDiag.Colors.BACK_COLOR_WHITE;
-            cmdCancel.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-            cmdCancel.Font = SendDiag.Colors.FONT_LABEL;
+            cmdCancel.BackColor = Colors.BACK_COLOR_WHITE;
+            cmdCancel.ForeColor = Colors.FORE_COLOR_RGB;
+            cmdCancel.Font = Colors.FONT_LABEL;
         }
 
         private void cmdOK_MouseEnter(object sender, EventArgs e)
         {
-            cmdOK.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-            cmdOK.Font = SendDiag.Colors.FONT_LABEL;
-            cmdOK.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
+            cmdOK.BackColor = Colors.BACK_COLOR_RGB;
+            cmdOK.Font = Colors.FONT_LABEL;
+            cmdOK.ForeColor = Colors.FORE_COLOR_WHITE;
         }
 
         private void cmdOK_MouseLeave(object sender, EventArgs e)
         {
-            cmdOK.BackColor = SendDiag.Colors.BACK_COLOR_WHITE;
-            cmdOK.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-            cmdOK.Font = SendDiag.Colors.FONT_LABEL;
+            cmdOK.BackColor = Colors.BACK_COLOR_WHITE;
+            cmdOK.ForeColor = Colors.FORE_COLOR_RGB;
+            cmdOK.Font = Colors.FONT_LABEL;
         }
 
         private void Command1_MouseEnter(object sender, EventArgs e)
         {
-            Command1.BackColor = SendDiag.Colors.BACK_COLOR_RGB;
-            Command1.Font = SendDiag.Colors.FONT_LABEL;
-            Command1.ForeColor = SendDiag.Colors.FORE_COLOR_WHITE;
+            Command1.BackColor = Colors.BACK_COLOR_RGB;
+            Command1.Font = Colors.FONT_LABEL;
+            Command1.ForeColor = Colors.FORE_COLOR_WHITE;
         }
 
         private void Command1_MouseLeave(object sender, EventArgs e)
         {
-            Command1.BackColor = SendDiag.Colors.BACK_COLOR_WHITE;
-            Command1.ForeColor = SendDiag.Colors.FORE_COLOR_RGB;
-            Command1.Font = SendDiag.Colors.FONT_LABEL;
+            Command1.BackColor = Colors.BACK_COLOR_WHITE;
+            Command1.ForeColor = Colors.FORE_COLOR_RGB;
+            Command1.Font = Colors.FONT_LABEL;
         }
 
         private void lbtnClose_MouseHover(object sender, EventArgs e)
         {
-            lbtnClose.BackColor = SendDiag.Colors.BACK_COLOR_CONTROL_BOX_MOUSEOVER;
+            lbtnClose.BackColor = Colors.BACK_COLOR_CONTROL_BOX_MOUSEOVER;
         }
 
         private void lbtnClose_MouseLeave(object sender, EventArgs e)
         {
-            lbtnClose.BackColor = SendDiag.Colors.BACK_COLOR_CONTROL_BOX_MOUSELEAVE;
+            lbtnClose.BackColor = Colors.BACK_COLOR_CONTROL_BOX_MOUSELEAVE;
         }
     }
 }

@@ -2035,13 +2035,13 @@ namespace DBConvert
         }
 
         /// <summary>
-        /// Appends the back slash to the directory names
+        /// Appends the directory separator to the directory names (the back slash on Windows; Mono finds a started program's libraries only through "/")
         /// </summary>
         /// <param name="s">Drive or directly name</param>
         /// <returns>appended name</returns>
         public static string AppendBS(string s)
         {
-            if (!s.EndsWith(@"\")) s += @"\";
+            if (!s.EndsWith(@"\") && !s.EndsWith("/")) s += Path.DirectorySeparatorChar;
             return s;
         }
 

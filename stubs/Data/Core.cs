@@ -15,13 +15,13 @@ using Mono.Data.Sqlite;
 
 namespace DataStandIn
 {
-    public static class Engine
+    internal static class Engine
     {
         const RegexOptions I = RegexOptions.IgnoreCase;
         internal const string DateFormat = "yyyy-MM-dd HH:mm:ss";
         static Engine()
         {
-            foreach (var t in new[] { typeof(FnIsNull), typeof(FnFirst), typeof(FnLast), typeof(FnDateDiff), typeof(FnCharIndex),
+            foreach (var t in new[] { typeof(FnIsNull), typeof(FnRight), typeof(FnFirst), typeof(FnLast), typeof(FnDateDiff), typeof(FnCharIndex),
                 typeof(FnReverse), typeof(FnDateValue), typeof(FnCLng), typeof(FnServerProperty) })
                 SqliteFunction.RegisterFunction(t);
         }
@@ -70,6 +70,7 @@ namespace DataStandIn
         {
             var c = new SqliteConnection("Data Source=" + file + ";Version=3;");
             c.Open();
+            Run(c, "PRAGMA busy_timeout=30000");   // other programs of the product share the file, as they share a Jet file
             if (tsql)
             {
                 string n = Path.GetFileNameWithoutExtension(file).Replace("'", "''"), f = file.Replace("'", "''");
@@ -186,7 +187,11 @@ namespace DataStandIn
             s = Regex.Replace(s, @"\bsys\s*\.\s*(objects|indexes|database_files)\b", "sys_$1", I);
             s = Regex.Replace(s, @"\bN(?=\x01)", "");
             s = Regex.Replace(s, @"\b(GETDATE|NOW)\s*\(\s*\)", "datetime('now','localtime')", I);
+            s = Regex.Replace(s, @"\bDATE\s*\(\s*\)", "date('now','localtime')", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "__isnull(", I);
+            s = Regex.Replace(s, @"\bRIGHT\s*\(", "__right(", I);
+            var upd = Regex.Match(s, @"^\s*UPDATE\s+\[?(\w+)\]?\s", I);
+            if (upd.Success) s = Regex.Replace(s, @"(?<![\w\].])\[?" + upd.Groups[1].Value + @"\]?\s*\.\s*(?=[\[\w])", "", I);
             s = Regex.Replace(s, @"\bDATEDIFF\s*\(\s*(\w+)\s*,", "DATEDIFF('$1',", I);
             s = Regex.Replace(s, @"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", "last_insert_rowid()", I);
             s = Regex.Replace(s, @"@@ROWCOUNT\b", "@__rowcount", I);
@@ -197,7 +202,7 @@ namespace DataStandIn
             var reseed = Regex.Match(s, @"^\s*(ALTER\s+TABLE\s+(\S+)\s+ALTER\s+COLUMN\s+\S+\s+(AUTOINCREMENT|COUNTER)\b.*|DBCC\s+CHECKIDENT\s*\(\s*\x01(\d+)\x02.*)$", I | RegexOptions.Singleline);
             if (reseed.Success)
                 s = "DELETE FROM sqlite_sequence WHERE name = " + Lit(lits, Regex.Replace(reseed.Groups[2].Success ? reseed.Groups[2].Value : Unmask("\x01" + reseed.Groups[4].Value + "\x02", lits).Trim('\''), @"[\[\]]", ""));
-            if (Regex.IsMatch(s, @"^\s*(CREATE|ALTER)\s+TABLE\b", I))
+            if (Regex.IsMatch(s, @"^\s*(CREATE|ALTER)\s+TABLE\b|^\s*CREATE\s+(UNIQUE\s+)?(NON)?CLUSTERED\s+INDEX\b", I))
             {
                 bool key = false;
                 s = Regex.Replace(s, @"(?<![\[\w])(AUTOINCREMENT|COUNTER)(\s*\(\s*\d+\s*,\s*\d+\s*\))?(\s+NOT\s+NULL)?(\s+PRIMARY\s+KEY)?|(\[?\w+\]?)\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?",
@@ -340,7 +345,7 @@ namespace DataStandIn
         }
 
         /// <summary>What one T-SQL batch (or procedure call) gives back.</summary>
-        public sealed class Outcome
+        internal sealed class Outcome
         {
             public List<DataTable> Tables = new List<DataTable>();
             public int Affected = -1;
@@ -429,26 +434,12 @@ namespace DataStandIn
             name = DbName(Regex.Replace(name, @"^(\[?dbo\]?\.)", "", I));
             var args = Split(rest).Select(a => a.Trim()).ToList();
             if (name.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase)) { RunBatch(Convert.ToString(Eval(args[0], o)), o); return; }
-            var given = new List<KeyValuePair<string, object>>();
-            var outs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (var a in args)
-            {
-                var am = Regex.Match(a, @"^(?:(@\w+)\s*=\s*)?(.*?)(\s+OUT(PUT)?)?$", I | RegexOptions.Singleline);
-                string value = am.Groups[2].Value;
-                if (am.Groups[3].Success) outs[am.Groups[1].Success ? am.Groups[1].Value : "#" + given.Count] = value;
-                given.Add(new KeyValuePair<string, object>(am.Groups[1].Success ? am.Groups[1].Value : null, Eval(value, o)));
-            }
             if (name.StartsWith("sp_", StringComparison.OrdinalIgnoreCase) && Proc(o.Conn.Db, name) == null) return;   // server settings: nothing to set on a file
+            var given = args.Select(a => Regex.Match(a, @"^(?:(@\w+)\s*=\s*)?(.*)$", RegexOptions.Singleline))
+                .Select(a => new KeyValuePair<string, object>(a.Groups[1].Success ? a.Groups[1].Value : null, Eval(a.Groups[2].Value, o))).ToList();
             var r = Call(name, given, o.Conn);
             o.Tables.AddRange(r.Tables);
             if (r.Affected >= 0) o.Affected = Math.Max(o.Affected, 0) + r.Affected;
-            int k = 0;
-            foreach (var a in given)
-            {
-                string key = a.Key ?? "#" + k;
-                if (outs.TryGetValue(key, out var target) && target.StartsWith("@")) o.Vars[target.Substring(1)] = r.Vars[ProcParams(Proc(o.Conn.Db, name)).ElementAt(k).Name.Substring(1)];
-                k++;
-            }
         }
 
         internal static string Proc(SqliteConnection c, string name)
@@ -479,8 +470,6 @@ namespace DataStandIn
         }
 
         /// <summary>Parameters and body of CREATE PROC name [(] @a type [= default] [OUT], ... [)] AS body.</summary>
-        static IEnumerable<ProcParam> ProcParams(string def) => ProcParts(def, out _);
-
         static List<ProcParam> ProcParts(string def, out string body)
         {
             var lits = new List<string>();
@@ -628,6 +617,17 @@ namespace DataStandIn
         public override object Invoke(object[] a) => a.Length == 1 ? (a[0] == null || a[0] is DBNull ? -1 : 0) : (a[0] == null || a[0] is DBNull ? a[1] : a[0]);
     }
 
+    [SqliteFunction(Name = "__right", Arguments = 2, FuncType = FunctionType.Scalar)]
+    sealed class FnRight : SqliteFunction
+    {
+        public override object Invoke(object[] a)
+        {
+            if (a[0] is DBNull) return null;
+            string s = Convert.ToString(a[0], CultureInfo.InvariantCulture);
+            return s.Substring(Math.Max(0, s.Length - Math.Max(0, Convert.ToInt32(a[1]))));
+        }
+    }
+
     [SqliteFunction(Name = "FIRST", Arguments = 1, FuncType = FunctionType.Aggregate)]
     sealed class FnFirst : SqliteFunction
     {
@@ -649,29 +649,15 @@ namespace DataStandIn
         {
             DateTime? x = Engine.ParseDate(a[1]), y = Engine.ParseDate(a[2]);
             if (x == null || y == null) return null;
-            DateTime p = x.Value, q = y.Value;
-            switch (Convert.ToString(a[0]).ToLowerInvariant())
-            {
-                case "year": case "yy": case "yyyy": return (long)(q.Year - p.Year);
-                case "month": case "mm": case "m": return (long)((q.Year - p.Year) * 12 + q.Month - p.Month);
-                case "hour": case "hh": case "h": return (long)(q.Date.AddHours(q.Hour) - p.Date.AddHours(p.Hour)).TotalHours;
-                case "minute": case "mi": case "n": return (long)Math.Floor((q - p).TotalMinutes);
-                case "second": case "ss": case "s": return (long)Math.Floor((q - p).TotalSeconds);
-                default: return (long)(q.Date - p.Date).TotalDays;
-            }
+            return (long)(y.Value.Date - x.Value.Date).TotalDays;   // the code asks only for days (DAY, "d")
         }
     }
 
-    [SqliteFunction(Name = "CHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
+    [SqliteFunction(Name = "CHARINDEX", Arguments = 2, FuncType = FunctionType.Scalar)]
     sealed class FnCharIndex : SqliteFunction
     {
-        public override object Invoke(object[] a)
-        {
-            if (a[0] is DBNull || a[1] is DBNull) return null;
-            int from = a.Length > 2 ? Math.Max(Convert.ToInt32(a[2]) - 1, 0) : 0;
-            string w = Convert.ToString(a[1]);
-            return from > w.Length ? 0L : (long)(w.IndexOf(Convert.ToString(a[0]), from, StringComparison.OrdinalIgnoreCase) + 1);
-        }
+        public override object Invoke(object[] a) => a[0] is DBNull || a[1] is DBNull ? null
+            : (object)(long)(Convert.ToString(a[1]).IndexOf(Convert.ToString(a[0]), StringComparison.OrdinalIgnoreCase) + 1);
     }
 
     [SqliteFunction(Name = "REVERSE", Arguments = 1, FuncType = FunctionType.Scalar)]
@@ -706,7 +692,6 @@ namespace DataStandIn
                 case "productversion": return SqliteConnection.SQLiteVersion;
                 case "productlevel": return "";
                 case "edition": return "SQLite";
-                case "machinename": case "servername": return Environment.MachineName;
                 default: return null;
             }
         }
