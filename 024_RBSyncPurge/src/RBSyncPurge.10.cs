@@ -6,12 +6,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Security;
 using System.Security.Principal;
-using rbAppLib;
 using velreVelPlugins;
-using velrevel;
-using VelreVel.BusinessLayer;
-using VelreVel.BusinessLayer.RBSettings;
-using Flags = VelreVel.BusinessLayer.RBSettings.Flags;
 
 #endregion
 

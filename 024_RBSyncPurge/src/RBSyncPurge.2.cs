@@ -1,8 +1,6 @@
 namespace RBSyncPurge
 {
     using System;
-    using RBDAL;
-    using RBTransPlugin;
     using VelreVel;
 
     public partial class RBSyncPurge

@@ -1,11 +1,7 @@
 using System;
 using System.IO;
-using RBSys82;
 using Delimon.Win32.IO;
-using RBCore;
 using System.Data;
-using RBSyncPurge.MyAWSS3;
-using RBSyncPurge.MyDropbox;
 using System.Linq;
 using System.Data.SqlClient;
 using System.Net.Sockets;

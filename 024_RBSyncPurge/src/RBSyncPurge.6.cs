@@ -3,9 +3,6 @@ using System.Linq;
 using System.Data.SqlClient;
 using System.IO;
 using System.Data;
-using rbApp;
-using rbCatalog;
-using rbCatalogFin;
 
 namespace RBSyncPurge
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 using velreVelPlugins;
-using RBSyncPurge.Core;
 using VelreVel;
 
 namespace RBSyncPurge

@@ -840,9 +840,9 @@ namespace RBSyncPurge
             }
         }
 
-        public string get_Status_Message()
+        public string Status_Message
         {
-            return STATUS_MESSAGE;
+            get { return STATUS_MESSAGE; }
         }
 
         /// <summary>

@@ -8,13 +8,9 @@ using Delimon.Win32.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using RBCloud;
 
-using RBSyncAudit;
 
-using RBSyncPurge.GoogleDrive;
 
-using ValbeZa;
 using VelreVel;
 
 using File = System.IO.File;

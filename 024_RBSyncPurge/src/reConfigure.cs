@@ -1,6 +1,3 @@
-using Relativity;
-using RBSysLibNet;
-using VelreVelLib;
 
 namespace RBSyncPurge
 {

@@ -13,7 +13,7 @@ using T = System.Threading.Tasks;
 
 namespace VelreVel
 {
-    public partial class SessionTransferLibrary
+    public partial class TransferLibrary
     {
         /// <summary>
         /// Clears one file's row from the temporary catalogue after its transfer, by deleting it

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace VelreVel
 {
-    public partial class SessionTransferLibrary
+    public partial class TransferLibrary
     {
         /// <summary>
         /// Empties the queue one file at a time. A failure on one file is logged and never stops

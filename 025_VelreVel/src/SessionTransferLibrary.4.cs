@@ -15,9 +15,9 @@ using System.Windows.Forms;
 
 namespace VelreVel
 {
-    public partial class SessionTransferLibrary
+    public partial class TransferLibrary
     {
-        public static async Task StartTransferNew(RBMain RBObj, Dart.PowerTCP.Ftp.FtpConnection ftp)
+        public static async Task StartTransferNew(TransferLibrary RBObj, Dart.PowerTCP.Ftp.FtpConnection ftp)
         {
             int iCount = 0;
 
@@ -61,7 +61,7 @@ namespace VelreVel
 
             if (!RBObj.isExistingFTPConn || !ftp.Connected)
             {
-                string UserWithAccNo = RBObj.sUsername.Trim() + "$V." + SessionTransferLibrary.strVersion;
+                string UserWithAccNo = RBObj.sUsername.Trim() + "$V." + TransferLibrary.strVersion;
                 if (RBObj.ST_AltSerialNo.Trim() != "")
                 {
                     UserWithAccNo = RBObj.ST_AltSerialNo + "$$$" + UserWithAccNo;
@@ -125,7 +125,7 @@ namespace VelreVel
                     string strUser = "";
                     string strPass = "";
 
-                    if (SessionTransferLibrary.AdvFTPServer)
+                    if (TransferLibrary.AdvFTPServer)
                     {
                         strUser = Encrypt(UserWithAccNo, Convert.ToString(iBufferTime));
                         strPass = Encrypt(PasswordWithKey, Convert.ToString(iBufferTime)) + "$$@$$" + iBufferTime.ToString();
@@ -227,7 +227,7 @@ namespace VelreVel
                             WriteLogFile("StartTransfer() --> (1)goto Next File. Because datatable is null or record count is 0.", 0, 1, 0);
                     }
 
-                    sSourcePath = SessionTransferLibrary.AppendBS(RBObj.SR_TemPath) + RBObj.objDTtransfer.Rows[i]["StoreName"].ToString();
+                    sSourcePath = TransferLibrary.AppendBS(RBObj.SR_TemPath) + RBObj.objDTtransfer.Rows[i]["StoreName"].ToString();
 
                     intFileID = Convert.ToInt32(RBObj.objDTtransfer.Rows[i]["ID"].ToString());
                     lngOrigSize = Convert.ToInt64(RBObj.objDTtransfer.Rows[i]["OrigSize"].ToString());
@@ -268,23 +268,23 @@ namespace VelreVel
                     sTfrSubFolder = sTfrSubFolder.Replace("/", "");
 
                     sDestFileName = RBObj.objDTtransfer.Rows[i]["StoreName"].ToString();
-                    sSourcePath = SessionTransferLibrary.AppendBS(RBObj.SR_TemPath) + SessionTransferLibrary.AppendBS(sTfrSubFolder) + RBObj.objDTtransfer.Rows[i]["StoreName"].ToString();
+                    sSourcePath = TransferLibrary.AppendBS(RBObj.SR_TemPath) + TransferLibrary.AppendBS(sTfrSubFolder) + RBObj.objDTtransfer.Rows[i]["StoreName"].ToString();
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sBBOrigName: " + sBBOrigName, 0, 1, 0);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngBBCatID: " + lngBBCatID, 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sBBOrigName: " + sBBOrigName, 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngBBCatID: " + lngBBCatID, 0, 1, 0);
                     }
 
                     if (RBObj.strNpLog == "MST")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Before transfer.", 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sSourcePath: " + sSourcePath, 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sorgFilePath: " + sorgFilePath, 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngTraOrigSize: " + lngOrigSize, 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngTraPrepSize: " + lngTraPrepSize, 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> objDTtransfer.Rows.Count: " + RBObj.objDTtransfer.Rows.Count, 0, 1, intFileID, sTfrSubFolder);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> currentOperation.dtID: " + currentOperation.dtID, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Before transfer.", 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sSourcePath: " + sSourcePath, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> sorgFilePath: " + sorgFilePath, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngTraOrigSize: " + lngOrigSize, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> lngTraPrepSize: " + lngTraPrepSize, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> objDTtransfer.Rows.Count: " + RBObj.objDTtransfer.Rows.Count, 0, 1, intFileID, sTfrSubFolder);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> currentOperation.dtID: " + currentOperation.dtID, 0, 1, intFileID, sTfrSubFolder);
                     }
 
                     try
@@ -306,7 +306,7 @@ namespace VelreVel
                     }
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans" || RBObj.strNpLog == "Session")
-                        SessionTransferLibrary.WriteLogFile("StartTransfer() --> Step 5", 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer() --> Step 5", 0, 1, 0);
 
                     if (RBObj.ST_DrateRel)
                     {
@@ -397,12 +397,12 @@ namespace VelreVel
                     }
                     else
                     {
-                        strDBTempConnString = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + SessionTransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName + "; Mode=16";
+                        strDBTempConnString = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + TransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName + "; Mode=16";
                     }
 
                     if (RBObj.DBType == 0)
                     {
-                        strTransConnStr = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + SessionTransferLibrary.AppendBS(RBObj.MDBPath) + RBObj.MDBName + "; Mode=16";
+                        strTransConnStr = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + TransferLibrary.AppendBS(RBObj.MDBPath) + RBObj.MDBName + "; Mode=16";
                     }
                     else
                     {
@@ -414,9 +414,9 @@ namespace VelreVel
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> DBType : " + RBObj.DBType, 0, 1, 0);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> IsSQLTempDatabase : " + RBObj.IsSQLTempDatabase.ToString(), 0, 1, 0);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> sTransConnStr : " + MaskConnectionPassword(strTransConnStr), 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> DBType : " + RBObj.DBType, 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> IsSQLTempDatabase : " + RBObj.IsSQLTempDatabase.ToString(), 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> sTransConnStr : " + MaskConnectionPassword(strTransConnStr), 0, 1, 0);
                     }
 
 
@@ -431,7 +431,7 @@ namespace VelreVel
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> 3.1", 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> 3.1", 0, 1, 0);
                     }
 
                     RBObj.IsFileTransferred = false;
@@ -468,7 +468,7 @@ namespace VelreVel
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> 4.1", 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). --> 4.1", 0, 1, 0);
                     }
 
 
@@ -538,8 +538,8 @@ namespace VelreVel
 
                     if (RBObj.strNpLog == "True" || RBObj.strNpLog == "Trans" || RBObj.strNpLog == "Session")
                     {
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Step 9", 0, 1, 0);
-                        SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Before split", 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Step 9", 0, 1, 0);
+                        TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + ") --> Before split", 0, 1, 0);
                     }
 
                     string strCompFileName = "";
@@ -577,17 +577,17 @@ namespace VelreVel
 
                         RBObj.ini_Culture = new INIFile(RBObj.sCulturePath);
                         if (RBObj.ini_Culture == null || string.IsNullOrEmpty(RBObj.sCulturePath))
-                            RBObj.sTransferProgress = "Transferring (" + SessionTransferLibrary.FileSize(lngOrigSize) + ")";
+                            RBObj.sTransferProgress = "Transferring (" + TransferLibrary.FileSize(lngOrigSize) + ")";
                         else
                         {
                             if (RBObj.sCulture != "English US")
-                                RBObj.sTransferProgress = RBObj.sTransferProgress = RBObj.ini_Culture.IniReadValue("frmZalroVel", "sTransferProgress2", "Transferring") + " (" + SessionTransferLibrary.FileSize(lngOrigSize) + ")";
+                                RBObj.sTransferProgress = RBObj.sTransferProgress = RBObj.ini_Culture.IniReadValue("frmZalroVel", "sTransferProgress2", "Transferring") + " (" + TransferLibrary.FileSize(lngOrigSize) + ")";
                             else
-                                RBObj.sTransferProgress = "Transferring (" + SessionTransferLibrary.FileSize(lngOrigSize) + ")";
+                                RBObj.sTransferProgress = "Transferring (" + TransferLibrary.FileSize(lngOrigSize) + ")";
                         }
                         try
                         {
-                            File.Delete(SessionTransferLibrary.AppendBS(RBObj.MDBPath) + "BCTransfer.ini");
+                            File.Delete(TransferLibrary.AppendBS(RBObj.MDBPath) + "BCTransfer.ini");
                         }
                         catch
                         { }
@@ -618,7 +618,7 @@ namespace VelreVel
                                 RBObj.objDTtransfer.Rows[i]["GoogleDriveFileID"] = GoogleDriveFileID;
                                 RBObj.objDTtransfer.Rows[i]["OneDriveFileID"] = OneDriveFileID;
 
-                                WriteLogFile("STORED as : " + SessionTransferLibrary.AppendBS(sTfrSubFolder) + sDestFileName.ToString()
+                                WriteLogFile("STORED as : " + TransferLibrary.AppendBS(sTfrSubFolder) + sDestFileName.ToString()
                                 + " - (Comp.Size: " + lngTraPrepSize.ToString() + " Bytes)", 3, 1, 0);
                                 WriteLogFile("TRANSFERRED : " + sSourcePath.ToString() + " - (Orig.Size: "
                                 + lngOrigSize.ToString() + " Bytes)", 3, 1, 0);
@@ -720,8 +720,8 @@ namespace VelreVel
                                 }
                                 catch (Exception ex)
                                 {
-                                    SessionTransferLibrary.WriteLogFile("Excp(StartTransfer(File.Exists)). Ex -- " + ex.Message.ToString(), 0, 1, 0);
-                                    SessionTransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). -- sSourcePath : " + sSourcePath.ToString(), 0, 1, 0);
+                                    TransferLibrary.WriteLogFile("Excp(StartTransfer(File.Exists)). Ex -- " + ex.Message.ToString(), 0, 1, 0);
+                                    TransferLibrary.WriteLogFile("StartTransfer(" + intFileID.ToString() + "). -- sSourcePath : " + sSourcePath.ToString(), 0, 1, 0);
                                 }
 
                                 if (RBObj.ST_DrateRel)
@@ -784,7 +784,7 @@ namespace VelreVel
 
                                 }
 
-                                if (File.Exists(SessionTransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName) || !string.IsNullOrEmpty(RBObj.SR_TempDBName))
+                                if (File.Exists(TransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName) || !string.IsNullOrEmpty(RBObj.SR_TempDBName))
                                 {
                                     RBObj.ClearCatalogTempforServerTransfer_MDB(strDBTempConnString, intFileID, true, false, 0);
                                 }
@@ -857,8 +857,8 @@ namespace VelreVel
                                 }
                                 catch (Exception ex)
                                 {
-                                    SessionTransferLibrary.WriteLogFile("Excp(StartTransfer(File.Exists)). Ex -- " + ex.Message.ToString(), 0, 1, 0);
-                                    SessionTransferLibrary.WriteLogFile("StartTransfer(). -- sSourcePath : " + sSourcePath.ToString(), 0, 1, 0);
+                                    TransferLibrary.WriteLogFile("Excp(StartTransfer(File.Exists)). Ex -- " + ex.Message.ToString(), 0, 1, 0);
+                                    TransferLibrary.WriteLogFile("StartTransfer(). -- sSourcePath : " + sSourcePath.ToString(), 0, 1, 0);
                                 }
 
                                 //Patch logs - Start here
@@ -936,7 +936,7 @@ namespace VelreVel
                                 }
                                 //Patch logs - End here
 
-                                if (File.Exists(SessionTransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName) || !string.IsNullOrEmpty(RBObj.SR_TempDBName))
+                                if (File.Exists(TransferLibrary.AppendBS(RBObj.SR_TempDBLocation) + RBObj.SR_TempDBName) || !string.IsNullOrEmpty(RBObj.SR_TempDBName))
                                 {
                                     RBObj.ClearCatalogTempforServerTransfer_MDB(strDBTempConnString, intFileID, true, false, 0);
                                 }
@@ -970,11 +970,11 @@ namespace VelreVel
                 }
                 catch (Exception ex)
                 {
-                    SessionTransferLibrary.WriteLogFile(string.Format("StartTransferNew error: {0}", ex.Message), 0, 1, 0);
+                    TransferLibrary.WriteLogFile(string.Format("StartTransferNew error: {0}", ex.Message), 0, 1, 0);
                 }
             }
 
-            SessionTransferLibrary.WriteLogFile("StartTransferNew finished (queue empty).", 0, 1, 0);
+            TransferLibrary.WriteLogFile("StartTransferNew finished (queue empty).", 0, 1, 0);
 
         }
 

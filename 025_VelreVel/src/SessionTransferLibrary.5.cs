@@ -2,7 +2,7 @@ using System;
 
 namespace VelreVel
 {
-    public partial class SessionTransferLibrary
+    public partial class TransferLibrary
     {
         /// <summary>
         /// Handlers dividing bytesprocessed by totalbytes must guard against a zero total.

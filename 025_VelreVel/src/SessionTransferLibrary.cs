@@ -24,7 +24,7 @@ using System.Data.Common;
 
 namespace VelreVel
 {
-    public partial class SessionTransferLibrary
+    public partial class TransferLibrary
     {
         public bool Session_TransferFiletoServer(Dart.Ftp.Ftp ftp, int intFileID, string sFile, string sSubFolder, string sDestFileName, int Throttle, int Timeout, string sOrgFilename, long lngTraPrepSize, long mlngFileRetryCNT)
         {
@@ -343,6 +343,7 @@ namespace VelreVel
         }
 
 
+#if REPEAT_OF_028 // repeats of 028 TransferLibrary.5.cs Send_SessionInfoFile/_Old (PowerTCP API of ftpClnt): that copy builds
         private bool Send_SessionInfoFile(string strSourceFile, string strFileName)
         {
             CallGC();
@@ -478,6 +479,7 @@ namespace VelreVel
                 }
             }
         }
+#endif
 
         #region Common
         private Dart.Ftp.Ftp ExcpHandler(Dart.Ftp.Ftp ftp, Exception ex, long lngFileID, string sMethod, string sSubFolder = "")

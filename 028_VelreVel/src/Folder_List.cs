@@ -1,7 +1,4 @@
 using System;
-using RBSysLibNet82.General;
-using RBSysLibNet82.Dialogs;
-using Interop.RBSysLib82;
 using Delimon.Win32.IO;
 using System.Windows.Forms;
 using RBSysLibNet82;

@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading;
-using RBSysLib;
-using RBReplCommonLib;
 using System.Text.RegularExpressions;
 using Xceed.Zip;
 using Microsoft.Win32;
@@ -243,6 +241,7 @@ namespace VelreVel
             }
         }
 
+#if REPEAT_OF_12 // repeat of MaskConnString in TransferLibrary.12.cs (the fuller DbConnectionStringBuilder copy): that copy builds
         /// <summary>
         /// Replaces the value of any password= or pwd= key, whatever its case, with ***** before
         /// the connection string goes to the log. The value runs up to the next ';'. A null or
@@ -254,6 +253,7 @@ namespace VelreVel
                 return sConnString;
             return Regex.Replace(sConnString, @"(password|pwd)\s*=\s*[^;]*", "$1=*****", RegexOptions.IgnoreCase);
         }
+#endif
 
         #region DB related Functions
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using diCrSysAPINet;
 using Microsoft.Win32;
-using RBSysLib82;
 
 namespace VelreVel
 {

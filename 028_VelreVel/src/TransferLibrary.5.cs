@@ -10,7 +10,6 @@ using Dart.PowerTCP.Ftp;
 using Xceed.Zip;
 using Xceed.Compression;
 using Xceed.FileSystem;
-using RBSysLibNet;
 using System.Data;
 
 namespace VelreVel

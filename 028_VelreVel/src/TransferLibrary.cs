@@ -104,7 +104,7 @@ namespace VelreVel
         
         private bool bIsSPInsert;
 
-        public string BackupProgressStatus;
+        public string BackupProgressStatus = "";
 
         
 
@@ -215,7 +215,7 @@ namespace VelreVel
         #endregion
         #region "DBTransfer Functions"
         // Write_Log_File function of BackUpTask.dll
-        public static void WriteLogFile(string strmessage, int nLevel, int LogType)
+        public static void WriteLogFile(string strmessage, int nLevel = 0, int LogType = DEBUG_LOG)
         {
             // Any failure while logging, such as a missing folder or a locked file, is swallowed
             // so that logging never aborts the caller.

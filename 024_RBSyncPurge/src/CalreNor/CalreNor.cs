@@ -3,33 +3,12 @@ using System.Linq;
 using System.Data.SqlClient;
 using System.Data;
 using System.IO;
-using RBSysLibNet;
 using valbeZa;
 using Delimon.Win32.IO;
-using Amazon;
-using Amazon.S3;
-using Amazon.S3.Model;
-using Amazon.S3.Transfer;
-using Amazon.S3.IO;
-using Google;
-using Google.Apis.Auth;
-using Google.Apis.Auth.OAuth2;
-using Google.Apis.Services;
-using Google.Apis.Util.Store;
-using Google.Apis.Drive.v3;
-using Io.OneDrive.Sdk;
-using Io.OneDrive.Sdk.Authentication;
-using Io.OneDrive.Sdk.Concrete;
-using Io.OneDrive.Sdk.Core;
-using Io.OneDrive.Sdk.Extensions;
-using Io.OneDrive.Sdk.Items;
-using Io.OneDrive.Sdk.Items.Response;
-using Io.OneDrive.Sdk.Options;
-using Newtonsoft.Json;
 
-namespace CalreNor
+namespace RBSyncPurge
 {
-    public partial class CalreNor
+    public partial class RBSyncPurge
     {
         /// <summary>
         /// Walks lstFileVersions and removes each orphaned version from the server through FTP, and
@@ -142,7 +121,7 @@ namespace CalreNor
                                         this.rbAWSSecretKey = CldValues.SecretKey;
                                         this.rbAWSBucketName = CldValues.BucketName;
                                         this.rbAWSRegionEndpoint = CldValues.Region;
-                                        FtpUsernName = CalreNor.FtpUsernName;
+                                        FtpUsernName = RBSyncPurge.FtpUsernName;
                                     }
                                     //this is for GDrive
                                     if (sCloudBackupLocation.Substring(1, 1) == "1")
@@ -298,7 +277,7 @@ namespace CalreNor
                             // version. Because of this, the purge block and the "not only server"
                             // branches below are entered for each entry.
                             purgeFile = true;
-                            CalreNor.Is_OnlyServer = false;
+                            RBSyncPurge.Is_OnlyServer = false;
 
                             if (purgeFile)
                             {
@@ -399,7 +378,7 @@ namespace CalreNor
                                                 else
                                                 {
                                                     log.WriteLog("[examine_Orphan_File] Split QUERY: " + query, LOG3, DEBUG_LOG, "SP");
-                                                    dt_split = CalreNorDAL.get_Data(query, "Split_Data");
+                                                    dt_split = RBSyncPurgeDAL.get_Data(query, "Split_Data");
                                                 }
                                                 if (dt_split != null && dt_split.Rows.Count > 0)
                                                 {
@@ -436,8 +415,8 @@ namespace CalreNor
                                                             }
 
                                                             log.WriteLog("Start Synch(Split 1)", LOG3, DEBUG_LOG, "SP");
-                                                            log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + CalreNor.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
-                                                            if (!CalreNor.Is_OnlyServer)
+                                                            log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + RBSyncPurge.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
+                                                            if (!RBSyncPurge.Is_OnlyServer)
                                                             {
                                                                 if (!string.IsNullOrEmpty(BackupLocation))
                                                                 {
@@ -561,8 +540,8 @@ namespace CalreNor
                                             // row stay as they are.
                                             if (objFtp.Sync_FTP(sFolder, sStorename, pSize, false, IsRenameInSync, SyncRenamePrefix))
                                             {
-                                                log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + CalreNor.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
-                                                if (!CalreNor.Is_OnlyServer)
+                                                log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + RBSyncPurge.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
+                                                if (!RBSyncPurge.Is_OnlyServer)
                                                 {
                                                     if (!string.IsNullOrEmpty(BackupLocation))
                                                     {
@@ -656,11 +635,11 @@ namespace CalreNor
                                                 else
                                                 {
                                                     log.WriteLog("[examine_File] Split : QUERY " + query, LOG3, DEBUG_LOG, "SP");
-                                                    dt_split = CalreNorDAL.get_Data(query, "Split_Data");
+                                                    dt_split = RBSyncPurgeDAL.get_Data(query, "Split_Data");
                                                 }
                                                 if (dt_split != null && dt_split.Rows.Count > 0)
                                                 {
-                                                    if (!CalreNor.Is_OnlyServer)
+                                                    if (!RBSyncPurge.Is_OnlyServer)
                                                     {
                                                         if (!string.IsNullOrEmpty(BackupLocation))
                                                         {
@@ -683,7 +662,7 @@ namespace CalreNor
                                                                     }
 
                                                                     log.WriteLog("Local Backup : SF - " + sFolder + " : SN - " + sStorename, LOG0, DEBUG_LOG, "SP");
-                                                                    log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + CalreNor.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
+                                                                    log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + RBSyncPurge.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
                                                                     log.WriteLog("Checking backup were run on multiple location: BackupLocation - " + BackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                     purgeFile = Purge_File_In_Other_Locations(BackupLocation, sFolder, split_Storename, ref sloc, ref sAnyIssue, FileName, sCloudBackupLocation, ref flg_IsLocalTransfer, ref flg_IsServerTransfer, ref flg_IsGoogleDriveTransfer, ref flg_IsOneDriveTransfer, ref flg_IsDropboxTransfer);
@@ -757,7 +736,7 @@ namespace CalreNor
                                         else
                                         {
                                             log.WriteLog("Local Backup : SF - " + sFolder + " : SN - " + sStorename, LOG0, DEBUG_LOG, "SP");
-                                            log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + CalreNor.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
+                                            log.WriteLog("Checking backup were run on multiple location: Is_OnlyServer - " + RBSyncPurge.Is_OnlyServer.ToString(), LOG0, DEBUG_LOG, "SP");
                                             log.WriteLog("Checking backup were run on multiple location: isLocCld - " + isLocCld.ToString(), LOG0, DEBUG_LOG, "SP");
                                             log.WriteLog("Checking backup were run on multiple location: sCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
@@ -766,7 +745,7 @@ namespace CalreNor
                                             // catalog row is touched only inside the isLocCld
                                             // branch. Versions with no local or cloud flag keep
                                             // their row.
-                                            if (!CalreNor.Is_OnlyServer)
+                                            if (!RBSyncPurge.Is_OnlyServer)
                                             {
                                                 if (!string.IsNullOrEmpty(BackupLocation))
                                                 {
@@ -941,7 +920,7 @@ namespace CalreNor
             try
             {
                 string PrefSql = "SELECT * FROM Preferences";
-                dtPrefs = CalreNorDAL.get_Data(PrefSql, "dtPreference");
+                dtPrefs = RBSyncPurgeDAL.get_Data(PrefSql, "dtPreference");
                 if (dtPrefs != null)
                 {
                     if (dtPrefs.Rows.Count > 0)

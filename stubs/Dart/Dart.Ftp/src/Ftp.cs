@@ -163,6 +163,16 @@ namespace Dart.Ftp
             }
         }
 
+        /// <summary>Sends the rest of stream to remotePath from remoteOffset on (REST + STOR), as a resumed upload.</summary>
+        public CopyResult Put(Stream stream, string remotePath, long remoteOffset)
+        {
+            long sent = engine.Transfer("STOR " + remotePath, stream, true, remoteOffset, pos =>
+            {
+                if (Progress != null) Progress(this, new ProgressEventArgs { RemoteFile = remotePath, Position = pos, Length = stream.Length });
+            });
+            return new CopyResult { Status = CopyStatus.Success, Length = sent };
+        }
+
         public Response Delete(string remotePath)
         {
             return new Response(engine.Command("DELE " + remotePath));

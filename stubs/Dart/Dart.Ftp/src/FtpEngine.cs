@@ -36,6 +36,8 @@ namespace Dart.Ftp
     {
         public string Name;
         public bool Directory;
+        public long Size;
+        public DateTime TimeStamp;
 
         public static Entry Parse(string line, bool full)
         {
@@ -43,7 +45,17 @@ namespace Dart.Ftp
             if (!full) return new Entry { Name = line };
             string[] f = Regex.Split(line, "\\s+");
             if (f.Length < 9) return new Entry { Name = line };
-            return new Entry { Name = line.Substring(Regex.Match(line, "^(\\S+\\s+){8}").Length), Directory = f[0].StartsWith("d") };
+            long size;
+            long.TryParse(f[4], out size);
+            return new Entry { Name = line.Substring(Regex.Match(line, "^(\\S+\\s+){8}").Length), Directory = f[0].StartsWith("d"), Size = size, TimeStamp = ListTime(f[5], f[6], f[7]) };
+        }
+
+        // "MMM dd HH:mm" (this year) or "MMM dd yyyy" of a Unix LIST line; MinValue when it does not parse.
+        static DateTime ListTime(string month, string day, string timeOrYear)
+        {
+            DateTime t;
+            string s = month + " " + day + " " + (timeOrYear.Contains(":") ? DateTime.Now.Year + " " + timeOrYear : timeOrYear + " 00:00");
+            return DateTime.TryParseExact(s, "MMM d yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out t) ? t : DateTime.MinValue;
         }
     }
 

@@ -29,6 +29,25 @@ namespace Dart.PowerTCP.Ftp
     {
         public string Name { get; internal set; }
         public EntryType Type { get; internal set; }
+        public long Size { get; internal set; }
+        public ListTime TimeStamp { get; internal set; }
+    }
+
+    /// <summary>A listing entry's time: a DateTime (028) that reads as text (017) the way the listing's date column
+    /// shows it: "Dec 13 18:00" within half a year, else "Dec 13 2025".</summary>
+    public struct ListTime
+    {
+        readonly DateTime value;
+        public ListTime(DateTime d) { value = d; }
+        public static implicit operator DateTime(ListTime t) { return t.value; }
+        public static implicit operator ListTime(DateTime d) { return new ListTime(d); }
+        public static implicit operator string(ListTime t) { return t.ToString(); }
+        public override string ToString()
+        {
+            return value == DateTime.MinValue ? "" : value.ToString(Math.Abs((DateTime.Now - value).TotalDays) < 180 ? "MMM dd HH:mm" : "MMM dd yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        }
+        public int IndexOf(string s) { return ToString().IndexOf(s); }
+        public string[] Split(params char[] separator) { return ToString().Split(separator); }
     }
 
     public class Listing : IEnumerable<ListEntry>
@@ -139,7 +158,7 @@ namespace Dart.PowerTCP.Ftp
         {
             Listing l = new Listing();
             foreach (Entry e in Open().List(listSpec, full))
-                l.entries.Add(new ListEntry { Name = e.Name, Type = e.Directory ? EntryType.Directory : EntryType.File });
+                l.entries.Add(new ListEntry { Name = e.Name, Type = e.Directory ? EntryType.Directory : EntryType.File, Size = e.Size, TimeStamp = e.TimeStamp });
             return l;
         }
 

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using VelreVel;
+using Xunit;
+
+namespace VelreVel.Tests
+{
+    // TransferLibrary as 014 drives it (frmBackupProgress.51.cs RCDProcess), against the backup server stand-in on a
+    // free loopback port.
+    public class TransferLibraryTests : IDisposable
+    {
+        readonly string work = Path.Combine(Path.GetTempPath(), "vv-" + Guid.NewGuid().ToString("N"));
+        readonly string storage, client;
+        readonly BackupServer.FtpServer server;
+
+        public TransferLibraryTests()
+        {
+            storage = Path.Combine(work, "server");
+            client = Path.Combine(work, "client");
+            Directory.CreateDirectory(storage);
+            Directory.CreateDirectory(client);
+            SetAccount("Active");
+            server = new BackupServer.FtpServer(storage, 0);
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            try { Directory.Delete(work, true); } catch (IOException) { }
+        }
+
+        void SetAccount(string status)
+        {
+            File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=" + status + "\n");
+        }
+
+        string Log { get { return File.Exists(Path.Combine(client, "Transfer.log")) ? File.ReadAllText(Path.Combine(client, "Transfer.log")) : ""; } }
+
+        TransferLibrary NewTransfer(string password = "s3cret")
+        {
+            return new TransferLibrary
+            {
+                serverURL = "127.0.0.1",
+                ServerPort = server.Port.ToString(),
+                Username = "alice",
+                Password = password,
+                AccountGroup = "grp1",
+                Version = "14.0",
+                MDBPath = client + "\\",
+                MDBName = "backup.mdb",
+                ST_LOGFolder = client,
+                Throttle = 0,
+                ST_LogSize = 10000000,
+                Timeout = 30,
+                strNpLog = "True",
+            };
+        }
+
+        string Put(string name, string text)
+        {
+            string f = Path.Combine(client, name);
+            File.WriteAllText(f, text);
+            return f;
+        }
+
+        [Fact]
+        public void ConnectFTPLogsInAndUploadsIntoAccountFolder()
+        {
+            TransferLibrary t = NewTransfer();
+            Assert.True(t.ConnectFTP());
+            Assert.Equal("", t.ST_ServerQuotaError);
+            Assert.True(t.DoMakeDirectory("set1"));
+            Assert.True(t.TC_TransferFiletoServer(Put("a.dat", "hello"), "set1", "a.dat", 0, 30, "a.dat", 5));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(storage, "alice", "set1", "a.dat")));
+            Assert.True(t.TC_VerifyFileinServer("set1", "a.dat", 5));
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedWith530()
+        {
+            TransferLibrary t = NewTransfer("wrong");
+            t.ConnectFTP();
+            Assert.Contains("Response : 530 Login incorrect.", Log);
+            Assert.False(t.TC_TransferFiletoServer(Put("a.dat", "x"), "", "a.dat", 0, 30, "a.dat", 1));
+            Assert.False(Directory.Exists(Path.Combine(storage, "alice")));
+        }
+
+        [Fact]
+        public void TrialExpiredLoginReports334()
+        {
+            SetAccount("TrialExpired");
+            TransferLibrary t = NewTransfer();
+            t.ConnectFTP();
+            Assert.Equal("334 Trial Expired.", t.ST_ServerQuotaError);
+            Assert.Equal("334 Trial Expired.", t.TC_ServerQuotaError);
+        }
+   
+        [Fact]
+        public void UploadResumesAfterPartialRemoteFile()
+        {
+            byte[] all = new byte[200000];
+            new Random(2).NextBytes(all);
+            string local = Path.Combine(client, "big.dat");
+            File.WriteAllBytes(local, all);
+            TransferLibrary t = NewTransfer();
+            Assert.True(t.ConnectFTP());
+            // what a dropped upload left on the server
+            Directory.CreateDirectory(Path.Combine(storage, "alice", "set1"));
+            File.WriteAllBytes(Path.Combine(storage, "alice", "set1", "big.dat"), all.Take(70000).ToArray());
+            Assert.True(t.TC_TransferFiletoServer(local, "set1", "big.dat", 0, 30, local, all.Length));
+            Assert.Equal(all, File.ReadAllBytes(Path.Combine(storage, "alice", "set1", "big.dat")));
+        }
+
+        [Fact]
+        public void SyncVerifyRenameListAndDeleteOnServer()
+        {
+            string folder = Path.Combine(storage, "alice", "set1");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "f1.dat"), "12345");
+            File.WriteAllText(Path.Combine(folder, "f2.dat"), "ab");
+            TransferLibrary t = NewTransfer();
+            Assert.True(t.ConnectFTP());
+            Assert.True(t.sync_VerifyFileinServer("set1", "f1.dat", 5));
+            Assert.False(t.sync_VerifyFileinServer("set1", "nope.dat", 5));
+            Assert.True(t.sync_RenameFileinServer("set1", "f2.dat", "old_f2.dat"));
+            List<Files_List> files = t.sync_GetServerFiles("set1", true, true);
+            Assert.Equal(new[] { "f1.dat:5", "old_f2.dat:2" }, files.Select(f => f.Filename + ":" + f.FileSize).OrderBy(x => x));
+            Assert.True(t.sync_DeleteFileinServer("set1", "f1.dat"));
+            Assert.False(File.Exists(Path.Combine(folder, "f1.dat")));
+        }
+
+        [Fact]
+        public void SessionInfoFileGoesToServerAndBack()
+        {
+            string ini = Put("%session$info.ini", "[Session]\r\nRcdID=42\r\n");
+            TransferLibrary t = NewTransfer();
+            Assert.True(t.ConnectFTP());
+            Assert.False(t.CheckSessionInfo("%session$info.ini"));
+            Assert.True(t.SendSessionInfo(ini, "%session$info.ini"));
+            Assert.True(t.CheckSessionInfo("%session$info.ini"));
+            Assert.True(t.DownloadSessionInfo("%session$info.ini", Path.Combine(client, "temp.ini")));
+            Assert.Contains("RcdID=42", File.ReadAllText(Path.Combine(client, "temp.ini")));
+        }
+
+        static void Sql(string mdb, params string[] sql)
+        {
+            if (!File.Exists(mdb)) File.WriteAllBytes(mdb, new byte[0]);
+            using (OleDbConnection c = new OleDbConnection("Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + mdb + "; Mode=16"))
+            {
+                c.Open();
+                foreach (string s in sql) new OleDbCommand(s, c).ExecuteNonQuery();
+            }
+        }
+
+        static DataTable Query(string mdb, string sql)
+        {
+            DataTable dt = new DataTable();
+            using (OleDbConnection c = new OleDbConnection("Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + mdb + "; Mode=16"))
+                new OleDbDataAdapter(sql, c).Fill(dt);
+            return dt;
+        }
+
+        const string CatalogColumns = "[DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Restore] LONG, [Status] LONG, [Attributes] Text(10), "
+            + "[Filename] Memo, [StoreMethod] LONG, [StoreName] Text(255), [OrigSize] LONG, [PrepSize] LONG, [PrepResult] LONG, [TrfResult] LONG, [EncryptMethod] LONG, "
+            + "[SubFolder] Text(50), [Patch] LONG, [PatchName] Text(255), [FullPFolder] Text(255), [Plugin] Text(50), [BackupLocation] Text(10), [DependentFolder] Text(50), "
+            + "[DependentSN] Text(50), [ModifiedDate] Text(30), [PatchResult] LONG, [LPathID] LONG, [PartialPurge] Text(5), [ProcessStage] Text(2), [FileIndex] LONG, [FileVersion] Text(20)";
+
+        // 014 RCDProcess: the prepared files of a batch wait in the cache folder, listed in the batch database's
+        // Catalog_Temp; TransferProcess uploads them and moves their rows into the catalog. Rows 1..rows, files only
+        // for the rows in prepared.
+        TransferLibrary Batch(int rows, params int[] prepared)
+        {
+            string dbFolder = Path.Combine(work, "db"), cache = Path.Combine(work, "cache");
+            Directory.CreateDirectory(Path.Combine(cache, "set1"));
+            Directory.CreateDirectory(dbFolder);
+            string batch = Path.Combine(dbFolder, "Batch1.mdb");
+            Sql(Path.Combine(client, "backup.mdb"), "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
+                "CREATE TABLE [BackupAuditLog]([ID] COUNTER PRIMARY KEY, [DateStamp] Text(30), [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Filename] Memo, [Exception] Memo, [ExcepCode] LONG, [Status] LONG)");
+            Sql(batch, "CREATE TABLE [Catalog_Temp]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
+                "CREATE TABLE [Patch]([ID] COUNTER PRIMARY KEY, [SetNameID] LONG, [FilePath] Memo, [Extension] Text(10))");
+            for (int i = 1; i <= rows; i++)
+            {
+                if (prepared.Contains(i)) File.WriteAllText(Path.Combine(cache, "set1", "S" + i + ".rbz"), new string('x', i * 10));
+                Sql(batch, "INSERT INTO [Catalog_Temp]([DateStamp], [SetNameID], [Extension], [File], [Status], [Filename], [StoreName], [OrigSize], [PrepSize], [SubFolder], [LPathID], [ProcessStage], [Plugin], [PatchName]) "
+                    + "VALUES (#12/01/2026 10:00:00#, 1, 'set1', 'f" + i + ".txt', 0, 'C:\\data\\f" + i + ".txt', 'S" + i + ".rbz', " + (i * 20) + ", " + (i * 10) + ", 'set1', 0, '2', '', '')");
+            }
+            TransferLibrary t = NewTransfer();
+            t.SetID = 1;
+            t.SR_TempDBLocation = dbFolder;
+            t.SR_TempDBName = "Batch1.mdb";
+            t.SR_TemPath = cache;
+            Assert.True(t.ConnectFTP());
+            Assert.True(t.TransferProcess());
+            Stopwatch sw = Stopwatch.StartNew();
+            while (t.ST_TransferStatus != "Completed" && t.ST_TransferStatus != "Error" && sw.Elapsed.TotalSeconds < 60) Thread.Sleep(100);
+            Assert.Equal("Completed", t.ST_TransferStatus);
+            return t;
+        }
+
+        [Fact]
+        public void TransferProcessUploadsBatchAndCatalogsIt()
+        {
+            TransferLibrary t = Batch(2, 1, 2);
+            Assert.Equal(new string('x', 20), File.ReadAllText(Path.Combine(storage, "alice", "set1", "S2.rbz")));
+            DataTable cat = Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName], [Status], [ProcessStage] FROM [Catalog] ORDER BY [StoreName]");
+            Assert.Equal(new[] { "S1.rbz 2 4", "S2.rbz 2 4" }, cat.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2]));
+            Assert.Equal(0, Query(Path.Combine(work, "db", "Batch1.mdb"), "SELECT * FROM [Catalog_Temp]").Rows.Count);
+            Assert.False(File.Exists(Path.Combine(work, "cache", "set1", "S1.rbz")));
+            Assert.Equal(2, t.FilesTransferred);
+        }
+
+        [Fact]
+        public void BatchFileMissingFromCacheIsLoggedNotCatalogued()
+        {
+            TransferLibrary t = Batch(2, 2);
+            Assert.False(File.Exists(Path.Combine(storage, "alice", "set1", "S1.rbz")));
+            Assert.Equal(new object[] { "S2.rbz" }, Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName] FROM [Catalog]").Rows.Cast<DataRow>().Select(r => r[0]));
+            DataRow ex = Query(Path.Combine(client, "backup.mdb"), "SELECT [Filename], [Exception], [ExcepCode] FROM [BackupAuditLog]").Rows.Cast<DataRow>().Single();
+            Assert.Equal(@"C:\data\f1.txt FILE NOT EXIST IN TEMP LOCATION. 404", ex[0] + " " + ex[1] + " " + ex[2]);
+            Assert.Equal(1, t.FilesTransferred);
+        }
+    }
+}
