@@ -4,7 +4,7 @@ using System.Text;
 namespace ScanLibrary
 {
     /// <summary>
-    /// Thin wrapper over the Win32 private-profile functions for the INI file at path.
+    /// Thin wrapper over the private-profile functions for the INI file at path (RBCommon's INIFile does the work).
     /// </summary>
     class IniReadWrite
     {
@@ -32,7 +32,7 @@ namespace ScanLibrary
 
         public void IniWriteValue(string Section, string Key, string Value)
         {
-            WritePrivateProfileString(Section, Key, Value, this.path);
+            new INIFile(this.path).IniWriteValue(Section, Key, Value);
         }
 
         public string IniReadValue(string Section, string Key)
@@ -43,8 +43,8 @@ namespace ScanLibrary
             // This will read until 255c chars into temp.
             // Increase it if the other end can send more than 255
             // char per value
-            GetPrivateProfileString(Section, Key, "", temp, 255, this.path);
-            return temp.ToString();
+            temp.Append(new INIFile(this.path).IniReadValue(Section, Key, ""));
+            return temp.ToString(0, System.Math.Min(temp.Length, 254));
         }
         /// <summary>
         /// The default value is optional, so a call with exactly two arguments selects the overload
@@ -56,8 +56,8 @@ namespace ScanLibrary
             // This will read until 2048c chars into temp.
             // Increase it if the other end can send more than 2048
             // char per value
-            GetPrivateProfileString(Section, Key, sDefault, temp, 2048, this.path);
-            return temp.ToString();
+            temp.Append(new INIFile(this.path).IniReadValue(Section, Key, sDefault));
+            return temp.ToString(0, System.Math.Min(temp.Length, 2047));
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace ScanLibrary
         /// </summary>
         public int WriteSection(string section, string value)
         {
-            int n = WritePrivateProfileSection(section, value, path);
+            int n = new INIFile(path).WriteSection(section, value);
             return n;
         }
 

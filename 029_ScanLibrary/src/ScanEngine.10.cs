@@ -11,8 +11,6 @@ using System.Diagnostics.Eventing.Reader;
 using VssLibrary;
 using RemoteExchClient;
 using Delimon.Win32.IO;
-using rbSettings;
-using Interop.rbStam;
 using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;

@@ -18,8 +18,6 @@ using Xceed.Compression.Formats;
 using Xceed.Zip;
 using RemoteExchClient;
 using System.Runtime.InteropServices;
-using rbSetting;
-using rbSqlSettings;
 using System.Xml.Linq;
 #endregion
 namespace ScanLibrary

@@ -14,11 +14,9 @@ using Microsoft.VisualBasic;
 using Xceed.Compression;
 using Xceed.Compression.Formats;
 using Xceed.FileSystem;
-using General = ScanEngineNew.General;
-using ScanEngineNew;
 using rbstam;
 using solrivik;
-using ScanEngineNew.Constants;
+using static ScanLibrary.clsLog;
 using File = System.IO.File;
 
 namespace ScanLibrary

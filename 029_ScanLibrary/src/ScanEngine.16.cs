@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using Delimon.Win32.IO;
 using Xceed.FileSystem;
 using Xceed.Zip;
-using VssBackupLibrary;
-using Config_File;
 
 namespace ScanLibrary
 {

@@ -26,8 +26,6 @@ using DBModule;
 using VssLibrary;
 using velreVelPlugins;
 using static velreVelPlugins.velreVelPlugin;
-using static solrivik.CommonBackup;
-using DBModule.Transaction;
 
 
 
@@ -419,10 +417,10 @@ namespace ScanLibrary
                             velreVelPlugin.SessionLog = SessionLog;
                             velreVelPlugin.LogLevel = LogLevel;
                             velreVelPlugin.LogSize = clsLog.dblLogSize;
-                            velreVelPlugin.rbAWSAccessKey = this.rbAWSAccessKey;
-                            velreVelPlugin.rbAWSSecretKey = this.rbAWSSecretKey;
-                            velreVelPlugin.rbAWSRegionEndpoint = this.rbAWSRegionEndpoint;
-                            velreVelPlugin.rbAWSBucketName = this.rbAWSBucketName;
+                            velreVelPlugin.rbAWSAccessKey = rbAWSAccessKey;
+                            velreVelPlugin.rbAWSSecretKey = rbAWSSecretKey;
+                            velreVelPlugin.rbAWSRegionEndpoint = rbAWSRegionEndpoint;
+                            velreVelPlugin.rbAWSBucketName = rbAWSBucketName;
                             velreVelPlugin.FtpUsernName = FtpUsernName;
                             objTransferPlugin = new velreVelPlugin();
                             // Any exception from the upload is swallowed, and bolAwsResult then
@@ -496,7 +494,7 @@ namespace ScanLibrary
                             velreVelPlugin.SessionLog = SessionLog;
                             velreVelPlugin.LogLevel = LogLevel;
                             velreVelPlugin.LogSize = clsLog.dblLogSize;
-                            velreVelPlugin.GoogleDriveJasonName = this.GoogleDriveJasonName;
+                            velreVelPlugin.GoogleDriveJasonName = GoogleDriveJasonName;
                             objGoogleTransferPlugin = new velreVelPlugin();
 
                             try
@@ -555,13 +553,13 @@ namespace ScanLibrary
                             velreVelPlugin.SessionLog = SessionLog;
                             velreVelPlugin.LogLevel = LogLevel;
                             velreVelPlugin.LogSize = clsLog.dblLogSize;
-                            velreVelPlugin.Dropbox_AccessKey = this.Dropbox_AccessKey;
-                            velreVelPlugin.Dropbox_SecretKey = this.Dropbox_SecretKey;
-                            velreVelPlugin.Dropbox_RedirectUri = this.Dropbox_RedirectUri;
-                            velreVelPlugin.Dropbox_RefreshToken = this.Dropbox_RefreshToken;
-                            velreVelPlugin.Dropbox_AccessToken = this.Dropbox_AccessToken;
-                            velreVelPlugin.Dropbox_RetryCount = this.Dropbox_RetryCount;
-                            velreVelPlugin.Dropbox_ChunkSize = this.Dropbox_ChunkSize;
+                            velreVelPlugin.Dropbox_AccessKey = Dropbox_AccessKey;
+                            velreVelPlugin.Dropbox_SecretKey = Dropbox_SecretKey;
+                            velreVelPlugin.Dropbox_RedirectUri = Dropbox_RedirectUri;
+                            velreVelPlugin.Dropbox_RefreshToken = Dropbox_RefreshToken;
+                            velreVelPlugin.Dropbox_AccessToken = Dropbox_AccessToken;
+                            velreVelPlugin.Dropbox_RetryCount = Dropbox_RetryCount;
+                            velreVelPlugin.Dropbox_ChunkSize = Dropbox_ChunkSize;
                             var objDropboxClass = new velreVelPlugin();
 
                             isDropboxResult = false;

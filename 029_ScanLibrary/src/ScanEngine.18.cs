@@ -1,4 +1,3 @@
-using rbCommonFun;
 using System;
 using System.Data;
 using System.Data.OleDb;
@@ -532,7 +531,7 @@ namespace ScanLibrary
             {
                 if (!string.IsNullOrEmpty(strError))
                 {
-                    IniReadWrite iniReadWrite = new IniReadWrite(this.AppendBS(this.sAppFolder) + "%session$info.ini");
+                    IniReadWrite iniReadWrite = new IniReadWrite(AppendBS(this.sAppFolder) + "%session$info.ini");
 
                     if (strError.ToString().ToLower().Contains("system resource exceeded"))
                     {

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Threading;
 using System.Diagnostics;
 using Delimon.Win32.IO;
-using GalraRen.ScanLibrary;
 
 namespace ScanLibrary
 {

@@ -14,7 +14,6 @@ using Xceed.Zip;
 using Xceed.FileSystem;
 using System.Linq;
 using System.Threading.Tasks;
-using static ScanLibrary.clsGeneral;
 using static ScanLibrary.clsLog;
 
 namespace ScanLibrary

@@ -9,14 +9,12 @@ using System.Data;
 using System.Data.SqlClient;
 using IO = System.IO;
 using System.ServiceProcess;
-using VSS;
 using RemoteExchClient;
 using System.Net.NetworkInformation;
 using Microsoft.Win32;
 using Microsoft.VisualBasic;
 using System.Data.OleDb;
 using System.Data.Odbc;
-using CommonEngine;
 using DBModule;
 
 namespace ScanLibrary

@@ -14,7 +14,6 @@ using System.Security.AccessControl;
 using System.Net.Sockets;
 using Microsoft.Win32;
 using DBModule;
-using ActiveDs;
 using System.Data.SqlClient;
 
 //Added Xceed ZIP libraries to replace DotNetZip, since it has file path length limitations.
@@ -34,15 +33,6 @@ using Directory = Delimon.Win32.IO.Directory;
 using Path = Delimon.Win32.IO.Path;
 //End of Delimon.Win32.IO, Ticket#6287
 
-using Interop.solriVik;
-using Interop.rbstam;
-using SpyderAPI;
-using ScanLibrary.StaminaRCLib;
-using ScanLibrary.RCLibWrapper;
-using bbCommonLib.BandwidthManagement;
-using bbCommonLib.BackupLog;
-using bbCommonLib.Logging;
-using bbCommonLib.Staminaapi;
 
 namespace ScanLibrary
 {

@@ -7,21 +7,14 @@ using System.IO;
 using System.Text;
 using System.Timers;
 using System.Threading;
-using CompInterface;
-using MsXml;
-using rbCompEncrypt;
-using rbCommonRoutines;
 using Microsoft.Win32;
-using rbBasicFunction;
 using System.Data.SqlClient;
 using Xceed.Zip;
 using Xceed.Compression;
 using Xceed.FileSystem;
 using System.Linq;
 using VssLibrary;
-using rbHybridBackup;
 using System.Collections.Concurrent;
-using belraRixBackup;
 using System.Collections.Generic;
 #endregion "Import Namespace"
 

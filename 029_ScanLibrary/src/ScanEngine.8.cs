@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Threading;
 using Delimon.Win32.IO;
-using rbSSFileCommon;
 namespace ScanLibrary
 {
     public partial class ScanEngine

@@ -23,13 +23,10 @@ using System.Diagnostics;
 using System.Linq;
 
 using VssLibrary;
-using MISASSENCRYPTION;
 
 
 
-using stamina;
 
-using ParallelZip;
 using System.Threading;
 
 using System.Collections.Concurrent;
@@ -39,18 +36,15 @@ using System.Collections.Concurrent;
 
 namespace ScanLibrary
 {
-    [System.Runtime.InteropServices.ComSourceInterfaces(typeof(IScanEngine))]
+    // [ComSourceInterfaces(typeof(IScanEngine))] stands once, on ScanEngine.12.cs
     
 
     public partial class ScanEngine
     {
         #region Events and delegates
 
-        public delegate void FileSelected(string a, long l, long b, long s);
 
-        public delegate void FileException(string a, string e);
 
-        public delegate void SelectedFile(string a, string s, string f);
 
         public event FileSelected FileSelectedEvent;
 
@@ -582,11 +576,9 @@ namespace ScanLibrary
         public event CEncryptComplete encComplete;
         public event CEncryptError encError;
         public event CEncryptProgress encProgress;
-        public delegate void SelectedFileInfo(string FilePath, Int64 Length, Int16 Attributes);
         public event SelectedFileInfo FInfo;
         public event ScanningFolderEvent FScan;
         public event FileExcpEvent FException;
-        public delegate void ZipProgess(String item, long Count, long Size);
         /// <summary>
         /// The event starts with an empty delegate, so raising it never throws on null even when no
         /// subscriber is attached.

@@ -6,7 +6,7 @@ namespace ScanLibrary
     /// Per-file state while a file is scanned, prepared, copied through a volume snapshot and
     /// patched.
     /// </summary>
-    internal class cFile
+    public class cFile
     {
         /// <summary>
         /// This starts as an empty string, so LongPathName is never null until something assigns

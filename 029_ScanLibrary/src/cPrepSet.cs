@@ -8,7 +8,7 @@ namespace ScanLibrary
     /// Counters and the open-file collection for one preparation run, including files queued for
     /// snapshot copy.
     /// </summary>
-    internal class cPrepSet
+    public class cPrepSet
     {
         public long LoadedCount
         {

@@ -36,6 +36,28 @@ namespace ScanLibrary
 		public static double dblLogSize;
 		#endregion
 
+		#region Log levels and files of the newer calls
+		/// <summary>Log file numbers (the LogType of WriteLog) for the prep and exception lines.</summary>
+		public const int FileName_Prep = 3;
+		public const int FileName_Exce = 0;
+
+		/// <summary>Levels: a line is written when intLogLevel is at or above its value.</summary>
+		public enum LogLevels { ERROR = 0, EXCEPTIONS = 0, WARNING = 1, EXECBACKUP = 1, INFO = 2, DEBUG_PREP = 3 }
+
+		/// <summary>Log files: the protocol (session) log and the file-list (scan) log.</summary>
+		public enum ProtocolLogTypes { PROTOCOL_LOG = 0, FILELIST_LOG = 2 }
+
+		public static void WriteLog(string strmessage, uint nLevel, int LogType)
+		{
+			WriteLog(strmessage, (int)nLevel, LogType);
+		}
+
+		public static void WriteLog(string strmessage, ProtocolLogTypes LogType, LogLevels nLevel)
+		{
+			WriteLog(strmessage, (int)nLevel, (int)LogType);
+		}
+		#endregion
+
 		#region Write log to file
 		/// <param name="LogType">0 = Session Log, 1 = Backup log</param>
 		public static void WriteLog(string strmessage, int nLevel, int LogType)
@@ -208,5 +230,16 @@ namespace ScanLibrary
 			}
 		}
 		#endregion
+	}
+
+	/// <summary>Log file numbers (WriteLog's LogType) of the debug lines.</summary>
+	public enum LOG_EXTRA { DEBUG_GENERIC = 0, DEBUG_PREP = 3 }
+	/// <summary>Levels (WriteLog's nLevel) of the standard and the partial lines.</summary>
+	public enum LOG_TYPE { LOG_PARTIAL = 0, LOG_STANDARD = 1 }
+	/// <summary>Log file numbers (WriteLog's LogType) by operation.</summary>
+	public enum LOG_OPERATION_TYPE { BACKUP = 1 }
+	public static class COMMON_ENUMS
+	{
+		public enum LOG_LEVEL { LOG_DEBUG = 0 }
 	}
 }

@@ -42,7 +42,6 @@ need more memory.
     /// In thread mode PwgGeneratePatch returns before the patch is written. The caller then has to
     /// poll PwgGetRunningStatus before using the patch file.
     /// </summary>
-    [DllImport("PWCE2G.DLL")]
 
  /**
 * @brief PwgEnableThreadMode - Set the generatePatch process as a thread in the
@@ -52,7 +51,7 @@ program, otherwise, we will call the generatePatch process directly.
 will return immediately instead of stopping, and you could check the progress of
 processing by using PwgGetRunningStatus().
 */
-    public static extern void PwgEnableThreadMode(long bEnable);
+    public static void PwgEnableThreadMode(long bEnable) => PWCE2G.PwgEnableThreadMode(bEnable);
 
     /// <summary>
     /// A nonzero value turns the switch on.
@@ -75,7 +74,6 @@ you really need it.
     /// This only has an effect when thread mode is on. The return value is the previous priority,
     /// so a caller can restore it afterwards.
     /// </summary>
-    [DllImport("PWCE2G.DLL")]
 
  /**
 * @brief PwgSetThreadPriority - Set the thread priority for the process by generating
@@ -87,13 +85,12 @@ THREAD_PRIORITY_ABOVE_NORMAL(1), THREAD_PRIORITY_HIGHEST(2), THREAD_PRIORITY_TIM
 * @remarks  Returns the previous value of the thread priority level. The file transfer could be
 failure with incorrect priority setting.
 */
-    public static extern long PwgSetThreadPriority(long nPriority);
+    public static long PwgSetThreadPriority(long nPriority) => PWCE2G.PwgSetThreadPriority(nPriority);
 
     /// <summary>
     /// Returns 1 on success and 0 on failure. An empty original path makes the whole output a new
     /// file.
     /// </summary>
-    [DllImport("PWCE2G.DLL")]
 
  /**
 * @brief PwgGeneratePatch - Generate the binary patch file according to the original
@@ -113,24 +110,22 @@ will return immediately instead of stopping. If it's "" empty string, make sure 
                    5 = Can not create patch file
                    6 = Out of memory
  */
-    public static extern long PwgGeneratePatch(string pszOriginalFilePath, string pszModifiedFilePath, string pszPatchFilePath);
+    public static long PwgGeneratePatch(string pszOriginalFilePath, string pszModifiedFilePath, string pszPatchFilePath) => PWCE2G.PwgGeneratePatch(pszOriginalFilePath, pszModifiedFilePath, pszPatchFilePath);
 
     /// <summary>
     /// Reports the bytes processed so far for the current file. It is only useful while a threaded
     /// generation is running.
     /// </summary>
-    [DllImport("PWCE2G.DLL")]
 
  /**
 * @brief PwgGetRunningStatus - Retrieve the output file progress size.
 * @remarks  Number of bytes processed so far during the processing of the current file.
 */
-    public static extern long PwgGetRunningStatus();
+    public static long PwgGetRunningStatus() => PWCE2G.PwgGetRunningStatus();
 
     /// <summary>
     /// This is the apply-side counterpart of PwgEnableThreadMode and lives in a separate library.
     /// </summary>
-    [DllImport("PWCE2A.DLL")]
 
  /**
 * @brief PwaEnableThreadMode - Set the applyPatch process as a thread in the
@@ -140,12 +135,11 @@ program, otherwise, we will call the applyPatch process directly.
 will return immediately instead of stopping, and you could check the progress of
 processing by using PwaGetRunningStatus().
 */
-    public static extern void PwaEnableThreadMode(long bEnable);
+    public static void PwaEnableThreadMode(long bEnable) => PWCE2A.PwaEnableThreadMode(bEnable);
 
     /// <summary>
     /// This only has an effect when apply thread mode is on. It returns the previous priority.
     /// </summary>
-    [DllImport("PWCE2A.DLL")]
 
  /**
 * @brief PwaSetThreadPriority - Set the thread priority for the process by applying
@@ -157,13 +151,12 @@ THREAD_PRIORITY_ABOVE_NORMAL(1), THREAD_PRIORITY_HIGHEST(2), THREAD_PRIORITY_TIM
 * @remarks  Returns the previous value of the thread priority level. The file transfer could be
 failure with incorrect priority setting.
 */
-    public static extern long PwaSetThreadPriority(long nPriority);
+    public static long PwaSetThreadPriority(long nPriority) => PWCE2A.PwaSetThreadPriority(nPriority);
 
     /// <summary>
     /// The parameter order here is patch, original, output. This differs from PwgGeneratePatch,
     /// which takes original, modified, patch.
     /// </summary>
-    [DllImport("PWCE2A.DLL")]
 
  /**
 * @brief PwaApplyPatch - Apply the patch file to restore the modified file.
@@ -178,17 +171,16 @@ failure with incorrect priority setting.
                    5 = Can not create patch file
                    6 = Out of memory.
 */
-    public static extern long PwaApplyPatch(string pszPatchFilePath, string pszOriginalFilePath, string pszOutputFilePath);
+    public static long PwaApplyPatch(string pszPatchFilePath, string pszOriginalFilePath, string pszOutputFilePath) => PWCE2A.PwaApplyPatch(pszPatchFilePath, pszOriginalFilePath, pszOutputFilePath);
 
     /// <summary>
     /// Reports the bytes processed so far by a threaded apply.
     /// </summary>
-    [DllImport("PWCE2A.DLL")]
 
  /**
 * @brief PwaGetRunningStatus - Retrieve the output file progress size.
 * @remarks  Number of bytes processed so far during the processing of the current file.
 */
-    public static extern long PwaGetRunningStatus();
+    public static long PwaGetRunningStatus() => PWCE2A.PwaGetRunningStatus();
 }
 }

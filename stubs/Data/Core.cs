@@ -68,9 +68,10 @@ namespace DataStandIn
 
         internal static SqliteConnection Open(string file, bool tsql)
         {
-            var c = new SqliteConnection("Data Source=" + file + ";Version=3;");
+            var c = new SqliteConnection("Data Source=" + file + ";Version=3;Journal Mode=Wal;");   // Open sets the journal mode: keep WAL
             c.Open();
-            Run(c, "PRAGMA busy_timeout=30000");   // other programs of the product share the file, as they share a Jet file
+            // other connections and programs share the file as they share a Jet file: readers must not block writers
+            Run(c, "PRAGMA busy_timeout=30000; PRAGMA journal_mode=WAL");
             if (tsql)
             {
                 string n = Path.GetFileNameWithoutExtension(file).Replace("'", "''"), f = file.Replace("'", "''");
@@ -526,7 +527,7 @@ namespace DataStandIn
                 if (!File.Exists(f)) throw conn.Error("Cannot drop the database '" + DbName(m.Groups[1].Value) + "', because it does not exist or you do not have permission.", 3701);
                 if (string.Equals(f, conn.DbFile)) throw conn.Error("Cannot drop database \"" + DbName(m.Groups[1].Value) + "\" because it is currently in use.", 3702);
                 SqliteConnection.ClearAllPools();
-                File.Delete(f);
+                foreach (var x in new[] { f, f + "-wal", f + "-shm" }) File.Delete(x);
                 return;
             }
             if (Regex.IsMatch(text, @"^(ALTER\s+DATABASE|PRINT|DBCC\s+(?!CHECKIDENT))\b", I)) return;   // database options: nothing to set on a file
@@ -537,13 +538,21 @@ namespace DataStandIn
                 {
                     string f = DbFile(m.Groups[3].Value);
                     if (!File.Exists(f)) throw conn.Error("Database '" + DbName(m.Groups[3].Value) + "' does not exist. Make sure that the name is entered correctly.", 911);
-                    File.Copy(f, disk, true);
+                    File.Delete(disk);
+                    using (var src = f == conn.DbFile ? null : Open(f, false))
+                    using (var cmd = new SqliteCommand("VACUUM INTO @disk", src ?? conn.Db))
+                    {
+                        cmd.Parameters.Add(new SqliteParameter("@disk", disk));
+                        cmd.ExecuteNonQuery();
+                    }
                 }
                 else
                 {
                     if (!File.Exists(disk)) throw conn.Error("Cannot open backup device '" + disk + "'. Operating system error 2(The system cannot find the file specified.).", 3201);
                     SqliteConnection.ClearAllPools();
-                    File.Copy(disk, DbFile(m.Groups[4].Value), true);
+                    string f = DbFile(m.Groups[4].Value);
+                    foreach (var x in new[] { f + "-wal", f + "-shm" }) File.Delete(x);
+                    File.Copy(disk, f, true);
                 }
                 return;
             }

@@ -299,4 +299,12 @@ namespace Xceed.FileSystem
         public NotFilter(Filter filter) { this.filter = filter; scope = filter.scope; }
         internal override bool IsMatching(FileSystemItem item) { return !filter.IsMatching(item); }
     }
+
+    /// <summary>Groups changes to a folder or archive into one update. This stand-in writes every change as it is
+    /// made, so ending the batch has nothing left to write.</summary>
+    public sealed class AutoBatchUpdate : IDisposable
+    {
+        public AutoBatchUpdate(AbstractFolder folder) { }
+        public void Dispose() { }
+    }
 }
