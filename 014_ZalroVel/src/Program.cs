@@ -8,9 +8,6 @@ using System.Linq;
 using System.ServiceProcess;
 using System.Management;
 
-using RBEvents;
-using RBVssLibrary;
-using RBBmrCommon;
 
 namespace ZalroVel
 {

@@ -509,9 +509,7 @@ namespace ZalroVel
             {
                 if (File.Exists(Path + Database))
                 {
-                    // A DBEngine created through COM late binding throws if the class is not
-                    // registered, and that is caught below.
-                    DAO.DBEngine jro = (DAO.DBEngine)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00000100-0000-0010-8000-00AA006D2EA4")));
+                    DAO.DBEngine jro = new DAO.DBEngine();
                     // Compaction works on a copy in CompactDB and writes to the system temp
                     // folder. If CompactDatabase fails, the live file is left untouched.
                     File.Copy(ToDBstring, CompactPath, true);

@@ -11,14 +11,10 @@ using System.Management;
 using System.ServiceProcess;
 using System.Security.Principal;
 using System.Threading;
-using RBBackup;
 using RBCommon;
 using ScanLibrary;
-using RBSavesetCommon;
 using RBSyncPurge;
 using Xceed.FileSystem;
-using RBPreScan;
-using RBBandwidthThrottle;
 
 namespace ZalroVel
 {

@@ -6,14 +6,11 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using VssBackup;
-using StaminaCBT;
 using System.ServiceModel;
 using System.Linq;
 using ScanLibrary;
 using GetDirectorySize;
 using RBCommon;
-using RBXchgItems;
 
 
 

@@ -14,11 +14,7 @@ using FileAttributes = System.IO.FileAttributes;
 
 #region rb Namespaces
 
-using rbCore;
-using rbFactory;
 using Object = System.Object;
-using rbBackup.Properties;
-using rbEvents;
 
 #endregion rb Namespaces
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data.OleDb;
-using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -8,40 +7,20 @@ using System.Management;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Windows.Forms;
-using RBSLNet82;
-using STAMINA;
-using Alphaleonis.Win32.Vss;
-using RBCommonLibrary;
 using Xceed.Utils.Archive;
 using Xceed.Zip;
 using Delimon.Win32.IO;
 using Delimon.Win32.IO.Util;
-using RBSchedule;
 using ScanLibrary;
 using rbCompress;
-using RBStamina;
-using ShrinkDB;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Net.NetworkInformation;
-using getDiskPartition;
-using BackupLists;
-using RBCloud;
-using RBAzure;
-using RBGoogle;
-using RBAmazondotCom;
-using RB.Exchange.WebDav;
-using ExchCaption;
-using VScanLibrary;
 using System.ServiceProcess;
 using Microsoft.VisualBasic.FileIO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using RemoteExchClient;
-using RBExch2010.Class;
-using RBExch2010.AIWCFServiceReference;
 using RBExch2010;
-using RBEngineRetentionPolicy;
-using RBHypervManager;
 
 namespace ZalroVel
 {
@@ -193,7 +172,7 @@ namespace ZalroVel
                                                     // long-path root plus the short name from
                                                     // process_LongPath_Delimon. sFilepath is overwritten
                                                     // here and used for the later logs.
-                                                    sFilepath = this.AppendBS(BackupSet_Info.Long_Path) + sFName;
+                                                    sFilepath = AppendBS(BackupSet_Info.Long_Path) + sFName;
                                                     if (this.BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                                     {
                                                         // File is upper-cased before the replace, so every
@@ -256,7 +235,7 @@ namespace ZalroVel
                                                         // it is renamed to .rbx in phase 5. Moving that
                                                         // rename earlier would point this lookup at a
                                                         // different file.
-                                                        string sPreparedFile = this.AppendBS(sPrepPath) + this.AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
+                                                        string sPreparedFile = AppendBS(sPrepPath) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
                                                         this.log.WriteLog(string.Concat(new string[]
                                                         {
                                                             "(Append_Catalog_BMR_Split) - Phase - ",

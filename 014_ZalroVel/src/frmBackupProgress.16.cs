@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Timers;
 using System.IO;
 
-using RBLogLibrary;
-using RBBackupVerify;
 using System.IO.Compression;
 
 namespace ZalroVel

@@ -3,20 +3,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using System.Threading;
-using RBSclass;
-using rbScaLib;
 using System.Management;
 using System.Data.SqlClient;
 using System.ServiceProcess;
 using System.ServiceModel;
 using velreVelPlugins;
-using velreVelPlugins.Backup;
-using velreVelPlugins.BMR;
-using velreVelPlugins.Sync;
-using getDiskPartition;
-using RemCommConst = RBCloudConstants.RemCommConstants;
-using StatusCallback = velreVelPlugins.RemoteExchClient.StatusCallback;
-using EVENT_LOG_LEVELS = rbLibNet82.EventLog.EVENT_LOG_LEVELS;
 
 
 

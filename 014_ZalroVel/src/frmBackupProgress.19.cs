@@ -5,7 +5,6 @@ using System.Management;
 using System.IO;
 using System;
 using System.Drawing;
-using RBCloudEdition64;
 using RBCommon;
 using ZalroVel;
 using rbsBMR;
@@ -15,7 +14,6 @@ using System.ServiceProcess;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using getDiskPartition;
 
 namespace ZalroVel
 {

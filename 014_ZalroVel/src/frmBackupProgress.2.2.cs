@@ -3,7 +3,6 @@ using System.IO;
 
 namespace ZalroVel
 {
-    using External;
 
     public partial class frmBackupProgress
     {

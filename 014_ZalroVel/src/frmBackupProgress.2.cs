@@ -1,7 +1,4 @@
 using Delimon.Win32.IO;
-using ZalroVel.BackupSupportDataTransmission;
-using ZalroVel.Classes;
-using RBSysCommonLib;
 using RBSysLibNet82;
 using RBSyncPurge;
 using ScanLibrary;

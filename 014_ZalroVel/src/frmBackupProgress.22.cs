@@ -1,30 +1,9 @@
-using Alphaleonis.Win32.Vss;
-using DevExpress.Data;
 using Ionic.Zip;
-using com.garnotro.compress;
 using RBCommon;
-using RBCommon.Compression;
-using RBCommon.Cryptography.Symmetric;
-using RBCommon.Mock;
-using RBCommon.OpticalDisc;
-using RBDBXPlugin;
-using RBException;
-using RBGDriveArchive;
-using RBGDrivePlugin;
-using RBGDrivePlugin.Log;
-using RBGDrivePlugin.Resources;
-using RBGDrivePlugin.UI;
-using rsyncdotnet;
-using rsyncdotnet.Crypto;
-using rsyncdotnet.ports;
 using Xceed.Zip;
-using RBCommon.Cryptography;
 using System.Net.Http;
 using System.Net.Cache;
-using com.garnotro.shared;
 
-using ExchangePlugin;
-using VMwarePlugin;
 using System;
 using System.Data.Odbc;
 using System.Data.OleDb;
@@ -35,21 +14,14 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Threading;
 using System.Windows.Forms;
-using getDiskPartition;
-using IBackupProvider;
 using Microsoft.Experimental.IO;
-using ReadWriteCsv;
 using System.IO.Compression;
-using HypervPlugin;
-using DevExpress.XtraEditors;
 using System.Net.Sockets;
 using ScanLibrary;
-using NAudio.Utils;
 using System.Net.NetworkInformation;
 using Microsoft.VisualBasic.Devices;
 using RBSyncPurge;
 using VelreVel;
-using MS.Internal.Ink;
 
 namespace ZalroVel
 {

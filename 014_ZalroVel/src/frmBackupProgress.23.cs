@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using RBSysLibNet82;
 using ZalroVel;
 using RemoteExchClient;
-using RBHypervManager;
 using RBExch2010;
 
 namespace ZalroVel

@@ -1,18 +1,9 @@
 namespace ZalroVel
 {
-    using getDiskPartition;
-    using RBCatalogs;
-    using RBCryptDecrypt;
     using RBExch2010;
     using BelraRix;
-    using RBSchedule;
-    using RBSecurity;
     using RBSyncPurge;
     using rbsBMR;
-    using rbsCOM.LocalUser;
-    using rbsCOM.Privileges;
-    using solrivik;
-    using velreVel;
     using velreVelPlugins;
     using ScanLibrary;
     using System;

@@ -2,21 +2,10 @@ namespace ZalroVel
 {
     #region USING DIRECTIVES
 
-    using ExchEwsApiClient;
-    using ExchWebSvcClient;
     using Microsoft.VisualBasic.CompilerServices;
-    using OneDrive_Plugin_NS;
-    using rbCloudTransfer;
-    using RBDeletedFileFolderHandler;
-    using RBSQLConfig;
     using RBSyncPurge;
-    using VelreVelWebService;
-    using RBWCFClient;
     using RemoteExchClient;
-    using RootsLaunchdLibrary;
-    using RootsLibrary;
     using ScanLibrary;
-    using ShrinkDBLibrayCS;
     using System;
     using System.Data;
     using System.Data.OleDb;

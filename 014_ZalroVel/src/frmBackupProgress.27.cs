@@ -14,9 +14,6 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Windows.Forms;
 using System.Timers;
-using getDiskPartition;
-using Npgsql;
-using rbSecurity;
 using Xceed.Zip;
 using VssLibrary;
 

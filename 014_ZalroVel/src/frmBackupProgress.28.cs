@@ -723,9 +723,7 @@ namespace ZalroVel
                 {
                     log.WriteLog("AD" + " - step 2", 0, 0, "");
                     XceedZipLib.xcdError zipResult;
-                    // The Xceed Zip component is created from its COM class ID. If that class is
-                    // not registered, CreateInstance throws and the catch at the end logs it.
-                    var zip = (XceedZipLib.XceedZip)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("DB797690-40E0-11d2-9BD5-0060082AE372")));
+                    var zip = new XceedZipLib.XceedZip();
                     // ProcessSubfolders with FilesToProcess "*" takes every file under BasePath,
                     // subfolders included.
                     zip.ProcessSubfolders = true;

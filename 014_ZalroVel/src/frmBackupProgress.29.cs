@@ -9,8 +9,6 @@ using Microsoft.VisualBasic;
 using Xceed.Zip;
 using Xceed.FileSystem;
 using System.Text.RegularExpressions;
-using rbSQLScan;
-using rbSQLScan.Utilities;
 using System.ServiceProcess;
 using System.Data.OleDb;
 using System.Data.SqlClient;

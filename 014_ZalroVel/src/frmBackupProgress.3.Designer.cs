@@ -1514,7 +1514,6 @@ namespace ZalroVel
             this.Controls.Add(this.pnlOneDrive);
             this.DoubleBuffered = true;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.MaximizeBox = false;
             this.Name = "frmBackupProgress";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;

@@ -7,19 +7,11 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Data.OleDb;
 using System.Runtime.Serialization.Formatters.Binary;
-using solrivik;
 using System.Management;
 using System.Timers;
-using es = ShrinkDBCL.CommonRoutine.EnDecrypt;
-using Alphaleonis.Win32.Filesystem;
 using File = System.IO.File;
-using ez = Microsoft.Exchange.WebServices.Data;
 
 using BelraRix;
-using BelraRix.DataBase;
-using BelraRix.Util;
-using BelraRix.Auth;
-using RBService;
 
 namespace ZalroVel
 {

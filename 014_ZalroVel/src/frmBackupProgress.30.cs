@@ -10,9 +10,7 @@ using System.Windows.Forms;
 
 using Microsoft.Win32;
 
-using RBSTAminaServices;
 
-using BitBkupDLL;
 
 namespace ZalroVel
 {

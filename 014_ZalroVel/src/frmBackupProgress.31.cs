@@ -4,13 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Drawing;
-using getDiskPartition;
-using MySql.Data.MySqlClient;
-using Npgsql;
-using OS_Checker;
-using RBS_Operations;
-using RBSetting;
-using RBSettingsLibrary;
 using System.IO;
 
 using System.Linq;
@@ -20,18 +13,12 @@ using System.Management;
 using System.Security.Principal;
 using System.ServiceModel;
 using System.Windows.Forms;
-using RBCloudDedup.ListPartition;
 using VelreVel;
 using FileMode = System.IO.FileMode;
 using FileShare = System.IO.FileShare;
-using Binarysplitter;
 using Delimon.Win32.IO;
 
 
-using SplitName_Lib;
-using RBS_Classes;
-using RBS_Structure;
-using BmrLib;
 
 namespace ZalroVel
 {

@@ -8,13 +8,8 @@ using System.Data.SqlClient;
 using System.Threading;
 
 using Microsoft.Experimental.IO;
-using sqlHelper;
 
-using Npgsql;
-using MySql.Data.MySqlClient;
-using rbEvents.model;
 
-using ShrinkDBCL;
 
 
 namespace ZalroVel

@@ -4,10 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using Npgsql ;
-using NpgsqlTypes ;
 
-using RBSyncPurger;
 
 using Delimon.Win32.IO;
 
@@ -17,14 +14,8 @@ namespace ZalroVel
     {
         private bool SkipASInclusions = false;
 
-        protected LogWriter log;
-        private string sBackupProgressStatus;
 
 
-        private List<Excluded_Files> lstExcludedFiles = new List<Excluded_Files>();
-        private List<string> lstExcludedFolders = new List<string>();
-        private List<string> lstFileInclusions = new List<string>();
-        private List<string> lstFileExclusions = new List<string>();
 
         static string OD_SKIP_DIRECTORY_JUNCTION = @"\AppData\Local\Microsoft\OneDrive";
 

@@ -1,11 +1,5 @@
-using MySql.Data.MySqlClient;
-using Npgsql;
 using RBCommon;
 using RBSyncPurge;
-using rbsCommon;
-using rbsCommon.Model;
-using rbsData;
-using solriVik;
 using VelreVel;
 using System;
 using System.Data;
@@ -19,7 +13,6 @@ using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
-using static RBCommon.GDCommon;
 
 namespace ZalroVel
 {

@@ -1,14 +1,6 @@
 using Delimon.Win32.IO;
 using Microsoft.Experimental.IO;
 using Microsoft.VisualBasic.FileIO;
-using MySql.Data.MySqlClient;
-using Npgsql;
-using RBCiphers;
-using RBSetMan37.Code;
-using VelreVelPlugins;
-using VelreVelPlugins.CommonProperties;
-using VelreVelPlugins.S3Compat;
-using Rho;
 using ScanLibrary;
 using System.Windows.Forms;
 using System;

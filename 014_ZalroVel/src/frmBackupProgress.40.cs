@@ -8,35 +8,25 @@ using System.Threading;
 using Delimon.Win32.IO;
 using System.Text;
 using System.Windows.Forms;
-using RBRemote;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using Environment = System.Environment;
 using System.Security.Cryptography;
-using RBSetting;
-using ShrinkDB_WS;
-using Alphaleonis.Win32.Vss;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
-using GetDirectorySize_WS;
-using SQL_BMR_BackupProgress_WS;
-using GetFQNameSize_WS;
 using Exception = System.Exception;
 using InvalidOperationException = System.InvalidOperationException;
 using System.Net.Sockets;
 using Label = System.Windows.Forms.Label;
 using Panel = System.Windows.Forms.Panel;
 using Timer = System.Threading.Timer;
-using static LocalConfiguration.CommonAppDataConfig;
 
 using VelreVel;
 using System.Security.Permissions;
-using SyncPurge_Functions;
 using System.ServiceProcess;
-using RemoteExch_Functions;
 
 namespace ZalroVel
 {

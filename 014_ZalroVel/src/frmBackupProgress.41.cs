@@ -666,8 +666,7 @@ namespace ZalroVel
                     string pathOnly = Path.GetDirectoryName(shortcutFilename);
                     string filenameOnly = Path.GetFileName(shortcutFilename);
 
-                    Type t = Type.GetTypeFromCLSID(new Guid("13709620-C279-11CE-A49E-444553540000")); // Shell object
-                    Shell32.Shell shell = (Shell32.Shell)Activator.CreateInstance(t);
+                    Shell32.Shell shell = new Shell32.Shell();
 
                     // NameSpace returns null for a folder the shell cannot resolve. ParseName then
                     // throws, and the catch below handles it.

@@ -17,44 +17,10 @@ namespace ZalroVel
 {
     public partial class frmBackupProgress : Form
     {
-        protected LogWriter log;
         /// <summary>
         /// Set only after an INSERT into BackupAudit succeeds.
         /// </summary>
         bool bSetAudit = false;
-        string sScan_DBError;
-        /// <summary>
-        /// Holds the WILDCARDS entries, trimmed, with their '*', '%' and '?' markers intact. It is
-        /// the only input CheckGlobalFilters reads.
-        /// </summary>
-        ArrayList arrWildCards = new ArrayList();
-
-        /// <summary>
-        /// Separators are a space for the inclusion and exclusion strings, ':' for file and folder
-        /// wildcards, and '*' for virtual ones. The lists below are these strings split on the same
-        /// characters.
-        /// </summary>
-        string sFileInclusions;
-        string sFileExclusions;
-        string sWILDCARD_FILE;
-        string sWILDCARD_FOLDER;
-        string sWILDCARD_VIRTUAL;
-        List<string> lstFileInclusions;
-        List<string> lstFileExclusions;
-        List<string> lstWILDCARD_FILE;
-        List<string> lstWILDCARD_FOLDER;
-        List<string> lstWILDCARD_VIRTUAL;
-
-        private static int SESSION_LOG;
-        private static int BACKUP_LOG;
-        private static int LOG0;
-        private static int LOG3;
-        /// <summary>
-        /// MDB_RETRY_COUNT caps each of the two Access retry counters in set_Backup_Audit
-        /// separately. MDB_DELAY is the Thread.Sleep wait between attempts, in milliseconds.
-        /// </summary>
-        public static int MDB_RETRY_COUNT;
-        public static int MDB_DELAY;
 
         /// <summary>
         /// Loads the set's USER_TYPE, HKEY_CLASSES_ROOT and WILDCARDS rows into the include,

@@ -8,13 +8,11 @@ using System.IO;
 using System.Management;
 using System.Windows.Forms;
 
-using RBCl;
 using Delimon.Win32.IO;
 using Microsoft.VisualBasic.Devices;
 using System.Linq;
 using System.Data.SqlClient;
 using System.ServiceProcess;
-using RBDedup;
 using Microsoft.Experimental.IO;
 using System.Drawing;
 

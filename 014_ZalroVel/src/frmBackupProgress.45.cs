@@ -10,26 +10,10 @@ using System.Net.NetworkInformation;
 using System.ServiceProcess;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using CloudConfigurationFile;
 using Delimon.Win32.IO;
 using Microsoft.Win32;
-using MySql.Data.MySqlClient;
-using Npgsql;
-using ValbeZaDecrypt;
-using RBSysUtility;
-using RBGoogleDrive;
-using RBCloudS3Drive;
-using RBWasabi;
-using RBAliS3Compat;
-using RBWSmb;
-using RBWebdav;
-using RBSFTP;
-using static RBSysUtility.Cls_Crypography;
 using RBCommon;
 using System.Security.Cryptography;
-using VelreVelPlugins.rbDropbox;
-using RBAzureDrive;
-using RBS3Compat;
 
 namespace ZalroVel
 {

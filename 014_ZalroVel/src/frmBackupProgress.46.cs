@@ -1,13 +1,6 @@
 namespace ZalroVel
 {
     using Microsoft.VisualBasic;
-    using rbCore;
-    using rbScanUpdateDLL;
-    using rbSettings;
-    using velreVel;
-    using rbWriteXML;
-    using RBModuleSettings;
-    using belraRix;
     using ScanLibrary;
     using System;
     using System.Collections.Generic;

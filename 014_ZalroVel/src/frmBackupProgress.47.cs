@@ -11,27 +11,14 @@ using System.Management;
 using RBSyncPurge;
 using System.Runtime.InteropServices;
 using System.Threading;
-using MySql.Data.MySqlClient;
-using Npgsql;
-using ShrinkDB;
 
 using VelreVel;
-using RBSTransferLib;
 using BelraRix;
-using RBGoogleDrive;
-using RBDropBox;
-using RemoteExchClient.PstSplit;
 using rbsBMR;
 
-using rbPlugins;
 using RBSysLibNet82;
-using RBSysLibNet82.SysCheckLib.Dependency;
-using System.Configuration.Install;
 using System.Security.Principal;
 using System.Security.Cryptography;
-using getDiskPartition;
-using RBSysLibNet82.System_Updates;
-using RBComLib;
 using velreVelPlugins;
 using System.Runtime.CompilerServices;
 using RemoteExchClient;

@@ -240,14 +240,14 @@ namespace ZalroVel
 			{
 				// TOP with ORDER BY [ID] means each batch starts at the lowest ID still present
 				// for the set.
-				this.sQuery = string.Concat(new object[] { "SELECT TOP ", this.intBatchCount.ToString(), " * FROM [Catalog] WHERE [SetNameID] = ", this.BackupSet_Info.SetNameID, " ORDER BY [ID]" });
+				this.sQuery = string.Concat(new object[] { "SELECT TOP ", this.intBatchCount.ToString(), " * FROM [Catalog] WHERE [SetNameID] = ", BackupSet_Info.SetNameID, " ORDER BY [ID]" });
 				dataTable = this.getDataforBatch_OLDB(this.sQuery, "Catalog", sConnString);
 				// A null or empty result is the end-of-set case, so leftover temporary database
 				// files are removed here.
 				if (dataTable == null || dataTable.Rows.Count <= 0)
 				{
 					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp.Rows.Count - 0", 0, 0, "");
-					if (string.IsNullOrEmpty(this.DBConn.Active_TransDB_Name))
+					if (string.IsNullOrEmpty(DBConn.Active_TransDB_Name))
 					{
 						this.log.WriteLog("GetCatalogRecordsforBatch () --> DBConn.Active_TransDB_Name - Empty", 0, 0, "");
 					}
@@ -261,19 +261,19 @@ namespace ZalroVel
 						// When the temp database is the active transaction database, it is deleted
 						// only once IsScanCompleted is set. A different temp database is deleted
 						// at once.
-						if (!(this.sTempDBName != this.DBConn.Active_TransDB_Name))
+						if (!(this.sTempDBName != DBConn.Active_TransDB_Name))
 						{
-							if (this.IsScanCompleted && File.Exists(AppendBS(this.DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName))
+							if (this.IsScanCompleted && File.Exists(AppendBS(DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName))
 							{
-								File.Delete(AppendBS(this.DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName);
+								File.Delete(AppendBS(DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName);
 								// Clearing the name sends later empty batches into the
 								// "sTempDBName - Empty" branch instead of trying the delete again.
 								this.sTempDBName = "";
 							}
 						}
-						else if (File.Exists(AppendBS(this.DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName))
+						else if (File.Exists(AppendBS(DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName))
 						{
-							File.Delete(AppendBS(this.DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName);
+							File.Delete(AppendBS(DBConn.DB_Path) + AppendBS(this.sTrans_DB_Folder) + this.sTempDBName);
 							this.sTempDBName = "";
 						}
 					}
@@ -828,7 +828,7 @@ namespace ZalroVel
 			dataTable = null;
 			try
 			{
-				this.sQuery = string.Concat("SELECT * FROM [Catalog_Temp] WHERE [SetNameID] = ", this.BackupSet_Info.SetNameID, " ORDER BY [ID]");
+				this.sQuery = string.Concat("SELECT * FROM [Catalog_Temp] WHERE [SetNameID] = ", BackupSet_Info.SetNameID, " ORDER BY [ID]");
 				dataTable = this.getDataforBatch_OLDB(this.sQuery, "Catalog_Temp", sConnString);
 				if (dataTable != null && dataTable.Rows.Count > 0)
 				{

@@ -45,7 +45,7 @@ namespace ZalroVel
                     this.objTransfer.SubFolder = BackupSet_Info.Next_Extension.Replace("/", "");
                 }
                 this.objTransfer.CatalogTemp = false;
-                this.objTransfer.MDBPath = this.AppendBS(gsClientPath);
+                this.objTransfer.MDBPath = AppendBS(gsClientPath);
                 this.objTransfer.MDBName = "backup.mdb";
                 this.objTransfer.DBType = DBConn.DB_Type;
                 if (DBConn.DB_Type == 1)
@@ -70,13 +70,13 @@ namespace ZalroVel
                     this.objTransfer.Username = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPLogin"].ToString());
                     this.objTransfer.Password = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPPassword"].ToString());
                     this.objTransfer.AccountGroup = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["Authentication"].ToString());
-                    this.gsTemPath = this.AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
+                    this.gsTemPath = AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
                 }
                 // Convert.ToInt32 returns 0 for null, but text that is not a number throws here,
                 // and the outer catch logs it.
                 this.objTransfer.LogLevel = Convert.ToInt32(this.gsLevel);
-                this.objTransfer.TempPathLocation = this.AppendBS(Preferences.TempPath) + "Cache\\";
-                this.objTransfer.SR_TemPath = this.AppendBS(Preferences.TempPath) + "Cache\\";
+                this.objTransfer.TempPathLocation = AppendBS(Preferences.TempPath) + "Cache\\";
+                this.objTransfer.SR_TemPath = AppendBS(Preferences.TempPath) + "Cache\\";
                 this.objTransfer.Timeout = Convert.ToInt32(this.sTimeout);
                 try
                 {
@@ -221,7 +221,7 @@ namespace ZalroVel
                 }
                 this.objTransfer.DBType = DBConn.DB_Type;
                 this.objTransfer.CatalogTemp = false;
-                this.objTransfer.MDBPath = this.AppendBS(gsClientPath);
+                this.objTransfer.MDBPath = AppendBS(gsClientPath);
                 this.objTransfer.MDBName = "backup.mdb";
                 this.objTransfer.DBType = DBConn.DB_Type;
                 if (DBConn.DB_Type == 1)
@@ -252,7 +252,7 @@ namespace ZalroVel
                     this.objTransfer.Username = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPLogin"].ToString());
                     this.objTransfer.Password = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPPassword"].ToString());
                     this.objTransfer.AccountGroup = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["Authentication"].ToString());
-                    this.gsTemPath = this.AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
+                    this.gsTemPath = AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
                 }
                 else
                 {
@@ -262,8 +262,8 @@ namespace ZalroVel
                     return false;
                 }
                 this.objTransfer.LogLevel = Convert.ToInt32(this.gsLevel);
-                this.objTransfer.TempPathLocation = this.AppendBS(Preferences.TempPath) + "Cache\\";
-                this.objTransfer.SR_TemPath = this.AppendBS(Preferences.TempPath) + "Cache\\";
+                this.objTransfer.TempPathLocation = AppendBS(Preferences.TempPath) + "Cache\\";
+                this.objTransfer.SR_TemPath = AppendBS(Preferences.TempPath) + "Cache\\";
                     this.objTransfer.Timeout = Convert.ToInt32(this.sTimeout);
                     // Throttle rule: values above 8388608, and unparseable text, are both set to
                     // 8388608.
@@ -480,7 +480,7 @@ namespace ZalroVel
             log.WriteLog("Calling RCDProcess_LoadEvent()...", LOG3, SESSION_LOG, "");
             try
             {
-                if (File.Exists(this.AppendBS(gsClientPath) + "%session$info.ini"))
+                if (File.Exists(AppendBS(gsClientPath) + "%session$info.ini"))
                 {
                     if (null == this.objTransfer)
                     {
@@ -500,7 +500,7 @@ namespace ZalroVel
                         this.objTransfer.Username = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPLogin"].ToString());
                         this.objTransfer.Password = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["FTPPassword"].ToString());
                         this.objTransfer.AccountGroup = this.objTransfer.DecryptString(this.objFTPDetails.Rows[0]["Authentication"].ToString());
-                        this.gsTemPath = this.AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
+                        this.gsTemPath = AppendBS(this.objFTPDetails.Rows[0]["TempPath"].ToString()) + "Cache\\";
                     }
                     this.objTransfer.LogLevel = Convert.ToInt32(this.gsLevel);
                     // The timer is paused during the connect and upload, and it is turned on again
@@ -511,7 +511,7 @@ namespace ZalroVel
                         // The values are written into the local file before the upload, so the
                         // copy sent to the server carries the current set, extension and
                         // locations.
-                        INIFile ini_session = new INIFile(this.AppendBS(gsClientPath) + "%session$info.ini");
+                        INIFile ini_session = new INIFile(AppendBS(gsClientPath) + "%session$info.ini");
                         ini_session.IniWriteValue("Session", "SetID", BackupSet_Info.SetNameID.ToString());
                         ini_session.IniWriteValue("Session", "SetName", BackupSet_Info.BackupSetName.ToString());
                         // A null Next_Extension throws here. The catch logs it, and the file is

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Threading;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using RBWebAPI;
 using System.Security;
 
 namespace ZalroVel

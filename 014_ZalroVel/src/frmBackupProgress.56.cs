@@ -9,9 +9,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Microsoft.Win32;
-using rbEvents;
-using RBSysLibNet;
-using ScannerLibrary;
 namespace ZalroVel
 {
     public partial class frmBackupProgress : Form

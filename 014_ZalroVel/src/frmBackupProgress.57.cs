@@ -49,7 +49,6 @@ namespace ZalroVel
 
         string TempPath;
 
-        protected LogWriter log;
 
         bool IsC2D;
         bool IsServerBackup;
@@ -60,68 +59,29 @@ namespace ZalroVel
 
         private System.Windows.Forms.Timer tmrTransfer;
 
-        List<BBCatalog_Files> lstBBCatalogFiles;
 
-        private velreVelPlugins.velreVelPlugin objGDrive;
-        private velreVelPlugins.velreVelPlugin objAWS3;
-        private velreVelPlugins.velreVelPlugin objDropbox;
 
-        public int Dropbox_ChunkSize;
-        public int Dropbox_RetryCount;
 
-        string sT_TempDBName;
-        string ST_PrepStatus;
-        string sTrans_DB_Folder;
 
-        private VelreVel.TransferLibrary objTransfer;
 
-        private DataTable objFTPDetails;
 
-        string sThrottle;
 
-        string sTimeout;
 
-        string sAltSerialNo;
 
-        string sLoginRcdID;
 
-        // Client Location
-        string gsClientPath;
 
-        // Temp Location
-        string gsTemPath;
 
-        // Backup Level
-        string gsLevel;
 
-        // SQL Server Name
-        string gsSQLServerName;
 
-        // SQL DB Name
-        string gsSQLDBName;
 
-        // SQL User Name
-        string gsSQLUserName;
 
-        // SQL Password
-        string gsSQLPassword;
 
-        // Copy To Disk
-        string sC2DPath;
 
-        // Cloud Service
-        string sCloudPath;
 
-        // Local Mirror
-        string sLocalPath;
 
-        string sOverrideHS;
 
-        string bUsePassive;
 
-        bool UsePassive;
 
-        string strCultureLoc;
 
         public struct Schedule
         {
@@ -190,12 +150,32 @@ namespace ZalroVel
             public bool SpeedThrottleSpecified;
             public int SchedDescriptionType;
             public string SchedDescriptionText;
-            public bool PatchMode;
+            public int PatchMode;
+            // members the pieces read and write that the struct lacked
+            public string BackupLocation;
+            public string CloudBackupLocation;
+            public string CloudServices_Path;
+            public string Copy2Disk_Path;
+            public string LocalMirror_Path;
+            public string CntCTD;
+            public int CompressionLevel;
+            public int EncryptMethod;
+            public int S3ID;
+            public int GDID;
+            public int ODID;
+            public int DBXID;
+            public bool OneDrive;
+            public int PatchNumber;
+            public int PatchThreshold;
+            public long SizeLimitSessionQuota;
+            public int StoreMethod;
+            public int WinLogShut;
+            public int Window;
+            public int BackupWindow;
+            public bool isKLV;
 
         }
-        private Schedule Sch_Prop;
 
-        string sTemp;
         static string ini_RECOVERY_DISK;
         static string exe_RECOVERY_DISK;
 
@@ -207,11 +187,6 @@ namespace ZalroVel
 
         static bool bNewExt = true;
 
-        // Minimum log levels (Highest = 0, Lowest = 3)
-        static int SESSION_LOG = 0; // Log entry if true, value is minimum log level
-        static int BACKUP_LOG = 0;  // Log entry if true, value is minimum log level
-        static int LOG0 = 0;        //If errors in Backup
-        static int LOG3 = 3;
 
         static string DRATEREL_TEMPPATH;
 

@@ -12,15 +12,12 @@ using System.Text;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
-using DriveList;
 using Microsoft.VisualBasic;
 using Microsoft.Win32;
 using BelraRix;
 using RBSysLibNet82;
 using RemoteExchClient;
-using ShrinkDBCommandLine;
 using ScanLibrary;
-using VssAdmin;
 using VssLibrary;
 using Xceed.Zip;
 

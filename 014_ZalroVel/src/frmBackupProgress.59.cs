@@ -9,25 +9,8 @@ namespace ZalroVel
 {
     public partial class frmBackupProgress : System.Windows.Forms.Form
     {
-        protected LogWriter log;
         #region "Declarations..."
 
-        private System.Collections.Generic.List<RSplit_Data> lstRSplit_Data;
-        /// <summary>
-        /// Holds the message of the most recent recorded database error. Every recorded error
-        /// overwrites it.
-        /// </summary>
-        private String sScan_DBError = "";
-        String sQuery = "";
-
-        /// <summary>
-        /// SESSION_LOG and BACKUP_LOG are both 0, so WriteLog gets the same value whichever one is
-        /// passed.
-        /// </summary>
-        private static int SESSION_LOG = 0;
-        private static int BACKUP_LOG = 0;
-        private static int LOG0 = 0;
-        private static int LOG3 = 3;
 
         /// <summary>
         /// Retries allowed for each retry reason within one call.

@@ -9,12 +9,8 @@ using rbCompress;
 using System.Management;
 using System.Security.Principal;
 using Microsoft.Win32;
-using rbEvents;
-using rbbackup_clear;
-using ShrinkSqlDatabase;
 using System.Timers;
 using Timer = System.Windows.Forms.Timer;
-using rbCore;
 
 namespace ZalroVel
 {

@@ -5,16 +5,8 @@ using System.Security.Permissions;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
-using clsRBExch2010;
 using GetDirectorySize;
-using RBCrypt;
-using RBDev;
-using RBRemoteExchClient;
-using rbHypervManager2;
-using RBSInMsgLib;
 using VelreVel;
-using RedirectedFileTrans;
-using rbMSODB;
 using System.Management;
 
 namespace ZalroVel

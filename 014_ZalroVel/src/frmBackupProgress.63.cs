@@ -1,14 +1,5 @@
-using LogSettings;
 using Microsoft.Win32;
-using rbCommon;
-using rbCommon.Log;
-using rbCommon.Logger;
 using RBCommon;
-using ValbeZaion;
-using rbEvents;
-using RBPing;
-using rbSchedule;
-using rbSettings;
 using VelreVel;
 using System;
 using System.Data;

@@ -8,14 +8,6 @@ namespace ZalroVel
 {
     public partial class frmBackupProgress : Form
     {
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
 
         /// <summary>
         /// Loads the backup set's cloud storage settings from the SetNames row matching

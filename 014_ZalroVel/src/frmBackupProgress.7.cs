@@ -6,13 +6,10 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using System.ServiceProcess;
-using SSLib;
 using System.Management;
 using System.Data.SqlClient;
 using System.Globalization;
-using RBEvents.RBEvent;
 using System.Reflection;
-using RBCommonProperties;
 
 namespace ZalroVel
 {

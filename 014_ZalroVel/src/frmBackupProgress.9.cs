@@ -10,23 +10,14 @@ using System.ServiceProcess;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
-using ADODB;
 using Microsoft.Experimental.IO;
-using ADODB;
-using RBDataLib;
-using Vssadmin;
 using VssLibrary;
 using Xceed.Zip;
 using Xceed.FileSystem;
 using Xceed.Compression;
 using Microsoft.VisualBasic.Devices;
 using Microsoft.Win32;
-using Retrospect.Common;
-using Retrospect.Security;
 using ScanLibrary;
-using RBSyncPurgeCL;
-using rbbMasterReport;
-using BackupSetUpCL;
 
 namespace ZalroVel
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO;
-using Ini;
 using System.Net;
 using System.Threading.Tasks;
 using System.Management;
@@ -13,7 +12,6 @@ using Delimon.Win32.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using System.Threading.Tasks;
-using solrivik;
 using System.Resources;
 using File = Delimon.Win32.IO.File;
 using Directory = Delimon.Win32.IO.Directory;
@@ -27,32 +25,21 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 
-using RBExchClient;
 
-using VelreVelPlugins;
 using VelreVel;
 
 using RBSysLibNet82;
-using RBSysLib;
 using RBExch2010;
 using VelreVel;
 
 using rbCompress;
-using RBSysNet;
-using RBSplitter_Info;
-using SnapshotPdfManager;
 using BelraRix;
 using System.Security.Cryptography;
 using System.Management;
 using System.Security.Policy;
 
-using RBCryptoHelper;
 using RBSyncPurge;
-using RBCodes;
 using rbsBMR;
-using RBLicenseKeyCRC;
-using ServiceHandlingClass;
-using VelreVelClient;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ZalroVel

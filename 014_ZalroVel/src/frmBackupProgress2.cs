@@ -1,5 +1,3 @@
-using MySql.Data.MySqlClient;
-using Npgsql;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Security.Cryptography;
 using System.Data.OleDb;
-using RBSFileExtensions;
 
 namespace ZalroVel
 {

@@ -13,10 +13,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Net.Mail;
 using Microsoft.Win32;
 using Xceed.Zip;
-using CBTDetect;
 using System.Runtime.InteropServices.ComTypes;
-using rbDeduplication;
-using OneDrive;
 
 namespace ZalroVel
 {

@@ -32,7 +32,7 @@ public class LogWriter : IDisposable
 
     /// <summary>Writes when iLevel is within RKey.LOG_LEVEL. iLog: 0 session log, 1 backup log, 2 debug log,
     /// 3 both session and backup log; sStage tags the line.</summary>
-    public void WriteLog(string sMessage, int iLevel, int iLog, string sStage)
+    public void WriteLog(string sMessage, int iLevel, int iLog, string sStage = "")
     {
         if (iLevel > RBCommon.RKey.LOG_LEVEL) return;
         string line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + (string.IsNullOrEmpty(sStage) ? "" : " [" + sStage + "]") + " " + sMessage;

@@ -1,0 +1,823 @@
+// The stage drivers and helpers of the backup session that the first commit wires or calls but does not hold, written
+// from their callers and from the state the existing stages leave for each other: Start_Scan (started by
+// tmrStartScan_Tick), the transfer and sync timers, the database, status and file helpers.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.ServiceProcess;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace ZalroVel
+{
+    public partial class frmBackupProgress
+    {
+        #region Scan
+
+        /// <summary>
+        /// The scan thread of a fresh run: schedule, first-run check, next subfolder, the set's log header and audit row, then the
+        /// plugins (with their final update) when the set holds ADDED_PLUGINS rows, else the files. Both end with
+        /// IsScanCompleted, and bPrepTmr hands the catalog to tmrPrep_Tick.
+        /// </summary>
+        private void Start_Scan()
+        {
+            log.WriteLog("Calling Start_Scan()...", LOG3, SESSION_LOG, "S");
+            try
+            {
+                if (string.IsNullOrEmpty(DBConn.DBTempName)) DBConn.DBTempName = "DBTemp.mdb";
+                get_Schedule_Info();
+                check_Incremental_FirstTime();
+                get_Next_SubFolder();
+                log_BackupSet_Info();
+                // the session's BackupAudit row, as the plugin and virtual-machine paths write it
+                if (bSetAudit == false) set_Backup_Audit();
+                BackupAudit.PatchThreshold = Sch_Prop.PatchThreshold;
+                BackupAudit.PatchNumber = Sch_Prop.PatchNumber;
+                BackupAudit.FileSelection = Sch_Prop.FileSelection;
+                UpdateToolStripStatus("Scanning in progress...");
+
+                DataTable dt = RBScanningDAL.get_Data("SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath = 'ADDED_PLUGINS'", "Plugins");
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    get_Included_Plugins();
+                    Scan_Final_Update();
+                }
+                else
+                {
+                    get_IncludedFiles();
+                }
+                bPrepTmr = true;
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(Start_Scan) - " + ex.Message, LOG0, SESSION_LOG, "S");
+                IsScanCompleted = true;
+            }
+        }
+
+        /// <summary>The catalog append of one batch of scanned files (they pass through lstFinalList).</summary>
+        private void Append_Catalog(List<Included_Files> lstBatch)
+        {
+            lstFinalList = lstBatch;
+            Append_Catalog();
+        }
+
+        /// <summary>Every file under an included path (or the path itself when it is a file), not yet excluded.</summary>
+        private List<Included_Files> EnumFiles_Included(string sData)
+        {
+            if (File.Exists(sData))
+                enum_Files_Delimon(sData, true, true);
+            else if (Directory.Exists(sData))
+            {
+                Stack<string> dirs = new Stack<string>();
+                dirs.Push(sData);
+                while (dirs.Count > 0 && sBackupProgressStatus.ToUpper() != "CANCEL")
+                {
+                    string sDir = dirs.Pop();
+                    enum_Files_Delimon(sDir, false, true);
+                    try
+                    {
+                        foreach (string d in Directory.GetDirectories(sDir).Reverse()) dirs.Push(d);
+                    }
+                    catch (Exception ex) { log.WriteLog("SKIPPED(Folder) - " + sDir + " - " + ex.Message, LOG0, BACKUP_LOG, "S"); }
+                }
+            }
+            else
+                log.WriteLog("SKIPPED(Not found) - " + sData, LOG0, BACKUP_LOG, "S");
+            return lstIncludedFiles;
+        }
+
+        /// <summary>Every file under an excluded path, added to lstExcludedFiles.</summary>
+        private List<Excluded_Files> EnumFiles_Exclude(string sData)
+        {
+            if (File.Exists(sData))
+                enum_Files_Delimon(sData, true, false);
+            else if (Directory.Exists(sData))
+                foreach (string d in new[] { sData }.Concat(Directory.GetDirectories(sData, "*", SearchOption.AllDirectories)))
+                    enum_Files_Delimon(d, false, false);
+            return lstExcludedFiles;
+        }
+
+        #endregion
+
+        #region Transfer and sync
+
+        private string sTransferDBName = "";
+        private bool bTransferRunning;
+        private readonly Stopwatch swTransferPoll = Stopwatch.StartNew();
+
+        /// <summary>
+        /// The transfer driver: while bTransTmr holds it sends the prepared transaction databases one by one through
+        /// VelreVel's upload loop (ST_TempdbNameforTransfer picks the next; a fully prepared one, '2', becomes '4' once
+        /// sent) and copies the loop's counters. ST_TempdbNameforTransfer starts CallSyncProcess when nothing is left
+        /// after preparation. A disconnect reconnects on the next tick.
+        /// </summary>
+        private void tmrTransfer_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!bTransTmr || !IsTransStart || objTransfer == null || isTransCompleted || sBackupProgressStatus.ToLower() == "pause") return;
+                objTransfer.BackupProgressStatus = sBackupProgressStatus;
+                objTransfer.isPrepCompleted = IsPrepCompleted;
+                if (bTransferRunning)
+                {
+                    intTotalFilesTransferred = objTransfer.FilesTransferred;
+                    lngTraTotOrigSize = objTransfer.BytesTransferred;
+                    lngTraTotPrepSize = objTransfer.BytesPrepared;
+                    intErrorCount = (int)objTransfer.FilesNotTransferred;
+                    if (objTransfer.ST_TransferStatus == "") return;
+                    bTransferRunning = false;
+                    log.WriteLog("Transfer of " + sTransferDBName + " - " + objTransfer.ST_TransferStatus, LOG3, SESSION_LOG, "T");
+                    if (objTransfer.ST_TransferStatus == "Completed" && ST_PrepStatus == "2")
+                        Updates_DBTemp("UPDATE [DBNames] SET [Status] = '4' WHERE [DBName] = '" + EscapeDBTempValue(sTransferDBName) + "'");
+                }
+                if (sBackupProgressStatus.ToUpper() == "CANCEL")
+                {
+                    isTransCompleted = true;
+                    CallSyncProcess();
+                    return;
+                }
+                // the list of transaction databases is read at most once a second, once preparation has begun
+                if ((string.IsNullOrEmpty(sPrepTempDBName) && !IsPrepCompleted) || swTransferPoll.ElapsedMilliseconds < 1000) return;
+                swTransferPoll.Restart();
+                if (objTransfer.ST_TransferStatus == "Disconnected" && !ConnectServerFTP()) return;
+                string sName = ST_TempdbNameforTransfer();
+                if (string.IsNullOrEmpty(sName)) return;
+                sTransferDBName = sName;
+                objTransfer.SR_TempDBLocation = AppendBS(DBConn.DB_Path) + AppendBS(sTrans_DB_Folder);
+                objTransfer.SR_TempDBName = sName;
+                objTransfer.ST_DBTempConnString = DBConn.ConnString_DBTemp;
+                bTransferRunning = objTransfer.TransferProcess();
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(tmrTransfer_Tick) - " + ex.Message, LOG0, SESSION_LOG, "T");
+            }
+        }
+
+        /// <summary>
+        /// The end of the session, once CallSyncProcess enabled it: sync/purge on the server, the final BackupAudit row,
+        /// the catalog, logs and session info sent, then the window reports completion (and ends when asked to).
+        /// </summary>
+        private void tmrSynch_Tick(object sender, EventArgs e)
+        {
+            tmrSynch.Enabled = false;
+            log.WriteLog("Calling tmrSynch_Tick()...", LOG3, SESSION_LOG, "T");
+            try
+            {
+                if (IsServerBackup && sBackupProgressStatus.ToUpper() != "CANCEL" && !bSessionQuotaLimitReached)
+                {
+                    NSync_Progress = "Started";
+                    objRBSyncPurge.Start_Sync(BackupSet_Info.SetNameID, BackupSet_Info.Next_Extension);
+                    NSync_Progress = "Completed";
+                }
+                if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
+                UpdateToolStripStatus("Compressing Catalog...");
+                if (IsCloudBackup && !IsServerBackup) Send_Catalog_Cloud(); else Send_Catalog();
+                ST_TransCompleted = true;
+                UpdateToolStripStatus(sBackupProgressStatus.ToUpper() == "CANCEL" ? "Backup cancelled." : "Backup completed.");
+                log.WriteLog("Backup completed - " + BackupSet_Info.BackupSetName, LOG0, BACKUP_LOG, "T");
+                // the window's own close path (btnCancel_Click once lblClose reads "Close") ends the process
+                lblClose.Text = "Close";
+                if (chkCloseBackupFinish.Checked) btnCancel_Click(this, EventArgs.Empty);
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(tmrSynch_Tick) - " + ex.Message, LOG0, SESSION_LOG, "T");
+            }
+        }
+
+        /// <summary>The BackupAudit status of the run: 6 done, 4 scanned, 1 running.</summary>
+        private void UpdateBackupStatus()
+        {
+            BA_Status = isTransCompleted ? 6 : IsScanCompleted ? 4 : 1;
+            if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
+        }
+
+        /// <summary>Refreshes the session figures in %session$info.ini before it is sent.</summary>
+        private void SessionInfoUpdate()
+        {
+            try
+            {
+                INIFile ini = new INIFile(AppendBS(gsClientPath) + "%session$info.ini");
+                ini.IniWriteValue("Session", "SetID", BackupSet_Info.SetNameID.ToString());
+                ini.IniWriteValue("Session", "SetName", BackupSet_Info.BackupSetName);
+                ini.IniWriteValue("Session", "Ext", BackupSet_Info.Next_Extension);
+                ini.IniWriteValue("Session", "FilesSelected", Counter.Files_Inserted.ToString());
+                ini.IniWriteValue("Session", "BytesSelected", Counter.Bytes_Inserted.ToString());
+                ini.IniWriteValue("Session", "FilesTransferred", intTotalFilesTransferred.ToString());
+                ini.IniWriteValue("Session", "BytesTransferred", lngTraTotOrigSize.ToString());
+                ini.IniWriteValue("Session", "FilesNotTransferred", intErrorCount.ToString());
+                ini.IniWriteValue("Session", "BytesNotTransferred", lngTraErrOrigSize.ToString());
+                ini.IniWriteValue("Session", "Elapsed", sw1.Elapsed.ToString(@"d\:hh\:mm\:ss"));
+            }
+            catch (Exception ex) { log.WriteLog("Excp(SessionInfoUpdate) - " + ex.Message, LOG0, SESSION_LOG, "T"); }
+        }
+
+        /// <summary>Stops the run: the stages see "Cancel" and end; plugin helpers are stopped.</summary>
+        private void CancelBackup()
+        {
+            sBackupProgressStatus = "Cancel";
+            rbCompress.xzip.BackupStatus = "Cancel";
+            FindKillProcess("rbVMBackup");
+            UpdateToolStripStatus("Cancelling backup...");
+        }
+
+        #endregion
+
+        #region Status
+
+        /// <summary>Shows a status line from any thread.</summary>
+        private void UpdateToolStripStatus(string sStatus)
+        {
+            try
+            {
+                if (StatuslblBackup.InvokeRequired) StatuslblBackup.BeginInvoke(new Action(() => StatuslblBackup.Text = sStatus));
+                else StatuslblBackup.Text = sStatus;
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>Records a catalog database error of the run in the session info and the log.</summary>
+        private void WriteBackupErrorinSessioninfo(string sError)
+        {
+            log.WriteLog("DB error - " + sError, LOG0, BACKUP_LOG, "S");
+            try { new INIFile(AppendBS(gsClientPath) + "%session$info.ini").IniWriteValue("Session", "BackupError", sError); }
+            catch (Exception) { }
+        }
+
+        /// <summary>Logs a file of a snapshot (VSS) backup that could not be stored, with its code.</summary>
+        private void WriteExcp_VSS(string sFilepath, string sError, long lCode)
+        {
+            log.WriteLog("VSS(" + lCode + ") - " + sFilepath + " - " + sError, LOG0, BACKUP_LOG, "S");
+            Append_BackupAuditLog(sFilepath, sError, (int)lCode, 0);
+        }
+
+        private void InitializeCounters()
+        {
+            Counter.Files_Inserted = 0;
+            Counter.Files_Inserted_Excp = 0;
+            Counter.Files_Scanned = 0;
+            Counter.Bytes_Inserted = 0;
+            try
+            {
+                pccpuusage = new PerformanceCounter("Processor", "% Processor Time", "_Total");
+                theCurrentProcessCPUCounter = new PerformanceCounter("Process", "% Processor Time", Process.GetCurrentProcess().ProcessName);
+                thecurrentprocessmemory = new PerformanceCounter("Process", "Working Set - Private", Process.GetCurrentProcess().ProcessName);
+            }
+            catch (Exception) { }
+        }
+
+        private void GetComputerName() => RKey.ComputerName = Environment.MachineName;
+
+        private void check_64Bit() => RKey.Is64Bit = Environment.Is64BitOperatingSystem;
+
+        /// <summary>The theme colours of the window (ngcolors.ini).</summary>
+        private void ControlStyle()
+        {
+            try
+            {
+                pnltopPanel.BackColor = colors.BACK_COLOR_RGB;
+                lblBackupSetName.ForeColor = colors.FORE_COLOR_RGB;
+                lblBackupSet.ForeColor = colors.FORE_COLOR_RGB;
+            }
+            catch (Exception) { }
+        }
+
+        #endregion
+
+        #region Database helpers
+
+        /// <summary>A read on the main catalog (get_Data_MainDB).</summary>
+        private DataTable Get_Data(string sQuery) => get_Data_MainDB(sQuery, "Data");
+
+        /// <summary>A write on the main catalog (set_Data_MainDB).</summary>
+        private int Set_Data(string sQuery) => set_Data_MainDB(sQuery);
+
+        /// <summary>A read on the SQL Server temp database.</summary>
+        private DataTable Get_Data_SQLTemp(string sQuery)
+        {
+            DataTable dt = new DataTable();
+            SQL_TempDB_ConnectionString();
+            using (SqlConnection con = new SqlConnection(DBConn.SQL_TempDB_ConnString))
+            using (SqlDataAdapter da = new SqlDataAdapter(sQuery, con))
+                da.Fill(dt);
+            return dt;
+        }
+
+        /// <summary>The catalog-shaped tables the SQL temp database works with: BCatalogDflt (template) and BTemp (its tables).</summary>
+        private void Add_Dynamic_Table(string sTableName)
+        {
+            DataTable dt = get_Data_MainDB("SELECT TOP 1 * FROM [" + sTableName + "]", sTableName);
+            if (dt != null) return;
+            if (sTableName == "BTemp")
+                set_Data_MainDB("CREATE TABLE [BTemp]([ID] INT IDENTITY(1,1) PRIMARY KEY, [SetID] INT, [Extension] NVARCHAR(50), [DBName] NVARCHAR(255), [TableName] NVARCHAR(255), [Records] BIGINT, [Status] INT)");
+            else
+                set_Data_MainDB("SELECT TOP 0 *, CAST(0 AS INT) AS IsScan, CAST(0 AS INT) AS IsPrep, CAST(0 AS INT) AS IsTrans INTO [" + sTableName + "] FROM [Catalog]");
+        }
+
+        /// <summary>Opens (creating as needed) the SQL temp table the scan writes to: DBConn.SQL_TempDB_TableName + counter.</summary>
+        private void Add_SQL_TempDB_Table()
+        {
+            try
+            {
+                SQL_TempDB_ConnectionString();
+                string sTable = DBConn.SQL_TempDB_TableName + DBConn.SQL_TempDB_TableCounter;
+                using (SqlConnection con = new SqlConnection(DBConn.SQL_TempDB_ConnString))
+                {
+                    con.Open();
+                    using (SqlCommand cmd = new SqlCommand("IF OBJECT_ID('" + sTable.Replace("'", "''") + "') IS NULL SELECT TOP 0 * INTO [" + sTable + "] FROM [" + DBConn.DB_Name_SQL + "].[dbo].[BCatalogDflt]", con))
+                        cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex) { log.WriteLog("Excp(Add_SQL_TempDB_Table) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+        }
+
+        /// <summary>Records the current SQL temp table of the set and its row count in BTemp.</summary>
+        private void Update_BTemp_Table()
+        {
+            try
+            {
+                string sTable = DBConn.SQL_TempDB_TableName + DBConn.SQL_TempDB_TableCounter;
+                using (SqlConnection con = new SqlConnection(DBConn.ConnectionString))
+                {
+                    con.Open();
+                    SqlCommand cmd = new SqlCommand("UPDATE [BTemp] SET [Records] = @Records WHERE [SetID] = @SetID AND [DBName] = @DBName AND [TableName] = @TableName; " +
+                        "IF @@ROWCOUNT = 0 INSERT INTO [BTemp]([SetID], [Extension], [DBName], [TableName], [Records], [Status]) VALUES (@SetID, @Extension, @DBName, @TableName, @Records, 0)", con);
+                    cmd.Parameters.AddWithValue("@SetID", BackupSet_Info.SetNameID);
+                    cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
+                    cmd.Parameters.AddWithValue("@DBName", DBConn.SQL_TempDB_DBName);
+                    cmd.Parameters.AddWithValue("@TableName", sTable);
+                    cmd.Parameters.AddWithValue("@Records", Counter.Files_Inserted);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex) { log.WriteLog("Excp(Update_BTemp_Table) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+        }
+
+        private void Clear_BTemp_Data()
+        {
+            try
+            {
+                using (SqlConnection con = new SqlConnection(DBConn.ConnectionString))
+                {
+                    con.Open();
+                    SqlCommand cmd = new SqlCommand("DELETE FROM [BTemp] WHERE [SetID] = @SetID", con);
+                    cmd.Parameters.AddWithValue("@SetID", BackupSet_Info.SetNameID);
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex) { log.WriteLog("Excp(Clear_BTemp_Data) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+        }
+
+        /// <summary>
+        /// Hands the next scanned transaction database to preparation. The DBTemp database lists them in DBNames
+        /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
+        /// the scan closes one). Being called again means the engine finished the one handed last: it becomes '2'.
+        /// With none left once the scan is complete, preparation is complete.
+        /// </summary>
+        private bool BatchPrepration(int iSetID, string sExt, string sDBFolder)
+        {
+            log.WriteLog("BatchPrepration-Invoke Select querying...", LOG3, SESSION_LOG, "P");
+            try
+            {
+                string sDBTemp = AppendBS(DBConn.DBTempPath) + "DBTemp_" + iSetID + "_" + sExt + ".mdb";
+                if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp) && File.Exists(sDBTemp))
+                    DBConn.ConnString_DBTemp = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + sDBTemp + "; Mode=16";
+                if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp)) return false;
+                if (!string.IsNullOrEmpty(sPrepTempDBName))
+                {
+                    Updates_DBTemp("UPDATE [DBNames] SET [Status] = '2' WHERE [DBName] = '" + EscapeDBTempValue(sPrepTempDBName) + "' AND [Status] = '1'");
+                    sPrepTempDBName = "";
+                }
+                string sqlQuery = "SELECT [DBName] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' AND RecordsCount > 0 ORDER BY [ID]";
+                log.WriteLog("BatchPrepration-strQuery = " + sqlQuery, LOG3, SESSION_LOG, "P");
+                DataTable dt = Select_DBTemp(sqlQuery);
+                if (dt == null || dt.Rows.Count == 0)
+                {
+                    if (IsScanCompleted) IsPrepCompleted = true;
+                    return false;
+                }
+                string sName = Convert.ToString(dt.Rows[0]["DBName"]);
+                Updates_DBTemp("UPDATE [DBNames] SET [Status] = '1' WHERE [DBName] = '" + EscapeDBTempValue(sName) + "'");
+                sPrepTempDBName = sName;
+                return File.Exists(sDBFolder + sName);
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(BatchPrepration) - " + ex.Message, LOG0, SESSION_LOG, "P");
+                return false;
+            }
+        }
+
+        /// <summary>The last base name of each bit-level file for a differential run (BBCatalog.LastBaseName).</summary>
+        private void add_LastBaseName()
+        {
+            if (DBConn.DB_Type == 1)
+                Add_Missing_Columns("[BBCatalog]", "LastBaseName", "nVarchar(1000)", "", 0);
+            else
+                Add_Missing_Columns("[BBCatalog]", "LastBaseName", "Text", "", 0);
+        }
+
+        /// <summary>Whether the SQL plugins' auto-refresh key asks to rescan the set's databases of that kind.</summary>
+        private void SQLAutoRefresh(int iSetID, string sKind)
+        {
+            try
+            {
+                string sValue = GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, sKind + "AutoRefresh", "");
+                if (sValue == "1") log.WriteLog(sKind + " auto refresh set for set " + iSetID, LOG3, SESSION_LOG, "S");
+            }
+            catch (Exception) { }
+        }
+
+        /// <summary>Today's pause plan of the set: PauseSchedule rows, frequency and week days.</summary>
+        private void getbackuppausesettings()
+        {
+            try
+            {
+                DataTable dt = RBScanningDAL.get_Data("SELECT * FROM [PauseSchedule] WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Status] = 1 ORDER BY [ID]", "PauseSchedule");
+                if (dt == null || dt.Rows.Count == 0) return;
+                schedulepause = dt;
+                exceptionalpause = dt.Copy();
+                foreach (DataRow r in exceptionalpause.Rows)
+                    r["RescheduleDate"] = Convert.ToDateTime(r["RescheduleDate"]).ToString("MM/dd/yyyy");
+                ifrequency = Convert.ToInt32(dt.Rows[0]["Frequency"]);
+                arrweekdays = Convert.ToString(dt.Rows[0]["Days"]).Split(',').Select(s => s.Trim()).ToArray();
+            }
+            catch (Exception ex) { log.WriteLog("Excp(getbackuppausesettings) - " + ex.Message, LOG0, SESSION_LOG, "SC"); }
+        }
+
+        /// <summary>Pause rows of earlier days that a once-only plan left open are closed.</summary>
+        private void Clearpreviousdaypauseinfo()
+        {
+            try { RBScanningDAL.InsertUpdateQuery("UPDATE [PauseSchedule] SET [Status] = 0 WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Frequency] = 4 AND [RescheduleDate] < " + (DBConn.DB_Type == 1 ? "CAST(GETDATE() AS DATE)" : "Date()")); }
+            catch (Exception ex) { log.WriteLog("Excp(Clearpreviousdaypauseinfo) - " + ex.Message, LOG0, SESSION_LOG, "SC"); }
+        }
+
+        /// <summary>A fresh session of the same extension starts with an empty BackupAuditLog.</summary>
+        private void ClearBackupBackupAuditLog()
+        {
+            try { RBScanningDAL.InsertUpdateQuery("DELETE FROM [BackupAuditLog] WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Extension] = '" + EscapeSqlLiteral(BackupSet_Info.Next_Extension) + "'"); }
+            catch (Exception ex) { log.WriteLog("Excp(ClearBackupBackupAuditLog) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+        }
+
+        private static string ReplaceSingleQuote(string s) => s == null ? "" : s.Replace("'", "''");
+
+        #endregion
+
+        #region Files and processes
+
+        /// <summary>True when the file cannot be opened for reading (another program holds it).</summary>
+        private bool FileInUse(string sFile)
+        {
+            try
+            {
+                using (FileStream fs = new FileStream(sFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) { }
+                return false;
+            }
+            catch (FileNotFoundException) { return false; }
+            catch (DirectoryNotFoundException) { return false; }
+            catch (IOException) { return true; }
+            catch (UnauthorizedAccessException) { return true; }
+        }
+
+        /// <summary>An open file that needs a snapshot copy.</summary>
+        private bool IsVSSFile(string sFile) => FileInUse(sFile);
+
+        /// <summary>Copies a file for the bit-level backup on its own thread; ThreadStatus reports the end.</summary>
+        private void FileCopyThread(string sSource, string sTarget)
+        {
+            ThreadStatus = "BBStarted";
+            Thread th = new Thread(() =>
+            {
+                try
+                {
+                    if (IsVSSFile(sSource)) { ThreadStatus = "VSS file"; return; }
+                    Directory.CreateDirectory(Path.GetDirectoryName(sTarget));
+                    File.Copy(sSource, sTarget, true);
+                }
+                catch (Exception ex) { log.WriteLog("Excp(FileCopyThread) - " + ex.Message, LOG0, BACKUP_LOG, "S"); }
+                ThreadStatus = "BBCompleted";
+            });
+            th.IsBackground = true;
+            th.Start();
+        }
+
+        /// <summary>Size and free space of the drive holding the path (TotalNumberOfBytes, TotalNumberOfFreeBytes).</summary>
+        private void GetFreeSpaceThresholdKernal(string sPath)
+        {
+            try
+            {
+                DriveInfo di = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(sPath)));
+                TotalNumberOfBytes = (ulong)di.TotalSize;
+                TotalNumberOfFreeBytes = (ulong)di.TotalFreeSpace;
+            }
+            catch (Exception) { TotalNumberOfBytes = 0; TotalNumberOfFreeBytes = 0; }
+        }
+
+        private bool IsProcessOpen(string sName) => Process.GetProcessesByName(sName).Length > 0;
+
+        private void FindKillProcess(string sName)
+        {
+            foreach (Process p in Process.GetProcessesByName(sName))
+                try { p.Kill(); } catch (Exception) { }
+        }
+
+        private bool isServiceRunning(string sName)
+        {
+            try { using (ServiceController sc = new ServiceController(sName)) return sc.Status == ServiceControllerStatus.Running; }
+            catch (Exception) { return false; }
+        }
+
+        /// <summary>Zips the named log file of DB_Path into &lt;name&gt;.zip beside it.</summary>
+        private bool Create_Archive(string sLogFile)
+        {
+            try
+            {
+                string sFile = AppendBS(DBConn.DB_Path) + sLogFile;
+                string sZip = Path.ChangeExtension(sFile, ".zip");
+                if (File.Exists(sZip)) File.Delete(sZip);
+                using (ZipArchive za = ZipFile.Open(sZip, ZipArchiveMode.Create))
+                    foreach (string f in new[] { LogWriter.BACKUP_LOG_PATH, LogWriter.SESSION_LOG_PATH, LogWriter.SCAN_LOG_PATH }.Where(File.Exists))
+                        za.CreateEntryFromFile(f, Path.GetFileName(f));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(Create_Archive) - " + ex.Message, LOG0, SESSION_LOG, "SC");
+                return false;
+            }
+        }
+
+        private string INI_GetValue(string sFile, string sSection, string sKey) => new INIFile(sFile).IniReadValue(sSection, sKey, "");
+
+        /// <summary>Clears the archive bit once a file is in the catalog (archive-bit file selection).</summary>
+        private void ResetArchieveBit(string sFile)
+        {
+            try { File.SetAttributes(sFile, File.GetAttributes(sFile) & ~FileAttributes.Archive); }
+            catch (Exception) { }
+        }
+
+        private void CheckInternetConnection()
+        {
+            try { ONEDRIVE_CONNECTED = new Ping().Send("graph.microsoft.com", 5000).Status == IPStatus.Success; }
+            catch (Exception) { ONEDRIVE_CONNECTED = false; }
+        }
+
+        #endregion
+
+        #region Window
+
+        private Point pDragStart;
+        private bool bDragging;
+
+        private void pnltopPanel_MouseDown(object sender, MouseEventArgs e) { bDragging = true; pDragStart = e.Location; }
+        private void pnltopPanel_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (bDragging) Location = new Point(Location.X + e.X - pDragStart.X, Location.Y + e.Y - pDragStart.Y);
+        }
+        private void pnltopPanel_MouseUp(object sender, MouseEventArgs e) { bDragging = false; }
+        private void lblBackupSet_MouseDown(object sender, MouseEventArgs e) => pnltopPanel_MouseDown(sender, e);
+        private void lblBackupSet_MouseMove(object sender, MouseEventArgs e) => pnltopPanel_MouseMove(sender, e);
+        private void lblBackupSet_MouseUp(object sender, MouseEventArgs e) => pnltopPanel_MouseUp(sender, e);
+        private void lblBackupSetName_MouseDown(object sender, MouseEventArgs e) => pnltopPanel_MouseDown(sender, e);
+        private void lblBackupSetName_MouseMove(object sender, MouseEventArgs e) => pnltopPanel_MouseMove(sender, e);
+        private void lblBackupSetName_MouseUp(object sender, MouseEventArgs e) => pnltopPanel_MouseUp(sender, e);
+
+        private void lbtnClose_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) => btnCancel_Click(sender, e);
+        private void lbtnClose_MouseEnter(object sender, EventArgs e) => lbtnClose.LinkColor = Color.Red;
+        private void lbtnClose_MouseHover(object sender, EventArgs e) => lbtnClose.LinkColor = Color.Red;
+        private void lbtnClose_MouseLeave(object sender, EventArgs e) => lbtnClose.LinkColor = Color.White;
+        private void lbtnMinimize_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) => WindowState = FormWindowState.Minimized;
+        private void lbtnMinimize_MouseEnter(object sender, EventArgs e) => lbtnMinimize.LinkColor = Color.Silver;
+        private void lbtnMinimize_MouseLeave(object sender, EventArgs e) => lbtnMinimize.LinkColor = Color.White;
+        private void btnClose_Click(object sender, EventArgs e) => btnCancel_Click(sender, e);
+        private void btnClose_MouseEnter(object sender, EventArgs e) => btnClose.ForeColor = Color.Red;
+        private void btnClose_MouseLeave(object sender, EventArgs e) => btnClose.ForeColor = Color.White;
+
+        /// <summary>Opens the backup and session logs.</summary>
+        private void lnkViewLogs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            foreach (string f in new[] { LogWriter.BACKUP_LOG_PATH, LogWriter.SESSION_LOG_PATH }.Where(File.Exists))
+                try { Process.Start("notepad.exe", "\"" + f + "\""); } catch (Exception) { }
+        }
+
+        /// <summary>The prepare and transfer rings show the resource monitor.</summary>
+        private void cpPrepare_Click(object sender, EventArgs e) { showresmon = !showresmon; pnlresourcemonitor.Visible = showresmon; }
+        private void cpTransfer_Click(object sender, EventArgs e) => cpPrepare_Click(sender, e);
+
+        private void tmrScan_Tick(object sender, EventArgs e)
+        {
+            tmrScan.Enabled = false;
+        }
+
+        /// <summary>When started for a process id (third argument), the session ends if that process goes.</summary>
+        private void tmrExeExists_Tick(object sender, EventArgs e)
+        {
+            if (iProcessID <= 0) return;
+            try { Process.GetProcessById(iProcessID); }
+            catch (ArgumentException)
+            {
+                tmrExeExists.Enabled = false;
+                log.WriteLog("Calling process " + iProcessID + " ended.", LOG0, SESSION_LOG, "S");
+            }
+        }
+
+        /// <summary>Pauses the run while the temp folder is below the free-space threshold (unless skipped).</summary>
+        private void tmrCheckTempDirectory_Tick(object sender, EventArgs e)
+        {
+            if (isSkipFreeSpaceThreshold || lngMAXFreeSpaceThreshold <= 0 || string.IsNullOrEmpty(Preferences.TempPath)) return;
+            GetFreeSpaceThresholdKernal(Preferences.TempPath);
+            IsBackupThresoldExceed = (long)TotalNumberOfFreeBytes < lngMAXFreeSpaceThreshold;
+        }
+
+        private void txtAccessToken_TextChanged(object sender, EventArgs e) => RefreshToken = txtRefreshToken.Text;
+
+        private void wbBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e) => txtCurrentUrl.Text = e.Url.ToString();
+
+        #endregion
+
+        #region Bit-level backup, reverse split and plugins
+
+        /// <summary>The catalog row of a bit-level file (the plugin variant holds the shared insert).</summary>
+        private int Append_Catalog_BitBkup(DrateRel objBB) => Append_Catalog_BB_Plugins(objBB);
+
+        private int Append_Catalog_BitBkup_SQLTDB(DrateRel objBB, int iType) => Append_Catalog_BB_Plugins_SQLTDB(objBB, iType);
+
+        /// <summary>
+        /// Records the file's base and patch state in [Patch] (read back by get_BasePatch_Values): the row of the set
+        /// and file is updated, or added when there is none. LastBaseName as Append_Catalog_BB_Plugins_SQLTDB stores
+        /// it: "INS" for type 0, empty for 1, else the last base name.
+        /// </summary>
+        private void set_Patch_Entry(DrateRel objBB, int iType)
+        {
+            string sLast = iType == 0 ? "INS" : iType == 1 ? "" : objBB.Last_BasePatchName;
+            try
+            {
+                object[] vals = { objBB.CatalogID, objBB.BasePatchName ?? "", objBB.PatchCount, objBB.PatchStatus, sLast ?? "", BackupSet_Info.SetNameID, objBB.FileName ?? "" };
+                string sUpd = "UPDATE [Patch] SET [CatalogID] = ?, [BasePatchName] = ?, [PatchCount] = ?, [PatchStatus] = ?, [LastBaseName] = ? WHERE [SetNameID] = ? AND [FileName] = ?";
+                string sIns = "INSERT INTO [Patch]([CatalogID], [BasePatchName], [PatchCount], [PatchStatus], [LastBaseName], [SetNameID], [FileName]) VALUES (?, ?, ?, ?, ?, ?, ?)";
+                if (Exec_Patch(sUpd, vals) == 0) Exec_Patch(sIns, vals);
+            }
+            catch (Exception ex) { log.WriteLog("Excp(set_Patch_Entry) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+        }
+
+        private int Exec_Patch(string sQuery, object[] vals)
+        {
+            using (IDbConnection con = DBConn.DB_Type == 1 ? (IDbConnection)new SqlConnection(DBConn.ConnectionString) : new OleDbConnection(DBConn.ConnectionString))
+            using (IDbCommand cmd = con.CreateCommand())
+            {
+                int i = 0;
+                cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + i++) : sQuery;
+                for (int j = 0; j < vals.Length; j++)
+                {
+                    IDbDataParameter p = cmd.CreateParameter();
+                    p.ParameterName = "@p" + j;
+                    p.Value = vals[j];
+                    cmd.Parameters.Add(p);
+                }
+                con.Open();
+                return cmd.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>Patch engine mode: threaded (the caller polls PwgGetRunningStatus) or, with 0, synchronous.</summary>
+        private void setPatchParameters(int iThreadMode = 1)
+        {
+            PwgEnableThreadMode(iThreadMode);
+            if (iThreadMode != 0) PwgSetThreadPriority(0);
+        }
+
+        /// <summary>Writes the binary patch from the base to the new file and waits for the engine; its result.</summary>
+        private long PatchCreateNew(string sBase, string sNew, string sPatch)
+        {
+            long lRet = PwgGeneratePatch(sBase, sNew, sPatch);
+            while ((mStat = PwgGetRunningStatus()) < 65535 && sBackupProgressStatus.ToUpper() != "CANCEL") Thread.Sleep(100);
+            return lRet;
+        }
+
+        /// <summary>Splits the queued reverse-split files one by one (SplitStatus 0 queued, 2 open file, 4 failed, 5 split).</summary>
+        private void CallReverseSplit() => CallReverseSplit_Plugins(null);
+
+        private void CallReverseSplit_Plugins(string sPluginName)
+        {
+            RS_SplitCompleted = false;
+            try
+            {
+                foreach (RSplit_Collection rc in lstRSplit_Coll.Where(x => x.SplitStatus == 0 && (sPluginName == null || x.PluginName == sPluginName)).ToList())
+                {
+                    if (sBackupProgressStatus.ToUpper() == "CANCEL") break;
+                    if (FileInUse(rc.OrigName)) { rc.SplitStatus = 2; continue; }
+                    rc.SplitStatus = 1;
+                    try
+                    {
+                        Process_DrateRel_RS_File(rc.OrigName, rc.BBCatID);
+                        rc.SplitStatus = 5;
+                    }
+                    catch (Exception ex)
+                    {
+                        rc.SplitStatus = 4;
+                        log.WriteLog("RS: Excp(CallReverseSplit) - " + rc.OrigName + " - " + ex.Message, LOG0, BACKUP_LOG, "S");
+                    }
+                }
+            }
+            finally
+            {
+                RS_SplitCompleted = true;
+                bRS_Start_SplitRoutine = false;
+            }
+        }
+
+        /// <summary>The reverse-split timer of plugin files: the same sending routine as for files.</summary>
+        private void tmrRSplit_Plugins_Elapsed(object source, System.Timers.ElapsedEventArgs e) => tmrRSplit_Elapsed(source, e);
+
+        private void ConnectToOneDrive() => ConnectToOneDrive_OLD();
+
+        /// <summary>Connects the Exchange 2010 mailbox session with its saved parameters.</summary>
+        private bool Exch2010Connect(bool bShowError, bool bReconnect)
+        {
+            try
+            {
+                if (objrbExch2010 == null || bReconnect) objrbExch2010 = new RBExch2010.session();
+                Exch2010Connected = objrbExch2010.LoadParams() && objrbExch2010.Connect(objrbExch2010.ExchServerName, objrbExch2010.ExchUserName, objrbExch2010.ExchPassword);
+                ExchLastInstance = DateTime.Now;
+                if (!Exch2010Connected && bShowError) log.WriteLog("Exchange connect failed - " + objrbExch2010.sessionerror(), LOG0, BACKUP_LOG, "S");
+            }
+            catch (Exception ex)
+            {
+                Exch2010Connected = false;
+                log.WriteLog("Excp(Exch2010Connect) - " + ex.Message, LOG0, BACKUP_LOG, "S");
+            }
+            return Exch2010Connected;
+        }
+
+        /// <summary>An install-from-media copy of the Active Directory database into sFilepath (ntdsutil).</summary>
+        private bool ADBackup(string sMachine, string sFilepath)
+        {
+            try
+            {
+                ProcessStartInfo psi = new ProcessStartInfo("ntdsutil.exe", "\"ac i ntds\" \"ifm\" \"create full \"\"" + sFilepath.TrimEnd('\\') + "\"\"\" q q");
+                psi.WindowStyle = ProcessWindowStyle.Hidden;
+                using (Process p = Process.Start(psi))
+                {
+                    p.WaitForExit();
+                    log.WriteLog("AD backup of " + sMachine + " exit code " + p.ExitCode, LOG3, SESSION_LOG, "S");
+                    return p.ExitCode == 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                log.WriteLog("Excp(ADBackup) - " + ex.Message, LOG0, BACKUP_LOG, "S");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Open files (lstVSSFiles) are copied with shared read into the VssTemp folder; each copy is handed back in
+        /// lstVSSCompletedFiles to be prepared in place of the original.
+        /// </summary>
+        private void BCVssOpenFilesProcess64()
+        {
+            if (string.IsNullOrEmpty(VssTempFolder)) VssTempFolder = VssTempPath;
+            Directory.CreateDirectory(VssTempFolder);
+            foreach (string sFile in lstVSSFiles.ToList())
+            {
+                try
+                {
+                    string sCopy = AppendBS(VssTempFolder) + FileNameOnly(sFile);
+                    using (FileStream src = new FileStream(sFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                    using (FileStream dst = File.Create(sCopy))
+                        src.CopyTo(dst);
+                    cFile objFile = new cFile();
+                    objFile.OriginalName = sFile;
+                    objFile.OriginalSize = new FileInfo(sFile).Length;
+                    objFile.VssOriginalFilename = sCopy;
+                    lstVSSCompletedFiles.Add(objFile);
+                }
+                catch (Exception ex) { WriteExcp_VSS(sFile, ex.Message, 401L); }
+            }
+        }
+
+        private void BCVssOpenFilesProcess32() => BCVssOpenFilesProcess64();
+
+        /// <summary>Hyper-V catalog rows go through the same virtual-machine catalog code as VMware's.</summary>
+        private void Append_Catalog_Hyperv_Plugin_MainDB(string sFilepath, string sExt, long lFileSize, DateTime dtModified, DateTime dtCreated, string sTempStoreName, string sInstanceName, string sPluginType = "", string sDependentFolder = "", string sDependentSN = "")
+            => Append_Catalog_VMWare_Plugin_MainDB(sFilepath, sExt, lFileSize, dtModified, dtCreated, sTempStoreName, sInstanceName, sPluginType, sDependentFolder, sDependentSN);
+
+        private void Append_Catalog_Hyperv_Plugin_MainDB_SQLTDB(string sFilepath, string sExt, long lFileSize, DateTime dtModified, DateTime dtCreated, string sTempStoreName, string sInstanceName, string sPluginType = "", string sDependentFolder = "", string sDependentSN = "")
+            => Append_Catalog_VMWare_Plugin_MainDB_SQLTDB(sFilepath, sExt, lFileSize, dtModified, dtCreated, sTempStoreName, sInstanceName, sPluginType, sDependentFolder, sDependentSN);
+
+        private void Append_Catalog_Hyperv_Plugin_TempDB_SQLTDB(string sFile, string sFilePath, long lFileSize, DateTime dtModified, DateTime dtCreated, string sInstanceName)
+            => Append_Catalog_Hyperv_Plugin_TempDB(sFile, sFilePath, lFileSize, dtModified, dtCreated, sInstanceName);
+
+        #endregion
+    }
+}
