@@ -7,16 +7,14 @@ using System.Resources;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Dart.PowerTCP.Ftp;
-using Restore.UIControls.Properties;
 using Restore.UIControls;
 using System.Data;
 
 namespace CalbeZo
 {
-	public class calbeZo : System.Windows.Forms.Form
+	public partial class calbeZo : System.Windows.Forms.Form
 	{
-		private Restore.UIControls.NGRestoreUI NGrestoreUI;
-		private System.Data.OleDb.OleDbConnection oleDB;
+		// NGrestoreUI and oleDB: declared in calbeZo.cs (the copy that builds)
 
 		/// <summary>
 		/// Populate the restore object with information from the

@@ -5,7 +5,6 @@ using Restore.UIControls;
 using System.IO;
 using System.Data;
 using Microsoft.Experimental.IO;
-using NGRestore.UIControls;
 using System.Globalization;
 
 

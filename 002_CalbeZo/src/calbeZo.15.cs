@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using Dart.PowerTCP.Ftp;
-using NGRestore.UIControls;
 using System.IO;
 using System.Net.Sockets;
 using Restore.UIControls;

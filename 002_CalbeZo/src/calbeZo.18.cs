@@ -8,15 +8,10 @@ using System.Data.SqlTypes;
 using System.Management;
 using System.Windows.Forms;
 using Restore.UIControls;
-using RedirectObject;
-using RestoreHand;
-using ShellObj;
 using Microsoft.Win32;
 using Microsoft.Experimental.IO;
 using System.IO;
 using Restore;
-using Dart.PowerTCP.FtpDemo;
-using NGRestore.UIControls;
 using System.Globalization;
 #endregion
 namespace CalbeZo

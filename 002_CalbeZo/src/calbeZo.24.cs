@@ -17,7 +17,6 @@ using Microsoft.VisualBasic.CompilerServices;
 
 using Microsoft.Win32;
 using Restore;
-using Restore.Util;
 using Restore.UIControls;
 namespace CalbeZo
 {

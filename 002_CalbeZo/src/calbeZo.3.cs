@@ -5,9 +5,7 @@ using System.Windows.Forms;
 using System.Threading;
 using Restore.UIControls;
 
-using RProgram;
 using ClsSQL = Restore.UIControls.ClsSQL;
-using Restore.Resources;
 
 namespace CalbeZo
 {
@@ -20,7 +18,7 @@ namespace CalbeZo
         /// Last status pair seen by the timer, kept only so a change in Manager.ENH_Status or
         /// ENH_SubStatus is logged once rather than on every tick.
         /// </summary>
-        String sStatusMain, sStatusSub;
+        // sStatusMain, sStatusSub: declared once, static, in calbeZo.24.cs (the copy that builds)
 
         #endregion
         #endregion

@@ -826,8 +826,7 @@ namespace CalbeZo
         }
 
         /// <summary>
-        /// Uses a 1024-character buffer, so longer values are cut short. The text is read up to the
-        /// first null character.
+        /// Gives the value of the key, or defaultValue when the file, section or key is missing.
         /// </summary>
         private static string GetIniFileString(string iniFile, string category, string key, string defaultValue)
         {
@@ -836,10 +835,8 @@ namespace CalbeZo
 
             try
             {
-                sb = new string(' ', 1024);
-                GetPrivateProfileString(category, key, defaultValue, sb, 1024, iniFile);
-
-                sResult = sb.Split('\0')[0];
+                // kernel32 is not there off Windows: the shared managed INI reader gives the value or the default
+                sResult = new IniFile(iniFile).IniReadValue(category, key, defaultValue);
                 return sResult;
             }
             catch (Exception err)

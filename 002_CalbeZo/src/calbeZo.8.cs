@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.PowerPacks.Printing.Compatibility.VB6;
 using Restore.UIControls;
 
 namespace CalbeZo

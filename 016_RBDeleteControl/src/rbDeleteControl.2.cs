@@ -14,7 +14,7 @@ using Delete.UIControls;
 
 namespace RBDeleteControl
 {
-    public partial class rbDeleteControl : System.Windows.Forms.Form
+    public partial class rbDeleteControl : CalbeZo.CatalogForm
     {
         #region Events
 

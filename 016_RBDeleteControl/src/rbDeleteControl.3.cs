@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace RBDeleteControl
 {
-    public partial class rbDeleteControl : Form
+    public partial class rbDeleteControl : CalbeZo.CatalogForm
     {
         private RestoreUI RBrestoreUI;
 

@@ -13,7 +13,7 @@ namespace RBDeleteControl
     /// Delete UI Control
     /// Displays UI for deleting files from the Rapid Backup Catalog
     /// </summary>
-    public partial class rbDeleteControl : System.Windows.Forms.Form
+    public partial class rbDeleteControl : CalbeZo.CatalogForm
     {
         /// <summary>
         /// Reads the connection settings from Manager and opens the shared connection field (oleDB
@@ -290,7 +290,7 @@ namespace RBDeleteControl
                            
                         docommand.Connection = oleDB;
                         // The reader stays open on the shared connection until the loop ends.
-                        docommand.CommandText = "SELECT * From [Catalog] Where Delete =-1 Order By [DateStamp] DESC";
+                        docommand.CommandText = "SELECT * From [Catalog] Where [Delete] =-1 Order By [DateStamp] DESC";
                         Manager.WriteLog("QUERY - " + docommand.CommandText);
                         DeleteReader = docommand.ExecuteReader();
 

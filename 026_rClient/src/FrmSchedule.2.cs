@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Drawing.Drawing2D;
 using Microsoft.Win32.TaskScheduler;
-using RemoteExchClient;
 
 using System.Xml.Serialization;
 using System.Text.RegularExpressions;

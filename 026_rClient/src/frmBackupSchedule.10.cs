@@ -3,23 +3,18 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Microsoft.Win32.TaskScheduler;
-using VSSCOMPONENTADMINLib;
 using Npgsql;
 using System.IO;
 
-using VSSLibrary;
 using System.Linq;
 using System.Management;
 using System.ServiceProcess;
 using Delimon.Win32.IO;
 
-using RemoteExchClient;
 using CalbeZo;
-using rDataLayer;
 using rClient.ExpandCollapsePanel;
 using System.Data.OleDb;
 using RBSysLibNet82;
-using RemoteBackup;
 
 namespace rClient
 {

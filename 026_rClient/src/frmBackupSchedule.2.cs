@@ -10,19 +10,11 @@ using System.Security.Cryptography;
 using Microsoft.Win32.TaskScheduler;
 
 using RBCommon;
-using RBSchedule;
-using RBSettings;
-using diCrSysAPINet;
-using rbstoken;
-using rbTaskScheduler;
-using rbAppInformation;
 
 using Delimon.Win32.IO;
 
-using RBJobScheduler;
 using Task = Microsoft.Win32.TaskScheduler.Task;
 
-using Xceed.Zip;
 
 
 namespace rClient

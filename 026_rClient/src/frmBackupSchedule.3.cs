@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
-using RBSchedule;
-using RBSchedule_BMR;
-using RBInstance;
 using JCS;
-using static rCloudAPINet.Common_Api;
 
 namespace rClient
 {

@@ -2,37 +2,22 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using System.Windows.Interop;
 using System.ServiceProcess;
 
 using Microsoft.VisualBasic.PowerPacks;
 
-using rClient.API;
-using diCrSysAPINet;
 
 using RBSysLibNet82;
-using VssUtilities;
 using Delimon.Win32.IO;
 using System.ServiceModel;
-using VssLibrary;
 using Microsoft.Win32.TaskScheduler;
 using MySql.Data.MySqlClient;
 
-using RBPlugins;
 
-using WIN32;
-using rbHypervManager;
 using RBCommon; // For RecallAPILib
-using rsyncOnW.NET; // For group_ dropdown_ box object
 using Microsoft.VisualBasic;
-using rClient.MariaDb;
-using rClient.Client;
 using System.Security.Cryptography;
 using System.Data.OleDb;
-using LogicNP.FileView;
-using LogicNP.FolderView;
-using Xceed.Compression;
-using Xceed.FileSystem;
 
 namespace rClient
 {

@@ -8,10 +8,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceProcess;
 using System.Windows.Forms;
-using restoreClasses;
 using Microsoft.Win32.TaskScheduler;
-using RBSeed.Properties;
-using rClient.Common;
 using System.Security.Authentication;
 
 namespace rClient

@@ -1,14 +1,12 @@
 namespace rClient {
     using Microsoft.VisualBasic;
     using Microsoft.Win32.TaskScheduler;
-    using RBSecurity;
     using System;
     using System.Data;
     using System.Drawing;
     using System.Drawing.Drawing2D;
     using System.Windows.Forms;
     using System.Xml.Serialization;
-    using Win32;
 
     public partial class frmBackupSchedule : Form
     {

@@ -10,7 +10,6 @@ using System.Globalization;
 using Microsoft.Win32;
 using System.ServiceProcess;
 using Microsoft.VisualBasic;
-using rClient.PointsClass;
 #endregion
 
 #pragma warning disable 219

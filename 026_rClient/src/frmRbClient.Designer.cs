@@ -6,7 +6,6 @@ using Delimon.Win32.IO;
 using LogicNP.FileViewControl;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using RemoteExchange;
 namespace rClient
 {
   public partial class frmRbclient : Form
@@ -79,7 +78,7 @@ namespace rClient
         else
         {
           this.mnuExclude.Visible = true;
-          if (this.CBUSet.AutoSelect)
+          if (CBUSet.AutoSelect)
           {
             if ((e.Item.GetAttributes(ItemAttributes.Folder) & ItemAttributes.Folder) != 0)
             {
@@ -108,7 +107,7 @@ namespace rClient
             }
             else
             {
-              restoreDBType = this.CBUSet.UserTypeName("USER_TYPE", e.Item.Path, Common.FileExtOnly(e.Item.Path), 1);
+              restoreDBType = CBUSet.UserTypeName("USER_TYPE", e.Item.Path, Common.FileExtOnly(e.Item.Path), 1);
               this.mnuselectsep2.Visible = true;
               this.mnuSelectAS.Visible = true;
               this.mnuSelectAS.Enabled = true;

@@ -6,7 +6,6 @@ using System.Timers;
 using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
-using Microsoft.Win32.TaskScheduler;
 
 namespace rClient
 {

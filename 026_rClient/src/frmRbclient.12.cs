@@ -12,18 +12,9 @@ using System.Windows.Forms;
 using Delimon.Win32.IO;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
-using LogicNP.Interop;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
-using rClient.rbClientRestHost;
-using rClient.rbClientRestProcess;
-using ValbeZa;
-using RBMySql;
-using RBPostGreSQL;
-using RBSQLLite;
 using RBSysLibNet82;
-using rClient.RsProRestProcess;
-using RBRemote;
 
 namespace rClient
 {

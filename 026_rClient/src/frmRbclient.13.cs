@@ -10,39 +10,20 @@ namespace rClient
     using Delimon.Win32.IO;
     using Microsoft.VisualBasic;
     using Microsoft.Win32;
-    using LogicNP.CryptoLicensing;
     using LogicNP.FolderViewControl;
-    using RBCommon = RBCommonLib.RBCommon;
-	using wyDay.Controls;
 	using Microsoft.VisualBasic.FileIO;
-	using RBExchMail;
-	using RemoteExchClient;
 	using Npgsql;
     using MySql.Data.MySqlClient;
     using System.Windows.Input;
 	using System.Data;
 	using System.Linq;
 	using System.Timers;
-	using RBSysLibNet;
-	using CalbeZo;
-	using RBDeleteControl;
 	using System.Security.Principal;
-	using RBTransLib;
 	using System.ServiceModel;
 	using System.ServiceModel.Channels;
-	using HypervEnvironment;
-	using XCEED = ZXFile;
 	using System.Diagnostics;
     using System.Security.AccessControl;
-    using RBProtManager;
-    using RBScheduler;
     using System.Management;
-    using RBWin32Disk.Wmi;
-	using XFileCopy;
-    using RBFEncrypt;
-    using RBVirtualDisk;
-    using RBWinPE;
-    using RBBackupRestoreSupport;
 
     public partial class frmRbclient : System.Windows.Forms.Form
     {

@@ -12,13 +12,6 @@ namespace rClient
     public partial class frmRbclient : Form
     {
         /// <summary>
-        /// Plain-text encryption password for this run. It is copied from the stored EncryptPW,
-        /// replaced by a freshly generated password during automatic setup, or cleared when the
-        /// stored credentials are incomplete.
-        /// </summary>
-        private static string ENCRYPT_PW_PLAINTEXT;
-
-        /// <summary>
         /// Moves stored credentials to the StringEncrypt_DotNet scheme in stages tracked by
         /// Preferences.ENC_CHECK. Stage 0 re-encrypts SetNames, stage 1 re-encrypts Preferences and
         /// CloudDrive, and 2 means done. Each stage writes its new EncCheck only after it succeeds,

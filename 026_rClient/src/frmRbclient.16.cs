@@ -7,10 +7,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using rClient.Data;
 using RBSysLibNet82;
-using SystemHook;
-using VBPowerPacks;
 
 namespace rClient
 {

@@ -433,7 +433,6 @@ namespace rClient
             folderView1.Location = new Point(-2, -4);
             folderView1.Name = "folderView1";
             folderView1.Size = new Size(170, 453);
-            folderView1.StartingPIDL = (LogicNP.FolderViewControl.PIDL)component.GetObject("folderView1.StartingPIDL");
             folderView1.TabIndex = 0;
             folderView1.Text = "folderView1";
             folderView1.NodeAdd += folderView1_NodeAdd;
@@ -456,7 +455,6 @@ namespace rClient
             filevw.Location = new Point(0, 91);
             filevw.Name = "filevw";
             filevw.Size = new Size(598, 363);
-            filevw.StartingPIDL = (LogicNP.FileViewControl.PIDL)component.GetObject("filevw.StartingPIDL");
             filevw.TabIndex = 1;
             filevw.Text = "fileView1";
             filevw.ViewStyle = ViewStyles.Details;
@@ -1164,8 +1162,8 @@ namespace rClient
             mnuASUserDel.Size = new Size(164, 22);
             mnuASUserDel.Text = "Delete User-Type";
             mnuASUserDel.Click += mnuASUserDel_Click;
-            imgExchList.ImageStream = (ImageListStreamer)component.GetObject("imgExchList.ImageStream");
             imgExchList.TransparentColor = Color.Transparent;
+            imgExchList.Images.AddRange(new Image[] { new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16) });
             imgExchList.Images.SetKeyName(0, "server.ico");
             imgExchList.Images.SetKeyName(1, "public folders.ico");
             imgExchList.Images.SetKeyName(2, "addresslist.ico");

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using diCrSys;
 using RBCommon;
 
 namespace rClient
@@ -64,7 +63,7 @@ namespace rClient
                                 // Image.FromFile keeps its file open for the life of the image.
                                 // Building the image from an Icon handle means this Image does not
                                 // hold rbicon.ico open.
-                                pictureBoxIcon.Image = Image.FromHicon(new Icon(Common.AppendBS(Global.ClientDB) + "rbicon.ico", new Size(cCaption, 32)).Handle); //new code with no lock
+                                pictureBoxIcon.Image = Bitmap.FromHicon(new Icon(Common.AppendBS(Global.ClientDB) + "rbicon.ico", new Size(cCaption, 32)).Handle); //new code with no lock
                                 Icon oImage;
                                 oImage = new Icon(Common.AppendBS(Global.ClientDB) + "rbicon.ico");
                                 Icon = oImage;

@@ -9,21 +9,15 @@ using System.IO;
 using System.ComponentModel.Design;
 using System.Security.Cryptography;
 using rClient;
-using rClient.Common;
-using rClient.Logs;
-using rClient.Global;
 using Microsoft.Win32;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
-using LogicNP.Shared;
-using LogicNP.TextListView;
 using Npgsql;
 
 // This form is the main display form in the client.
 // This form displays folderview and fileview controls and handles their events.
 // It uses these controls to select files and folders and to check the flags of the selected files (these are used for backup).
 
-using RBSharePoint;
 
 
 namespace rClient
@@ -638,7 +632,7 @@ namespace rClient
                                 Global.NodeChangedText = folderView1.SelectedNode.Path;
                                 if (bflag == 2)
                                 {
-                                    if (Conversion.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
+                                    if (Strings.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
                                     {
                                         msg = inifile.IniReadValue("MainForm", "strMSG1", "We do not recommend selecting the entire drive. Scanning and backup will take too long.") + System.Environment.NewLine + inifile.IniReadValue("MainForm", "strMSG2", "Instead, select only critical files and folders.") + System.Environment.NewLine + Microsoft.VisualBasic.Constants.vbNewLine + inifile.IniReadValue("MainForm", "strMSG3", "Select Yes to continue anyway. Select No to cancel.");
                                         result2 = MessageBox.Show(msg, inifile.IniReadValue("MainForm", "strMSG4", "Warning"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -692,7 +686,7 @@ namespace rClient
                             Global.NodeChangedText = folderView1.SelectedNode.Path;
                             if (bflag == 2)
                             {
-                                if (Conversion.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
+                                if (Strings.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
                                 {
                                     msg = inifile.IniReadValue("MainForm", "strMSG1", "We do not recommend selecting the entire drive. Scanning and backup will take too long.") + System.Environment.NewLine + inifile.IniReadValue("MainForm", "strMSG2", "Instead, select only critical files and folders.") + System.Environment.NewLine + Microsoft.VisualBasic.Constants.vbNewLine + inifile.IniReadValue("MainForm", "strMSG3", "Select Yes to continue anyway. Select No to cancel.");
                                     result2 = MessageBox.Show(msg, inifile.IniReadValue("MainForm", "strMSG4", "Warning"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -913,7 +907,7 @@ namespace rClient
                                 if (bflag == 2)
                                 {
                                     Global.NodeChangedText = lvw.Path;
-                                    if (Conversion.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
+                                    if (Strings.Len(Global.NodeChangedText) == 3 && Common.Right(Global.NodeChangedText, 2) == ":\\")
                                     {
                                         msg = inifile.IniReadValue("MainForm", "strMSG1", "We do not recommend selecting the entire drive. Scanning and backup will take too long.") + System.Environment.NewLine + inifile.IniReadValue("MainForm", "strMSG2", "Instead, select only critical files and folders.") + System.Environment.NewLine + Microsoft.VisualBasic.Constants.vbNewLine + inifile.IniReadValue("MainForm", "strMSG3", "Select Yes to continue anyway. Select No to cancel.");
                                         result2 = MessageBox.Show(msg, inifile.IniReadValue("MainForm", "strMSG4", "Warning"), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation);

@@ -16,22 +16,9 @@ using Microsoft.VisualBasic.PowerPacks;
 using Microsoft.VisualBasic.CompilerServices;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
-using VssLibrary;
-using RBSQLManager;
-using ReadINI;
-using CbtHook;
 using Delimon.Win32.IO;
 using Microsoft.VisualBasic;
-using LastError;
-using DataObject;
-using Instances;
-using ExchangeServerMailInfo;
 using System.Security;
-using ItemGrid;
-using RBSS;
-using RemoteManager;
-using PostgreSQLManager;
-using RBMySQLManager;
 
 namespace rClient
 {

@@ -13,19 +13,10 @@ using MySql.Data.MySqlClient;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
 using RBSysLibNet82;
-using RemoteExchClient;
-using Xceed.Compression;
-using Xceed.FileSystem;
-using Xceed.Zip;
-using Xceed.Zip.Licenser;
 using valbeZa;
-using VSSLibrary;
-using RBDataMerge;
-using BelraRix;
 using System.Data.SqlClient;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel;
-using velreVelPlugins;
 
 namespace rClient
 {
@@ -333,7 +324,7 @@ namespace rClient
 		/// Re-applies a status to every item in filevw shown for Node. nStatus -1 only redraws each
 		/// item from its stored status.
 		/// </summary>
-		public void SetFileListStatus(LogicNP.FolderViewControl.FOVTreeNode Node, int nStatus, bool bSetStatus)
+		public void SetFileListStatus(LogicNP.FolderViewControl.FOVTreeNode Node, int nStatus, bool bSetStatus = true)
 		{
 			try {
 				// For the BMR set, an empty list is reloaded with disks, tree and set first. The

@@ -4,13 +4,8 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using System.Diagnostics;
 using Microsoft.Win32;
-using Microsoft.Win32.TaskScheduler;
 using Delimon.Win32.IO;
-using RBSKCIM;
-using diCrSysAPINet;
 using System.Security.Cryptography;
-using RemoteExchClient;
-using ExchVssCommon = rClient.ExchVssCommon;
 
 namespace rClient
 {
@@ -519,7 +514,7 @@ namespace rClient
        /// is applied to the node and to every descendant. bSetStatus is only passed down.
        /// </summary>
        private void SetFoldersRecursive(LogicNP.FolderViewControl.FOVTreeNode Node, int nStatus, bool bSetStatus,
-                                                    bool bDisplayDrive)
+                                                    bool bDisplayDrive = false)
         {
             try {
                   LogicNP.FolderViewControl.FOVTreeNode cNode;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using rClassTypes;
 using System.Diagnostics;
 using System.Data.SqlClient;
 using MySql.Data.MySqlClient;

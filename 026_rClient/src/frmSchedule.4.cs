@@ -6,7 +6,6 @@ using Npgsql;
 using rClient;
 using System.IO;
 using Microsoft.Win32;
-using CbtHook;
 #if !DEBUG
     using rChilkat.Db;
 #endif

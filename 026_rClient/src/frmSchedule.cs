@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Data.Sql;
 using Microsoft.Win32.TaskScheduler;
 using System.Runtime.CompilerServices;
-using rplugin;
 using valbeZa;
 
 namespace rClient

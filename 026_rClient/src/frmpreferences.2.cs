@@ -8,7 +8,6 @@ using System.Linq;
 using System.ServiceProcess;
 using Microsoft.VisualBasic;
 using System.Security.Cryptography;
-using rClient.Properties;
 
 namespace rClient
 {

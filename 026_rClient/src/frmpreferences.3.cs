@@ -2,9 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO; 
-using Crsysapinet1;
-using Interop.DESBytes;
-using vssLibrary;
 
 namespace rClient
 {

@@ -2,50 +2,6 @@ namespace rClient
 {
     public partial class frmpreferences : System.Windows.Forms.Form
     {
-        private System.Windows.Forms.Panel pnltopPanel;
-        private System.Windows.Forms.Label lblHeader;
-        private System.Windows.Forms.LinkLabel lbtnClose;
-        private System.Windows.Forms.ToolStrip toolstripLeftPreferences;
-        internal System.Windows.Forms.Button btnDrateRelBrowse;
-        internal System.Windows.Forms.Button btnTempBrowse;
-        internal System.Windows.Forms.Button btnApply;
-        internal System.Windows.Forms.Button btnCancel;
-        private System.Windows.Forms.CheckBox chklockdeletefilesfromserver;
-        private System.Windows.Forms.CheckBox chklocksystemstateplugin;
-        private System.Windows.Forms.CheckBox chklockactivedirectoryplugin;
-        private System.Windows.Forms.CheckBox chklocksqlserverplugin;
-        private System.Windows.Forms.CheckBox chklockexchangeserverplugin;
-        private System.Windows.Forms.CheckBox chklocksimpleinterfacemode;
-        private System.Windows.Forms.CheckBox chklocksharepoint;
-        private System.Windows.Forms.CheckBox chklockcloudservices;
-        private System.Windows.Forms.CheckBox chklockfullimagebackupplugin;
-        private System.Windows.Forms.CheckBox chklockvmwareplugin;
-        private System.Windows.Forms.CheckBox chklockdbconvert;
-        private System.Windows.Forms.CheckBox chklockhypervplugin;
-        private System.Windows.Forms.CheckBox chklockredirectrestore;
-        private System.Windows.Forms.CheckBox chklockrunscheduleoption;
-        private System.Windows.Forms.CheckBox chklockrunnow;
-        private System.Windows.Forms.CheckBox chklockruncopytodisk;
-        private System.Windows.Forms.CheckBox chhlockrunestimator;
-        private System.Windows.Forms.CheckBox chklockencryptionkeymethod;
-        private System.Windows.Forms.CheckBox chklockEntirebackupsetmenu;
-        private System.Windows.Forms.CheckBox chklockAutoSelectfeature;
-        private System.Windows.Forms.CheckBox chkLockRestoreFileSelection;
-        private System.Windows.Forms.CheckBox chklockNewBackupsetmenu;
-        private System.Windows.Forms.CheckBox chkchangeFileSelection;
-        private System.Windows.Forms.CheckBox chkLockSchedulerWindow;
-        private System.Windows.Forms.Button btncreatesupportpack;
-        private System.Windows.Forms.Button btncreatekeyfile;
-        private System.Windows.Forms.Button btnGenerateKey;
-        private System.Windows.Forms.ToolStripLabel tstripConnection;
-        private System.Windows.Forms.ToolStripLabel tstripBackup;
-        private System.Windows.Forms.ToolStripLabel tstripClientLocks;
-        private System.Windows.Forms.ToolStripLabel tstripAdvncedOption;
-        private System.Windows.Forms.ToolStripLabel tstripBackupExclusion;
-        internal System.Windows.Forms.TextBox txtLogin;
-        internal System.Windows.Forms.Button btnEdit;
-        internal System.Windows.Forms.Button btnFIBTempPath;
-        private System.Windows.Forms.Label lblKeyLengthMsg;
         protected void ControlStyle()
         {
             this.BackColor = colors.BACK_COLOR_WHITE;

@@ -5,11 +5,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Microsoft.Win32.TaskScheduler;
 using Npgsql;
-using STAMINA;
 using Svg;
-using Xceed.Zip;
 
 /// Prefrences form 
 namespace rClient

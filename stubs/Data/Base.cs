@@ -19,6 +19,8 @@ namespace DataStandIn
         internal SqliteConnection Db;
         internal bool Jet;
         internal string DbFile;
+        internal StandInTransaction Tx;
+        internal readonly List<StandInReader> Readers = new List<StandInReader>();
 
         protected StandInConnection() { GC.SuppressFinalize(this); }
 
@@ -78,8 +80,10 @@ namespace DataStandIn
 
         public override void Close()
         {
+            foreach (var r in Readers.ToArray()) r.Close();
             Db?.Dispose();
             Db = null;
+            Tx = null;
         }
 
         protected override void Dispose(bool disposing)
@@ -94,16 +98,14 @@ namespace DataStandIn
             return NewTransaction(Db.BeginTransaction(), isolationLevel == IsolationLevel.Unspecified ? IsolationLevel.ReadCommitted : isolationLevel);
         }
 
-        /// <summary>"Catalogs" (OleDb) and "Databases" (SqlClient) list the databases of the server.</summary>
+        /// <summary>"Catalogs" lists the databases of the server.</summary>
         public override DataTable GetSchema(string collectionName)
         {
-            bool catalogs = string.Equals(collectionName, "Catalogs", StringComparison.OrdinalIgnoreCase);
-            if (Jet || !catalogs && !string.Equals(collectionName, "Databases", StringComparison.OrdinalIgnoreCase)) return base.GetSchema(collectionName);
+            if (Jet || !string.Equals(collectionName, "Catalogs", StringComparison.OrdinalIgnoreCase)) return base.GetSchema(collectionName);
             var t = new DataTable(collectionName);
-            t.Columns.Add(catalogs ? "CATALOG_NAME" : "database_name");
-            t.Columns.Add(catalogs ? "DESCRIPTION" : "dbid", catalogs ? typeof(string) : typeof(short));
-            short id = 0;
-            foreach (var d in Engine.Databases()) t.Rows.Add(d, catalogs ? (object)DBNull.Value : ++id);
+            t.Columns.Add("CATALOG_NAME");
+            t.Columns.Add("DESCRIPTION");
+            foreach (var d in Engine.Databases()) t.Rows.Add(d, DBNull.Value);
             return t;
         }
     }
@@ -113,12 +115,13 @@ namespace DataStandIn
         readonly SqliteTransaction t;
         readonly StandInConnection c;
         readonly IsolationLevel level;
-        internal StandInTransaction(StandInConnection c, SqliteTransaction t, IsolationLevel level) { this.c = c; this.t = t; this.level = level; }
+        internal StandInTransaction(StandInConnection c, SqliteTransaction t, IsolationLevel level) { this.c = c; this.t = t; this.level = level; c.Tx = this; }
         public override IsolationLevel IsolationLevel => level;
         protected override DbConnection DbConnection => c;
-        public override void Commit() => t.Commit();
-        public override void Rollback() => t.Rollback();
-        protected override void Dispose(bool disposing) { if (disposing) t.Dispose(); base.Dispose(disposing); }
+        public override void Commit() { t.Commit(); End(); }
+        public override void Rollback() { t.Rollback(); End(); }
+        protected override void Dispose(bool disposing) { if (disposing) { t.Dispose(); End(); } base.Dispose(disposing); }
+        void End() { if (c.Tx == this) c.Tx = null; }
     }
 
     public abstract class StandInParameter : DbParameter
@@ -193,12 +196,12 @@ namespace DataStandIn
 
         public override int ExecuteNonQuery()
         {
-            using (var r = Run(CommandBehavior.Default, false)) return r.RecordsAffected;
+            using (var r = Run(CommandBehavior.Default, false, false)) return r.RecordsAffected;
         }
 
         public override object ExecuteScalar()
         {
-            using (var r = Run(CommandBehavior.Default, true))
+            using (var r = Run(CommandBehavior.Default, true, false))
             {
                 if (!r.Read() || r.FieldCount == 0) return null;
                 var v = r.GetValue(0);
@@ -206,9 +209,11 @@ namespace DataStandIn
             }
         }
 
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Run(behavior, true);
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Run(behavior, true, true);
 
-        internal StandInReader Run(CommandBehavior behavior, bool rows)
+        /// <summary>Runs the command; a reader handed to the caller reads on a connection of its own (outside a transaction),
+        /// so that, as with Jet, this connection can go on writing and changing the schema while the reader is open.</summary>
+        internal StandInReader Run(CommandBehavior behavior, bool rows, bool handed)
         {
             string verb = rows ? "ExecuteReader" : "ExecuteNonQuery";
             if (Conn == null) throw new InvalidOperationException(verb + ": Connection property has not been initialized.");
@@ -221,9 +226,9 @@ namespace DataStandIn
                 {
                     string sql = Engine.Translate(text, true, true, out int n);
                     if (n > ps.Count) throw Conn.Error("No value given for one or more required parameters.", 0);
-                    var cmd = new SqliteCommand(sql, Conn.Db);
+                    var cmd = new SqliteCommand(sql, rows && !sql.Contains("last_insert_rowid") ? ReaderDb(handed) : Conn.Db);
                     for (int k = 0; k < n; k++) cmd.Parameters.Add(new SqliteParameter("@__p" + k, Engine.ToDb(ps[k].Value, true)));
-                    if (rows) return new StandInReader(cmd.ExecuteReader(behavior & ~CommandBehavior.CloseConnection), cmd, close, -1) { Narrow = true };
+                    if (rows) return Reader(cmd, behavior, close, true);
                     using (cmd)
                     {
                         int count = cmd.ExecuteNonQuery();
@@ -248,8 +253,7 @@ namespace DataStandIn
                     string single = rows ? Engine.Single(batch) : null;
                     if (single != null && Regex.IsMatch(single, @"^\s*SELECT\b(?!\s+@\w+\s*=)", RegexOptions.IgnoreCase))
                     {
-                        var cmd = Engine.Prepare(single, o);
-                        return new StandInReader(cmd.ExecuteReader(behavior & ~CommandBehavior.CloseConnection), cmd, close, -1);
+                        return Reader(Engine.Prepare(single, o, ReaderDb(handed)), behavior, close, false);
                     }
                     Engine.RunBatch(batch, o);
                 }
@@ -257,7 +261,7 @@ namespace DataStandIn
                     if (p.Direction == ParameterDirection.ReturnValue) p.Value = o.Return ?? DBNull.Value;
                     else if (p.Direction != ParameterDirection.Input) p.Value = o.Vars.TryGetValue(p.Key, out var v) && v != null ? v : DBNull.Value;
                 var tables = o.Tables.Count > 0 ? o.Tables.ToArray() : new[] { new DataTable() };
-                return new StandInReader(new DataTableReader(tables), null, close, o.Affected);
+                return new StandInReader(new DataTableReader(tables), null, close, o.Affected, null);
             }
             catch (SqliteException e)
             {
@@ -268,6 +272,15 @@ namespace DataStandIn
         }
 
         internal virtual object Value(StandInParameter p) => p.Value;
+
+        SqliteConnection ReaderDb(bool handed) => handed && Conn.Tx == null ? Engine.Open(Conn.DbFile, !Conn.Jet) : Conn.Db;
+
+        StandInReader Reader(SqliteCommand cmd, CommandBehavior behavior, DbConnection close, bool jet)
+        {
+            behavior &= ~CommandBehavior.CloseConnection;
+            if (cmd.Connection != Conn.Db) behavior |= CommandBehavior.CloseConnection;
+            return new StandInReader(cmd.ExecuteReader(behavior), cmd, close, -1, Conn) { Narrow = jet };
+        }
     }
 
     /// <summary>A reader over a SQLite reader or over the tables a T-SQL batch gave back.</summary>
@@ -281,10 +294,13 @@ namespace DataStandIn
         /// <summary>Jet has no 64-bit integers: its counters and counts read as Int32.</summary>
         internal bool Narrow;
 
-        internal StandInReader(DbDataReader inner, IDisposable owner, DbConnection closeConnection, int affected)
+        readonly StandInConnection tracked;
+
+        internal StandInReader(DbDataReader inner, IDisposable owner, DbConnection closeConnection, int affected, StandInConnection tracked = null)
         {
-            r = inner; this.owner = owner; this.closeConnection = closeConnection; this.affected = affected;
+            r = inner; this.owner = owner; this.closeConnection = closeConnection; this.affected = affected; this.tracked = tracked;
             if (r == null) Close();
+            tracked?.Readers.Add(this);
         }
 
         public override int Depth => 0;
@@ -297,8 +313,9 @@ namespace DataStandIn
         public override bool Read() => !closed && r.Read();
         public override bool NextResult() => !closed && r.NextResult();
         public override DataTable GetSchemaTable() => r?.GetSchemaTable();
-        public override string GetName(int ordinal) => r.GetName(ordinal);
-        public override int GetOrdinal(string name) => r.GetOrdinal(name);
+        // SQLite names a view's column "Name:1" where the view has a RIGHT JOIN: the name is the part before the colon
+        public override string GetName(int ordinal) => Regex.Replace(r.GetName(ordinal), @":\d+$", "");
+        public override int GetOrdinal(string name) { int i = r.GetOrdinal(name); for (int k = 0; i < 0 && k < FieldCount; k++) if (string.Equals(GetName(k), name, StringComparison.OrdinalIgnoreCase)) i = k; return i; }
         public override string GetDataTypeName(int ordinal) => r.GetDataTypeName(ordinal) ?? "";
         public override Type GetFieldType(int ordinal) => Narrow && r.GetFieldType(ordinal) == typeof(long) ? typeof(int) : r.GetFieldType(ordinal);
         public override bool IsDBNull(int ordinal) => r.IsDBNull(ordinal);
@@ -343,6 +360,7 @@ namespace DataStandIn
         {
             if (closed) return;
             closed = true;
+            tracked?.Readers.Remove(this);
             r?.Close();
             owner?.Dispose();
             closeConnection?.Close();

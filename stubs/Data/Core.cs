@@ -403,16 +403,17 @@ namespace DataStandIn
             }
         }
 
-        static SqliteCommand Command(string translated, Outcome o)
+        static SqliteCommand Command(string translated, Outcome o, SqliteConnection db = null)
         {
-            if (Regex.IsMatch(translated, @"\bsysdatabases\b", I)) RefreshDatabases(o.Conn.Db);
-            var cmd = new SqliteCommand(translated, o.Conn.Db);
+            db = db ?? o.Conn.Db;
+            if (Regex.IsMatch(translated, @"\bsysdatabases\b", I)) RefreshDatabases(db);
+            var cmd = new SqliteCommand(translated, db);
             foreach (var name in Regex.Matches(Mask(translated, new List<string>()), @"(?<![@\w])@(\w+)").Cast<Match>().Select(x => x.Groups[1].Value).Distinct(StringComparer.OrdinalIgnoreCase))
                 cmd.Parameters.Add(new SqliteParameter("@" + name, name == "__rowcount" ? o.RowCount : o.Vars.TryGetValue(name, out var v) ? ToDb(v, false) : DBNull.Value));
             return cmd;
         }
 
-        internal static SqliteCommand Prepare(string text, Outcome o) => Command(Translate(text, false, false, out _), o);
+        internal static SqliteCommand Prepare(string text, Outcome o, SqliteConnection db = null) => Command(Translate(text, false, false, out _), o, db);
 
         static object Eval(string expr, Outcome o)
         {

@@ -9,12 +9,10 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
-    public sealed class OleDbConnection : StandInConnection, ICloneable
+    public sealed class OleDbConnection : StandInConnection
     {
         public OleDbConnection() { }
         public OleDbConnection(string connectionString) { ConnectionString = connectionString; }
-
-        public string Provider => new DbConnectionStringBuilder { ConnectionString = ConnectionString }.TryGetValue("Provider", out object p) ? Convert.ToString(p) : "";
 
         internal override Exception Error(string message, int number) => new OleDbException(message, number);
         internal override StandInTransaction NewTransaction(SqliteTransaction t, IsolationLevel level) => new StandInTransaction(this, t, level);
@@ -28,12 +26,10 @@ namespace System.Data.OleDb
             db = b.TryGetValue("Initial Catalog", out object d) ? Convert.ToString(d) : "";
         }
 
-        public new OleDbCommand CreateCommand() => new OleDbCommand("", this);
-        protected override DbCommand CreateDbCommand() => CreateCommand();
-        object ICloneable.Clone() => new OleDbConnection(ConnectionString);
+        protected override DbCommand CreateDbCommand() => new OleDbCommand("", this);
     }
 
-    public sealed class OleDbCommand : StandInCommand, ICloneable
+    public sealed class OleDbCommand : StandInCommand
     {
         readonly OleDbParameterCollection parameters = new OleDbParameterCollection();
         public OleDbCommand() { }
@@ -46,36 +42,27 @@ namespace System.Data.OleDb
         public new OleDbConnection Connection { get => (OleDbConnection)Conn; set => Conn = value; }
         public new OleDbParameterCollection Parameters => parameters;
         public new OleDbDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
-        public new OleDbDataReader ExecuteReader(CommandBehavior behavior) => new OleDbDataReader(Run(behavior, true));
+        public new OleDbDataReader ExecuteReader(CommandBehavior behavior) => new OleDbDataReader(Run(behavior, true, true));
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
         protected override DbParameter CreateDbParameter() => new OleDbParameter();
-        object ICloneable.Clone()
-        {
-            var c = new OleDbCommand(CommandText, Connection) { CommandType = CommandType, CommandTimeout = CommandTimeout };
-            foreach (OleDbParameter p in parameters) c.Parameters.Add(new OleDbParameter(p.ParameterName, p.Value) { Direction = p.Direction, OleDbType = p.OleDbType, SourceColumn = p.SourceColumn });
-            return c;
-        }
     }
 
     public sealed class OleDbParameter : StandInParameter
     {
         public OleDbParameter() { }
         public OleDbParameter(string name, object value) { ParameterName = name; Value = value; }
-        public OleDbParameter(string name, OleDbType dataType) { ParameterName = name; OleDbType = dataType; }
-        public OleDbParameter(string name, OleDbType dataType, int size) : this(name, dataType) { Size = size; }
-        public OleDbType OleDbType { get; set; } = OleDbType.VarWChar;
     }
 
     public sealed class OleDbParameterCollection : StandInParameterCollection
     {
         internal override StandInParameter Check(object value) => value as OleDbParameter
             ?? throw new InvalidCastException("The OleDbParameterCollection only accepts non-null OleDbParameter type objects, not " + (value?.GetType().Name ?? "null") + " objects.");
-        public new OleDbParameter this[int index] { get => (OleDbParameter)List[index]; set => SetParameter(index, value); }
-        public new OleDbParameter this[string parameterName] { get => (OleDbParameter)GetParameter(parameterName); set => SetParameter(parameterName, value); }
-        public OleDbParameter Add(OleDbParameter value) { Add((object)value); return value; }
-        public OleDbParameter Add(string parameterName, OleDbType oleDbType) => Add(new OleDbParameter(parameterName, oleDbType));
-        public OleDbParameter Add(string parameterName, OleDbType oleDbType, int size) => Add(new OleDbParameter(parameterName, oleDbType, size));
-        public OleDbParameter AddWithValue(string parameterName, object value) => Add(new OleDbParameter(parameterName, value));
+        public OleDbParameter AddWithValue(string parameterName, object value)
+        {
+            var p = new OleDbParameter(parameterName, value);
+            Add(p);
+            return p;
+        }
     }
 
     public sealed class OleDbDataReader : StandInReader
@@ -88,11 +75,8 @@ namespace System.Data.OleDb
         public OleDbDataAdapter() { GC.SuppressFinalize(this); }
         public OleDbDataAdapter(OleDbCommand selectCommand) : this() { SelectCommand = selectCommand; }
         public OleDbDataAdapter(string selectCommandText, OleDbConnection selectConnection) : this(new OleDbCommand(selectCommandText, selectConnection)) { }
-        public OleDbDataAdapter(string selectCommandText, string selectConnectionString) : this(selectCommandText, new OleDbConnection(selectConnectionString)) { }
         public new OleDbCommand SelectCommand { get => (OleDbCommand)base.SelectCommand; set => base.SelectCommand = value; }
-        public new OleDbCommand InsertCommand { get => (OleDbCommand)base.InsertCommand; set => base.InsertCommand = value; }
         public new OleDbCommand UpdateCommand { get => (OleDbCommand)base.UpdateCommand; set => base.UpdateCommand = value; }
-        public new OleDbCommand DeleteCommand { get => (OleDbCommand)base.DeleteCommand; set => base.DeleteCommand = value; }
     }
 
     public sealed class OleDbCommandBuilder : DbCommandBuilder

@@ -14,7 +14,7 @@ using Mono.Data.Sqlite;
 
 namespace System.Data.SqlClient
 {
-    public sealed class SqlConnection : StandInConnection, ICloneable
+    public sealed class SqlConnection : StandInConnection
     {
         public SqlConnection() { }
         public SqlConnection(string connectionString) { ConnectionString = connectionString; }
@@ -24,6 +24,7 @@ namespace System.Data.SqlClient
 
         internal override void Parse(DbConnectionStringBuilder b, out bool jet, out string file, out string server, out string db)
         {
+            if (b.ContainsKey("Provider")) throw new ArgumentException("Keyword not supported: 'provider'.");
             jet = false;
             file = null;
             server = new[] { "Data Source", "Server", "Address", "Addr", "Network Address" }.Select(k => b.TryGetValue(k, out object v) ? Convert.ToString(v) : null).FirstOrDefault(v => v != null) ?? "";
@@ -32,18 +33,15 @@ namespace System.Data.SqlClient
 
         public new SqlTransaction BeginTransaction() => (SqlTransaction)base.BeginTransaction();
         public new SqlTransaction BeginTransaction(IsolationLevel iso) => (SqlTransaction)base.BeginTransaction(iso);
-        public new SqlCommand CreateCommand() => new SqlCommand("", this);
-        protected override DbCommand CreateDbCommand() => CreateCommand();
-        object ICloneable.Clone() => new SqlConnection(ConnectionString);
+        protected override DbCommand CreateDbCommand() => new SqlCommand("", this);
     }
 
     public sealed class SqlTransaction : StandInTransaction
     {
         internal SqlTransaction(SqlConnection c, SqliteTransaction t, IsolationLevel level) : base(c, t, level) { }
-        public new SqlConnection Connection => (SqlConnection)base.Connection;
     }
 
-    public sealed class SqlCommand : StandInCommand, ICloneable
+    public sealed class SqlCommand : StandInCommand
     {
         readonly SqlParameterCollection parameters = new SqlParameterCollection();
         public SqlCommand() { }
@@ -58,16 +56,9 @@ namespace System.Data.SqlClient
         public new SqlTransaction Transaction { get => (SqlTransaction)base.Transaction; set => base.Transaction = value; }
         public new SqlParameterCollection Parameters => parameters;
         public new SqlDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
-        public new SqlDataReader ExecuteReader(CommandBehavior behavior) => new SqlDataReader(Run(behavior, true));
+        public new SqlDataReader ExecuteReader(CommandBehavior behavior) => new SqlDataReader(Run(behavior, true, true));
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
         protected override DbParameter CreateDbParameter() => new SqlParameter();
-        public new SqlParameter CreateParameter() => new SqlParameter();
-        object ICloneable.Clone()
-        {
-            var c = new SqlCommand(CommandText, Connection) { CommandType = CommandType, CommandTimeout = CommandTimeout };
-            foreach (SqlParameter p in parameters) c.Parameters.Add(new SqlParameter(p.ParameterName, p.Value) { Direction = p.Direction, SourceColumn = p.SourceColumn });
-            return c;
-        }
     }
 
     public sealed class SqlParameter : StandInParameter
@@ -76,7 +67,6 @@ namespace System.Data.SqlClient
         public SqlParameter() { }
         public SqlParameter(string parameterName, object value) { ParameterName = parameterName; Value = value; }
         public SqlParameter(string parameterName, SqlDbType dbType) { ParameterName = parameterName; type = dbType; }
-        public SqlParameter(string parameterName, SqlDbType dbType, int size) : this(parameterName, dbType) { Size = size; }
         public SqlDbType SqlDbType { get => type ?? SqlDbType.NVarChar; set => type = value; }
 
         /// <summary>The value as SQL Server takes it for the declared SqlDbType.</summary>
@@ -99,11 +89,9 @@ namespace System.Data.SqlClient
     {
         internal override StandInParameter Check(object value) => value as SqlParameter
             ?? throw new InvalidCastException("The SqlParameterCollection only accepts non-null SqlParameter type objects, not " + (value?.GetType().Name ?? "null") + " objects.");
-        public new SqlParameter this[int index] { get => (SqlParameter)List[index]; set => SetParameter(index, value); }
         public new SqlParameter this[string parameterName] { get => (SqlParameter)GetParameter(parameterName); set => SetParameter(parameterName, value); }
         public SqlParameter Add(SqlParameter value) { Add((object)value); return value; }
         public SqlParameter Add(string parameterName, SqlDbType sqlDbType) => Add(new SqlParameter(parameterName, sqlDbType));
-        public SqlParameter Add(string parameterName, SqlDbType sqlDbType, int size) => Add(new SqlParameter(parameterName, sqlDbType, size));
         public SqlParameter AddWithValue(string parameterName, object value) => Add(new SqlParameter(parameterName, value));
     }
 
@@ -117,11 +105,7 @@ namespace System.Data.SqlClient
         public SqlDataAdapter() { GC.SuppressFinalize(this); }
         public SqlDataAdapter(SqlCommand selectCommand) : this() { SelectCommand = selectCommand; }
         public SqlDataAdapter(string selectCommandText, SqlConnection selectConnection) : this(new SqlCommand(selectCommandText, selectConnection)) { }
-        public SqlDataAdapter(string selectCommandText, string selectConnectionString) : this(selectCommandText, new SqlConnection(selectConnectionString)) { }
         public new SqlCommand SelectCommand { get => (SqlCommand)base.SelectCommand; set => base.SelectCommand = value; }
-        public new SqlCommand InsertCommand { get => (SqlCommand)base.InsertCommand; set => base.InsertCommand = value; }
-        public new SqlCommand UpdateCommand { get => (SqlCommand)base.UpdateCommand; set => base.UpdateCommand = value; }
-        public new SqlCommand DeleteCommand { get => (SqlCommand)base.DeleteCommand; set => base.DeleteCommand = value; }
     }
 
     public sealed class SqlException : DbException
@@ -129,7 +113,7 @@ namespace System.Data.SqlClient
         internal SqlException(string message, int number) : base(message)
         {
             Number = number;
-            Errors = new SqlErrorCollection(new SqlError(message, number));
+            Errors = new SqlErrorCollection(new SqlError(message));
         }
         public int Number { get; }
         public SqlErrorCollection Errors { get; }
@@ -137,22 +121,17 @@ namespace System.Data.SqlClient
 
     public sealed class SqlError
     {
-        internal SqlError(string message, int number) { Message = message; Number = number; }
-        public string Message { get; }
-        public int Number { get; }
-        public override string ToString() => typeof(SqlError).FullName + ": " + Message;
+        readonly string message;
+        internal SqlError(string message) { this.message = message; }
+        public override string ToString() => typeof(SqlError).FullName + ": " + message;
     }
 
-    public sealed class SqlErrorCollection : ICollection
+    public sealed class SqlErrorCollection
     {
-        readonly List<SqlError> errors;
-        internal SqlErrorCollection(params SqlError[] e) { errors = e.ToList(); }
-        public int Count => errors.Count;
+        readonly SqlError[] errors;
+        internal SqlErrorCollection(params SqlError[] e) { errors = e; }
+        public int Count => errors.Length;
         public SqlError this[int index] => errors[index];
-        object ICollection.SyncRoot => errors;
-        bool ICollection.IsSynchronized => false;
-        public void CopyTo(Array array, int index) => ((ICollection)errors).CopyTo(array, index);
-        public IEnumerator GetEnumerator() => errors.GetEnumerator();
     }
 
     public sealed class SqlBulkCopyColumnMapping
@@ -181,7 +160,6 @@ namespace System.Data.SqlClient
         readonly SqlBulkCopyOptions options;
         public SqlBulkCopy(string connectionString, SqlBulkCopyOptions copyOptions) { conn = new SqlConnection(connectionString); own = true; options = copyOptions; }
         public SqlBulkCopy(SqlConnection connection, SqlBulkCopyOptions copyOptions, SqlTransaction externalTransaction) { conn = connection; options = copyOptions; }
-        public SqlBulkCopy(SqlConnection connection) : this(connection, SqlBulkCopyOptions.Default, null) { }
         public string DestinationTableName { get; set; }
         public int BulkCopyTimeout { get; set; } = 30;
         public int BatchSize { get; set; }

@@ -15,7 +15,7 @@ namespace Delimon.Win32.IO
     public static class File
     {
         public static bool Exists(string path) { return SIO.File.Exists(path); }
-        public static void Delete(string path) { SIO.File.Delete(path); }
+        public static bool Delete(string path) { SIO.File.Delete(path); return true; }
         public static void Copy(string sourceFileName, string destFileName, bool overwrite) { SIO.File.Copy(sourceFileName, destFileName, overwrite); }
         public static void Move(string sourceFileName, string destFileName) { SIO.File.Move(sourceFileName, destFileName); }
         public static FileAttributes GetAttributes(string path) { return (FileAttributes)SIO.File.GetAttributes(path); }

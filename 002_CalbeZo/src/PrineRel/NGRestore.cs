@@ -998,14 +998,12 @@ namespace PrineRel
         /// <returns>return the value specified by the key</returns>
         private static string GetIniFileString(string iniFile, string category, string key, string defaultValue)
         {
-            // The buffer is 1024 characters and the result is cut at the first NUL. A missing key
-            // yields defaultValue from the API, and any exception yields an empty string.
+            // A missing key yields defaultValue, and any exception yields an empty string.
             string temp, strReturn;
             try
             {
-                temp = new string(' ', 1024);
-                GetPrivateProfileString(category, key, defaultValue, temp, 1024, iniFile);
-                strReturn = temp.Split('\0')[0];
+                // kernel32 is not there off Windows: the shared managed INI reader gives the value or the default
+                strReturn = new IniFile(iniFile).IniReadValue(category, key, defaultValue);
             }
             catch (Exception ex) { strReturn = ""; }
             return strReturn;

@@ -1,0 +1,351 @@
+// rClient's DBModule: the client catalog <ClientDB>\backup.mdb. Global.intDBType enumSQLite reads and writes the
+// file through Mono.Data.Sqlite (the code's Jet SQL put into SQLite by the Data stand-in's translator),
+// enumSQLServer through SqlClient (the stand-in) on the DBServer/DBName of the Settings key. A missing catalog
+// file is created with the tables the installer shipped and the first Preferences row of a new install.
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using Mono.Data.Sqlite;
+
+namespace rClient
+{
+    public class DBModule
+    {
+        /// <summary>The tables the installer's backup.mdb holds (createtable adds the later ones).</summary>
+        private static readonly string[] Schema =
+        {
+            "CREATE TABLE [Preferences]([ID] Autoincrement,[ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[ENC_CHECK] Text(255),[OverridePW] Memo,[LockFeature] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
+            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[AutoSelect] Long,[Suspended] Text(10),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo)",
+            "CREATE TABLE [BackupSet]([ID] Autoincrement,[SetNameID] Long,[FilePath] Memo,[FileName] Memo,[FileExt] Text(255),[Type] Long,[Status] Long,[NTFSFileName] Memo,[Permanent] Text(1),[Temp_Status] Long)",
+            "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[SetDate] DateTime,[Sun] Long,[Mon] Long,[Tue] Long,[Wed] Long,[Thu] Long,[Fri] Long,[Sat] Long,[First] Long,[Second] Long,[Third] Long,[Fourth] Long,[Fifth] Long,[BackupLocation] Memo,[EncryptMethod] Text(50),[CompLevel] Text(50),[CntCTD] Text(50))",
+            "CREATE TABLE [Catalog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit,[Delete] Bit,[Status] Long,[Attributes] Long,[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long)",
+            "CREATE TABLE [BackupAudit]([ID] Autoincrement,[SetNameID] Long,[Extension] Text(50),[DateStamp] DateTime,[Status] Long,[Transferred] Long,[Permanent] Long)",
+            "CREATE TABLE [CloudDrive]([CloudID] Autoincrement,[CloudType] Long,[SetID] Long,[AccessKey] Text(255),[SecretKey] Text(255),[BucketName] Text(255),[Region] Text(255),[RootFolder] Text(255),[VersionNo] Text(255),[Status] Long,[CreatedDate] DateTime,[UpdatedDate] DateTime,[GDriveJsonFile] Memo,[GDriveJsonText] Memo,[Dropbox_RedirectUri] Text(255),[Dropbox_RefreshToken] Memo,[Dropbox_AccessToken] Memo)",
+            "CREATE TABLE [PauseSchedule]([ID] Autoincrement,[SetNameID] Long,[RescheduleDate] DateTime,[Frequency] Long,[Periods] Text(255),[Days] Text(255),[Break1] Bit,[Break1Pause] DateTime,[Break1Resume] DateTime,[Break2] Bit,[Break2Pause] DateTime,[Break2Resume] DateTime,[Status] Bit,[CreationDate] DateTime,[UpdatedDate] DateTime)",
+            "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
+            "INSERT INTO [Preferences]([EncryptPW]) VALUES ('DEMO')",
+        };
+
+        public static string CatalogPath => Common.AppendBS(Global.ClientDB) + "backup.mdb";
+
+        private static DbConnection Open()
+        {
+            if (Global.intDBType == (int)enumDBType.enumSQLServer)
+            {
+                RBCommon.RKey r = new RBCommon.RKey();
+                string p = Global.REMOTE_BACKUP_SETTINGS;
+                SqlConnection sc = new SqlConnection("Data Source=" + r.GetRegKeyValue(p, "DBServer", "") + ";Initial Catalog=" + r.GetRegKeyValue(p, "DBName", "") +
+                    ";User ID=" + r.GetRegKeyValue(p, "DBUser", "") + ";Password=" + r.GetRegKeyValue(p, "DBPass", ""));
+                sc.Open();
+                return sc;
+            }
+            string file = DataStandIn.Engine.LocalPath(CatalogPath);
+            bool bNew = !File.Exists(file);
+            SqliteConnection c = DataStandIn.Engine.Open(file, false);
+            if (bNew)
+                foreach (string sql in Schema)
+                    using (DbCommand cmd = Command(c, sql)) cmd.ExecuteNonQuery();
+            return c;
+        }
+
+        private static DbCommand Command(DbConnection c, string sql)
+        {
+            if (c is SqliteConnection)
+                return new SqliteCommand(DataStandIn.Engine.Translate(sql, true, false, out _), (SqliteConnection)c);
+            return new SqlCommand(sql, (SqlConnection)c);
+        }
+
+        private static DbCommand Command(DbConnection c, string sql, params object[] values)
+        {
+            DbCommand cmd = Command(c, sql);
+            for (int i = 0; i < values.Length; i++)
+            {
+                DbParameter p = cmd.CreateParameter();
+                p.ParameterName = "@p" + i;
+                p.Value = values[i] ?? DBNull.Value;
+                cmd.Parameters.Add(p);
+            }
+            return cmd;
+        }
+
+        private static DataTable Query(string sql, params object[] values)
+        {
+            using (DbConnection c = Open())
+            using (DbCommand cmd = Command(c, sql, values))
+            using (DbDataReader r = cmd.ExecuteReader())
+            {
+                DataTable dt = new DataTable();
+                dt.Load(r);
+                return dt;
+            }
+        }
+
+        private static int Execute(string sql, params object[] values)
+        {
+            using (DbConnection c = Open())
+            using (DbCommand cmd = Command(c, sql, values))
+                return cmd.ExecuteNonQuery();
+        }
+
+        public DataTable get_Data(string strSQL)
+        {
+            try
+            {
+                return Query(strSQL);
+            }
+            catch (Exception ex)
+            {
+                Logs.WriteLog("Excp(get_Data) " + ex.Message + " : " + strSQL, 0, 0);
+                return null;
+            }
+        }
+
+        /// <summary>get_Data for BackupAudit rows, with DateStamp as a date.</summary>
+        public DataTable get_Data_BackupAudit(string strSQL)
+        {
+            DataTable dt = get_Data(strSQL);
+            if (dt == null || !dt.Columns.Contains("DateStamp") || dt.Columns["DateStamp"].DataType == typeof(DateTime)) return dt;
+            DataTable typed = dt.Clone();
+            typed.Columns["DateStamp"].DataType = typeof(DateTime);
+            foreach (DataRow r in dt.Rows)
+                typed.ImportRow(r);
+            return typed;
+        }
+
+        public int update_Data(string strSQL)
+        {
+            try
+            {
+                return Execute(strSQL);
+            }
+            catch (Exception ex)
+            {
+                Logs.WriteLog("Excp(update_Data) " + ex.Message + " : " + strSQL, 0, 0);
+                return -1;
+            }
+        }
+
+        public string get_Scalar(string strSQL)
+        {
+            DataTable dt = get_Data(strSQL);
+            return dt != null && dt.Rows.Count > 0 && dt.Columns.Count > 0 ? Convert.ToString(dt.Rows[0][0]) : "";
+        }
+
+        /// <summary>The table's columns, or null when it does not exist.</summary>
+        private static DataColumnCollection Columns(string sTable)
+        {
+            try
+            {
+                return Query("SELECT * FROM [" + sTable + "] WHERE 1 = 0").Columns;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        public static bool CheckTableExists(string sTable) => Columns(sTable) != null;
+
+        public static bool CheckColumnExists(string sTable, string sColumn)
+        {
+            DataColumnCollection cols = Columns(sTable);
+            return cols != null && cols.Contains(sColumn);
+        }
+
+        /// <summary>Adds the column when the table lacks it: sJetType on the local catalog, sSQLType on SQL Server.</summary>
+        public static bool AddFields(string sTable, string sColumn, string sJetType, string sSQLType)
+        {
+            if (CheckColumnExists(sTable, sColumn)) return false;
+            string type = Global.intDBType == (int)enumDBType.enumSQLServer ? sSQLType : sJetType;
+            return new DBModule().update_Data("ALTER TABLE [" + sTable + "] ADD [" + sColumn + "] " + type) >= 0;
+        }
+
+        public static void UpdateFieldsWithDefault(string sTable, string sColumn, object oDefault)
+        {
+            Execute("UPDATE [" + sTable + "] SET [" + sColumn + "] = @p0 WHERE [" + sColumn + "] IS NULL", oDefault);
+        }
+
+        /// <summary>Reads the first Preferences row into Global.objdtPreferences and Preferences (credentials decrypted).</summary>
+        public static void LoadPreferences()
+        {
+            try
+            {
+                Global.objdtPreferences = Query("SELECT * FROM [Preferences] ORDER BY [ID]");
+                if (Global.objdtPreferences.Rows.Count == 0) return;
+                DataRow r = Global.objdtPreferences.Rows[0];
+                Func<string, string> s = n => r.Table.Columns.Contains(n) && r[n] != DBNull.Value ? Convert.ToString(r[n]) : "";
+                Func<string, string> d = n => Crypto.StringCheckAndDecrypt(s(n));
+                Preferences.ServerURL = d("ServerURL");
+                Preferences.FTPURL = d("FTPURL");
+                Preferences.FTPLogin = d("FTPLogin");
+                Preferences.FTPPassword = d("FTPPassword");
+                Preferences.UserLogIn = d("UserLogin");
+                Preferences.UserPassword = d("UserPassword");
+                Preferences.Authentication = d("Authentication");
+                Preferences.EncryptPW = d("EncryptPW");
+                Preferences.OverridePW = d("OverridePW");
+                Preferences.EntryName = d("EntryName");
+                Func<string, int> i = n => int.TryParse(s(n), out int v) ? v : 0;
+                Func<string, bool> b = n => s(n) == "1" || s(n) == "-1" || s(n).ToLower() == "true";
+                Preferences.FTPPort = s("FTPPort");
+                Preferences.EncryptMethod = i("EncryptMethod");
+                Preferences.ENC_CHECK = i("EncCheck");
+                Preferences.LockFeature = s("LockFeature");
+                Preferences.TempPath = s("TempPath");
+                Preferences.PatchRefPath = s("PatchRefPath");
+                Preferences.FIBTempPath = s("FIBTempPath");
+                Preferences.Timeout = i("Timeout");
+                Preferences.AutoRun = b("AutoRun");
+                Preferences.AutoFilter = b("AutoFilter");
+                Preferences.Advanced = b("Advanced");
+                Preferences.ThreatEnabled = i("ThreatEnabled");
+                Preferences.Modem = s("Modem");
+                Preferences.ModemType = i("ModemType");
+                Preferences.DialUp1 = s("DialUp1");
+                Preferences.DialUp2 = s("DialUp2");
+                Preferences.Prefix = s("Prefix");
+                Preferences.UsePrefix = b("UsePrefix");
+                Preferences.Areacode = s("Areacode");
+                Preferences.UseAreacode = b("UseAreacode");
+                Preferences.Firstname = s("Firstname");
+                Preferences.Lastname = s("Lastname");
+                Preferences.Company = s("Company");
+                Preferences.Address1 = s("Address1");
+                Preferences.Address2 = s("Address2");
+                Preferences.City = s("City");
+                Preferences.State = s("State");
+                Preferences.ZipCode = s("ZipCode");
+                Preferences.Country = s("Country");
+                Preferences.Telephone = s("Telephone");
+                Preferences.Fax = s("Fax");
+                Preferences.EMail = s("EMail");
+            }
+            catch (Exception ex)
+            {
+                Logs.WriteLog("Excp(LoadPreferences) " + ex.Message, 0, 0);
+            }
+        }
+
+        /// <summary>The sets for the combo: SetID, SetName, PType.</summary>
+        public static void EnumcboBackupSets(ref DataTable dt, long lngSetID, bool bAll)
+        {
+            try
+            {
+                DataTable rows = Query("SELECT [ID] AS [SetID], [Name] AS [SetName], [PType] FROM [SetNames] ORDER BY [Name]");
+                // the combo's values are the sets' ids as the callers give them (int)
+                dt = new DataTable();
+                dt.Columns.Add("SetID", typeof(int));
+                dt.Columns.Add("SetName", typeof(string));
+                dt.Columns.Add("PType", typeof(string));
+                foreach (DataRow r in rows.Rows)
+                    dt.Rows.Add(Convert.ToInt32(r["SetID"]), Convert.ToString(r["SetName"]), r["PType"] == DBNull.Value ? "" : Convert.ToInt32(r["PType"]).ToString());
+            }
+            catch (Exception ex)
+            {
+                Logs.WriteLog("Excp(EnumcboBackupSets) " + ex.Message, 0, 0);
+            }
+        }
+
+        /// <summary>The set to load: lngSetID when it exists, else the first set (0 when there is none).</summary>
+        public static int StartupSet(int lngSetID)
+        {
+            DataTable dt = Query("SELECT [ID] FROM [SetNames] ORDER BY CASE WHEN [ID] = @p0 THEN 0 ELSE 1 END, [ID]", lngSetID);
+            return dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+        }
+
+        public static int GetCBUType(int lngSetID)
+        {
+            DataTable dt = Query("SELECT [PType] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            return dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+        }
+
+        public static string IsSuspended(int lngSetID)
+        {
+            DataTable dt = Query("SELECT [Suspended] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            return dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0][0]) : "";
+        }
+
+        /// <summary>Loads the set's BackupSet rows into Global.lstCBUSetItem, with its AutoSelect and type.</summary>
+        public static void LoadGlobalArray(int lngSetID)
+        {
+            Global.lstCBUSetItem.Clear();
+            CBUSet.SetID = lngSetID;
+            CBUSet.BUType = GetCBUType(lngSetID);
+            DataTable dt = Query("SELECT [AutoSelect] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            CBUSet.AutoSelect = dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value && Convert.ToInt32(dt.Rows[0][0]) != 0;
+            foreach (DataRow r in Query("SELECT [ID], [FilePath], [FileName], [FileExt], [Type], [Status] FROM [BackupSet] WHERE [SetNameID] = @p0 ORDER BY [ID]", lngSetID).Rows)
+                CBUSet.BUItemLoad(Convert.ToInt32(r["ID"]), Convert.ToString(r["FilePath"]), Convert.ToString(r["FileName"]), Convert.ToString(r["FileExt"]),
+                    r["Type"] == DBNull.Value ? 0 : Convert.ToInt32(r["Type"]), r["Status"] == DBNull.Value ? 0 : Convert.ToInt32(r["Status"]));
+        }
+
+        /// <summary>Writes the set's selection (CBUSet.SaveBUItems) and its type; the set is then clean.</summary>
+        public static void SaveSet(int lngSetID, int intBUType, bool bSchedule)
+        {
+            CBUSet.SaveBUItems(lngSetID);
+            Execute("UPDATE [SetNames] SET [PType] = @p0 WHERE [ID] = @p1", intBUType, lngSetID);
+            Global.IsDirty = false;
+        }
+
+        public static void SaveAutoSelect(int lngSetID, bool bOn)
+        {
+            Execute("UPDATE [SetNames] SET [AutoSelect] = @p0 WHERE [ID] = @p1", bOn ? 1 : 0, lngSetID);
+        }
+
+        /// <summary>The number of plug-in items (FilePath ADDED_PLUGINS) the set holds.</summary>
+        public static int OpenBackupSetTable(int lngSetID)
+        {
+            DataTable dt = Query("SELECT COUNT(*) FROM [BackupSet] WHERE [SetNameID] = @p0 AND [FilePath] = 'ADDED_PLUGINS'", lngSetID);
+            return Convert.ToInt32(dt.Rows[0][0]);
+        }
+            /// <summary>The number of the set's catalog rows of an unfinished backup (Status 0), which Resume Last continues.</summary>
+        public static int ResumeSet(int lngSetID, bool bAsk)
+        {
+            if (!CheckTableExists("Catalog")) return 0;
+            return Convert.ToInt32(Query("SELECT COUNT(*) FROM [Catalog] WHERE [SetNameID] = @p0 AND [Status] = 0", lngSetID).Rows[0][0]);
+        }
+
+        /// <summary>Drops the set's unfinished catalog rows, so no resume is offered.</summary>
+        public static void CancelResumeBackup(int lngSetID)
+        {
+            if (CheckTableExists("Catalog")) Execute("DELETE FROM [Catalog] WHERE [SetNameID] = @p0 AND [Status] = 0", lngSetID);
+        }
+
+        /// <summary>True when chunk (split) rows of a backup are left in Split_Data.</summary>
+        public static bool CheckSplitDataExist()
+        {
+            if (!CheckTableExists("Split_Data")) return false;
+            return Convert.ToInt32(Query("SELECT COUNT(*) FROM [Split_Data]").Rows[0][0]) > 0;
+        }
+
+        /// <summary>The set's PostgreSQL and MySQL server logins (SetNames PSQL*/MySQL*) into Global; false when the set has none.</summary>
+        public static bool LoadParameters(int lngSetID)
+        {
+            if (!CheckColumnExists("SetNames", "PSQLInstance")) return false;
+            DataTable dt = Query("SELECT * FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            if (dt.Rows.Count == 0) return false;
+            DataRow r = dt.Rows[0];
+            Func<string, string> s = n => r[n] == DBNull.Value ? "" : Crypto.StringCheckAndDecrypt(Convert.ToString(r[n]));
+            Global.PSQLDBServer = s("PSQLInstance");
+            Global.PSQLDBPort = s("PSQLPort");
+            Global.PSQLDBUsername = s("PSQLUser");
+            Global.PSQLDBPassword = s("PSQLPass");
+            Global.MySQLDBServer = s("MySQLInstance");
+            Global.MySQLDBPort = s("MySQLPort");
+            Global.MySQLDBUsername = s("MySQLUser");
+            Global.MySQLDBPassword = s("MySQLPass");
+            return Global.PSQLDBServer != "" || Global.MySQLDBServer != "";
+        }
+
+        /// <summary>The SQL Server plug-in login (the Plugins\SQL Server key) into Global; false when none is stored.</summary>
+        public static bool LoadSQLParameters(int lngSetID)
+        {
+            RBCommon.RKey r = new RBCommon.RKey();
+            Global.SQLDBServer = r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Server", "");
+            Global.SQLDBUsername = r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "User", "");
+            Global.SQLDBPassword = Crypto.StringCheckAndDecrypt(r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Password", ""));
+            return Global.SQLDBServer != "";
+        }
+    }
+}

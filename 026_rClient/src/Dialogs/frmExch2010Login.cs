@@ -1,0 +1,9 @@
+// The smallest frmExch2010Login the main window needs to compile (issue 9 writes the dialog itself): only the members its callers use.
+using System.Windows.Forms;
+
+namespace rClient
+{
+    public class frmExch2010Login : Form
+    {
+    }
+}

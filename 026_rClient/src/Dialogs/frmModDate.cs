@@ -1,0 +1,11 @@
+// The smallest frmModDate the main window needs to compile (issue 9 writes the dialog itself): only the members its callers use.
+using System.Windows.Forms;
+
+namespace rClient
+{
+    public class frmModDate : Form
+    {
+        public string sPath = "";
+        public bool bFile;
+    }
+}

@@ -1,0 +1,12 @@
+// The smallest frmOneDrive the main window needs to compile (issue 9 writes the dialog itself): only the members its callers use.
+using System.Windows.Forms;
+
+namespace rClient
+{
+    public class frmOneDrive : Form
+    {
+        public frmOneDrive(string sOption)
+        {
+        }
+    }
+}

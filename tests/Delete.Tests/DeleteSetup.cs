@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Data.OleDb;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace Delete.Tests
+{
+    /// <summary>A client after a backup: settings (rbClient's SwitchDelete=True), a Jet catalog (backup.mdb) of one set
+    /// with three files, and their store files kept by the backup server stand-in on a free loopback port.</summary>
+    public sealed class DeleteSetup : IDisposable
+    {
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "del-" + Guid.NewGuid().ToString("N"));
+        public readonly string ClientDB, Storage, Mdb;
+        public readonly BackupServer.FtpServer Server;
+        public readonly Dictionary<string, long> Ids = new Dictionary<string, long>();
+
+        public DeleteSetup()
+        {
+            ClientDB = Directory.CreateDirectory(Path.Combine(Root, "client")).FullName;
+            Storage = Directory.CreateDirectory(Path.Combine(Root, "storage")).FullName;
+            Mdb = Path.Combine(ClientDB, "backup.mdb");
+            File.WriteAllText(Path.Combine(Storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=Active\n");
+            Server = new BackupServer.FtpServer(Storage, 0);
+            Server.Start();
+            foreach (string path in new[] { @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", @"SOFTWARE\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings" })
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(path))
+                {
+                    k.SetValue("ClientDB", ClientDB);
+                    k.SetValue("DBType", "0");
+                    k.SetValue("Culture", "English US");
+                    k.SetValue("SwitchDelete", "True");
+                }
+            Restore.UIControls.Manager.LogFile = Path.Combine(Root, "delete.log");
+            Restore.UIControls.Manager.LogLevel = 4;
+            File.WriteAllBytes(Mdb, new byte[0]);
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Mdb))
+            {
+                db.Open();
+                foreach (string ddl in new[] {
+                    "CREATE TABLE [SetNames]([ID] COUNTER PRIMARY KEY, [Name] Text(255))",
+                    "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, [DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Restore] LONG, [Delete] LONG, [Status] LONG, [Attributes] Memo, [Filename] Memo, [StoreMethod] LONG, [StoreName] Text(255), [LongPathID] LONG, [OrigSize] Double, [PrepSize] Double, [PrepResult] LONG, [TrfResult] LONG, [EncryptMethod] LONG, [SubFolder] Text(255), [Patch] LONG, [Plugin] Text(255), [FullPFolder] Text(255), [ModifiedDate] DateTime, [PatchName] Text(255), [DependentFolder] Text(255), [BackupLocation] Text(50), [LPathID] LONG, [FileIndex] LONG)",
+                    "CREATE TABLE [Preferences]([FTPLogin] Text(255), [FTPPassword] Text(255), [ServerURL] Text(255), [FTPPort] Text(10), [Authentication] Text(255), [TempPath] Text(255))",
+                    "CREATE TABLE [LongPaths256]([LPathID] LONG, [SourceFolder] Memo, [SourceFile] Memo, [DestFolder] Memo, [DestFile] Memo, [Extension] Text(10), [SetNameID] LONG)" })
+                    new OleDbCommand(ddl, db).ExecuteNonQuery();
+                var pref = new OleDbCommand("INSERT INTO [Preferences] VALUES (?, ?, ?, ?, ?, ?)", db);
+                foreach (string v in new[] { RBCommon.RKey.StringEncrypt("alice"), RBCommon.RKey.StringEncrypt("s3cret"), RBCommon.RKey.StringEncrypt("127.0.0.1"),
+                    Server.Port.ToString(), RBCommon.RKey.StringEncrypt("grp1"), Path.Combine(Root, "temp") })
+                    pref.Parameters.AddWithValue("?", v);
+                pref.ExecuteNonQuery();
+                new OleDbCommand("INSERT INTO [SetNames]([Name]) VALUES ('Documents')", db).ExecuteNonQuery();
+                foreach (string name in new[] { "report.txt", "todo.txt", "cat.jpg" })
+                    BackedUp(db, name);
+            }
+        }
+
+        /// <summary>A file the backup stored as /set1/F&lt;n&gt;.x01 on the server and cataloged.</summary>
+        void BackedUp(OleDbConnection db, string name)
+        {
+            string store = "F" + (Ids.Count + 1) + ".x01";
+            Directory.CreateDirectory(Path.Combine(Storage, "alice", "set1"));
+            File.WriteAllText(StoreFile(store), name);
+            var ins = new OleDbCommand("INSERT INTO [Catalog]([DateStamp], [SetNameID], [Extension], [File], [Restore], [Delete], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [OrigSize], [PrepSize], [EncryptMethod], [SubFolder], [Patch], [Plugin], [BackupLocation], [LPathID]) VALUES (?, 1, 'x01', ?, 0, 0, 2, '32', ?, 1, ?, 10, 10, 7, '/set1', 0, '', '1000', 0)", db);
+            foreach (object v in new object[] { new DateTime(2026, 12, 1, 8, 0, 0).AddHours(Ids.Count), name, @"C:\docs\" + name, store })
+                ins.Parameters.AddWithValue("?", v);
+            ins.ExecuteNonQuery();
+            Ids[name] = Convert.ToInt64(new OleDbCommand("SELECT MAX([ID]) FROM [Catalog]", db).ExecuteScalar());
+        }
+
+        public string StoreFile(string store) { return Path.Combine(Storage, "alice", "set1", store); }
+
+        public string StoreOf(string name) { return StoreFile("F" + Ids[name] + ".x01"); }
+
+        public long[] CatalogIds(string where = "")
+        {
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Mdb))
+            {
+                db.Open();
+                var ids = new List<long>();
+                using (var r = new OleDbCommand("SELECT [ID] FROM [Catalog] " + where + " ORDER BY [ID]", db).ExecuteReader())
+                    while (r.Read()) ids.Add(Convert.ToInt64(r[0]));
+                return ids.ToArray();
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+            Server.Stop();
+            try { Directory.Delete(Root, true); } catch (Exception) { }
+        }
+
+        public static T Field<T>(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(name);
+        }
+    }
+}
