@@ -12,7 +12,7 @@ for proj in $(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.cspr
   name=$(basename "$proj" .csproj)
   dlls+=("$(dirname "$proj")/bin/Debug/net48/$name.dll")
 done
-xvfb-run -a mono "$runner" "${dlls[@]}" -noshadow -xml out/test-results/all.xml "$@"
+xvfb-run -a mono "$runner" "${dlls[@]}" -noshadow -parallel none -xml out/test-results/all.xml "$@"
 python3 - out/test-results/all.xml <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:

@@ -80,7 +80,9 @@ namespace DataStandIn
 
         public override void Close()
         {
-            foreach (var r in Readers.ToArray()) r.Close();
+            StandInReader[] open;
+            lock (Readers) open = Readers.ToArray();
+            foreach (var r in open) r.Close();
             Db?.Dispose();
             Db = null;
             Tx = null;
@@ -300,7 +302,7 @@ namespace DataStandIn
         {
             r = inner; this.owner = owner; this.closeConnection = closeConnection; this.affected = affected; this.tracked = tracked;
             if (r == null) Close();
-            tracked?.Readers.Add(this);
+            if (tracked != null) lock (tracked.Readers) tracked.Readers.Add(this);
         }
 
         public override int Depth => 0;
@@ -360,7 +362,7 @@ namespace DataStandIn
         {
             if (closed) return;
             closed = true;
-            tracked?.Readers.Remove(this);
+            if (tracked != null) lock (tracked.Readers) tracked.Readers.Remove(this);
             r?.Close();
             owner?.Dispose();
             closeConnection?.Close();

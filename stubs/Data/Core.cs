@@ -1,7 +1,8 @@
 // Stand-in for Jet (Microsoft.Jet.OLEDB.4.0) and SQL Server: the shared core of the System.Data.OleDb and
 // System.Data.SqlClient stand-ins. A Jet database is the SQLite file that Data Source names; a SQL Server
 // database is <folder>/<name>.mdf, a SQLite file in the folder that RB_SQLSERVER_DIR names (default: sqlserver/
-// beside this assembly). It hands on to Mono.Data.Sqlite and translates only the Jet and T-SQL the product sends.
+// beside this assembly). Files run in WAL mode, so that, as with Jet, open readers do not block writers. It hands on
+// to Mono.Data.Sqlite and translates only the Jet and T-SQL the product sends.
 using System;
 using System.Collections.Generic;
 using System.Data;

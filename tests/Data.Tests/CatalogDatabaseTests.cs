@@ -14,11 +14,7 @@ namespace Data.Tests
     {
         static readonly string Work = Path.Combine(Path.GetTempPath(), "DataTests_" + Guid.NewGuid().ToString("N"));
 
-        static CatalogDatabaseTests()
-        {
-            Directory.CreateDirectory(Work);
-            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.Combine(Work, "sqlserver"));
-        }
+        static CatalogDatabaseTests() { Directory.CreateDirectory(Work); }   // SQL Server databases: sqlserver/ beside this assembly
 
         /// <summary>The SQL a part's source sends: the string literals (joined by +) assigned to 'variable', read from the first commit.</summary>
         static string[] SqlOf(string file, string variable, string start)

@@ -1,0 +1,92 @@
+using System;
+using System.Data.OleDb;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using PrivaTor;
+using Xunit;
+
+namespace PrivaTor.Tests
+{
+    /// <summary>011's jobs on a catalog (backup.mdb) in a temp ClientDB folder, through the Jet stand-in.</summary>
+    public class LongFileTests
+    {
+        static readonly string ClientDB = Path.Combine(Path.GetTempPath(), "PrivaTorTests_" + Guid.NewGuid().ToString("N"));
+
+        static LongFileTests()
+        {
+            // this AppDomain's HKLM lives in a temp folder (Mono reads MONO_REGISTRY_PATH once, on first use)
+            string keep = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(ClientDB, "registry"));
+            Registry.LocalMachine.OpenSubKey("SOFTWARE")?.Close();
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", keep);
+            using (var k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
+            {
+                k.SetValue("DBType", "0");
+                k.SetValue("ClientDB", ClientDB);
+            }
+            File.WriteAllBytes(Path.Combine(ClientDB, "backup.mdb"), new byte[0]);
+            Sql("CREATE TABLE [Catalog]([ID] AUTOINCREMENT PRIMARY KEY, [SetNameID] LONG, [Extension] TEXT(5), [File] MEMO, [Filename] MEMO, [LongPathID] LONG)",
+                "CREATE TABLE [LongPaths]([PathID] AUTOINCREMENT PRIMARY KEY, [LongPath] MEMO)",
+                "CREATE TABLE [LongPaths256]([LPathID] AUTOINCREMENT NOT NULL PRIMARY KEY ,[SourceFolder] MEMO NOT NULL ,[SourceFile] MEMO NOT NULL ,[DestFolder] MEMO NOT NULL ,[DestFile] MEMO NOT NULL, [SetNameID] LONG, [Extension] TEXT(10))");
+        }
+
+        static int Sql(params string[] statements)
+        {
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(ClientDB, "backup.mdb")))
+            {
+                db.Open();
+                return statements.Sum(s => new OleDbCommand(s, db).ExecuteNonQuery());
+            }
+        }
+
+        static string Folder(string name, params string[] files)
+        {
+            string dir = Path.Combine(ClientDB, name);
+            Directory.CreateDirectory(dir);
+            foreach (var f in files) File.WriteAllText(Path.Combine(dir, f), f);
+            return dir;
+        }
+
+        [Fact]
+        public void GetLongFileName_copies_the_first_file_not_in_the_catalog_under_a_short_name()
+        {
+            string src = Folder("src1", "a.txt", "VeryLongReport.docx"), temp = Path.Combine(ClientDB, "temp1");
+            Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (1, 'x01', '" + Path.Combine(src, "a.txt") + "')");
+            var result = new Genral().GetLongFileName(src, "x01", 1, temp, 8);
+            Assert.Equal(Path.Combine(src, "VeryLongReport.docx"), result[0]);
+            Assert.Equal("VeryLongReport.docx", File.ReadAllText(Path.Combine(temp, "VeryLong.docx")));
+        }
+
+        [Fact]
+        public void GetLongFileName_copies_nothing_for_a_set_without_catalog_rows()
+        {
+            string src = Folder("src2", "b.txt"), temp = Path.Combine(ClientDB, "temp2");
+            Assert.Equal("", new Genral().GetLongFileName(src, "x01", 99, temp, 8)[0]);
+            Assert.False(Directory.Exists(temp));
+        }
+
+        [Fact]
+        public void GetAll256FilesfromDir_records_each_path_over_255_characters_once()
+        {
+            string deep = Path.Combine(Folder("scan", "short.txt"), new string('d', 200), new string('e', 40));
+            Directory.CreateDirectory(deep);
+            File.WriteAllText(Path.Combine(deep, new string('f', 60) + ".txt"), "");
+            for (int run = 0; run < 2; run++)
+            {
+                var lf = new LongFiles { DbType = 0, MDBPath = ClientDB, MDBName = "backup.mdb", lngSetID = 4, Ext = "x03" };
+                lf.GetAll256FilesfromDir(Path.Combine(ClientDB, "scan"));
+                lf.BackupThread.Join();
+                Assert.Equal("Completed", lf.LFStatus);
+                Assert.Equal(new[] { Path.Combine(deep, new string('f', 60) + ".txt") }, lf.GetAll256Files());
+            }
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(ClientDB, "backup.mdb")))
+            {
+                db.Open();
+                var cmd = new OleDbCommand("SELECT COUNT(*) FROM [LongPaths256] WHERE SetNameID = 4 AND Extension = 'x03' AND SourceFolder = ?", db);
+                cmd.Parameters.AddWithValue("@f", deep + Path.DirectorySeparatorChar);
+                Assert.Equal(1, cmd.ExecuteScalar());
+            }
+        }
+    }
+}
