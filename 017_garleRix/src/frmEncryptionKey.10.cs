@@ -13,7 +13,6 @@ using Dart.PowerTCP.Ftp;
 using DESBytes;
 using Xceed.Zip;
 using Xceed.FileSystem;
-using RBCRYPTO2009;
 
 using Microsoft.Win32;
 
@@ -23,7 +22,6 @@ namespace garleRix
 {
     public partial class frmEncryptionKey : System.Windows.Forms.Form
     {
-        private static bool NO_CATALOG_FOUND = false;
         #region Get server latest folder
 
 

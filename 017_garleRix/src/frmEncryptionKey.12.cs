@@ -9,13 +9,11 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using Dart.PowerTCP.Ftp;
 
-using CREngine;
 using Microsoft.Win32;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
 using System.Runtime;
 
-using rbWindowStyles;
 
 namespace garleRix
 {

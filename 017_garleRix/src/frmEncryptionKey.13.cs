@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.IO;
-using RBSysLibNet;
 using System.Data.OleDb;
 using Microsoft.Win32;
 using System.Data.SqlClient;
@@ -1004,7 +1003,7 @@ namespace garleRix
                                 {
                                     rbManager.WriteLog("Process.Start()24...", 0);
                                     string appPaths = Application.StartupPath;
-                                    appPaths = appPaths.Substring(0, appPaths.LastIndexOf('\\'));
+                                    appPaths = appPaths.Substring(0, appPaths.LastIndexOf(Path.DirectorySeparatorChar));
                                     appPaths = rbManager.AppendBS(appPaths) + "RBRestore.exe";
                                     try
                                     {

@@ -7,7 +7,6 @@ using System.Timers;
 using System.Xml.XPath;
 using garleRix;
 using RBSysLibNet82;
-using rbsBMR;
 using Xceed.Zip;
 using Dart.PowerTCP.Ftp;
 using System.Data.SqlClient;
@@ -16,7 +15,6 @@ using Xceed.Compression.Formats;
 using Xceed.FileSystem;
 using Xceed.Zip.Archive;
 using Microsoft.Win32;
-using diCrSysAPINet;
 using Microsoft.Experimental.IO;
 
 

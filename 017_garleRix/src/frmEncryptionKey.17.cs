@@ -1,5 +1,3 @@
-using rbSysLibNet82;
-using rbSysLibNet82.Software;
 using System.Windows.Forms;
 
 namespace garleRix
@@ -12,9 +10,5 @@ namespace garleRix
         private const string REMOTE_BACKUP_SETTINGS = @"Quantum Tech, Inc.\Remote Backup\Settings";
         private const string RBS_SERVER_UTILITY = @"Quantum Tech, Inc.\RBSServer\Utility";
         private const string RBS_SERVER_SETTINGS = @"Quantum Tech, Inc.\RBSServer\Settings";
-        /// <summary>
-        /// Static, so every instance of this form shares one flag, false until set.
-        /// </summary>
-        private static bool NO_CATALOG_FOUND = false;
     }
 }

@@ -8,17 +8,12 @@ using System.Security.Cryptography;
 using System.ServiceProcess;
 using System.Windows.Forms;
 using System.Threading;
-using RBDR;
 using garleRix;
-using RBCloudUpload;
 
-using DartSFTP;
 using Microsoft.Win32;
 using System.Drawing.Drawing2D;
 using Dart.PowerTCP.Ftp;
 using System.Net.Mail;
-using Interop.DartFtp;
-using diFTP20;
 
 namespace garleRix
 {

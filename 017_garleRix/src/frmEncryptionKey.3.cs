@@ -2,8 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using RBSecurity;
-using RBCsys;
 
 
 namespace garleRix

@@ -1,13 +1,10 @@
 using System;
 using System.ComponentModel;
-using diCrSysAPINet;
 using System.Windows.Forms;
 using System.IO;
 using System.Data.SqlClient;
-using rbSamba;
 
 using Dart.PowerTCP.Ftp;
-using rbsBMR;
 
 using RBSysLibNet82;
 #pragma warning disable 618
@@ -19,6 +16,7 @@ namespace garleRix
     /// </summary>
     public partial class frmEncryptionKey : System.Windows.Forms.Form
     {
+#if false // repeats of fields declared (with their initial values) in frmEncryptionKey.cs, ProgressMax in frmencryptionkey.6.cs: those build
         #region Windows Form Designer generated code
         private System.Windows.Forms.TextBox txtTemp;
         private System.Windows.Forms.TextBox txtEncryptionKey;
@@ -56,6 +54,7 @@ namespace garleRix
         /// </summary>
         private int SambaRetryCNT;
         #endregion
+#endif
 
         #region DoDisaster - R
         /// <summary>

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.IO;
 using System.Text;
 using Microsoft.Win32;
-using RBOpsSyncLib;
 using Xceed.FileSystem;
 using Xceed.Zip;
 using System.Security.AccessControl;

@@ -5,7 +5,6 @@ using System.Web;
 using System.Data.SqlClient;
 using System.Security;
 
-using CT = garleRix.clsTimezone;
 
 namespace garleRix
 {

@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using RBSysLibNet82;
 using Microsoft.Experimental.IO;
 using Microsoft.Win32;
-using rbBMR;
 
 namespace garleRix
 {
@@ -498,17 +497,11 @@ namespace garleRix
         private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filepath);
 
         /// <summary>
-        /// These are native entry points in PWCE2A.DLL. The DLL must be present beside the
-        /// executable or on the search path the first time any of them is called, or a
-        /// DllNotFoundException is thrown.
+        /// These are the entry points of the PWCE2A patch engine (the PatchEngine stand-in).
         /// </summary>
-        [DllImport("PWCE2A.DLL")]
-        public static extern void PwaEnableThreadMode(long bEnable);
-        [DllImport("PWCE2A.DLL")]
-        public static extern long PwaSetThreadPriority(long nPriority);
-        [DllImport("PWCE2A.DLL")]
-        public static extern long PwaApplyPatch(string pszPatchFilePath, string pszOriginalFilePath, string pszOutputFilePath);
-        [DllImport("PWCE2A.DLL")]
-        public static extern long PwaGetRunningStatus();
+        public static void PwaEnableThreadMode(long bEnable) => PWCE2A.PwaEnableThreadMode(bEnable);
+        public static long PwaSetThreadPriority(long nPriority) => PWCE2A.PwaSetThreadPriority(nPriority);
+        public static long PwaApplyPatch(string pszPatchFilePath, string pszOriginalFilePath, string pszOutputFilePath) => PWCE2A.PwaApplyPatch(pszPatchFilePath, pszOriginalFilePath, pszOutputFilePath);
+        public static long PwaGetRunningStatus() => PWCE2A.PwaGetRunningStatus();
     }
 }

@@ -1,6 +1,5 @@
 using Dart.PowerTCP.Ftp;
 using Microsoft.Experimental.IO;
-using RBSys8;
 using System;
 using System.Data.OleDb;
 using System.IO;

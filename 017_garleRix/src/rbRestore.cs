@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using System.Net.Sockets;
 using System.Data.Sql;
 using System.Threading;
-using rbsBMR;
 using Dart.PowerTCP.Ftp;
 using System.Security.Cryptography;
 using System.Globalization;

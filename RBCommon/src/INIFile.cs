@@ -110,7 +110,7 @@ public class INIFile
     {
         enc = new UTF8Encoding(false);
         var lines = new List<string>();
-        if (string.IsNullOrEmpty(path) || !File.Exists(path)) return lines;
+        if (string.IsNullOrEmpty(path) || (!File.Exists(path) && !File.Exists(path.Replace('\\', '/')))) return lines;   // Mono: Exists takes no \ as a separator, the reader does
         using (var sr = new StreamReader(path, enc, true))
         {
             string line;
