@@ -1,4 +1,3 @@
-using rbAutoUpdate;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
