@@ -181,6 +181,8 @@ namespace ZalroVel
                 }
                 if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
                 UpdateToolStripStatus("Compressing Catalog...");
+                // the transfer stage dropped objTransfer; the catalog send uses it (as tmr_Progress_Tick makes it on first use)
+                if (objTransfer == null) ServerTransfer_For_SendDB();
                 if (IsCloudBackup && !IsServerBackup) Send_Catalog_Cloud(); else Send_Catalog();
                 ST_TransCompleted = true;
                 UpdateToolStripStatus(sBackupProgressStatus.ToUpper() == "CANCEL" ? "Backup cancelled." : "Backup completed.");

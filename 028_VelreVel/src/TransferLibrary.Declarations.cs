@@ -216,14 +216,14 @@ namespace VelreVel
                 WriteLogFile((e.Sent ? "> " : "< ") + System.Text.Encoding.Default.GetString(e.Buffer).Trim(), 0, 1);
         }
 
-        /// <summary>014: the catalog encrypted for the clouds into sTempPath with the product's method number
+        /// <summary>014: the catalog zip in sTempPath (sFile its name) encrypted into sTempPath with the product's method number
         /// (2..7 = DES, TDES, Blowfish, AES-128/192/256) and the key as text; "" when it fails.</summary>
         public string BCEncrypt(string sFile, string sTempPath, string sKey, int iEncMethod)
         {
             try
             {
                 short hCrypSys = (short)(iEncMethod - 2);
-                string sIn = sFile, sOut = AppendBS(sTempPath) + Path.GetFileName(sFile) + ".enc", sKeyHex = Reg_String2Hex(sKey);
+                string sIn = AppendBS(sTempPath) + Path.GetFileName(sFile), sOut = sIn + ".enc", sKeyHex = Reg_String2Hex(sKey);
                 bool bFileOut = true, bEncrypt = true;
                 if (iEncMethod < 2 || iEncMethod > 7 || !LibObj.EncryptFile(ref hCrypSys, ref sIn, ref sOut, ref bFileOut, ref sKeyHex, ref bEncrypt))
                     return "";

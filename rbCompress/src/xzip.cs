@@ -126,10 +126,11 @@ namespace rbCompress
             {
                 foreach (string part in parts)
                 {
+                    string store = Store(part);
                     if (hCrypSys >= 0)
                     {
                         encProgress?.Invoke(Source, Destination, size);
-                        string plain = part + ".tmp", output = part, key = StrHexKey;
+                        string plain = part + ".tmp", output = store, key = StrHexKey;
                         bool fileOut = true, encrypt = true;
                         File.Delete(plain);
                         File.Move(part, plain);
@@ -137,19 +138,31 @@ namespace rbCompress
                         File.Delete(plain);
                         if (!ok) throw new InvalidOperationException("Encryption failed for " + Source);
                     }
-                    cbytes += new FileInfo(part).Length;
-                    CopyToTargets(part);
-                    googleDriveFileId = UploadToCloud(part);
+                    else if (store != part) { File.Delete(store); File.Move(part, store); }
+                    cbytes += new FileInfo(store).Length;
+                    CopyToTargets(store);
+                    googleDriveFileId = UploadToCloud(store);
                 }
             }
             catch (Exception ex)
             {
-                foreach (string part in parts) try { File.Delete(part); } catch (Exception) { }
+                foreach (string part in parts) try { File.Delete(part); File.Delete(Store(part)); } catch (Exception) { }
                 encError?.Invoke(Source, Destination, ex.Message, moddate, bSplit, false);
                 return true;
             }
             encComplete?.Invoke(Source, Destination, size, cbytes, moddate, FileCount, googleDriveFileId, "", logName, OneDriveDownloadFileID, OneDriveDownloadFile);
             return true;
+        }
+
+        /// <summary>Where a finished store file goes: for a server transfer the transfer cache TempPathLocation\Cache\SubFolder
+        /// (where 014/028 send it from, as ScanEngine's getDestinationPath puts it); else the Destination ScanEngine gave.
+        /// Method 10 and split items already have their place in Destination.</summary>
+        private string Store(string part)
+        {
+            if (!IsServerTrans || bSplit || EncryptMethod == 10) return part;
+            string dir = Path.Combine(Local(TempPathLocation), "Cache", SubFolder);
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, Path.GetFileName(part));
         }
 
         /// <summary>The cCryptoSys cipher number of a product method (method less 2, 0 as 2), -1 for none.</summary>

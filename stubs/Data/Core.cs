@@ -22,6 +22,8 @@ namespace DataStandIn
         internal const string DateFormat = "yyyy-MM-dd HH:mm:ss";
         static Engine()
         {
+            // every assembly that links these sources has its own Engine, and all of them share Mono.Data.Sqlite's function list
+            lock (typeof(SqliteFunction))
             foreach (var t in new[] { typeof(FnIsNull), typeof(FnRight), typeof(FnFirst), typeof(FnLast), typeof(FnDateDiff), typeof(FnCharIndex),
                 typeof(FnReverse), typeof(FnDateValue), typeof(FnCLng), typeof(FnServerProperty) })
                 SqliteFunction.RegisterFunction(t);
@@ -70,7 +72,7 @@ namespace DataStandIn
         internal static SqliteConnection Open(string file, bool tsql)
         {
             var c = new SqliteConnection("Data Source=" + file + ";Version=3;Journal Mode=Wal;");   // Open sets the journal mode: keep WAL
-            c.Open();
+            lock (typeof(SqliteFunction)) c.Open();   // Open walks the function list that another Engine may be filling
             // other connections and programs share the file as they share a Jet file: readers must not block writers
             Run(c, "PRAGMA busy_timeout=30000; PRAGMA journal_mode=WAL");
             if (tsql)

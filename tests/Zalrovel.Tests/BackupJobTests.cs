@@ -74,11 +74,11 @@ namespace Zalrovel.Tests
                     "[Break1Resume] DateTime, [Break2] LONG, [Break2Pause] DateTime, [Break2Resume] DateTime, [Status] LONG)",
                 "INSERT INTO [SetNames]([ID], [Name], [AutoSelect], [BUType], [PType]) VALUES (1, 'Documents', 0, 3, 0)",
                 "INSERT INTO [Schedule]([SetNameID], [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split], [BUType]) " +
-                    "VALUES (1, '1000', 6, 10, 1, 0, 0, 0, 0, 'false', 3)",
+                    "VALUES (1, '1000', 6, 7, 1, 0, 0, 0, 0, 'false', 3)",
                 "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, '" + Path.GetDirectoryName(data) + "', 'data', '', 2, 2)",
                 "INSERT INTO [Preferences]([FTPLogin], [FTPPassword], [ServerURL], [FTPPort], [Authentication], [TempPath], [PatchRefPath], [EncryptPW], [EncryptMethod], [HowHeard]) VALUES ('" +
                     enc("alice") + "', '" + enc("s3cret") + "', '" + enc("127.0.0.1") + "', '" + server.Port + "', '" + enc("grp1") + "', '" + Path.Combine(Work, "temp") + "', '" +
-                    Path.Combine(Work, "temp") + "', 'secret passphrase', 7, '')");
+                    Path.Combine(Work, "temp") + "', '0123456789abcdef0123456789abcdef', 7, '')");
             // the installer's templates: a transaction database and the list of them (DBTemp)
             Sql(Path.Combine(app, "TempDB", "tempDB.mdb"),
                 "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
@@ -132,10 +132,12 @@ namespace Zalrovel.Tests
         public void FileBackupScansPreparesSendsAndCatalogs()
         {
             string log = Run("1", "N");
-            string[] sent = Directory.Exists(Path.Combine(storage, "alice")) ? Directory.GetFiles(Path.Combine(storage, "alice"), "*", SearchOption.AllDirectories) : new string[0];
+            string[] sent = Directory.Exists(Path.Combine(storage, "alice")) ? Directory.GetFiles(Path.Combine(storage, "alice"), "*.rbx", SearchOption.AllDirectories) : new string[0];
             DataTable cat = Query(Path.Combine(app, "backup.mdb"), "SELECT [Filename], [StoreName], [ProcessStage] FROM [Catalog] WHERE [SetNameID] = 1");
             DataTable audit = Query(Path.Combine(app, "backup.mdb"), "SELECT [Status], [Selected], [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1");
             Assert.True(sent.Length == 3, log);
+            // the session's end sends the catalog copy, the logs and the session info into the session folder
+            Assert.True(new[] { "backup!mdb{1}(B).001", "logs.zip", "%session$info.ini" }.All(f => File.Exists(Path.Combine(storage, "alice", "001", f))), log);
             Assert.Equal(1, audit.Rows.Count);
             Assert.Equal(6, Convert.ToInt32(audit.Rows[0]["Status"]));
             Assert.Equal(3, Convert.ToInt32(audit.Rows[0]["Selected"]));

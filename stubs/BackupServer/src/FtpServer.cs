@@ -408,12 +408,16 @@ namespace BackupServer
                     Reply("226 Transfer complete.");
                     break;
                 case "STOR": case "APPE":
-                    using (FileStream fs = new FileStream(Real(arg), verb == "APPE" ? FileMode.Append : rest > 0 ? FileMode.OpenOrCreate : FileMode.Create, FileAccess.Write))
+                    string stored = Real(arg);
+                    using (FileStream fs = new FileStream(stored, verb == "APPE" ? FileMode.Append : rest > 0 ? FileMode.OpenOrCreate : FileMode.Create, FileAccess.Write))
                     {
                         if (verb == "STOR" && rest > 0) { fs.SetLength(rest); fs.Seek(rest, SeekOrigin.Begin); }
                         Reply("150 Opening Binary mode data connection for " + Path.GetFileName(arg) + ".");
                         using (TcpClient c = OpenData()) c.GetStream().CopyTo(fs);
                     }
+                    // the client sends store files under their new-extension name (store name + "1", 028 sFileExt);
+                    // the server keeps them under the store name, which the client verifies, syncs and restores
+                    if (Regex.IsMatch(stored, @"\.rb[a-z]*1$", RegexOptions.IgnoreCase)) { File.Delete(stored.Remove(stored.Length - 1)); File.Move(stored, stored.Remove(stored.Length - 1)); }
                     Reply("226 Transfer complete.");
                     break;
                 case "DELE": File.Delete(Existing(arg)); Reply("250 DELE command successful."); break;
