@@ -12,7 +12,7 @@ using System.Data;
 
 namespace CalbeZo
 {
-	public partial class calbeZo : System.Windows.Forms.Form
+	public partial class calbeZo : CatalogForm
 	{
 		// NGrestoreUI and oleDB: declared in calbeZo.cs (the copy that builds)
 

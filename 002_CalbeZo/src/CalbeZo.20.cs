@@ -9,7 +9,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         /// <summary>
         /// Builds a new cRestore from cRestCopy, adding what the catalog database knows about

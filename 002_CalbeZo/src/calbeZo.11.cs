@@ -8,7 +8,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         #region old_getInfoFromSQLDB:PopulateRestore_forSQLDB_old()
 

@@ -1,5 +1,5 @@
 namespace CalbeZo {
-	public partial class calbeZo    : System.Windows.Forms.Form
+	public partial class calbeZo    : CatalogForm
 	{
 		
 		#region Restore Routines

@@ -10,7 +10,7 @@ using System.Globalization;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         /// <summary>
         /// Builds the listing of files that can be restored and returns an open reader over it, or

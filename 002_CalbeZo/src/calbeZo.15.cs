@@ -13,7 +13,7 @@ using Microsoft.Experimental.IO;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         #region AddMarkedFilestoRestore
         private void AddMarkedFilestoRestore()

@@ -11,7 +11,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : System.Windows.Forms.Form
+    public partial class calbeZo : CatalogForm
     {
         /// <summary>
         /// Reads the Access catalogue rows into NGrestoreUI.cRestoreList, one cRestore per row, and

@@ -13,7 +13,7 @@ using System.Windows.Forms.VisualStyles;
 
 namespace CalbeZo
 {
-	public partial class calbeZo : Form
+	public partial class calbeZo : CatalogForm
 	{
 		
 		/// <summary>

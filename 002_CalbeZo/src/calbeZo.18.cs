@@ -16,7 +16,7 @@ using System.Globalization;
 #endregion
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         #region "Restore Data"
         private SqlDataReader RestoreQuery_SQL_OPTIMIZED_SP(long lngSetID, bool bLatestOnly, string sMask, DateTime dtFrom, DateTime dtTo, bool bAllSets, bool bAllDate, string sDateSearch, string sBackupLocation)

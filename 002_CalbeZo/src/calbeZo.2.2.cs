@@ -15,7 +15,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
 
         #region ***Events***

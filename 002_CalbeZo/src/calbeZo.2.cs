@@ -10,7 +10,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         private void RBrestoreUI_RestoreFinished(object sender, EventArgs e)
         {

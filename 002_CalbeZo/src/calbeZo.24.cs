@@ -20,128 +20,8 @@ using Restore;
 using Restore.UIControls;
 namespace CalbeZo
 {
-    public partial class calbeZo : System.Windows.Forms.Form
+    public partial class calbeZo : CatalogForm
     {
-        private void Update_FileIndex_BackEnd()
-        {
-            string query = "";
-            try
-            {
-                // Worked example for "C:\Data\report.txt": the reversed text up to its first
-                // backslash, reversed back, is "report.txt". It is found at 1-based position 9,
-                // and minus 2 gives 7, the 0-based position of the last backslash. This matches
-                // LastIndexOf in Update_FileIndex_MDB. Rows with an LPathID keep their path in
-                // LongPaths256, so they are left out. Only rows with no FileIndex yet (NULL or 0)
-                // are touched, so a rerun does not recompute finished rows.
-                query = "UPDATE [Catalog]  SET FileIndex = (CHARINDEX(REVERSE(SUBSTRING(REVERSE([Filename]),0,CHARINDEX('\\',REVERSE([Filename])))), [Filename]) - 2)  WHERE (LPathID IS NULL OR LPathID = 0) AND ([FileName] IS NOT NULL) AND (FileIndex IS NULL OR FileIndex = 0) ";
-                var i = set_Data(query);
-                Manager.WriteLog("Records affected - " + i);
-            }
-            catch (Exception ex)
-            {
-                Manager.WriteLog("Excp(Update_FileIndex_BackEnd) - " + ex.Message.ToString());
-            }
-            return;
-        }
-        private void Update_FileIndex_MDB()
-        {
-            try
-            {
-                Stopwatch st = new Stopwatch();
-                DataSet ds = new DataSet();
-
-                st.Start();
-                // This works in batches of at most 200000 rows past lngFileIndexCatID, so each
-                // call resumes where the last one stopped. CommandTimeout 0 below means the fill
-                // is never cut off by a timeout.
-                var sqlQry = "SELECT Top 200000 ID, Filename, FileIndex FROM [Catalog] WHERE [ID] > " + lngFileIndexCatID;
-                Manager.WriteLog("Calling(Update_FileIndex_MDB) - " + sqlQry);
-
-                var sqlConn = new OleDbConnection();
-                sqlConn.ConnectionString = _ConnString;
-                sqlConn.Open();
-
-                var dAdapter = new OleDbDataAdapter(new OleDbCommand(sqlQry, sqlConn) { CommandTimeout = 0 });
-                Manager.WriteLog("Phase - 1 => " + lngFileIndexCatID);
-                try
-                {
-                    // "Catlog" is the name of the DataTable inside the DataSet, not the database
-                    // table. Update further down must use the same name.
-                    dAdapter.Fill(ds, "Catlog");
-                }
-                catch (Exception ex)
-                {
-                    throw ex;
-                }
-
-                Manager.WriteLog("Phase - 2");
-                string s_FilePath = "";
-                int x_FileIndex = 0;
-                if (ds != null && ds.Tables[0].Rows.Count > 0)
-                {
-                    for (var n = 0; n < ds.Tables[0].Rows.Count; n++)
-                    {
-                        s_FilePath = Convert.ToString(ds.Tables[0].Rows[n]["FileName"]);
-                        if (!string.IsNullOrEmpty(s_FilePath) && s_FilePath.Contains("\\"))
-                        {
-                            // One row that fails to convert or assign is skipped without stopping
-                            // the rest of the batch.
-                            try
-                            {
-                                // Only the last row of the batch moves the resume point. Its ID is
-                                // stored as a whole number.
-                                if (n == (ds.Tables[0].Rows.Count - 1))
-                                    lngFileIndexCatID = Convert.ToInt32(ds.Tables[0].Rows[n]["ID"]);
-                                // This is 0-based, for example "C:\Data\report.txt" gives 7, the
-                                // same value the back-end SQL stores. Rows with an empty name or
-                                // no backslash keep their current FileIndex.
-                                x_FileIndex = s_FilePath.LastIndexOf("\\");
-                                ds.Tables[0].Rows[n]["FileIndex"] = x_FileIndex.ToString();
-                            }
-                            catch { }
-                        }
-                    }
-                    Manager.WriteLog("Phase - 3");
-                    // The builder derives the UPDATE from the SELECT above, so ID has to stay in
-                    // that column list as the key. The brackets let reserved column names appear
-                    // in the generated statement.
-                    var builder = new OleDbCommandBuilder(dAdapter);
-                    builder.QuotePrefix = " [";
-                    builder.QuoteSuffix = "] ";
-                    dAdapter.UpdateCommand = builder.GetUpdateCommand();
-                    dAdapter.Update(ds, "Catlog");
-                }
-                else
-                    lngFileIndexCatID = 0;
-                st.Stop();
-                Manager.WriteLog("Phase - 4 => " + string.Format("{0:0.0} seconds", (st.ElapsedMilliseconds / 1000.0)));
-                sqlConn.Close();
-            }
-            catch (Exception ex)
-            {
-                Manager.WriteLog("Excp(Update_FileIndex_MDB) - " + ex.Message.ToString());
-            }
-        }
-        private void FileIndex_Reset()
-        {
-            string query = "";
-            try
-            {
-                NGrestoreUI.AddStatus("Updating FileIndex...");
-                // Lets the status text paint before the blocking update runs.
-                Application.DoEvents();
-                // A negative FileIndex is not a position in the name. Setting it back to 0 puts
-                // those rows in the unset state that Update_FileIndex_BackEnd selects again.
-                query = "UPDATE [Catalog] SET FileIndex = 0 WHERE FileIndex < 0";
-                var i = set_Data(query);
-                Manager.WriteLog("FIR - Records affected - " + i);
-            }
-            catch (Exception ex)
-            {
-                Manager.WriteLog("Excp(FileIndex_Reset) - " + ex.Message.ToString());
-            }
-            return;
-        }
         private void FileIndex_Reset_VHD()
         {
             string query = "";
@@ -816,7 +696,6 @@ namespace CalbeZo
         private static string sStatusMain = "";
         private static string sStatusSub = "";
         private static string REMOTE_BACKUP_VERSION = "Quantum Tech, Inc.\\Versions";
-        private static string REMOTE_BACKUP_SETTINGS = "Software\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings";
         private static System.Data.DataTable dsLongPaths = new System.Data.DataTable();
         private static System.Data.DataTable dsVMs = new System.Data.DataTable();
         private static System.Data.DataTable dsLPaths256 = new System.Data.DataTable();

@@ -9,7 +9,7 @@ using ClsSQL = Restore.UIControls.ClsSQL;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         #region :: Declaration ::
         #region :: Variables ::

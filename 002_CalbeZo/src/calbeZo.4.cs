@@ -13,7 +13,7 @@ using Microsoft.VisualBasic;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : System.Windows.Forms.Form
+    public partial class calbeZo : CatalogForm
     {
         /// <summary>
         /// Resets the shared restore state to its starting values. Counter_colRemoved and
@@ -781,25 +781,6 @@ namespace CalbeZo
             NGrestoreUI.Restore_Start();
         }
 
-        /// <summary>
-        /// A non-empty string without a leading "/" gets one added in front. A string with a
-        /// leading "/" loses its last two characters. An empty string is returned unchanged, and
-        /// null throws.
-        /// </summary>
-        public string FirstSlash(string strA)
-        {
-            string strRetValue = null;
-            if ((strA != ""))
-            {
-                if (strA.StartsWith("/"))
-                    strRetValue = strA.Substring(0, (strA.Length - 2));
-                else
-                    strRetValue = "/" + strA;
-            }
-            else
-                strRetValue = strA;
-            return strRetValue;
-        }
 
         /// <summary>
         /// Reads one key from the "Culture Info" section of cinfo.ini in the ClientDB folder. Any
@@ -825,57 +806,6 @@ namespace CalbeZo
             }
         }
 
-        /// <summary>
-        /// Gives the value of the key, or defaultValue when the file, section or key is missing.
-        /// </summary>
-        private static string GetIniFileString(string iniFile, string category, string key, string defaultValue)
-        {
-            string sb;
-            string sResult = null;
 
-            try
-            {
-                // kernel32 is not there off Windows: the shared managed INI reader gives the value or the default
-                sResult = new IniFile(iniFile).IniReadValue(category, key, defaultValue);
-                return sResult;
-            }
-            catch (Exception err)
-            {
-                return "";
-            }
-        }
-
-        /// <summary>
-        /// Returns the path of Culture\&lt;lang&gt;.ini under ClientDB, or null when the file does
-        /// not exist, or an empty string on error.
-        /// </summary>
-        public string GetLangFilePath(string lang)
-        {
-            string sLangFolderPath = null;
-
-            try
-            {
-                RegistryKey BaseKey = Registry.LocalMachine;
-                // On 32-bit systems the key used is REG_CLIENT_SETTINGS. This assignment replaces
-                // REMOTE_BACKUP_SETTINGS for every later use as well.
-                if (!Restore.UIControls.Manager.Is64Bit)
-                    REMOTE_BACKUP_SETTINGS = REG_CLIENT_SETTINGS;
-
-                BaseKey = Registry.LocalMachine.OpenSubKey(REMOTE_BACKUP_SETTINGS);
-                String sSelectedPath = BaseKey.GetValue("ClientDB").ToString();
-                String sCPath;
-                
-                sCPath = NGrestoreUI.AppendBS(sSelectedPath) + NGrestoreUI.AppendBS("Culture") + lang + ".ini";
-
-                if (File.Exists(sCPath))
-                    sLangFolderPath = sCPath;
-            }
-            catch (Exception err)
-            {
-                return "";
-            }
-
-            return sLangFolderPath;
-        }        
     }
 }

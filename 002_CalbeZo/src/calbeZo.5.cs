@@ -13,7 +13,7 @@ using Microsoft.Experimental.IO;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : System.Windows.Forms.Form
+    public partial class calbeZo : CatalogForm
     {
         public bool LoadCustomizedText()
         {
@@ -493,14 +493,5 @@ namespace CalbeZo
             return strReplaceFile;
         }
 
-        private string getPatchRefPath()
-        {
-            // Computed once and then reused from _sPatchRefPath.
-            if (_sPatchRefPath == null)
-            {
-                _sPatchRefPath = Path.Combine(getBRefPath(), "DrateRel");
-            }
-            return _sPatchRefPath;
-        }
     }
 }

@@ -7,7 +7,7 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         /// <summary>
         /// Builds one restore entry from the current row of oleReader, which must already be

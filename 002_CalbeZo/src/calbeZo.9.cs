@@ -10,7 +10,7 @@ using System.Text;
 
 namespace CalbeZo
 {
-	public partial class calbeZo : System.Windows.Forms.Form
+	public partial class calbeZo : CatalogForm
 	{
 		#region " Code Added... "
 

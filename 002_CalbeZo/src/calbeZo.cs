@@ -11,14 +11,12 @@ using Restore.UIControls;
 
 namespace CalbeZo
 {
-    public partial class calbeZo : Form
+    public partial class calbeZo : CatalogForm
     {
         private bool bSilentInterface;// Silent Process
         private bool bRestoreFinished; // To Validate whether the ReSTORE is complete so as to exit the Program.
-        private const string REG_CLIENT_SETTINGS = @"Software\Quantum Tech, Inc.\Remote Backup\Settings";
         private const string REG_CLIENT_SETTINGS_64 = @"Software\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings";
         private System.ComponentModel.IContainer components;
-        private Restore.UIControls.NGRestoreUI NGrestoreUI;
         private Dart.PowerTCP.Ftp.Ftp ftp1;
         private System.Windows.Forms.Panel pnltopPanel;
         private System.Windows.Forms.LinkLabel lbtnMinimize;
@@ -39,8 +37,6 @@ namespace CalbeZo
         private System.Windows.Forms.Label lblBottom;
         private System.Windows.Forms.ToolStripStatusLabel tsDBType;
         private System.Windows.Forms.ToolStripStatusLabel tsStatusTime;
-        private long lngFileIndexCatID;
-        private int intDBType;// 0 - MS Access, 1 - SQL Server
         private string sDBDatabase;
         private string sDBServer;
         private string sDBUser;
@@ -53,19 +49,15 @@ namespace CalbeZo
         public System.Diagnostics.Stopwatch sw1 = new System.Diagnostics.Stopwatch(); //Time Elapsed
         public System.Diagnostics.Stopwatch swLoad = new System.Diagnostics.Stopwatch(); //To calculate page loading time
         private int intFleCNT;
-        private System.Data.OleDb.OleDbConnection oleDB;
-        private System.Data.SqlClient.SqlConnection sqlConn;
         static string strFName = "";// For Client Name
         private string _sTemp;// For temp Restore Path.
         private bool bLocalRestore;// Is Localserver in which we are performing restore?
         private string _sRoot;//Root Path of the Client files -> C:\Program Files\ApplicationName\Db
-        string _sPatchRefPath;//To get the Selected Patch file from DB (Patchfile Table)
         string _sRefPath;//To get the Client file Path from dB (File Index Table)
         Thread thMain;
         Thread thSub;
         Thread thBatch;
         public string _DBPath;
-        private string _ConnString;
         private System.Drawing.Point offset; // Form MOdel related
         private bool isTopPanelDragged; // Form Model related
         [System.Runtime.InteropServices.DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileStringW", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
