@@ -697,7 +697,8 @@ namespace ZalroVel
                     log.WriteLog("EXE_Path - " + BackupSet_Info.PSQL_EXE_Path, LOG3, SESSION_LOG, "S");
                     // pg_dump writes a tar archive next to the target, e.g. D:\Dumps\sales.tar for
                     // D:\Dumps\sales.sql. After a successful run it is copied over the target.
-                    sNewDBPath = AppendBS(Path.GetDirectoryName(objSQL.FilePath)) + objSQL.FileName + ".tar";
+                    // Path.Combine: pg_dump, a native program, takes the path as it is (no backslash mapping off Windows)
+                    sNewDBPath = Path.Combine(Path.GetDirectoryName(objSQL.FilePath), objSQL.FileName + ".tar");
                     if (!Delimon.Win32.IO.File.Exists(BackupSet_Info.PSQL_EXE_Path))
                         BackupSet_Info.PSQL_EXE_Path = "C:\\Program Files\\PostgreSQL\\11\\bin\\pg_dump.exe";
                     if (!Delimon.Win32.IO.File.Exists(BackupSet_Info.PSQL_EXE_Path))

@@ -16,6 +16,7 @@ namespace ZalroVel
         {
             try
             {
+                CheckPauseWindows();
                 bool bTemp = BackupSetUp_INI_Info.OverrideSplit;
                 if (BackupSet_Info.BMR)
                 {

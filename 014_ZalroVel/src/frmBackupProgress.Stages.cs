@@ -124,8 +124,10 @@ namespace ZalroVel
         {
             try
             {
-                if (!bTransTmr || !IsTransStart || objTransfer == null || isTransCompleted || sBackupProgressStatus.ToLower() == "pause") return;
+                if (!bTransTmr || !IsTransStart || objTransfer == null || isTransCompleted) return;
+                // a running upload loop waits while it reads "Pause" and goes on at "Resume"
                 objTransfer.BackupProgressStatus = sBackupProgressStatus;
+                if (sBackupProgressStatus.ToLower() == "pause") return;
                 objTransfer.isPrepCompleted = IsPrepCompleted;
                 if (bTransferRunning)
                 {
@@ -445,12 +447,18 @@ namespace ZalroVel
         {
             try
             {
-                DataTable dt = RBScanningDAL.get_Data("SELECT * FROM [PauseSchedule] WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Status] = 1 ORDER BY [ID]", "PauseSchedule");
+                // rbClient's plan: one row of Frequency > 0 (the standard plan, Status 1 when enabled); rows of Frequency 0 are the dated exceptions
+                DataTable dt = RBScanningDAL.get_Data("SELECT * FROM [PauseSchedule] WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Frequency] > 0 AND [Status] = 1 ORDER BY [ID]", "PauseSchedule");
                 if (dt == null || dt.Rows.Count == 0) return;
                 schedulepause = dt;
-                exceptionalpause = dt.Copy();
-                foreach (DataRow r in exceptionalpause.Rows)
-                    r["RescheduleDate"] = Convert.ToDateTime(r["RescheduleDate"]).ToString("MM/dd/yyyy");
+                DataTable ex = RBScanningDAL.get_Data("SELECT * FROM [PauseSchedule] WHERE [SetNameID] = " + BackupSet_Info.SetNameID + " AND [Frequency] = 0 ORDER BY [ID]", "PauseSchedule");
+                // the plan methods filter the exceptions on RescheduleDate = 'MM/dd/yyyy' and read Status, Break1, Break2 as bool
+                exceptionalpause = new DataTable();
+                foreach (string c in new[] { "RescheduleDate", "Break1Pause", "Break1Resume", "Break2Pause", "Break2Resume" }) exceptionalpause.Columns.Add(c);
+                foreach (string c in new[] { "Status", "Break1", "Break2" }) exceptionalpause.Columns.Add(c, typeof(bool));
+                foreach (DataRow r in ex.Rows)
+                    exceptionalpause.Rows.Add(Convert.ToDateTime(r["RescheduleDate"]).ToString("MM/dd/yyyy"), r["Break1Pause"], r["Break1Resume"], r["Break2Pause"], r["Break2Resume"],
+                        Convert.ToBoolean(r["Status"]), Convert.ToBoolean(r["Break1"]), Convert.ToBoolean(r["Break2"]));
                 ifrequency = Convert.ToInt32(dt.Rows[0]["Frequency"]);
                 arrweekdays = Convert.ToString(dt.Rows[0]["Days"]).Split(',').Select(s => s.Trim()).ToArray();
             }
@@ -525,7 +533,12 @@ namespace ZalroVel
             catch (Exception) { TotalNumberOfBytes = 0; TotalNumberOfFreeBytes = 0; }
         }
 
-        private bool IsProcessOpen(string sName) => Process.GetProcessesByName(sName).Length > 0;
+        // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: such a one is found by the .exe on its command line
+        private bool IsProcessOpen(string sName) => Process.GetProcessesByName(sName).Length > 0 || Process.GetProcessesByName("mono-sgen").Any(p =>
+        {
+            try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Any(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && Path.GetFileNameWithoutExtension(a.Replace('\\', '/')).Equals(sName, StringComparison.OrdinalIgnoreCase)); }
+            catch (Exception) { return false; }
+        });
 
         private void FindKillProcess(string sName)
         {

@@ -37,6 +37,8 @@ namespace Zalrovel.Tests
         public BackupJobTests()
         {
             foreach (string d in new[] { app, data, storage, logs, Path.Combine(app, "TempDB"), Path.Combine(Work, "temp") }) Directory.CreateDirectory(d);
+            // Mono keeps the Settings key of this process open across tests: its folder must stand when the next test writes it
+            Directory.CreateDirectory(Path.Combine(Work, "reg", "LocalMachine", "software", "quantum tech, inc.", "remote backup", "settings"));
             File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=Active\n");
             server = new BackupServer.FtpServer(storage, 0);
             server.Start();

@@ -1,0 +1,233 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Win32;
+using System.Windows.Forms;
+using Xunit;
+using ZalroVel;
+
+namespace Zalrovel.Tests
+{
+    /// <summary>
+    /// The session's other targets and window controls: the catalog, registry and server of BackupJobTests, the set's
+    /// BackupLocation (server, local mirror, cloud, copy to disk) pointed elsewhere, then Zalrovel.exe or the form's handlers.
+    /// </summary>
+    public class TargetTests : IDisposable
+    {
+        readonly BackupJobTests env = new BackupJobTests();
+        readonly string app, work;
+
+        public TargetTests()
+        {
+            app = Field<string>("app");
+            work = Path.GetDirectoryName(app);
+        }
+
+        public void Dispose() { env.Dispose(); }
+
+        T Field<T>(string name) => (T)typeof(BackupJobTests).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(env);
+        object Env(string method, params object[] args) => typeof(BackupJobTests).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(env, args);
+        void Sql(params string[] sql) => Env("Sql", Path.Combine(app, "backup.mdb"), sql);
+        string Run() => (string)Env("Run", new object[] { new[] { "1", "N" } });
+
+        static void Setting(string name, string value)
+        {
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings")) k.SetValue(name, value);
+        }
+
+        static string[] Stored(string dir) => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.rbx", SearchOption.AllDirectories) : new string[0];
+
+        [Fact]
+        public void LocalFolderTargetGetsTheStoreFiles()
+        {
+            string local = Path.Combine(work, "mirror");
+            Directory.CreateDirectory(local);
+            Setting("LocalTransferPath", local);
+            Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
+            string log = Run();
+            Assert.True(Stored(local).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(work, "*", SearchOption.AllDirectories)));
+        }
+
+        [Fact]
+        public void CopyToDiskWritesToTheC2DPath()
+        {
+            // rbClient's Copy to Disk leaves C2D.ini in the catalog folder: this run goes to the C2D path, not the server
+            string c2d = Path.Combine(work, "disk");
+            Directory.CreateDirectory(c2d);
+            Setting("C2DPath", c2d);
+            File.WriteAllText(Path.Combine(app, "C2D.ini"), "");
+            string log = Run();
+            Assert.True(Stored(c2d).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(work, "*", SearchOption.AllDirectories)));
+            Assert.Empty(Stored(Path.Combine(Field<string>("storage"), "alice")));
+            Assert.False(File.Exists(Path.Combine(app, "C2D.ini")));
+        }
+
+        static readonly BindingFlags Own = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        static object Get(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetField(name, Own).GetValue(f);
+        static void Set(frmBackupProgress f, string name, object value) => typeof(frmBackupProgress).GetField(name, Own).SetValue(f, value);
+        static void Handler(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetMethod(name, Own).Invoke(f, new object[] { f, EventArgs.Empty });
+
+        /// <summary>The window (in this process, not shown) in the transfer stage: an upload loop of VelreVel is running.</summary>
+        static frmBackupProgress Transferring()
+        {
+            RBCommon.RKey.strCulture = "English US";
+            frmBackupProgress f = new frmBackupProgress();
+            Set(f, "log", new LogWriter());
+            foreach (string flag in new[] { "bTransTmr", "IsTransStart", "bTransferRunning" }) Set(f, flag, true);
+            return f;
+        }
+
+        [Fact]
+        public void PauseHoldsTheTransferUntilResume()
+        {
+            frmBackupProgress f = Transferring();
+            VelreVel.TransferLibrary t = (VelreVel.TransferLibrary)Get(f, "objTransfer");
+            Handler(f, "btnPause_Click");
+            Handler(f, "tmrTransfer_Tick");
+            // the upload loop stays on its row while it reads "Pause"
+            Assert.Equal("Pause", t.BackupProgressStatus);
+            Assert.Equal("Resume", ((Label)Get(f, "lblPause")).Text);
+            Handler(f, "btnPause_Click");
+            Handler(f, "tmrTransfer_Tick");
+            Assert.Equal("Resume", t.BackupProgressStatus);
+            Assert.Equal("Pause", ((Label)Get(f, "lblPause")).Text);
+        }
+
+        [Fact]
+        public void CancelEndsTheTransferStage()
+        {
+            frmBackupProgress f = Transferring();
+            // the user answers Yes to "Do you want to cancel the backup?"
+            Timer yes = new Timer { Interval = 200 };
+            yes.Tick += (s, e) => { foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d != f).ToList()) d.DialogResult = DialogResult.Yes; };
+            yes.Start();
+            Handler(f, "btnCancel_Click");
+            yes.Stop();
+            Assert.Equal("Cancel", Get(f, "sBackupProgressStatus"));
+            Assert.False(((Button)Get(f, "btnCancel")).Enabled);
+            Handler(f, "tmrTransfer_Tick");
+            Assert.Equal("Cancel", ((VelreVel.TransferLibrary)Get(f, "objTransfer")).BackupProgressStatus);
+            // the upload loop ends once it reads "Cancel": the next tick ends the transfer stage
+            Set(f, "bTransferRunning", false);
+            Handler(f, "tmrTransfer_Tick");
+            Assert.True((bool)Get(f, "isTransCompleted"));
+        }
+
+        [Fact]
+        public void PauseWindowThatStartsDuringTheSessionPausesIt()
+        {
+            // rbClient's daily plan: pause a minute ago, resume in two minutes
+            DateTime now = DateTime.Now;
+            Sql("INSERT INTO [PauseSchedule]([SetNameID], [RescheduleDate], [Frequency], [Days], [Break1], [Break1Pause], [Break1Resume], [Break2], [Status]) VALUES (1, #" +
+                now.ToString("MM/dd/yyyy") + "#, 1, '', 1, #" + now.AddMinutes(-1).ToString("MM/dd/yyyy HH:mm:ss") + "#, #" + now.AddMinutes(2).ToString("MM/dd/yyyy HH:mm:ss") + "#, 0, 1)");
+            frmBackupProgress f = Transferring();
+            BackupSet_Info.SetNameID = 1;
+            typeof(frmBackupProgress).GetMethod("Initiate_Connection", Own).Invoke(f, null);
+            typeof(frmBackupProgress).GetMethod("getbackuppausesettings", Own).Invoke(f, null);
+            object[] args = { 3L, "", "", "", "" };
+            typeof(frmBackupProgress).GetMethod("LoadPauseSettings", Own).Invoke(f, args);
+            Assert.Equal(now.AddMinutes(-1).ToString("HH:mm:ss"), args[1]);
+            Set(f, "break1", args[1]);
+            Set(f, "resume1", args[2]);
+            Handler(f, "tmr_Progress_Tick");
+            Assert.Equal("Pause", Get(f, "sBackupProgressStatus"));
+            // the window ends: the session goes on
+            Set(f, "resume1", DateTime.Now.AddSeconds(-1).ToString("HH:mm:ss"));
+            Handler(f, "tmr_Progress_Tick");
+            Assert.Equal("Resume", Get(f, "sBackupProgressStatus"));
+        }
+
+        [Fact]
+        public void CpuThresholdBelowTheLoadPausesTheSession()
+        {
+            frmBackupProgress f = Transferring();
+            bool busy = true;
+            new System.Threading.Thread(() => { while (busy) { } }) { IsBackground = true }.Start();
+            try
+            {
+                BackupSetUp_INI_Info.Cputhreshold = 1;
+                BackupSetUp_INI_Info.Pausetimeout = 0;
+                for (int i = 0; i < 5 && (string)Get(f, "sBackupProgressStatus") != "Pause"; i++)
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    Handler(f, "tmr_Progress_Tick");
+                }
+                Assert.Equal("Pause", Get(f, "sBackupProgressStatus"));
+                Assert.Contains("threshold", ((Label)Get(f, "lblProgress")).Text);
+            }
+            finally { busy = false; BackupSetUp_INI_Info.Cputhreshold = 0; BackupSetUp_INI_Info.Pausetimeout = 60; }
+        }
+
+        /// <summary>The set's cloud account (rbClient's CloudDrive row): CloudType 1 S3, 3 S3-compatible (Wasabi), with its key, bucket and endpoint.</summary>
+        void CloudSet(string cloudLocation, int cloudType, string accessKey, string secretKey, string bucket, string region, string extra = "")
+        {
+            Sql("DROP TABLE [CloudDrive]",
+                "CREATE TABLE [CloudDrive]([CloudID] LONG, [CloudType] LONG, [SetID] LONG, [Status] LONG, [AccessKey] Text(255), [SecretKey] Text(255), [BucketName] Text(255), [Region] Text(255), " +
+                    "[RootFolder] Text(255), [Dropbox_RedirectUri] Text(255), [Dropbox_AccessToken] Memo, [Dropbox_RefreshToken] Memo)",
+                "INSERT INTO [CloudDrive]([CloudID], [CloudType], [SetID], [Status], [AccessKey], [SecretKey], [BucketName], [Region], [RootFolder], [Dropbox_RedirectUri], " +
+                    "[Dropbox_AccessToken], [Dropbox_RefreshToken]) VALUES (7, " + cloudType + ", 1, 1, '" + accessKey + "', '" + secretKey + "', '" + bucket + "', '" + region + "', " +
+                    (extra == "" ? "'', '', '', ''" : extra) + ")",
+                "UPDATE [Schedule] SET [BackupLocation] = '0010', [CloudBackupLocation] = '" + cloudLocation + "'");
+        }
+
+        /// <summary>s3rver (npm @20minutes/s3rver, tests/velreVelPlugins.Tests/s3server.js) on a free loopback port with one bucket.</summary>
+        static Process S3rver(string dir, out string url)
+        {
+            Process node = Process.Start(new ProcessStartInfo("node", "s3server.js \"" + dir + "\" rb-bucket")
+                { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true });
+            url = "http://127.0.0.1:" + node.StandardOutput.ReadLine().Split(' ').Last();
+            return node;
+        }
+
+        [Theory]
+        [InlineData("10000", 1)]
+        [InlineData("00010", 5)] // Wasabi: an S3-compatible account
+        public void S3TargetGetsTheObjectsInTheBucket(string cloudLocation, int cloudType)
+        {
+            string dir = Path.Combine(work, "s3");
+            Directory.CreateDirectory(dir);
+            Process node = S3rver(dir, out string url);
+            try
+            {
+                CloudSet(cloudLocation, cloudType, "S3RVER", "S3RVER", "rb-bucket", url);
+                string log = Run();
+                // s3rver keeps an object <key> as the file <key>._S3rver_object
+                string[] objects = Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories).Select(o => Path.GetFileName(o)).ToArray();
+                Assert.True(objects.Count(o => o.Contains(".rbx")) == 3, log + "\n" + string.Join("\n", objects));
+                Assert.Contains("backup!mdb{1}(B).001.enc._S3rver_object", objects);
+            }
+            finally { node.Kill(); node.WaitForExit(5000); }
+        }
+
+        [Fact]
+        public void GoogleDriveTargetGetsTheFilesInTheRootFolder()
+        {
+            // the drive stand-in's folder; rbClient keeps the signed-in token in <program>\Json\<CloudID>_token.json\
+            string drive = Path.Combine(work, "gdrive"), tokens = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Json", "7_token.json");
+            Directory.CreateDirectory(Path.Combine(drive, "RB"));
+            Directory.CreateDirectory(tokens);
+            File.WriteAllText(Path.Combine(tokens, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-user"), "{\"access_token\":\"ya29.test\"}");
+            Environment.SetEnvironmentVariable("GOOGLE_DRIVE_ROOT", drive);
+            try
+            {
+                CloudSet("01000", 2, "", "", "", "", "'RB', '', '', ''");
+                string log = Run();
+                Assert.True(Stored(Path.Combine(drive, "RB")).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(drive, "*", SearchOption.AllDirectories)));
+            }
+            finally { Directory.Delete(tokens, true); }
+        }
+
+        [Fact]
+        public void DropboxTargetGetsTheFilesInTheApp()
+        {
+            string root = Path.Combine(work, "dropbox");
+            Environment.SetEnvironmentVariable("DROPBOX_ROOT", root);
+            CloudSet("00001", 3, "appkey", "appsecret", "", "", "'', 'http://127.0.0.1/', 'access', 'refresh'");
+            string log = Run();
+            Assert.True(Stored(root).Length == 3, log + "\n" + (Directory.Exists(root) ? string.Join("\n", Directory.GetFiles(root, "*", SearchOption.AllDirectories)) : ""));
+        }
+    }
+}
