@@ -263,5 +263,19 @@ namespace rClient
                 r.SetRegKeyValue(p, "DBType", Global.intDBType.ToString());
             }
         }
+
+        /// <summary>The scheduled task's state ("Ready", "Disabled"), status 0; "Not Scheduled" and 1 when there is no such task.</summary>
+        public static string GetTaskStatus(string sTaskName, ref int iStatus)
+        {
+            using (Microsoft.Win32.TaskScheduler.TaskService ts = new Microsoft.Win32.TaskScheduler.TaskService())
+            {
+                Microsoft.Win32.TaskScheduler.Task t = ts.GetTask(sTaskName);
+                iStatus = t == null ? 1 : 0;
+                return t == null ? "Not Scheduled" : t.State.ToString();
+            }
+        }
+
+        /// <summary>s padded with sPad to iLength characters, on the right when bRight, else on the left.</summary>
+        public static string PadStr(string s, string sPad, int iLength, bool bRight) => bRight ? s.PadRight(iLength, sPad[0]) : s.PadLeft(iLength, sPad[0]);
     }
 }

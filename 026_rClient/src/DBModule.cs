@@ -13,19 +13,26 @@ namespace rClient
 {
     public class DBModule
     {
+        static DBModule() => SqliteFunction.RegisterFunction(typeof(JetDate));
+
         /// <summary>The tables the installer's backup.mdb holds (createtable adds the later ones).</summary>
         private static readonly string[] Schema =
         {
-            "CREATE TABLE [Preferences]([ID] Autoincrement,[ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[ENC_CHECK] Text(255),[OverridePW] Memo,[LockFeature] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
+            "CREATE TABLE [Preferences]([ID] Autoincrement,[ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[ENC_CHECK] Text(255),[OverridePW] Memo,[LockFeature] Text(255),[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
             "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[AutoSelect] Long,[Suspended] Text(10),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo)",
             "CREATE TABLE [BackupSet]([ID] Autoincrement,[SetNameID] Long,[FilePath] Memo,[FileName] Memo,[FileExt] Text(255),[Type] Long,[Status] Long,[NTFSFileName] Memo,[Permanent] Text(1),[Temp_Status] Long)",
-            "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[SetDate] DateTime,[Sun] Long,[Mon] Long,[Tue] Long,[Wed] Long,[Thu] Long,[Fri] Long,[Sat] Long,[First] Long,[Second] Long,[Third] Long,[Fourth] Long,[Fifth] Long,[BackupLocation] Memo,[EncryptMethod] Text(50),[CompLevel] Text(50),[CntCTD] Text(50))",
+            "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[Every] Bit,[First] Bit,[Second] Bit,[Third] Bit,[Fourth] Bit,[Fifth] Bit,[Sun] Bit,[Mon] Bit,[Tue] Bit,[Wed] Bit,[Thu] Bit,[Fri] Bit,[Sat] Bit,[SetDate] DateTime,[StartTime] DateTime,[ServerTime] DateTime,[Window] Long,[BackupWindow] Long,[StoreMethod] Long,[SetsOnServer] Long,[Permanent] Bit,[PurgeDays] Long,[SizeLimit] Number,[CompLevel] Text(50),[EncryptMethod] Text(50),[PatchNumber] Long,[PatchThreshold] Long,[PatchMode] Long,[Shutdown] Long,[UseTaskScheduler] Bit,[WindowsUserName] Text(255),[WindowsPassword] Text(255),[SchedulerFlags] Text(50),[FileSelection] Long,[KLVersion] Long,[RepeatTaskevery] Text(50),[Foradurationof] Text(50),[StopAllrunningtasks] Bit,[Stoptaskifitrunslongerthan] Text(50),[PurgeDeleted] Long,[NETReady] Text(50),[BackupLocation] Memo,[Purge] Text(50),[CntCTD] Text(50),[Suspended] Text(50),[Split] Long,[ThresholdSize] Long,[ChunkSize] Long,[CloudBackupLocation] Text(255),[Forcefull] Text(50),[ImageType] Text(50),[Partitioning] Text(50),[ImageMode] Text(50))",
             "CREATE TABLE [Catalog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit,[Delete] Bit,[Status] Long,[Attributes] Long,[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long)",
             "CREATE TABLE [BackupAudit]([ID] Autoincrement,[SetNameID] Long,[Extension] Text(50),[DateStamp] DateTime,[Status] Long,[Transferred] Long,[Permanent] Long)",
             "CREATE TABLE [CloudDrive]([CloudID] Autoincrement,[CloudType] Long,[SetID] Long,[AccessKey] Text(255),[SecretKey] Text(255),[BucketName] Text(255),[Region] Text(255),[RootFolder] Text(255),[VersionNo] Text(255),[Status] Long,[CreatedDate] DateTime,[UpdatedDate] DateTime,[GDriveJsonFile] Memo,[GDriveJsonText] Memo,[Dropbox_RedirectUri] Text(255),[Dropbox_RefreshToken] Memo,[Dropbox_AccessToken] Memo)",
             "CREATE TABLE [PauseSchedule]([ID] Autoincrement,[SetNameID] Long,[RescheduleDate] DateTime,[Frequency] Long,[Periods] Text(255),[Days] Text(255),[Break1] Bit,[Break1Pause] DateTime,[Break1Resume] DateTime,[Break2] Bit,[Break2Pause] DateTime,[Break2Resume] DateTime,[Status] Bit,[CreationDate] DateTime,[UpdatedDate] DateTime)",
             "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
             "INSERT INTO [Preferences]([EncryptPW]) VALUES ('DEMO')",
+            // Jet stores the date text the schedule dialogs write (MM/dd/yyyy, HH:mm, ...) as a date: so do these columns
+            "CREATE TRIGGER [Schedule_insert] AFTER INSERT ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
+            "CREATE TRIGGER [Schedule_update] AFTER UPDATE ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
+            "CREATE TRIGGER [PauseSchedule_insert] AFTER INSERT ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
+            "CREATE TRIGGER [PauseSchedule_update] AFTER UPDATE ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
         };
 
         public static string CatalogPath => Common.AppendBS(Global.ClientDB) + "backup.mdb";
@@ -70,7 +77,7 @@ namespace rClient
             return cmd;
         }
 
-        private static DataTable Query(string sql, params object[] values)
+        internal static DataTable Query(string sql, params object[] values)
         {
             using (DbConnection c = Open())
             using (DbCommand cmd = Command(c, sql, values))
@@ -82,7 +89,7 @@ namespace rClient
             }
         }
 
-        private static int Execute(string sql, params object[] values)
+        internal static int Execute(string sql, params object[] values)
         {
             using (DbConnection c = Open())
             using (DbCommand cmd = Command(c, sql, values))
@@ -192,7 +199,8 @@ namespace rClient
                 Preferences.FTPPort = s("FTPPort");
                 Preferences.EncryptMethod = i("EncryptMethod");
                 Preferences.ENC_CHECK = i("EncCheck");
-                Preferences.LockFeature = s("LockFeature");
+                // the Preferences dialog saves the lock code as [HowHeard] (frmpreferences.5.cs SavePreferences)
+                Preferences.LockFeature = s("HowHeard") != "" ? s("HowHeard") : s("LockFeature");
                 Preferences.TempPath = s("TempPath");
                 Preferences.PatchRefPath = s("PatchRefPath");
                 Preferences.FIBTempPath = s("FIBTempPath");
@@ -347,5 +355,22 @@ namespace rClient
             Global.SQLDBPassword = Crypto.StringCheckAndDecrypt(r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Password", ""));
             return Global.SQLDBServer != "";
         }
+
+        /// <summary>The empty set list the schedule dialog's combo binds: SetID, SetName, BUType, PType.</summary>
+        public static DataTable CreateBackSetTable()
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in new[] { "SetID", "SetName", "BUType", "PType" })
+                dt.Columns.Add(c);
+            return dt;
+        }
+    }
+
+    /// <summary>JETDATE(text): a date or time as Jet reads it, in the catalog's date format (unparsable text stays).</summary>
+    [SqliteFunction(Name = "JETDATE", Arguments = 1, FuncType = FunctionType.Scalar)]
+    internal sealed class JetDate : SqliteFunction
+    {
+        public override object Invoke(object[] a) =>
+            a[0] is string s && DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime d) ? d.ToString("yyyy-MM-dd HH:mm:ss") : a[0];
     }
 }

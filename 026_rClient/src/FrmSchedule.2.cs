@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 
 namespace rClient
 {
-    public partial class frmSchedule : Form
+    public partial class frmBackupSchedule : Form
     {        
         #region AdvntageTaskSettings
 
@@ -201,9 +201,9 @@ namespace rClient
                             // runs as SYSTEM with a service-account logon. CreateOrUpdate
                             // overwrites the existing task of the same name.
                             if (!string.IsNullOrEmpty(WindowsPass) && !string.IsNullOrEmpty(WindowsUser))
-                                ts.RootFolder.RegisterTaskDefinition(sTaskName, td, TaskCreation.CreateOrUpdate, WindowsUser, WindowsPass, TaskLogonType.Password, null);
+                                ts.RootFolder.RegisterTaskDefinition(sTaskName, td, Microsoft.Win32.TaskScheduler.TaskCreation.CreateOrUpdate, WindowsUser, WindowsPass, TaskLogonType.Password, null);
                             else
-                                ts.RootFolder.RegisterTaskDefinition(sTaskName, td, TaskCreation.CreateOrUpdate, "SYSTEM", null, TaskLogonType.ServiceAccount, null);
+                                ts.RootFolder.RegisterTaskDefinition(sTaskName, td, Microsoft.Win32.TaskScheduler.TaskCreation.CreateOrUpdate, "SYSTEM", null, TaskLogonType.ServiceAccount, null);
                         }
                     }
                 }
@@ -225,6 +225,7 @@ namespace rClient
             }
         }
         #endregion
+#if false // older design (frmSchedule): ControlStyle, LoadImages, AddLocalDrive style its controls; frmBackupSchedule has none of them
         #region Events
 
         /// <summary>
@@ -601,5 +602,6 @@ namespace rClient
             }
         }
         #endregion
+#endif
     }
 }

@@ -409,7 +409,7 @@ namespace rClient
                 // This form stays hidden while the modal DND dialog runs, and is shown again once
                 // that dialog closes.
                 this.Hide();
-                frmDNDSettings DNDfrm = new frmDNDSettings();
+                frmPauseBackupSettings DNDfrm = new frmPauseBackupSettings();
                DNDfrm.ShowDialog();
                 this.Show();
             }

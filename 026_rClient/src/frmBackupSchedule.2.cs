@@ -93,14 +93,13 @@ namespace rClient
                     DBModule.EnumcboBackupSets(ref Global.objdtBackupSet, mCurrSetID, false);
                     if (Global.objdtBackupSet != null && Global.objdtBackupSet.Rows.Count > 0)
                     {
-                        // For database types other than 1, the ID column name carries the table
-                        // prefix. The same name is used again when PType is looked up below.
+                        // DBModule.EnumcboBackupSets names the set list's columns SetID, SetName, PType (as frmRbclient binds them).
                         if (Global.intDBType == 1)
-                            cmbBackupSet.ValueMember = "ID";
+                            cmbBackupSet.ValueMember = "SetID";
                         else
-                            cmbBackupSet.ValueMember = "SetNames.ID";
+                            cmbBackupSet.ValueMember = "SetID";
 
-                        cmbBackupSet.DisplayMember = "Name";
+                        cmbBackupSet.DisplayMember = "SetName";
                         cmbBackupSet.DataSource = Global.objdtBackupSet;
                         cmbBackupSet.SelectedValue = Global.StartupSetID;
                     }
@@ -115,7 +114,7 @@ namespace rClient
                 if (Global.objdtBackupSet != null && Global.objdtBackupSet.Rows.Count > 0)
                 {
                     string backupsettype = "";
-                    string strColumnId = "ID";                    
+                    string strColumnId = "SetID";                    
                     // Reset first so that a set with no matching row, or with an empty PType, ends
                     // up as type 0 and takes none of the image, Hyper-V or VMware branches.
                     Global.BACKUPSET_TYPE = 0;
@@ -123,7 +122,7 @@ namespace rClient
                     try
                     {
                         if (Global.intDBType != 1)
-                            strColumnId = "SetNames.ID";
+                            strColumnId = "SetID";
 
                         for (int j = 0; j < Global.objdtBackupSet.Rows.Count; j++)
                         {

@@ -753,7 +753,7 @@ namespace rClient
                 if (!bKeepDND)
                 {
                     this.Hide();
-                    frmDNDSettings f1 = new frmDNDSettings();
+                    frmPauseBackupSettings f1 = new frmPauseBackupSettings();
                     f1.ShowDialog();
                     this.Show();
                 }

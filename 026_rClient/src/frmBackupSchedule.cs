@@ -1,5 +1,6 @@
 namespace rClient {
     using Microsoft.VisualBasic;
+    using Microsoft.VisualBasic.CompilerServices;
     using Microsoft.Win32.TaskScheduler;
     using System;
     using System.Data;
@@ -296,15 +297,15 @@ namespace rClient {
                         }
 
                         if (chkLocal.Checked)
-                            chkLocal.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
-                        else chkLocal.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                            chkLocal.Font = colors.FONT_LABEL_SCH_BOLD;
+                        else chkLocal.Font = colors.FONT_LABEL_SCH_NORMAL;
                         if (chkC2D.Checked == true)
                         {
-                            chkC2D.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                            chkC2D.Font = colors.FONT_LABEL_SCH_BOLD;
                         }
                         else
                         {
-                            chkC2D.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                            chkC2D.Font = colors.FONT_LABEL_SCH_NORMAL;
                         }
                     }
                     catch (Exception ex)
@@ -338,13 +339,13 @@ namespace rClient {
 
                 if (cmbpurge.Enabled)
                 {
-                    cmbpurge.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
-                    lblPurge.Font = RBController.colors.FONT_LABEL_SCH_BOLD;
+                    cmbpurge.Font = colors.FONT_LABEL_SCH_BOLD;
+                    lblPurge.Font = colors.FONT_LABEL_SCH_BOLD;
                 }
                 else
                 {
-                    cmbpurge.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
-                    lblPurge.Font = RBController.colors.FONT_LABEL_SCH_NORMAL;
+                    cmbpurge.Font = colors.FONT_LABEL_SCH_NORMAL;
+                    lblPurge.Font = colors.FONT_LABEL_SCH_NORMAL;
                 }
             }
             catch (Exception exc)

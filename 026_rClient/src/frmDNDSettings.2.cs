@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace rClient
 {
-    public partial class frmDNDSettings : Form
+    public partial class frmBackupSchedule : Form
     {
         private void Schedule_Points_Sizes_EnglishUS()
         {
@@ -23,7 +23,7 @@ namespace rClient
                 // while the weekday boxes always follow bStatus.
                 if (rbWeekly.Checked)
                 {
-                    chkFirst.Visible = false;
+                    ChkFirst.Visible = false;
                     chkSecond.Visible = false;
                     chkThird.Visible = false;
                     chkFourth.Visible = false;
@@ -31,7 +31,7 @@ namespace rClient
                 }
                 else
                 {
-                    chkFirst.Visible = bStatus;
+                    ChkFirst.Visible = bStatus;
                     chkSecond.Visible = bStatus;
                     chkThird.Visible = bStatus;
                     chkFourth.Visible = bStatus;
@@ -40,7 +40,7 @@ namespace rClient
                 chkSunday.Visible = bStatus;
                 chkMonday.Visible = bStatus;
                 chkTuesday.Visible = bStatus;
-                chkwednesday.Visible = bStatus;
+                chkWednesday.Visible = bStatus;
                 chkThursday.Visible = bStatus;
                 chkFriday.Visible = bStatus;
                 chkSaturday.Visible = bStatus;
@@ -60,16 +60,16 @@ namespace rClient
                     maxValue = this.rbWeekly.Width;
                 if (maxValue < this.rbMonthly.Width)
                     maxValue = this.rbMonthly.Width;
-                if (maxValue < this.rbOnceonly.Width)
-                    maxValue = this.rbOnceonly.Width;
+                if (maxValue < this.rbOnceOnly.Width)
+                    maxValue = this.rbOnceOnly.Width;
 
                 // The week-of-month column starts 10 pixels right of the widest option, counted
                 // from x 14; a widest width of 80 puts it at x 104.
-                chkFirst.Location = new Point(14 + maxValue + 10, 55);
-                chkSecond.Location = new Point(chkFirst.Location.X, 95);
-                chkThird.Location = new Point(chkFirst.Location.X, 133);
-                chkFourth.Location = new Point(chkFirst.Location.X, 172);
-                chkFifth.Location = new Point(chkFirst.Location.X, 209);
+                ChkFirst.Location = new Point(14 + maxValue + 10, 55);
+                chkSecond.Location = new Point(ChkFirst.Location.X, 95);
+                chkThird.Location = new Point(ChkFirst.Location.X, 133);
+                chkFourth.Location = new Point(ChkFirst.Location.X, 172);
+                chkFifth.Location = new Point(ChkFirst.Location.X, 209);
             }
             catch (Exception ex)
             {
@@ -77,6 +77,7 @@ namespace rClient
             }
         }
 
+#if false // repeat: Dispose builds from frmBackupSchedule.10.cs
         #region "Dispose"
         protected override void Dispose(bool disposing)
         {
@@ -87,5 +88,6 @@ namespace rClient
             base.Dispose(disposing);
         }
         #endregion
+#endif
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 namespace rClient{
-public partial class frmDNDSettings : System.Windows.Forms.Form
+public partial class frmPauseBackupSettings : System.Windows.Forms.Form
 {
 	private void Bindcontrols()
 	{
@@ -290,6 +290,7 @@ public partial class frmDNDSettings : System.Windows.Forms.Form
 		}
 	}
 
+#if false // repeat: EditForm and ControlStyle build from frmPauseBackupSettings.cs
 	private void EditForm()
 	{
 		try {
@@ -663,6 +664,7 @@ public partial class frmDNDSettings : System.Windows.Forms.Form
 		}
 
 	}
+#endif
 
 }
 }

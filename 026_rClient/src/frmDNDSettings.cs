@@ -16,11 +16,12 @@ using Microsoft.VisualBasic;
 
 namespace rClient
 {
-    public partial class frmDNDSettings : System.Windows.Forms.Form
+    public partial class frmPauseBackupSettings : System.Windows.Forms.Form
     {
         #region DND settings
         ////Do not disturb settings
 
+#if false // repeat: SaveBackupPausesettings and Switch build from frmPauseBackupSettings.cs
         /// <summary>
         /// Description: To save the data to the Pauseschedule Table
         /// </summary>
@@ -128,6 +129,7 @@ namespace rClient
 
             return strlock;
         }
+#endif
 
         /// <summary>
         /// To get details of selected set and enable disable controls based on the databse records

@@ -117,8 +117,8 @@ namespace rClient
                 }
                 else if (folderView1.SelectedNode.Text == Global.MySQL_DisplayName)
                 {
-                    Global.PSQLServer = true;
-                    Global.MySQLServer = false;
+                    Global.PSQLServer = false;
+                    Global.MySQLServer = true;
 
                     if ((Global.MySQLConnection == null) || (Global.MySQLConnection.State != System.Data.ConnectionState.Open))
                     {

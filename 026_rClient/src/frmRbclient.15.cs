@@ -561,10 +561,8 @@ namespace rClient
                         return;
                     }
 
-                    string strOut = "";
-                    // /reg is appended to the path only after the existence check, which tests the
-                    // bare path.
-                    Common.RunExternalExes(winLoc + " /reg", strOut, "Normal");
+                    string strOut = "/reg";
+                    Common.RunExternalExes(winLoc, strOut, "Normal");
                 }
             }
             catch (Exception ex)

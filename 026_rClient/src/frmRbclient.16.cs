@@ -17,7 +17,7 @@ namespace rClient
 
         private static string ENCRYPT_PW_PLAINTEXT = "<RECOVERY_FILE_PASSWORD>";
 
-        private bool CreateEscrow(string sEncryptPW, int iKeyGen = 0)
+        internal bool CreateEscrow(string sEncryptPW, int iKeyGen = 0)
         {
             string sASC = string.Empty;
 

@@ -13,7 +13,7 @@ namespace rClient
     /// <summary>Log levels of the BMR tree messages (Logs.WriteLog writes a level up to Settings LOG_LEVEL).</summary>
     public enum Log { Error = 0, Info = 1 }
 
-    public enum LogType { FILE = 0 }
+    public enum LogType { FILE = 0, RevAutoUpdateMsg = 1 }
 
     /// <summary>The audit choice of the current set (0 normal, 2 files modified since a date).</summary>
     public class BackupAudit
@@ -248,7 +248,7 @@ namespace rClient
             return File.ReadAllLines(sIniFile).Select(l => l.Trim()).Where(l => l.Contains("=") && !l.StartsWith("[") && !l.StartsWith(";")).Select(l => l.Substring(0, l.IndexOf('=')).Trim()).ToArray();
         }
 
-        /// <summary>The machines rbVMBackup.exe listed in VMInstances.ini [Instances].</summary>
+        /// <summary>The entries of VMInstances.ini [Instances] ("name@&#&@vmx path" lines that rbVMBackup.exe I writes), whole as a section read gives them.</summary>
         private string[] ReadAllVMs(string sIniFile)
         {
             if (!File.Exists(sIniFile)) return null;
@@ -257,7 +257,7 @@ namespace rClient
             foreach (string line in File.ReadAllLines(sIniFile).Select(l => l.Trim()))
             {
                 if (line.StartsWith("[")) { inSection = line.Equals("[Instances]", StringComparison.OrdinalIgnoreCase); continue; }
-                if (inSection && line.Contains("=")) vms.Add(line.Substring(line.IndexOf('=') + 1).Trim());
+                if (inSection && line != "") vms.Add(line);
             }
             return vms.ToArray();
         }

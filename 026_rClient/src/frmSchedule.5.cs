@@ -7,7 +7,7 @@ using Microsoft.Win32.TaskScheduler;
 
 namespace rClient
 {
-    public partial class frmSchedule : System.Windows.Forms.Form
+    public partial class frmBackupSchedule : System.Windows.Forms.Form
     {
         #region Public Functions
        

@@ -109,7 +109,7 @@ namespace rClient
             {
                 // Unboxing with a cast requires SelectedValue to be a boxed Int32. Null or any
                 // other type throws here, and the exception is logged.
-                LoadWildCards((Int32) cmbBackupSet.SelectedValue);
+                LoadWildCards(Convert.ToInt32(cmbBackupSet.SelectedValue));
             }
             catch (Exception ex)
             {

@@ -450,7 +450,7 @@ namespace rClient
                         // The unboxing cast needs ID to be a 32-bit int column, or it throws and
                         // the selection is skipped. If StartupSetID is not found, the binding's
                         // default selection stays.
-                        if ((int)row["ID"] == Global.StartupSetID)
+                        if (Convert.ToInt32(row["ID"]) == Global.StartupSetID)
                         {
                             cmbBackupSet.SelectedIndex = intCnt;
                             break;

@@ -72,7 +72,8 @@ namespace LogicNP
         public static ImageList NewList(int size) => new ImageList { ColorDepth = ColorDepth.Depth32Bit, ImageSize = new Size(size, size) };
     }
 
-    // the file system as the views show it: drives (root "/" and the mounts Mono reports) and sub-folders
+    // the file system as the views show it: drives (root "/" and the mounts Mono reports) and sub-folders, every path
+    // spelt with "\" as the real control spells it (C:\...), which opens files under MONO_IOMAP=all
     internal static class Shell
     {
         public static string[] Drives()
@@ -81,8 +82,8 @@ namespace LogicNP
             {
                 try { return d.IsReady && (d.DriveType == DriveType.Fixed || d.DriveType == DriveType.Removable || d.DriveType == DriveType.Network || d.DriveType == DriveType.CDRom); }
                 catch { return false; }
-            }).Select(d => d.Name).ToArray();
-            return drives.Length > 0 ? drives : new[] { System.IO.Path.GetPathRoot(System.IO.Path.GetTempPath()) };
+            }).Select(d => Norm(d.Name)).ToArray();
+            return drives.Length > 0 ? drives : new[] { Norm(System.IO.Path.GetPathRoot(System.IO.Path.GetTempPath())) };
         }
 
         public static string[] Folders(string path)
@@ -104,15 +105,14 @@ namespace LogicNP
             catch (Exception) { return new string[0]; }
         }
 
-        static string[] Sorted(string[] a) => a.OrderBy(x => System.IO.Path.GetFileName(x), StringComparer.OrdinalIgnoreCase).ToArray();
+        static string[] Sorted(string[] a) => a.Select(Norm).OrderBy(Name, StringComparer.OrdinalIgnoreCase).ToArray();
 
-        // a path as the file system here spells it: separators turned, trailing separator dropped (not from a root)
+        // a path as the real control spells it: single "\" separators, trailing separator dropped (not from a root: "\", "C:\")
         public static string Norm(string p)
         {
             if (string.IsNullOrEmpty(p) || p.StartsWith("::{")) return p ?? "";
-            p = p.Replace('\\', System.IO.Path.DirectorySeparatorChar);
-            string root = System.IO.Path.GetPathRoot(p);
-            return p.Length > (root ?? "").Length ? p.TrimEnd(System.IO.Path.DirectorySeparatorChar) : p;
+            string t = System.Text.RegularExpressions.Regex.Replace(p, @"[\\/]+", "\\").TrimEnd('\\'); // Mono lists "\" as "\/etc"
+            return t.Length == 0 || t.EndsWith(":") ? t + "\\" : t;
         }
 
         public static bool Same(string a, string b) => string.Equals(Norm(a), Norm(b), StringComparison.OrdinalIgnoreCase);
@@ -122,12 +122,13 @@ namespace LogicNP
         {
             string p = Norm(path), f = Norm(folder);
             if (string.IsNullOrEmpty(f) || f.StartsWith("::{") || p.Length <= f.Length || !p.StartsWith(f, StringComparison.OrdinalIgnoreCase)) return false;
-            return f[f.Length - 1] == System.IO.Path.DirectorySeparatorChar || p[f.Length] == System.IO.Path.DirectorySeparatorChar;
+            return f[f.Length - 1] == '\\' || p[f.Length] == '\\';
         }
 
         public static string Name(string path)
         {
-            string n = System.IO.Path.GetFileName(Norm(path));
+            string n = Norm(path);
+            n = n.Substring(n.LastIndexOf('\\') + 1);
             return string.IsNullOrEmpty(n) ? path : n;
         }
     }

@@ -41,8 +41,8 @@ public class ControlsTests : IDisposable
             var names = new List<string>();
             for (var n = folderView.SelectedNode.GetChild(false); n != null; n = n.NextSibling) names.Add(n.DisplayName);
             Assert.Equal(new[] { "a", "b" }, names);
-            Assert.Contains(Path.Combine(dir, "c.zip"), added);
-            Assert.Equal(dir, fileView.CurrentFolder);
+            Assert.Contains(Path.Combine(dir, "c.zip").Replace('/', '\\'), added); // spelt as the real control spells paths
+            Assert.Equal(dir.Replace('/', '\\'), fileView.CurrentFolder);
             Assert.Equal(5, fileView.ItemCount);
         }
     }

@@ -15,6 +15,8 @@ public class rClientTests : IDisposable
     const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbc-" + Guid.NewGuid().ToString("N"));
     readonly string data;
+    // the data folder as the folder view gives it, with "\" like the real control (C:\...)
+    string win => data.Replace('/', '\\');
     readonly object[] saved;
     static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder" };
 
@@ -136,18 +138,20 @@ public class rClientTests : IDisposable
             item.Selected = true;
             Set(f, "mFocus", 2);
             Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty);
-            Assert.Equal(2, CBUSet.CurrentStatus(data, "a.txt", ".txt", 1));
+            Assert.Equal(2, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
             Call(f, "ToolStripbtnExclude_Click", f, EventArgs.Empty);
-            Assert.Equal(1, CBUSet.CurrentStatus(data, "a.txt", ".txt", 1));
+            Assert.Equal(1, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
             Call(f, "ToolStripbtnClear_Click", f, EventArgs.Empty);
-            Assert.Equal(0, CBUSet.CurrentStatus(data, "a.txt", ".txt", 1));
+            Assert.Equal(0, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
             Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty);
             // the folder excluded in the tree
             Assert.True(Get<LogicNP.FolderViewControl.FolderView>(f, "folderView1").SelectNode(Path.Combine(data, "sub"), false));
             Application.DoEvents();
             Set(f, "mFocus", 1);
             Call(f, "ToolStripbtnExclude_Click", f, EventArgs.Empty);
-            Assert.Equal(1, CBUSet.CurrentStatus(data, "sub", "", 2));
+            Assert.Equal(1, CBUSet.CurrentStatus(win, "sub", "", 2));
+            // the folder's mark passes to the files below it
+            Assert.Equal(1, CBUSet.ParentStatus(win + "\\sub", "b.txt", ".txt", 1));
             Call(f, "ToolStripbtnSave_Click", f, EventArgs.Empty);
             Global.bCBClosing = true;
             f.Close();
@@ -158,8 +162,8 @@ public class rClientTests : IDisposable
         Global.bCBClosing = false;
         using (frmRbclient f = Open())
         {
-            Assert.Equal(2, CBUSet.CurrentStatus(data, "a.txt", ".txt", 1));
-            Assert.Equal(1, CBUSet.CurrentStatus(data, "sub", "", 2));
+            Assert.Equal(2, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
+            Assert.Equal(1, CBUSet.CurrentStatus(win, "sub", "", 2));
             f.Close();
         }
     }

@@ -1,9 +1,25 @@
-// The smallest frmAbout the main window needs to compile (issue 9 writes the dialog itself): only the members its callers use.
+// Help - About: the product, its version, the catalog it uses and the registered account.
+using System;
 using System.Windows.Forms;
 
 namespace rClient
 {
-    public class frmAbout : Form
+    public class frmAbout : rbDialog
     {
+        public Label lblProduct;
+        public Label lblVersion;
+        public Label lblDetails;
+        private Button btnOK;
+
+        public frmAbout() : base("About", "lblHeader", "About", 450, 190)
+        {
+            lblProduct = AddLabel(Global.ProductName, 20, 15);
+            lblVersion = AddLabel(T("About", "lblVersion", "Version") + " " + Application.ProductVersion, 20, 40);
+            lblDetails = AddLabel(T("About", "lblDatabase", "Database") + ": " + (Global.intDBType == (int)enumDBType.enumSQLServer ? "MS SQL" : DBModule.CatalogPath) + Environment.NewLine +
+                T("About", "lblServer", "Backup Server") + ": " + Preferences.ServerURL + Environment.NewLine +
+                T("About", "lblUser", "Username") + ": " + Preferences.UserLogIn, 20, 70, 410, 60);
+            btnOK = AddButton(T("About", "btnOK", "OK"), 310, 145, (s, e) => Close());
+            AcceptButton = btnOK;
+        }
     }
 }

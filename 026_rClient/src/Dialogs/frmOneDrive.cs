@@ -1,12 +1,40 @@
-// The smallest frmOneDrive the main window needs to compile (issue 9 writes the dialog itself): only the members its callers use.
+// Options - OneDrive: the current set's OneDrive for Business app (client id and secret, tenant, user), stored
+// encrypted in its SetNames row.
+using System;
+using System.Data;
 using System.Windows.Forms;
 
 namespace rClient
 {
-    public class frmOneDrive : Form
+    public class frmOneDrive : rbDialog
     {
-        public frmOneDrive(string sOption)
+        public TextBox[] txtValues = new TextBox[4];
+        private Button btnOK;
+        private Button btnCancel;
+        private static readonly string[] Columns = { "OneDriveClientID", "OneDriveClientSecret", "OneDriveTenantID", "OneDriveUserID" };
+
+        public frmOneDrive(string sOption) : base("OneDrive", "lblHeader", "OneDrive", 500, 220)
         {
+            string[] labels = { "Client ID", "Client Secret", "Tenant ID", "User" };
+            DataTable dt = DBModule.Query("SELECT * FROM [SetNames] WHERE [ID] = @p0", Global.StartupSetID);
+            for (int i = 0; i < 4; i++)
+            {
+                AddLabel(T("OneDrive", "lbl" + Columns[i], labels[i]), 20, 14 + i * 36, 180);
+                txtValues[i] = AddText(200, 12 + i * 36, 270, i == 1);
+                if (dt.Rows.Count > 0 && dt.Rows[0][Columns[i]] != DBNull.Value)
+                    txtValues[i].Text = Crypto.StringCheckAndDecrypt(Convert.ToString(dt.Rows[0][Columns[i]]));
+            }
+            AddOKCancel("OneDrive", btnOK_Click, out btnOK, out btnCancel);
+        }
+
+        private void btnOK_Click(object sender, EventArgs e)
+        {
+            object[] v = new object[5];
+            for (int i = 0; i < 4; i++) v[i] = Crypto.StringEncrypt_DotNet(txtValues[i].Text.Trim());
+            v[4] = Global.StartupSetID;
+            DBModule.Execute("UPDATE [SetNames] SET [OneDriveClientID] = @p0, [OneDriveClientSecret] = @p1, [OneDriveTenantID] = @p2, [OneDriveUserID] = @p3 WHERE [ID] = @p4", v);
+            DialogResult = DialogResult.OK;
+            Close();
         }
     }
 }

@@ -7,11 +7,12 @@ using Microsoft.Win32.TaskScheduler;
 using Microsoft.Win32;
 using Delimon.Win32.IO;
 
-namespace peldaDex
+namespace rClient
 {
-    public partial class frmSchedule : System.Windows.Forms.Form
+    public partial class frmBackupSchedule : System.Windows.Forms.Form
     {
         #region Events
+#if false // older design (frmSchedule) Load: it sets controls frmBackupSchedule does not have; frmBackupSchedule_Load builds
         private void LoadEvent_Schedule()
         {
             string strCustPopup = null;
@@ -225,6 +226,7 @@ namespace peldaDex
             finally
             { }
         }
+#endif
 
         private void BindServerWindow()
         {

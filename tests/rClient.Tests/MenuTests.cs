@@ -1,0 +1,152 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using rClient;
+using Xunit;
+
+// The Run, Restore, Delete and log menus of rbClient's main window, over a catalog in a temp folder.
+[Collection("rbClient")]
+public class MenuTests : IDisposable
+{
+    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
+    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "SwitchRestore", "SwitchDelete", "C2DPath" };
+    readonly string dir = Path.Combine(Path.GetTempPath(), "rbm-" + Guid.NewGuid().ToString("N"));
+    readonly object[] saved;
+    readonly frmRbclient f;
+
+    public MenuTests()
+    {
+        Directory.CreateDirectory(dir);
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
+        {
+            saved = Names.Select(n => k.GetValue(n)).ToArray();
+            foreach (string n in Names.Skip(4)) k.DeleteValue(n, false);
+            k.SetValue("ClientDB", dir + "/");
+            k.SetValue("ApplicationFolder", dir + "/");
+            k.SetValue("DBType", "0");
+            k.SetValue("Culture", "English US");
+        }
+        Global.ClientDB = dir + "/";
+        Global.intDBType = 0;
+        Global.lstCBUSetItem.Clear();
+        Global.objdtPreferences = null;
+        Global.bCBClosing = false;
+        DBModule.CheckTableExists("Preferences");
+        DBModule db = new DBModule();
+        db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
+            "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "'");
+        db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
+        f = new frmRbclient();
+        f.Show();
+        for (int i = 0; i < 10; i++) Application.DoEvents();
+    }
+
+    public void Dispose()
+    {
+        Global.bCBClosing = true;
+        f.Close();
+        f.Dispose();
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
+            for (int i = 0; i < Names.Length; i++)
+                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        try { Directory.Delete(dir, true); } catch { }
+    }
+
+    /// <summary>Clicks a menu handler; the message boxes it shows are answered with 'answer'.</summary>
+    void Click(string handler, DialogResult answer = DialogResult.OK)
+    {
+        Timer t = new Timer { Interval = 200 };
+        t.Tick += (s, e) => { foreach (Form m in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "MessageBoxForm").ToList()) m.DialogResult = answer; };
+        t.Start();
+        try { f.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty }); }
+        finally { t.Stop(); }
+    }
+
+    string Request(string key) => new INIFile(Path.Combine(dir, "NGBackuprun.ini")).IniReadValue("NGRunBackup", key, "");
+
+    /// <summary>A program in the catalog folder that writes the arguments it was started with.</summary>
+    string FakeExe(string name)
+    {
+        string exe = Path.Combine(dir, name), args = exe + ".args";
+        File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" > '" + args + "'\n");
+        Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+        return args;
+    }
+
+    static string Wait(string file)
+    {
+        for (int i = 0; i < 100 && !File.Exists(file); i++) System.Threading.Thread.Sleep(50);
+        System.Threading.Thread.Sleep(100);
+        return File.ReadAllText(file).Trim();
+    }
+
+    [Fact]
+    public void RunNowAndResumeLast_WriteTheRunRequest()
+    {
+        Click("mnuRunNow_Click");
+        Assert.Equal(new[] { "1", "Documents", "N", "False" }, new[] { "SetID", "SetName", "BTYPE", "C2D" }.Select(Request));
+        Click("mnuResumeLast_Click");
+        Assert.Equal("R", Request("BTYPE"));
+    }
+
+    [Fact]
+    public void CopyToDisk_ConfirmedPathIsSavedAndTheRequestAsksForIt()
+    {
+        string target = Path.Combine(dir, "disk");
+        Global.C2DPath = target;
+        Click("mnuLocal_Click", DialogResult.Yes);
+        Assert.Equal(target, new INIFile(Path.Combine(dir, "C2D.ini")).IniReadValue("C2DPATH", "CopyToDiskPath", ""));
+        Assert.Equal("True", Request("C2D"));
+        Assert.Equal("N", Request("BTYPE"));
+    }
+
+    [Fact]
+    public void CancelLast_RemovesTheSetsTempFilesAndUnfinishedCatalogRows()
+    {
+        Directory.CreateDirectory(Path.Combine(dir, "TempDB"));
+        File.WriteAllText(Path.Combine(dir, "TempDB", "1_files.mdb"), "");
+        File.WriteAllText(Path.Combine(dir, "TempDB", "2_files.mdb"), "");
+        File.WriteAllText(Path.Combine(dir, "Session.ini"), "");
+        DBModule db = new DBModule();
+        db.update_Data("INSERT INTO [Catalog]([SetNameID], [File], [Status]) VALUES (1, 'a.txt', 0)");
+        db.update_Data("INSERT INTO [Catalog]([SetNameID], [File], [Status]) VALUES (1, 'b.txt', 1)");
+        Click("mnuCancelLast_Click");
+        Assert.False(File.Exists(Path.Combine(dir, "TempDB", "1_files.mdb")));
+        Assert.True(File.Exists(Path.Combine(dir, "TempDB", "2_files.mdb")));
+        Assert.False(File.Exists(Path.Combine(dir, "Session.ini")));
+        Assert.Equal("b.txt", Convert.ToString(db.get_Data("SELECT [File] FROM [Catalog] WHERE [SetNameID] = 1").Rows.Cast<System.Data.DataRow>().Single()[0]));
+    }
+
+    [Fact]
+    public void SelectiveRestore_SwitchRestore2_StartsPrineRelSelective()
+    {
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings)) k.SetValue("SwitchRestore", "2");
+        string args = FakeExe("PrineRel.exe");
+        Click("mnuSelectiveRestore_Click");
+        Assert.Equal("SR", Wait(args));
+        Assert.NotEqual("", new INIFile(Path.Combine(dir, "BackupSetUp.ini")).IniReadValue("NGClient", "Token", ""));
+    }
+
+    [Fact]
+    public void DeleteFromServer_StartsRBDeleteInDeleteMode()
+    {
+        string args = FakeExe("RBDelete.exe");
+        Click("mnuDelete_Click");
+        Wait(args);
+        using (RegistryKey k = Registry.LocalMachine.OpenSubKey(Settings)) Assert.Equal("True", k.GetValue("SwitchDelete"));
+    }
+
+    [Fact]
+    public void ClearSessionLog_DeletesTheSessionLogs()
+    {
+        Directory.CreateDirectory(Global.LOGFolder);
+        string log = Path.Combine(Global.LOGFolder, "SessionLog1.txt");
+        File.WriteAllText(log, "x");
+        Click("mnuClearSLog_Click");
+        Assert.False(File.Exists(log));
+    }
+}
