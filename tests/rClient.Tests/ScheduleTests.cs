@@ -1,5 +1,3 @@
-// Builds once issue 10's dialogs join rbClient's build (they wait for issue 9's frmCloudLocations and MsgBoxCheck): define ISSUE10_DIALOGS.
-#if ISSUE10_DIALOGS
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -189,4 +187,3 @@ public class ScheduleTests : IDisposable
         Assert.Equal(2, code.Count(ch => ch == '1'));
     }
 }
-#endif

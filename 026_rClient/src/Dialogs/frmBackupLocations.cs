@@ -15,7 +15,7 @@ namespace rClient
         public TextBox txtRegion;
         private Button btnOK;
         private Button btnCancel;
-        private static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX };
+        protected static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX };
 
         public frmBackupLocations(string sOption) : base("BackupLocations", "lblHeader", "Cloud Backup Options", 500, 260)
         {

@@ -1,0 +1,24 @@
+// Schedule - a cloud box ticked: Cloud Backup Options opened on the cloud the box names (Global.CLOUD_SELECTED_INDEX,
+// a CLOUD_TYPE). Saving its keys marks that cloud in the set's location flags (Global.stCloudBackupLocation, one
+// "0"/"1" a CLOUD_TYPE), which Cloud_Activated reads back into the boxes.
+using System;
+using System.Windows.Forms;
+
+namespace rClient
+{
+    public class frmCloudLocations : frmBackupLocations
+    {
+        public frmCloudLocations() : base("CloudBackupOption")
+        {
+            int i = Array.IndexOf(Types, (CLOUD_TYPE)Global.CLOUD_SELECTED_INDEX);
+            if (i >= 0) cmbCloud.SelectedIndex = i;
+            FormClosed += (s, e) =>
+            {
+                if (DialogResult != DialogResult.OK) return;
+                char[] flags = Global.stCloudBackupLocation.PadRight(30, '0').ToCharArray();
+                flags[(int)Types[cmbCloud.SelectedIndex]] = '1';
+                Global.stCloudBackupLocation = new string(flags);
+            };
+        }
+    }
+}
