@@ -136,7 +136,7 @@ namespace garleRix
                         else
                         {
                             rbManager.WriteLog("lstEntry: " + lstEntry.Name, 0);
-                            if (lstEntry.Type == EntryType.File)
+                            if (lstEntry.Type == EntryType.Directory)
                             {
                                 // The catalog file is expected to end with the folder's own name
                                 // as its extension, e.g. folder "X" holds "backup!mdf....X".

@@ -304,8 +304,9 @@ namespace garleRix
                             else
                             {
                                 // A full catalog needs no merge. It is restored alone, with an
-                                // empty string in place of the patch file.
-                                strCompFile = strDecompressedFile;
+                                // empty string in place of the patch file. DecompressFileDR leaves
+                                // it under its name in the zip and keeps that path in strDecompFile.
+                                strCompFile = strDecompFile;
                                 IncrementProgress(70);
 
                                 string sServer = DBServer;

@@ -599,7 +599,9 @@ namespace garleRix
                                         {
                                             // This branch handles a catalog that is not a patch.
                                             // It is restored alone, with an empty string in place
-                                            // of the patch path.
+                                            // of the patch path. DecompressFileDR leaves it under
+                                            // its name in the zip and keeps that path in strDecompFile.
+                                            strDecompData = strDecompFile;
                                             string DBserver = DBServer;
                                             string DBdatabase = DBDatabase;
                                             string DBuser = DBUser;

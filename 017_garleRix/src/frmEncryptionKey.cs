@@ -490,11 +490,15 @@ namespace garleRix
         }
 
         /// <summary>
-        /// This reads one value from an INI-format file through the Win32 profile API. It is used
-        /// here for ServerConfig.ini.
+        /// This reads one value from an INI-format file as the Win32 profile API does, through the
+        /// shared INI reader. It is used here for %session$info.ini.
         /// </summary>
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filepath);
+        private static int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filepath)
+        {
+            string s = new IniFile(filepath).IniReadValue(section, key, def);
+            retVal.Clear().Append(s.Length < size ? s : s.Substring(0, size - 1));
+            return retVal.Length;
+        }
 
         /// <summary>
         /// These are the entry points of the PWCE2A patch engine (the PatchEngine stand-in).

@@ -233,7 +233,8 @@ namespace Restore.UIControls
             }
         }
 
-        /// <summary>Registers the product's COM parts on Windows (regasm of rbCompress); nothing to do elsewhere.</summary>
+        /// <summary>Called first in garleRix's frmEncryptionKey(); the first commit shows no body, result or key for it
+        /// (see the report on issue 21): it does nothing here but log.</summary>
         public static void RunRegister()
         {
             WriteLog("RunRegister()");

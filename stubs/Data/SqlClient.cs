@@ -2,6 +2,10 @@
 // one SQLite file <name>.mdf in the folder Engine.SqlServerFolder (RB_SQLSERVER_DIR); master lists them. T-SQL
 // batches and the stored procedures the product creates run through the interpreter in Core.cs, which hands on to
 // Mono.Data.Sqlite.
+// Logins: when the data folder holds a file logins.txt (lines "name=password", seeded by the test or the user, as a
+// server keeps its SQL logins), a SQL login (User ID/Password) must match a line (name in any case) or Open fails
+// with "Login failed for user 'name'." (18456); Windows integrated login (Integrated Security/Trusted_Connection
+// true, yes or SSPI) is always let in. With no logins.txt every login is let in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +33,11 @@ namespace System.Data.SqlClient
             file = null;
             server = new[] { "Data Source", "Server", "Address", "Addr", "Network Address" }.Select(k => b.TryGetValue(k, out object v) ? Convert.ToString(v) : null).FirstOrDefault(v => v != null) ?? "";
             db = b.TryGetValue("Initial Catalog", out object d) || b.TryGetValue("Database", out d) ? Convert.ToString(d) : "";
+            string Key(params string[] keys) => keys.Select(k => b.TryGetValue(k, out object v) ? Convert.ToString(v) : null).FirstOrDefault(v => v != null) ?? "";
+            string logins = IO.Path.Combine(Engine.SqlServerFolder, "logins.txt"), user = Key("User ID", "UID", "User", "User Name"), pwd = Key("Password", "PWD");
+            if (IO.File.Exists(logins) && !new[] { "true", "yes", "sspi" }.Contains(Key("Integrated Security", "Trusted_Connection").Trim().ToLowerInvariant())
+                && !IO.File.ReadAllLines(logins).Select(l => l.Split(new[] { '=' }, 2)).Any(l => l.Length == 2 && string.Equals(l[0].Trim(), user, StringComparison.OrdinalIgnoreCase) && l[1] == pwd))
+                throw Error("Login failed for user '" + user + "'.", 18456);
         }
 
         public new SqlTransaction BeginTransaction() => (SqlTransaction)base.BeginTransaction();

@@ -170,6 +170,30 @@ public class DBConvertTests : IDisposable
         Assert.False(Get<Button>("btnFinish").Enabled);
     }
 
+    // the SQL Server stand-in knows the login sa with its password (logins.txt in its data folder, as the test seeds it)
+    [Fact]
+    public void ABadSqlLoginStopsBeforeAnythingIsCreated()
+    {
+        Directory.CreateDirectory(Path.Combine(work, "sqlserver"));
+        File.WriteAllText(Path.Combine(work, "sqlserver", "logins.txt"), "sa=Right1\n");
+        Call("btnNext_Click");
+        Get<RadioButton>("rbUseSQLAuthentication").Checked = true;
+        Get<TextBox>("txtUsername").Text = "sa";
+        Get<TextBox>("txtPassword").Text = "wrong";
+
+        Call("btnNext_Click");
+
+        Assert.Equal("Unable to connect to SQL server", Get<Label>("lblError").Text);
+        Assert.False(File.Exists(Path.Combine(work, "sqlserver", "RBBACKUP.mdf")));
+        Assert.False(Get<Button>("btnFinish").Enabled);
+        using (RegistryKey k = Registry.LocalMachine.OpenSubKey(Settings))
+            Assert.Equal(old["DBType"], k.GetValue("DBType"));
+
+        Get<TextBox>("txtPassword").Text = "Right1";
+        Call("btnNext_Click");
+        Assert.True(Get<Button>("btnFinish").Enabled, Get<Label>("lblError").Text);
+    }
+
     [Fact]
     public void RowsPerBatchOutsideTheRangeIsRefused()
     {

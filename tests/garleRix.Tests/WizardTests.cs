@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using BackupServer;
 using Ionic.Zip;
 using Mono.Data.Sqlite;
@@ -13,8 +15,10 @@ using Xunit;
 namespace garleRix.Tests
 {
     // The wizard garleRix.exe runs as the user starts it (its own Main, arguments DR or a folder), on the display the
-    // tests run under, with a registry of its own (MONO_REGISTRY_PATH) and the backup server stand-in on loopback.
-    // xdotool clicks and types into it; its handlers do the rest.
+    // tests run under, with a registry of its own (MONO_REGISTRY_PATH), the backup server stand-in on loopback and the
+    // SQL Server stand-in's databases in sqlserver/. It runs from app/ (its libraries found through MONO_PATH), so that
+    // ServerConfig.ini beside it and RBRestore.exe one folder up are the test's. xdotool clicks and types into it; its
+    // handlers do the rest.
     public class WizardTests : IDisposable
     {
         static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(WizardTests).Assembly.CodeBase).LocalPath);
@@ -38,7 +42,8 @@ namespace garleRix.Tests
             string settings = Path.Combine(root, "reg", "LocalMachine", "software", "quantum tech, inc.", "remote backup", "settings");
             Directory.CreateDirectory(settings);
             File.WriteAllText(Path.Combine(settings, "values.xml"), "<values><value name=\"ClientDB\" type=\"string\">" + clientDB + "/</value>"
-                + "<value name=\"LogFolder\" type=\"string\">" + clientDB + "/</value><value name=\"Culture\" type=\"string\">English US</value></values>");
+                + "<value name=\"LogFolder\" type=\"string\">" + clientDB + "/</value><value name=\"Culture\" type=\"string\">English US</value>"
+                + "<value name=\"PType\" type=\"string\">2</value></values>");
         }
 
         public void Dispose()
@@ -50,7 +55,7 @@ namespace garleRix.Tests
 
         // A catalog as the backup writes it: backup.mdb (the catalog database, its set name in SetNames) zipped, then the
         // zip encrypted with DES (method 2) and the key as text. Its files are marked for restore (Catalog.Restore = 1).
-        static void WriteCatalog(string file, string setName, DateTime time)
+        static void WriteCatalog(string file, string setName, DateTime time, string entry = "backup.mdb")
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             string db = file + ".mdb", zip = file + ".zip";
@@ -65,7 +70,7 @@ namespace garleRix.Tests
             SqliteConnection.ClearAllPools();
             using (ZipFile z = new ZipFile())
             {
-                z.AddFile(db, "").FileName = "backup.mdb";
+                z.AddFile(db, "").FileName = entry;
                 z.Save(zip);
             }
             File.Delete(db);
@@ -117,9 +122,23 @@ namespace garleRix.Tests
             return null;
         }
 
+        // a program the wizard starts: a script that writes its arguments to the returned file
+        string FakeProgram(string exe)
+        {
+            string marker = Path.Combine(root, Path.GetFileNameWithoutExtension(exe) + ".args");
+            File.WriteAllText(exe, "#!/bin/sh\nprintf '%s\\n' \"$*\" > '" + marker + "'\n");
+            Process.Start("chmod", "+x '" + exe + "'").WaitForExit();
+            return marker;
+        }
+
         string StartWizard(string arg, string title)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "garleRix.exe") + "\" \"" + arg + "\"") { UseShellExecute = false, WorkingDirectory = root };
+            string app = Path.Combine(root, "app");
+            Directory.CreateDirectory(app);
+            File.Copy(Path.Combine(Bin, "garleRix.exe"), Path.Combine(app, "garleRix.exe"), true);
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(app, "garleRix.exe") + "\"" + (arg == null ? "" : " \"" + arg + "\"")) { UseShellExecute = false, WorkingDirectory = root };
+            psi.EnvironmentVariables["MONO_PATH"] = Bin;
+            psi.EnvironmentVariables["RB_SQLSERVER_DIR"] = Path.Combine(root, "sqlserver");
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(root, "reg");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             wizard = Process.Start(psi);
@@ -201,9 +220,7 @@ namespace garleRix.Tests
         public void DrRecoversTheNewestCatalogFromTheServerAndStartsTheClient()
         {
             StartServer();
-            string marker = Path.Combine(root, "started");
-            File.WriteAllText(Path.Combine(clientDB, "rbclient.exe"), "#!/bin/sh\necho started > '" + marker + "'\n");
-            Process.Start("chmod", "+x '" + Path.Combine(clientDB, "rbclient.exe") + "'").WaitForExit();
+            string marker = FakeProgram(Path.Combine(clientDB, "rbclient.exe"));
             string win = LoginStage("s3cret");
             Click(win, 621, 418);
             Assert.True(wizard.WaitForExit(120000));
@@ -240,23 +257,137 @@ namespace garleRix.Tests
             string folder = Path.Combine(root, "local");
             WriteCatalog(Path.Combine(folder, "001", "backup!mdb{1}(B).001"), "old catalog", DateTime.Now.AddDays(-2));
             WriteCatalog(Path.Combine(folder, "002", "backup!mdb{2}(B).002"), "new catalog", DateTime.Now.AddHours(-1));
-            string win = StartWizard(folder, "Restore");
-            Click(win, 215, 268);
-            Click(win, 621, 418);
-            TypeAt(win, 139, 220, Key);
-            Click(win, 45, 248);
-            SetTempInAdvanced(win);
+            string restore = FakeProgram(Path.Combine(root, "RBRestore.exe"));
+            string win = LocalStage(folder);
             Click(win, 621, 418);
             Assert.True(AnswerUntilExit(win, "Restore"));
             Assert.True(wizard.HasExited);
             string config = File.ReadAllText(Path.Combine(root, "C:", "Temp", "ConfigDB.ini"));
             Assert.Contains("DBType=0", config);
             Assert.Contains("RType=Ser", config);
-            string db = config.Split(new[] { "DBPath=" }, StringSplitOptions.None)[1].Split('\n')[0].Trim();
-            db = Path.Combine(root, db.Replace('\\', '/'));
+            string db = Path.Combine(root, Value(config, "DBPath").Replace('\\', '/'));
             Assert.Equal("new catalog", Query(db, "SELECT SetName FROM SetNames"));
             Assert.Equal("0", Query(db, "SELECT [Restore] FROM Catalog"));
             Assert.Equal("0", Query(db, "SELECT RStatus FROM SetNames"));
+            RestoreStartedWithConfigDb(restore);
+        }
+
+        // RBRestore.exe, one folder above the wizard, gets the path of ConfigDB.ini (C:\Temp\ConfigDB.ini) as its one
+        // argument; Mono splits Process.Start's argument string as a shell would, which eats a backslash
+        static void RestoreStartedWithConfigDb(string marker)
+        {
+            Thread.Sleep(1000);
+            Assert.Matches(@"^C:\\?Temp[\\/]ConfigDB\.ini$", File.ReadAllText(marker).Trim());
+        }
+
+        static string Value(string ini, string key)
+        {
+            return ini.Split(new[] { key + "=" }, StringSplitOptions.None)[1].Split('\n')[0].Trim();
+        }
+
+        // stage 1: "I know my ..." and Next; stage 2 from a folder: the key in grpInput, ASCII, the temp folder in Advanced
+        string LocalStage(string folder)
+        {
+            string win = StartWizard(folder, "Restore");
+            Click(win, 215, 268);
+            Click(win, 621, 418);
+            TypeAt(win, 139, 220, Key);
+            Click(win, 45, 248);
+            SetTempInAdvanced(win);
+            return win;
+        }
+
+        // SQL Server chosen (rbSQL clicked on its text at 458,87: the bold Access overlaps its circle): the instance list
+        // shows the stand-in's instance as the registry names it, and the catalog, a SQL Server backup zipped under its
+        // temp name as the backup does, is restored into RBBACKUP on that server
+        [Fact]
+        public void LocalFolderSqlServerCatalogIsRestoredIntoTheServer()
+        {
+            SeedSqlInstance();
+            string folder = Path.Combine(root, "local");
+            WriteCatalog(Path.Combine(folder, "001", "backup!mdf{1}(B).001"), "old catalog", DateTime.Now.AddDays(-2), "001@backup!mdf{1}(B).rbb");
+            WriteCatalog(Path.Combine(folder, "002", "backup!mdf{1}(B).002"), "new catalog", DateTime.Now.AddHours(-1), "002@backup!mdf{1}(B).rbb");
+            string win = LocalStage(folder);
+            Click(win, 458, 87);
+            Click(win, 621, 418);
+            Assert.True(AnswerUntilExit(win, "Restore"));
+            string config = File.ReadAllText(Path.Combine(root, "C:", "Temp", "ConfigDB.ini"));
+            Assert.Contains("DBType=1", config);
+            Assert.Equal(Environment.MachineName, Value(config, "DBServer"));
+            string db = Path.Combine(root, "sqlserver", "RBBACKUP.mdf");
+            Assert.Equal("new catalog", Query(db, "SELECT SetName FROM SetNames"));
+            Assert.Equal("0", Query(db, "SELECT [Restore] FROM Catalog"));
+        }
+
+        // the default instance as SQL Server setup names it in the registry
+        void SeedSqlInstance()
+        {
+            string instances = Path.Combine(root, "reg", "LocalMachine", "software", "microsoft", "microsoft sql server", "instance names", "sql");
+            Directory.CreateDirectory(instances);
+            File.WriteAllText(Path.Combine(instances, "values.xml"), "<values><value name=\"MSSQLSERVER\" type=\"string\">MSSQL.1</value></values>");
+        }
+
+        // DR with SQL Server (offered as the client's settings have PType 2): the newest SQL Server catalog on the server
+        // goes into RBBACKUP, the client's settings are switched to it and the client starts
+        [Fact]
+        public void DrRestoresTheNewestSqlServerCatalogAndSwitchesTheClient()
+        {
+            SeedSqlInstance();
+            StartServer();
+            WriteCatalog(Path.Combine(storage, "alice", "001", "backup!mdf{1}(B).001"), "old sql catalog", DateTime.Now.AddDays(-2), "001@backup!mdf{1}(B).rbb");
+            WriteCatalog(Path.Combine(storage, "alice", "002", "backup!mdf{1}(B).002"), "new sql catalog", DateTime.Now.AddHours(-1), "002@backup!mdf{1}(B).rbb");
+            string marker = FakeProgram(Path.Combine(clientDB, "rbclient.exe"));
+            string win = LoginStage("s3cret");
+            Click(win, 458, 87);
+            Click(win, 621, 418);
+            Assert.True(wizard.WaitForExit(120000));
+            Assert.Equal("new sql catalog", Query(Path.Combine(root, "sqlserver", "RBBACKUP.mdf"), "SELECT SetName FROM SetNames"));
+            var settings = XDocument.Load(Path.Combine(root, "reg", "LocalMachine", "software", "quantum tech, inc.", "remote backup", "settings", "values.xml"))
+                .Root.Elements("value").ToDictionary(v => (string)v.Attribute("name"), v => v.Value);
+            Assert.Equal("1", settings["DBType"]);
+            Assert.Equal("RBBACKUP", settings["DBName"]);
+            Thread.Sleep(1000);
+            Assert.True(File.Exists(marker));
+        }
+
+        // ServerConfig.ini beside the wizard makes it the web restore: the server and port come from it, not from the user
+        [Fact]
+        public void WebRestoreTakesTheServerFromServerConfigAndHandsOverToRBRestore()
+        {
+            StartServer();
+            Directory.CreateDirectory(Path.Combine(root, "app"));
+            File.WriteAllText(Path.Combine(root, "app", "ServerConfig.ini"), "[Server]\r\nServer=127.0.0.1\r\nPort=" + server.Port + "\r\n");
+            string restore = FakeProgram(Path.Combine(root, "RBRestore.exe"));
+            string win = StartWizard(null, "Web Restore");
+            Click(win, 215, 268);
+            Click(win, 621, 418);
+            Thread.Sleep(1500);
+            TypeAt(win, 225, 216, "alice");
+            TypeAt(win, 225, 250, "s3cret");
+            TypeAt(win, 225, 287, "grp1");
+            TypeAt(win, 225, 323, Key);
+            Click(win, 65, 358);
+            SetTempInAdvanced(win);
+            Click(win, 621, 418);
+            Assert.True(AnswerUntilExit(win, "Restore"));
+            string config = File.ReadAllText(Path.Combine(root, "C:", "Temp", "ConfigDB.ini"));
+            Assert.Contains("RType=Web", config);
+            Assert.Equal("new catalog", Query(Path.Combine(root, Value(config, "DBPath").Replace('\\', '/')), "SELECT SetName FROM SetNames"));
+            RestoreStartedWithConfigDb(restore);
+        }
+
+        // a patch catalog names its base in %session$info.ini, read as the Windows profile API reads it
+        [Fact]
+        public void ReadBaseInfoNamesTheBaseOfAPatchCatalog()
+        {
+            string session = Path.Combine(root, "%session$info.ini");
+            File.WriteAllText(session, "[Session]\r\nPatchMDB=True\r\nBaseMDB=001/backup!mdb{1}(B).001\r\n");
+            using (frmEncryptionKey form = new frmEncryptionKey())
+            {
+                Assert.Equal("001/backup!mdb{1}(B).001", form.ReadBaseInfo(session));
+                File.WriteAllText(session, "[Session]\r\nPatchMDB=False\r\nBaseMDB=001/backup!mdb{1}(B).001\r\n");
+                Assert.Null(form.ReadBaseInfo(session));
+            }
         }
 
         [Fact]
