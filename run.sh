@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts one program of out/ under Mono:  bash run.sh <Program.exe> [arguments...]
 # First seeds the Settings values that an installer would have written, where they are absent:
-# ApplicationFolder and ClientDB (out/), DBType 0 (local catalog) and Culture "English US".
+# ApplicationFolder and ClientDB (out/), DBType 0 (local catalog) and Culture "English US"; and the default SQL
+# Server instance (Instance Names\SQL: MSSQLSERVER), which the SQL Server stand-in answers.
 # Under no display it runs inside xvfb-run.
 set -u
 cd "$(dirname "$0")"
@@ -19,6 +20,13 @@ seed = {"ApplicationFolder": sys.argv[1] + "/", "ClientDB": sys.argv[1] + "/", "
 for name, value in seed.items():
     if name not in have:
         e = ET.SubElement(root, "value", name=name, type="string"); e.text = value
+ET.ElementTree(root).write(path)
+sql = key.split("/software/")[0] + "/software/microsoft/microsoft sql server/instance names/sql"
+os.makedirs(sql, exist_ok=True)
+path = os.path.join(sql, "values.xml")
+root = ET.parse(path).getroot() if os.path.exists(path) else ET.Element("values")
+if not any(v.get("name") == "MSSQLSERVER" for v in root):
+    e = ET.SubElement(root, "value", name="MSSQLSERVER", type="string"); e.text = "MSSQL.1"
 ET.ElementTree(root).write(path)
 PY
 export MONO_IOMAP=all

@@ -19,9 +19,9 @@ namespace rClient
         private static readonly string[] Schema =
         {
             "CREATE TABLE [Preferences]([ID] Autoincrement,[ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[ENC_CHECK] Text(255),[OverridePW] Memo,[LockFeature] Text(255),[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
-            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[AutoSelect] Long,[Suspended] Text(10),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo)",
+            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[BUType] Long,[AutoSelect] Long,[Suspended] Text(10),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo)",
             "CREATE TABLE [BackupSet]([ID] Autoincrement,[SetNameID] Long,[FilePath] Memo,[FileName] Memo,[FileExt] Text(255),[Type] Long,[Status] Long,[NTFSFileName] Memo,[Permanent] Text(1),[Temp_Status] Long)",
-            "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[Every] Bit,[First] Bit,[Second] Bit,[Third] Bit,[Fourth] Bit,[Fifth] Bit,[Sun] Bit,[Mon] Bit,[Tue] Bit,[Wed] Bit,[Thu] Bit,[Fri] Bit,[Sat] Bit,[SetDate] DateTime,[StartTime] DateTime,[ServerTime] DateTime,[Window] Long,[BackupWindow] Long,[StoreMethod] Long,[SetsOnServer] Long,[Permanent] Bit,[PurgeDays] Long,[SizeLimit] Number,[CompLevel] Text(50),[EncryptMethod] Text(50),[PatchNumber] Long,[PatchThreshold] Long,[PatchMode] Long,[Shutdown] Long,[UseTaskScheduler] Bit,[WindowsUserName] Text(255),[WindowsPassword] Text(255),[SchedulerFlags] Text(50),[FileSelection] Long,[KLVersion] Long,[RepeatTaskevery] Text(50),[Foradurationof] Text(50),[StopAllrunningtasks] Bit,[Stoptaskifitrunslongerthan] Text(50),[PurgeDeleted] Long,[NETReady] Text(50),[BackupLocation] Memo,[Purge] Text(50),[CntCTD] Text(50),[Suspended] Text(50),[Split] Long,[ThresholdSize] Long,[ChunkSize] Long,[CloudBackupLocation] Text(255),[Forcefull] Text(50),[ImageType] Text(50),[Partitioning] Text(50),[ImageMode] Text(50))",
+            "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[Every] Bit,[First] Bit,[Second] Bit,[Third] Bit,[Fourth] Bit,[Fifth] Bit,[Sun] Bit,[Mon] Bit,[Tue] Bit,[Wed] Bit,[Thu] Bit,[Fri] Bit,[Sat] Bit,[SetDate] DateTime,[StartTime] DateTime,[ServerTime] DateTime,[Window] Long,[BackupWindow] Long,[StoreMethod] Long,[SetsOnServer] Long,[Permanent] Bit,[PurgeDays] Long,[SizeLimit] Number,[CompLevel] Text(50),[EncryptMethod] Text(50),[PatchNumber] Long,[PatchThreshold] Long,[PatchMode] Long,[Shutdown] Long,[UseTaskScheduler] Bit,[WindowsUserName] Text(255),[WindowsPassword] Text(255),[SchedulerFlags] Text(50),[FileSelection] Long,[KLVersion] Long,[RepeatTaskevery] Text(50),[Foradurationof] Text(50),[StopAllrunningtasks] Text(50),[Stoptaskifitrunslongerthan] Text(50),[PurgeDeleted] Long,[NETReady] Text(50),[BackupLocation] Memo,[Purge] Text(50),[CntCTD] Text(50),[Suspended] Text(50),[Split] Bit,[ThresholdSize] Long,[ChunkSize] Long,[CloudBackupLocation] Text(255),[Forcefull] Text(50),[ImageType] Text(50),[Partitioning] Text(50),[ImageMode] Text(50))",
             "CREATE TABLE [Catalog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit,[Delete] Bit,[Status] Long,[Attributes] Long,[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long)",
             "CREATE TABLE [BackupAudit]([ID] Autoincrement,[SetNameID] Long,[Extension] Text(50),[DateStamp] DateTime,[Status] Long,[Transferred] Long,[Permanent] Long)",
             "CREATE TABLE [CloudDrive]([CloudID] Autoincrement,[CloudType] Long,[SetID] Long,[AccessKey] Text(255),[SecretKey] Text(255),[BucketName] Text(255),[Region] Text(255),[RootFolder] Text(255),[VersionNo] Text(255),[Status] Long,[CreatedDate] DateTime,[UpdatedDate] DateTime,[GDriveJsonFile] Memo,[GDriveJsonText] Memo,[Dropbox_RedirectUri] Text(255),[Dropbox_RefreshToken] Memo,[Dropbox_AccessToken] Memo)",
@@ -265,7 +265,7 @@ namespace rClient
 
         public static int GetCBUType(int lngSetID)
         {
-            DataTable dt = Query("SELECT [PType] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            DataTable dt = Query("SELECT [BUType] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
             return dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? Convert.ToInt32(dt.Rows[0][0]) : 0;
         }
 
@@ -288,11 +288,11 @@ namespace rClient
                     r["Type"] == DBNull.Value ? 0 : Convert.ToInt32(r["Type"]), r["Status"] == DBNull.Value ? 0 : Convert.ToInt32(r["Status"]));
         }
 
-        /// <summary>Writes the set's selection (CBUSet.SaveBUItems) and its type; the set is then clean.</summary>
+        /// <summary>Writes the set's selection (CBUSet.SaveBUItems) and its backup type (SetNames.BUType, 1 incremental to 4 DrateRel; PType is the set type); the set is then clean.</summary>
         public static void SaveSet(int lngSetID, int intBUType, bool bSchedule)
         {
             CBUSet.SaveBUItems(lngSetID);
-            Execute("UPDATE [SetNames] SET [PType] = @p0 WHERE [ID] = @p1", intBUType, lngSetID);
+            Execute("UPDATE [SetNames] SET [BUType] = @p0 WHERE [ID] = @p1", intBUType, lngSetID);
             Global.IsDirty = false;
         }
 

@@ -189,11 +189,12 @@ namespace rClient
             DBModule.Execute("UPDATE [Schedule] SET [BackupWindow] = @p0 WHERE [SetNameID] = @p1", iBackupWindow, mCurrSetID);
         }
 
-        /// <summary>The set's cloud target flags (Schedule.CloudBackupLocation) into Global.stCloudBackupLocation.</summary>
+        /// <summary>The set's cloud target flags (Schedule.CloudBackupLocation) into Global.stCloudBackupLocation; none stored: no cloud
+        /// (30 zeros, as SetScheduleCtls reads a null column), so Apply without a target falls back to the server.</summary>
         private void get_CloudSettings_Info(int iSetID)
         {
             DataTable dt = DBModule.Query("SELECT [CloudBackupLocation] FROM [Schedule] WHERE [SetNameID] = @p0", iSetID);
-            Global.stCloudBackupLocation = dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? dt.Rows[0][0].ToString() : "";
+            Global.stCloudBackupLocation = dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? dt.Rows[0][0].ToString() : new string('0', 30);
         }
 
         /// <summary>The checked backup type shows in bold, the others plain.</summary>

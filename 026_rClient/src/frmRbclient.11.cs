@@ -77,7 +77,7 @@ namespace rClient
                                     .OrderByDescending(f => f.LastWriteTime)
                                     .First<FileInfo>();
 
-                System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile);
+                System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (System.Exception ex)
             {
@@ -156,7 +156,7 @@ namespace rClient
                                     .OrderByDescending(f => f.LastWriteTime)
                                     .First<FileInfo>();
 
-                System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile);
+                System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (System.Exception ex)
             {
@@ -746,7 +746,7 @@ namespace rClient
                 // A zero-length latest session log is not opened, and nothing is shown to the
                 // user.
                 if (latestLogFile.Length > 0)
-                    System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile);
+                    System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (Exception ex)
             {
@@ -851,7 +851,7 @@ namespace rClient
                                     .OrderByDescending(f => f.LastWriteTime)
                                     .First<FileInfo>();
 
-                System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile);
+                System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (System.Exception ex)
             {

@@ -438,7 +438,7 @@ namespace rClient
 
         /// <summary>
         /// Launches RBClient.exe from the Global.ClientDB folder only when no process named
-        /// rbclient is running. With bCloseRClient set, Close_RClient is called whether or not
+        /// rbclient (other than this one) is running. With bCloseRClient set, Close_RClient is called whether or not
         /// RBClient was already running.
         /// </summary>
         private void Start_RBClient(bool bCloseRClient)
@@ -455,7 +455,7 @@ namespace rClient
                 {
                     // The comparison lowercases the name, so any casing of rbclient counts as
                     // running.
-                    if (currentProcess.ProcessName.ToLower() == "rbclient")
+                    if (currentProcess.ProcessName.ToLower() == "rbclient" && currentProcess.Id != System.Diagnostics.Process.GetCurrentProcess().Id)
                     {
                         bFound = true;
                         break;
@@ -466,7 +466,7 @@ namespace rClient
                 {
                     Logs.WriteLog("Run RBClient.exe...", 0);
 
-                    string strExe = Common.AppendBS(Global.ClientDB) + "RBClient.exe";
+                    string strExe = Common.AppendBS(Global.ClientDB) + "rbClient.exe";
                     // A missing executable returns before Close_RClient, so this client stays
                     // open.
                     if(!File.Exists(strExe))
@@ -475,11 +475,11 @@ namespace rClient
                         return;
                     }
 
-                    if(bCloseRClient)
-                        Close_RClient();
-
                     string strOut = "";
                     Common.RunExternalExes(strExe, strOut, "Normal");
+
+                    if(bCloseRClient)
+                        Close_RClient();
                 }
                 else
                 {

@@ -413,10 +413,13 @@ namespace rClient
             LoadBackupSet(Global.StartupSetID);
         }
 
-        /// <summary>The schedule dialog of the set (frmBackupSchedule joins the build with the schedule issue).</summary>
+        /// <summary>The schedule dialog of the current set (it reads Global.StartupSetID; its pause rows Global.SchedulestartupsetID).</summary>
         private void mnuSchedule_Click(object sender, EventArgs e)
         {
-            ShowStatusBarMessage(inifile.IniReadValue("MainForm", "mnuSchedule", "Schedule") + " - " + Global.StartupSetName);
+            Global.SchedulestartupsetID = Global.StartupSetID;
+            frmBackupSchedule frm = new frmBackupSchedule();
+            frm.ShowInTaskbar = false;
+            frm.ShowDialog();
         }
 
         private void mnuSimple_Click(object sender, EventArgs e)

@@ -186,6 +186,7 @@ namespace DataStandIn
                 s = Regex.Replace(s, @"^\s*CREATE\s+PROC(EDURE)?\b", "CREATE VIEW", I);
             }
             s = Regex.Replace(s, @"\[dbo\]\s*\.|\bdbo\s*\.", "", I);
+            s = Regex.Replace(s, @"\[([^\]\x01\x02]*?)\s+\]", "[$1]"); // a name's trailing spaces count for nothing, as on the servers
             s = Regex.Replace(s, @"\bmaster\s*\.\s*\.?\s*(?=sysdatabases\b)", "", I);
             s = Regex.Replace(s, @"\bsys\s*\.\s*databases\b", "sysdatabases", I);
             s = Regex.Replace(s, @"\bsys\s*\.\s*(objects|indexes|database_files)\b", "sys_$1", I);

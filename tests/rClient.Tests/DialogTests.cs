@@ -223,4 +223,18 @@ public class DialogTests : IDisposable
         PrintFormInformation.EncryptionKeyHex = "6B6579";
         Assert.Contains("6B6579", new frmPrintform().InformationText());
     }
+
+    [Fact]
+    public void Dialogs_OpenInTheMiddleOfTheScreen()
+    {
+        frmAbout a = new frmAbout(); // shown as the Help menu shows it, without an owner
+        System.Drawing.Point at = System.Drawing.Point.Empty;
+        Timer t = new Timer { Interval = 50 };
+        t.Tick += (s, e) => { if (a.Visible) { t.Stop(); at = a.Location; a.Close(); } };
+        t.Start();
+        a.ShowDialog();
+        System.Drawing.Rectangle screen = Screen.PrimaryScreen.WorkingArea;
+        Assert.InRange(at.X + a.Width / 2 - (screen.Left + screen.Width / 2), -2, 2);
+        Assert.InRange(at.Y + a.Height / 2 - (screen.Top + screen.Height / 2), -2, 2);
+    }
 }

@@ -149,4 +149,132 @@ public class MenuTests : IDisposable
         Click("mnuClearSLog_Click");
         Assert.False(File.Exists(log));
     }
+
+    /// <summary>Closes the first form of that type once it shows (after 'act' on it); true when one showed.</summary>
+    static bool Dismiss(string type, Action run, Action<Form> act = null)
+    {
+        bool seen = false;
+        Timer t = new Timer { Interval = 100 };
+        t.Tick += (s, e) =>
+        {
+            Form d = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.GetType().Name == type);
+            if (d == null) return;
+            t.Stop();
+            seen = true;
+            if (act != null) act(d); else d.Close();
+        };
+        t.Start();
+        try { run(); } finally { t.Stop(); }
+        return seen;
+    }
+
+    [Fact]
+    public void RestartAfterRegistration_StartsTheClientOfTheClientFolder()
+    {
+        string args = FakeExe("rbClient.exe");
+        f.GetType().GetMethod("Start_RBClient", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { false });
+        Assert.Equal("", Wait(args));
+    }
+
+    [Fact]
+    public void Restore_SwitchRestore0_StartsRBRestore_1_OpensCalbeZoInProcess()
+    {
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings)) k.SetValue("SwitchRestore", "0");
+        string args = FakeExe("RBRestore.exe");
+        Click("mnuSelectiveRestore_Click");
+        Assert.Equal("", Wait(args));
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings)) k.SetValue("SwitchRestore", "1");
+        Click("mnuSelectiveRestore_Click");
+        Application.OpenForms.Cast<Form>().Single(x => x.GetType().FullName == "CalbeZo.calbeZo").Close();
+    }
+
+    [Fact]
+    public void DeleteFromServer_OverrideDeleteExe_OpensRbDeleteControlInProcess()
+    {
+        new INIFile(Path.Combine(dir, "BackupSetUp.ini")).IniWriteValue("NGClient", "OverrideDeleteExe", "true");
+        Click("mnuDelete_Click");
+        Application.OpenForms.Cast<Form>().Single(x => x.GetType().FullName == "RBDeleteControl.rbDeleteControl").Close();
+    }
+
+    [Fact]
+    public void ConvertDB_NoSqlInstance_ShowsTheMessage_OneListed_StartsRBDBConvertAndCloses()
+    {
+        const string names = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
+        string args = FakeExe("RBDBConvert.exe");
+        object had;
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(names)) { had = k.GetValue("MSSQLSERVER"); k.DeleteValue("MSSQLSERVER", false); }
+        try
+        {
+            Assert.True(Dismiss("frmmessageBox", () => Click("mnuConvertDB_Click")));
+            Assert.False(File.Exists(args));
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(names)) k.SetValue("MSSQLSERVER", "MSSQL15.MSSQLSERVER");
+            // once the converter is started the handler ends every other process named rbclient: not while another run has one
+            if (Process.GetProcessesByName("rbclient").Length > 0) return;
+            Click("mnuConvertDB_Click");
+            Assert.Equal("", Wait(args));
+            Assert.False(f.Visible);
+        }
+        finally
+        {
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(names)) if (had == null) k.DeleteValue("MSSQLSERVER", false); else k.SetValue("MSSQLSERVER", had);
+        }
+    }
+
+    [Fact]
+    public void SendDiagnostics_LogonFormOk_StartsSendDiagnostics()
+    {
+        string args = FakeExe("SendDiagnostics.exe");
+        Assert.True(Dismiss("frmSendDiagLogon", () => Click("mnuSendDiagnostics_Click"), d => ((Button)d.AcceptButton).PerformClick()));
+        Assert.Equal("", Wait(args));
+    }
+
+    [Fact]
+    public void Synchronize_StartsManualSyncOfTheMSyncFolderWithItsMode()
+    {
+        Directory.CreateDirectory(Path.Combine(dir, "MSync"));
+        string exe = Path.Combine(dir, "MSync", "RBManualSync.exe");
+        File.WriteAllText(exe, "#!/bin/sh\necho \"$@\" > '" + exe + ".args'\n");
+        Process.Start("chmod", "+x \"" + exe + "\"").WaitForExit();
+        Click("mnuRunSynch1_Click");
+        Assert.Equal("1", Wait(exe + ".args"));
+    }
+
+    [Fact]
+    public void LogMenus_OpenTheLatestRestoreLogAndTheSetsBackupLogInNotepad()
+    {
+        // notepad.exe as a program on the PATH that writes what it was given
+        string bin = Path.Combine(dir, "bin"), path = Environment.GetEnvironmentVariable("PATH");
+        Directory.CreateDirectory(bin);
+        File.WriteAllText(Path.Combine(bin, "notepad.exe"), "#!/bin/sh\necho \"$@\" > '" + Path.Combine(dir, "notepad.args") + "'\n");
+        Process.Start("chmod", "+x \"" + Path.Combine(bin, "notepad.exe") + "\"").WaitForExit();
+        Global.LOGFolder = Path.Combine(dir, "Logs") + "/"; // Mono's start of a program reads a backslash in its arguments as an escape
+        Directory.CreateDirectory(Global.LOGFolder);
+        File.WriteAllText(Path.Combine(Global.LOGFolder, "RestoreLog.log_1"), "r");
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            Click("mnuRestoreLog_Click");
+            Assert.Equal(Global.LOGFolder + "RestoreLog.log_1", Wait(Path.Combine(dir, "notepad.args")));
+            File.Delete(Path.Combine(dir, "notepad.args"));
+            // a session of the set in BackupAudit and its log: the Backup Logs menu as the set's load fills it
+            new DBModule().update_Data("INSERT INTO [BackupAudit]([SetNameID], [Extension], [DateStamp]) VALUES (1, 'N', '2026-01-02 03:04:05')");
+            File.WriteAllText(Path.Combine(Global.LOGFolder, "20260102N_1.log"), "b");
+            f.GetType().GetMethod("LoadBackupLogMenus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { 1L });
+            Click("mnubackupLog1_Click_1");
+            Assert.Equal(Global.LOGFolder + "20260102N_1.log", Wait(Path.Combine(dir, "notepad.args")));
+        }
+        finally { Environment.SetEnvironmentVariable("PATH", path); }
+    }
+
+    [Fact]
+    public void CreateEscrow_WritesTheRecoveryTextAndItsEncryptedEscrowFile()
+    {
+        Global.KeyEscrow = true;
+        try { Assert.True((bool)f.GetType().GetMethod("CreateEscrow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { "key12345", 0 })); }
+        finally { Global.KeyEscrow = false; }
+        Assert.Contains("Encryption Key (ASCII):  key12345", File.ReadAllText(Path.Combine(dir, "Recover.clr")));
+        string escrow = File.ReadAllText(Path.Combine(dir, "Escrow.dat"));
+        Assert.NotEqual("", escrow);
+        Assert.DoesNotContain("key12345", escrow);
+    }
 }

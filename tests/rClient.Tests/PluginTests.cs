@@ -157,6 +157,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
             k.SetValue("FriendlyName", friendly);
         }
         File.WriteAllText(Path.Combine(dir, cls + ".dll"), "");
+        if (detectKey == null) return;
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(detectKey))
             k.SetValue(detectValue, "installed");
         detected.Add(new[] { detectKey, detectValue });
@@ -390,5 +391,38 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         DataRow row = Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
         Assert.Equal(volume + ".vhd", row["FileName"]);
         Assert.Equal(".vhd", row["FileExt"]);
+    }
+
+    [Fact]
+    public void SystemStateAlwaysShown_SharePointWhenStsadmFound_ActiveDirectoryNotOnThisHost_IncludedNodesWriteRows()
+    {
+        Plugin("System State", "rdll", null, null);
+        Plugin("Active Directory", "addll", null, null);
+        // SharePoint 2007 as its setup registers it: stsadm.exe in <Location>\BIN
+        const string wss = @"SOFTWARE\Microsoft\Shared Tools\Web Server Extensions\12.0";
+        Plugin("SharePoint", "SharePointBackup", wss, "SharePoint");
+        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(wss)) k.SetValue("Location", Path.Combine(dir, "wss"));
+        detected.Add(new[] { wss, "Location" });
+        Directory.CreateDirectory(Path.Combine(dir, "wss", "BIN"));
+        File.WriteAllText(Path.Combine(dir, "wss", "BIN", "stsadm.exe"), "");
+        using (frmRbclient f = Open())
+        {
+            LogicNP.FolderViewControl.FolderView tree = Get<LogicNP.FolderViewControl.FolderView>(f, "folderView1");
+            string[] nodes = tree.Nodes.Cast<LogicNP.FolderViewControl.FOVTreeNode>().Select(n => n.Text).ToArray();
+            Assert.DoesNotContain("Active Directory", nodes); // its gate (Windows version, WMI server feature) finds none here
+            f.GetType().GetField("mFocus", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, 1);
+            foreach (string node in new[] { "System State", "SharePoint" })
+            {
+                tree.SelectedNode = tree.Nodes.Cast<LogicNP.FolderViewControl.FOVTreeNode>().Single(n => n.Text == node);
+                Application.DoEvents();
+                f.GetType().GetMethod("ToolStripbtnIncludeSelectedItems_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
+            }
+            f.GetType().GetMethod("ToolStripbtnSave_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
+            Global.bCBClosing = true;
+            f.Close();
+        }
+        DataRow[] rows = new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS' ORDER BY [FileExt]").Rows.Cast<DataRow>().ToArray();
+        Assert.Equal(new[] { ".rbsp", ".rbss" }, rows.Select(r => Convert.ToString(r["FileExt"])));
+        Assert.EndsWith("System State.rbss", Convert.ToString(rows[1]["FileName"]).Replace('\\', '/'));
     }
 }

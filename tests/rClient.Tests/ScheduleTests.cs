@@ -19,7 +19,8 @@ public class ScheduleTests : IDisposable
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbs-" + Guid.NewGuid().ToString("N"));
     readonly object[] saved;
     readonly int setId;
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder" };
+    readonly bool lockMasterOverride = Global.LockMasterOverride;
+    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "C2DPath", "EncryptionChange" };
 
     public ScheduleTests()
     {
@@ -32,6 +33,7 @@ public class ScheduleTests : IDisposable
             k.SetValue("DBType", "0");
             k.SetValue("Culture", "English US");
             k.DeleteValue("LOGFolder", false);
+            k.DeleteValue("C2DPath", false);
         }
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
@@ -39,6 +41,8 @@ public class ScheduleTests : IDisposable
         Global.ApplicationFolder = dir + "/";
         Global.intDBType = 0;
         Global.IsDirty = false;
+        Global.C2DPath = "";
+        Global.stCloudBackupLocation = "";
         DBModule.CheckTableExists("Preferences");
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
@@ -54,6 +58,7 @@ public class ScheduleTests : IDisposable
     {
         foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", null);
+        Global.LockMasterOverride = lockMasterOverride;
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
             for (int i = 0; i < Names.Length; i++)
                 if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
@@ -74,15 +79,18 @@ public class ScheduleTests : IDisposable
         return f;
     }
 
-    /// <summary>Runs a handler; the message boxes it shows are closed and their texts returned.</summary>
-    static List<string> Answering(System.Action act)
+    /// <summary>Runs a handler; the dialogs it shows go to answer (true: answered), the others are closed and their texts returned.</summary>
+    static List<string> Answering(System.Action act, Func<Form, bool> answer = null)
     {
         var texts = new List<string>();
         var timer = new Timer { Interval = 200 };
+        var seen = new List<Form>(Application.OpenForms.Cast<Form>());
         timer.Tick += (s, e) =>
         {
-            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !seen.Contains(f)).ToList())
             {
+                seen.Add(f);
+                if (answer != null && answer(f)) continue;
                 texts.Add(Convert.ToString(f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f)));
                 f.Close();
             }
@@ -90,6 +98,35 @@ public class ScheduleTests : IDisposable
         timer.Start();
         try { act(); } finally { timer.Stop(); }
         return texts;
+    }
+
+    /// <summary>Runs an opener; the dialog of type T it shows modally is handed to inside, then closed.</summary>
+    static void Within<T>(System.Action open, Action<T> inside) where T : Form
+    {
+        bool done = false;
+        int seen = 0;
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += (s, e) =>
+        {
+            T d = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+            if (d == null || done || ++seen < 2) return;   // a tick after it shows: its Load is over
+            done = true;
+            timer.Stop();
+            try { inside(d); } finally { d.Close(); }
+        };
+        timer.Start();
+        try { open(); } finally { timer.Stop(); }
+        Assert.True(done, typeof(T).Name + " was not shown");
+    }
+
+    /// <summary>A user's click on a box: it toggles, then its Click handlers run.</summary>
+    static void Click(Control c) => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+
+    /// <summary>Clicks the dialog's OK (its AcceptButton).</summary>
+    static bool Ok(Form d)
+    {
+        ((Button)d.AcceptButton).PerformClick();
+        return true;
     }
 
     DataTable Rows(string columns, string table) => new DBModule().get_Data("SELECT " + columns + " FROM [" + table + "] WHERE [SetNameID] = " + setId);
@@ -120,6 +157,109 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Menu_ScheduleOpensTheSetsDialog_DailyApplyThenReopenShowsIt()
+    {
+        frmRbclient main = Open<frmRbclient>();
+        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
+        {
+            Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
+            Get<RadioButton>(f, "rbDaily").Checked = true;
+            Get<ComboBox>(f, "cmbStartTime").SelectedItem = "22:30";   // no target ticked: the server is taken
+            Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
+            Get<TextBox>(f, "txtChunkThreshold").Text = "900";
+            Global.IsDirty = true;
+            Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        });
+
+        DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
+        Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
+        Assert.Equal("1000", r["BackupLocation"]);
+        using (TaskService ts = new TaskService())
+        {
+            DailyTrigger t = (DailyTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();
+            Assert.Equal(new TimeSpan(22, 30, 0), t.StartBoundary.TimeOfDay);
+        }
+        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
+        {
+            Assert.True(Get<RadioButton>(f, "rbDaily").Checked);
+            Assert.True(Get<CheckBox>(f, "chkServer").Checked);
+            Assert.True(Get<CheckBox>(f, "cbSplit").Checked);
+            Assert.Equal("900", Get<TextBox>(f, "txtChunkThreshold").Text);
+            Assert.Equal("22:30", Get<ComboBox>(f, "cmbStartTime").Text);
+        });
+    }
+
+    [Fact]
+    public void Schedule_OnceToCopyToDisk_ConfirmedInMsgBoxCheck_WithCompressionEncryptionRetention()
+    {
+        Global.C2DPath = Path.Combine(dir, "c2d");
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<RadioButton>(f, "rbOnceOnly").Checked = true;
+        Get<DateTimePicker>(f, "dtpDate").Value = DateTime.Today.AddDays(1);
+        Answering(() => Click(Get<CheckBox>(f, "chkC2D")), d => d is MsgBoxCheck && (d.DialogResult = DialogResult.Yes) == DialogResult.Yes);
+        Get<ComboBox>(f, "cmbCompressionLevel").SelectedValue = 9;
+        Get<JCS.ToggleSwitch>(f, "tsEncryption").Checked = true;
+        Get<RadioButton>(f, "rbNumberOfBackupSetstoKeepOnline").Checked = true;
+        Get<TextBox>(f, "txtNoOfBackupSetstoKeepOnline").Text = "5";
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+
+        DataRow r = Rows("*", "Schedule").Rows[0];
+        Assert.Equal(3, Convert.ToInt32(r["Frequency"]));
+        Assert.Equal("0001", r["BackupLocation"]);
+        Assert.Equal(9, Convert.ToInt32(r["CompLevel"]));
+        Assert.Equal(10, Convert.ToInt32(r["EncryptMethod"]));
+        Assert.Equal(5, Convert.ToInt32(r["SetsOnServer"]));
+        using (TaskService ts = new TaskService())
+            Assert.Equal(DateTime.Today.AddDays(1), ((TimeTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single()).StartBoundary.Date);
+    }
+
+    [Fact]
+    public void Schedule_MonthlyToAmazonS3_AfterLockLogonAndCloudOptions()
+    {
+        new DBModule().update_Data("UPDATE [Preferences] SET [OverridePW] = '" + Crypto.StringEncrypt_DotNet("lockpw") + "'");
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<RadioButton>(f, "rbMonthly").Checked = true;
+        foreach (string box in new[] { "chkEvery", "ChkFirst", "chkSecond", "chkThird", "chkFourth", "chkFifth", "chkSunday", "chkMonday", "chkTuesday", "chkWednesday", "chkThursday", "chkFriday", "chkSaturday" })
+            Get<CheckBox>(f, box).Checked = box == "ChkFirst" || box == "chkFriday";
+        Answering(() => Click(Get<CheckBox>(f, "chkAmazonS3")), d =>
+        {
+            if (d is frmLogon l) l.txtPassword.Text = "lockpw";
+            else if (d is frmCloudLocations c) { c.txtAccessKey.Text = "AK"; c.txtSecretKey.Text = "SK"; c.txtBucketName.Text = "bucket"; }
+            else return false;
+            return Ok(d);
+        });
+        Assert.True(Get<CheckBox>(f, "chkAmazonS3").Checked);
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+
+        Assert.StartsWith("1", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [CloudDrive] WHERE [SetID] = " + setId + " AND [CloudType] = 0").Rows.Count);
+        using (TaskService ts = new TaskService())
+        {
+            MonthlyDOWTrigger t = (MonthlyDOWTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();
+            Assert.Equal(WhichWeek.FirstWeek, t.WeeksOfMonth);
+            Assert.Equal(DaysOfTheWeek.Friday, t.DaysOfWeek);
+        }
+    }
+
+    [Fact]
+    public void Schedule_PastOnceDateAndNoTarget_AreRefused()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<RadioButton>(f, "rbOnceOnly").Checked = true;
+        Get<DateTimePicker>(f, "dtpDate").Value = DateTime.Today.AddDays(-1);
+        Global.IsDirty = true;
+        Assert.Contains("Date should be greater than or equal to current date.", Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
+        Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
+
+        CheckBox server = Get<CheckBox>(f, "chkServer");
+        server.Checked = true;
+        Answering(() => Click(server), d => d.GetType().Name == "MessageBoxForm" && (d.DialogResult = DialogResult.No) == DialogResult.No);
+        Assert.True(server.Checked);
+    }
+
+    [Fact]
     public void Schedule_SplitWithoutThreshold_IsRefused()
     {
         frmBackupSchedule f = Open<frmBackupSchedule>();
@@ -133,18 +273,22 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
-    public void Pause_DailyBreakApplyAndExceptionDate_WritePauseScheduleRows()
+    public void Pause_FromScheduleDialog_DailyBreakAndExceptionDate_WritePauseScheduleRows()
     {
-        frmPauseBackupSettings f = Open<frmPauseBackupSettings>();
-        Get<RadioButton>(f, "rbDaily").Checked = true;
-        Get<CheckBox>(f, "chkBreak11").Checked = true;
-        Get<ComboBox>(f, "cmbBrk11Pause").SelectedItem = "09:00";
-        Get<ComboBox>(f, "cmbBrk11Resume").SelectedItem = "17:00";
-        Get<CheckBox>(f, "cbdndsettings").Checked = true;
-        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
-        Get<DateTimePicker>(f, "dtpPauseDay").Value = DateTime.Today.AddDays(1);
-        Get<Label>(f, "lblMultilingualtext").Text = "Add";
-        Answering(() => Call(f, "btnAdditems_Click_1", null, EventArgs.Empty));
+        frmBackupSchedule s = Open<frmBackupSchedule>();
+        Within<frmPauseBackupSettings>(() => Click(Get<CheckBox>(s, "cbdndsettings")), f =>
+        {
+            Get<RadioButton>(f, "rbDaily").Checked = true;
+            Get<CheckBox>(f, "chkBreak11").Checked = true;
+            Get<ComboBox>(f, "cmbBrk11Pause").SelectedItem = "09:00";
+            Get<ComboBox>(f, "cmbBrk11Resume").SelectedItem = "17:00";
+            Get<CheckBox>(f, "cbdndsettings").Checked = true;
+            Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+            Get<DateTimePicker>(f, "dtpPauseDay").Value = DateTime.Today.AddDays(1);
+            Get<Label>(f, "lblMultilingualtext").Text = "Add";
+            Answering(() => Call(f, "btnAdditems_Click_1", null, EventArgs.Empty));
+            Assert.Equal(1, Get<DataGridView>(f, "dgvPause").Rows.Count);
+        });
 
         DataRow[] rows = Rows("[Frequency], [Break1], [Break1Pause], [RescheduleDate]", "PauseSchedule").Select("", "Frequency DESC");
         Assert.Equal(2, rows.Length);
@@ -168,6 +312,47 @@ public class ScheduleTests : IDisposable
         frmpreferences g = Open<frmpreferences>();
         Assert.True(Get<CheckBox>(g, "chklockrunnow").Checked);
         Assert.Equal("*.tmp", Get<RichTextBox>(g, "rchTxtWildcardFileExclusions").Text);
+    }
+
+    [Fact]
+    public void Menu_PreferencesAfterLockLogon_ConnectionPathAndGeneratedKeyWithKeyFile_ReopenShowsThem()
+    {
+        new DBModule().update_Data("UPDATE [Preferences] SET [OverridePW] = '" + Crypto.StringEncrypt_DotNet("lockpw") + "'");
+        string keyDir = Path.Combine(dir, "keyfile"), temp = Path.Combine(dir, "tmp2"), key = null;
+        Directory.CreateDirectory(keyDir);
+        Directory.CreateDirectory(temp);
+        Global.LockMasterOverride = false;
+        frmRbclient main = Open<frmRbclient>();
+        Func<Form, bool> logon = d => !(d is frmLogon l) || (l.txtPassword.Text = "lockpw") != null && Ok(d);   // the rest: the inner answerers
+        Within<frmpreferences>(() => Answering(() => Call(main, "mnuPreferences_Click", null, EventArgs.Empty), logon), f =>
+        {
+            Get<TextBox>(f, "txtBackupServerURL").Text = "backup.example.net";
+            Get<TextBox>(f, "txttempfilepath").Text = temp;
+            foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
+                Get<TextBox>(f, v.Item1).Text = v.Item2;
+            Get<ComboBox>(f, "cmbencryptmethod").SelectedValue = "7";
+            Func<Form, bool> yes = d => d.GetType().Name == "MessageBoxForm" && (d.DialogResult = DialogResult.Yes) == DialogResult.Yes;
+            Answering(() => Call(f, "btnGenerateKey_Click", null, EventArgs.Empty), yes);
+            key = Get<TextBox>(f, "txtEncryptAscii").Text;
+            Assert.Equal(32, key.Length);
+            // the key changed: the key file is offered (Yes) and written to the folder chosen
+            Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty), d =>
+            {
+                if (d.GetType().Name == "DialogForm" && d.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(d) is FolderBrowserDialog b)
+                {
+                    b.SelectedPath = keyDir;
+                    d.DialogResult = DialogResult.OK;
+                    return true;
+                }
+                return Convert.ToString(d.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(d)).Contains("Key File?") && yes(d);
+            });
+        });
+
+        Assert.True(File.Exists(Path.Combine(keyDir, "recovery.dat")));
+        frmpreferences g = Open<frmpreferences>();
+        Assert.Equal("backup.example.net", Get<TextBox>(g, "txtBackupServerURL").Text);
+        Assert.Equal(temp, Get<TextBox>(g, "txttempfilepath").Text);
+        Assert.Equal(key, Get<TextBox>(g, "txtEncryptAscii").Text);
     }
 
     [Fact]

@@ -13,7 +13,7 @@ namespace rClient
         {
             Text = "Exchange Server";
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             MaximizeBox = MinimizeBox = false;
             ClientSize = new Size(300, 130);
             string[] labels = { "Server", "User", "Password" };

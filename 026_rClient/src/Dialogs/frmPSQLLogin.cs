@@ -15,7 +15,7 @@ namespace rClient
         {
             Text = "Login";
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             MaximizeBox = MinimizeBox = false;
             ClientSize = new Size(300, 160);
             string[] labels = { "Server", "Port", "User", "Password" };

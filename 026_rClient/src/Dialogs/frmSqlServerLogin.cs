@@ -16,7 +16,7 @@ namespace rClient
         {
             Text = "SQL Server";
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             MaximizeBox = MinimizeBox = false;
             ClientSize = new Size(300, 130);
             string[] labels = { "Server", "User", "Password" };

@@ -22,7 +22,7 @@ namespace rClient
         {
             iniFile = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
             FormBorderStyle = FormBorderStyle.None;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             ClientSize = new Size(iWidth, iHeight + 43);
             BackColor = colors.FORE_COLOR_RGB;
             Text = T(sSection, sKey, sHeader);
