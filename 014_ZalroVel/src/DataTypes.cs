@@ -153,7 +153,10 @@ namespace ZalroVel
     /// <summary>Settings and progress files of a bare-metal (image) backup.</summary>
     public class BMR_Info
     {
-        public string BMR_Bkup_Filepath, BMR_Exepath, BMR_INIFType, BMR_INIPath, BMR_INIProgress, BMR_INIStatus, BMR_SourceVolume;
+        public string BMR_Bkup_Filepath, BMR_Exepath, BMR_INIFType, BMR_INIProgress, BMR_INIStatus, BMR_SourceVolume;
+        /// <summary>The imaging tool's config file ([BMR] Ftype), where it reports Status and Progress: beside the tool that
+        /// Settings\bmrFilePath names, with the extension .ini. Read afresh by every new BMR_Info (Process_BMR_Files).</summary>
+        public string BMR_INIPath => System.IO.Path.ChangeExtension(new RKey().GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "bmrFilePath", ""), ".ini");
         public string Image_Badblocklimit, Image_Bkup_Mode, Image_Bkup_Type, Image_ForceVHDX, Image_Partitioning, Image_Retry, Image_VerboseLog;
     }
 
@@ -171,10 +174,12 @@ namespace ZalroVel
         }
     }
 
-    /// <summary>The local fixed drives of the machine (bare-metal drive list).</summary>
+    /// <summary>The local fixed and removable drives of the machine (bare-metal drive list), one entry a drive, as
+    /// update_BMR_Mode splits it at '=': drive (C:), volume label, drive type (Fixed, Removable), free space, total size.</summary>
     public class clsDiskInfoEx
     {
-        public string[] GetAllLocalDrives() => System.IO.DriveInfo.GetDrives().Where(d => d.DriveType == System.IO.DriveType.Fixed).Select(d => d.Name).ToArray();
+        public string[] GetAllLocalDrives() => System.IO.DriveInfo.GetDrives().Where(d => d.IsReady && (d.DriveType == System.IO.DriveType.Fixed || d.DriveType == System.IO.DriveType.Removable))
+            .Select(d => d.Name.TrimEnd('\\') + "=" + d.VolumeLabel + "=" + d.DriveType + "=" + d.AvailableFreeSpace / 1048576 + " MB=" + d.TotalSize / 1048576 + " MB").ToArray();
     }
 
     public enum BACKUP_TYPE { MDB = 0, SQL = 1 }
@@ -373,7 +378,7 @@ namespace rbsBMR
         public int BackupProcess(string sExePath, string sSourceVolume, string sTarget, string sType, string sPartitioning, string sMode, string sBadBlockLimit, string sVerbose)
         {
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(sExePath,
-                "\"" + sSourceVolume + "\" \"" + sTarget + "\" " + sType + " " + sPartitioning + " " + sMode + " " + sBadBlockLimit + " " + sVerbose);
+                Quote(sSourceVolume) + " " + Quote(sTarget) + " " + sType + " " + sPartitioning + " " + sMode + " " + sBadBlockLimit + " " + sVerbose);
             psi.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
             using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
             {
@@ -381,6 +386,9 @@ namespace rbsBMR
                 return p.ExitCode;
             }
         }
+
+        /// <summary>A quoted argument; a trailing backslash (a volume root, C:\) is doubled so that it does not escape the quote.</summary>
+        static string Quote(string s) => "\"" + s + (s.EndsWith("\\") ? "\\" : "") + "\"";
     }
 }
 

@@ -363,7 +363,7 @@ namespace ZalroVel
                             }
                             // Runs whether or not this file was recorded. Once set,
                             // bSessionQuotaLimitReached is not cleared anywhere in these methods.
-                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                             {
                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                 bSessionQuotaLimitReached = true;
@@ -529,7 +529,7 @@ namespace ZalroVel
                                     log.WriteLog("SKIPPED(Session Quota Limt Exceeded) : File - " + f.FullName + ", Size - " + SizeSuffix(Convert.ToInt64(objBitBkup.FileSize)), LOG0, BACKUP_LOG, "S");
                                 }
                             }
-                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                             {
                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                 bSessionQuotaLimitReached = true;
@@ -694,7 +694,7 @@ namespace ZalroVel
                                             log.WriteLog("SKIPPED(Session Quota Limt Exceeded) : File - " + f.FullName + ", Size - " + SizeSuffix(Convert.ToInt64(objBitBkup.FileSize)), LOG0, BACKUP_LOG, "S");
                                         }
                                     }
-                                    if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                                    if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                                     {
                                         log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                         bSessionQuotaLimitReached = true;

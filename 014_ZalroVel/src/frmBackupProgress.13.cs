@@ -699,7 +699,7 @@ TryAgain:
 
                                         // Once this flag is set, every later call to either append
                                         // method returns at its entry check without inserting.
-                                        if(Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                                        if(Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                                         {
                                             log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                             log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, SESSION_LOG, "S");

@@ -245,12 +245,12 @@ namespace ZalroVel
                                             if (Convert.ToString(dtPlugins.Rows[i]["FilePath"]) == "ADDED_PLUGINS")
                                             {
                                                 basename = Convert.ToString(dtPlugins.Rows[i]["FileName"]);
-                                                // '.rbss' only sets the flag. It is a separate if,
-                                                // not part of the chain below, and no '.rbss'
-                                                // processing happens in this loop.
+                                                // '.rbss' (System State) is a separate if, not
+                                                // part of the chain below.
                                                 if (Convert.ToString(dtPlugins.Rows[i]["FileExt"]) == ".rbss")
                                                 {
                                                     IsPluginBackup = true;
+                                                    Process_SystemState_Plugin_Files(basename);
                                                 }
                                                 if (Convert.ToString(dtPlugins.Rows[i]["FileExt"]) == ".rbsql")
                                                 {

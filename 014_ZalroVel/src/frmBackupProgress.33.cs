@@ -329,7 +329,7 @@ namespace ZalroVel
                             // This check runs whenever the quota is active, even when this file
                             // was skipped. Setting bSessionQuotaLimitReached is what lets the
                             // backup stop without leaving a partial catalog.
-                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                             {
                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                 bSessionQuotaLimitReached = true;
@@ -716,7 +716,7 @@ namespace ZalroVel
                                     log.WriteLog("SKIPPED(Session Quota Limt Exceeded) : File - " + f.FullName + ", Size - " + SizeSuffix(Convert.ToInt64(objBitBkup.FileSize)), LOG0, BACKUP_LOG, "S");
                                 }
                             }
-                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                             {
                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                 bSessionQuotaLimitReached = true;

@@ -368,7 +368,7 @@ namespace ZalroVel
 
                                             // Once this is reached, the flag stops the loop at the
                                             // top of the next pass.
-                                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                                             {
                                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                                 bSessionQuotaLimitReached = true;

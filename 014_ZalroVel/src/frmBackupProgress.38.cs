@@ -339,7 +339,7 @@ namespace ZalroVel
                                             }
                                             // Sets the flag that makes the loop stop before the
                                             // next file.
-                                            if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                                            if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                                             {
                                                 log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG);
                                                 bSessionQuotaLimitReached = true;

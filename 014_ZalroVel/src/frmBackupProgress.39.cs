@@ -347,7 +347,7 @@ namespace ZalroVel
                                                 // Setting bSessionQuotaLimitReached stops the loop
                                                 // at the top of the next file. The check only runs
                                                 // while the quota branch is active.
-                                                if (Counter.Files_Inserted >= SessionQuotaLimit_99Percent)
+                                                if (Counter.Bytes_Inserted >= SessionQuotaLimit_99Percent)
                                                 {
                                                     log.WriteLog("Session Quota Limit reached 99 percent.", LOG0, BACKUP_LOG, "S");
                                                     bSessionQuotaLimitReached = true; // BREAK OUT OF THE WHILE

@@ -489,11 +489,11 @@ namespace ZalroVel
                     sQueryAppend = "SELECT Top 1 * FROM [BackupAudit] WHERE " + sIncPartialAppend + " AND SetNameID = " + BackupSet_Info.SetNameID;
                 }
 
-                // The two branches differ only in how each engine tests for null. Both keep rows
-                // with nonzero Selected and Transferred and return the newest DateStamp first.
+                // Both keep rows with nonzero, non-null Selected and Transferred and return the
+                // newest DateStamp first.
                 if (DBConn.DB_Type == 0)
                 {
-                    sQueryAppend += " AND [Selected] <> 0 AND [Transferred] <> 0 AND [Selected] <> null AND [Transferred] <> null ORDER BY [DateStamp] Desc";
+                    sQueryAppend += " AND [Selected] <> 0 AND [Transferred] <> 0 AND [Selected] Is Not Null AND [Transferred] Is Not Null ORDER BY [DateStamp] Desc";
                 }
                 else
                 {

@@ -111,7 +111,7 @@ namespace ZalroVel
         #region Transfer and sync
 
         private string sTransferDBName = "";
-        private bool bTransferRunning;
+        private bool bTransferRunning, bResumeConnected;
         private readonly Stopwatch swTransferPoll = Stopwatch.StartNew();
 
         /// <summary>
@@ -151,6 +151,8 @@ namespace ZalroVel
                 if ((string.IsNullOrEmpty(sPrepTempDBName) && !IsPrepCompleted) || swTransferPoll.ElapsedMilliseconds < 1000) return;
                 swTransferPoll.Restart();
                 if (objTransfer.ST_TransferStatus == "Disconnected" && !ConnectServerFTP()) return;
+                // a resumed run connects here: tmrStartScan_Tick connects only a fresh run
+                if (IsResumeLast && !bResumeConnected && !(bResumeConnected = ConnectServerFTP())) return;
                 string sName = ST_TempdbNameforTransfer();
                 if (string.IsNullOrEmpty(sName)) return;
                 sTransferDBName = sName;
@@ -534,15 +536,17 @@ namespace ZalroVel
         }
 
         // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: such a one is found by the .exe on its command line
-        private bool IsProcessOpen(string sName) => Process.GetProcessesByName(sName).Length > 0 || Process.GetProcessesByName("mono-sgen").Any(p =>
+        private bool IsProcessOpen(string sName) => ProcessesByName(sName).Any();
+
+        private static IEnumerable<Process> ProcessesByName(string sName) => Process.GetProcessesByName(sName).Concat(Process.GetProcessesByName("mono-sgen").Where(p =>
         {
             try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Any(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && Path.GetFileNameWithoutExtension(a.Replace('\\', '/')).Equals(sName, StringComparison.OrdinalIgnoreCase)); }
             catch (Exception) { return false; }
-        });
+        }));
 
         private void FindKillProcess(string sName)
         {
-            foreach (Process p in Process.GetProcessesByName(sName))
+            foreach (Process p in ProcessesByName(sName))
                 try { p.Kill(); } catch (Exception) { }
         }
 
@@ -583,7 +587,8 @@ namespace ZalroVel
 
         private void CheckInternetConnection()
         {
-            try { ONEDRIVE_CONNECTED = new Ping().Send("graph.microsoft.com", 5000).Status == IPStatus.Success; }
+            // whether the machine has a network at all (as Windows' connected state), not a look-up of the Graph host
+            try { ONEDRIVE_CONNECTED = NetworkInterface.GetIsNetworkAvailable(); }
             catch (Exception) { ONEDRIVE_CONNECTED = false; }
         }
 
@@ -618,16 +623,12 @@ namespace ZalroVel
         private void btnClose_MouseEnter(object sender, EventArgs e) => btnClose.ForeColor = Color.Red;
         private void btnClose_MouseLeave(object sender, EventArgs e) => btnClose.ForeColor = Color.White;
 
-        /// <summary>Opens the backup and session logs.</summary>
-        private void lnkViewLogs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
-        {
-            foreach (string f in new[] { LogWriter.BACKUP_LOG_PATH, LogWriter.SESSION_LOG_PATH }.Where(File.Exists))
-                try { Process.Start("notepad.exe", "\"" + f + "\""); } catch (Exception) { }
-        }
+        /// <summary>The exceptions of this session (get_Exception_Info writes them to Exceptions.ini) open in Notepad.</summary>
+        private void lnkViewLogs_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) => get_Exception_Info();
 
-        /// <summary>The prepare and transfer rings show the resource monitor.</summary>
-        private void cpPrepare_Click(object sender, EventArgs e) { showresmon = !showresmon; pnlresourcemonitor.Visible = showresmon; }
-        private void cpTransfer_Click(object sender, EventArgs e) => cpPrepare_Click(sender, e);
+        // the prepare and transfer rings do nothing when clicked, like the scan ring (cpScan_Click)
+        private void cpPrepare_Click(object sender, EventArgs e) { }
+        private void cpTransfer_Click(object sender, EventArgs e) { }
 
         private void tmrScan_Tick(object sender, EventArgs e)
         {

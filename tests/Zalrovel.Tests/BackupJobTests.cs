@@ -121,12 +121,27 @@ namespace Zalrovel.Tests
         /// <summary>Runs out/Zalrovel.exe with the arguments, as rbService starts it; the session log on failure.</summary>
         string Run(params string[] args)
         {
+            using (Process p = Start(args))
+                if (!p.WaitForExit(180000)) { p.Kill(); }
+            return Logs();
+        }
+
+        /// <summary>The program that runs Zalrovel.exe and its arguments before it: mono, or setpriv running mono without root's file-read override.</summary>
+        internal string Launcher = "mono", LauncherArgs = "";
+
+        /// <summary>Starts out/Zalrovel.exe with the arguments (the caller waits for it or ends it).</summary>
+        internal Process Start(params string[] args)
+        {
             string exe = Path.Combine(Path.GetDirectoryName(typeof(BackupJobTests).Assembly.Location), "Zalrovel.exe");
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
+            ProcessStartInfo psi = new ProcessStartInfo(Launcher, LauncherArgs + "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Work, "reg");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (Process p = Process.Start(psi))
-                if (!p.WaitForExit(180000)) { p.Kill(); }
+            return Process.Start(psi);
+        }
+
+        /// <summary>The session's logs.</summary>
+        internal string Logs()
+        {
             return string.Join("\n", Directory.GetFiles(logs, "*", SearchOption.AllDirectories).Select(f => "== " + f + "\n" + File.ReadAllText(f)));
         }
 

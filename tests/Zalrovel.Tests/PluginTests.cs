@@ -26,6 +26,9 @@ namespace Zalrovel.Tests
         {
             app = Field<string>(env, "app");
             work = Path.GetDirectoryName(app);
+            // Mono keeps the plug-in keys that an earlier test wrote open: their folders must stand when a test writes them
+            foreach (string k in new[] { "exchange server", "exchange server(vss)" })
+                Directory.CreateDirectory(Path.Combine(work, "reg", "LocalMachine", "software", "quantum tech, inc.", "remote backup", "plugins", k));
         }
 
         public void Dispose() { env.Dispose(); }
@@ -85,13 +88,14 @@ namespace Zalrovel.Tests
 
         /// <summary>VMware (Process_VMware): rbVMBackup.exe "&lt;vmx&gt;$$$&lt;folder&gt;" clones the machine that the VMware stand-in holds,
         /// VMInstances.ini reports it done, and the clone's files are catalogued.</summary>
-        [Fact(Skip = "Process_VMware's first wait (Loop 1) ends only once it sees rbVMBackup running; the stand-in's clone ends before its first look (2 s), so it waits forever")]
+        [Fact]
         public void VMwareMachineIsClonedAndCatalogued()
         {
             string vms = Path.Combine(work, "vms"), bin = Path.GetDirectoryName(new Uri(typeof(PluginTests).Assembly.CodeBase).LocalPath), vmx = Path.Combine(vms, "Win7", "Win7.vmx");
             Directory.CreateDirectory(Path.GetDirectoryName(vmx));
             File.WriteAllText(vmx, ".encoding = \"UTF-8\"\ndisplayName = \"Windows 7\"\nmemsize = \"2048\"\n");
-            File.WriteAllBytes(Path.Combine(vms, "Win7", "Win7.vmdk"), new byte[100000]);
+            // a disk of a real machine's size: its copy outlasts rbVMBackup's first status look (100 ms), as a real clone does
+            using (FileStream disk = File.Create(Path.Combine(vms, "Win7", "Win7.vmdk"))) disk.SetLength(512L << 20);
             File.Copy(Path.Combine(bin, "rbVMBackup.exe"), Path.Combine(app, "rbVMBackup.exe"));
             Environment.SetEnvironmentVariable("VMWARE_VM_FOLDER", vms);
             Environment.SetEnvironmentVariable("MONO_PATH", bin);
@@ -127,6 +131,27 @@ namespace Zalrovel.Tests
             }
             DataTable cat = RunPlugin("C:\\Exchange Server\\MailBoxes\\Alice", ".rbexag");
             Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "Exchange Server" && ((string)r["Filename"]).EndsWith("Alice.pst")), Logs());
+        }
+
+        /// <summary>Exchange database level (Process_ExchangeServer_DatabaseLevel): the 64-bit VSS client backs up the Exchange writer
+        /// that the VSS stand-in holds, and its files, zipped into the .rbexvss, are catalogued.</summary>
+        [Fact]
+        public void ExchangeDatabaseIsBackedUpThroughVssAndCatalogued()
+        {
+            string writer = "{76fe1ac4-15f7-4bcd-987e-8e1acb462fb7}", db = Path.Combine(work, "vss", writer, "Mailbox Database");
+            Directory.CreateDirectory(db);
+            File.WriteAllText(Path.Combine(db, "Mailbox Database.edb"), "database pages");
+            File.WriteAllText(Path.Combine(db, "E00.log"), "log records");
+            Environment.SetEnvironmentVariable("VSS_WRITERS", Path.Combine(work, "vss"));
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Plugins\Exchange Server(VSS)"))
+                k.SetValue("WriterID", writer);
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Plugins\Exchange Server"))
+                k.SetValue("64Bit", "True");
+            DataTable cat = RunPlugin("C:\\Exchange Server(VSS)\\ExchangeDB.rbexvss", ".rbexvss");
+            DataRow row = cat.Rows.Cast<DataRow>().FirstOrDefault(r => ((string)r["Filename"]).EndsWith("ExchangeDB.rbexvss"));
+            Assert.True(row != null, Logs());
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)row["Filename"]))
+                Assert.Equal(new[] { "E00.log", "Mailbox Database.edb" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
         }
 
         /// <summary>SQL Server (Process_SQL_Plugin_Files): the database of the SQL Server stand-in is backed up through SQLBackupAgent

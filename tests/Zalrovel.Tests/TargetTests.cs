@@ -17,8 +17,8 @@ namespace Zalrovel.Tests
     /// </summary>
     public class TargetTests : IDisposable
     {
-        readonly BackupJobTests env = new BackupJobTests();
-        readonly string app, work;
+        internal readonly BackupJobTests env = new BackupJobTests();
+        internal readonly string app, work;
 
         public TargetTests()
         {
@@ -28,17 +28,17 @@ namespace Zalrovel.Tests
 
         public void Dispose() { env.Dispose(); }
 
-        T Field<T>(string name) => (T)typeof(BackupJobTests).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(env);
-        object Env(string method, params object[] args) => typeof(BackupJobTests).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(env, args);
-        void Sql(params string[] sql) => Env("Sql", Path.Combine(app, "backup.mdb"), sql);
-        string Run() => (string)Env("Run", new object[] { new[] { "1", "N" } });
+        internal T Field<T>(string name) => (T)typeof(BackupJobTests).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(env);
+        internal object Env(string method, params object[] args) => typeof(BackupJobTests).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(env, args);
+        internal void Sql(params string[] sql) => Env("Sql", Path.Combine(app, "backup.mdb"), sql);
+        internal string Run() => (string)Env("Run", new object[] { new[] { "1", "N" } });
 
-        static void Setting(string name, string value)
+        internal static void Setting(string name, string value)
         {
             using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings")) k.SetValue(name, value);
         }
 
-        static string[] Stored(string dir) => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.rbx", SearchOption.AllDirectories) : new string[0];
+        internal static string[] Stored(string dir) => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.rbx", SearchOption.AllDirectories) : new string[0];
 
         [Fact]
         public void LocalFolderTargetGetsTheStoreFiles()
@@ -65,19 +65,29 @@ namespace Zalrovel.Tests
             Assert.False(File.Exists(Path.Combine(app, "C2D.ini")));
         }
 
-        static readonly BindingFlags Own = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-        static object Get(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetField(name, Own).GetValue(f);
-        static void Set(frmBackupProgress f, string name, object value) => typeof(frmBackupProgress).GetField(name, Own).SetValue(f, value);
-        static void Handler(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetMethod(name, Own).Invoke(f, new object[] { f, EventArgs.Empty });
+        internal static readonly BindingFlags Own = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+        internal static object Get(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetField(name, Own).GetValue(f);
+        internal static void Set(frmBackupProgress f, string name, object value) => typeof(frmBackupProgress).GetField(name, Own).SetValue(f, value);
+        internal static void Handler(frmBackupProgress f, string name) => typeof(frmBackupProgress).GetMethod(name, Own).Invoke(f, new object[] { f, EventArgs.Empty });
 
         /// <summary>The window (in this process, not shown) in the transfer stage: an upload loop of VelreVel is running.</summary>
-        static frmBackupProgress Transferring()
+        internal static frmBackupProgress Transferring()
         {
             RBCommon.RKey.strCulture = "English US";
             frmBackupProgress f = new frmBackupProgress();
             Set(f, "log", new LogWriter());
             foreach (string flag in new[] { "bTransTmr", "IsTransStart", "bTransferRunning" }) Set(f, flag, true);
             return f;
+        }
+
+        /// <summary>Runs the handler while the user answers Yes to its question ("Do you want to cancel the backup?").</summary>
+        internal static void AnswerYes(frmBackupProgress f, string handler)
+        {
+            Timer yes = new Timer { Interval = 200 };
+            yes.Tick += (s, e) => { foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d != f).ToList()) d.DialogResult = DialogResult.Yes; };
+            yes.Start();
+            Handler(f, handler);
+            yes.Stop();
         }
 
         [Fact]
@@ -100,12 +110,7 @@ namespace Zalrovel.Tests
         public void CancelEndsTheTransferStage()
         {
             frmBackupProgress f = Transferring();
-            // the user answers Yes to "Do you want to cancel the backup?"
-            Timer yes = new Timer { Interval = 200 };
-            yes.Tick += (s, e) => { foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d != f).ToList()) d.DialogResult = DialogResult.Yes; };
-            yes.Start();
-            Handler(f, "btnCancel_Click");
-            yes.Stop();
+            AnswerYes(f, "btnCancel_Click");
             Assert.Equal("Cancel", Get(f, "sBackupProgressStatus"));
             Assert.False(((Button)Get(f, "btnCancel")).Enabled);
             Handler(f, "tmrTransfer_Tick");

@@ -1,20 +1,15 @@
 // Stand-in for RemoteExchClient.VssClient, the 64-bit VSS client of 014 and 029. Windows VSS does not exist here:
 // a volume "snapshot" of open files copies each file as it is into the target folder, named as 029 looks for it
-// (its 1-based place in the list, then its file name: ScanEngine.8.cs VssBackupFile); a writer backup fails.
+// (its 1-based place in the list, then its file name: ScanEngine.8.cs VssBackupFile); a writer backup copies the
+// writer's files (stubs/Vss/Writers.cs).
 using System;
 using System.IO;
 
 namespace RemoteExchClient
 {
-    public class VssClient
+    public class VssClient : VssStandIn.WriterSession
     {
-        private string sError = "";
         private bool bCancel;
-        public bool BackupSuccess { get; private set; }
-        public bool isBackupRunning { get; private set; }
-        public bool IntegrityCheckFailed { get; private set; }
-        public bool DifferentialCheckFailed { get; private set; }
-        public string FullBackupStamp { get; private set; } = "";
 
         /// <summary>Copies the files in arrFiles into strTargetFolder as &lt;n&gt;&lt;file name&gt;, n counting from 1.</summary>
         public void PerformVSSVolumeBackup(string strSysPath, string strBackupType, string strTargetFolder, string[] arrFiles)
@@ -38,15 +33,6 @@ namespace RemoteExchClient
             finally { isBackupRunning = false; }
         }
 
-        /// <summary>A VSS writer backup of writer strWriterID: there are no VSS writers here.</summary>
-        public void PerformBackup(string strTempFolder, string strBackupType, string strWriterID, string strExchTempPath, string sComp, string strFullBackupStamp)
-        {
-            BackupSuccess = false;
-            sError = "Volume Shadow Copy Service is not available: writer " + strWriterID + " not found";
-        }
-
         public void CancelBackup() { bCancel = true; }
-
-        public string GetSessionError() => sError;
     }
 }

@@ -1,0 +1,240 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+using ZalroVel;
+
+namespace Zalrovel.Tests
+{
+    /// <summary>
+    /// A session's other runs and controls (incremental, resume, unreadable file, quotas, cancel, close, resource
+    /// monitor, view logs): the catalog, registry and server of BackupJobTests through TargetTests' helpers.
+    /// </summary>
+    public class SessionJobsTests : IDisposable
+    {
+        readonly TargetTests t = new TargetTests();
+        readonly string data, alice;
+
+        public SessionJobsTests()
+        {
+            data = t.Field<string>("data");
+            alice = Path.Combine(t.Field<string>("storage"), "alice");
+        }
+
+        public void Dispose() { t.Dispose(); }
+
+        static object Call(frmBackupProgress f, string method) => typeof(frmBackupProgress).GetMethod(method, TargetTests.Own).Invoke(f, null);
+
+        /// <summary>The window in the transfer stage of session 001 of set 1 (its BackupAudit row written, as Start_Scan does).</summary>
+        frmBackupProgress InSession()
+        {
+            frmBackupProgress f = TargetTests.Transferring();
+            BackupSet_Info.SetNameID = 1;
+            BackupSet_Info.BackupSetName = "Documents";
+            BackupSet_Info.Next_Extension = "001";
+            TargetTests.Set(f, "gsClientPath", t.app + "/");
+            Call(f, "Initiate_Connection");
+            Call(f, "set_Backup_Audit");
+            return f;
+        }
+
+        DataTable Query(string sql) => (DataTable)t.Env("Query", Path.Combine(t.app, "backup.mdb"), sql);
+
+        [Fact]
+        public void IncrementalRunSendsOnlyTheChangedFile()
+        {
+            // an incremental set, file by file (FileSelection 1): the first run is full
+            t.Sql("UPDATE [SetNames] SET [BUType] = 1");
+            t.Run();
+            File.AppendAllText(Path.Combine(data, "file2.txt"), "changed\n");
+            File.SetLastWriteTime(Path.Combine(data, "file2.txt"), DateTime.Now.AddMinutes(1));
+            string log = t.Run();
+            Assert.Equal(3, TargetTests.Stored(Path.Combine(alice, "001")).Length);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            DataTable cat = Query("SELECT [Filename] FROM [Catalog] WHERE [Extension] = '002'");
+            Assert.Equal("file2.txt", Path.GetFileName(Convert.ToString(cat.Rows.Cast<DataRow>().Single()["Filename"]).Replace('\\', '/')));
+        }
+
+        [Fact]
+        public void SessionQuotaStopsTheScanWhenFilled()
+        {
+            // a quota of 1 MB and three files of 520,000 bytes: two of them fill 99% of it, and the scan stops there
+            foreach (string f in new[] { "file1.txt", "file2.txt", "file3.txt" }) File.WriteAllBytes(Path.Combine(data, f), new byte[520000]);
+            t.Sql("UPDATE [Schedule] SET [SizeLimit] = 1");
+            string log = t.Run();
+            Assert.True(TargetTests.Stored(alice).Length == 2, log);
+            Assert.Contains("Backup completed - Session quota limit reached.", log);
+        }
+
+        [Fact]
+        public void ResumeSendsWhatTheStoppedSessionScanned()
+        {
+            // the server takes the connection but never answers: the session scans, hangs connecting for its transfer and is ended there
+            BackupServer.FtpServer server = t.Field<BackupServer.FtpServer>("server");
+            int port = server.Port;
+            server.Stop();
+            TcpListener mute = new TcpListener(IPAddress.Loopback, port);
+            mute.Start();
+            using (Process p = t.env.Start("1", "N"))
+            {
+                for (int i = 0; i < 60 && !t.env.Logs().Contains("SCAN: Identified 3 files"); i++) System.Threading.Thread.Sleep(1000);
+                System.Threading.Thread.Sleep(2000);
+                p.Kill();
+                p.WaitForExit();
+            }
+            mute.Stop();
+            Assert.Empty(TargetTests.Stored(alice));
+            server = new BackupServer.FtpServer(t.Field<string>("storage"), port);
+            server.Start();
+            try
+            {
+                // a resumed run does not close its window at the end (only a fresh scheduled run ticks "close when finished")
+                using (Process p = t.env.Start("1", "R"))
+                {
+                    for (int i = 0; i < 120 && !t.env.Logs().Contains("Backup completed - Documents"); i++) System.Threading.Thread.Sleep(1000);
+                    p.Kill();
+                    p.WaitForExit();
+                }
+                string log = t.env.Logs();
+                Assert.True(TargetTests.Stored(Path.Combine(alice, "001")).Length == 3, log);
+                Assert.False(Directory.Exists(Path.Combine(alice, "002")));
+                Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void FileThatCannotBeReadIsLoggedAsFailedAndTheSessionGoesOn()
+        {
+            // the engine runs without root's right to read any file: a mode-000 file cannot be read
+            string locked = Path.Combine(data, "file2.txt");
+            Process.Start("chmod", "000 \"" + locked + "\"").WaitForExit();
+            t.env.Launcher = "setpriv";
+            t.env.LauncherArgs = "--bounding-set=-dac_override,-dac_read_search mono ";
+            string log = t.Run();
+            Assert.True(TargetTests.Stored(alice).Length == 2, log);
+            Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdb{1}(B).001")), log);
+            Assert.Contains("File in locked status and cannot be backed up. Filename: " + locked, log);
+        }
+
+        [Theory]
+        [InlineData("TrialExpired", "334 Trial Expired.")]
+        [InlineData("QuotaExceeded", "536 Quota Exceeded.")]
+        public void ServerTrialOrQuotaReplyStopsTheRun(string status, string reply)
+        {
+            File.WriteAllText(Path.Combine(t.Field<string>("storage"), "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=" + status + "\n");
+            // the server refuses the login with its reply: no file is taken; the session's end, which tries the
+            // catalog, logs and escrow again every 30 seconds, is not waited for
+            using (Process p = t.env.Start("1", "N"))
+            {
+                for (int i = 0; i < 90 && !t.env.Logs().Contains(reply); i++) System.Threading.Thread.Sleep(1000);
+                p.Kill();
+                p.WaitForExit();
+            }
+            string log = t.env.Logs();
+            Assert.Contains(reply, log);
+            Assert.Empty(TargetTests.Stored(alice));
+            Assert.False(File.Exists(Path.Combine(alice, "001", "backup!mdb{1}(B).001")));
+        }
+    
+        [Fact]
+        public void CancelEndsTheSessionWithItsStatusWritten()
+        {
+            frmBackupProgress f = InSession();
+            TargetTests.Set(f, "IsScanCompleted", true);
+            TargetTests.AnswerYes(f, "btnCancel_Click");
+            // the upload loop reads "Cancel" and ends; the next tick ends the transfer and hands the session to its end
+            TargetTests.Handler(f, "tmrTransfer_Tick");
+            TargetTests.Set(f, "bTransferRunning", false);
+            TargetTests.Handler(f, "tmrTransfer_Tick");
+            Assert.True(((Timer)TargetTests.Get(f, "tmrSynch")).Enabled);
+            Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
+                Assert.Equal("True", k.GetValue("BCComplete"));
+        }
+
+        [Fact]
+        public void ClosingTheWindowEndsTheTransferHelpers()
+        {
+            // FormClosing ends the rbsTransfer helper programs of the machine, then the application
+            string helper = Path.Combine(t.work, "rbsTransfer");
+            File.Copy("/bin/sleep", helper);
+            Process p = Process.Start(helper, "60");
+            try
+            {
+                frmBackupProgress f = InSession();
+                typeof(frmBackupProgress).GetMethod("frmBackupProgress_FormClosing", TargetTests.Own).Invoke(f, new object[] { f, new FormClosingEventArgs(CloseReason.UserClosing, false) });
+                Assert.True(p.WaitForExit(5000));
+                // this test process goes on: the quit that Application.Exit posted is taken from the queue
+                Application.DoEvents();
+            }
+            finally { if (!p.HasExited) p.Kill(); }
+        }
+
+        [Fact]
+        public void ResourceMonitorRunsThePreAndPostScriptsOfTheSet()
+        {
+            // Resource-pre/post-<set>.bat in the catalog folder, run when a threshold pauses the session and when it resumes it
+            string marks = Path.Combine(t.work, "marks.txt");
+            foreach (string stage in new[] { "pre", "post" })
+            {
+                string bat = Path.Combine(t.app, "Resource-" + stage + "-Documents.bat");
+                File.WriteAllText(bat, "#!/bin/sh\necho " + stage + " >> \"" + marks + "\"\n");
+                Process.Start("chmod", "+x \"" + bat + "\"").WaitForExit();
+            }
+            frmBackupProgress f = InSession();
+            bool busy = true;
+            new System.Threading.Thread(() => { while (busy) { } }) { IsBackground = true }.Start();
+            try
+            {
+                BackupSetUp_INI_Info.Cputhreshold = 1;
+                BackupSetUp_INI_Info.Pausetimeout = 0;
+                BackupSetUp_INI_Info.Resumetimeout = 0;
+                for (int i = 0; i < 5 && (string)TargetTests.Get(f, "sBackupProgressStatus") != "Pause"; i++)
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    TargetTests.Handler(f, "tmr_Progress_Tick");
+                }
+                Assert.Equal("pre", File.ReadAllText(marks).Trim());
+                // the load falls below the threshold: the session resumes after the post script
+                busy = false;
+                BackupSetUp_INI_Info.Cputhreshold = 100;
+                System.Threading.Thread.Sleep(1000);
+                TargetTests.Handler(f, "tmr_Progress_Tick");
+                Assert.Equal("Resume", TargetTests.Get(f, "sBackupProgressStatus"));
+                Assert.Equal(new[] { "pre", "post" }, File.ReadAllLines(marks));
+            }
+            finally { busy = false; BackupSetUp_INI_Info.Cputhreshold = 0; BackupSetUp_INI_Info.Pausetimeout = 60; }
+        }
+
+        [Fact]
+        public void ViewLogsOpensTheSessionExceptionsInNotepad()
+        {
+            // notepad.exe of this machine: a script that keeps what it was asked to open
+            string bin = Path.Combine(t.work, "bin"), opened = Path.Combine(t.work, "opened.txt");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "notepad.exe"), "#!/bin/sh\nprintf '%s' \"$1\" > \"" + opened + "\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(bin, "notepad.exe") + "\"").WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            try
+            {
+                t.Sql("INSERT INTO [BackupAuditLog]([DateStamp], [SetNameID], [Extension], [Filename], [Exception], [ExcepCode]) VALUES (Now(), 1, '001', 'C:\\data\\file2.txt', 'Access denied', 527)");
+                frmBackupProgress f = InSession();
+                typeof(frmBackupProgress).GetMethod("lnkViewLogs_LinkClicked", TargetTests.Own).Invoke(f, new object[] { f, new LinkLabelLinkClickedEventArgs(null) });
+                string ini = Path.Combine(t.app, "Exceptions.ini");
+                for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
+                Assert.Equal(ini, File.ReadAllText(opened).Replace('\\', '/').Replace("//", "/"));
+                Assert.Equal("527", new INIFile(ini).IniReadValue("Excp1", "Error Code", ""));
+                Assert.Equal("Access denied", new INIFile(ini).IniReadValue("Excp1", "Message", ""));
+            }
+            finally { Environment.SetEnvironmentVariable("PATH", path); }
+        }
+    }
+}
