@@ -147,6 +147,13 @@ namespace ZalroVel
                     CallSyncProcess();
                     return;
                 }
+                // a fresh run can connect (tmrStartScan_Tick) before its scan thread names the session folder
+                // (get_Next_SubFolder): it connects again, so that the folder is made and RCDProcess lets preparation begin
+                if (!IsResumeLast && !IsDirExist && !string.IsNullOrEmpty(BackupSet_Info.Next_Extension) && swTransferPoll.ElapsedMilliseconds >= 1000)
+                {
+                    swTransferPoll.Restart();
+                    ConnectServerFTP();
+                }
                 // the list of transaction databases is read at most once a second, once preparation has begun
                 if ((string.IsNullOrEmpty(sPrepTempDBName) && !IsPrepCompleted) || swTransferPoll.ElapsedMilliseconds < 1000) return;
                 swTransferPoll.Restart();

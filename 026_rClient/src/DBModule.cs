@@ -1,6 +1,6 @@
 // rClient's DBModule: the client catalog <ClientDB>\backup.mdb. Global.intDBType enumSQLite reads and writes the
 // file through Mono.Data.Sqlite (the code's Jet SQL put into SQLite by the Data stand-in's translator),
-// enumSQLServer through SqlClient (the stand-in) on the DBServer/DBName of the Settings key. A missing catalog
+// enumSQLServer through SqlClient (the stand-in) on the DBServer/DBName/DBUser/DBPass of the Settings key. A missing catalog
 // file is created with the tables the installer shipped and the first Preferences row of a new install.
 using System;
 using System.Data;
@@ -15,11 +15,11 @@ namespace rClient
     {
         static DBModule() => SqliteFunction.RegisterFunction(typeof(JetDate));
 
-        /// <summary>The tables the installer's backup.mdb holds (createtable adds the later ones).</summary>
+        /// <summary>The tables the installer's backup.mdb holds (createtable adds the later ones), with the columns RBDBConvert copies.</summary>
         private static readonly string[] Schema =
         {
-            "CREATE TABLE [Preferences]([ID] Autoincrement,[ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[ENC_CHECK] Text(255),[OverridePW] Memo,[LockFeature] Text(255),[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
-            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[BUType] Long,[AutoSelect] Long,[Suspended] Text(10),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo)",
+            "CREATE TABLE [Preferences]([ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[OverridePW] Memo,[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
+            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[BUType] Long,[AutoSelect] Long,[SQLInstance] Text(255),[SQLUser] Text(255),[SQLPass] Text(255),[RStatus] Long,[DStatus] Long,[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo,[IsOneDriveCorporateAccount] Text(50),[OneDriveUserRootFolder] Text(255),[OneDriveSharePointSiteID] Text(255))",
             "CREATE TABLE [BackupSet]([ID] Autoincrement,[SetNameID] Long,[FilePath] Memo,[FileName] Memo,[FileExt] Text(255),[Type] Long,[Status] Long,[NTFSFileName] Memo,[Permanent] Text(1),[Temp_Status] Long)",
             "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[Every] Bit,[First] Bit,[Second] Bit,[Third] Bit,[Fourth] Bit,[Fifth] Bit,[Sun] Bit,[Mon] Bit,[Tue] Bit,[Wed] Bit,[Thu] Bit,[Fri] Bit,[Sat] Bit,[SetDate] DateTime,[StartTime] DateTime,[ServerTime] DateTime,[Window] Long,[BackupWindow] Long,[StoreMethod] Long,[SetsOnServer] Long,[Permanent] Bit,[PurgeDays] Long,[SizeLimit] Number,[CompLevel] Text(50),[EncryptMethod] Text(50),[PatchNumber] Long,[PatchThreshold] Long,[PatchMode] Long,[Shutdown] Long,[UseTaskScheduler] Bit,[WindowsUserName] Text(255),[WindowsPassword] Text(255),[SchedulerFlags] Text(50),[FileSelection] Long,[KLVersion] Long,[RepeatTaskevery] Text(50),[Foradurationof] Text(50),[StopAllrunningtasks] Text(50),[Stoptaskifitrunslongerthan] Text(50),[PurgeDeleted] Long,[NETReady] Text(50),[BackupLocation] Memo,[Purge] Text(50),[CntCTD] Text(50),[Suspended] Text(50),[Split] Bit,[ThresholdSize] Long,[ChunkSize] Long,[CloudBackupLocation] Text(255),[Forcefull] Text(50),[ImageType] Text(50),[Partitioning] Text(50),[ImageMode] Text(50))",
             "CREATE TABLE [Catalog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit,[Delete] Bit,[Status] Long,[Attributes] Long,[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long)",
@@ -27,6 +27,9 @@ namespace rClient
             "CREATE TABLE [CloudDrive]([CloudID] Autoincrement,[CloudType] Long,[SetID] Long,[AccessKey] Text(255),[SecretKey] Text(255),[BucketName] Text(255),[Region] Text(255),[RootFolder] Text(255),[VersionNo] Text(255),[Status] Long,[CreatedDate] DateTime,[UpdatedDate] DateTime,[GDriveJsonFile] Memo,[GDriveJsonText] Memo,[Dropbox_RedirectUri] Text(255),[Dropbox_RefreshToken] Memo,[Dropbox_AccessToken] Memo)",
             "CREATE TABLE [PauseSchedule]([ID] Autoincrement,[SetNameID] Long,[RescheduleDate] DateTime,[Frequency] Long,[Periods] Text(255),[Days] Text(255),[Break1] Bit,[Break1Pause] DateTime,[Break1Resume] DateTime,[Break2] Bit,[Break2Pause] DateTime,[Break2Resume] DateTime,[Status] Bit,[CreationDate] DateTime,[UpdatedDate] DateTime)",
             "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
+            "CREATE TABLE [LongPaths]([PathID] Autoincrement,[LongPath] Memo)",
+            "CREATE TABLE [LongPaths256]([LPathID] Autoincrement,[SourceFolder] Memo,[SourceFile] Memo,[DestFolder] Memo,[DestFile] Memo,[SetNameID] Long,[Extension] Text(10))",
+            "CREATE TABLE [Patch]([SetNameID] Long,[CatalogID] Long,[FileName] Text(255),[BasePatchName] Text(255),[PatchCount] Long,[PatchStatus] Long)",
             "INSERT INTO [Preferences]([EncryptPW]) VALUES ('DEMO')",
             // Jet stores the date text the schedule dialogs write (MM/dd/yyyy, HH:mm, ...) as a date: so do these columns
             "CREATE TRIGGER [Schedule_insert] AFTER INSERT ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
@@ -43,8 +46,10 @@ namespace rClient
             {
                 RBCommon.RKey r = new RBCommon.RKey();
                 string p = Global.REMOTE_BACKUP_SETTINGS;
+                string user = r.GetRegKeyValue(p, "DBUser", ""), pass = r.GetRegKeyValue(p, "DBPass", "");
+                // RBDBConvert writes no user for a Windows login: integrated security unless both are set (as Zalrovel connects)
                 SqlConnection sc = new SqlConnection("Data Source=" + r.GetRegKeyValue(p, "DBServer", "") + ";Initial Catalog=" + r.GetRegKeyValue(p, "DBName", "") +
-                    ";User ID=" + r.GetRegKeyValue(p, "DBUser", "") + ";Password=" + r.GetRegKeyValue(p, "DBPass", ""));
+                    (user != "" && pass != "" ? ";User ID=" + user + ";Password=" + pass : ";Integrated Security=SSPI"));
                 sc.Open();
                 return sc;
             }
@@ -179,7 +184,7 @@ namespace rClient
         {
             try
             {
-                Global.objdtPreferences = Query("SELECT * FROM [Preferences] ORDER BY [ID]");
+                Global.objdtPreferences = Query("SELECT * FROM [Preferences]");
                 if (Global.objdtPreferences.Rows.Count == 0) return;
                 DataRow r = Global.objdtPreferences.Rows[0];
                 Func<string, string> s = n => r.Table.Columns.Contains(n) && r[n] != DBNull.Value ? Convert.ToString(r[n]) : "";
@@ -200,7 +205,7 @@ namespace rClient
                 Preferences.EncryptMethod = i("EncryptMethod");
                 Preferences.ENC_CHECK = i("EncCheck");
                 // the Preferences dialog saves the lock code as [HowHeard] (frmpreferences.5.cs SavePreferences)
-                Preferences.LockFeature = s("HowHeard") != "" ? s("HowHeard") : s("LockFeature");
+                Preferences.LockFeature = s("HowHeard");
                 Preferences.TempPath = s("TempPath");
                 Preferences.PatchRefPath = s("PatchRefPath");
                 Preferences.FIBTempPath = s("FIBTempPath");
@@ -269,9 +274,10 @@ namespace rClient
             return dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value ? Convert.ToInt32(dt.Rows[0][0]) : 0;
         }
 
+        /// <summary>The set's schedule Suspended flag ("True"/"False", as the schedule dialog saves it).</summary>
         public static string IsSuspended(int lngSetID)
         {
-            DataTable dt = Query("SELECT [Suspended] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            DataTable dt = Query("SELECT [Suspended] FROM [Schedule] WHERE [SetNameID] = @p0", lngSetID);
             return dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0][0]) : "";
         }
 

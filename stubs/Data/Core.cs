@@ -82,6 +82,7 @@ namespace DataStandIn
                     "CREATE TEMP TABLE sysdatabases(name TEXT, dbid INTEGER, database_id INTEGER, filename TEXT);" +
                     "CREATE TEMP VIEW sysobjects AS SELECT name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS type, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype, rowid AS id FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!' UNION ALL SELECT name, 'P', 'P', -rowid FROM main.__procs;" +
                     "CREATE TEMP VIEW sys_objects AS SELECT name, id AS object_id, type FROM sysobjects;" +
+                    "CREATE TEMP VIEW sys_views AS SELECT name, id AS object_id FROM sysobjects WHERE type = 'V';" +
                     "CREATE TEMP VIEW sys_indexes AS SELECT i.name, o.rowid AS object_id, 0 AS is_disabled FROM main.sqlite_master i JOIN main.sqlite_master o ON o.type = 'table' AND o.name = i.tbl_name WHERE i.type = 'index';" +
                     "CREATE TEMP VIEW sys_database_files AS SELECT 0 AS type, '" + n + "' AS name, '" + f + "' AS physical_name;");
             }
@@ -189,7 +190,7 @@ namespace DataStandIn
             s = Regex.Replace(s, @"\[([^\]\x01\x02]*?)\s+\]", "[$1]"); // a name's trailing spaces count for nothing, as on the servers
             s = Regex.Replace(s, @"\bmaster\s*\.\s*\.?\s*(?=sysdatabases\b)", "", I);
             s = Regex.Replace(s, @"\bsys\s*\.\s*databases\b", "sysdatabases", I);
-            s = Regex.Replace(s, @"\bsys\s*\.\s*(objects|indexes|database_files)\b", "sys_$1", I);
+            s = Regex.Replace(s, @"\bsys\s*\.\s*(objects|views|indexes|database_files)\b", "sys_$1", I);
             s = Regex.Replace(s, @"\bN(?=\x01)", "");
             s = Regex.Replace(s, @"\b(GETDATE|NOW)\s*\(\s*\)", "datetime('now','localtime')", I);
             s = Regex.Replace(s, @"\bDATE\s*\(\s*\)", "date('now','localtime')", I);

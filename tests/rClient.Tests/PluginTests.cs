@@ -389,6 +389,8 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
             f.Close();
         }
         DataRow row = Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
+        // the item is named after the drive ("C:.vhd", as Zalrovel's Backup_BMRFiles images it), not its volume label
+        Assert.Contains(volume, DriveInfo.GetDrives().Select(d => d.Name.TrimEnd('\\')));
         Assert.Equal(volume + ".vhd", row["FileName"]);
         Assert.Equal(".vhd", row["FileExt"]);
     }

@@ -70,7 +70,7 @@ public class rClientTests : IDisposable
         DBModule.CheckTableExists("Preferences"); // creates the catalog the installer ships
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
-            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [LockFeature] = '" + lockFeature + "'");
+            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [HowHeard] = '" + lockFeature + "'");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Photos', 0, 1)");
     }
