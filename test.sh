@@ -6,25 +6,36 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 dotnet build All.sln -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
-mkdir -p out/test-results
-dlls=()
-for proj in $(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.csproj$'); do
-  name=$(basename "$proj" .csproj)
-  dlls+=("$(dirname "$proj")/bin/Debug/net48/$name.dll")
-done
-xvfb-run -a mono "$runner" "${dlls[@]}" -noshadow -parallel none -xml out/test-results/all.xml "$@"
-python3 - out/test-results/all.xml <<'PY'
-import sys, xml.etree.ElementTree as ET
-try:
-    root = ET.parse(sys.argv[1]).getroot()
-except Exception:
-    print("0 passed, 1 failed"); sys.exit(1)
-p = f = 0
-for a in root.iter("assembly"):
-    p += int(a.get("passed", 0)); f += int(a.get("failed", 0)) + int(a.get("errors", 0) or 0)
-n = len(list(root.iter("assembly")))
-if n == 0:
-    f += 1
-print(f"{p} passed, {f} failed")
-sys.exit(1 if f else 0)
+# One Mono process a test assembly, with its own AppDomain. Mono can hang unloading that domain after the tests have
+# finished, so a process still running a minute after its "Finished:" line is ended; results are read from -verbose.
+tests=$(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.csproj$' | sed 's|^\(.*\)/\([^/]*\)\.csproj$|\1/bin/Debug/net48/\2.dll|')
+python3 - "$runner" $tests -- "$@" <<'PY'
+import os, signal, subprocess, sys, threading
+runner, args = sys.argv[1], sys.argv[2:]
+dlls, extra = args[:args.index("--")], args[args.index("--") + 1:]
+passed = failed = 0
+for dll in dlls:
+    proc = subprocess.Popen(["xvfb-run", "-a", "mono", runner, dll, "-noshadow", "-parallel", "none", "-verbose"] + extra,
+                            stdin=subprocess.DEVNULL, stdout=subprocess.PIPE, stderr=subprocess.STDOUT, start_new_session=True,
+                            text=True, errors="replace")
+    end = lambda: proc.poll() is None and os.killpg(proc.pid, signal.SIGKILL)
+    timers = [threading.Timer(1500, end)]
+    timers[0].start()
+    started = finished = False
+    for line in proc.stdout:
+        sys.stdout.write(line)
+        text = line.rstrip()
+        passed += " [FINISHED] Time: " in text
+        passed -= text.endswith("[FAIL]") + text.endswith("[SKIP]")
+        failed += text.endswith("[FAIL]")
+        started |= text.startswith("  Starting:")
+        if text.startswith("  Finished:"):
+            finished = True
+            timers.append(threading.Timer(60, end)); timers[-1].start()
+    proc.wait()
+    for t in timers: t.cancel()
+    if started and not finished:
+        print(os.path.basename(dll) + ": did not finish"); failed += 1
+print(f"{passed} passed, {failed} failed")
+sys.exit(1 if failed or not dlls else 0)
 PY
