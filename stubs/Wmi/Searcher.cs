@@ -34,14 +34,15 @@ namespace System.Management
             Stopwatch watch = Stopwatch.StartNew();
             Thread.Sleep(250);
             var rows = new List<ManagementObject>();
-            foreach (Process p in processes)
+            var seen = new Dictionary<string, int>();   // as in the performance counters, a repeated name gets #1, #2...
+            foreach (Process p in processes.OrderBy(p => p.Id))
             {
                 double percent = (CpuTime(p) - before[p.Id]).TotalMilliseconds * 100 / watch.Elapsed.TotalMilliseconds;
                 try
                 {
                     rows.Add(new ManagementObject(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
                     {
-                        { "Name", p.ProcessName },
+                        { "Name", InstanceName(p.ProcessName, seen) },
                         { "IDProcess", (uint)p.Id },
                         { "PercentProcessorTime", (ulong)Math.Max(0, Math.Round(percent)) },
                         { "WorkingSet", (ulong)p.WorkingSet64 },
@@ -50,6 +51,13 @@ namespace System.Management
                 catch (InvalidOperationException) { }   // ended while measured
             }
             return new ManagementObjectCollection(rows);
+        }
+
+        private static string InstanceName(string name, Dictionary<string, int> seen)
+        {
+            seen.TryGetValue(name, out int count);
+            seen[name] = count + 1;
+            return count == 0 ? name : name + "#" + count;
         }
 
         private static TimeSpan CpuTime(Process p)

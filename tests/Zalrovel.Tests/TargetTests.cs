@@ -163,7 +163,7 @@ namespace Zalrovel.Tests
                 Assert.Equal("Pause", Get(f, "sBackupProgressStatus"));
                 Assert.Contains("threshold", ((Label)Get(f, "lblProgress")).Text);
                 // the busiest processes, from WMI's process class (the WMI stand-in)
-                Assert.Contains(((Label)Get(f, "lblProc1")).Text, Process.GetProcesses().Select(p => p.ProcessName));
+                Assert.Contains(((Label)Get(f, "lblProc1")).Text.Split('#')[0], Process.GetProcesses().Select(p => p.ProcessName));
                 Assert.Matches(@"^\d{2,}%$", ((Label)Get(f, "lblCpu1")).Text);
             }
             finally { busy = false; BackupSetUp_INI_Info.Cputhreshold = 0; BackupSetUp_INI_Info.Pausetimeout = 60; }
