@@ -12,24 +12,15 @@ using Xunit;
 [Collection("rbClient")]
 public class MenuTests : IDisposable
 {
-    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "SwitchRestore", "SwitchDelete", "C2DPath" };
+    const string Settings = ClientSettings.Key;
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbm-" + Guid.NewGuid().ToString("N"));
-    readonly object[] saved;
+    readonly ClientSettings settings;
     readonly frmRbclient f;
 
     public MenuTests()
     {
         Directory.CreateDirectory(dir);
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            foreach (string n in Names.Skip(4)) k.DeleteValue(n, false);
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder", "SwitchRestore", "SwitchDelete", "C2DPath");
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
         Global.lstCBUSetItem.Clear();
@@ -50,9 +41,7 @@ public class MenuTests : IDisposable
         Global.bCBClosing = true;
         f.Close();
         f.Dispose();
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         try { Directory.Delete(dir, true); } catch { }
     }
 

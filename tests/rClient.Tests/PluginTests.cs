@@ -84,9 +84,8 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     readonly DbServers servers;
     readonly string images;
     readonly bool madeImages;
-    readonly object[] saved;
+    readonly ClientSettings settings;
     readonly System.Collections.Generic.List<string[]> detected = new System.Collections.Generic.List<string[]>();
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder" };
 
     public PluginTests(DbServers servers)
     {
@@ -101,15 +100,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
             if (!File.Exists(Path.Combine(images, Path.GetFileName(ico))))
                 File.Copy(ico, Path.Combine(images, Path.GetFileName(ico)));
         Directory.CreateDirectory(dir);
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Vendor + "Settings"))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-            k.DeleteValue("LOGFolder", false);
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder");
         Registry.LocalMachine.DeleteSubKeyTree(Vendor + "Plugins", false);
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
@@ -131,9 +122,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
 
     public void Dispose()
     {
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Vendor + "Settings"))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         Registry.LocalMachine.DeleteSubKeyTree(Vendor + "Plugins", false);
         foreach (string s in new[] { "postgresql-x64-15", "MySQL80" }) Registry.LocalMachine.DeleteSubKeyTree(Services + s, false);
         foreach (string[] v in detected)

@@ -15,26 +15,15 @@ using Xunit;
 [Collection("rbClient")]
 public class ScheduleTests : IDisposable
 {
-    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbs-" + Guid.NewGuid().ToString("N"));
-    readonly object[] saved;
+    readonly ClientSettings settings;
     readonly int setId;
     readonly bool lockMasterOverride = Global.LockMasterOverride;
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "C2DPath", "EncryptionChange" };
 
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-            k.DeleteValue("LOGFolder", false);
-            k.DeleteValue("C2DPath", false);
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange");
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
         Global.ClientDB = dir + "/";
@@ -59,9 +48,7 @@ public class ScheduleTests : IDisposable
         foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", null);
         Global.LockMasterOverride = lockMasterOverride;
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         try { Directory.Delete(dir, true); } catch { }
     }
 

@@ -12,11 +12,9 @@ using Xunit;
 [Collection("rbClient")]
 public class SqlServerCatalogTests : IDisposable
 {
-    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
     const string InstanceNames = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "DBName", "DBServer", "DBUser", "DBPass" };
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbs-" + Guid.NewGuid().ToString("N"));
-    readonly object[] saved;
+    readonly ClientSettings settings;
     readonly object instance;
     readonly bool newColors = !File.Exists(Path.Combine(Application.StartupPath, "ngcolors.ini"));
 
@@ -24,15 +22,7 @@ public class SqlServerCatalogTests : IDisposable
     {
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.Combine(dir, "sqlserver"));
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            foreach (string n in Names.Skip(4)) k.DeleteValue(n, false);
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder", "DBName", "DBServer", "DBUser", "DBPass");
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(InstanceNames))
         {
             instance = k.GetValue("MSSQLSERVER");
@@ -49,9 +39,7 @@ public class SqlServerCatalogTests : IDisposable
 
     public void Dispose()
     {
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(InstanceNames))
             if (instance == null) k.DeleteValue("MSSQLSERVER", false); else k.SetValue("MSSQLSERVER", instance);
         Global.intDBType = 0;

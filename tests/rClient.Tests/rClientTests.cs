@@ -12,13 +12,11 @@ using Xunit;
 [Collection("rbClient")]
 public class rClientTests : IDisposable
 {
-    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbc-" + Guid.NewGuid().ToString("N"));
     readonly string data;
     // the data folder as the folder view gives it, with "\" like the real control (C:\...)
     string win => data.Replace('/', '\\');
-    readonly object[] saved;
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder" };
+    readonly ClientSettings settings;
 
     public rClientTests()
     {
@@ -26,15 +24,7 @@ public class rClientTests : IDisposable
         Directory.CreateDirectory(Path.Combine(data, "sub"));
         File.WriteAllText(Path.Combine(data, "a.txt"), "a");
         File.WriteAllText(Path.Combine(data, "sub", "b.txt"), "b");
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-            k.DeleteValue("LOGFolder", false);
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder");
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
         Global.lstCBUSetItem.Clear();
@@ -49,9 +39,7 @@ public class rClientTests : IDisposable
 
     public void Dispose()
     {
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         try { Directory.Delete(dir, true); } catch { }
     }
 

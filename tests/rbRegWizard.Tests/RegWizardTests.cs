@@ -11,10 +11,9 @@ using Xunit;
 // ClientDB points there) and the backup server stand-in on a free loopback port with one account.
 public class RegWizardTests : IDisposable
 {
-    const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
-    static readonly string[] Names = { "ClientDB", "ApplicationFolder", "DBType", "Culture", "LOGFolder", "UsePassive", "Timeout", "AutoConvert" };
+    const string Settings = ClientSettings.Key;
     readonly string dir = Path.Combine(Path.GetTempPath(), "rw-" + Guid.NewGuid().ToString("N"));
-    readonly object[] saved;
+    readonly ClientSettings settings;
     readonly BackupServer.FtpServer server;
     readonly rbRegWizard.Form1 form;
 
@@ -24,15 +23,7 @@ public class RegWizardTests : IDisposable
         File.WriteAllText(Path.Combine(dir, "storage", "accounts.ini"), "[alice]\nPassword=s3cret\nStatus=Active\n");
         server = new BackupServer.FtpServer(Path.Combine(dir, "storage"), 0);
         server.Start();
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-        {
-            saved = Names.Select(n => k.GetValue(n)).ToArray();
-            foreach (string n in Names.Skip(4)) k.DeleteValue(n, false);
-            k.SetValue("ClientDB", dir + "/");
-            k.SetValue("ApplicationFolder", dir + "/");
-            k.SetValue("DBType", "0");
-            k.SetValue("Culture", "English US");
-        }
+        settings = new ClientSettings(dir + "/", "LOGFolder", "UsePassive", "Timeout", "AutoConvert");
         rClient.frmRegistration.WM_Registration = false;
         form = new rbRegWizard.Form1();
         form.Show();
@@ -42,9 +33,7 @@ public class RegWizardTests : IDisposable
     {
         form.Dispose();
         server.Stop();
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings))
-            for (int i = 0; i < Names.Length; i++)
-                if (saved[i] == null) k.DeleteValue(Names[i], false); else k.SetValue(Names[i], saved[i]);
+        settings.Dispose();
         try { Directory.Delete(dir, true); } catch { }
     }
 
