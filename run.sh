@@ -9,8 +9,8 @@ cd "$(dirname "$0")"
 out="$(pwd)/out"
 python3 - "$out" <<'PY'
 import os, sys, xml.etree.ElementTree as ET
-key = "/etc/mono/registry/LocalMachine/software/quantum tech, inc./remote backup/settings"
-if not os.access("/etc/mono/registry", os.W_OK) and os.geteuid() != 0:
+key = os.environ.get("MONO_REGISTRY_PATH", "/etc/mono/registry") + "/LocalMachine/software/quantum tech, inc./remote backup/settings"
+if "MONO_REGISTRY_PATH" not in os.environ and not os.access("/etc/mono/registry", os.W_OK) and os.geteuid() != 0:
     key = os.path.expanduser("~/.mono/registry/LocalMachine/software/quantum tech, inc./remote backup/settings")
 os.makedirs(key, exist_ok=True)
 path = os.path.join(key, "values.xml")
