@@ -956,6 +956,7 @@ namespace DBConvert
                             "[BBChunkCount] [bigint] NULL," +
                             "[OneDriveDownloadFileID] [nvarchar](150) NULL," +
                             "[HyperVCatID] [bigint] NULL," +
+                            "[ExchFileName] [nvarchar](255) NULL," +
                  "PRIMARY KEY (ID)) ON [PRIMARY]";
                 #endregion
 
@@ -999,7 +1000,8 @@ namespace DBConvert
                             "[FileName] [nvarchar](255) NULL," +
                             "[BasePatchName] [nvarchar](255) NULL," +
                             "[PatchCount] [bigint] NULL," +
-                            "[PatchStatus] [bigint] NULL) ON [PRIMARY]";
+                            "[PatchStatus] [bigint] NULL," +
+                            "[LastBaseName] [nvarchar](1000) NULL) ON [PRIMARY]";
                 #endregion
 
                 #region Table Query10
@@ -1245,7 +1247,7 @@ namespace DBConvert
                 #endregion
 
                 #region Table Query18
-                Query18 = "CREATE TABLE [dbo].[BBCatalog]([BBCatID] [BIGINT] IDENTITY(1,1) NOT NULL,[DateStamp] [datetime] NULL,[FileName] nvarchar(1000) NULL,[SetNameID] [int] NULL,[FileCount] [int] NULL,[FileSize] [BIGINT] NULL,[Status] [int] NULL,PRIMARY KEY (BBCatID)) ON [PRIMARY]";
+                Query18 = "CREATE TABLE [dbo].[BBCatalog]([BBCatID] [BIGINT] IDENTITY(1,1) NOT NULL,[DateStamp] [datetime] NULL,[FileName] nvarchar(1000) NULL,[SetNameID] [int] NULL,[FileCount] [int] NULL,[FileSize] [BIGINT] NULL,[Status] [int] NULL,[LastBaseName] nvarchar(1000) NULL,PRIMARY KEY (BBCatID)) ON [PRIMARY]";
                 #endregion
 
                 #region Table Query19

@@ -1,41 +1,63 @@
 // rClient's DBModule: the client catalog <ClientDB>\backup.mdb. Global.intDBType enumSQLite reads and writes the
 // file through Mono.Data.Sqlite (the code's Jet SQL put into SQLite by the Data stand-in's translator),
 // enumSQLServer through SqlClient (the stand-in) on the DBServer/DBName/DBUser/DBPass of the Settings key. A missing catalog
-// file is created with the tables the installer shipped and the first Preferences row of a new install.
+// file is created with the tables the installer shipped and the first Preferences row of a new install, and beside it the
+// engine's TempDB templates.
 using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using Mono.Data.Sqlite;
 
 namespace rClient
 {
     public class DBModule
     {
-        static DBModule() => SqliteFunction.RegisterFunction(typeof(JetDate));
+        /// <summary>The columns of Catalog, in backup.mdb and in the TempDB transaction databases (the engine moves rows between them).</summary>
+        private const string CatalogColumns = "[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit DEFAULT 0,[Delete] Bit DEFAULT 0,[Status] Long,[Attributes] Text(255),[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[DependentSN] Text(100),[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long,[PatchResult] Number,[PartialPurge] Text(1),[FileVersion] Text(50),[ProcessStage] Text(1),[Split] Bit DEFAULT 0,[DrateRelModule] Long,[RStatus] Long,[SplitCount] Long DEFAULT 0,[CloudBackupLocation] Text(50),[S3ID] Long,[DBXID] Long,[ODID] Long,[GDID] Long,[OneDriveFileID] Text(255),[GoogleDriveFileID] Text(255),[BBCatID] Long,[BBChunkCount] Long,[OneDriveDownloadFileID] Text(150),[HyperVCatID] Long,[ExchFileName] Memo";
 
-        /// <summary>The tables the installer's backup.mdb holds (createtable adds the later ones), with the columns RBDBConvert copies.</summary>
-        private static readonly string[] Schema =
+        /// <summary>The tables of a TempDB transaction database (TempDB\tempDB.mdb, which the engine copies for each batch), besides Catalog_Temp.</summary>
+        private static readonly string[] TransactionTables =
         {
-            "CREATE TABLE [Preferences]([ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[OverridePW] Memo,[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255))",
-            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[BUType] Long,[AutoSelect] Long,[SQLInstance] Text(255),[SQLUser] Text(255),[SQLPass] Text(255),[RStatus] Long,[DStatus] Long,[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo,[IsOneDriveCorporateAccount] Text(50),[OneDriveUserRootFolder] Text(255),[OneDriveSharePointSiteID] Text(255))",
+            "CREATE TABLE [Catalog]([ID] Autoincrement," + CatalogColumns + ")",
+            "CREATE TABLE [BackupAuditLog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Retry] Bit,[Status] Long,[CatalogID] Long,[Attributes] Text(255),[Filename] Memo,[Exception] Memo,[ExcepCode] Long)",
+            "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[RStatus] Long,[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
+            "CREATE TABLE [LongPaths]([PathID] Autoincrement,[LongPath] Memo)",
+            "CREATE TABLE [Patch]([SetNameID] Long,[CatalogID] Long,[FileName] Memo,[BasePatchName] Memo,[PatchCount] Long,[PatchStatus] Long,[LastBaseName] Memo)",
+        };
+
+        /// <summary>The tables of the installer's backup.mdb (createtable adds the later ones to an older catalog): what the client, the engine, purge,
+        /// transfer, restore, delete and DR read and write, with the columns RBDBConvert copies; then the first Preferences row of an install.</summary>
+        private static readonly string[] Schema = TransactionTables.Concat(new[]
+        {
+            "CREATE TABLE [Preferences]([ServerURL] Memo,[FTPURL] Memo,[FTPPort] Text(50),[FTPLogin] Memo,[FTPPassword] Memo,[UserLogin] Memo,[UserPassword] Memo,[Authentication] Memo,[EncryptPW] Memo,[EncryptMethod] Text(50),[OverridePW] Memo,[HowHeard] Text(255),[TempPath] Memo,[PatchRefPath] Memo,[FIBTempPath] Memo,[Timeout] Text(50),[SetsOnServer] Text(50),[AutoRun] Text(50),[AutoFilter] Text(50),[Advanced] Text(50),[ThreatEnabled] Text(50),[Modem] Text(255),[ModemType] Text(50),[EntryName] Memo,[DialUp1] Text(255),[DialUp2] Text(255),[Prefix] Text(50),[UsePrefix] Text(50),[Areacode] Text(50),[UseAreacode] Text(50),[Firstname] Text(255),[Lastname] Text(255),[Company] Text(255),[Address1] Text(255),[Address2] Text(255),[City] Text(255),[State] Text(255),[ZipCode] Text(50),[Country] Text(255),[Telephone] Text(50),[Fax] Text(50),[EMail] Text(255),[WS_AccessKey] Text(255),[WS_SecretKey] Text(255),[WS_BucketName] Text(255),[WS_Region] Text(255),[S3_AccessKey] Text(255),[S3_SecretKey] Text(255),[S3_BucketName] Text(255),[S3_Region] Text(255),[GD_AccessKey] Text(255),[OD_AccessKey] Text(255),[OD_SecretKey] Text(255),[Dropbox_AccessKey] Text(255),[Dropbox_SecretKey] Text(255),[Dropbox_RedirectUri] Text(255),[Avgbps] Number DEFAULT 0,[Version] Text(255),[NGVersion] Text(50),[LMFLock] Text(100),[MaintExpired] Long,[AVGPurge] Long,[ThreatDumbUpdatedDate] Text(255),[ThreatDumbCheckedDate] Text(255),[EncCheck] Long,[UserStatus] Long DEFAULT 0)",
+            "CREATE TABLE [SetNames]([ID] Autoincrement,[Name] Text(255),[PType] Long,[BUType] Long DEFAULT 1,[AutoSelect] Long,[SQLInstance] Text(255),[SQLUser] Text(255),[SQLPass] Text(255),[RStatus] Long,[DStatus] Long,[PSQLInstance] Text(255),[PSQLPort] Text(255),[PSQLUser] Text(255),[PSQLPass] Text(255),[MySQLInstance] Text(255),[MySQLPort] Text(255),[MySQLUser] Text(255),[MySQLPass] Text(255),[OneDriveClientID] Memo,[OneDriveClientSecret] Memo,[OneDriveTenantID] Memo,[OneDriveUserID] Memo,[ODAccessToken] Memo,[IsOneDriveCorporateAccount] Text(50),[OneDriveUserRootFolder] Text(255),[OneDriveSharePointSiteID] Text(255))",
             "CREATE TABLE [BackupSet]([ID] Autoincrement,[SetNameID] Long,[FilePath] Memo,[FileName] Memo,[FileExt] Text(255),[Type] Long,[Status] Long,[NTFSFileName] Memo,[Permanent] Text(1),[Temp_Status] Long)",
             "CREATE TABLE [Schedule]([ID] Autoincrement,[SetNameID] Long,[Frequency] Long,[Every] Bit,[First] Bit,[Second] Bit,[Third] Bit,[Fourth] Bit,[Fifth] Bit,[Sun] Bit,[Mon] Bit,[Tue] Bit,[Wed] Bit,[Thu] Bit,[Fri] Bit,[Sat] Bit,[SetDate] DateTime,[StartTime] DateTime,[ServerTime] DateTime,[Window] Long,[BackupWindow] Long,[StoreMethod] Long,[SetsOnServer] Long,[Permanent] Bit,[PurgeDays] Long,[SizeLimit] Number,[CompLevel] Text(50),[EncryptMethod] Text(50),[PatchNumber] Long,[PatchThreshold] Long,[PatchMode] Long,[Shutdown] Long,[UseTaskScheduler] Bit,[WindowsUserName] Text(255),[WindowsPassword] Text(255),[SchedulerFlags] Text(50),[FileSelection] Long,[KLVersion] Long,[RepeatTaskevery] Text(50),[Foradurationof] Text(50),[StopAllrunningtasks] Text(50),[Stoptaskifitrunslongerthan] Text(50),[PurgeDeleted] Long,[NETReady] Text(50),[BackupLocation] Memo,[Purge] Text(50),[CntCTD] Text(50),[Suspended] Text(50),[Split] Bit,[ThresholdSize] Long,[ChunkSize] Long,[CloudBackupLocation] Text(255),[Forcefull] Text(50),[ImageType] Text(50),[Partitioning] Text(50),[ImageMode] Text(50))",
-            "CREATE TABLE [Catalog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit,[Delete] Bit,[Status] Long,[Attributes] Long,[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long)",
-            "CREATE TABLE [BackupAudit]([ID] Autoincrement,[SetNameID] Long,[Extension] Text(50),[DateStamp] DateTime,[Status] Long,[Transferred] Long,[Permanent] Long)",
+            "CREATE TABLE [BackupAudit]([ID] Autoincrement,[SetNameID] Long,[Extension] Text(50),[DateStamp] DateTime,[StartTimeStamp] DateTime,[Status] Long,[Selected] Long,[SelectedBytes] Number,[Prepared] Long,[PreparedBytes] Number,[Transferred] Long,[TransferredBytes] Number,[Skipped] Long,[SkippedBytes] Number,[NotStored] Long,[NotStoredBytes] Number,[Warnings] Long,[Permanent] Long,[Attributes] Text(255),[SubFolder] Text(255),[HostRcdID] Long,[ThreatStatus] Long,[Plugins] Text(255),[ExchBackupType] Long)",
             "CREATE TABLE [CloudDrive]([CloudID] Autoincrement,[CloudType] Long,[SetID] Long,[AccessKey] Text(255),[SecretKey] Text(255),[BucketName] Text(255),[Region] Text(255),[RootFolder] Text(255),[VersionNo] Text(255),[Status] Long,[CreatedDate] DateTime,[UpdatedDate] DateTime,[GDriveJsonFile] Memo,[GDriveJsonText] Memo,[Dropbox_RedirectUri] Text(255),[Dropbox_RefreshToken] Memo,[Dropbox_AccessToken] Memo)",
             "CREATE TABLE [PauseSchedule]([ID] Autoincrement,[SetNameID] Long,[RescheduleDate] DateTime,[Frequency] Long,[Periods] Text(255),[Days] Text(255),[Break1] Bit,[Break1Pause] DateTime,[Break1Resume] DateTime,[Break2] Bit,[Break2Pause] DateTime,[Break2Resume] DateTime,[Status] Bit,[CreationDate] DateTime,[UpdatedDate] DateTime)",
-            "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
-            "CREATE TABLE [LongPaths]([PathID] Autoincrement,[LongPath] Memo)",
             "CREATE TABLE [LongPaths256]([LPathID] Autoincrement,[SourceFolder] Memo,[SourceFile] Memo,[DestFolder] Memo,[DestFile] Memo,[SetNameID] Long,[Extension] Text(10))",
-            "CREATE TABLE [Patch]([SetNameID] Long,[CatalogID] Long,[FileName] Text(255),[BasePatchName] Text(255),[PatchCount] Long,[PatchStatus] Long)",
-            "INSERT INTO [Preferences]([EncryptPW]) VALUES ('DEMO')",
+            "CREATE TABLE [BBCatalog]([BBCatID] Autoincrement,[DateStamp] DateTime,[FileName] Memo,[SetNameID] Long,[FileCount] Long,[FileSize] Number,[Status] Long,[LastBaseName] Memo)",
+            "CREATE TABLE [HyperVCatalog]([HyperVCatID] Autoincrement,[StartDateStamp] DateTime,[EndDateStamp] DateTime,[HyperVName] Memo,[SetNameID] Long,[FileCount] Long,[FullRefID] Long,[FileSize] Number,[IsDifferential] Bit DEFAULT 0,[Status] Long)",
+            "CREATE TABLE [ErrorHandling]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[ErrorMsg] Memo,[ErrorCode] Text(255),[Status] Long)",
+            "CREATE TABLE [RSplit]([RSplitID] Autoincrement,[BBCatID] Long,[SplitName] Memo,[SplitSize] Number,[Status] Long)",
+            // the demo key until registration, AES 128 (the one method the retail build offers), the temp folders beside the catalog
+            "INSERT INTO [Preferences]([EncryptPW],[EncryptMethod],[Timeout],[TempPath],[PatchRefPath]) VALUES ('DEMO','5','90',@p0,@p0)",
             // Jet stores the date text the schedule dialogs write (MM/dd/yyyy, HH:mm, ...) as a date: so do these columns
             "CREATE TRIGGER [Schedule_insert] AFTER INSERT ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
             "CREATE TRIGGER [Schedule_update] AFTER UPDATE ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
             "CREATE TRIGGER [PauseSchedule_insert] AFTER INSERT ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
             "CREATE TRIGGER [PauseSchedule_update] AFTER UPDATE ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
+        }).ToArray();
+
+        /// <summary>The installer's TempDB templates beside the catalog: tempDB.mdb (a transaction database) and DBTemp.mdb (the list of them).</summary>
+        private static readonly (string File, string[] Tables)[] Templates =
+        {
+            ("tempDB.mdb", TransactionTables.Concat(new[] { "CREATE TABLE [Catalog_Temp]([ID] Autoincrement,[CatID] Long," + CatalogColumns + ")" }).ToArray()),
+            ("DBTemp.mdb", new[] { "CREATE TABLE [DBNames]([ID] Autoincrement,[DBName] Text(255),[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(10),[RecordsCount] Long,[Status] Text(2))" }),
         };
 
         public static string CatalogPath => Common.AppendBS(Global.ClientDB) + "backup.mdb";
@@ -54,12 +76,22 @@ namespace rClient
                 return sc;
             }
             string file = DataStandIn.Engine.LocalPath(CatalogPath);
-            bool bNew = !File.Exists(file);
-            SqliteConnection c = DataStandIn.Engine.Open(file, false);
-            if (bNew)
-                foreach (string sql in Schema)
-                    using (DbCommand cmd = Command(c, sql)) cmd.ExecuteNonQuery();
-            return c;
+            if (!File.Exists(file))
+            {
+                string dir = Path.GetDirectoryName(Path.GetFullPath(file)), tempDB = Path.Combine(dir, "TempDB");
+                Create(file, Schema, Path.Combine(dir, "Temp"));
+                Directory.CreateDirectory(tempDB);
+                foreach (var t in Templates)
+                    if (!File.Exists(Path.Combine(tempDB, t.File))) Create(Path.Combine(tempDB, t.File), t.Tables);
+            }
+            return DataStandIn.Engine.Open(file, false);
+        }
+
+        private static void Create(string file, string[] tables, params object[] values)
+        {
+            using (SqliteConnection c = DataStandIn.Engine.Open(file, false))
+                foreach (string sql in tables)
+                    using (DbCommand cmd = Command(c, sql, sql.Contains("@p0") ? values : new object[0])) cmd.ExecuteNonQuery();
         }
 
         private static DbCommand Command(DbConnection c, string sql)
@@ -370,13 +402,5 @@ namespace rClient
                 dt.Columns.Add(c);
             return dt;
         }
-    }
-
-    /// <summary>JETDATE(text): a date or time as Jet reads it, in the catalog's date format (unparsable text stays).</summary>
-    [SqliteFunction(Name = "JETDATE", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal sealed class JetDate : SqliteFunction
-    {
-        public override object Invoke(object[] a) =>
-            a[0] is string s && DateTime.TryParse(s, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime d) ? d.ToString("yyyy-MM-dd HH:mm:ss") : a[0];
     }
 }

@@ -25,7 +25,7 @@ namespace DataStandIn
             // every assembly that links these sources has its own Engine, and all of them share Mono.Data.Sqlite's function list
             lock (typeof(SqliteFunction))
             foreach (var t in new[] { typeof(FnIsNull), typeof(FnRight), typeof(FnFirst), typeof(FnLast), typeof(FnDateDiff), typeof(FnCharIndex),
-                typeof(FnReverse), typeof(FnDateValue), typeof(FnCLng), typeof(FnServerProperty) })
+                typeof(FnReverse), typeof(FnDateValue), typeof(FnCLng), typeof(FnServerProperty), typeof(FnJetDate) })
                 SqliteFunction.RegisterFunction(t);
         }
 
@@ -217,6 +217,8 @@ namespace DataStandIn
                 s = Regex.Replace(s, @"\bWITH\s*\([^)]*\)|\b(TEXTIMAGE_)?ON\s+\[PRIMARY\]|\b(NON)?CLUSTERED\b|\bFOREIGN\s+KEY\s+(?=REFERENCES\b)", "", I);
                 s = Regex.Replace(s, @"(?<![\[\w])(MEMO|YES/NO|YESNO|NUMBER|LONG)(?![\]\w])", m => m.Value.ToUpper() == "MEMO" ? "TEXT" : m.Value.ToUpper() == "NUMBER" ? "DOUBLE" : m.Value.ToUpper() == "LONG" ? "INT" : "BIT", I);
                 s = Regex.Replace(s, @"^(\s*ALTER\s+TABLE\s+\S+\s+ADD)\s+(?!COLUMN\b|CONSTRAINT\b)", "$1 COLUMN ", I);
+                // Jet and SQL Server compare text without case
+                s = Regex.Replace(s, @"(?<=[\]\w]\s+)\[?(N?VARCHAR|N?CHAR|N?TEXT|LONGTEXT)\]?(\s*\(\s*\d+\s*\))?(?![\w\]])", "$0 COLLATE NOCASE", I);
             }
             s = Top(s);
             return Unmask(s, lits);
@@ -685,6 +687,13 @@ namespace DataStandIn
     sealed class FnDateValue : SqliteFunction
     {
         public override object Invoke(object[] a) => Engine.ParseDate(a[0])?.Date.ToString(Engine.DateFormat, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>JETDATE(text): the date or time text that a Jet date column is given, as Jet stores it (in the catalog's date format); the catalog's triggers call it.</summary>
+    [SqliteFunction(Name = "JETDATE", Arguments = 1, FuncType = FunctionType.Scalar)]
+    sealed class FnJetDate : SqliteFunction
+    {
+        public override object Invoke(object[] a) => a[0] is string && Engine.ParseDate(a[0]) is DateTime d ? d.ToString(Engine.DateFormat, CultureInfo.InvariantCulture) : a[0];
     }
 
     [SqliteFunction(Name = "CLNG", Arguments = 1, FuncType = FunctionType.Scalar)]

@@ -115,7 +115,7 @@ public class DialogTests : IDisposable
 
         frmEditBackupset r = new frmEditBackupset();
         Assert.Equal("Work", r.txtSetName.Text);
-        r.txtSetName.Text = "Documents"; // taken
+        r.txtSetName.Text = "DOCUMENTS"; // taken: Jet compares names without case
         Click(r);
         r.txtSetName.Text = "Work 2";
         Click(r);

@@ -227,15 +227,18 @@ public class rClientTests : IDisposable
         DBModule.LoadPreferences();
         Assert.Equal("DEMO", rClient.Preferences.EncryptPW);
         Assert.Equal("", rClient.Preferences.ServerURL);
+        // what an install gives: the engine's method and temp folder, its TempDB templates beside the catalog
+        Assert.Equal((5, Path.Combine(dir, "Temp")), (rClient.Preferences.EncryptMethod, rClient.Preferences.TempPath));
+        Assert.True(File.Exists(Path.Combine(dir, "TempDB", "tempDB.mdb")) && File.Exists(Path.Combine(dir, "TempDB", "DBTemp.mdb")));
     }
 
     [Fact]
     public void DBModule_AddFieldsAddsAMissingColumnOnce()
     {
-        Assert.False(DBModule.CheckColumnExists("SetNames", "PSQLPort"));
-        Assert.True(DBModule.AddFields("SetNames", "PSQLPort", "Text(255)", "Varchar(255)"));
-        Assert.True(DBModule.CheckColumnExists("SetNames", "PSQLPort"));
-        Assert.False(DBModule.AddFields("SetNames", "PSQLPort", "Text(255)", "Varchar(255)"));
+        Assert.False(DBModule.CheckColumnExists("SetNames", "Comment"));
+        Assert.True(DBModule.AddFields("SetNames", "Comment", "Text(255)", "Varchar(255)"));
+        Assert.True(DBModule.CheckColumnExists("SetNames", "Comment"));
+        Assert.False(DBModule.AddFields("SetNames", "Comment", "Text(255)", "Varchar(255)"));
     }
 
     [Fact]
