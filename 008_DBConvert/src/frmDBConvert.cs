@@ -957,6 +957,7 @@ namespace DBConvert
                             "[OneDriveDownloadFileID] [nvarchar](150) NULL," +
                             "[HyperVCatID] [bigint] NULL," +
                             "[ExchFileName] [nvarchar](255) NULL," +
+                            "[BBOrigName] [nvarchar](1000) NULL," +
                  "PRIMARY KEY (ID)) ON [PRIMARY]";
                 #endregion
 
