@@ -823,7 +823,6 @@ namespace ScanLibrary
             strExt = sExt;
 
             string strDriveCode;
-            int intColonPos;
             string strBackupType;
             string strResultCode;
             string strPluginCode;
@@ -833,10 +832,9 @@ namespace ScanLibrary
             strDateTime = Strings.Format(dteNow, "yyyyMMdd") + Strings.Format(dteNow, "hhmm");
             strCount = lCount.ToString("0000000");
             strPadding = "000000000000";
-            // The path must contain a colon; without one, IndexOf gives -1 and Substring throws.
-            // Strings.Asc gives the code of the uppercased drive letter, e.g. "c:\x" gives "67".
-            intColonPos = strOrigName.IndexOf(":");
-            strDriveCode = Strings.Asc(strOrigName.Substring(0, intColonPos).ToUpper()).ToString();
+            // Strings.Asc gives the code of the uppercased drive letter, e.g. "c:\x" gives "67"; a path
+            // without a drive gives its first character's code.
+            strDriveCode = Strings.Asc(strOrigName.ToUpper()).ToString();
             strBackupType = BackupTypeDescription(BackupType);
             strResultCode = "";
             // For DrateRel, ResultCode 0, 1 and 2 give F, B and P; other values leave the code

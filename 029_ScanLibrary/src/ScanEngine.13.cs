@@ -34,7 +34,6 @@ namespace ScanLibrary
         {
             clsLog.WriteLog("[Debug Prep] - StoreNameCreate: Begin", ProtocolLogTypes.FILELIST_LOG, LogLevels.INFO);
             string strExt, strRet, strCount, strDate, strNameOnly, strTypeCode, lngsize, strCRC;
-            int lPos;
             string strDisk;
             string strType, strPType, strLink;
 
@@ -97,12 +96,9 @@ namespace ScanLibrary
             strCount = lCount.ToString("0000000");
             // The size is zero-padded to twelve digits, so 1536 becomes "000000001536".
             lngsize = lngSize.ToString("000000000000");
-            // strOrigName must contain a colon. Without one, IndexOf returns -1 and Substring
-            // throws.
-            lPos = strOrigName.IndexOf(":");
             // The drive letter is stored as its character code, not as the letter. "c:" becomes
-            // "C", then 67, so the field is "67".
-            strDisk = Convert.ToString(Strings.Asc(strOrigName.Substring(0, lPos).ToUpper()));
+            // "C", then 67, so the field is "67"; a path without a drive gives its first character's code.
+            strDisk = Convert.ToString(Strings.Asc(strOrigName.ToUpper()));
             strType = BackupTypeDescription(BackupType);
             strTypeCode = "";
             // Only DrateRel takes its code from ResultCode: 0 gives F, 1 gives B and 2 gives P.

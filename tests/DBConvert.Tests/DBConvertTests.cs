@@ -59,15 +59,13 @@ public class DBConvertTests : IDisposable
 
     void Call(string name) => typeof(frmDBConvert).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
 
-    // the catalog as the client fills it: the wizard's own table definitions, with rows in the tables the copy treats apart
+    // the catalog as rbClient creates it, with rows in the tables the copy treats apart
     void FillCatalog(string mdb)
     {
-        File.WriteAllBytes(mdb, new byte[0]);
-        typeof(frmDBConvert).GetMethod("getTableQueries", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, null);
+        ClientCatalog.Create(Path.GetDirectoryName(mdb));
         using (var cn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
         {
             cn.Open();
-            foreach (string q in Get<string[]>("aTables")) new OleDbCommand(q, cn).ExecuteNonQuery();
             foreach (string q in new[] {
                 "INSERT INTO SetNames (ID, Name, BUType, AutoSelect) VALUES (1, 'Documents', 1, 0)",
                 "INSERT INTO SetNames (ID, Name, BUType, AutoSelect) VALUES (2, 'Mail', 1, -1)",
@@ -79,12 +77,14 @@ public class DBConvertTests : IDisposable
                 "INSERT INTO LongPaths256 (SourceFolder, SourceFile, DestFolder, DestFile, SetNameID, Extension) VALUES ('C:\\L', 'x.txt', 'D:\\T', 'x1.txt', 1, '001')",
                 "INSERT INTO CloudDrive (CloudType, SetID, AccessKey, Status, CreatedDate) VALUES (1, 1, 'AK', 1, #2024-01-01#)",
                 "INSERT INTO BackupAudit (SetNameID, Extension, DateStamp, Status, Transferred, Permanent) VALUES (1, '001', #2024-05-01#, 1, 2, 0)",
-                "INSERT INTO Preferences (FirstName, UserLogin) VALUES ('Ann', 'ann')" })
+                "INSERT INTO Patch (SetNameID, CatalogID, FileName, LastBaseName) VALUES (1, 1, 'C:\\Docs\\a.txt', '')",
+                "INSERT INTO BBCatalog (DateStamp, FileName, SetNameID, LastBaseName) VALUES (#2024-05-01#, 'C:\\Docs\\a.txt', 1, '')",
+                "UPDATE Preferences SET FirstName = 'Ann', UserLogin = 'ann'" })
                 new OleDbCommand(q, cn).ExecuteNonQuery();
         }
     }
 
-    static string[] Tables = { "BackupAudit", "Backupset", "Catalog", "LongPaths", "LongPaths256", "Preferences", "SetNames", "CloudDrive" };
+    static string[] Tables = { "BackupAudit", "Backupset", "Catalog", "LongPaths", "LongPaths256", "Preferences", "SetNames", "CloudDrive", "Patch", "BBCatalog" };
 
     static long Count(System.Data.Common.DbConnection cn, string table)
     {

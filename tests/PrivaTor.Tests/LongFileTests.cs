@@ -25,10 +25,7 @@ namespace PrivaTor.Tests
                 k.SetValue("DBType", "0");
                 k.SetValue("ClientDB", ClientDB);
             }
-            File.WriteAllBytes(Path.Combine(ClientDB, "backup.mdb"), new byte[0]);
-            Sql("CREATE TABLE [Catalog]([ID] AUTOINCREMENT PRIMARY KEY, [SetNameID] LONG, [Extension] TEXT(5), [File] MEMO, [Filename] MEMO, [LongPathID] LONG)",
-                "CREATE TABLE [LongPaths]([PathID] AUTOINCREMENT PRIMARY KEY, [LongPath] MEMO)",
-                "CREATE TABLE [LongPaths256]([LPathID] AUTOINCREMENT NOT NULL PRIMARY KEY ,[SourceFolder] MEMO NOT NULL ,[SourceFile] MEMO NOT NULL ,[DestFolder] MEMO NOT NULL ,[DestFile] MEMO NOT NULL, [SetNameID] LONG, [Extension] TEXT(10))");
+            ClientCatalog.Create(ClientDB);
         }
 
         static int Sql(params string[] statements)

@@ -22,7 +22,6 @@ namespace RBSyncPurge.Tests
         {
             storage = Path.Combine(work, "server");
             client = Path.Combine(work, "client");
-            mdb = Path.Combine(client, "backup.mdb");
             Directory.CreateDirectory(storage);
             Directory.CreateDirectory(client);
             File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\n");
@@ -44,22 +43,15 @@ namespace RBSyncPurge.Tests
             Counter.Files_Selected = 0;
             DESBytes.clsDESBytes des = new DESBytes.clsDESBytes();
             Func<string, string> enc = s => des.EncryptBYTES(ref s);
-            Sql("CREATE TABLE [SetNames]([ID] LONG, [Name] Text(50))",
-                "CREATE TABLE [Schedule]([SetNameID] LONG, [PType] LONG, [Permanent] LONG, [PurgeDays] LONG, [SetsOnServer] LONG, [Purge] Text(20), [PurgeDeleted] LONG, [BackupLocation] Text(10), [BUType] LONG, [KLVersion] LONG)",
-                "CREATE TABLE [BackupAudit]([SetNameID] LONG, [DateStamp] DateTime, [Extension] Text(10), [SubFolder] Text(10), [Status] LONG, [Transferred] LONG, [Skipped] LONG, [Permanent] Text(5), [StartTimeStamp] DateTime)",
-                "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, [SetNameID] LONG, [Filename] Memo, [Extension] Text(10), [LPathID] LONG, [Storename] Text(100), [CloudBackupLocation] Text(10), "
-                    + "[S3ID] LONG, [ODID] LONG, [GDID] LONG, [DBXID] LONG, [OneDriveFileID] Text(50), [GoogleDriveFileID] Text(50), [PrepSize] LONG, [SubFolder] Text(10), [BackupLocation] Text(10), "
-                    + "[DateStamp] DateTime, [Patch] Text(5), [PatchName] Text(50), [FullPFolder] Text(50), [DependentFolder] Text(50), [Split] Yes/No, [SplitCount] LONG, [Status] LONG, [PlugIn] Text(50))",
-                "CREATE TABLE [LongPaths256]([LPathID] LONG, [SetNameID] LONG, [SourceFolder] Memo, [SourceFile] Memo)",
-                "CREATE TABLE [Patch]([SetNameID] LONG, [CatalogID] LONG, [BasePatchName] Text(50))",
-                "CREATE TABLE [BackupSet]([ID] COUNTER PRIMARY KEY, [SetNameID] LONG, [FilePath] Memo, [FileName] Memo, [FileExt] Text(10), [Type] Text(2), [Status] Text(2))",
-                "CREATE TABLE [Split_Data]([CatID] LONG, [StoreName] Text(100), [PrepSize] LONG)",
-                "CREATE TABLE [CloudDrive]([CloudID] LONG, [CloudType] LONG, [SetID] LONG, [AccessKey] Text(50), [SecretKey] Text(50), [BucketName] Text(50), [Status] LONG, [Region] Text(50), [RootFolder] Text(50), [VersionNo] Text(10), [Dropbox_RedirectUri] Text(50), [Dropbox_RefreshToken] Text(50), [Dropbox_AccessToken] Text(50))",
-                "CREATE TABLE [Preferences]([FTPLogin] Text(255), [FTPPassword] Text(255), [ServerURL] Text(255), [FTPPort] Text(10), [Authentication] Text(255), [TempPath] Text(255), [PatchRefPath] Text(255), [FIBTempPath] Text(255), [EncCheck] LONG)",
-                "INSERT INTO [SetNames] VALUES (1, 'Docs')",
-                "INSERT INTO [Preferences]([FTPLogin], [FTPPassword], [ServerURL], [FTPPort], [Authentication], [TempPath]) VALUES ('" + enc("alice") + "', '" + enc("s3cret") + "', '"
-                    + enc("127.0.0.1") + "', '" + server.Port + "', '" + enc("grp1") + "', '" + client + "')");
+            // the catalog as rbClient creates it, with a set and the registration's login
+            mdb = ClientCatalog.Create(client);
+            Sql("INSERT INTO [SetNames]([ID], [Name], [PType], [BUType]) VALUES (1, 'Docs', 0, 1)",
+                "UPDATE [Preferences] SET [FTPLogin] = '" + enc("alice") + "', [FTPPassword] = '" + enc("s3cret") + "', [ServerURL] = '"
+                    + enc("127.0.0.1") + "', [FTPPort] = '" + server.Port + "', [Authentication] = '" + enc("grp1") + "', [TempPath] = '" + client + "'");
         }
+
+        /// <summary>The set's schedule: Permanent, PurgeDays, SetsOnServer, Purge, PurgeDeleted, BackupLocation, KLVersion.</summary>
+        void Schedule(string values) => Sql("INSERT INTO [Schedule]([SetNameID], [Permanent], [PurgeDays], [SetsOnServer], [Purge], [PurgeDeleted], [BackupLocation], [KLVersion]) VALUES (1, " + values + ")");
 
         public void Dispose()
         {
@@ -69,7 +61,6 @@ namespace RBSyncPurge.Tests
 
         void Sql(params string[] sql)
         {
-            if (!File.Exists(mdb)) File.WriteAllBytes(mdb, new byte[0]);
             using (OleDbConnection c = new OleDbConnection("Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + mdb + "; Mode=16"))
             {
                 c.Open();
@@ -91,7 +82,7 @@ namespace RBSyncPurge.Tests
             for (int n = 1; n <= count; n++)
             {
                 string ext = "S" + n, date = "#" + DateTime.Now.AddDays(n - count - 1).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "#";
-                Sql("INSERT INTO [BackupAudit] VALUES (1, " + date + ", '" + ext + "', '" + ext + "', 2, 1, 0, 'False', " + date + ")",
+                Sql("INSERT INTO [BackupAudit]([SetNameID], [DateStamp], [Extension], [SubFolder], [Status], [Transferred], [Skipped], [Permanent], [StartTimeStamp]) VALUES (1, " + date + ", '" + ext + "', '" + ext + "', 2, 1, 0, 'False', " + date + ")",
                     "INSERT INTO [Catalog]([SetNameID], [Filename], [Extension], [LPathID], [Storename], [CloudBackupLocation], [PrepSize], [SubFolder], [BackupLocation], [DateStamp], [Patch], [Split], [SplitCount], [Status], [PlugIn]) "
                     + "VALUES (1, '" + filename + "', '" + ext + "', 0, 'F" + n + ".rbz', '', 4, '" + ext + "', '1000', " + date + ", '0', 0, 0, 2, '')");
                 Directory.CreateDirectory(Path.Combine(storage, "alice", ext));
@@ -113,7 +104,7 @@ namespace RBSyncPurge.Tests
         public void KeepLastTwoVersionsPurgesTheTwoOldest()
         {
             // keep 1 day, then the last 2 versions (KLV)
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 1, 0, 'Only Server', 0, '1000', 1, 2)");
+            Schedule("1, 1, 0, 'Only Server', 0, '1000', 2");
             Versions(4);
             Assert.True(new RBSyncPurge().Start_Sync(1, "S4"));
             Assert.Equal(new[] { "F3.rbz", "F4.rbz" }, ServerFiles());
@@ -126,7 +117,7 @@ namespace RBSyncPurge.Tests
         {
             string mirror = Path.Combine(work, "mirror");
             using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Settings)) k.SetValue("LocalTransferPath", mirror);
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 1, 0, 'All', 0, '1100', 1, 2)");
+            Schedule("1, 1, 0, 'All', 0, '1100', 2");
             Versions(4);
             Sql("UPDATE [Catalog] SET [BackupLocation] = '1100', [CloudBackupLocation] = '00000'");
             for (int n = 1; n <= 4; n++)
@@ -143,7 +134,7 @@ namespace RBSyncPurge.Tests
         public void SetsRuleRetainsOneMoreVersionThanKeepLast()
         {
             // keep 1 set, then the last 2 versions: after the two KLV versions the next one still counts for the sets rule
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 0, 1, 'Only Server', 0, '1000', 1, 2)");
+            Schedule("1, 0, 1, 'Only Server', 0, '1000', 2");
             Versions(4);
             Assert.True(new RBSyncPurge().Start_Sync(1, "S4"));
             Assert.Equal(new[] { "F2.rbz", "F3.rbz", "F4.rbz" }, ServerFiles());
@@ -154,8 +145,8 @@ namespace RBSyncPurge.Tests
         public void PurgeIfDeletedRemovesVersionsOfFilesGoneFromDisk()
         {
             // keep 10 sets and 2 versions, purge if deleted; the folder client\data is marked for backup
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 0, 10, 'Only Server', 1, '1000', 1, 2)",
-                "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data', '2', '1')");
+            Schedule("1, 0, 10, 'Only Server', 1, '1000', 2");
+            Sql("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data', '2', '1')");
             string data = client + "\\data\\";
             Directory.CreateDirectory(Path.Combine(client, "data"));
             File.WriteAllText(Path.Combine(client, "data", "kept.txt"), "here");
@@ -172,7 +163,7 @@ namespace RBSyncPurge.Tests
         public void RenameModeRenamesOnServerInsteadOfDeleting()
         {
             File.WriteAllText(Path.Combine(client, "BackupSetUp.ini"), "[NGClient]\r\nRenameInSync=True\r\n");
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 1, 0, 'Only Server', 0, '1000', 1, 2)");
+            Schedule("1, 1, 0, 'Only Server', 0, '1000', 2");
             Versions(3);
             Assert.True(new RBSyncPurge().Start_Sync(1, "S3"));
             Assert.Equal(new[] { "##DELETE##F1.rbz", "F2.rbz", "F3.rbz" }, ServerFiles());
@@ -183,7 +174,7 @@ namespace RBSyncPurge.Tests
         public void StatusMessageReportsTheRun()
         {
             File.WriteAllText(Path.Combine(client, "BCComplete.ini"), "[BCComplete]\r\n");
-            Sql("INSERT INTO [Schedule] VALUES (1, 0, 1, 1, 0, 'Only Server', 0, '1000', 1, 2)");
+            Schedule("1, 1, 0, 'Only Server', 0, '1000', 2");
             Versions(2);
             RBSyncPurge sync = new RBSyncPurge();
             sync.Start_Sync(1, "S2");

@@ -30,7 +30,7 @@ namespace Restore.Tests
             ClientDB = Dir("client");
             Storage = Dir("storage");
             Source = Dir("source");
-            Mdb = Path.Combine(ClientDB, "backup.mdb");
+            Mdb = ClientCatalog.Create(ClientDB);
             File.WriteAllText(Path.Combine(Storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=Active\n");
             Server = new BackupServer.FtpServer(Storage, 0);
             Server.Start();
@@ -47,18 +47,10 @@ namespace Restore.Tests
                 }
             Manager.LogFile = Path.Combine(Root, "restore.log");
             Manager.LogLevel = 4;
-            File.WriteAllBytes(Mdb, new byte[0]);
             using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Mdb))
             {
                 db.Open();
-                foreach (string ddl in new[] {
-                    "CREATE TABLE [SetNames]([ID] COUNTER PRIMARY KEY, [Name] Text(255), [SQLInstance] Text(255), [SQLUser] Text(255), [SQLPass] Text(255))",
-                    "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, [DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Restore] LONG, [Delete] LONG, [Status] LONG, [Attributes] Memo, [Filename] Memo, [StoreMethod] LONG, [StoreName] Text(255), [LongPathID] LONG, [OrigSize] Double, [PrepSize] Double, [PrepResult] LONG, [TrfResult] LONG, [EncryptMethod] LONG, [SubFolder] Text(255), [Patch] LONG, [Plugin] Text(255), [FullPFolder] Text(255), [ModifiedDate] DateTime, [PatchName] Text(255), [DependentFolder] Text(255), [BackupLocation] Text(50), [LPathID] LONG, [FileIndex] LONG)",
-                    "CREATE TABLE [Preferences]([FTPLogin] Text(255), [FTPPassword] Text(255), [ServerURL] Text(255), [FTPPort] Text(10), [Authentication] Text(255), [TempPath] Text(255), [PatchRefPath] Text(255))",
-                    "CREATE TABLE [LongPaths256]([LPathID] LONG, [SourceFolder] Memo, [SourceFile] Memo, [DestFolder] Memo, [DestFile] Memo, [BSID] LONG)",
-                    "CREATE TABLE [Patch]([ID] COUNTER PRIMARY KEY, [CatalogID] LONG, [FileName] Memo, [SetNameID] LONG, [PatchStatus] LONG, [BasePatchName] Text(255))" })
-                    new OleDbCommand(ddl, db).ExecuteNonQuery();
-                var pref = new OleDbCommand("INSERT INTO [Preferences] VALUES (?, ?, ?, ?, ?, ?, ?)", db);
+                var pref = new OleDbCommand("UPDATE [Preferences] SET [FTPLogin] = ?, [FTPPassword] = ?, [ServerURL] = ?, [FTPPort] = ?, [Authentication] = ?, [TempPath] = ?, [PatchRefPath] = ?", db);
                 foreach (string v in new[] { RBCommon.RKey.StringEncrypt("alice"), RBCommon.RKey.StringEncrypt("s3cret"), RBCommon.RKey.StringEncrypt("127.0.0.1"),
                     Server.Port.ToString(), RBCommon.RKey.StringEncrypt("grp1"), Dir("temp"), Dir("patchref") })
                     pref.Parameters.AddWithValue("?", v);
@@ -127,7 +119,7 @@ namespace Restore.Tests
             while (!until())
             {
                 if (DateTime.Now > end)
-                    throw new TimeoutException("Status " + Manager.ENH_Status + " / " + Manager.ENH_SubStatus + "; log: " + string.Join(" | ", File.ReadAllLines(Manager.LogFile).Reverse().Take(4)));
+                    throw new TimeoutException("Status " + Manager.ENH_Status + " / " + Manager.ENH_SubStatus + "; log: " + string.Join(" | ", File.ReadLines(Manager.LogFile).Reverse().Take(4)));
                 Application.DoEvents();
                 Thread.Sleep(10);
             }

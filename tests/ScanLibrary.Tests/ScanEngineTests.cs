@@ -32,32 +32,6 @@ namespace ScanLibrary.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", before);
         }
 
-        const string CatalogColumns = "[DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Restore] LONG, [Status] LONG, " +
-            "[Attributes] Text(50), [Filename] Memo, [StoreMethod] LONG, [StoreName] Memo, [LongPathID] LONG, [OrigSize] Double, [PrepSize] Double, " +
-            "[PrepResult] LONG, [TrfResult] LONG, [EncryptMethod] LONG, [SubFolder] Text(255), [Patch] LONG, [PatchName] Memo, [FullPFolder] Memo, " +
-            "[Plugin] Text(255), [BackupLocation] Memo, [DependentFolder] Memo, [DependentSN] Memo, [ModifiedDate] DateTime, [PatchResult] LONG, " +
-            "[LPathID] LONG, [PartialPurge] Text(1), [ProcessStage] Text(5), [Split] LONG, [DrateRelModule] LONG, [CloudBackupLocation] Memo, " +
-            "[S3ID] Text(50), [ODID] Text(50), [GDID] Text(50), [DBXID] Text(50), [OneDriveFileID] Memo, [GoogleDriveFileID] Memo, [ExchFileName] Memo, " +
-            "[BBOrigName] Memo, [BBCatID] LONG, [OneDriveDownloadFileID] Memo, [HyperVCatID] LONG, [SplitCount] LONG, [BasePatchName] Memo, [FileIndex] LONG, [FileVersion] Text(50)";
-
-        static void CreateCatalog(string mdb)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(mdb));
-            File.WriteAllBytes(mdb, new byte[0]);
-            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
-            {
-                db.Open();
-                foreach (var ddl in new[] {
-                    "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
-                    "CREATE TABLE [Catalog_Temp]([ID] COUNTER PRIMARY KEY, [CatID] LONG, " + CatalogColumns + ")",
-                    "CREATE TABLE [BackupAuditLog]([ID] COUNTER PRIMARY KEY, [DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Filename] Memo, [Exception] Memo, [ExcepCode] LONG)",
-                    "CREATE TABLE [Patch]([ID] COUNTER PRIMARY KEY, [SetNameID] LONG, [CatalogID] LONG, [FileName] Memo, [BasePatchName] Memo, [PatchCount] LONG, [PatchStatus] LONG)",
-                    "CREATE TABLE [SPLIT_DATA]([ID] COUNTER PRIMARY KEY, [CatID] LONG, [SplitName] Memo, [StoreName] Memo, [SplitSize] Double, [SplitType] LONG, [CreatedDate] DateTime, [GoogleDriveFileID] Memo, [OneDriveFileID] Memo)",
-                    "CREATE TABLE [LongPaths]([PathID] COUNTER PRIMARY KEY, [LongPath] Memo)" })
-                    new OleDbCommand(ddl, db).ExecuteNonQuery();
-            }
-        }
-
         static void AddScanned(string mdb, string file, string storeName, int encryptMethod, int split = 0, string fullPFolder = "Full", string patchName = "")
         {
             using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
@@ -65,8 +39,8 @@ namespace ScanLibrary.Tests
                 db.Open();
                 var cmd = new OleDbCommand("INSERT INTO [Catalog] ([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], " +
                     "[StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], [PatchName], [FullPFolder], [Plugin], [BackupLocation], " +
-                    "[DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [ProcessStage], [Split], [DrateRelModule], [BBOrigName], [BBCatID], [OneDriveDownloadFileID]) " +
-                    "VALUES (?, 1, 'x01', ?, 0, 0, '32', ?, 0, ?, 0, ?, 0, 0, 0, ?, 'x01', 0, ?, ?, '', '', '', '', ?, 0, 0, '0', ?, 0, '', 0, '')", db);
+                    "[DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [ProcessStage], [Split], [DrateRelModule], [BBCatID], [OneDriveDownloadFileID]) " +
+                    "VALUES (?, 1, 'x01', ?, 0, 0, '32', ?, 0, ?, 0, ?, 0, 0, 0, ?, 'x01', 0, ?, ?, '', '', '', '', ?, 0, 0, '0', ?, 0, 0, '')", db);
                 cmd.Parameters.AddWithValue("@d", DateTime.Now);
                 cmd.Parameters.AddWithValue("@f", file);
                 cmd.Parameters.AddWithValue("@n", file);
@@ -101,8 +75,10 @@ namespace ScanLibrary.Tests
                 k.SetValue("LogFolder", Path.Combine(dir, "logs"));
                 k.SetValue("LocalTransferPath", Path.Combine(dir, "local"));
             }
-            CreateCatalog(Path.Combine(app, "backup.mdb"));
-            CreateCatalog(Path.Combine(trans, "Trans.mdb"));
+            // the catalog as rbClient creates it; the batch's transaction database a copy of its template, as 014's gen_Trans_DB makes it
+            ClientCatalog.Create(app);
+            Directory.CreateDirectory(trans);
+            File.Copy(Path.Combine(app, "TempDB", "tempDB.mdb"), Path.Combine(trans, "Trans.mdb"));
             int n = 0;
             foreach (var f in files) AddScanned(Path.Combine(trans, "Trans.mdb"), f, "store" + (++n) + ".rbx", catalogMethod);
 

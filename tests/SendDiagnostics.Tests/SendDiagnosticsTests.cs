@@ -32,14 +32,12 @@ public class SendDiagnosticsTests : IDisposable
             k.SetValue("ClientDB", Path.Combine(work, "client"));
         }
         File.WriteAllText(Path.Combine(work, "client", "BackupLog.log"), "backup finished");
-        string mdb = Path.Combine(work, "client", "backup.mdb");
-        File.WriteAllBytes(mdb, new byte[0]);
+        string mdb = ClientCatalog.Create(Path.Combine(work, "client"));
         using (var cn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
         {
             cn.Open();
-            new OleDbCommand("CREATE TABLE Preferences (FirstName TEXT(255), FtpLogin TEXT(255))", cn).ExecuteNonQuery();
             string login = "alice";
-            new OleDbCommand("INSERT INTO Preferences (FirstName, FtpLogin) VALUES ('Ann', '" + new DESBytes.clsDESBytes().EncryptBYTES(ref login) + "')", cn).ExecuteNonQuery();
+            new OleDbCommand("UPDATE Preferences SET FirstName = 'Ann', FtpLogin = '" + new DESBytes.clsDESBytes().EncryptBYTES(ref login) + "'", cn).ExecuteNonQuery();
         }
         form = new SendDiagnostics.SendDiagnostics();
         form.Show();

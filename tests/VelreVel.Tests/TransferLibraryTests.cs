@@ -167,11 +167,6 @@ namespace VelreVel.Tests
             return dt;
         }
 
-        const string CatalogColumns = "[DateStamp] DateTime, [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Restore] LONG, [Status] LONG, [Attributes] Text(10), "
-            + "[Filename] Memo, [StoreMethod] LONG, [StoreName] Text(255), [OrigSize] LONG, [PrepSize] LONG, [PrepResult] LONG, [TrfResult] LONG, [EncryptMethod] LONG, "
-            + "[SubFolder] Text(50), [Patch] LONG, [PatchName] Text(255), [FullPFolder] Text(255), [Plugin] Text(50), [BackupLocation] Text(10), [DependentFolder] Text(50), "
-            + "[DependentSN] Text(50), [ModifiedDate] Text(30), [PatchResult] LONG, [LPathID] LONG, [PartialPurge] Text(5), [ProcessStage] Text(2), [FileIndex] LONG, [FileVersion] Text(20)";
-
         // 014 RCDProcess: the prepared files of a batch wait in the cache folder, listed in the batch database's
         // Catalog_Temp; TransferProcess uploads them and moves their rows into the catalog. Rows 1..rows, files only
         // for the rows in prepared.
@@ -181,10 +176,9 @@ namespace VelreVel.Tests
             Directory.CreateDirectory(Path.Combine(cache, "set1"));
             Directory.CreateDirectory(dbFolder);
             string batch = Path.Combine(dbFolder, "Batch1.mdb");
-            Sql(Path.Combine(client, "backup.mdb"), "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
-                "CREATE TABLE [BackupAuditLog]([ID] COUNTER PRIMARY KEY, [DateStamp] Text(30), [SetNameID] LONG, [Extension] Text(10), [File] Memo, [Filename] Memo, [Exception] Memo, [ExcepCode] LONG, [Status] LONG)");
-            Sql(batch, "CREATE TABLE [Catalog_Temp]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
-                "CREATE TABLE [Patch]([ID] COUNTER PRIMARY KEY, [SetNameID] LONG, [FilePath] Memo, [Extension] Text(10))");
+            // the catalog as rbClient creates it, the batch database a copy of its TempDB template (014 gen_Trans_DB)
+            ClientCatalog.Create(client);
+            File.Copy(Path.Combine(client, "TempDB", "tempDB.mdb"), batch);
             for (int i = 1; i <= rows; i++)
             {
                 if (prepared.Contains(i)) File.WriteAllText(Path.Combine(cache, "set1", "S" + i + ".rbz"), new string('x', i * 10));

@@ -46,8 +46,6 @@ namespace Zalrovel.Tests
         /// <summary>The session's set-up up to its scan (frmBackupProgress_Load, Start_Scan), with the transaction database made.</summary>
         void StartSession(params string[] more)
         {
-            Directory.CreateDirectory(Path.Combine(work, "C:", "temp"));
-            Sql("UPDATE [Preferences] SET [TempPath] = '" + Path.Combine(work, "C:", "temp") + "'");
             SetField("log", new LogWriter());
             BackupSet_Info.SetNameID = 1;
             DBConn.DBTempPath = Path.Combine(app, "TempDB");
@@ -79,8 +77,6 @@ namespace Zalrovel.Tests
             File.WriteAllText(Path.Combine(graph, "apps.txt"), "contoso app-1 s3cret\n");
             File.WriteAllText(Path.Combine(docs, "Report.docx"), string.Concat(Enumerable.Repeat("report ", 5000)));
             Environment.SetEnvironmentVariable("GRAPH_DRIVE_ROOT", graph);
-            foreach (string c in new[] { "ODAccessToken", "OneDriveClientID", "OneDriveClientSecret", "OneDriveTenantID", "OneDriveUserID", "IsOneDriveCorporateAccount", "OneDriveUserRootFolder" })
-                Sql("ALTER TABLE [SetNames] ADD COLUMN [" + c + "] Memo");
             Sql("UPDATE [SetNames] SET [OneDriveClientID] = '" + Enc("app-1") + "', [OneDriveClientSecret] = '" + Enc("s3cret") + "', [OneDriveTenantID] = '" + Enc("contoso") +
                 "', [OneDriveUserID] = '" + Enc("alice@contoso.com") + "', [IsOneDriveCorporateAccount] = 'True'");
             StartSession("LoadOneDriveParamaters", "gen_Trans_DB");
@@ -122,7 +118,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void SystemStateIsCollectedByRdllZippedAndCatalogued()
         {
-            string rbss = Path.Combine(work, "C:", "temp", "SystemState", "System State.rbss"), folder = rbss.Substring(0, rbss.Length - 5);
+            string rbss = Path.Combine(work, "temp", "SystemState", "System State.rbss"), folder = rbss.Substring(0, rbss.Length - 5);
             Tool(Path.Combine(app, "rdll.exe"), "mkdir -p \"$2\" && echo hive > \"$2/SYSTEM\"");
             StartSession();
             AddPlugin(rbss, ".rbss");
@@ -141,7 +137,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void FullImageRunsTheImagingToolAndIsCatalogued()
         {
-            string tool = Path.Combine(app, "imaging.exe"), mirror = Path.Combine(work, "C:", "mirror"), drive = DriveInfo.GetDrives().First(d => d.IsReady && d.DriveType == DriveType.Fixed).Name.TrimEnd('\\');
+            string tool = Path.Combine(app, "imaging.exe"), mirror = Path.Combine(work, "mirror"), drive = DriveInfo.GetDrives().First(d => d.IsReady && d.DriveType == DriveType.Fixed).Name.TrimEnd('\\');
             Tool(tool, "t=$(printf '%s' \"$2\" | tr '\\\\' /)\nmkdir -p \"$(dirname \"$t\")\" && echo image > \"$t\"\n" +
                 "printf '[BMR]\\nStatus=Backup operation finished successfully!\\nProgress=100.00%%\\nFtype=VHD\\n' > '" + Path.ChangeExtension(tool, ".ini") + "'");
             using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
@@ -149,8 +145,7 @@ namespace Zalrovel.Tests
                 k.SetValue("bmrFilePath", tool);
                 k.SetValue("LocalTransferPath", mirror);
             }
-            Sql("ALTER TABLE [Schedule] ADD COLUMN [ImageType] Text(50)", "ALTER TABLE [Schedule] ADD COLUMN [Partitioning] Text(50)", "ALTER TABLE [Schedule] ADD COLUMN [ImageMode] Text(50)",
-                "UPDATE [Schedule] SET [BackupLocation] = '0100'");
+            Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
             // rbClient's BackupSetUp.ini in the client folder, as frmBackupProgress_Load finds it (the BMR settings take their defaults)
             File.WriteAllText(Path.Combine(app, "BackupSetUp.ini"), "[NGClient]\n");
             BackupSetUp_INI_Info.BackupSetUpINI_Name = "BackupSetUp.ini";

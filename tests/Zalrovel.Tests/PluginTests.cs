@@ -49,10 +49,7 @@ namespace Zalrovel.Tests
         /// <summary>Adds the plug-in row to set 1 and runs the session's scan part for it: the rows the plug-in put in the catalog.</summary>
         DataTable RunPlugin(string name, string ext)
         {
-            // the store names take the drive from the path (the text before its ':'): the plug-ins' work folders sit under "C:"
-            Directory.CreateDirectory(Path.Combine(work, "C:", "temp"));
-            Sql("UPDATE [Preferences] SET [TempPath] = '" + Path.Combine(work, "C:", "temp") + "'", "DELETE FROM [BackupSet]",
-                "ALTER TABLE [BackupSet] ADD COLUMN [Temp_Status] LONG", "ALTER TABLE [BackupSet] ADD COLUMN [Permanent] LONG", "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, 'ADDED_PLUGINS', '" + name + "', '" + ext + "', 5, 2)");
+            Sql("DELETE FROM [BackupSet]", "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, 'ADDED_PLUGINS', '" + name + "', '" + ext + "', 5, 2)");
             frmBackupProgress form = new frmBackupProgress();
             typeof(frmBackupProgress).GetField("log", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new LogWriter());
             BackupSet_Info.SetNameID = 1;
@@ -226,7 +223,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void MySqlDatabaseIsDumpedAndCatalogued()
         {
-            string data = Path.Combine(work, "mysql"), port = FreePort().ToString(), dump = Path.Combine(work, "C:", "temp", "MySQL", "shop.mysql");
+            string data = Path.Combine(work, "mysql"), port = FreePort().ToString(), dump = Path.Combine(work, "temp", "MySQL", "shop.mysql");
             Exec(null, "mariadb-install-db", "--no-defaults --datadir=" + data + " --user=root --auth-root-authentication-method=normal");
             System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mariadbd", "--no-defaults --datadir=" + data + " --user=root --port=" + port +
                 " --bind-address=127.0.0.1 --skip-name-resolve --socket=" + Path.Combine(data, "sock") + " --pid-file=" + Path.Combine(data, "pid")) { UseShellExecute = false, RedirectStandardError = true });
@@ -250,7 +247,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void PostgreSqlDatabaseIsDumpedAndCatalogued()
         {
-            string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin", port = FreePort().ToString(), dump = Path.Combine(work, "C:", "temp", "PostgreSQL", "shop.pgsql");
+            string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin", port = FreePort().ToString(), dump = Path.Combine(work, "temp", "PostgreSQL", "shop.pgsql");
             // PostgreSQL runs as a user that is not root: its cluster sits in a folder of its own
             string pg = Path.Combine(Path.GetTempPath(), "pg_" + Guid.NewGuid().ToString("N")), user = Environment.UserName == "root" ? "postgres" : null;
             Directory.CreateDirectory(pg);

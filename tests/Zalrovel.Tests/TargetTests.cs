@@ -172,10 +172,7 @@ namespace Zalrovel.Tests
         /// <summary>The set's cloud account (rbClient's CloudDrive row): CloudType 1 S3, 3 S3-compatible (Wasabi), with its key, bucket and endpoint.</summary>
         void CloudSet(string cloudLocation, int cloudType, string accessKey, string secretKey, string bucket, string region, string extra = "")
         {
-            Sql("DROP TABLE [CloudDrive]",
-                "CREATE TABLE [CloudDrive]([CloudID] LONG, [CloudType] LONG, [SetID] LONG, [Status] LONG, [AccessKey] Text(255), [SecretKey] Text(255), [BucketName] Text(255), [Region] Text(255), " +
-                    "[RootFolder] Text(255), [Dropbox_RedirectUri] Text(255), [Dropbox_AccessToken] Memo, [Dropbox_RefreshToken] Memo)",
-                "INSERT INTO [CloudDrive]([CloudID], [CloudType], [SetID], [Status], [AccessKey], [SecretKey], [BucketName], [Region], [RootFolder], [Dropbox_RedirectUri], " +
+            Sql("INSERT INTO [CloudDrive]([CloudID], [CloudType], [SetID], [Status], [AccessKey], [SecretKey], [BucketName], [Region], [RootFolder], [Dropbox_RedirectUri], " +
                     "[Dropbox_AccessToken], [Dropbox_RefreshToken]) VALUES (7, " + cloudType + ", 1, 1, '" + accessKey + "', '" + secretKey + "', '" + bucket + "', '" + region + "', " +
                     (extra == "" ? "'', '', '', ''" : extra) + ")",
                 "UPDATE [Schedule] SET [BackupLocation] = '0010', [CloudBackupLocation] = '" + cloudLocation + "'");
