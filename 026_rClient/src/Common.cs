@@ -248,6 +248,8 @@ namespace rClient
             Global.OverrideVMwareBackupSet = r.GetRegKeyValue(p, "OverrideVMwareBackupSet", "");
             Global.AutoConvert = r.GetRegKeyValue(p, "AutoConvert", "False").ToLower() == "true";
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
+            // the set LoadBackupSet last loaded: the start-up set (DBModule.StartupSet falls back to the first one)
+            int.TryParse(r.GetRegKeyValue(p, "BackupSet", "0"), out Global.StartupSetID);
         }
 
         /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>

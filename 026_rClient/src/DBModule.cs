@@ -261,11 +261,16 @@ namespace rClient
             }
         }
 
-        /// <summary>The set to load: lngSetID when it exists, else the first set (0 when there is none).</summary>
+        /// <summary>
+        /// The set to load: lngSetID when it exists, else the first set (0 when there is none), with its selection loaded
+        /// (Global.lstCBUSetItem), as LoadBackupSet shows it: after a delete the callers load the set this gives.
+        /// </summary>
         public static int StartupSet(int lngSetID)
         {
             DataTable dt = Query("SELECT [ID] FROM [SetNames] ORDER BY CASE WHEN [ID] = @p0 THEN 0 ELSE 1 END, [ID]", lngSetID);
-            return dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+            int id = dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+            LoadGlobalArray(id);
+            return id;
         }
 
         public static int GetCBUType(int lngSetID)

@@ -191,10 +191,10 @@ namespace rClient
             
             try
 			{
-                // Set changes are processed only while this flag is true. A mouse click on the
-                // combo sets it, and it is cleared during the reload below. Value changes raised
-                // before a click, or by the reload itself, pass through without reloading
-                // anything.
+                // Set changes are processed only while this flag is true. Focus on the combo (a
+                // click or the keyboard) or a mouse click on it sets it, and it is cleared during
+                // the reload below. Value changes raised before that, or by the reload itself,
+                // pass through without reloading anything.
                 if (Global.bSetChangeInProgress == true)
                 {
                     // Reselecting the set already loaded does nothing. The two IDs are compared as
@@ -212,8 +212,8 @@ namespace rClient
 
                         // Closed while the set reloads, so combo changes it raises are not taken
                         // as a new user choice. If an exception reaches the outer catch before the
-                        // flag is reopened, it stays false until the next mouse click on the
-                        // combo.
+                        // flag is reopened, it stays false until the combo next gets the focus
+                        // or a mouse click.
                         Global.bSetChangeInProgress = false;                    
                     
 				        DBModule.LoadGlobalArray(Global.StartupSetID);
@@ -347,6 +347,9 @@ namespace rClient
 		{
 			try
 			{
+                // The gate of cmbbackupset_SelectedValueChanged opens here too: Mono raises no
+                // MouseClick on a DropDownList combo, and a choice made with the keyboard has none.
+                Global.bSetChangeInProgress = true;
 			}
 			catch (System.Exception ex)
 			{

@@ -3,7 +3,7 @@ using System.Linq;
 using Microsoft.Win32;
 
 /// <summary>The client's Settings key pointed at a test's catalog folder: ClientDB and ApplicationFolder are the folder,
-/// DBType 0 (the Jet catalog), Culture English US, and the other names given are cleared. Disposing puts every one of
+/// DBType 0 (the Jet catalog), Culture English US, and BackupSet and the other names given are cleared. Disposing puts every one of
 /// these values back as it was.</summary>
 public sealed class ClientSettings : IDisposable
 {
@@ -13,6 +13,8 @@ public sealed class ClientSettings : IDisposable
 
     public ClientSettings(string folder, params string[] cleared)
     {
+        // the set the client last loaded (BackupSet) is cleared too: it opens at the next start
+        cleared = cleared.Concat(new[] { "BackupSet" }).ToArray();
         names = new[] { "ClientDB", "ApplicationFolder", "DBType", "Culture" }.Concat(cleared).ToArray();
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Key))
         {

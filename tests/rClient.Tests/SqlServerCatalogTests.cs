@@ -92,5 +92,11 @@ public class SqlServerCatalogTests : IDisposable
 
         Assert.Equal(local, Sets());
         Assert.Equal(1, Global.intDBType);
+
+        // Backupset > New on SQL Server, whose SetNames.ID RBDBConvert makes a plain int
+        frmNewBackupset n = new frmNewBackupset();
+        n.txtSetName.Text = "Music";
+        typeof(frmNewBackupset).GetMethod("btnOK_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(n, new object[] { null, EventArgs.Empty });
+        Assert.Equal(new[] { "Documents", "Music", "Photos" }, Sets());
     }
 }

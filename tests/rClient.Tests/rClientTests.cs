@@ -163,13 +163,13 @@ public class rClientTests : IDisposable
         using (frmRbclient f = Open())
         {
             ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
-            Global.bSetChangeInProgress = true;
+            // a choice in the combo, which has the focus first (Mono raises no MouseClick on it)
+            sets.Focus();
             sets.SelectedValue = 2;
             Application.DoEvents();
             Assert.Equal(2, Global.StartupSetID);
             Assert.Equal("Photos", Global.StartupSetName);
             Assert.True(CBUSet.AutoSelect);
-            Global.bSetChangeInProgress = true;
             sets.SelectedValue = 1;
             Application.DoEvents();
             Assert.Equal(1, Global.StartupSetID);
@@ -177,6 +177,91 @@ public class rClientTests : IDisposable
             Call(f, "ApplyAutoSelect", true);
             Assert.True(CBUSet.AutoSelect);
             Assert.Equal("1", new DBModule().get_Scalar("SELECT [AutoSelect] FROM [SetNames] WHERE [ID] = 1").Split('.')[0]);
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    [Fact]
+    public void Restart_OpensTheSetLastUsed()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
+            sets.Focus();
+            sets.SelectedValue = 2;
+            Application.DoEvents();
+            Global.bCBClosing = true;
+            f.Close();
+        }
+        Global.StartupSetID = 0;
+        Global.bCBClosing = false;
+        using (frmRbclient f = Open())
+        {
+            Assert.Equal("Photos", Get<ComboBox>(f, "cmbbackupset").Text);
+            Assert.True(CBUSet.AutoSelect);
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    [Fact]
+    public void DeleteSet_ShowsTheNextSetWithItsOwnSelection()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            ShowFolder(f).Selected = true;
+            Set(f, "mFocus", 2);
+            Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty);
+            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
+            sets.Focus();
+            sets.SelectedValue = 2;
+            Application.DoEvents();
+            Assert.Equal(0, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
+            Global.OldBackupSetName = "Photos";
+            Call(new frmDeleteBackupSet(), "btnOK_Click", null, EventArgs.Empty);
+            Application.DoEvents();
+            Assert.Equal("Documents", sets.Text);
+            Assert.Equal(2, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    /// <summary>New Backup Set as the toolbar opens it; onShown runs once it shows (and closes it).</summary>
+    static void NewSet(frmRbclient f, Action<frmNewBackupset> onShown)
+    {
+        Timer t = new Timer { Interval = 100 };
+        t.Tick += (s, e) =>
+        {
+            frmNewBackupset d = Application.OpenForms.OfType<frmNewBackupset>().FirstOrDefault(x => x.Visible);
+            if (d != null) { t.Stop(); onShown(d); }
+        };
+        t.Start();
+        Call(f, "ToolStripbtnNewSet_Click", f, EventArgs.Empty);
+        Application.DoEvents();
+    }
+
+    [Fact]
+    public void NewSet_OfEachType_OpensInItsView_KeysReachTheWindowAfterward()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            TreeView tree = Get<TreeView>(f, "folderView1");
+            tree.Focus();
+            NewSet(f, d => d.Close());
+            Assert.True(tree.Focused);
+            string[] names = { "VMware", "Hyper-V", "Full Image Backup" };
+            for (int type = 1; type <= 3; type++)
+            {
+                NewSet(f, d => { d.cmbType.SelectedIndex = type; ((Button)d.AcceptButton).PerformClick(); });
+                Assert.Equal(names[type - 1], Get<ComboBox>(f, "cmbbackupset").Text);
+                Assert.Equal(type, Global.BACKUPSET_TYPE);
+                Assert.True(Get<TreeView>(f, "dTree").Visible);
+            }
             Global.bCBClosing = true;
             f.Close();
         }

@@ -9,10 +9,29 @@ namespace rClient
     public class frmNewBackupset : rbDialog
     {
         public TextBox txtSetName;
+        public ComboBox cmbType;
         private Button btnOK;
         private Button btnCancel;
 
-        public frmNewBackupset() : this("NewBackupset", "New Backup Set") { }
+        /// <summary>
+        /// The name and the set type (SetNames.PType, BackupSetType: the item's index). A VMware, Hyper-V or full image
+        /// set takes the fixed name the code knows it by (LoadBackupSet, DeleteBackupSet, the restore and exclusion lists).
+        /// </summary>
+        public frmNewBackupset() : this("NewBackupset", "New Backup Set")
+        {
+            txtSetName.Width = 240;
+            AddLabel(T("NewBackupset", "lblSetType", "Backup Set Type"), 277, 15, 140).BringToFront();
+            cmbType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Font = colors.FONT_INPUT_CONTROLS };
+            cmbType.SetBounds(280, 40, 138, 21);
+            cmbType.Items.AddRange(new object[] { T("NewBackupset", "strType0", "Files and Folders"), "VMware", "Hyper-V", "Full Image Backup" });
+            cmbType.SelectedIndex = 0;
+            cmbType.SelectedIndexChanged += (s, e) =>
+            {
+                txtSetName.ReadOnly = cmbType.SelectedIndex > 0;
+                txtSetName.Text = cmbType.SelectedIndex > 0 ? cmbType.Text : "";
+            };
+            pnlMain.Controls.Add(cmbType);
+        }
 
         protected frmNewBackupset(string sSection, string sHeader) : base(sSection, "lblHeader", sHeader, 450, 150)
         {
@@ -43,7 +62,11 @@ namespace rClient
             // unsaved changes of the current set are kept, as before a delete
             if (Global.IsDirty && Global.StartupSetID > 0)
                 DBModule.SaveSet(Global.StartupSetID, DBModule.GetCBUType(Global.StartupSetID), false);
-            DBModule.Execute("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES (@p0, @p1, 0)", sName, (int)BackupSetType.Default);
+            // RBDBConvert makes SetNames.ID on SQL Server a plain int (it copies the IDs): there the new set's ID is given
+            if (Global.intDBType == (int)enumDBType.enumSQLServer)
+                DBModule.Execute("INSERT INTO [SetNames]([ID], [Name], [PType], [AutoSelect]) SELECT ISNULL(MAX([ID]), 0) + 1, @p0, @p1, 0 FROM [SetNames]", sName, cmbType.SelectedIndex);
+            else
+                DBModule.Execute("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES (@p0, @p1, 0)", sName, cmbType.SelectedIndex);
             Global.StartupSetID = Convert.ToInt32(DBModule.Query("SELECT MAX([ID]) FROM [SetNames] WHERE [Name] = @p0", sName).Rows[0][0]);
             Global.StartupSetName = sName;
             DBModule.LoadGlobalArray(Global.StartupSetID);

@@ -69,6 +69,20 @@ namespace rClient
             Controls.Add(pnltopPanel);
         }
 
+        /// <summary>
+        /// ShowDialog, then the focus back on the control of the window below that had it, as Windows does when it
+        /// activates that window again: Mono without a window manager activates none, and keys would reach no control.
+        /// </summary>
+        public new DialogResult ShowDialog()
+        {
+            Control c = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != this && f.Visible);
+            while (c is ContainerControl cc && cc.ActiveControl != null)
+                c = cc.ActiveControl;
+            DialogResult r = base.ShowDialog();
+            c?.Focus();
+            return r;
+        }
+
         /// <summary>The X link: as Cancel.</summary>
         protected virtual void lbtnClose_LinkClicked()
         {
