@@ -55,8 +55,12 @@ public class DialogTests : IDisposable
         try { Directory.Delete(dir, true); } catch { }
     }
 
-    static void Click(Form f, string handler = "btnOK_Click") =>
-        f.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, EventArgs.Empty });
+    static void Click(Form f, string handler = "btnOK_Click")
+    {
+        Type t = f.GetType();
+        while (t.GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic) == null) t = t.BaseType; // a dialog's own or its base's
+        t.GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, EventArgs.Empty });
+    }
 
     /// <summary>ShowDialog as the main window opens the form; once it shows, the handler runs (and closes it).</summary>
     static void Modal(Form f, string handler = "btnOK_Click")
@@ -157,20 +161,43 @@ public class DialogTests : IDisposable
         Assert.Equal(dir + "mirror", new frmLocalLocations("LocalMirrorOption").txtLocalPath.Text);
 
         frmBackupLocations c = new frmBackupLocations("CloudBackupOption");
-        c.cmbCloud.SelectedIndex = 1;
+        c.cmbCloud.SelectedIndex = 2; // Wasabi
         c.txtAccessKey.Text = "AK";
         c.txtSecretKey.Text = "SK";
         c.txtBucketName.Text = "bucket";
         Click(c);
         Assert.NotEqual("AK", Rows("SELECT [AccessKey] FROM [CloudDrive]").Rows[0][0]);
+        // the engine's code for an S3-compatible account
+        Assert.Equal(5, Convert.ToInt32(Rows("SELECT [CloudType] FROM [CloudDrive]").Rows[0][0]));
         c = new frmBackupLocations("CloudBackupOption");
-        c.cmbCloud.SelectedIndex = 1;
+        c.cmbCloud.SelectedIndex = 2;
         Assert.Equal(("AK", "SK", "bucket"), (c.txtAccessKey.Text, c.txtSecretKey.Text, c.txtBucketName.Text));
 
         frmOneDrive o = new frmOneDrive("OneDriveOption");
         o.txtValues[0].Text = "client";
         Click(o);
         Assert.Equal("client", new frmOneDrive("OneDriveOption").txtValues[0].Text);
+    }
+
+    [Fact]
+    public void CloudOptions_TheSchedulesGoogleDriveBoxSignsInGoogleDrive()
+    {
+        Global.CLOUD_SELECTED_INDEX = (int)CLOUD_TYPE.GOOGLE_DRIVE;
+        Global.stCloudBackupLocation = new string('0', 30);
+        frmCloudLocations c = new frmCloudLocations();
+        Assert.Equal("Google Drive", c.cmbCloud.Text);
+        c.txtAccessKey.Text = "client";
+        c.txtSecretKey.Text = "secret";
+        c.txtBucketName.Text = "RB";
+        c.txtRegion.Text = "ya29.token";
+        Modal(c);
+        DataRow r = Rows("SELECT * FROM [CloudDrive]").Rows[0];
+        Assert.Equal((2, "RB"), (Convert.ToInt32(r["CloudType"]), r["RootFolder"]));
+        // the engine reads the signed-in token from Google's store <program>/Json/<CloudID>_token.json
+        string token = Path.Combine(Application.StartupPath, "Json", r["CloudID"] + "_token.json");
+        Assert.Contains("ya29.token", File.ReadAllText(Directory.GetFiles(token).Single()));
+        Directory.Delete(token, true);
+        Assert.StartsWith("01000", Global.stCloudBackupLocation);
     }
 
     [Fact]

@@ -221,7 +221,7 @@ public class ScheduleTests : IDisposable
         Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
 
         Assert.StartsWith("1", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
-        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [CloudDrive] WHERE [SetID] = " + setId + " AND [CloudType] = 0").Rows.Count);
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [CloudDrive] WHERE [SetID] = " + setId + " AND [CloudType] = 1").Rows.Count);
         using (TaskService ts = new TaskService())
         {
             MonthlyDOWTrigger t = (MonthlyDOWTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();

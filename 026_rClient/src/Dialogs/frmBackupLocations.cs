@@ -1,8 +1,15 @@
 // Options - Cloud Backup Options (after the lock's logon): the current set's cloud target and its credentials, one
-// CloudDrive row per set and cloud type, the keys encrypted (Crypto.StringEncrypt_DotNet) as the client stores them.
+// CloudDrive row per set and cloud, CloudType as the engine reads it (014 RBSysConstants.CloudType), the keys and
+// tokens encrypted (Crypto.StringEncrypt_DotNet) as the client stores them, the root folder as it is. Google Drive's
+// signed-in token is kept where the engine looks for it, Google's FileDataStore <program>\Json\<CloudID>_token.json\,
+// and in the row (SaveGdriveInfo).
 using System;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using Google.Apis.Auth.OAuth2.Responses;
+using Google.Apis.Util.Store;
 
 namespace rClient
 {
@@ -15,20 +22,29 @@ namespace rClient
         public TextBox txtRegion;
         private Button btnOK;
         private Button btnCancel;
-        protected static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX };
+        private Label[] lblBoxes = new Label[4];
+        protected static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.GOOGLE_DRIVE, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX };
+        // the CloudType each is stored under: S3 1, Google Drive 2, S3-compatible (Wasabi) 5, Dropbox 3
+        private static readonly int[] Codes = { 1, 2, 5, 3 };
+        // the columns behind the four boxes (Google Drive's token goes to its FileDataStore), and their labels
+        private static readonly string[][] Columns = {
+            new[] { "AccessKey", "SecretKey", "BucketName", "Region" }, new[] { "AccessKey", "SecretKey", "RootFolder", "" },
+            new[] { "AccessKey", "SecretKey", "BucketName", "Region" }, new[] { "AccessKey", "SecretKey", "Dropbox_AccessToken", "Dropbox_RefreshToken" } };
+        private static readonly string[][] Labels = {
+            new[] { "Access Key", "Secret Key", "Bucket Name", "Region" }, new[] { "Client ID", "Client Secret", "Root Folder ID", "Access Token" },
+            new[] { "Access Key", "Secret Key", "Bucket Name", "Endpoint" }, new[] { "App Key", "App Secret", "Access Token", "Refresh Token" } };
 
         public frmBackupLocations(string sOption) : base("BackupLocations", "lblHeader", "Cloud Backup Options", 500, 260)
         {
             AddLabel(T("BackupLocations", "lblCloud", "Cloud") + " (" + Global.StartupSetName + ")", 20, 12, 200);
             cmbCloud = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Font = colors.FONT_INPUT_CONTROLS };
-            cmbCloud.Items.AddRange(new object[] { "Amazon S3", "Wasabi", "Dropbox" });
+            cmbCloud.Items.AddRange(new object[] { "Amazon S3", "Google Drive", "Wasabi", "Dropbox" });
             cmbCloud.SetBounds(220, 10, 250, 22);
             pnlMain.Controls.Add(cmbCloud);
             TextBox[] boxes = new TextBox[4];
-            string[][] names = { new[] { "lblAccessKey", "Access Key" }, new[] { "lblSecretKey", "Secret Key" }, new[] { "lblBucketName", "Bucket Name" }, new[] { "lblRegion", "Region" } };
             for (int i = 0; i < 4; i++)
             {
-                AddLabel(T("BackupLocations", names[i][0], names[i][1]), 20, 50 + i * 36, 200);
+                lblBoxes[i] = AddLabel("", 20, 50 + i * 36, 200);
                 boxes[i] = AddText(220, 48 + i * 36, 250, i == 1);
             }
             txtAccessKey = boxes[0]; txtSecretKey = boxes[1]; txtBucketName = boxes[2]; txtRegion = boxes[3];
@@ -37,16 +53,27 @@ namespace rClient
             cmbCloud.SelectedIndex = 0;
         }
 
-        private DataTable Row() => DBModule.Query("SELECT * FROM [CloudDrive] WHERE [SetID] = @p0 AND [CloudType] = @p1", Global.StartupSetID, (int)Types[cmbCloud.SelectedIndex]);
+        private TextBox[] Boxes => new[] { txtAccessKey, txtSecretKey, txtBucketName, txtRegion };
+
+        private DataTable Row() => DBModule.Query("SELECT * FROM [CloudDrive] WHERE [SetID] = @p0 AND [CloudType] = @p1", Global.StartupSetID, Codes[cmbCloud.SelectedIndex]);
+
+        /// <summary>Google's FileDataStore of the row's signed-in token.</summary>
+        private static FileDataStore Token(object cloudID) => new FileDataStore(Path.Combine(Application.StartupPath, "Json", cloudID + "_token.json"), true);
 
         private void LoadCloud()
         {
             DataTable dt = Row();
-            Func<string, string> v = c => dt.Rows.Count > 0 && dt.Rows[0][c] != DBNull.Value ? Crypto.StringCheckAndDecrypt(Convert.ToString(dt.Rows[0][c])) : "";
-            txtAccessKey.Text = v("AccessKey");
-            txtSecretKey.Text = v("SecretKey");
-            txtBucketName.Text = v("BucketName");
-            txtRegion.Text = v("Region");
+            int t = cmbCloud.SelectedIndex;
+            for (int i = 0; i < 4; i++)
+            {
+                lblBoxes[i].Text = T("BackupLocations", "lbl" + Labels[t][i].Replace(" ", ""), Labels[t][i]);
+                string c = Columns[t][i], v = "";
+                if (dt.Rows.Count > 0 && c == "" && Types[t] == CLOUD_TYPE.GOOGLE_DRIVE)
+                    v = Token(dt.Rows[0]["CloudID"]).GetAsync<TokenResponse>("user").Result?.AccessToken ?? "";
+                else if (dt.Rows.Count > 0 && dt.Rows[0][c] != DBNull.Value)
+                    v = c == "RootFolder" ? Convert.ToString(dt.Rows[0][c]) : Crypto.StringCheckAndDecrypt(Convert.ToString(dt.Rows[0][c]));
+                Boxes[i].Text = v;
+            }
         }
 
         private void btnOK_Click(object sender, EventArgs e)
@@ -56,12 +83,22 @@ namespace rClient
                 Message(T("BackupLocations", "strMSG1", "Please enter the access key and the secret key."));
                 return;
             }
-            object[] values = { Crypto.StringEncrypt_DotNet(txtAccessKey.Text.Trim()), Crypto.StringEncrypt_DotNet(txtSecretKey.Text.Trim()), Crypto.StringEncrypt_DotNet(txtBucketName.Text.Trim()),
-                Crypto.StringEncrypt_DotNet(txtRegion.Text.Trim()), DateTime.Now, Global.StartupSetID, (int)Types[cmbCloud.SelectedIndex] };
+            int t = cmbCloud.SelectedIndex;
+            string[] cols = Columns[t].Where(c => c != "").ToArray();
+            object[] values = cols.Select((c, i) => (object)(c == "RootFolder" ? Boxes[i].Text.Trim() : Crypto.StringEncrypt_DotNet(Boxes[i].Text.Trim())))
+                .Concat(new object[] { DateTime.Now, Global.StartupSetID, Codes[t] }).ToArray();
+            int n = cols.Length;
             if (Row().Rows.Count > 0)
-                DBModule.Execute("UPDATE [CloudDrive] SET [AccessKey] = @p0, [SecretKey] = @p1, [BucketName] = @p2, [Region] = @p3, [UpdatedDate] = @p4, [Status] = 1 WHERE [SetID] = @p5 AND [CloudType] = @p6", values);
+                DBModule.Execute("UPDATE [CloudDrive] SET " + string.Join(", ", cols.Select((c, i) => "[" + c + "] = @p" + i)) + ", [UpdatedDate] = @p" + n + ", [Status] = 1 WHERE [SetID] = @p" + (n + 1) + " AND [CloudType] = @p" + (n + 2), values);
             else
-                DBModule.Execute("INSERT INTO [CloudDrive]([AccessKey], [SecretKey], [BucketName], [Region], [CreatedDate], [SetID], [CloudType], [Status]) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, 1)", values);
+                DBModule.Execute("INSERT INTO [CloudDrive](" + string.Join(", ", cols.Select(c => "[" + c + "]")) + ", [CreatedDate], [SetID], [CloudType], [Status]) VALUES (" +
+                    string.Join(", ", Enumerable.Range(0, n + 3).Select(i => "@p" + i)) + ", 1)", values);
+            if (Types[t] == CLOUD_TYPE.GOOGLE_DRIVE)
+            {
+                object id = Row().Rows[0]["CloudID"];
+                Token(id).StoreAsync("user", new TokenResponse { AccessToken = txtRegion.Text.Trim() }).Wait();
+                Application.OpenForms.OfType<frmRbclient>().FirstOrDefault()?.SaveGdriveInfo(Path.Combine(Application.StartupPath, "Json", id + "_token.json"), Convert.ToInt32(id));
+            }
             DialogResult = DialogResult.OK;
             Close();
         }
