@@ -43,9 +43,13 @@ namespace Zalrovel.Tests
         [Fact]
         public void LocalFolderTargetGetsTheStoreFiles()
         {
+            // Options > Local Mirror, then the schedule's Local box (server off)
             string local = Path.Combine(work, "mirror");
-            Directory.CreateDirectory(local);
-            Setting("LocalTransferPath", local);
+            rClient.Global.ClientDB = app + "/";
+            rClient.frmLocalLocations f = new rClient.frmLocalLocations("LocalMirrorOption");
+            f.chkLocalMirror.Checked = true;
+            f.txtLocalPath.Text = local;
+            Ok(f);
             Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
             string log = Run();
             Assert.True(Stored(local).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(work, "*", SearchOption.AllDirectories)));
@@ -169,16 +173,34 @@ namespace Zalrovel.Tests
             finally { busy = false; BackupSetUp_INI_Info.Cputhreshold = 0; BackupSetUp_INI_Info.Pausetimeout = 60; }
         }
 
-        /// <summary>The set's cloud account (rbClient's CloudDrive row): CloudType 1 S3, 3 S3-compatible (Wasabi), with its key, bucket and endpoint.</summary>
-        void CloudSet(string cloudLocation, int cloudType, string accessKey, string secretKey, string bucket, string region, string extra = "")
+        /// <summary>
+        /// The set's cloud target as rbClient sets it up: the schedule's box for the cloud opens Cloud Backup Options
+        /// (frmCloudLocations) with the boxes filled in, which writes the set's CloudDrive row and marks the cloud in the
+        /// location flags the schedule saves, its server box off.
+        /// </summary>
+        void CloudSet(rClient.CLOUD_TYPE cloud, params string[] boxes)
         {
-            Sql("DROP TABLE [CloudDrive]",
-                "CREATE TABLE [CloudDrive]([CloudID] LONG, [CloudType] LONG, [SetID] LONG, [Status] LONG, [AccessKey] Text(255), [SecretKey] Text(255), [BucketName] Text(255), [Region] Text(255), " +
-                    "[RootFolder] Text(255), [Dropbox_RedirectUri] Text(255), [Dropbox_AccessToken] Memo, [Dropbox_RefreshToken] Memo)",
-                "INSERT INTO [CloudDrive]([CloudID], [CloudType], [SetID], [Status], [AccessKey], [SecretKey], [BucketName], [Region], [RootFolder], [Dropbox_RedirectUri], " +
-                    "[Dropbox_AccessToken], [Dropbox_RefreshToken]) VALUES (7, " + cloudType + ", 1, 1, '" + accessKey + "', '" + secretKey + "', '" + bucket + "', '" + region + "', " +
-                    (extra == "" ? "'', '', '', ''" : extra) + ")",
-                "UPDATE [Schedule] SET [BackupLocation] = '0010', [CloudBackupLocation] = '" + cloudLocation + "'");
+            rClient.Global.ClientDB = app + "/";
+            rClient.Global.intDBType = 0;
+            rClient.Global.StartupSetID = 1;
+            rClient.Global.CLOUD_SELECTED_INDEX = (int)cloud;
+            rClient.Global.stCloudBackupLocation = new string('0', 30);
+            // the table as rbClient's catalog has it
+            Sql("DROP TABLE [CloudDrive]", ((string[])typeof(rClient.DBModule).GetField("Schema", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).First(t => t.StartsWith("CREATE TABLE [CloudDrive]")));
+            rClient.frmCloudLocations f = new rClient.frmCloudLocations();
+            TextBox[] text = { f.txtAccessKey, f.txtSecretKey, f.txtBucketName, f.txtRegion };
+            for (int i = 0; i < boxes.Length; i++) text[i].Text = boxes[i];
+            Ok(f);
+            Sql("UPDATE [Schedule] SET [BackupLocation] = '0000', [CloudBackupLocation] = '" + rClient.Global.stCloudBackupLocation + "'");
+        }
+
+        /// <summary>Shows rbClient's dialog as its menu does and clicks its OK once it shows.</summary>
+        static void Ok(Form f)
+        {
+            Timer ok = new Timer { Interval = 50 };
+            ok.Tick += (o, e) => { if (f.Visible) { ok.Stop(); ((Button)f.AcceptButton).PerformClick(); } };
+            ok.Start();
+            f.ShowDialog();
         }
 
         /// <summary>s3rver (npm @20minutes/s3rver, tests/velreVelPlugins.Tests/s3server.js) on a free loopback port with one bucket.</summary>
@@ -191,16 +213,16 @@ namespace Zalrovel.Tests
         }
 
         [Theory]
-        [InlineData("10000", 1)]
-        [InlineData("00010", 5)] // Wasabi: an S3-compatible account
-        public void S3TargetGetsTheObjectsInTheBucket(string cloudLocation, int cloudType)
+        [InlineData(rClient.CLOUD_TYPE.AWS_S3)]
+        [InlineData(rClient.CLOUD_TYPE.WASABI)] // an S3-compatible endpoint
+        public void S3TargetGetsTheObjectsInTheBucket(rClient.CLOUD_TYPE cloud)
         {
             string dir = Path.Combine(work, "s3");
             Directory.CreateDirectory(dir);
             Process node = S3rver(dir, out string url);
             try
             {
-                CloudSet(cloudLocation, cloudType, "S3RVER", "S3RVER", "rb-bucket", url);
+                CloudSet(cloud, "S3RVER", "S3RVER", "rb-bucket", url);
                 string log = Run();
                 // s3rver keeps an object <key> as the file <key>._S3rver_object
                 string[] objects = Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories).Select(o => Path.GetFileName(o)).ToArray();
@@ -211,21 +233,37 @@ namespace Zalrovel.Tests
         }
 
         [Fact]
-        public void GoogleDriveTargetGetsTheFilesInTheRootFolder()
+        public void S3WithAWrongSecretKeyLogsTheServiceError()
         {
-            // the drive stand-in's folder; rbClient keeps the signed-in token in <program>\Json\<CloudID>_token.json\
-            string drive = Path.Combine(work, "gdrive"), tokens = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Json", "7_token.json");
-            Directory.CreateDirectory(Path.Combine(drive, "RB"));
-            Directory.CreateDirectory(tokens);
-            File.WriteAllText(Path.Combine(tokens, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-user"), "{\"access_token\":\"ya29.test\"}");
-            Environment.SetEnvironmentVariable("GOOGLE_DRIVE_ROOT", drive);
+            string dir = Path.Combine(work, "s3");
+            Directory.CreateDirectory(dir);
+            Process node = S3rver(dir, out string url);
             try
             {
-                CloudSet("01000", 2, "", "", "", "", "'RB', '', '', ''");
+                CloudSet(rClient.CLOUD_TYPE.AWS_S3, "S3RVER", "not-the-secret", "rb-bucket", url);
+                string log = Run();
+                Assert.True(log.Contains("SignatureDoesNotMatch"), log);
+                Assert.Empty(Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories));
+            }
+            finally { node.Kill(); node.WaitForExit(5000); }
+        }
+
+        [Fact]
+        public void GoogleDriveTargetGetsTheFilesInTheRootFolder()
+        {
+            string drive = Path.Combine(work, "gdrive");
+            Directory.CreateDirectory(Path.Combine(drive, "RB"));
+            Environment.SetEnvironmentVariable("GOOGLE_DRIVE_ROOT", drive);
+            CloudSet(rClient.CLOUD_TYPE.GOOGLE_DRIVE, "client", "secret", "RB", "ya29.test");
+            // the dialog keeps the token beside the program (here: the test runner's), where Zalrovel.exe (here: beside the tests) reads it
+            string tokens = Path.Combine(Application.StartupPath, "Json"), engine = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Json");
+            if (tokens != engine) { if (Directory.Exists(engine)) Directory.Delete(engine, true); Directory.Move(tokens, engine); }
+            try
+            {
                 string log = Run();
                 Assert.True(Stored(Path.Combine(drive, "RB")).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(drive, "*", SearchOption.AllDirectories)));
             }
-            finally { Directory.Delete(tokens, true); }
+            finally { Directory.Delete(engine, true); }
         }
 
         [Fact]
@@ -233,7 +271,7 @@ namespace Zalrovel.Tests
         {
             string root = Path.Combine(work, "dropbox");
             Environment.SetEnvironmentVariable("DROPBOX_ROOT", root);
-            CloudSet("00001", 3, "appkey", "appsecret", "", "", "'', 'http://127.0.0.1/', 'access', 'refresh'");
+            CloudSet(rClient.CLOUD_TYPE.DROPBOX, "appkey", "appsecret", "access", "refresh");
             string log = Run();
             Assert.True(Stored(root).Length == 3, log + "\n" + (Directory.Exists(root) ? string.Join("\n", Directory.GetFiles(root, "*", SearchOption.AllDirectories)) : ""));
         }
