@@ -12,10 +12,8 @@ namespace rClient
         /// none exists. It then marks the set as full or archiving, refreshes archived file
         /// designations if Permanent changed, and rebuilds the "rb-" + strTaskName triggers.
         /// Exceptions are logged and not rethrown, so the caller cannot tell whether the save
-        /// succeeded. The update and the insert write different column sets. Window and
-        /// BackupWindow are written only on insert. Patch, Shutdown, UseTaskScheduler, the Windows
-        /// credentials, SchedulerFlags, FileSelection, PurgeDeleted and NETReady are written only
-        /// on update.
+        /// succeeded. Window and BackupWindow are written only on insert; a new row is inserted and
+        /// then updated, so it also gets the columns only the update writes.
         /// </summary>
         public void SaveScheduleCtls(long buSetID,
                                     ref int intoptFreq,
@@ -343,6 +341,10 @@ namespace rClient
                     // As with the update, the result is not checked before the set designation
                     // below.
                     iReturn = objDB.update_Data(sSQL);
+                    // The insert leaves out the columns only the update writes (FileSelection, Shutdown, NETReady...):
+                    // the row stands now, so the update writes them, then the designation and triggers follow once.
+                    SaveScheduleCtls(buSetID, ref intoptFreq, ref arrchkFreq, ref arrchkWeekdays, ref setDate, ref setTime, ref setServerTime, ref setWindow, ref setSetsOnServer, ref setStoreMethod, ref setPermanent, ref setPurgeByDate, ref setPurgeDays, ref setSessionQuota, ref setCompLevel, ref setEncryptMethod, ref lngPatchNumber, ref lngPatchThreshold, ref lngPatchMode, ref lngShutdown, ref bTaskSch, ref strTaskUser, ref strTaskPass, ref strFlags, ref intSelection, ref bPurgeDel, strTaskName, gfNETReadyFlags, setBackupLoc, setPurge, gSuspended, ref KLVersioning, ref RepeatTaskevery, ref Foradurationof, ref StopAllrunningtasks, ref Stoptaskifitrunslongerthan, ref BackupWindow, ref Split, ref ThresholdSize, ref ChunkSize, ref CloudBackupLocation);
+                    return;
                 }
 
                 //Designate the Set as a Full-type or Archiving-type.

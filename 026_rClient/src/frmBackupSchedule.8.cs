@@ -73,6 +73,8 @@ namespace rClient
                 if (rbWeekly.Checked == true)
                 {
                     rbWeekly.Font = colors.FONT_LABEL_SCH_BOLD;
+                    // The week-of-month boxes, whose column the weekdays move into, hide for a weekly run.
+                    Schedule_Checkboxes_Visible(true);
                     // Weekdays stand in one column at x 357, 29 pixels apart (13, 42, 71 … 187).
                     // The monthly layout moves them to x 406.
                     chkSunday.Location = new System.Drawing.Point(357, 13);

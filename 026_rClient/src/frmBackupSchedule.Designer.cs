@@ -366,7 +366,7 @@ namespace rClient
             lblEncryption.Location = new System.Drawing.Point(500, 142);
             lblEncryption.Name = "lblEncryption";
             lblEncryption.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            lblEncryption.Size = new System.Drawing.Size(154, 16);
+            lblEncryption.Size = new System.Drawing.Size(154, 20);
             lblEncryption.TabIndex = 179;
             lblEncryption.Text = "No Encryption";
             // 
@@ -526,7 +526,7 @@ namespace rClient
             lblSessionQuota.Location = new System.Drawing.Point(427, 102);
             lblSessionQuota.Name = "lblSessionQuota";
             lblSessionQuota.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            lblSessionQuota.Size = new System.Drawing.Size(229, 16);
+            lblSessionQuota.Size = new System.Drawing.Size(229, 20);
             lblSessionQuota.TabIndex = 174;
             lblSessionQuota.Text = "Session Quota";
             // 
@@ -562,7 +562,7 @@ namespace rClient
             lblCompressionLevel.Location = new System.Drawing.Point(421, 182);
             lblCompressionLevel.Name = "lblCompressionLevel";
             lblCompressionLevel.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            lblCompressionLevel.Size = new System.Drawing.Size(233, 16);
+            lblCompressionLevel.Size = new System.Drawing.Size(233, 20);
             lblCompressionLevel.TabIndex = 171;
             lblCompressionLevel.Text = "Compression Level";
             // 
@@ -574,7 +574,7 @@ namespace rClient
             lblFileSelection.Location = new System.Drawing.Point(425, 61);
             lblFileSelection.Name = "lblFileSelection";
             lblFileSelection.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
-            lblFileSelection.Size = new System.Drawing.Size(229, 16);
+            lblFileSelection.Size = new System.Drawing.Size(229, 20);
             lblFileSelection.TabIndex = 170;
             lblFileSelection.Text = "File Selection Criteria";
             // 
@@ -1119,7 +1119,7 @@ namespace rClient
             lblStartTime.Size = new System.Drawing.Size(91, 16);
             lblStartTime.TabIndex = 169;
             lblStartTime.Text = "Start Time : ";
-            lblStartTime.Visible = false;
+            lblStartTime.Visible = true;
             // 
             // rbNetReady
             // 
@@ -1147,7 +1147,7 @@ namespace rClient
             cmbStartTime.Size = new System.Drawing.Size(64, 24);
             cmbStartTime.Sorted = true;
             cmbStartTime.TabIndex = 168;
-            cmbStartTime.Visible = false;
+            cmbStartTime.Visible = true;
             cmbStartTime.SelectedIndexChanged += new System.EventHandler(cmbStartTime_SelectedIndexChanged);
             cmbStartTime.Click += new System.EventHandler(cmbStartTime_Click);
             cmbStartTime.KeyDown += new System.Windows.Forms.KeyEventHandler(cmbStartTime_KeyDown);
@@ -2142,7 +2142,7 @@ namespace rClient
             // frmBackupSchedule
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             BackColor = System.Drawing.Color.FromArgb(1, 116, 199);
             ClientSize = new System.Drawing.Size(850, 728);
             Controls.Add(pnlMain);

@@ -54,6 +54,7 @@ namespace rClient
             SetAllControls();
             bLoadSchedule = false;
             get_CloudSettings_Info(mCurrSetID);
+            Cloud_Activated();
             bLoading = false;
             Global.IsDirty = false;
         }

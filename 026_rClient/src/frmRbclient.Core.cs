@@ -413,13 +413,15 @@ namespace rClient
             LoadBackupSet(Global.StartupSetID);
         }
 
-        /// <summary>The schedule dialog of the current set (it reads Global.StartupSetID; its pause rows Global.SchedulestartupsetID).</summary>
+        /// <summary>The schedule dialog of the current set (it reads Global.StartupSetID; its pause rows Global.SchedulestartupsetID),
+        /// shown modeless: its Close and Cancel only hide it (Hide; Parent = null), which ends no modal loop under Mono.</summary>
         private void mnuSchedule_Click(object sender, EventArgs e)
         {
             Global.SchedulestartupsetID = Global.StartupSetID;
             frmBackupSchedule frm = new frmBackupSchedule();
             frm.ShowInTaskbar = false;
-            frm.ShowDialog();
+            frm.StartPosition = FormStartPosition.CenterScreen;
+            frm.Show(this);
         }
 
         private void mnuSimple_Click(object sender, EventArgs e)

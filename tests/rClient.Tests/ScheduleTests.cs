@@ -23,7 +23,7 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange");
+        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath");
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
         Global.ClientDB = dir + "/";
@@ -126,13 +126,15 @@ public class ScheduleTests : IDisposable
         foreach (string day in new[] { "chkSunday", "chkMonday", "chkTuesday", "chkWednesday", "chkThursday", "chkFriday", "chkSaturday" })
             Get<CheckBox>(f, day).Checked = day == "chkMonday";
         Get<CheckBox>(f, "chkServer").Checked = true;
+        Get<ComboBox>(f, "cmbFileSelection").SelectedIndex = 1;   // Modified Date/Time
         Global.IsDirty = true;
         Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
 
-        DataTable dt = Rows("[Frequency], [Mon]", "Schedule");
+        DataTable dt = Rows("[Frequency], [Mon], [FileSelection]", "Schedule");
         Assert.Equal(1, dt.Rows.Count);
         Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["Frequency"]));
         Assert.True((bool)dt.Rows[0]["Mon"]);
+        Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["FileSelection"]));   // the first Apply inserts the row
         using (TaskService ts = new TaskService())
         {
             Task t = ts.GetTask("rb-Documents");
@@ -143,37 +145,56 @@ public class ScheduleTests : IDisposable
         }
     }
 
-    [Fact]
-    public void Menu_ScheduleOpensTheSetsDialog_DailyApplyThenReopenShowsIt()
+    /// <summary>The Schedule menu's dialog, shown modeless over the main window.</summary>
+    static frmBackupSchedule OpenSchedule(frmRbclient main)
     {
+        Call(main, "mnuSchedule_Click", null, EventArgs.Empty);
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        return Application.OpenForms.OfType<frmBackupSchedule>().Last(x => x.Visible);
+    }
+
+    [Fact]
+    public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
+    {
+        Answering(() => new frmLocalLocations("Menu") { chkLocalMirror = { Checked = true }, txtLocalPath = { Text = Path.Combine(dir, "mirror") } }.ShowDialog(), Ok);
         frmRbclient main = Open<frmRbclient>();
-        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
-        {
-            Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
-            Get<RadioButton>(f, "rbDaily").Checked = true;
-            Get<ComboBox>(f, "cmbStartTime").SelectedItem = "22:30";   // no target ticked: the server is taken
-            Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
-            Get<TextBox>(f, "txtChunkThreshold").Text = "900";
-            Global.IsDirty = true;
-            Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
-        });
+        frmBackupSchedule f = OpenSchedule(main);
+        Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
+        Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
+        Get<RadioButton>(f, "rbDaily").Checked = true;
+        Assert.True(Get<ComboBox>(f, "cmbStartTime").Visible);
+        Get<ComboBox>(f, "cmbStartTime").SelectedItem = "22:30";
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Get<CheckBox>(f, "chkLocal").Checked = true;
+        Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
+        Get<TextBox>(f, "txtChunkThreshold").Text = "900";
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
+        Assert.False(f.Visible);
+        Assert.True(main.Enabled);
 
         DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
-        Assert.Equal("1000", r["BackupLocation"]);
+        Assert.Equal("1100", r["BackupLocation"]);
         using (TaskService ts = new TaskService())
         {
             DailyTrigger t = (DailyTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();
             Assert.Equal(new TimeSpan(22, 30, 0), t.StartBoundary.TimeOfDay);
         }
-        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
-        {
-            Assert.True(Get<RadioButton>(f, "rbDaily").Checked);
-            Assert.True(Get<CheckBox>(f, "chkServer").Checked);
-            Assert.True(Get<CheckBox>(f, "cbSplit").Checked);
-            Assert.Equal("900", Get<TextBox>(f, "txtChunkThreshold").Text);
-            Assert.Equal("22:30", Get<ComboBox>(f, "cmbStartTime").Text);
-        });
+        Global.LocalMirrorPath = "";
+        Common.ReadAllRegistry();   // as the client starts
+        main.LoadBackupSet(setId);
+        f = OpenSchedule(main);
+        Assert.True(Get<RadioButton>(f, "rbDaily").Checked);
+        Assert.True(Get<CheckBox>(f, "chkServer").Checked);
+        Assert.True(Get<CheckBox>(f, "chkLocal").Checked);
+        Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
+        Assert.True(Get<CheckBox>(f, "cbSplit").Checked);
+        Assert.Equal("900", Get<TextBox>(f, "txtChunkThreshold").Text);
+        Assert.Equal("22:30", Get<ComboBox>(f, "cmbStartTime").Text);
+        Call(f, "btnCancel_Click", null, EventArgs.Empty);
+        Assert.False(f.Visible);
     }
 
     [Fact]
