@@ -241,8 +241,6 @@ namespace rClient
             Global.DLog = r.GetRegKeyValue(p, "DLog", "");
             int.TryParse(r.GetRegKeyValue(p, "LOG_LEVEL", "0"), out Global.LOG_LEVEL);
             Global.C2DPath = r.GetRegKeyValue(p, "C2DPath", "");
-            Global.LocalMirrorPath = r.GetRegKeyValue(p, "LocalTransferPath", "");
-            Global.LocalMirror = Global.LocalMirrorPath != "";
             Global.FrmMain_Location = r.GetRegKeyValue(p, "FrmMain_Location", "");
             Global.OverrideAS = r.GetRegKeyValue(p, "OverrideAS", "");
             Global.OverrideValidUser = r.GetRegKeyValue(p, "OverrideValidUser", "");
