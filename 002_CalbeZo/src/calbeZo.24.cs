@@ -608,6 +608,13 @@ namespace CalbeZo
                 // The window only closes on Yes. No leaves it open.
                 if (dr2 == DialogResult.Yes)
                 {
+                    // opened by rbClient in its own process (restore mode 1), the window closes as Cancel closes it
+                    // (RBrestoreUI_Cancel); only PrineRel.exe ends with its window
+                    if (System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name != "PrineRel")
+                    {
+                        this.Close();
+                        return;
+                    }
                     Application.ExitThread();
                     Environment.Exit(0);
                     Environment.Exit(Environment.ExitCode);

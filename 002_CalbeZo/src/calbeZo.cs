@@ -606,6 +606,7 @@ namespace CalbeZo
             this.NGrestoreUI.SearchStarted += new Restore.UIControls.SearchEventHandler(this.RBrestoreUI_SearchStarted);
             this.NGrestoreUI.Checked += new Restore.UIControls.CheckEventHandler(this.RBrestoreUI_Checked);
             this.NGrestoreUI.FileRestoreFinished += new Restore.UIControls.FileRestoreDoneEventHandler(this.RBrestoreUI_FileRestoreFinished);
+            this.NGrestoreUI.StepStarted += (s, e) => this.tmrProgress.Enabled = true;
             // 
             // calbeZo
             // 
@@ -667,17 +668,24 @@ namespace CalbeZo
         }
         #endregion
         #region Dynamiccontrolposistion
+        /// <summary>A size of the two layouts below, given in the pixels of the designer's 6x13 font (AutoScaleDimensions
+        /// in InitializeComponent), at the font the form was scaled to (Mono's default font is larger).</summary>
+        private System.Drawing.Size Scaled(int w, int h)
+        {
+            return new System.Drawing.Size((int)(w * CurrentAutoScaleDimensions.Width / 6F), (int)(h * CurrentAutoScaleDimensions.Height / 13F));
+        }
+
         /// <summary>
         /// Used for non-English cultures, giving the wider 1049-pixel layout that
         /// InitializeComponent also sets up.
         /// </summary>
         private void Dynamiccontrolposistion_nonEnglish()
         {
-            this.Size = new System.Drawing.Size(1049, 725);
-            this.pnltopPanel.Size = new System.Drawing.Size(1049, 39);
-            this.lbtnClose.Location = new System.Drawing.Point(1022, 11);
-            this.lbtnMinimize.Location = new System.Drawing.Point(997, 11);
-            this.lblRight.Location = new System.Drawing.Point(1047, 0);
+            this.Size = Scaled(1049, 725);
+            this.pnltopPanel.Size = Scaled(1049, 39);
+            this.lbtnClose.Location = new System.Drawing.Point(Scaled(1022, 11));
+            this.lbtnMinimize.Location = new System.Drawing.Point(Scaled(997, 11));
+            this.lblRight.Location = new System.Drawing.Point(Scaled(1047, 0));
         }
 
 
@@ -687,11 +695,11 @@ namespace CalbeZo
         /// </summary>
         private void Dynamiccontrolposistion_English()
         {
-            this.Size = new System.Drawing.Size(994, 725);
-            this.pnltopPanel.Size = new System.Drawing.Size(993, 39);
-            this.lbtnClose.Location = new System.Drawing.Point(960, 10);
-            this.lbtnMinimize.Location = new System.Drawing.Point(935, 10);
-            this.lblRight.Location = new System.Drawing.Point(992, 0);
+            this.Size = Scaled(994, 725);
+            this.pnltopPanel.Size = Scaled(993, 39);
+            this.lbtnClose.Location = new System.Drawing.Point(Scaled(960, 10));
+            this.lbtnMinimize.Location = new System.Drawing.Point(Scaled(935, 10));
+            this.lblRight.Location = new System.Drawing.Point(Scaled(992, 0));
         }
 
         #endregion

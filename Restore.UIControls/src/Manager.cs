@@ -17,7 +17,10 @@ namespace Restore.UIControls
         public static int DBType;
         public static string DBName = "", DBServer = "", DBUser = "", DBPass = "", DBPath = "", ConnString = "";
         public static string iniConfigDBpath = "", iniConfigDBLoca = "", BkupSetUp_INI_Path = "", CLIENT_PATH = "", ApplicPath = "";
-        public static bool Is64Bit = Environment.Is64BitOperatingSystem, bSIsConfigDB, RUN_Via_SourceCode;
+        // Is64Bit: the Settings are read under Software\Wow6432Node, where Windows keeps a 32-bit program's settings on a
+        // 64-bit system. Mono has no registry redirection: the client and run.sh write the key itself, so it is false there.
+        public static bool Is64Bit = Environment.Is64BitOperatingSystem && Type.GetType("Mono.Runtime") == null;
+        public static bool bSIsConfigDB, RUN_Via_SourceCode;
         public static string DisAES256 = "False", SQLServiceName = "", sCommArg = "";
 
         // ---- log

@@ -44,7 +44,7 @@ namespace Restore.UIControls
         private ComboBox cmbBackupSet = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 220 };
         private TextBox txtSearch = new TextBox { Width = 200 };
         private ComboBox cmbDate = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 110 };
-        private DateTimePicker dtpFrom = new DateTimePicker { Width = 110 }, dtpTo = new DateTimePicker { Width = 110 };
+        private DateTimePicker dtpFrom = new DateTimePicker { Width = 110, Format = DateTimePickerFormat.Short }, dtpTo = new DateTimePicker { Width = 110, Format = DateTimePickerFormat.Short };
         private CheckBox chkLatest = new CheckBox { Text = "Latest versions only", Checked = true, AutoSize = true };
         private Button btnSearch = new Button { Text = "Search" }, btnRestore = new Button { Text = "Restore" };
         private Button btnCancel = new Button { Text = "Cancel" }, btnLocation = new Button { Text = "Change...", Width = 80 };
@@ -81,7 +81,7 @@ namespace Restore.UIControls
             Controls.Add(split);
             Controls.Add(top);
             Controls.Add(bottom);
-            btnSearch.Click += (s, e) => { Manager.ENH_Status = "Bind Treeview"; Manager.ENH_SubStatus = "Start_Search Start"; };
+            btnSearch.Click += (s, e) => Step("Bind Treeview", "Start_Search Start");
             btnRestore.Click += (s, e) => Restore_Start();
             btnCancel.Click += (s, e) => { bCancel = true; if (Manager.ENH_Status != "Progress") Cancelled?.Invoke(this, EventArgs.Empty); };
             btnLocation.Click += (s, e) =>
@@ -89,17 +89,31 @@ namespace Restore.UIControls
                 using (var dlg = new FolderBrowserDialog())
                     if (dlg.ShowDialog() == DialogResult.OK) { txtRedirect.Text = dlg.SelectedPath; rbRedirect.Checked = true; }
             };
-            dgvFiles.CurrentCellDirtyStateChanged += (s, e) => { if (dgvFiles.IsCurrentCellDirty) dgvFiles.CommitEdit(DataGridViewDataErrorContexts.Commit); };
+            // a click on a mark is committed at once (Mono raises no CurrentCellDirtyStateChanged for a check box cell)
+            dgvFiles.CellContentClick += (s, e) => { if (e.ColumnIndex == 0) dgvFiles.CommitEdit(DataGridViewDataErrorContexts.Commit); };
             dgvFiles.CellValueChanged += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex == 0) MarkRow(dgvFiles.Rows[e.RowIndex]); };
             tvFolders.AfterCheck += (s, e) =>
             {
                 if (e.Action == TreeViewAction.Unknown) return;
                 tnCurrentNode = e.Node;
                 Manager.TVChecked = e.Node.Checked;
-                Manager.ENH_Status = "Bind Grid";
-                Manager.ENH_SubStatus = "Update SubFolders";
+                Step("Bind Grid", "Update SubFolders");
             };
-            tvFolders.AfterSelect += (s, e) => { tnCurrentNode = e.Node; Manager.ENH_Status = "Bind Grid"; Manager.ENH_SubStatus = "BindGrid"; };
+            tvFolders.AfterSelect += (s, e) => { tnCurrentNode = e.Node; Step("Bind Grid", "BindGrid"); };
+        }
+
+        /// <summary>Raised when the user starts a step that the host's timer carries out (search, a folder's mark, restore):
+        /// calbeZo's timer stops when a restore ends, and starts again here.</summary>
+        public event EventHandler StepStarted;
+
+        private void Step(string sStatus, string sSubStatus)
+        {
+            // the restore that ended before is no longer the window's state
+            if (Manager.RESTORE_COMPLETED || Manager.RESTORE_COMPLETED_WITH_ERRORS) AddStatus("");
+            Manager.RESTORE_COMPLETED = Manager.RESTORE_COMPLETED_WITH_ERRORS = Manager.ENH_LastBatch = false;
+            Manager.ENH_Status = sStatus;
+            Manager.ENH_SubStatus = sSubStatus;
+            StepStarted?.Invoke(this, EventArgs.Empty);
         }
 
         #region helpers
@@ -486,7 +500,7 @@ namespace Restore.UIControls
                 UI(() => Manager.sDPathNew = rbRedirect.Checked ? txtRedirect.Text.Trim() : "");
             bCancel = false;
             if (bSilent) Start_ENH_Restore(EventArgs.Empty);
-            else Manager.ENH_Status = "Restore";
+            else Step("Restore", Manager.ENH_SubStatus);
         }
 
         public void UpdateFileDelegate(cRestore info) { UpdateFileInformation(info); }
@@ -569,6 +583,7 @@ namespace Restore.UIControls
                         Manager.RES_Restore_Done_Count++;
                         Manager.RES_Restore_Done_Bytes += file.OrigSize;
                         FileRestoreFinished?.Invoke(this, new FileIDEventArgs(file.RcdID, true));
+                        marked.Remove(file.RcdID);
                     }
                     else
                     {
@@ -593,6 +608,8 @@ namespace Restore.UIControls
             Manager.raAllFilesNotRestored = failed;
             Manager.Restore_Complete_Status = (bCancel ? "Restore Stopped" : "Restore Complete") + " (" + done + " restored, " + failed + " failed)";
             AddStatus(Manager.Restore_Complete_Status);
+            BindGrid_NEW(true);
+            Manager.ENH_Status = Manager.ENH_SubStatus = "";
             Manager.ENH_LastBatch = true;
             if (failed > 0 || bCancel) Manager.RESTORE_COMPLETED_WITH_ERRORS = true; else Manager.RESTORE_COMPLETED = true;
             RestoreFinished?.Invoke(this, EventArgs.Empty);

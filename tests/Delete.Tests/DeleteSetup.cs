@@ -26,7 +26,8 @@ namespace Delete.Tests
             File.WriteAllText(Path.Combine(Storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=Active\n");
             Server = new BackupServer.FtpServer(Storage, 0);
             Server.Start();
-            foreach (string path in new[] { @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", @"SOFTWARE\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings" })
+            // the key the client and run.sh write (no Wow6432Node twin: Mono does not redirect)
+            foreach (string path in new[] { @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings" })
                 using (RegistryKey k = Registry.LocalMachine.CreateSubKey(path))
                 {
                     k.SetValue("ClientDB", ClientDB);

@@ -35,7 +35,8 @@ namespace Restore.Tests
             Server = new BackupServer.FtpServer(Storage, 0);
             Server.Start();
             string key = HexKey;
-            foreach (string path in new[] { @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", @"SOFTWARE\Wow6432Node\Quantum Tech, Inc.\Remote Backup\Settings" })
+            // the key the client and run.sh write (no Wow6432Node twin: Mono does not redirect)
+            foreach (string path in new[] { @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings" })
                 using (RegistryKey k = Registry.LocalMachine.CreateSubKey(path))
                 {
                     foreach (var v in new[] { "ClientDB", ClientDB, "Culture", "English US", "DBType", "0", "DBName", "", "DBServer", "", "DBUser", "", "DBPass", "",

@@ -107,6 +107,34 @@ namespace Restore.Tests
         }
 
         [Fact]
+        public void After_a_restore_the_window_searches_and_restores_again()
+        {
+            Open();
+            Search("Photos");
+            Mark("pics/cat.jpg");
+            Restore();
+            Directory.Delete(Path.Combine(setup.Source, "docs"), true);
+            Search("Documents");
+            Mark("docs/report.txt");
+            Restore();
+            Assert.True(Manager.RESTORE_COMPLETED);
+            Assert.Equal(setup.Files["docs/report.txt"], File.ReadAllBytes(Original("docs/report.txt")));
+        }
+
+        [Fact]
+        public void A_click_on_a_mark_in_the_grid_marks_the_catalog_row_at_once()
+        {
+            Open();
+            Search("Photos");
+            var grid = Field<DataGridView>(ui, "dgvFiles");
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(0, 0, false);
+            var at = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+            foreach (string m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
+                typeof(DataGridView).GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { at });
+            Assert.Equal(1, MarkedCount());
+        }
+
+        [Fact]
         public void A_redirected_restore_writes_the_files_under_the_chosen_folder()
         {
             Open();
@@ -175,6 +203,19 @@ namespace Restore.Tests
             window.Close();
             Assert.False(File.Exists(Path.Combine(setup.ClientDB, "BCRestore.ini")));
             Assert.False(ui.cColRest.FTPConnected());
+        }
+
+        [Fact]
+        public void Its_close_button_closes_the_window_rbClient_opened_and_leaves_rbClient_running()
+        {
+            Open();
+            var answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) if (f.GetType().Name == "MessageBoxForm") f.DialogResult = DialogResult.Yes; };
+            answer.Start();
+            var close = Field<LinkLabel>(window, "lbtnClose");
+            Call(window, "lbtnClose_LinkClicked_1", close, new LinkLabelLinkClickedEventArgs(close.Links[0]));
+            answer.Stop();
+            Assert.True(window.IsDisposed);
         }
 
         [Fact]
