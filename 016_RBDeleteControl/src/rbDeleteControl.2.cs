@@ -505,7 +505,8 @@ namespace RBDeleteControl
                             }
                             else
                             {
-                                strNodeValue = filepath.Substring(0, 3);
+                                // the drive ("C:\"); a path without a drive (Mono's) has "\" or "/" as its root
+                                strNodeValue = filepath.Substring(0, filepath.IndexOf(':') == 1 ? 3 : 1);
                             }
 
                             // Exchange entries are added without the timestamp suffix. Every other
@@ -898,7 +899,8 @@ namespace RBDeleteControl
                             }
                             else
                             {
-                                strNodeValue = filepath.Substring(0, 3);
+                                // the drive ("C:\"); a path without a drive (Mono's) has "\" or "/" as its root
+                                strNodeValue = filepath.Substring(0, filepath.IndexOf(':') == 1 ? 3 : 1);
                             }
 
                             if (strNodeValue == "Exchange Server")

@@ -67,6 +67,7 @@ namespace RBDeleteControl
             RBrestoreUI.Checked += RBrestoreUI_Checked;
             RBrestoreUI.DeleteStarted += RBrestoreUI_DeleteStarted;
             RBrestoreUI.Cancelled += (s, e) => Close();
+            FormClosed += rbDeleteControl_FormClosed;
             Load += rbDeleteControl_Load;
             ResumeLayout(false);
         }
@@ -89,6 +90,14 @@ namespace RBDeleteControl
             DataTable sets = get_Data("SELECT [Name] FROM [SetNames] ORDER BY [Name]");
             if (sets != null) RBrestoreUI.SetBackupSets(sets.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
             RBrestoreUI.AddStatus(bSwitchDelete ? "Select files to delete" : "Select files to restore");
+        }
+
+        /// <summary>Closed (Cancel or the window's own close): the files left marked are unmarked, as the list shows them
+        /// unmarked the next time.</summary>
+        private void rbDeleteControl_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            try { ExecuteCatalog("UPDATE [Catalog] SET [Delete] = 0 WHERE [Delete] <> 0"); }
+            catch (Exception ex) { Manager.WriteLog("ERROR in rbDeleteControl_FormClosed() - " + ex.Message); }
         }
 
         /// <summary>Runs one catalog statement with its values as parameters.</summary>

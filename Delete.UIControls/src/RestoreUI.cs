@@ -22,7 +22,7 @@ namespace Delete.UIControls
         private ComboBox cmbBackupSet = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 160 };
         private TextBox txtSearch = new TextBox { Width = 150 };
         private ComboBox cmbDate = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 110 };
-        private DateTimePicker dtpFrom = new DateTimePicker { Width = 110 }, dtpTo = new DateTimePicker { Width = 110 };
+        private DateTimePicker dtpFrom = new DateTimePicker { Width = 110, Format = DateTimePickerFormat.Short }, dtpTo = new DateTimePicker { Width = 110, Format = DateTimePickerFormat.Short };
         private ComboBox cmbLocation = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 80 };
         private CheckBox chkLatest = new CheckBox { Text = "Latest versions only", AutoSize = true };
         private Button btnSearch = new Button { Text = "Search" }, btnDelete = new Button { Text = "Delete" }, btnCancel = new Button { Text = "Cancel" };
@@ -38,7 +38,8 @@ namespace Delete.UIControls
             cmbLocation.SelectedIndex = 0;
             cmbBackupSet.Items.Add("All");
             cmbBackupSet.SelectedIndex = 0;
-            var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 34 };
+            // as high as its controls need where the window is too narrow for one row (Mono's larger font)
+            var top = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             top.Controls.AddRange(new Control[] { cmbBackupSet, txtSearch, cmbDate, dtpFrom, dtpTo, cmbLocation, chkLatest, btnSearch });
             var bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };
             bottom.Controls.AddRange(new Control[] { btnDelete, btnCancel, lblStatus });
@@ -52,20 +53,20 @@ namespace Delete.UIControls
             {
                 if (bChecking) return;
                 bChecking = true;
-                try
-                {
-                    // a file node marks that file; a category node marks every file under it
-                    foreach (TreeNode n in e.Node.Tag is cRestore ? new[] { e.Node } : e.Node.Nodes.Cast<TreeNode>().ToArray())
-                    {
-                        n.Checked = e.Node.Checked;
-                        Checked?.Invoke(this, new R.FileIDEventArgs(((cRestore)n.Tag).RcdID, n.Checked));
-                    }
-                }
+                try { Mark(e.Node, e.Node.Checked); }
                 finally { bChecking = false; }
             };
         }
 
         private bool bChecking;
+
+        /// <summary>A file node marks that file; a drive, plug-in or folder node marks every file under it.</summary>
+        private void Mark(TreeNode node, bool bMark)
+        {
+            node.Checked = bMark;
+            if (node.Tag is cRestore item) Checked?.Invoke(this, new R.FileIDEventArgs(item.RcdID, bMark));
+            foreach (TreeNode n in node.Nodes) Mark(n, bMark);
+        }
 
         public void SetBackupSets(IEnumerable<string> names)
         {
@@ -96,13 +97,18 @@ namespace Delete.UIControls
             });
         }
 
-        /// <summary>Lists one found file under its category node (drive, plug-in or virtual machine).</summary>
+        /// <summary>Lists one found file under its category node (drive, plug-in or virtual machine), in a node for each
+        /// folder of its path below the category. sShortName is the path, with " - " and the backup date for a file.</summary>
         public void DelegateAddItem(string sCategory, string sShortName, cRestore item)
         {
             if (item == null) return;
             cRestoreList.Add(item);
-            TreeNode cat = tvFiles.Nodes[sCategory] ?? tvFiles.Nodes.Add(sCategory, sCategory);
-            cat.Nodes.Add(item.RcdID.ToString(), sShortName).Tag = item;
+            TreeNode node = tvFiles.Nodes[sCategory] ?? tvFiles.Nodes.Add(sCategory, sCategory);
+            string path = sShortName.StartsWith(item.FileName) ? item.FileName : sShortName;
+            string[] parts = path.Substring(path.StartsWith(sCategory) ? sCategory.Length : 0).Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int i = 0; i < parts.Length - 1; i++)
+                node = node.Nodes[parts[i]] ?? node.Nodes.Add(parts[i], parts[i]);
+            node.Nodes.Add(item.RcdID.ToString(), parts.Length == 0 ? sShortName : parts[parts.Length - 1] + sShortName.Substring(path.Length)).Tag = item;
         }
 
         public new void SearchFinishedDelegate()

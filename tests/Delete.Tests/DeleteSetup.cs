@@ -53,19 +53,21 @@ namespace Delete.Tests
                     pref.Parameters.AddWithValue("?", v);
                 pref.ExecuteNonQuery();
                 new OleDbCommand("INSERT INTO [SetNames]([Name]) VALUES ('Documents')", db).ExecuteNonQuery();
-                foreach (string name in new[] { "report.txt", "todo.txt", "cat.jpg" })
-                    BackedUp(db, name);
+                foreach (string rel in new[] { "docs/report.txt", "docs/notes/todo.txt", "pics/cat.jpg" })
+                    BackedUp(db, rel);
             }
         }
 
-        /// <summary>A file the backup stored as /set1/F&lt;n&gt;.x01 on the server and cataloged.</summary>
-        void BackedUp(OleDbConnection db, string name)
+        /// <summary>A file of /tmp/data (a path without a drive, as a backup under Mono catalogs it) that the backup stored
+        /// as /set1/F&lt;n&gt;.x01 on the server and cataloged.</summary>
+        void BackedUp(OleDbConnection db, string rel)
         {
+            string name = Path.GetFileName(rel);
             string store = "F" + (Ids.Count + 1) + ".x01";
             Directory.CreateDirectory(Path.Combine(Storage, "alice", "set1"));
             File.WriteAllText(StoreFile(store), name);
             var ins = new OleDbCommand("INSERT INTO [Catalog]([DateStamp], [SetNameID], [Extension], [File], [Restore], [Delete], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [OrigSize], [PrepSize], [EncryptMethod], [SubFolder], [Patch], [Plugin], [BackupLocation], [LPathID]) VALUES (?, 1, 'x01', ?, 0, 0, 2, '32', ?, 1, ?, 10, 10, 7, '/set1', 0, '', '1000', 0)", db);
-            foreach (object v in new object[] { new DateTime(2026, 12, 1, 8, 0, 0).AddHours(Ids.Count), name, @"C:\docs\" + name, store })
+            foreach (object v in new object[] { new DateTime(2026, 12, 1, 8, 0, 0).AddHours(Ids.Count), name, "/tmp/data/" + rel, store })
                 ins.Parameters.AddWithValue("?", v);
             ins.ExecuteNonQuery();
             Ids[name] = Convert.ToInt64(new OleDbCommand("SELECT MAX([ID]) FROM [Catalog]", db).ExecuteScalar());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Delete.UIControls;
@@ -26,7 +27,12 @@ namespace Delete.Tests
 
         static TreeNode[] Files(RestoreUI ui)
         {
-            return Field<TreeView>(ui, "tvFiles").Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).ToArray();
+            return Nodes(Field<TreeView>(ui, "tvFiles").Nodes).Where(n => n.Tag is cRestore).ToArray();
+        }
+
+        static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
         }
 
         void Mark(RestoreUI ui, params string[] names)
@@ -41,10 +47,25 @@ namespace Delete.Tests
             using (var window = new rbDeleteControl())
             {
                 RestoreUI ui = Open(window);
-                Assert.Equal(new[] { @"C:\docs\cat.jpg", @"C:\docs\report.txt", @"C:\docs\todo.txt" }, Files(ui).Select(n => ((cRestore)n.Tag).FileName).OrderBy(f => f));
+                Assert.Equal(new[] { "/tmp/data/docs/notes/todo.txt", "/tmp/data/docs/report.txt", "/tmp/data/pics/cat.jpg" }, Files(ui).Select(n => ((cRestore)n.Tag).FileName).OrderBy(f => f));
                 Assert.StartsWith("Select files to delete (3", Field<Label>(ui, "lblStatus").Text);
                 Mark(ui, "todo.txt");
                 Assert.Equal(new[] { setup.Ids["todo.txt"] }, setup.CatalogIds("WHERE [Delete] = -1"));
+            }
+        }
+
+        [Fact]
+        public void Search_lists_the_files_under_their_folders_and_a_folder_mark_flags_every_file_in_it()
+        {
+            using (var window = new rbDeleteControl())
+            {
+                RestoreUI ui = Open(window);
+                TreeNode root = Field<TreeView>(ui, "tvFiles").Nodes.Cast<TreeNode>().Single();
+                Assert.Equal("/", root.Text);
+                TreeNode docs = root.Nodes["tmp"].Nodes["data"].Nodes["docs"];
+                Assert.Equal(new[] { "notes", "report.txt - " }, docs.Nodes.Cast<TreeNode>().Select(n => n.Text.Substring(0, Math.Min(n.Text.Length, 13))));
+                docs.Checked = true;
+                Assert.Equal(new[] { setup.Ids["report.txt"], setup.Ids["todo.txt"] }, setup.CatalogIds("WHERE [Delete] = -1"));
             }
         }
 
@@ -58,7 +79,7 @@ namespace Delete.Tests
             Assert.False(System.IO.File.Exists(setup.StoreOf("todo.txt")));
             Assert.True(System.IO.File.Exists(setup.StoreOf("report.txt")));
             Assert.Equal(new[] { setup.Ids["report.txt"] }, setup.CatalogIds());
-            Assert.Equal(new[] { @"C:\docs\report.txt" }, Files(ui).Select(n => ((cRestore)n.Tag).FileName));
+            Assert.Equal(new[] { "/tmp/data/docs/report.txt" }, Files(ui).Select(n => ((cRestore)n.Tag).FileName));
         }
 
         [Fact]
@@ -94,6 +115,7 @@ namespace Delete.Tests
             Assert.True(window.IsDisposed);
             Assert.True(System.IO.File.Exists(setup.StoreOf("todo.txt")));
             Assert.Equal(3, setup.CatalogIds().Length);
+            Assert.Empty(setup.CatalogIds("WHERE [Delete] <> 0"));
         }
     }
 }
