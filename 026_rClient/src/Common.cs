@@ -250,8 +250,6 @@ namespace rClient
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
             Global.LocalMirrorPath = r.GetRegKeyValue(p, "LocalTransferPath", "");
             Global.LocalMirror = Global.LocalMirrorPath != "";
-            // the set LoadBackupSet last loaded: the start-up set (DBModule.StartupSet falls back to the first one)
-            int.TryParse(r.GetRegKeyValue(p, "BackupSet", "0"), out Global.StartupSetID);
         }
 
         /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>

@@ -124,8 +124,9 @@ namespace rClient
                 CallReg();
 
                 LoadPlugins();
+                // the set LoadBackupSet last loaded (Settings BackupSet) opens again: StartupSet falls back to the first one
+                int.TryParse(rKey.GetRegKeyValue(Global.REMOTE_BACKUP_SETTINGS, "BackupSet", "0"), out Global.StartupSetID);
                 Global.StartupSetID = DBModule.StartupSet(Global.StartupSetID);
-                DBModule.LoadGlobalArray(Global.StartupSetID);
                 LoadBackupSet(Global.StartupSetID);
                 LockOptions();
 
