@@ -156,17 +156,23 @@ public class rClientTests : IDisposable
         }
     }
 
+    /// <summary>A set chosen in the set combo, which has the focus first (Mono raises no MouseClick on it).</summary>
+    static ComboBox Choose(frmRbclient f, int setId)
+    {
+        ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
+        sets.Focus();
+        sets.SelectedValue = setId;
+        Application.DoEvents();
+        return sets;
+    }
+
     [Fact]
     public void SwitchSet_LoadsItsSelectionAndAutoSelect()
     {
         Registered();
         using (frmRbclient f = Open())
         {
-            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
-            // a choice in the combo, which has the focus first (Mono raises no MouseClick on it)
-            sets.Focus();
-            sets.SelectedValue = 2;
-            Application.DoEvents();
+            ComboBox sets = Choose(f, 2);
             Assert.Equal(2, Global.StartupSetID);
             Assert.Equal("Photos", Global.StartupSetName);
             Assert.True(CBUSet.AutoSelect);
@@ -188,10 +194,7 @@ public class rClientTests : IDisposable
         Registered();
         using (frmRbclient f = Open())
         {
-            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
-            sets.Focus();
-            sets.SelectedValue = 2;
-            Application.DoEvents();
+            Choose(f, 2);
             Global.bCBClosing = true;
             f.Close();
         }
@@ -215,10 +218,7 @@ public class rClientTests : IDisposable
             ShowFolder(f).Selected = true;
             Set(f, "mFocus", 2);
             Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty);
-            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
-            sets.Focus();
-            sets.SelectedValue = 2;
-            Application.DoEvents();
+            ComboBox sets = Choose(f, 2);
             Assert.Equal(0, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
             Global.OldBackupSetName = "Photos";
             Call(new frmDeleteBackupSet(), "btnOK_Click", null, EventArgs.Empty);
