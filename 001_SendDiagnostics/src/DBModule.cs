@@ -32,4 +32,13 @@ namespace SendDiag
             }
         }
     }
+
+    /// <summary>The product's DES string cipher as SendDiagnostics calls it: a stored credential of the newer (hex) scheme.</summary>
+    public static class DESBytes
+    {
+        public static string DecryptStringNew(string s)
+        {
+            return Crypto.StringCheckAndDecrypt(s);
+        }
+    }
 }

@@ -325,7 +325,7 @@ namespace SendDiagnostics
                     if (dsPref != null)
                     {
                         if (dsPref.Tables[0].Rows.Count > 0)
-                            Username = new DESBytes.clsDESBytes().DecryptBYTES(Conversions.ToString(RuntimeHelpers.GetObjectValue(Interaction.IIf(!object.ReferenceEquals(dsPref.Tables[0].Rows[0]["FtpLogin"], DBNull.Value), RuntimeHelpers.GetObjectValue(dsPref.Tables[0].Rows[0]["FtpLogin"]), ""))));
+                            Username = SendDiag.DESBytes.DecryptStringNew(Conversions.ToString(RuntimeHelpers.GetObjectValue(Interaction.IIf(!object.ReferenceEquals(dsPref.Tables[0].Rows[0]["FtpLogin"], DBNull.Value), RuntimeHelpers.GetObjectValue(dsPref.Tables[0].Rows[0]["FtpLogin"]), ""))));
                     }
                     string sPathx = SendDiag.DBModule.AppendBS(My.MyProject.Application.Info.DirectoryPath) + "SupportPack.zip";
                     string uploadFileName = strSerialNo + Username + DateAndTime.Now.Ticks.ToString() + ".zip";

@@ -562,10 +562,10 @@ namespace ZalroVel
                             if (strCloudType == (int)RBSysConstants.CloudType.S3 || strCloudType == (int)RBSysConstants.CloudType.S3_Compatible)
                             {
                                 Sch_Prop.S3ID = Convert.ToInt32(dtCloudDrive.Rows[i]["CloudID"].ToString());
-                                rbAWSAccessKey = Convert.ToString(dtCloudDrive.Rows[i]["AccessKey"].ToString());
-                                rbAWSSecretKey = Convert.ToString(dtCloudDrive.Rows[i]["SecretKey"].ToString());
-                                rbAWSBucketName = Convert.ToString(dtCloudDrive.Rows[i]["BucketName"].ToString());
-                                rbAWSRegionEndpoint = Convert.ToString(dtCloudDrive.Rows[i]["Region"].ToString());
+                                rbAWSAccessKey = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["AccessKey"].ToString());
+                                rbAWSSecretKey = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["SecretKey"].ToString());
+                                rbAWSBucketName = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["BucketName"].ToString());
+                                rbAWSRegionEndpoint = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["Region"].ToString());
                             }
                             else if (strCloudType == (int)RBSysConstants.CloudType.GoogleDrive)
                             {
@@ -582,11 +582,11 @@ namespace ZalroVel
                             else if (strCloudType == (int)RBSysConstants.CloudType.Dropbox)
                             {
                                 Sch_Prop.DBXID = Convert.ToInt32(dtCloudDrive.Rows[i]["CloudID"].ToString());
-                                Dropbox_AccessKey = Convert.ToString(dtCloudDrive.Rows[i]["AccessKey"].ToString());
-                                Dropbox_SecretKey = Convert.ToString(dtCloudDrive.Rows[i]["SecretKey"].ToString());
+                                Dropbox_AccessKey = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["AccessKey"].ToString());
+                                Dropbox_SecretKey = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["SecretKey"].ToString());
                                 Dropbox_RedirectUri = Convert.ToString(dtCloudDrive.Rows[i]["Dropbox_RedirectUri"].ToString());
-                                Dropbox_AccessToken = Convert.ToString(dtCloudDrive.Rows[i]["Dropbox_AccessToken"].ToString());
-                                Dropbox_RefreshToken = Convert.ToString(dtCloudDrive.Rows[i]["Dropbox_RefreshToken"].ToString());
+                                Dropbox_AccessToken = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["Dropbox_AccessToken"].ToString());
+                                Dropbox_RefreshToken = Crypto.StringCheckAndDecrypt(dtCloudDrive.Rows[i]["Dropbox_RefreshToken"].ToString());
                             }
                         }
                     }

@@ -25,7 +25,6 @@ namespace ZalroVel
                 "", "SetNames");
                 if (dt != null)
                 {
-                    cCryptoSys oCrypto = new cCryptoSys();
                     // With no matching row, every setting keeps whatever value it held before the
                     // call.
                     if (dt.Rows.Count > 0)
@@ -41,14 +40,14 @@ namespace ZalroVel
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.IsOneDriveCorporateAccount: " + BackupSetUp_INI_Info.IsOneDriveCorporateAccount.ToString(), LOG3, DEBUG_LOG, "S");
                         // A null column becomes an empty string without being decrypted. The same
                         // rule holds for the tenant, user and token columns.
-                        BackupSetUp_INI_Info.OneDriveClientID = (dt.Rows[0]["OneDriveClientID"] != DBNull.Value) ? oCrypto.stringDecrypt((string)dt.Rows[0]["OneDriveClientID"], "DECRYPTION_KEY_PLACEHOLDER") : string.Empty;
+                        BackupSetUp_INI_Info.OneDriveClientID = (dt.Rows[0]["OneDriveClientID"] != DBNull.Value) ? Crypto.StringCheckAndDecrypt((string)dt.Rows[0]["OneDriveClientID"]) : string.Empty;
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.OneDriveClientID: " + BackupSetUp_INI_Info.OneDriveClientID, LOG3, DEBUG_LOG, "S");
-                        BackupSetUp_INI_Info.OneDriveClientSecret = (dt.Rows[0]["OneDriveClientSecret"] != DBNull.Value) ? oCrypto.stringDecrypt((string)dt.Rows[0]["OneDriveClientSecret"], "DECRYPTION_KEY_PLACEHOLDER") : string.Empty;
+                        BackupSetUp_INI_Info.OneDriveClientSecret = (dt.Rows[0]["OneDriveClientSecret"] != DBNull.Value) ? Crypto.StringCheckAndDecrypt((string)dt.Rows[0]["OneDriveClientSecret"]) : string.Empty;
                         // Only whether the secret is present is logged, never its value.
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.OneDriveClientSecret: " + (string.IsNullOrEmpty(BackupSetUp_INI_Info.OneDriveClientSecret) ? "<empty>" : "<set>"), LOG3, DEBUG_LOG, "S");
-                        BackupSetUp_INI_Info.OneDriveTenantID = (dt.Rows[0]["OneDriveTenantID"] != DBNull.Value) ? oCrypto.stringDecrypt((string)dt.Rows[0]["OneDriveTenantID"], "DECRYPTION_KEY_PLACEHOLDER") : string.Empty;
+                        BackupSetUp_INI_Info.OneDriveTenantID = (dt.Rows[0]["OneDriveTenantID"] != DBNull.Value) ? Crypto.StringCheckAndDecrypt((string)dt.Rows[0]["OneDriveTenantID"]) : string.Empty;
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.OneDriveTenantID: " + BackupSetUp_INI_Info.OneDriveTenantID, LOG3, DEBUG_LOG, "S");
-                        BackupSetUp_INI_Info.ONEDRIVE_USER_ID = (dt.Rows[0]["OneDriveUserID"] != DBNull.Value) ? oCrypto.stringDecrypt((string)dt.Rows[0]["OneDriveUserID"], "DECRYPTION_KEY_PLACEHOLDER") : string.Empty;
+                        BackupSetUp_INI_Info.ONEDRIVE_USER_ID = (dt.Rows[0]["OneDriveUserID"] != DBNull.Value) ? Crypto.StringCheckAndDecrypt((string)dt.Rows[0]["OneDriveUserID"]) : string.Empty;
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.ONEDRIVE_USER_ID: " + BackupSetUp_INI_Info.ONEDRIVE_USER_ID, LOG3, DEBUG_LOG, "S");
                         // The root folder is taken only for business accounts. Otherwise
                         // ONEDRIVE_ROOTFOLDER_NAME keeps its earlier value, and that earlier value
@@ -56,7 +55,7 @@ namespace ZalroVel
                         if (BackupSetUp_INI_Info.IsOneDriveCorporateAccount)
                         { ONEDRIVE_ROOTFOLDER_NAME = (dt.Rows[0]["OneDriveUserRootFolder"] != DBNull.Value) ? (string)dt.Rows[0]["OneDriveUserRootFolder"] : string.Empty; }
                         log.WriteLog("LoadOneDriveParamaters() => ONEDRIVE_ROOTFOLDER_NAME: " + ONEDRIVE_ROOTFOLDER_NAME, LOG3, DEBUG_LOG, "S");
-                        BackupSetUp_INI_Info.OneDriveAccessToken = (dt.Rows[0]["ODAccessToken"] != DBNull.Value) ? oCrypto.stringDecrypt((string)dt.Rows[0]["ODAccessToken"], "DECRYPTION_KEY_PLACEHOLDER") : string.Empty;
+                        BackupSetUp_INI_Info.OneDriveAccessToken = (dt.Rows[0]["ODAccessToken"] != DBNull.Value) ? Crypto.StringCheckAndDecrypt((string)dt.Rows[0]["ODAccessToken"]) : string.Empty;
                         // Only whether the token is present is logged, never its value.
                         log.WriteLog("LoadOneDriveParamaters() => BackupSetUp_INI_Info.OneDriveAccessToken: " + (string.IsNullOrEmpty(BackupSetUp_INI_Info.OneDriveAccessToken) ? "<empty>" : "<set>"), LOG3, DEBUG_LOG, "S");
                     }

@@ -59,6 +59,18 @@ namespace rClient
             return i >= 0 ? s.Substring(0, i) : s;
         }
 
+        /// <summary>The encryption key as Preferences' ValidateKey takes it for the method: padded with Chr(219) to the
+        /// method's length (Blowfish 1 to 56 characters as it is; no length for the others); null when it is too long.</summary>
+        public static string FitKey(string sKey, int iMethod)
+        {
+            int size = iMethod >= 0 && iMethod < KeySize.Length ? KeySize[iMethod] : 0;
+            if (size == 0) return sKey;
+            if (sKey.Length > size) return null;
+            return iMethod == 4 ? sKey : sKey.PadRight(size, Chr(219));
+        }
+
+        private static readonly int[] KeySize = { 8, 0, 8, 24, 56, 16, 24, 32 };
+
         /// <summary>Encrypts a stored credential with the newer scheme unless it is already encrypted.</summary>
         public static string EncryptAndCheck(string s)
         {
@@ -250,13 +262,17 @@ namespace rClient
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
         }
 
-        /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>
+        /// <summary>Writes the Settings values the Preferences dialog and the key step change (bAll: every one): with them the
+        /// backup key as Zalrovel and restore read it, NP_UKey the key and NP_HKey its hex, each in the DESBytes scheme.</summary>
         public static void SaveRegValues(bool bAll)
         {
             RBCommon.RKey r = new RBCommon.RKey();
             string p = Global.REMOTE_BACKUP_SETTINGS;
             r.SetRegKeyValue(p, "Culture", Global.strCulture);
             r.SetRegKeyValue(p, "C2DPath", Global.C2DPath);
+            string sKey = Crypto.StringCheckAndDecrypt(Preferences.EncryptPW ?? "");
+            r.SetRegKeyValue(p, "NP_UKey", Crypto.StringEncrypt_DotNet(sKey));
+            r.SetRegKeyValue(p, "NP_HKey", Crypto.StringEncrypt_DotNet(RBCommon.RKey.String2Hex(sKey)));
             if (bAll)
             {
                 r.SetRegKeyValue(p, "ClientDB", Global.ClientDB);

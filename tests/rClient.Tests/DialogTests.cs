@@ -15,7 +15,7 @@ using Xunit;
 public class DialogTests : IDisposable
 {
     const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
-    static readonly string[] Names = { "ClientDB", "LOGFolder", "LocalTransferPath" };
+    static readonly string[] Names = { "ClientDB", "LOGFolder", "LocalTransferPath", "NP_UKey", "NP_HKey", "C2DPath", "Culture" };
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbd-" + Guid.NewGuid().ToString("N")) + "/";
     readonly object[] saved;
     readonly Timer dismiss = new Timer { Interval = 100 };
@@ -74,7 +74,7 @@ public class DialogTests : IDisposable
     {
         string storage = Path.Combine(dir, "server");
         Directory.CreateDirectory(storage);
-        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=\nStatus=Active\n");
+        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=group1\nStatus=Active\n");
         FtpServer server = new FtpServer(storage, 0);
         server.Start();
         try
@@ -83,20 +83,31 @@ public class DialogTests : IDisposable
             frmRegistration.USERNAME = "alice";
             frmRegistration.PASSWORD = "wrong";
             frmRegistration.AUTHENTICATION = "";
-            frmEncryptionKey f = new frmEncryptionKey();
-            foreach (string name in new[] { "txtEncryptionKey", "txtConfirmKey" })
-                ((TextBox)typeof(frmEncryptionKey).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).Text = "k3y-of-mine";
-            Click(f);
+            Func<frmEncryptionKey> form = () =>
+            {
+                frmEncryptionKey k = new frmEncryptionKey();
+                foreach (string name in new[] { "txtEncryptionKey", "txtConfirmKey" })
+                    ((TextBox)typeof(frmEncryptionKey).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(k)).Text = "k3y";
+                return k;
+            };
+            frmEncryptionKey f = form();
+            Modal(f);
             Assert.Equal(1, messages);
+            Assert.Equal(DialogResult.Retry, f.DialogResult); // back to the registration form
             DBModule.LoadPreferences();
             Assert.Equal("DEMO", rClient.Preferences.EncryptPW); // the gate stays closed
 
             frmRegistration.PASSWORD = "secret";
-            Click(f);
+            Modal(form());
             DBModule.LoadPreferences();
-            Assert.Equal("k3y-of-mine", rClient.Preferences.EncryptPW);
+            // the new catalog's method (DES, 8 characters): the key padded as Preferences pads it
+            string key = "k3y" + new string((char)219, 5);
+            Assert.Equal(key, rClient.Preferences.EncryptPW);
             Assert.Equal(("127.0.0.1", "alice", "secret", server.Port.ToString()), (rClient.Preferences.ServerURL, rClient.Preferences.FTPLogin, rClient.Preferences.FTPPassword, rClient.Preferences.FTPPort));
             Assert.NotEqual("alice", Rows("SELECT [FTPLogin] FROM [Preferences]").Rows[0][0]); // stored encrypted
+            // the engine's key pair in the Settings key, as Zalrovel decrypts it
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(Settings))
+                Assert.Equal((key, RBCommon.RKey.String2Hex(key)), (new DESBytes.clsDESBytes().DecryptBYTES((string)k.GetValue("NP_UKey")), new DESBytes.clsDESBytes().DecryptBYTES((string)k.GetValue("NP_HKey"))));
         }
         finally { server.Stop(); }
     }

@@ -198,8 +198,9 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
 
     void SavedLogin(string prefix, int port, string user, string pass)
     {
-        new DBModule().update_Data("UPDATE [SetNames] SET [" + prefix + "Instance] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [" + prefix + "Port] = '" + Crypto.StringEncrypt_DotNet(port.ToString()) +
-            "', [" + prefix + "User] = '" + Crypto.StringEncrypt_DotNet(user) + "', [" + prefix + "Pass] = '" + Crypto.StringEncrypt_DotNet(pass) + "'");
+        // as frmPSQLLogin keeps it: server and port as they are, the login with the CryptoSys string cipher
+        new DBModule().update_Data("UPDATE [SetNames] SET [" + prefix + "Instance] = '127.0.0.1', [" + prefix + "Port] = '" + port +
+            "', [" + prefix + "User] = '" + RBCommon.RKey.StringEncrypt(user) + "', [" + prefix + "Pass] = '" + RBCommon.RKey.StringEncrypt(pass) + "'");
     }
 
     [Fact]

@@ -1,8 +1,9 @@
 // The client's encryption key form, opened after frmRegistration (Register) and by CheckAndEncryptNewDatabase: the
 // key that encrypts the backed-up files, entered twice. OK logs in to the backup server with the registration's
 // server, username and password (the product login: USER/PASS encrypted with the key of the welcome banner, then
-// ACCT); only an accepted login stores the registration and the key in Preferences, so the registration gate stays
-// closed until the server takes the account.
+// ACCT); only an accepted login stores the registration and the key in Preferences (and the key in the Settings as
+// Preferences saves it), so the registration gate stays closed until the server takes the account. A refused login
+// closes the form: the registration form comes back.
 using System;
 using System.Windows.Forms;
 using Dart.PowerTCP.Ftp;
@@ -44,6 +45,12 @@ namespace rClient
                 Message(T("keyform", "KeyMatch", "The encryption keys entered do not match. Please confirm your key."));
                 return;
             }
+            sKey = Common.FitKey(sKey, Preferences.EncryptMethod);
+            if (sKey == null)
+            {
+                Message(T("keyform", "KeyLength", "The encryption key is too long for the encryption method. Please enter a shorter key."));
+                return;
+            }
             // the registration's values: plain from frmRegistration, stored (encrypted) ones from CheckAndEncryptNewDatabase
             string sURL = Crypto.StringCheckAndDecrypt(frmRegistration.BACKUP_SERVER_URL ?? "").Trim();
             string sUser = Crypto.StringCheckAndDecrypt(frmRegistration.USERNAME ?? "").Trim();
@@ -65,11 +72,15 @@ namespace rClient
             {
                 Logs.WriteLog("frmEncryptionKey login failed: " + sError, 0, 0);
                 Message(T("keyform", "LoginFailed", "The Backup Server did not accept the registration") + ":" + Environment.NewLine + sError);
+                // back to the registration form to correct it: the registration gate starts the client again
+                DialogResult = DialogResult.Retry;
+                Close();
                 return;
             }
             DBModule.Execute("UPDATE [Preferences] SET [ServerURL] = @p0, [FTPURL] = @p0, [FTPPort] = @p1, [UserLogin] = @p2, [FTPLogin] = @p2, [UserPassword] = @p3, [FTPPassword] = @p3, [Authentication] = @p4, [EncryptPW] = @p5",
                 Common.EncryptAndCheck(sURL), port.ToString(), Common.EncryptAndCheck(sUser), Common.EncryptAndCheck(sPassword), Common.EncryptAndCheck(sAccount), Common.EncryptAndCheck(sKey));
             DBModule.LoadPreferences();
+            Common.SaveRegValues(false);
             Global.RequestKey = false;
             Logs.WriteLog("Registration saved for " + sUser + " at " + sURL + ":" + port, 0, 0);
             DialogResult = DialogResult.OK;

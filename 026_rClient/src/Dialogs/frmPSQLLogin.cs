@@ -1,6 +1,7 @@
 // frmPSQLLogin: the login of the PostgreSQL and MySQL plug-in nodes (Global.PSQLServer or Global.MySQLServer names
 // the server). Connect opens Global.PSQLConnection or Global.MySQLConnection (Npgsql, MySql.Data) and keeps the login
-// in the set's SetNames row (PSQL*/MySQL* columns, as DBModule.LoadParameters reads them).
+// in the set's SetNames row (PSQL*/MySQL* columns: server and port as they are, user and password with the CryptoSys
+// string cipher, as Zalrovel reads them).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -78,7 +79,7 @@ namespace rClient
                 }
                 if (DBModule.CheckColumnExists("SetNames", prefix + "Instance"))
                     DBModule.Execute("UPDATE [SetNames] SET [" + prefix + "Instance] = @p0, [" + prefix + "Port] = @p1, [" + prefix + "User] = @p2, [" + prefix + "Pass] = @p3 WHERE [ID] = @p4",
-                        Crypto.StringEncrypt_DotNet(sServer), Crypto.StringEncrypt_DotNet(sPort), Crypto.StringEncrypt_DotNet(sUser), Crypto.StringEncrypt_DotNet(sPassword), lngSetID);
+                        sServer, sPort, RBCommon.RKey.StringEncrypt(sUser), RBCommon.RKey.StringEncrypt(sPassword), lngSetID);
                 return true;
             }
             catch (Exception ex)
