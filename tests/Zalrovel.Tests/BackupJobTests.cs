@@ -80,7 +80,7 @@ namespace Zalrovel.Tests
                 "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, '" + Path.GetDirectoryName(data) + "', 'data', '', 2, 2)",
                 "INSERT INTO [Preferences]([FTPLogin], [FTPPassword], [ServerURL], [FTPPort], [Authentication], [TempPath], [PatchRefPath], [EncryptPW], [EncryptMethod], [HowHeard]) VALUES ('" +
                     enc("alice") + "', '" + enc("s3cret") + "', '" + enc("127.0.0.1") + "', '" + server.Port + "', '" + enc("grp1") + "', '" + Path.Combine(Work, "temp") + "', '" +
-                    Path.Combine(Work, "temp") + "', '0123456789abcdef0123456789abcdef', 7, '')");
+                    Path.Combine(Work, "temp") + "', '" + enc("0123456789abcdef0123456789abcdef") + "', 7, '')");
             // the installer's templates: a transaction database and the list of them (DBTemp)
             Sql(Path.Combine(app, "TempDB", "tempDB.mdb"),
                 "CREATE TABLE [Catalog]([ID] COUNTER PRIMARY KEY, " + CatalogColumns + ")",
