@@ -100,8 +100,8 @@ public class DialogTests : IDisposable
             frmRegistration.PASSWORD = "secret";
             Modal(form());
             DBModule.LoadPreferences();
-            // the new catalog's method (DES, 8 characters): the key padded as Preferences pads it
-            string key = "k3y" + new string((char)219, 5);
+            // the new catalog's method (AES-128, 16 characters): the key padded as Preferences pads it
+            string key = "k3y" + new string((char)219, 13);
             Assert.Equal(key, rClient.Preferences.EncryptPW);
             Assert.Equal(("127.0.0.1", "alice", "secret", server.Port.ToString()), (rClient.Preferences.ServerURL, rClient.Preferences.FTPLogin, rClient.Preferences.FTPPassword, rClient.Preferences.FTPPort));
             Assert.NotEqual("alice", Rows("SELECT [FTPLogin] FROM [Preferences]").Rows[0][0]); // stored encrypted
