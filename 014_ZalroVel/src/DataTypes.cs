@@ -299,14 +299,22 @@ namespace ZalroVel
             return con;
         }
 
-        /// <summary>Runs a SELECT and returns its rows in a table of that name.</summary>
-        public static DataTable get_Data(string sQuery, string sTableName)
+        /// <summary>Runs a SELECT (its values, if any, given as ? parameters) and returns its rows in a table of that name.</summary>
+        public static DataTable get_Data(string sQuery, string sTableName, params object[] args)
         {
             DataTable dt = new DataTable(sTableName);
             using (IDbConnection con = Open())
             using (IDbCommand cmd = con.CreateCommand())
             {
-                cmd.CommandText = sQuery;
+                int n = 0;
+                cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + n++) : sQuery;
+                for (int i = 0; i < args.Length; i++)
+                {
+                    IDbDataParameter p = cmd.CreateParameter();
+                    p.ParameterName = "@p" + i;
+                    p.Value = args[i];
+                    cmd.Parameters.Add(p);
+                }
                 using (IDataReader rd = cmd.ExecuteReader()) dt.Load(rd);
             }
             return dt;

@@ -17,6 +17,8 @@ namespace ZalroVel
             try
             {
                 CheckPauseWindows();
+                // the session clock (the designer's caption is only a sample); other cultures name it in their INI
+                StatuslblTime.Text = (RKey.strCulture != "English US" ? ini_Culture.IniReadValue("frmZalroVel", "StatuslblTime", "Elapsed") : "Elapsed") + ": " + FormattedTimeFromMilliSecond(sw1.Elapsed);
                 bool bTemp = BackupSetUp_INI_Info.OverrideSplit;
                 if (BackupSet_Info.BMR)
                 {

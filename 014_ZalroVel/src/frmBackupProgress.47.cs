@@ -75,11 +75,10 @@ namespace ZalroVel
                     objPrepSet.IsC2DTrans = Sch_Prop.bCopy2Disk;
                     objPrepSet.BackupProgressStatus = sBackupProgressStatus;
 
-                    // An empty status means running. A threshold breach pauses the engine by
-                    // sending "Pause" instead of the empty status. For a non-empty status, only
-                    // "pause" (any case) sets PausePrepration, and other values are passed through
-                    // without changing it.
-                    if (sBackupProgressStatus == "")
+                    // An empty status, or "Resume" after a pause, means running. A threshold breach
+                    // pauses the engine by sending "Pause" instead. Otherwise only "pause" (any case)
+                    // sets PausePrepration, and other values are passed through without changing it.
+                    if (sBackupProgressStatus == "" || sBackupProgressStatus == "Resume")
                     {
                         if (IsBackupThresoldExceed == true)
                         {

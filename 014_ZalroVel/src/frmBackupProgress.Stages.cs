@@ -184,6 +184,9 @@ namespace ZalroVel
             log.WriteLog("Calling tmrSynch_Tick()...", LOG3, SESSION_LOG, "T");
             try
             {
+                // CallSyncProcess stopped tmr_Progress up to a second after its last tick: one more tick brings the
+                // window's figures and the BA_ counters of the audit row to the session's end values
+                tmr_Progress_Tick(this, EventArgs.Empty);
                 if (IsServerBackup && sBackupProgressStatus.ToUpper() != "CANCEL" && !bSessionQuotaLimitReached)
                 {
                     NSync_Progress = "Started";
@@ -198,6 +201,10 @@ namespace ZalroVel
                 ST_TransCompleted = true;
                 UpdateToolStripStatus(sBackupProgressStatus.ToUpper() == "CANCEL" ? "Backup cancelled." : "Backup completed.");
                 log.WriteLog("Backup completed - " + BackupSet_Info.BackupSetName, LOG0, BACKUP_LOG, "T");
+                // View Logs (get_Exception_Info) with the count of the session's exceptions
+                lnkViewLogs.Text = "Exception(s): " + RBScanningDAL.get_Data("SELECT [ID] FROM [BackupAuditLog] WHERE [SetNameID] = ? AND [Extension] = ?", "BackupAuditLog",
+                    BackupSet_Info.SetNameID, BackupSet_Info.Next_Extension.Replace("/", "")).Rows.Count;
+                lnkViewLogs.Visible = true;
                 // the window's own close path (btnCancel_Click once lblClose reads "Close") ends the process
                 lblClose.Text = "Close";
                 if (chkCloseBackupFinish.Checked) btnCancel_Click(this, EventArgs.Empty);

@@ -1082,8 +1082,9 @@ namespace RBSyncPurge
 					}
 				}
 				// This runs once after the loop, even when the loop stopped early for cancel or a
-				// limit.
-				if (KLV_Enabled)
+				// limit. As at the purge steps above, the kept versions move only into a permanent set
+				// there is: without one they stay in their own set.
+				if (KLV_Enabled && !string.IsNullOrEmpty(PermExt))
 					if (isPermUpdate) update_PermFiles();
 
 				// lstPermVersions lives outside this method, so it is cleared after

@@ -304,6 +304,7 @@ namespace ScanLibrary
             {
                 Parallel.ForEach(arrCompItems.ToArray(), sFile =>
                 {
+                    WaitWhilePaused();
                     ParallelProcess();
 
                 });
@@ -320,6 +321,7 @@ namespace ScanLibrary
             {
                 Parallel.ForEach(arrCompItems.ToArray(), sFile =>
                 {
+                    WaitWhilePaused();
                     ParallelProcess_Xceed();
 
                 });

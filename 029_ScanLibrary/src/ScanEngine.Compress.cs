@@ -30,8 +30,16 @@ namespace ScanLibrary
             }
             foreach (cFile item in arrCompItems.ToArray())
             {
+                WaitWhilePaused();
                 if (item.EncryptMethod == 1) ParallelProcess(); else ParallelProcess_Xceed();
             }
+        }
+
+        /// <summary>A paused session (the window's Pause, a pause window, a threshold) holds the pass here: an item
+        /// that ParallelProcess meets while paused is passed over and would stay unprepared.</summary>
+        private void WaitWhilePaused()
+        {
+            while ((sBackupProgressStatus == "Pause" || bIsPausePrepration) && sBackupProgressStatus != "Cancel") System.Threading.Thread.Sleep(200);
         }
 
         /// <summary>

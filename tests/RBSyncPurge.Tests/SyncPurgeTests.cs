@@ -148,6 +148,8 @@ namespace RBSyncPurge.Tests
             Assert.True(new RBSyncPurge().Start_Sync(1, "S4"));
             Assert.Equal(new[] { "F2.rbz", "F3.rbz", "F4.rbz" }, ServerFiles());
             Assert.Equal(new[] { "F2.rbz", "F3.rbz", "F4.rbz" }, CatalogFiles());
+            // no set is permanent: the kept versions stay in their own sets
+            Assert.Equal(new[] { "S2", "S3", "S4" }, Query("SELECT [Extension] FROM [Catalog] ORDER BY [Storename]").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
         }
 
         [Fact]

@@ -205,6 +205,26 @@ namespace ScanLibrary.Tests
         }
 
         [Fact]
+        public void Paused_preparation_waits_and_prepares_every_file_once_resumed()
+        {
+            string dir = Path.Combine(Work, "pause");
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string[] files = Enumerable.Range(1, 3).Select(i => Path.Combine(dir, "src", "f" + i + ".txt")).ToArray();
+            foreach (string f in files) File.WriteAllText(f, f);
+
+            // the window's Pause reaches the engine before the pass; its Resume a second later
+            var engine = Prepare(dir, 4, 0, false, files, (e, mdb) =>
+            {
+                e.BackupProgressStatus = "Pause";
+                e.PausePrepration = true;
+                new Thread(() => { Thread.Sleep(1000); e.PausePrepration = false; e.BackupProgressStatus = "Resume"; }).Start();
+            });
+
+            Assert.Equal(3, engine.FilesPrepared);
+            Assert.Equal(3, Query(Path.Combine(dir, "app", "backup.mdb"), "SELECT * FROM [Catalog]").Rows.Count);
+        }
+
+        [Fact]
         public void Aes_store_opens_only_with_the_key()
         {
             string dir = Path.Combine(Work, "aes");

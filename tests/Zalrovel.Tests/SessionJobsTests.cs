@@ -160,6 +160,26 @@ namespace Zalrovel.Tests
         }
 
         [Fact]
+        public void SessionEndWritesItsLastCountsAndShowsViewLogs()
+        {
+            t.Sql("INSERT INTO [BackupAuditLog]([DateStamp], [SetNameID], [Extension], [Filename], [Exception], [ExcepCode]) VALUES (Now(), 1, '001', 'C:\\data\\file2.txt', 'Access denied', 527)");
+            frmBackupProgress f = InSession();
+            TargetTests.Set(f, "objPrepSet", new ScanLibrary.ScanEngine());
+            TargetTests.Set(f, "IsServerBackup", true);
+            TargetTests.Set(f, "IsScanCompleted", true);
+            TargetTests.Set(f, "isTransCompleted", true);
+            // the upload loop's last counts came after the progress timer's last tick (CallSyncProcess stopped it)
+            TargetTests.Set(f, "intTotalFilesTransferred", 3L);
+            TargetTests.Handler(f, "tmrSynch_Tick");
+            Assert.Equal(3, Convert.ToInt32(Query("SELECT [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Transferred"]));
+            LinkLabel viewLogs = (LinkLabel)TargetTests.Get(f, "lnkViewLogs");
+            // its own visibility: taken off the window, which is not shown here
+            viewLogs.Parent.Controls.Remove(viewLogs);
+            Assert.True(viewLogs.Visible);
+            Assert.Equal("Exception(s): 1", viewLogs.Text);
+        }
+
+        [Fact]
         public void ClosingTheWindowEndsTheTransferHelpers()
         {
             // FormClosing ends the rbsTransfer helper programs of the machine, then the application

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -100,10 +101,33 @@ namespace Zalrovel.Tests
             // the upload loop stays on its row while it reads "Pause"
             Assert.Equal("Pause", t.BackupProgressStatus);
             Assert.Equal("Resume", ((Label)Get(f, "lblPause")).Text);
+            Handler(f, "tmrPrep_Tick");
+            Assert.True(((ScanLibrary.ScanEngine)Get(f, "objPrepSet")).PausePrepration);
             Handler(f, "btnPause_Click");
             Handler(f, "tmrTransfer_Tick");
             Assert.Equal("Resume", t.BackupProgressStatus);
             Assert.Equal("Pause", ((Label)Get(f, "lblPause")).Text);
+            // preparation goes on too
+            Handler(f, "tmrPrep_Tick");
+            Assert.False(((ScanLibrary.ScanEngine)Get(f, "objPrepSet")).PausePrepration);
+        }
+
+        [Fact]
+        public void PauseCancelViewLogsAndThresholdPanelLieInsideTheWindow()
+        {
+            // the window's own layout methods size it (Load ends in Hidesourcemonitor; the Resource Monitor switch shows the panel)
+            frmBackupProgress f = Transferring();
+            Func<string, Control> c = name => (Control)Get(f, name);
+            // each lies on pnlMain, which lies on the form
+            Func<Control, Rectangle> onForm = k => new Rectangle(k.Left + k.Parent.Left, k.Top + k.Parent.Top, k.Width, k.Height);
+            typeof(frmBackupProgress).GetMethod("Hidesourcemonitor", Own).Invoke(f, null);
+            foreach (string name in new[] { "btnPause", "btnCancel", "lnkViewLogs", "PlainAndSimpleStyleToggleSwitch" })
+                Assert.True(f.ClientRectangle.Contains(onForm(c(name))), name + " " + onForm(c(name)) + " outside " + f.ClientRectangle);
+            ((JCS.ToggleSwitch)c("PlainAndSimpleStyleToggleSwitch")).Checked = true;
+            Assert.True(f.ClientRectangle.Contains(onForm(c("pnlresourcemonitor"))), onForm(c("pnlresourcemonitor")) + " outside " + f.ClientRectangle);
+            // the session clock, in English under "English US"
+            Handler(f, "tmr_Progress_Tick");
+            Assert.StartsWith("Elapsed: 00:00:00:", c("StatuslblTime").Text);
         }
 
         [Fact]
