@@ -275,7 +275,7 @@ namespace garleRix
                 rbManager.WriteLog("Error in searching for latest folder, Error: " + ex.Message, 0);
             }
 
-            if (strLatestFold == null)
+            if (string.IsNullOrEmpty(strLatestFold))
             {
                 rbManager.WriteLog("No Catalog found on the Server", 0);
                 NO_CATALOG_FOUND = true;

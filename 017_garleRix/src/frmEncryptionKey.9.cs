@@ -140,12 +140,10 @@ namespace garleRix
                             {
                                 Application.DoEvents();
                                 str = this.GetServerLatestFolderForAccess(ref sFileName);
-                                // str is trimmed without a null check. The latest-folder lookup
-                                // must return a string, not null, or this throws into the outer
-                                // catch.
-                                if (string.IsNullOrEmpty(str.Trim()))
+                                // The lookup gives null when the server holds no catalog.
+                                if (string.IsNullOrEmpty(str?.Trim()))
                                 {
-                                    almeLia.WriteLog("strLatestFolder(1) - " + str.ToString(), 0);
+                                    almeLia.WriteLog("strLatestFolder(1) - " + str, 0);
                                     // NO_CATALOG_FOUND is set by the lookup methods. When it is
                                     // set, the search is repeated with an empty file name and an
                                     // empty folder.

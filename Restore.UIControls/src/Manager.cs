@@ -144,17 +144,13 @@ namespace Restore.UIControls
             return RBCommon.RKey.IsValidHex(sHexKey) ? RBCommon.RKey.Hex2String(sHexKey) : sHexKey;
         }
 
-        /// <summary>Key bytes each cipher takes, by cipher number (0 DES, 1 TDES, 2 Blowfish, 3/4/5 AES-128/192/256).</summary>
-        private static readonly int[] KeyBytes = { 8, 24, 16, 16, 24, 32 };
-
-        /// <summary>Pads (by repeating) or cuts a hex key to the length the method's cipher takes.</summary>
-        public static string CheckandAddKeyLength(string sHexKey, int iMethod)
+        /// <summary>The key (as text) padded on the right with "Û" (chr 219) to the length of the product method's cipher, as
+        /// the client fits the key it stores (0 and 2 DES: 8, 3 Triple-DES: 24, 5/6/7 AES: 16/24/32, others as it is);
+        /// a longer key stays as it is.</summary>
+        public static string CheckandAddKeyLength(string sKey, int iMethod)
         {
-            int want = KeyBytes[Math.Max(0, Math.Min(iMethod, KeyBytes.Length - 1))] * 2;
-            string k = sHexKey ?? "";
-            if (k.Length == 0) return k;
-            while (k.Length < want) k += sHexKey;
-            return k.Substring(0, want);
+            int[] length = { 8, 0, 8, 24, 0, 16, 24, 32 };
+            return (sKey ?? "").PadRight(iMethod >= 0 && iMethod < length.Length ? length[iMethod] : 0, (char)219);
         }
 
         /// <summary>The cCryptoSys cipher of a product encryption method, as rbCompress.xzip writes store files:
@@ -166,8 +162,9 @@ namespace Restore.UIControls
             return -1;
         }
 
-        /// <summary>Decrypts sIn into sOut with the product's method number and the key as text (bText) or hex;
-        /// bFixKey fits the key to the cipher's length. A method without whole-file encryption copies the file.</summary>
+        /// <summary>Decrypts sIn into sOut with the product's method number and the key as text (bText) or hex; bFixKey
+        /// fits the key to the method as the client does (CheckandAddKeyLength). A method without whole-file encryption
+        /// copies the file.</summary>
         public static bool DecryptFile(string sIn, string sOut, string sKey, int iEncMethod, bool bText, bool bFixKey)
         {
             try
@@ -179,7 +176,7 @@ namespace Restore.UIControls
                     return true;
                 }
                 string hex = bText ? RBCommon.RKey.String2Hex(sKey) : sKey;
-                if (bFixKey) hex = CheckandAddKeyLength(hex, method);
+                if (bFixKey) hex = RBCommon.RKey.String2Hex(CheckandAddKeyLength(ConvertKeytoText(hex), iEncMethod));
                 bool fileOut = true, encrypt = false;
                 return new cCryptoSys().EncryptFile(ref method, ref sIn, ref sOut, ref fileOut, ref hex, ref encrypt);
             }

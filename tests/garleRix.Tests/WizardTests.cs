@@ -22,7 +22,7 @@ namespace garleRix.Tests
     public class WizardTests : IDisposable
     {
         static readonly string Bin = Path.GetDirectoryName(new Uri(typeof(WizardTests).Assembly.CodeBase).LocalPath);
-        const string Key = "MyCatalogKey";
+        const string Key = "CatKey";
         readonly string root = Path.Combine(Path.GetTempPath(), "grx-" + Guid.NewGuid().ToString("N"));
         readonly string clientDB, storage;
         FtpServer server;
@@ -53,8 +53,10 @@ namespace garleRix.Tests
             Process.Start("rm", "-rf '" + root + "'").WaitForExit();   // Mono's Directory.Delete trips on the "C:\\..." names
         }
 
-        // A catalog as the backup writes it: backup.mdb (the catalog database, its set name in SetNames) zipped, then the
-        // zip encrypted with DES (method 2) and the key as text. Its files are marked for restore (Catalog.Restore = 1).
+        // A catalog as the backup writes it (014 Compress_File, 028 BCEncrypt): backup.mdb (the catalog database, its set
+        // name in SetNames) zipped with the key as the client stores it (padded with chr 219 to its method's length) as
+        // the password, then the zip encrypted with the catalog's method (2, DES) and that key. Its files are marked for
+        // restore (Catalog.Restore = 1).
         static void WriteCatalog(string file, string setName, DateTime time, string entry = "backup.mdb")
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -68,7 +70,8 @@ namespace garleRix.Tests
                 cmd.ExecuteNonQuery();
             }
             SqliteConnection.ClearAllPools();
-            using (ZipFile z = new ZipFile())
+            string stored = Key + new string((char)219, 8 - Key.Length);
+            using (ZipFile z = new ZipFile { Password = stored })
             {
                 z.AddFile(db, "").FileName = entry;
                 z.Save(zip);
@@ -76,7 +79,7 @@ namespace garleRix.Tests
             File.Delete(db);
             short method = 0;
             bool fileOut = true, encrypt = true;
-            string hex = Restore.UIControls.Manager.CheckandAddKeyLength(RBCommon.RKey.String2Hex(Key), 0);
+            string hex = RBCommon.RKey.String2Hex(stored);
             Assert.True(new cCryptoSys().EncryptFile(ref method, ref zip, ref file, ref fileOut, ref hex, ref encrypt));
             File.Delete(zip);
             File.SetLastWriteTime(file, time);
@@ -93,11 +96,16 @@ namespace garleRix.Tests
         }
 
         // Flags: the account code the server gives after SYST; the wizard runs only when its 26th character is 0
-        void StartServer(string flags = "00000000000000000000000000")
+        void StartServer(string flags = "00000000000000000000000000", bool catalogs = true)
         {
             File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=s3cret\nAccount=grp1\nStatus=Active\nFlags=" + flags + "\n");
-            WriteCatalog(Path.Combine(storage, "alice", "001", "backup!mdb{1}(B).001"), "old catalog", DateTime.Now.AddDays(-2));
-            WriteCatalog(Path.Combine(storage, "alice", "002", "backup!mdb{2}(B).002"), "new catalog", DateTime.Now.AddHours(-1));
+            Directory.CreateDirectory(Path.Combine(storage, "alice", "001"));
+            File.WriteAllText(Path.Combine(storage, "alice", "001", "F1.x01"), "a store file");
+            if (catalogs)
+            {
+                WriteCatalog(Path.Combine(storage, "alice", "001", "backup!mdb{1}(B).001"), "old catalog", DateTime.Now.AddDays(-2));
+                WriteCatalog(Path.Combine(storage, "alice", "002", "backup!mdb{2}(B).002"), "new catalog", DateTime.Now.AddHours(-1));
+            }
             server = new FtpServer(storage, 0);
             server.Start();
         }
@@ -238,6 +246,17 @@ namespace garleRix.Tests
             Click(win, 621, 418);
             Assert.True(AnswerUntilExit(win, "No Connection"));
             Assert.Equal(1, wizard.ExitCode);
+            Assert.False(File.Exists(Path.Combine(clientDB, "backup.mdb")));
+        }
+
+        [Fact]
+        public void DrOnAServerWithoutACatalogReportsThatItFoundNone()
+        {
+            StartServer(catalogs: false);
+            string win = LoginStage("s3cret");
+            Click(win, 621, 418);
+            Assert.True(AnswerUntilExit(win, "Error", 60));
+            Assert.Contains("Unable to get latest folder", File.ReadAllText(Path.Combine(clientDB, "Disaster.log")));
             Assert.False(File.Exists(Path.Combine(clientDB, "backup.mdb")));
         }
 
