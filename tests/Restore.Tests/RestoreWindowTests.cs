@@ -70,6 +70,15 @@ namespace Restore.Tests
             Pump(() => Manager.RESTORE_COMPLETED || Manager.RESTORE_COMPLETED_WITH_ERRORS);
         }
 
+        /// <summary>Answers Yes to the message boxes the window asks until the timer is stopped.</summary>
+        static Timer AnswerYes()
+        {
+            var answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) if (f.GetType().Name == "MessageBoxForm") f.DialogResult = DialogResult.Yes; };
+            answer.Start();
+            return answer;
+        }
+
         string Original(string rel) { return Path.Combine(setup.Source, rel.Replace('/', Path.DirectorySeparatorChar)); }
 
         [Fact]
@@ -181,9 +190,7 @@ namespace Restore.Tests
             window.Dispose();
 
             // reopened: the window asks whether to load the marked files; the user answers Yes
-            var answer = new Timer { Interval = 100 };
-            answer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) if (f.GetType().Name == "MessageBoxForm") f.DialogResult = DialogResult.Yes; };
-            answer.Start();
+            Timer answer = AnswerYes();
             Open();
             answer.Stop();
             Assert.Equal(new[] { setup.Ids["docs/report.txt"] }, ui.cRestoreList.Select(c => c.RcdID));
@@ -209,9 +216,7 @@ namespace Restore.Tests
         public void Its_close_button_closes_the_window_rbClient_opened_and_leaves_rbClient_running()
         {
             Open();
-            var answer = new Timer { Interval = 100 };
-            answer.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) if (f.GetType().Name == "MessageBoxForm") f.DialogResult = DialogResult.Yes; };
-            answer.Start();
+            Timer answer = AnswerYes();
             var close = Field<LinkLabel>(window, "lbtnClose");
             Call(window, "lbtnClose_LinkClicked_1", close, new LinkLabelLinkClickedEventArgs(close.Links[0]));
             answer.Stop();
