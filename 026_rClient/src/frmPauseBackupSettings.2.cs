@@ -470,6 +470,8 @@ namespace rClient
         {
             try
             {
+                if (rbWeekly.Checked == true)
+                    switchFrequency(2);
                 if (bLoading) return;
                 Global.IsDirty = true;
                 if (skipclick) return;
@@ -517,6 +519,8 @@ namespace rClient
         {
             try
             {
+                if (rbMonthly.Checked == true)
+                    switchFrequency(3);
                 if (bLoading) return;
                 Global.IsDirty = true;
                 if (skipclick) return;

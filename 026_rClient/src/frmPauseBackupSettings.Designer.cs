@@ -926,7 +926,7 @@ namespace rClient
             // frmPauseBackupSettings
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(1)))), ((int)(((byte)(116)))), ((int)(((byte)(199)))));
             this.ClientSize = new System.Drawing.Size(779, 546);
             this.Controls.Add(this.pnlBody);

@@ -46,9 +46,11 @@ namespace rClient
             bLoading = false;
         }
 
-        /// <summary>The dialog's texts from the culture file.</summary>
+        /// <summary>The dialog's texts from the culture file (the attempt-window and DND captions under the keys the schedule dialog reads).</summary>
         private void Loadculturetext()
         {
+            lblAttemptWindow.Text = iniculture.IniReadValue("frmschedulepausesettings", "lblAttemptWindow", "Attempt Window");
+            cbdndsettings.Text = iniculture.IniReadValue("frmschedulepausesettings", "cbdndsettings1", "DND") + "(" + iniculture.IniReadValue("frmschedulepausesettings", "cbdndsettings2", "Do Not Disturb mode will Pause backup") + ")";
             messageboxcaption = iniculture.IniReadValue("frmschedulepausesettings", "Msgcaption", "DND Settings");
             datemessage = iniculture.IniReadValue("frmschedulepausesettings", "datemessage", "Exception already exists for the selected date.");
             DNDmessage1 = iniculture.IniReadValue("frmschedulepausesettings", "Msgtxt5", "DND Settings will be removed.");

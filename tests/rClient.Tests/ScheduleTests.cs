@@ -291,7 +291,11 @@ public class ScheduleTests : IDisposable
             Get<ComboBox>(f, "cmbBrk11Pause").SelectedItem = "09:00";
             Get<ComboBox>(f, "cmbBrk11Resume").SelectedItem = "17:00";
             Get<CheckBox>(f, "cbdndsettings").Checked = true;
+            Assert.Equal("Attempt Window", Get<Label>(f, "lblAttemptWindow").Text);   // the culture file's default
             Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+            Get<RadioButton>(f, "rbWeekly").Checked = true;
+            Assert.True(Get<Button>(f, "btnApply").Visible);   // another frequency: Save again
+            Get<RadioButton>(f, "rbDaily").Checked = true;
             Get<DateTimePicker>(f, "dtpPauseDay").Value = DateTime.Today.AddDays(1);
             Get<Label>(f, "lblMultilingualtext").Text = "Add";
             Answering(() => Call(f, "btnAdditems_Click_1", null, EventArgs.Empty));
