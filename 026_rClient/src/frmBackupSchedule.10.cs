@@ -323,16 +323,18 @@ namespace rClient
                         lblPostBatchScript.TextAlign = ContentAlignment.TopLeft;
                     }
 
-                    txtKLVersioning.Location = new Point(chkKLVofFilesOnline.Location.X + chkKLVofFilesOnline.Width + 5, 57);
-                    txtPurgeDays.Location = new Point(rbPurgeFilesolderthan.Location.X + rbPurgeFilesolderthan.Width + 5, 99);
-                    lblDays.Location = new Point(txtPurgeDays.Location.X + txtPurgeDays.Width + 5, 102);
-                    txtNoOfBackupSetstoKeepOnline.Location = new Point(rbNumberOfBackupSetstoKeepOnline.Location.X + rbNumberOfBackupSetstoKeepOnline.Width + 5, 141);
-                    // The session-quota box and the keep-online box take the same spot after the
-                    // keep-online option.
-                    txtSesionQuotaNuberofBackupsetstokeepOnline.Location = new Point(rbNumberOfBackupSetstoKeepOnline.Location.X + rbNumberOfBackupSetstoKeepOnline.Width + 5, 141);
-                    tsPurgeIfDeleted.Location = new Point(lblPurgeIfDeleted.Location.X + lblPurgeIfDeleted.Width + 5, 180);
-                    cmbpurge.Location = new Point(lblPurge.Location.X + lblPurge.Width + 5, 216);
                 }
+                // The purge and retention boxes follow their options' drawn widths in every culture (the English
+                // texts are wider than the designer's in the fonts this machine has).
+                txtKLVersioning.Location = new Point(chkKLVofFilesOnline.Location.X + chkKLVofFilesOnline.Width + 5, 57);
+                txtPurgeDays.Location = new Point(rbPurgeFilesolderthan.Location.X + rbPurgeFilesolderthan.Width + 5, 99);
+                lblDays.Location = new Point(txtPurgeDays.Location.X + txtPurgeDays.Width + 5, 102);
+                txtNoOfBackupSetstoKeepOnline.Location = new Point(rbNumberOfBackupSetstoKeepOnline.Location.X + rbNumberOfBackupSetstoKeepOnline.Width + 5, 141);
+                // The session-quota box and the keep-online box take the same spot after the
+                // keep-online option.
+                txtSesionQuotaNuberofBackupsetstokeepOnline.Location = new Point(rbNumberOfBackupSetstoKeepOnline.Location.X + rbNumberOfBackupSetstoKeepOnline.Width + 5, 141);
+                tsPurgeIfDeleted.Location = new Point(lblPurgeIfDeleted.Location.X + lblPurgeIfDeleted.Width + 5, 180);
+                cmbpurge.Location = new Point(lblPurge.Location.X + lblPurge.Width + 5, 216);
             }
             catch (Exception)
             {

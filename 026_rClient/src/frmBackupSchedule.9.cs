@@ -449,8 +449,9 @@ namespace rClient
 
 		private void txtNoOfBackupSetstoKeepOnline_KeyDown(object sender, KeyEventArgs e)
 		{
-			// KeyDown runs before KeyPress and applies the same test to the current text.
-			if (this.txtNoOfBackupSetstoKeepOnline.Text != "Unlimited" && !Common.IsNumeric(this.txtNoOfBackupSetstoKeepOnline.Text))
+			// KeyDown runs before KeyPress and applies the same test to the current text; an empty box (as KeyPress
+			// leaves it after its message) takes the next key.
+			if (this.txtNoOfBackupSetstoKeepOnline.Text != "Unlimited" && this.txtNoOfBackupSetstoKeepOnline.Text != "" && !Common.IsNumeric(this.txtNoOfBackupSetstoKeepOnline.Text))
 			{
 				e.Handled = true;
 			}
@@ -462,8 +463,8 @@ namespace rClient
 			{
 				// KeyPress sees the text before this key is applied, so the test judges what was
 				// already typed, not the new character. Text that is neither numeric nor
-				// "Unlimited" is rejected with a message and cleared.
-				if (this.txtNoOfBackupSetstoKeepOnline.Text != "Unlimited" && !Common.IsNumeric(this.txtNoOfBackupSetstoKeepOnline.Text))
+				// "Unlimited" is rejected with a message and cleared; the cleared box takes the next key.
+				if (this.txtNoOfBackupSetstoKeepOnline.Text != "Unlimited" && this.txtNoOfBackupSetstoKeepOnline.Text != "" && !Common.IsNumeric(this.txtNoOfBackupSetstoKeepOnline.Text))
 				{
 					e.Handled = true;
 					MessageBox.Show(objINI.IniReadValue("Schedule", "strMSG5", "Incorrect value entered. Value should be Numeric and within the range."), objINI.IniReadValue("Schedule", "strMSG2", "Validation"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);

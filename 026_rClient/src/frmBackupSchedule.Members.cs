@@ -52,6 +52,7 @@ namespace rClient
             BindEncryptionMethod();
             mCurrSetID = Global.StartupSetID;
             SetAllControls();
+            position_Controls_Based_On_Culture();   // again, now that the stored choices are shown in bold
             bLoadSchedule = false;
             get_CloudSettings_Info(mCurrSetID);
             Cloud_Activated();

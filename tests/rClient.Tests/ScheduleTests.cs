@@ -268,6 +268,17 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Schedule_KeepOnlineBoxClearedByItsMessage_TakesTheNextKey()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        TextBox t = Get<TextBox>(f, "txtNoOfBackupSetstoKeepOnline");
+        t.Text = "";
+        KeyPressEventArgs key = new KeyPressEventArgs('5');
+        Assert.Empty(Answering(() => Call(f, "txtNoOfBackupSetstoKeepOnline_KeyPress", t, key)));
+        Assert.False(key.Handled);
+    }
+
+    [Fact]
     public void Schedule_SplitWithoutThreshold_IsRefused()
     {
         frmBackupSchedule f = Open<frmBackupSchedule>();
