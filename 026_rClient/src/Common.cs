@@ -250,15 +250,39 @@ namespace rClient
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
             Global.LocalMirrorPath = r.GetRegKeyValue(p, "LocalTransferPath", "");
             Global.LocalMirror = Global.LocalMirrorPath != "";
+            // the Preferences dialog's Advanced and stealth settings, under the names the engine reads (frmBackupProgress.6/.47)
+            Func<string, bool> b = n => r.GetRegKeyValue(p, n, "False").ToLower() == "true";
+            Global.SkipHidden = b("SkipHidden");
+            Global.SkipReadOnly = b("SkipReadOnly");
+            Global.SkipSystem = b("SkipSystem");
+            Global.SkipTemporary = b("SkipTemporary");
+            Global.StealthMode = b("StealthMode");
+            Global.QuietMode = b("QuietMode");
+            Global.NewBackupProgress = b("NBProcess");
+            Global.EInclude = r.GetRegKeyValue(Global.REMOTE_BACKUP_EXCHANGE_SERVER, "EInclude", "False").ToLower() == "true";
+            int.TryParse(r.GetRegKeyValue(p, "StoreNameChars", "0"), out Global.StoreNameChars);
+            int.TryParse(r.GetRegKeyValue(p, "DrateRelFolderLimit", "0"), out Global.DrateRelFolderLimit);
+            long.TryParse(r.GetRegKeyValue(p, "BufferSize", "8388608"), out Global.BufferSize);
+            int.TryParse(r.GetRegKeyValue(p, "Priority", "2"), out Global.OverridePriority);
+            int.TryParse(r.GetRegKeyValue(p, "BitMaxMemoryUsage", "16"), out Global.BitMaxMemoryUsage);
+            int.TryParse(r.GetRegKeyValue(p, "BitSpeedLevel", "4"), out Global.BitSpeedLevel);
+            double.TryParse(r.GetRegKeyValue(p, "MaxFileSizeLimit", "0"), out Global.MaxFileSize);   // megabytes
+            Global.MaxFileSizeMB = Global.MaxFileSize;
         }
 
-        /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>
+        /// <summary>Writes the Settings values the Preferences dialog changes, as ReadAllRegistry and the engine read them
+        /// (bAll: the catalog's place too).</summary>
         public static void SaveRegValues(bool bAll)
         {
             RBCommon.RKey r = new RBCommon.RKey();
             string p = Global.REMOTE_BACKUP_SETTINGS;
             r.SetRegKeyValue(p, "Culture", Global.strCulture);
             r.SetRegKeyValue(p, "C2DPath", Global.C2DPath);
+            foreach (var v in new (string n, object o)[] { ("SkipHidden", Global.SkipHidden), ("SkipReadOnly", Global.SkipReadOnly), ("SkipSystem", Global.SkipSystem),
+                ("SkipTemporary", Global.SkipTemporary), ("StealthMode", Global.StealthMode), ("QuietMode", Global.QuietMode), ("StoreNameChars", Global.StoreNameChars),
+                ("DrateRelFolderLimit", Global.DrateRelFolderLimit), ("BufferSize", Global.BufferSize), ("Priority", Global.OverridePriority),
+                ("BitMaxMemoryUsage", Global.BitMaxMemoryUsage), ("BitSpeedLevel", Global.BitSpeedLevel), ("MaxFileSizeLimit", Global.MaxFileSize) })
+                r.SetRegKeyValue(p, v.n, Convert.ToString(v.o, System.Globalization.CultureInfo.InvariantCulture));
             if (bAll)
             {
                 r.SetRegKeyValue(p, "ClientDB", Global.ClientDB);

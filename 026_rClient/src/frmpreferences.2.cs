@@ -456,7 +456,8 @@ namespace rClient
 
         private void btncreatesupportpack_Click(object sender, EventArgs e)
         {
-            
+            // the support pack is what the main window's Send Diagnostics collects and sends
+            (Application.OpenForms.OfType<frmRbclient>().FirstOrDefault() ?? frmRBclient).mnuSendDiagnostics.PerformClick();
         }
 
         private void btnCancel_Click(object sender, EventArgs e)

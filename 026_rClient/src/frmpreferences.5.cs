@@ -180,7 +180,11 @@ namespace rClient
                     VerifyEncrypted(rClient.Preferences.FTPURL, txtFTPURL.Text, ref NumChanges);
                     rClient.Preferences.FTPURL = rClient.Common.EncryptAndCheck(rClient.Preferences.FTPURL);
                 }
-				rClient.Preferences.FTPURL = " 0";
+				else
+					rClient.Preferences.FTPURL = " 0";
+				// the user logon the form keeps (txtDUNLogin/txtDUNPassword, loaded from UserLogin/UserPassword), stored as the other credentials
+				userLogin = rClient.Common.EncryptAndCheck(txtDUNLogin.Text);
+				userPassword = rClient.Common.EncryptAndCheck(txtDUNPassword.Text);
 
 				//Update DialUp 
 				try

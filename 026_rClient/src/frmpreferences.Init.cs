@@ -195,34 +195,92 @@ namespace rClient
             chkLstboxVirtualExclusions.Items.AddRange(new object[] { "Application Data", "Cookies", "History", "Temporary Internet Files", "System", "Temporary", "Windows" });
             cmbManualFileSizeLimitSelection.Items.AddRange(new object[] { "MB", "GB", "TB", "PB", "EB", "ZB", "YB" });
             cmbprocessingpriorty.Items.AddRange(new object[] { "Low", "Normal", "High" });
-            ClientSize = new Size(800, 600);
+            cmbSpeedLevel.Items.AddRange(new object[] { "0", "1", "2", "3", "4", "5", "6", "7", "8" });   // the patch engine's speed levels
+            cmbMaxMemoryUsage.Items.AddRange(new object[] { "16", "32", "64", "128", "256", "512" });   // megabytes, 16 the engine's default
+            foreach (FieldInfo f in typeof(frmpreferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                if (f.GetValue(this) is Control c)
+                {
+                    c.Name = f.Name;
+                    if (c is TextBox || c is ComboBox) c.Width = 300;
+                    if (c is ComboBox cmb) cmb.DropDownStyle = ComboBoxStyle.DropDownList;
+                    if (c is CheckBox || c is Label) c.AutoSize = true;
+                    if (c is Button) c.Size = new Size(150, 28);
+                }
+            // the panels stand where the first commit keeps them (p, sz_panel_size), the tabs on their left
+            ClientSize = new Size(p.X + sz_panel_size.Width, p.Y + sz_panel_size.Height + 45);
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.CenterScreen;
-            pnltopPanel.SetBounds(0, 0, 800, 32);
+            pnltopPanel.SetBounds(0, 0, ClientSize.Width, p.Y - 4);
             lblHeader.SetBounds(8, 6, 600, 20);
-            lbtnClose.SetBounds(770, 6, 24, 20);
+            lbtnClose.SetBounds(ClientSize.Width - 30, 6, 24, 20);
             lbtnClose.Text = "X";
             pnltopPanel.Controls.AddRange(new Control[] { lblHeader, lbtnClose });
             toolstripLeftPreferences.Dock = DockStyle.Fill;
             toolstripLeftPreferences.LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow;
             toolstripLeftPreferences.Items.AddRange(new ToolStripItem[] { toolStripSeparator3, toolStripSeparator1, toolStripSeparator4, toolStripSeparator5, tstripHeaderText, tstripConnection, tstripBackup, tstripClientLocks, tstripAdvncedOption, toolStripButton1, tstripBackupExclusion });
-            tstripConnection.Text = "Connection";
-            tstripBackup.Text = "Backup";
-            tstripClientLocks.Text = "Client Locks";
-            tstripAdvncedOption.Text = "Advanced";
-            tstripBackupExclusion.Text = "Exclusions";
-            pnlToolstrip.SetBounds(0, 32, 150, 520);
+            pnlToolstrip.SetBounds(0, p.Y, p.X - 4, sz_panel_size.Height);
             pnlToolstrip.Controls.Add(toolstripLeftPreferences);
             shapeContainer1.Shapes.AddRange(new Microsoft.VisualBasic.PowerPacks.Shape[] { lineB, lineR });
-            TabPanel(pnlconnection, true, pnluserpassword, cmbencryptmethod, btncreatesupportpack, btncreatekeyfile, btnGenerateKey, txtencryptionHex, lblEncryptionKeyHex, txtEncryptAscii, lblEncryptionKey, lblEncryptionMethod, pnlregistration, txtDUNLogin, txtDUNPassword, txtFTPURL, txtServerDialUpNumber2, txtServerDialUpNumber1, lbloverridePassword, txtLogin, txtCommandPort, lblCommandPort, txtoverridepassword, txtBackupServerURL, lblPassword, lbllogin, txtPassword, lblBackupServerURL, lblConfirmPassword, txtConfirmPassword, btnEdit, lblKeyLengthMsg);
-            TabPanel(pnlbackupsettings, false, chkHidetheBackupProgressScreen, chkStealthMode, chkScheduleOnStartUp, btnDrateRelBrowse, txtdraterelrefpath, lblDrateRelRefPath, btnTempBrowse, txttempfilepath, lblTempFilePath, lblProcessingPriority, lblBackupSet, chkchangeFileSelection, gpboxMaxFileSizeLimit, gpboxDrateRel, lblSpeedLevel, lblMaxMemoryUsage, lblDrateRelFolderLimit, lblStoreNameChars, txtEntryName, txtEMail, lblEMail, txtFax, lblFax, txtZipCode, lblZipCode, txtTelephone, lblTelephone, label2, txtCountry, lblCountry, txtState, lblstateeqs, txtCity, lblCityeq, txtAddress2, lblAddress2eqs, txtAddress1, lblAddress1eqs, txtCompany, lblcompany, txtName, lblnameeqs, txtModem, txtPrefix, chkprefix, chkareacode, txtAreaCode, txtTimeout, chkAdvanced, chkAutoFilter, ChkAlwaysSave, lblCultureSettings, cmbculture, gbothersettings, lblTemp, tbllayoupanelconnection, lblAccountGroup, lblBandWidth, txtAccountGroup, toogleswitchmem, togggleswitchcpu, lblMemtres, Slidermemory, lblcputres, SliderCpu, lblmemmoryusage, lblcpuusage, btnFIBTempPath, txtFullImageBackupTempPath, lblFullImageBackupTempPath, grpbyFileAttributes);
-            TabPanel(pnlclientLocks, false, chklockdeletefilesfromserver, chklocksystemstateplugin, chklockactivedirectoryplugin, chklocksqlserverplugin, chklockexchangeserverplugin, chklocksimpleinterfacemode, chklocksharepoint, chklockcloudservices, chklockfullimagebackupplugin, chklockvmwareplugin, chklockdbconvert, chklockhypervplugin, chklockredirectrestore, chklockrunscheduleoption, chklockrunnow, chklockruncopytodisk, chhlockrunestimator, chklockencryptionkeymethod, chklockEntirebackupsetmenu, chklockAutoSelectfeature, chkLockRestoreFileSelection, chklockNewBackupsetmenu, chkLockSchedulerWindow, lblBackupSettingsLock);
-            TabPanel(pnladvancedoptions, false, chkExchangeFolderLevelBackup, chkSwitchBackupEngine, cmbprocessingpriorty, cmbMaxFileSize, cmbManualFileSizeLimitSelection, txtManualFileSizeLimitSelection, cmbSpeedLevel, cmbMaxMemoryUsage, txtDrateRelFolderLimit, txtStoreNameChars, txtBandWidth, chkTemporary, chkReadOnly, chkSystem, chkHidden);
-            TabPanel(pnlbackupExclusions, false, chkLstboxVirtualExclusions, lblVirtualExclusions, cmbBackupSet, lblWildCardFolderExclusions, lblWildCardFileExclusions, rchTxtWildcardFileExclusions, rchtxtWildcardFolderExclusions, lblfolderExclusion, lblfileExclusion);
-            btnApply.SetBounds(600, 560, 90, 28);
-            btnApply.Text = "Apply";
-            btnCancel.SetBounds(700, 560, 90, 28);
-            btnCancel.Text = "Cancel";
+
+            TabPanel(pnlconnection, true);
+            tbllayoupanelconnection.SetBounds(10, 5, sz_panel_size.Width - 30, 250);
+            tbllayoupanelconnection.ColumnCount = 2;
+            tbllayoupanelconnection.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 230));
+            tbllayoupanelconnection.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100));
+            Control[] connection = { lblBackupServerURL, txtBackupServerURL, lbllogin, txtLogin, lblPassword, txtPassword, lblConfirmPassword, txtConfirmPassword, lblAccountGroup, txtAccountGroup, lblCommandPort, txtCommandPort, lblBandWidth, txtBandWidth, lbloverridePassword, txtoverridepassword };
+            for (int i = 0; i < connection.Length; i++)
+                tbllayoupanelconnection.Controls.Add(connection[i], i % 2, i / 2);
+            pnlconnection.Controls.Add(tbllayoupanelconnection);
+            Rows(pnlconnection, 10, 255, new Control[] { null, btnEdit }, new Control[] { lblEncryptionMethod, cmbencryptmethod }, new Control[] { lblEncryptionKey, txtEncryptAscii, lblKeyLengthMsg },
+                new Control[] { lblEncryptionKeyHex, txtencryptionHex }, new Control[] { null, btnGenerateKey, btncreatekeyfile, btncreatesupportpack });
+            // the registration and dial-up values the form keeps but does not show
+            pnlregistration.Controls.AddRange(new Control[] { pnluserpassword, txtDUNLogin, txtDUNPassword, txtFTPURL, txtServerDialUpNumber2, txtServerDialUpNumber1, txtEntryName, txtEMail, lblEMail, txtFax, lblFax, txtZipCode, lblZipCode, txtTelephone, lblTelephone, label2, txtCountry, lblCountry, txtState, lblstateeqs, txtCity, lblCityeq, txtAddress2, lblAddress2eqs, txtAddress1, lblAddress1eqs, txtCompany, lblcompany, txtName, lblnameeqs, txtModem, txtPrefix, chkprefix, chkareacode, txtAreaCode, txtTimeout, gbothersettings });
+            gbothersettings.Controls.AddRange(new Control[] { chkAdvanced, chkAutoFilter, ChkAlwaysSave });
+            pnlconnection.Controls.Add(pnlregistration);
+
+            TabPanel(pnlbackupsettings, false);
+            btnTempBrowse.Width = btnDrateRelBrowse.Width = btnFIBTempPath.Width = 90;
+            btnGenerateKey.Width = btncreatekeyfile.Width = 140;
+            btncreatesupportpack.Width = 170;
+            Rows(pnlbackupsettings, 10, 10, new Control[] { lblTempFilePath, txttempfilepath, btnTempBrowse }, new Control[] { lblDrateRelRefPath, txtdraterelrefpath, btnDrateRelBrowse },
+                new Control[] { lblFullImageBackupTempPath, txtFullImageBackupTempPath, btnFIBTempPath }, new Control[] { lblStoreNameChars, txtStoreNameChars },
+                new Control[] { chkScheduleOnStartUp }, new Control[] { chkStealthMode }, new Control[] { chkHidetheBackupProgressScreen });
+            gpboxMaxFileSizeLimit.SetBounds(10, 270, 340, 110);
+            cmbMaxFileSize.Width = txtManualFileSizeLimitSelection.Width = 150;
+            cmbManualFileSizeLimitSelection.Width = 80;
+            Rows(gpboxMaxFileSizeLimit, -220, 25, new Control[] { null, cmbMaxFileSize }, new Control[] { null, txtManualFileSizeLimitSelection, cmbManualFileSizeLimitSelection });
+            gpboxDrateRel.SetBounds(360, 270, 350, 130);
+            cmbSpeedLevel.Width = cmbMaxMemoryUsage.Width = txtDrateRelFolderLimit.Width = 90;
+            Rows(gpboxDrateRel, 10, 25, new Control[] { lblSpeedLevel, cmbSpeedLevel }, new Control[] { lblMaxMemoryUsage, cmbMaxMemoryUsage }, new Control[] { lblDrateRelFolderLimit, txtDrateRelFolderLimit });
+            pnlbackupsettings.Controls.AddRange(new Control[] { gpboxMaxFileSizeLimit, gpboxDrateRel });
+
+            TabPanel(pnladvancedoptions, false);
+            togggleswitchcpu.Width = toogleswitchmem.Width = 50;
+            SliderCpu.Width = Slidermemory.Width = 200;
+            Rows(pnladvancedoptions, 10, 10, new Control[] { lblCultureSettings, cmbculture }, new Control[] { lblProcessingPriority, cmbprocessingpriorty }, new Control[] { chkSwitchBackupEngine },
+                new Control[] { chkExchangeFolderLevelBackup }, new Control[] { lblcpuusage, togggleswitchcpu, SliderCpu, lblcputres }, new Control[] { lblmemmoryusage, toogleswitchmem, Slidermemory, lblMemtres });
+            grpbyFileAttributes.SetBounds(10, 280, 500, 60);
+            foreach (CheckBox c in new[] { chkHidden, chkSystem, chkReadOnly, chkTemporary }) { c.AutoSize = false; c.Width = 115; }
+            Rows(grpbyFileAttributes, 10 - 230, 25, new Control[] { null, chkHidden, chkSystem, chkReadOnly, chkTemporary });
+            pnladvancedoptions.Controls.Add(grpbyFileAttributes);
+
+            TabPanel(pnlclientLocks, false);
+            lblBackupSettingsLock.Location = new Point(10, 10);
+            pnlclientLocks.Controls.Add(lblBackupSettingsLock);
+            CheckBox[] locks = { chkLockSchedulerWindow, chkchangeFileSelection, chklockNewBackupsetmenu, chklockEntirebackupsetmenu, chklockAutoSelectfeature, chkLockRestoreFileSelection, chklockredirectrestore, chklockrunscheduleoption, chklockrunnow, chklockruncopytodisk, chhlockrunestimator, chklockencryptionkeymethod, chklockdeletefilesfromserver, chklocksystemstateplugin, chklockactivedirectoryplugin, chklocksqlserverplugin, chklockexchangeserverplugin, chklocksimpleinterfacemode, chklocksharepoint, chklockcloudservices, chklockfullimagebackupplugin, chklockvmwareplugin, chklockdbconvert, chklockhypervplugin };
+            for (int i = 0; i < locks.Length; i++) locks[i].Location = new Point(20 + i / 12 * 340, 40 + i % 12 * 28);
+            pnlclientLocks.Controls.AddRange(locks);
+
+            TabPanel(pnlbackupExclusions, false);
+            rchTxtWildcardFileExclusions.Size = rchtxtWildcardFolderExclusions.Size = new Size(450, 60);
+            chkLstboxVirtualExclusions.Size = new Size(300, 130);
+            Rows(pnlbackupExclusions, 10, 10, new Control[] { lblBackupSet, cmbBackupSet }, new Control[] { lblWildCardFileExclusions, rchTxtWildcardFileExclusions }, new Control[] { null, lblfileExclusion },
+                new Control[] { lblWildCardFolderExclusions, rchtxtWildcardFolderExclusions }, new Control[] { null, lblfolderExclusion }, new Control[] { lblVirtualExclusions, chkLstboxVirtualExclusions });
+            lblTemp.SetBounds(0, sz_panel_size.Height - 20, p.X - 4, 20);
+            pnlToolstrip.Controls.Add(lblTemp);
+            lblTemp.BringToFront();
+            btnApply.SetBounds(ClientSize.Width - 200, ClientSize.Height - 38, 90, 28);
+            btnCancel.SetBounds(ClientSize.Width - 100, ClientSize.Height - 38, 90, 28);
             Controls.AddRange(new Control[] { pnlconnection, pnlbackupsettings, pnlclientLocks, pnladvancedoptions, pnlbackupExclusions, pnlToolstrip, pnltopPanel, btnApply, btnCancel, shapeContainer1 });
             cmbencryptmethod.SelectedIndexChanged += cmbencryptmethod_SelectedIndexChanged;
             cmbBackupSet.SelectedIndexChanged += cmbBackupSet_SelectedIndexChanged;
@@ -303,16 +361,32 @@ namespace rClient
             ResumeLayout(false);
         }
 
-        /// <summary>A tab's panel: its controls three to a row in the order given, each named as its field.</summary>
-        private void TabPanel(Panel pnl, bool bVisible, params Control[] ctls)
+        /// <summary>A tab's panel where the first commit keeps them (p, sz_panel_size).</summary>
+        private void TabPanel(Panel pnl, bool bVisible)
         {
-            pnl.SetBounds(150, 32, 650, 520);
+            pnl.SetBounds(p.X, p.Y, sz_panel_size.Width, sz_panel_size.Height);
             pnl.AutoScroll = true;
             pnl.Visible = bVisible;
-            foreach (FieldInfo f in typeof(frmpreferences).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
-                if (Array.IndexOf(ctls, f.GetValue(this)) >= 0) ((Control)f.GetValue(this)).Name = f.Name;
-            for (int i = 0; i < ctls.Length; i++) ctls[i].SetBounds(10 + i % 3 * 210, 10 + i / 3 * 28, 200, 24);
-            pnl.Controls.AddRange(ctls);
+        }
+
+        /// <summary>Rows of a caption and its fields, from y on: the caption (a label, or a box that carries its own text) at x,
+        /// the fields left to right from x + 230 (null leaves the caption's place empty).</summary>
+        private static void Rows(Control parent, int x, int y, params Control[][] rows)
+        {
+            foreach (Control[] row in rows)
+            {
+                int cx = x, h = 24;
+                for (int i = 0; i < row.Length; i++)
+                {
+                    if (i == 1) cx = Math.Max(cx, x + 230);
+                    if (row[i] == null) continue;
+                    row[i].Location = new Point(cx, y + (row[i] is Label ? 4 : 0));
+                    parent.Controls.Add(row[i]);
+                    cx += row[i].Width + 8;
+                    h = Math.Max(h, row[i].Height);
+                }
+                y += h + 8;
+            }
         }
     }
 }

@@ -30,10 +30,11 @@ namespace rClient
 
         private int ExclusionSetID => Convert.ToInt32(cmbBackupSet.SelectedValue ?? Global.StartupSetID);
 
-        private void AddWildcards(string sMasks)
+        /// <summary>One WILDCARDS row a mask; sMark wraps each (folders "?name?", virtual folders "%name%", as LoadWildCards and the engine read them).</summary>
+        private void AddWildcards(string sMasks, string sMark = "")
         {
             foreach (string m in sMasks.Split(new[] { ';', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).Where(x => x != ""))
-                DBModule.Execute("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (@p0, 'WILDCARDS', @p1, 0, 0)", ExclusionSetID, m);
+                DBModule.Execute("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (@p0, 'WILDCARDS', @p1, 0, 0)", ExclusionSetID, sMark == "" ? m : sMark + m.Trim(sMark[0]) + sMark);
         }
 
         /// <summary>The set's WILDCARDS rows are written anew: first the file masks.</summary>
@@ -43,13 +44,13 @@ namespace rClient
             AddWildcards(rchTxtWildcardFileExclusions.Text);
         }
 
-        private void SaveFolderExclusions() => AddWildcards(rchtxtWildcardFolderExclusions.Text);
+        private void SaveFolderExclusions() => AddWildcards(rchtxtWildcardFolderExclusions.Text, "?");
 
         private void SaveVirtualExclusions()
         {
             for (int i = 0; i < chkLstboxVirtualExclusions.Items.Count && i < VirtualExclusions.Length; i++)
                 if (chkLstboxVirtualExclusions.GetItemChecked(i))
-                    AddWildcards("%" + VirtualExclusions[i] + "%");
+                    AddWildcards(VirtualExclusions[i], "%");
         }
 
         /// <summary>Bytes as text with the largest unit that keeps the value at 1 or more, e.g. "1.50 GB".</summary>
@@ -65,7 +66,7 @@ namespace rClient
             return dBytes.ToString("F" + iDecimals) + " " + units[i];
         }
 
-        /// <summary>The tab and button texts from the culture file.</summary>
+        /// <summary>The tab, caption and button texts from the culture file (section Preferences, each under its control's name).</summary>
         private void ChangeCulture()
         {
             tstripHeaderText.Text = ini_File.IniReadValue("Preferences", "tstripHeaderText", "Preferences");
@@ -77,6 +78,30 @@ namespace rClient
             btnApply.Text = ini_File.IniReadValue("Preferences", "btnApply", "Apply");
             btnCancel.Text = ini_File.IniReadValue("Preferences", "btnCancel", "Cancel");
             lblHeader.Text = Global.ProductName + " " + tstripHeaderText.Text;
+            foreach (var t in new (Control c, string s)[] {
+                (lblBackupServerURL, "Backup Server URL"), (lbllogin, "Login"), (lblPassword, "Password"), (lblConfirmPassword, "Confirm Password"),
+                (lblAccountGroup, "Account Group"), (lblCommandPort, "Command Port"), (lblBandWidth, "Bandwidth (Mbit/s)"), (lbloverridePassword, "Override Password"),
+                (btnEdit, "Edit"), (lblEncryptionMethod, "Encryption Method"), (lblEncryptionKey, "Encryption Key"), (lblEncryptionKeyHex, "Encryption Key (Hex)"),
+                (btnGenerateKey, "Generate Key"), (btncreatekeyfile, "Create Key File"), (btncreatesupportpack, "Create Support Pack"),
+                (lblTempFilePath, "Temporary File Path"), (lblDrateRelRefPath, "DrateRel Reference Path"), (lblFullImageBackupTempPath, "Full Image Backup Temp Path"),
+                (btnTempBrowse, "Browse"), (btnDrateRelBrowse, "Browse"), (btnFIBTempPath, "Browse"), (lblStoreNameChars, "Store Name Characters"),
+                (chkScheduleOnStartUp, "Schedule on Startup"), (chkStealthMode, "Stealth Mode"), (chkHidetheBackupProgressScreen, "Hide the Backup Progress Screen"),
+                (gpboxMaxFileSizeLimit, "Max File Size Limit"), (gpboxDrateRel, "DrateRel"), (lblSpeedLevel, "Speed Level"), (lblMaxMemoryUsage, "Max Memory Usage (MB)"),
+                (lblDrateRelFolderLimit, "DrateRel Folder Limit"), (lblCultureSettings, "Language"), (lblProcessingPriority, "Processing Priority"),
+                (chkSwitchBackupEngine, "Use the New Backup Engine"), (chkExchangeFolderLevelBackup, "Exchange Folder Level Backup"), (lblcpuusage, "CPU Usage Threshold"),
+                (lblmemmoryusage, "Memory Usage Threshold"), (lblcputres, "%"), (lblMemtres, "%"), (grpbyFileAttributes, "Skip Files with these Attributes"),
+                (chkHidden, "Hidden"), (chkSystem, "System"), (chkReadOnly, "Read Only"), (chkTemporary, "Temporary"), (lblBackupSettingsLock, "Lock these features of the client:"),
+                (chkLockSchedulerWindow, "Scheduler Window"), (chkchangeFileSelection, "Change File Selection"), (chklockNewBackupsetmenu, "New Backup Set Menu"),
+                (chklockEntirebackupsetmenu, "Entire Backup Set Menu"), (chklockAutoSelectfeature, "AutoSelect Feature"), (chkLockRestoreFileSelection, "Restore File Selection"),
+                (chklockredirectrestore, "Redirect Restore"), (chklockrunscheduleoption, "Run Schedule Option"), (chklockrunnow, "Run Now"), (chklockruncopytodisk, "Run Copy to Disk"),
+                (chhlockrunestimator, "Run Estimator"), (chklockencryptionkeymethod, "Encryption Key and Method"), (chklockdeletefilesfromserver, "Delete Files from Server"),
+                (chklocksystemstateplugin, "System State Plug-in"), (chklockactivedirectoryplugin, "Active Directory Plug-in"), (chklocksqlserverplugin, "SQL Server Plug-in"),
+                (chklockexchangeserverplugin, "Exchange Server Plug-in"), (chklocksimpleinterfacemode, "Simple Interface Mode"), (chklocksharepoint, "SharePoint Plug-in"),
+                (chklockcloudservices, "Cloud Services"), (chklockfullimagebackupplugin, "Full Image Backup Plug-in"), (chklockvmwareplugin, "VMware Plug-in"),
+                (chklockdbconvert, "Convert DB"), (chklockhypervplugin, "Hyper-V Plug-in"), (lblBackupSet, "Backup Set"), (lblWildCardFileExclusions, "Wildcard File Exclusions"),
+                (lblfileExclusion, "File masks separated by ; (e.g. *.tmp;*.bak)"), (lblWildCardFolderExclusions, "Wildcard Folder Exclusions"),
+                (lblfolderExclusion, "Folder names separated by ; (e.g. Temp;Cache)"), (lblVirtualExclusions, "Virtual Folder Exclusions") })
+                t.c.Text = ini_File.IniReadValue("Preferences", t.c.Name, t.s);
         }
 
         /// <summary>The key file (Escrow) as the main window writes it (frmRbclient.16.cs).</summary>
