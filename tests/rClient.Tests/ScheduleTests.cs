@@ -23,7 +23,8 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath");
+        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
+            "StealthMode", "QuietMode", "StoreNameChars", "DrateRelFolderLimit", "BufferSize", "Priority", "BitMaxMemoryUsage", "BitSpeedLevel", "MaxFileSizeLimit" });
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
         Global.ClientDB = dir + "/";
@@ -35,7 +36,8 @@ public class ScheduleTests : IDisposable
         DBModule.CheckTableExists("Preferences");
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
-            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
+            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") +
+            "', [UserLogin] = '" + Crypto.StringEncrypt_DotNet("alice") + "', [UserPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
         setId = Convert.ToInt32(db.get_Scalar("SELECT [ID] FROM [SetNames] WHERE [Name] = 'Documents'"));
         DBModule.LoadPreferences();
@@ -322,19 +324,44 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
-    public void Preferences_ApplyLockAndExclusions_ReopenShowsThem()
+    public void Preferences_ApplyLockExclusionsAndAdvanced_ReadBackAfterRestartAndByTheEngine()
     {
         frmpreferences f = Open<frmpreferences>();
+        Assert.Equal("Backup Server URL", Get<Label>(f, "lblBackupServerURL").Text);   // the culture file's default
         Get<CheckBox>(f, "chklockrunnow").Checked = true;
         Get<RichTextBox>(f, "rchTxtWildcardFileExclusions").Text = "*.tmp";
+        Get<RichTextBox>(f, "rchtxtWildcardFolderExclusions").Text = "Cache";
+        Get<CheckBox>(f, "chkHidden").Checked = true;
         foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
             Get<TextBox>(f, v.Item1).Text = v.Item2;
         Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
         f.Dispose();
 
+        using (RegistryKey k = Registry.LocalMachine.OpenSubKey(ClientSettings.Key))   // as the engine reads them
+        {
+            Assert.Equal("True", k.GetValue("SkipHidden"));
+            Assert.Equal("20", k.GetValue("StoreNameChars"));
+        }
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'WILDCARDS' AND [FileName] = '?Cache?'").Rows.Count);
+        Global.SkipHidden = false;
+        Common.ReadAllRegistry();   // as the client starts
+        DBModule.LoadPreferences();
+        Assert.Equal("secret", rClient.Preferences.UserPassword);   // the account logon stays
         frmpreferences g = Open<frmpreferences>();
         Assert.True(Get<CheckBox>(g, "chklockrunnow").Checked);
         Assert.Equal("*.tmp", Get<RichTextBox>(g, "rchTxtWildcardFileExclusions").Text);
+        Assert.Equal("?Cache?", Get<RichTextBox>(g, "rchtxtWildcardFolderExclusions").Text);
+        Assert.True(Get<CheckBox>(g, "chkHidden").Checked);
+        Assert.Equal("20", Get<TextBox>(g, "txtStoreNameChars").Text);
+    }
+
+    [Fact]
+    public void Preferences_CreateSupportPack_OpensSendDiagnostics()
+    {
+        File.WriteAllText(Path.Combine(dir, "SendDiagnostics.exe"), "");   // the installed sender
+        Open<frmRbclient>();
+        frmpreferences f = Open<frmpreferences>();
+        Within<frmSendDiagLogon>(() => Call(f, "btncreatesupportpack_Click", null, EventArgs.Empty), d => { });
     }
 
     [Fact]
