@@ -462,7 +462,7 @@ namespace garleRix
                                         {
                                         }
 
-                                        string sABRExe = Manager.AppendBS(sFolder) + "rbclient.exe";
+                                        string sABRExe = Manager.AppendBS(sFolder) + "rbClient.exe";
 
                                         if (rbAccess.Checked)
                                         {

@@ -228,7 +228,7 @@ namespace garleRix.Tests
         public void DrRecoversTheNewestCatalogFromTheServerAndStartsTheClient()
         {
             StartServer();
-            string marker = FakeProgram(Path.Combine(clientDB, "rbclient.exe"));
+            string marker = FakeProgram(Path.Combine(clientDB, "rbClient.exe"));
             string win = LoginStage("s3cret");
             Click(win, 621, 418);
             Assert.True(wizard.WaitForExit(120000));
@@ -355,7 +355,7 @@ namespace garleRix.Tests
             StartServer();
             WriteCatalog(Path.Combine(storage, "alice", "001", "backup!mdf{1}(B).001"), "old sql catalog", DateTime.Now.AddDays(-2), "001@backup!mdf{1}(B).rbb");
             WriteCatalog(Path.Combine(storage, "alice", "002", "backup!mdf{1}(B).002"), "new sql catalog", DateTime.Now.AddHours(-1), "002@backup!mdf{1}(B).rbb");
-            string marker = FakeProgram(Path.Combine(clientDB, "rbclient.exe"));
+            string marker = FakeProgram(Path.Combine(clientDB, "rbClient.exe"));
             string win = LoginStage("s3cret");
             Click(win, 458, 87);
             Click(win, 621, 418);
