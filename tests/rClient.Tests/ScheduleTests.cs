@@ -23,7 +23,8 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath");
+        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
+            "StealthMode", "QuietMode", "StoreNameChars", "DrateRelFolderLimit", "BufferSize", "Priority", "BitMaxMemoryUsage", "BitSpeedLevel", "MaxFileSizeLimit" });
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
         Global.ClientDB = dir + "/";
@@ -35,7 +36,8 @@ public class ScheduleTests : IDisposable
         DBModule.CheckTableExists("Preferences");
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
-            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
+            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") +
+            "', [UserLogin] = '" + Crypto.StringEncrypt_DotNet("alice") + "', [UserPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
         setId = Convert.ToInt32(db.get_Scalar("SELECT [ID] FROM [SetNames] WHERE [Name] = 'Documents'"));
         DBModule.LoadPreferences();
@@ -268,6 +270,17 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Schedule_KeepOnlineBoxClearedByItsMessage_TakesTheNextKey()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        TextBox t = Get<TextBox>(f, "txtNoOfBackupSetstoKeepOnline");
+        t.Text = "";
+        KeyPressEventArgs key = new KeyPressEventArgs('5');
+        Assert.Empty(Answering(() => Call(f, "txtNoOfBackupSetstoKeepOnline_KeyPress", t, key)));
+        Assert.False(key.Handled);
+    }
+
+    [Fact]
     public void Schedule_SplitWithoutThreshold_IsRefused()
     {
         frmBackupSchedule f = Open<frmBackupSchedule>();
@@ -291,7 +304,11 @@ public class ScheduleTests : IDisposable
             Get<ComboBox>(f, "cmbBrk11Pause").SelectedItem = "09:00";
             Get<ComboBox>(f, "cmbBrk11Resume").SelectedItem = "17:00";
             Get<CheckBox>(f, "cbdndsettings").Checked = true;
+            Assert.Equal("Attempt Window", Get<Label>(f, "lblAttemptWindow").Text);   // the culture file's default
             Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+            Get<RadioButton>(f, "rbWeekly").Checked = true;
+            Assert.True(Get<Button>(f, "btnApply").Visible);   // another frequency: Save again
+            Get<RadioButton>(f, "rbDaily").Checked = true;
             Get<DateTimePicker>(f, "dtpPauseDay").Value = DateTime.Today.AddDays(1);
             Get<Label>(f, "lblMultilingualtext").Text = "Add";
             Answering(() => Call(f, "btnAdditems_Click_1", null, EventArgs.Empty));
@@ -307,19 +324,44 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
-    public void Preferences_ApplyLockAndExclusions_ReopenShowsThem()
+    public void Preferences_ApplyLockExclusionsAndAdvanced_ReadBackAfterRestartAndByTheEngine()
     {
         frmpreferences f = Open<frmpreferences>();
+        Assert.Equal("Backup Server URL", Get<Label>(f, "lblBackupServerURL").Text);   // the culture file's default
         Get<CheckBox>(f, "chklockrunnow").Checked = true;
         Get<RichTextBox>(f, "rchTxtWildcardFileExclusions").Text = "*.tmp";
+        Get<RichTextBox>(f, "rchtxtWildcardFolderExclusions").Text = "Cache";
+        Get<CheckBox>(f, "chkHidden").Checked = true;
         foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
             Get<TextBox>(f, v.Item1).Text = v.Item2;
         Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
         f.Dispose();
 
+        using (RegistryKey k = Registry.LocalMachine.OpenSubKey(ClientSettings.Key))   // as the engine reads them
+        {
+            Assert.Equal("True", k.GetValue("SkipHidden"));
+            Assert.Equal("20", k.GetValue("StoreNameChars"));
+        }
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'WILDCARDS' AND [FileName] = '?Cache?'").Rows.Count);
+        Global.SkipHidden = false;
+        Common.ReadAllRegistry();   // as the client starts
+        DBModule.LoadPreferences();
+        Assert.Equal("secret", rClient.Preferences.UserPassword);   // the account logon stays
         frmpreferences g = Open<frmpreferences>();
         Assert.True(Get<CheckBox>(g, "chklockrunnow").Checked);
         Assert.Equal("*.tmp", Get<RichTextBox>(g, "rchTxtWildcardFileExclusions").Text);
+        Assert.Equal("?Cache?", Get<RichTextBox>(g, "rchtxtWildcardFolderExclusions").Text);
+        Assert.True(Get<CheckBox>(g, "chkHidden").Checked);
+        Assert.Equal("20", Get<TextBox>(g, "txtStoreNameChars").Text);
+    }
+
+    [Fact]
+    public void Preferences_CreateSupportPack_OpensSendDiagnostics()
+    {
+        File.WriteAllText(Path.Combine(dir, "SendDiagnostics.exe"), "");   // the installed sender
+        Open<frmRbclient>();
+        frmpreferences f = Open<frmpreferences>();
+        Within<frmSendDiagLogon>(() => Call(f, "btncreatesupportpack_Click", null, EventArgs.Empty), d => { });
     }
 
     [Fact]
