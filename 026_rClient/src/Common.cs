@@ -59,6 +59,18 @@ namespace rClient
             return i >= 0 ? s.Substring(0, i) : s;
         }
 
+        /// <summary>The encryption key as Preferences' ValidateKey takes it for the method: padded with Chr(219) to the
+        /// method's length (Blowfish 1 to 56 characters as it is; no length for the others); null when it is too long.</summary>
+        public static string FitKey(string sKey, int iMethod)
+        {
+            int size = iMethod >= 0 && iMethod < KeySize.Length ? KeySize[iMethod] : 0;
+            if (size == 0) return sKey;
+            if (sKey.Length > size) return null;
+            return iMethod == 4 ? sKey : sKey.PadRight(size, Chr(219));
+        }
+
+        private static readonly int[] KeySize = { 8, 0, 8, 24, 56, 16, 24, 32 };
+
         /// <summary>Encrypts a stored credential with the newer scheme unless it is already encrypted.</summary>
         public static string EncryptAndCheck(string s)
         {
@@ -250,15 +262,43 @@ namespace rClient
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
             Global.LocalMirrorPath = r.GetRegKeyValue(p, "LocalTransferPath", "");
             Global.LocalMirror = Global.LocalMirrorPath != "";
+            // the Preferences dialog's Advanced and stealth settings, under the names the engine reads (frmBackupProgress.6/.47)
+            Func<string, bool> b = n => r.GetRegKeyValue(p, n, "False").ToLower() == "true";
+            Global.SkipHidden = b("SkipHidden");
+            Global.SkipReadOnly = b("SkipReadOnly");
+            Global.SkipSystem = b("SkipSystem");
+            Global.SkipTemporary = b("SkipTemporary");
+            Global.StealthMode = b("StealthMode");
+            Global.QuietMode = b("QuietMode");
+            Global.NewBackupProgress = b("NBProcess");
+            Global.EInclude = r.GetRegKeyValue(Global.REMOTE_BACKUP_EXCHANGE_SERVER, "EInclude", "False").ToLower() == "true";
+            int.TryParse(r.GetRegKeyValue(p, "StoreNameChars", "0"), out Global.StoreNameChars);
+            int.TryParse(r.GetRegKeyValue(p, "DrateRelFolderLimit", "0"), out Global.DrateRelFolderLimit);
+            long.TryParse(r.GetRegKeyValue(p, "BufferSize", "8388608"), out Global.BufferSize);
+            int.TryParse(r.GetRegKeyValue(p, "Priority", "2"), out Global.OverridePriority);
+            int.TryParse(r.GetRegKeyValue(p, "BitMaxMemoryUsage", "16"), out Global.BitMaxMemoryUsage);
+            int.TryParse(r.GetRegKeyValue(p, "BitSpeedLevel", "4"), out Global.BitSpeedLevel);
+            double.TryParse(r.GetRegKeyValue(p, "MaxFileSizeLimit", "0"), out Global.MaxFileSize);   // megabytes
+            Global.MaxFileSizeMB = Global.MaxFileSize;
         }
 
-        /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>
+        /// <summary>Writes the Settings values the Preferences dialog and the key step change, as ReadAllRegistry and the engine
+        /// read them (bAll: the catalog's place too): with them the backup key as Zalrovel and restore read it, NP_UKey the key
+        /// and NP_HKey its hex, each in the DESBytes scheme.</summary>
         public static void SaveRegValues(bool bAll)
         {
             RBCommon.RKey r = new RBCommon.RKey();
             string p = Global.REMOTE_BACKUP_SETTINGS;
             r.SetRegKeyValue(p, "Culture", Global.strCulture);
             r.SetRegKeyValue(p, "C2DPath", Global.C2DPath);
+            string sKey = Crypto.StringCheckAndDecrypt(Preferences.EncryptPW ?? "");
+            r.SetRegKeyValue(p, "NP_UKey", Crypto.StringEncrypt_DotNet(sKey));
+            r.SetRegKeyValue(p, "NP_HKey", Crypto.StringEncrypt_DotNet(RBCommon.RKey.String2Hex(sKey)));
+            foreach (var v in new (string n, object o)[] { ("SkipHidden", Global.SkipHidden), ("SkipReadOnly", Global.SkipReadOnly), ("SkipSystem", Global.SkipSystem),
+                ("SkipTemporary", Global.SkipTemporary), ("StealthMode", Global.StealthMode), ("QuietMode", Global.QuietMode), ("StoreNameChars", Global.StoreNameChars),
+                ("DrateRelFolderLimit", Global.DrateRelFolderLimit), ("BufferSize", Global.BufferSize), ("Priority", Global.OverridePriority),
+                ("BitMaxMemoryUsage", Global.BitMaxMemoryUsage), ("BitSpeedLevel", Global.BitSpeedLevel), ("MaxFileSizeLimit", Global.MaxFileSize) })
+                r.SetRegKeyValue(p, v.n, Convert.ToString(v.o, System.Globalization.CultureInfo.InvariantCulture));
             if (bAll)
             {
                 r.SetRegKeyValue(p, "ClientDB", Global.ClientDB);
