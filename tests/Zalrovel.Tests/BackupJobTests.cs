@@ -57,7 +57,7 @@ namespace Zalrovel.Tests
                     "VALUES (1, '1000', 6, 7, 1, 0, 0, 0, 0, 0)",
                 "UPDATE [Preferences] SET [FTPLogin] = '" + enc("alice") + "', [FTPPassword] = '" + enc("s3cret") + "', [ServerURL] = '" + enc("127.0.0.1") + "', [FTPPort] = '" + server.Port +
                     "', [Authentication] = '" + enc("grp1") + "', [TempPath] = '" + Path.Combine(Work, "temp") + "', [PatchRefPath] = '" + Path.Combine(Work, "temp") +
-                    "', [EncryptPW] = '0123456789abcdef0123456789abcdef', [EncryptMethod] = 7, [HowHeard] = ''");
+                    "', [EncryptPW] = '" + enc("0123456789abcdef0123456789abcdef") + "', [EncryptMethod] = 7, [HowHeard] = ''");
             for (int i = 1; i <= 3; i++) File.WriteAllText(Path.Combine(data, "file" + i + ".txt"), string.Concat(Enumerable.Repeat("line " + i + "\n", 200 * i)));
         }
 
