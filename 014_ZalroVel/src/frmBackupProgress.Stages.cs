@@ -184,9 +184,6 @@ namespace ZalroVel
             log.WriteLog("Calling tmrSynch_Tick()...", LOG3, SESSION_LOG, "T");
             try
             {
-                // CallSyncProcess stopped tmr_Progress up to a second after its last tick: one more tick brings the
-                // window's figures and the BA_ counters of the audit row to the session's end values
-                tmr_Progress_Tick(this, EventArgs.Empty);
                 if (IsServerBackup && sBackupProgressStatus.ToUpper() != "CANCEL" && !bSessionQuotaLimitReached)
                 {
                     NSync_Progress = "Started";
@@ -218,6 +215,10 @@ namespace ZalroVel
         /// <summary>The BackupAudit status of the run: 6 done, 4 scanned, 1 running.</summary>
         private void UpdateBackupStatus()
         {
+            // CallSyncProcess (which then stops tmr_Progress) comes up to a second after the last progress tick: one more tick
+            // brings the window's figures and the BA_ counters to the session's end values before its row is closed (Status 6
+            // rows are not written again)
+            tmr_Progress_Tick(this, EventArgs.Empty);
             BA_Status = isTransCompleted ? 6 : IsScanCompleted ? 4 : 1;
             if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
         }

@@ -123,6 +123,24 @@ namespace Zalrovel.Tests
             Assert.Contains("File in locked status and cannot be backed up. Filename: " + locked, log);
         }
 
+        [Fact]
+        public void CataloguedFileChangedAndMadeUnreadableDoesNotStallTheSession()
+        {
+            t.Sql("UPDATE [SetNames] SET [BUType] = 1");
+            t.Run();
+            foreach (string f in new[] { "file2.txt", "file3.txt" })
+            {
+                File.AppendAllText(Path.Combine(data, f), "changed\n");
+                File.SetLastWriteTime(Path.Combine(data, f), DateTime.Now.AddMinutes(1));
+            }
+            Process.Start("chmod", "000 \"" + Path.Combine(data, "file2.txt") + "\"").WaitForExit();
+            t.env.Launcher = "setpriv";
+            t.env.LauncherArgs = "--bounding-set=-dac_override,-dac_read_search mono ";
+            string log = t.Run();
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            Assert.Contains("Backup completed - Documents", log);
+        }
+
         [Theory]
         [InlineData("TrialExpired", "334 Trial Expired.")]
         [InlineData("QuotaExceeded", "536 Quota Exceeded.")]
@@ -167,9 +185,9 @@ namespace Zalrovel.Tests
             TargetTests.Set(f, "objPrepSet", new ScanLibrary.ScanEngine());
             TargetTests.Set(f, "IsServerBackup", true);
             TargetTests.Set(f, "IsScanCompleted", true);
-            TargetTests.Set(f, "isTransCompleted", true);
-            // the upload loop's last counts came after the progress timer's last tick (CallSyncProcess stopped it)
+            // the upload loop's last counts came after the progress timer's last tick: the transfer ends the session
             TargetTests.Set(f, "intTotalFilesTransferred", 3L);
+            Call(f, "CallSyncProcess");
             TargetTests.Handler(f, "tmrSynch_Tick");
             Assert.Equal(3, Convert.ToInt32(Query("SELECT [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Transferred"]));
             LinkLabel viewLogs = (LinkLabel)TargetTests.Get(f, "lnkViewLogs");
