@@ -345,11 +345,16 @@ namespace rClient
             DataTable dt = Query("SELECT COUNT(*) FROM [BackupSet] WHERE [SetNameID] = @p0 AND [FilePath] = 'ADDED_PLUGINS'", lngSetID);
             return Convert.ToInt32(dt.Rows[0][0]);
         }
-            /// <summary>The number of the set's catalog rows of an unfinished backup (Status 0), which Resume Last continues.</summary>
+        /// <summary>
+        /// The set's unfinished backup, which Resume Last continues: catalog rows still to send (Status 0) and the transaction
+        /// databases a stopped engine session leaves in TempDB (&lt;set&gt;_&lt;ext&gt;_backup_*.mdb; Zalrovel R resumes them, Cancel Last deletes them).
+        /// </summary>
         public static int ResumeSet(int lngSetID, bool bAsk)
         {
-            if (!CheckTableExists("Catalog")) return 0;
-            return Convert.ToInt32(Query("SELECT COUNT(*) FROM [Catalog] WHERE [SetNameID] = @p0 AND [Status] = 0", lngSetID).Rows[0][0]);
+            string sTempDB = Common.AppendBS(Global.ClientDB) + "TempDB";
+            int iSessions = Directory.Exists(sTempDB) ? Directory.GetFiles(sTempDB, lngSetID + "_*.mdb").Length : 0;
+            if (!CheckTableExists("Catalog")) return iSessions;
+            return iSessions + Convert.ToInt32(Query("SELECT COUNT(*) FROM [Catalog] WHERE [SetNameID] = @p0 AND [Status] = 0", lngSetID).Rows[0][0]);
         }
 
         /// <summary>Drops the set's unfinished catalog rows, so no resume is offered.</summary>

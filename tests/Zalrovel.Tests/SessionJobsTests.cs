@@ -138,7 +138,7 @@ namespace Zalrovel.Tests
             t.env.LauncherArgs = "--bounding-set=-dac_override,-dac_read_search mono ";
             string log = t.Run();
             Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
-            Assert.Contains("Backup completed - Documents", log);
+            Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '002'").Rows[0]["Status"]));
         }
 
         [Theory]
