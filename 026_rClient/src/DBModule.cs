@@ -88,7 +88,9 @@ namespace rClient
             using (DbCommand cmd = Command(c, sql, values))
             using (DbDataReader r = cmd.ExecuteReader())
             {
-                DataTable dt = new DataTable();
+                // a reader without key information (as Jet and SQL Server give it) sets no constraints: SQLite marks
+                // every key column unique, so a join that repeats a row of one table (ErrorHandling x SetNames) failed
+                DataTable dt = new DataSet { EnforceConstraints = false }.Tables.Add();
                 dt.Load(r);
                 return dt;
             }
