@@ -248,6 +248,8 @@ namespace rClient
             Global.OverrideVMwareBackupSet = r.GetRegKeyValue(p, "OverrideVMwareBackupSet", "");
             Global.AutoConvert = r.GetRegKeyValue(p, "AutoConvert", "False").ToLower() == "true";
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
+            Global.KeyEscrow = r.GetRegKeyValue(p, "KeyEscrow", "True").ToLower() == "true";
+            Global.pfmenu = r.GetRegKeyValue(p, "pfmenu", "True").ToLower() == "true";
         }
 
         /// <summary>Writes the Settings values the Preferences dialog changes (bAll: every one).</summary>

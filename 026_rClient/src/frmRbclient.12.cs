@@ -343,6 +343,7 @@ namespace rClient
 
         private void ToolStripbtnEditAutoselect_Click(object sender, EventArgs e)
         {
+            mnuGlobalFilter_Click(sender, e);
         }
 
         private void mnuCancelLast_Click(object sender, EventArgs e)

@@ -903,6 +903,7 @@ namespace rClient
             moreLogsToolStripMenuItem.Name = "moreLogsToolStripMenuItem";
             moreLogsToolStripMenuItem.Size = new Size(197, 28);
             moreLogsToolStripMenuItem.Text = "More Logs...";
+            moreLogsToolStripMenuItem.Click += mnuMoreLogs_Click;
             restoreLogToolStripMenuItem.Name = "restoreLogToolStripMenuItem";
             restoreLogToolStripMenuItem.Size = new Size(276, 28);
             restoreLogToolStripMenuItem.Text = "Restore Log";
@@ -914,6 +915,7 @@ namespace rClient
             viewEditLogFolderToolStripMenuItem.Name = "viewEditLogFolderToolStripMenuItem";
             viewEditLogFolderToolStripMenuItem.Size = new Size(276, 28);
             viewEditLogFolderToolStripMenuItem.Text = "View/Edit Log Folder";
+            viewEditLogFolderToolStripMenuItem.Click += viewEditLogFolderToolStripMenuItem_Click;
             mnuSessionLog.Name = "mnuSessionLog";
             mnuSessionLog.Size = new Size(250, 28);
             mnuSessionLog.Text = "Session &Log";
@@ -991,6 +993,7 @@ namespace rClient
             mnuPrintForm.Name = "mnuPrintForm";
             mnuPrintForm.Size = new Size(336, 28);
             mnuPrintForm.Text = "Print Disaster Recovery Info";
+            mnuPrintForm.Click += mnuChangeKey_Click;
             mnuHelpAbout.Name = "mnuHelpAbout";
             mnuHelpAbout.Size = new Size(336, 28);
             mnuHelpAbout.Text = "&About ...";
@@ -1024,6 +1027,7 @@ namespace rClient
             mnuChangeKey1.Name = "mnuChangeKey1";
             mnuChangeKey1.Size = new Size(360, 28);
             mnuChangeKey1.Text = "Print Disaster Recovery Info ...";
+            mnuChangeKey1.Click += mnuChangeKey_Click;
             mnuDelete1.Name = "mnuDelete1";
             mnuDelete1.Size = new Size(360, 28);
             mnuDelete1.Text = "&Delete Files from Server ...";

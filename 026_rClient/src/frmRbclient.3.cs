@@ -90,13 +90,13 @@ namespace rClient
                             // These toolbar buttons use PNG/ICO files even in the SVG pass. If any
                             // of these files is missing or unreadable, the whole pass falls back
                             // to the bitmap set.
-                            ToolStripbtnViewDetails.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\viewdetails.png");
-                            ToolStripbtnInclude.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\includefiles.ico");
-                            ToolStripbtnExclude.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\excludefiles.ico");
-                            ToolStripbtnClear.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\clearselection.ico");
-                            ToolStripbtnBack.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\gobacknavigator.png");
-                            ToolStripbtnIncludePermission.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\permission.png");
-                            ToolStripbtnRefresh.Image = System.Drawing.Image.FromFile(Application.StartupPath + @"\images\refresh.png");
+                            ToolStripbtnViewDetails.Image = ImageFromFile(Application.StartupPath + @"\images\viewdetails.png");
+                            ToolStripbtnInclude.Image = ImageFromFile(Application.StartupPath + @"\images\includefiles.ico");
+                            ToolStripbtnExclude.Image = ImageFromFile(Application.StartupPath + @"\images\excludefiles.ico");
+                            ToolStripbtnClear.Image = ImageFromFile(Application.StartupPath + @"\images\clearselection.ico");
+                            ToolStripbtnBack.Image = ImageFromFile(Application.StartupPath + @"\images\gobacknavigator.png");
+                            ToolStripbtnIncludePermission.Image = ImageFromFile(Application.StartupPath + @"\images\permission.png");
+                            ToolStripbtnRefresh.Image = ImageFromFile(Application.StartupPath + @"\images\refresh.png");
 
                             // Must come after the toolbar group and before the menu items, or the
                             // menus would render at the toolbar size.

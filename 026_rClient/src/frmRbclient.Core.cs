@@ -15,10 +15,12 @@ namespace rClient
 
     public enum LogType { FILE = 0, RevAutoUpdateMsg = 1 }
 
-    /// <summary>The audit choice of the current set (0 normal, 2 files modified since a date).</summary>
+    /// <summary>The file selection of the current set, as its schedule saves it (0 archive bit, 1 file by file, 2 fast pick:
+    /// files modified since a date, 3 MDT - open); 0 while the set has no schedule.</summary>
     public class BackupAudit
     {
-        public int FileSelection;
+        public int FileSelection => DBModule.Query("SELECT [FileSelection] FROM [Schedule] WHERE [SetNameID] = @p0", Global.StartupSetID).Rows
+            .Cast<System.Data.DataRow>().Select(r => r[0] == DBNull.Value ? 0 : Convert.ToInt32(r[0])).FirstOrDefault();
     }
 
     public partial class frmRbclient
@@ -84,6 +86,11 @@ namespace rClient
 
         public frmRbclient()
         {
+            // the folder tree and file list raise their first events when the window's handles are made, before
+            // Load: the settings and the language file are read first
+            Common.ReadAllRegistry();
+            inifile = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
+            ini_File = inifile;
             InitializeComponent();
             // the tree shows its selected folder in the file list (the link the code detaches and attaches again
             // around plug-in nodes)
@@ -98,9 +105,6 @@ namespace rClient
         {
             try
             {
-                Common.ReadAllRegistry();
-                inifile = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
-                ini_File = inifile;
                 Logs.WriteLog("rbClient start", 0, 0);
 
                 createtable();
@@ -145,8 +149,6 @@ namespace rClient
         /// <summary>The scheduled task's "run &lt;set&gt;": the Run Now request for that set, with no window.</summary>
         public bool RunSet(string sSetName)
         {
-            Common.ReadAllRegistry();
-            inifile = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
             System.Data.DataTable dt = null;
             DBModule.EnumcboBackupSets(ref dt, 0, true);
             System.Data.DataRow row = dt?.Rows.Cast<System.Data.DataRow>().FirstOrDefault(r => string.Equals(Convert.ToString(r["SetName"]).Trim(), sSetName.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -160,6 +162,10 @@ namespace rClient
             mnuRunNow_Click(this, EventArgs.Empty);
             return true;
         }
+
+        /// <summary>Image.FromFile of the window's images: Mono gives GDI+ the path as it is, and a path with backslashes
+        /// fails there ("OutOfMemory").</summary>
+        private static Image ImageFromFile(string sPath) => Image.FromFile(sPath.Replace('\\', Path.DirectorySeparatorChar));
 
         private void SetTempFolders()
         {

@@ -258,12 +258,30 @@ public class MenuTests : IDisposable
     [Fact]
     public void CreateEscrow_WritesTheRecoveryTextAndItsEncryptedEscrowFile()
     {
-        Global.KeyEscrow = true;
-        try { Assert.True((bool)f.GetType().GetMethod("CreateEscrow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { "key12345", 0 })); }
-        finally { Global.KeyEscrow = false; }
+        // Settings KeyEscrow (the engine's flag too) is True unless set otherwise
+        Assert.True((bool)f.GetType().GetMethod("CreateEscrow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { "key12345", 0 }));
         Assert.Contains("Encryption Key (ASCII):  key12345", File.ReadAllText(Path.Combine(dir, "Recover.clr")));
         string escrow = File.ReadAllText(Path.Combine(dir, "Escrow.dat"));
         Assert.NotEqual("", escrow);
         Assert.DoesNotContain("key12345", escrow);
+    }
+
+    [Fact]
+    public void ThreatAnalysis_ReadsEveryOpenErrorOfTheSets()
+    {
+        // the rows Zalrovel's add_ErrorHandling writes; two of one set repeat its SetNames row in the query's join
+        foreach (string code in new[] { "E1", "E2" })
+            new DBModule().update_Data("INSERT INTO [ErrorHandling]([SetNameID], [DateStamp], [ErrorMsg], [ErrorCode], [Status]) VALUES (1, '2026-01-02 03:04:05', 'Virus found', '" + code + "', 1)");
+        f.get_ErrorHandling_Info();
+        Assert.Equal(new[] { "E1", "E2" }, frmRbclient.lstErrorHandling_Info.Select(i => i.ErrorCode + "").OrderBy(c => c).ToArray());
+        Assert.Equal("Documents", frmRbclient.lstErrorHandling_Info[0].Name);
+    }
+
+    [Fact]
+    public void About_ShowsTheVersionLabelAndTheRegisteredAccount()
+    {
+        frmAbout a = new frmAbout();
+        Assert.Equal(build.clVersions.strCurrentVersion, a.lblVersion.Text);
+        Assert.Contains("Username: alice", a.lblDetails.Text);
     }
 }

@@ -194,9 +194,50 @@ public class rClientTests : IDisposable
             Assert.False(Get<ToolStripButton>(f, "ToolStripbtnInclude").Enabled);
             Assert.False(Get<ToolStripMenuItem>(f, "mnuRunNow").Enabled);
             Assert.True(Get<ToolStripMenuItem>(f, "mnuSchedule").Enabled);
+            Assert.True(Get<ToolStripMenuItem>(f, "mnuChangeKey").Available);   // Print Disaster Recovery Info
             Global.bCBClosing = true;
             f.Close();
         }
+    }
+
+    [Fact]
+    public void FastPickSchedule_IncludingAFolderAsksItsModificationDate()
+    {
+        Registered();
+        DateTime when = new DateTime(2021, 3, 4, 5, 6, 7);
+        Action<Form> answer = d => { if (d is frmModDate m) { m.dtpDate.Value = when; m.BeginInvoke((Action)(() => Call(m, "btnOK_Click", m, EventArgs.Empty))); } else d.DialogResult = DialogResult.No; };
+        using (frmRbclient f = Open())
+        {
+            // the schedule dialog saves Fast Pick: its first Apply adds the set's row, the next writes the file selection
+            Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
+            Global.SchedulestartupsetID = Global.StartupSetID;
+            for (int i = 0; i < 2; i++)
+                using (frmBackupSchedule s = new frmBackupSchedule())
+                {
+                    s.Show();
+                    Answering(() => Get<ComboBox>(s, "cmbFileSelection").SelectedIndex = 2, answer);
+                    Global.IsDirty = true;
+                    Answering(() => Call(s, "btnApply_Click", null, EventArgs.Empty), answer);
+                }
+            Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", null);
+            ShowFolder(f);
+            Get<LogicNP.FileViewControl.FileView>(f, "filevw").GetItemFromName("sub").Selected = true;
+            Set(f, "mFocus", 2);
+            Answering(() => Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty), answer);   // No: the date is given by hand
+            Assert.Equal(when, File.GetLastWriteTime(Path.Combine(data, "sub", "b.txt")));
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    /// <summary>Runs act; each modal dialog it shows goes to answer, once.</summary>
+    static void Answering(Action act, Action<Form> answer)
+    {
+        var seen = new System.Collections.Generic.List<Form>();
+        Timer t = new Timer { Interval = 200 };
+        t.Tick += (s, e) => { foreach (Form d in Application.OpenForms.Cast<Form>().Where(x => x.Modal && x.Visible && !seen.Contains(x)).ToList()) { seen.Add(d); answer(d); } };
+        t.Start();
+        try { act(); } finally { t.Stop(); }
     }
 
     [Fact]
