@@ -15,7 +15,7 @@ using Xunit;
 public class DialogTests : IDisposable
 {
     const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
-    static readonly string[] Names = { "ClientDB", "LOGFolder", "LocalTransferPath" };
+    static readonly string[] Names = { "ClientDB", "LOGFolder", "LocalTransferPath", "NP_UKey", "NP_HKey", "C2DPath", "Culture" };
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbd-" + Guid.NewGuid().ToString("N")) + "/";
     readonly object[] saved;
     readonly Timer dismiss = new Timer { Interval = 100 };
@@ -55,8 +55,12 @@ public class DialogTests : IDisposable
         try { Directory.Delete(dir, true); } catch { }
     }
 
-    static void Click(Form f, string handler = "btnOK_Click") =>
-        f.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, EventArgs.Empty });
+    static void Click(Form f, string handler = "btnOK_Click")
+    {
+        Type t = f.GetType();
+        while (t.GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic) == null) t = t.BaseType; // a dialog's own or its base's
+        t.GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { null, EventArgs.Empty });
+    }
 
     /// <summary>ShowDialog as the main window opens the form; once it shows, the handler runs (and closes it).</summary>
     static void Modal(Form f, string handler = "btnOK_Click")
@@ -74,7 +78,7 @@ public class DialogTests : IDisposable
     {
         string storage = Path.Combine(dir, "server");
         Directory.CreateDirectory(storage);
-        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=\nStatus=Active\n");
+        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=group1\nStatus=Active\n");
         FtpServer server = new FtpServer(storage, 0);
         server.Start();
         try
@@ -83,20 +87,31 @@ public class DialogTests : IDisposable
             frmRegistration.USERNAME = "alice";
             frmRegistration.PASSWORD = "wrong";
             frmRegistration.AUTHENTICATION = "";
-            frmEncryptionKey f = new frmEncryptionKey();
-            foreach (string name in new[] { "txtEncryptionKey", "txtConfirmKey" })
-                ((TextBox)typeof(frmEncryptionKey).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)).Text = "k3y-of-mine";
-            Click(f);
+            Func<frmEncryptionKey> form = () =>
+            {
+                frmEncryptionKey k = new frmEncryptionKey();
+                foreach (string name in new[] { "txtEncryptionKey", "txtConfirmKey" })
+                    ((TextBox)typeof(frmEncryptionKey).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(k)).Text = "k3y";
+                return k;
+            };
+            frmEncryptionKey f = form();
+            Modal(f);
             Assert.Equal(1, messages);
+            Assert.Equal(DialogResult.Retry, f.DialogResult); // back to the registration form
             DBModule.LoadPreferences();
             Assert.Equal("DEMO", rClient.Preferences.EncryptPW); // the gate stays closed
 
             frmRegistration.PASSWORD = "secret";
-            Click(f);
+            Modal(form());
             DBModule.LoadPreferences();
-            Assert.Equal("k3y-of-mine", rClient.Preferences.EncryptPW);
+            // the new catalog's method (AES-128, 16 characters): the key padded as Preferences pads it
+            string key = "k3y" + new string((char)219, 13);
+            Assert.Equal(key, rClient.Preferences.EncryptPW);
             Assert.Equal(("127.0.0.1", "alice", "secret", server.Port.ToString()), (rClient.Preferences.ServerURL, rClient.Preferences.FTPLogin, rClient.Preferences.FTPPassword, rClient.Preferences.FTPPort));
             Assert.NotEqual("alice", Rows("SELECT [FTPLogin] FROM [Preferences]").Rows[0][0]); // stored encrypted
+            // the engine's key pair in the Settings key, as Zalrovel decrypts it
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(Settings))
+                Assert.Equal((key, RBCommon.RKey.String2Hex(key)), (new DESBytes.clsDESBytes().DecryptBYTES((string)k.GetValue("NP_UKey")), new DESBytes.clsDESBytes().DecryptBYTES((string)k.GetValue("NP_HKey"))));
         }
         finally { server.Stop(); }
     }
@@ -115,7 +130,7 @@ public class DialogTests : IDisposable
 
         frmEditBackupset r = new frmEditBackupset();
         Assert.Equal("Work", r.txtSetName.Text);
-        r.txtSetName.Text = "Documents"; // taken
+        r.txtSetName.Text = "DOCUMENTS"; // taken: Jet compares names without case
         Click(r);
         r.txtSetName.Text = "Work 2";
         Click(r);
@@ -157,20 +172,43 @@ public class DialogTests : IDisposable
         Assert.Equal(dir + "mirror", new frmLocalLocations("LocalMirrorOption").txtLocalPath.Text);
 
         frmBackupLocations c = new frmBackupLocations("CloudBackupOption");
-        c.cmbCloud.SelectedIndex = 1;
+        c.cmbCloud.SelectedIndex = 2; // Wasabi
         c.txtAccessKey.Text = "AK";
         c.txtSecretKey.Text = "SK";
         c.txtBucketName.Text = "bucket";
         Click(c);
         Assert.NotEqual("AK", Rows("SELECT [AccessKey] FROM [CloudDrive]").Rows[0][0]);
+        // the engine's code for an S3-compatible account
+        Assert.Equal(5, Convert.ToInt32(Rows("SELECT [CloudType] FROM [CloudDrive]").Rows[0][0]));
         c = new frmBackupLocations("CloudBackupOption");
-        c.cmbCloud.SelectedIndex = 1;
+        c.cmbCloud.SelectedIndex = 2;
         Assert.Equal(("AK", "SK", "bucket"), (c.txtAccessKey.Text, c.txtSecretKey.Text, c.txtBucketName.Text));
 
         frmOneDrive o = new frmOneDrive("OneDriveOption");
         o.txtValues[0].Text = "client";
         Click(o);
         Assert.Equal("client", new frmOneDrive("OneDriveOption").txtValues[0].Text);
+    }
+
+    [Fact]
+    public void CloudOptions_TheSchedulesGoogleDriveBoxSignsInGoogleDrive()
+    {
+        Global.CLOUD_SELECTED_INDEX = (int)CLOUD_TYPE.GOOGLE_DRIVE;
+        Global.stCloudBackupLocation = new string('0', 30);
+        frmCloudLocations c = new frmCloudLocations();
+        Assert.Equal("Google Drive", c.cmbCloud.Text);
+        c.txtAccessKey.Text = "client";
+        c.txtSecretKey.Text = "secret";
+        c.txtBucketName.Text = "RB";
+        c.txtRegion.Text = "ya29.token";
+        Modal(c);
+        DataRow r = Rows("SELECT * FROM [CloudDrive]").Rows[0];
+        Assert.Equal((2, "RB"), (Convert.ToInt32(r["CloudType"]), r["RootFolder"]));
+        // the engine reads the signed-in token from Google's store <program>/Json/<CloudID>_token.json
+        string token = Path.Combine(Application.StartupPath, "Json", r["CloudID"] + "_token.json");
+        Assert.Contains("ya29.token", File.ReadAllText(Directory.GetFiles(token).Single()));
+        Directory.Delete(token, true);
+        Assert.StartsWith("01000", Global.stCloudBackupLocation);
     }
 
     [Fact]

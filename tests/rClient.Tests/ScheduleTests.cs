@@ -23,7 +23,8 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder", "C2DPath", "EncryptionChange");
+        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
+            "StealthMode", "QuietMode", "StoreNameChars", "DrateRelFolderLimit", "BufferSize", "Priority", "BitMaxMemoryUsage", "BitSpeedLevel", "MaxFileSizeLimit" });
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
         Global.ClientDB = dir + "/";
@@ -35,7 +36,8 @@ public class ScheduleTests : IDisposable
         DBModule.CheckTableExists("Preferences");
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
-            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
+            "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") +
+            "', [UserLogin] = '" + Crypto.StringEncrypt_DotNet("alice") + "', [UserPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
         setId = Convert.ToInt32(db.get_Scalar("SELECT [ID] FROM [SetNames] WHERE [Name] = 'Documents'"));
         DBModule.LoadPreferences();
@@ -126,13 +128,15 @@ public class ScheduleTests : IDisposable
         foreach (string day in new[] { "chkSunday", "chkMonday", "chkTuesday", "chkWednesday", "chkThursday", "chkFriday", "chkSaturday" })
             Get<CheckBox>(f, day).Checked = day == "chkMonday";
         Get<CheckBox>(f, "chkServer").Checked = true;
+        Get<ComboBox>(f, "cmbFileSelection").SelectedIndex = 1;   // Modified Date/Time
         Global.IsDirty = true;
         Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
 
-        DataTable dt = Rows("[Frequency], [Mon]", "Schedule");
+        DataTable dt = Rows("[Frequency], [Mon], [FileSelection]", "Schedule");
         Assert.Equal(1, dt.Rows.Count);
         Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["Frequency"]));
         Assert.True((bool)dt.Rows[0]["Mon"]);
+        Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["FileSelection"]));   // the first Apply inserts the row
         using (TaskService ts = new TaskService())
         {
             Task t = ts.GetTask("rb-Documents");
@@ -143,37 +147,56 @@ public class ScheduleTests : IDisposable
         }
     }
 
-    [Fact]
-    public void Menu_ScheduleOpensTheSetsDialog_DailyApplyThenReopenShowsIt()
+    /// <summary>The Schedule menu's dialog, shown modeless over the main window.</summary>
+    static frmBackupSchedule OpenSchedule(frmRbclient main)
     {
+        Call(main, "mnuSchedule_Click", null, EventArgs.Empty);
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        return Application.OpenForms.OfType<frmBackupSchedule>().Last(x => x.Visible);
+    }
+
+    [Fact]
+    public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
+    {
+        Answering(() => new frmLocalLocations("Menu") { chkLocalMirror = { Checked = true }, txtLocalPath = { Text = Path.Combine(dir, "mirror") } }.ShowDialog(), Ok);
         frmRbclient main = Open<frmRbclient>();
-        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
-        {
-            Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
-            Get<RadioButton>(f, "rbDaily").Checked = true;
-            Get<ComboBox>(f, "cmbStartTime").SelectedItem = "22:30";   // no target ticked: the server is taken
-            Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
-            Get<TextBox>(f, "txtChunkThreshold").Text = "900";
-            Global.IsDirty = true;
-            Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
-        });
+        frmBackupSchedule f = OpenSchedule(main);
+        Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
+        Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
+        Get<RadioButton>(f, "rbDaily").Checked = true;
+        Assert.True(Get<ComboBox>(f, "cmbStartTime").Visible);
+        Get<ComboBox>(f, "cmbStartTime").SelectedItem = "22:30";
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Get<CheckBox>(f, "chkLocal").Checked = true;
+        Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
+        Get<TextBox>(f, "txtChunkThreshold").Text = "900";
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
+        Assert.False(f.Visible);
+        Assert.True(main.Enabled);
 
         DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
-        Assert.Equal("1000", r["BackupLocation"]);
+        Assert.Equal("1100", r["BackupLocation"]);
         using (TaskService ts = new TaskService())
         {
             DailyTrigger t = (DailyTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();
             Assert.Equal(new TimeSpan(22, 30, 0), t.StartBoundary.TimeOfDay);
         }
-        Within<frmBackupSchedule>(() => Call(main, "mnuSchedule_Click", null, EventArgs.Empty), f =>
-        {
-            Assert.True(Get<RadioButton>(f, "rbDaily").Checked);
-            Assert.True(Get<CheckBox>(f, "chkServer").Checked);
-            Assert.True(Get<CheckBox>(f, "cbSplit").Checked);
-            Assert.Equal("900", Get<TextBox>(f, "txtChunkThreshold").Text);
-            Assert.Equal("22:30", Get<ComboBox>(f, "cmbStartTime").Text);
-        });
+        Global.LocalMirrorPath = "";
+        Common.ReadAllRegistry();   // as the client starts
+        main.LoadBackupSet(setId);
+        f = OpenSchedule(main);
+        Assert.True(Get<RadioButton>(f, "rbDaily").Checked);
+        Assert.True(Get<CheckBox>(f, "chkServer").Checked);
+        Assert.True(Get<CheckBox>(f, "chkLocal").Checked);
+        Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
+        Assert.True(Get<CheckBox>(f, "cbSplit").Checked);
+        Assert.Equal("900", Get<TextBox>(f, "txtChunkThreshold").Text);
+        Assert.Equal("22:30", Get<ComboBox>(f, "cmbStartTime").Text);
+        Call(f, "btnCancel_Click", null, EventArgs.Empty);
+        Assert.False(f.Visible);
     }
 
     [Fact]
@@ -221,7 +244,7 @@ public class ScheduleTests : IDisposable
         Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
 
         Assert.StartsWith("1", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
-        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [CloudDrive] WHERE [SetID] = " + setId + " AND [CloudType] = 0").Rows.Count);
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [CloudDrive] WHERE [SetID] = " + setId + " AND [CloudType] = 1").Rows.Count);
         using (TaskService ts = new TaskService())
         {
             MonthlyDOWTrigger t = (MonthlyDOWTrigger)ts.GetTask("rb-Documents").Definition.Triggers.Single();
@@ -244,6 +267,17 @@ public class ScheduleTests : IDisposable
         server.Checked = true;
         Answering(() => Click(server), d => d.GetType().Name == "MessageBoxForm" && (d.DialogResult = DialogResult.No) == DialogResult.No);
         Assert.True(server.Checked);
+    }
+
+    [Fact]
+    public void Schedule_KeepOnlineBoxClearedByItsMessage_TakesTheNextKey()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        TextBox t = Get<TextBox>(f, "txtNoOfBackupSetstoKeepOnline");
+        t.Text = "";
+        KeyPressEventArgs key = new KeyPressEventArgs('5');
+        Assert.Empty(Answering(() => Call(f, "txtNoOfBackupSetstoKeepOnline_KeyPress", t, key)));
+        Assert.False(key.Handled);
     }
 
     [Fact]
@@ -270,7 +304,11 @@ public class ScheduleTests : IDisposable
             Get<ComboBox>(f, "cmbBrk11Pause").SelectedItem = "09:00";
             Get<ComboBox>(f, "cmbBrk11Resume").SelectedItem = "17:00";
             Get<CheckBox>(f, "cbdndsettings").Checked = true;
+            Assert.Equal("Attempt Window", Get<Label>(f, "lblAttemptWindow").Text);   // the culture file's default
             Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+            Get<RadioButton>(f, "rbWeekly").Checked = true;
+            Assert.True(Get<Button>(f, "btnApply").Visible);   // another frequency: Save again
+            Get<RadioButton>(f, "rbDaily").Checked = true;
             Get<DateTimePicker>(f, "dtpPauseDay").Value = DateTime.Today.AddDays(1);
             Get<Label>(f, "lblMultilingualtext").Text = "Add";
             Answering(() => Call(f, "btnAdditems_Click_1", null, EventArgs.Empty));
@@ -286,19 +324,44 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
-    public void Preferences_ApplyLockAndExclusions_ReopenShowsThem()
+    public void Preferences_ApplyLockExclusionsAndAdvanced_ReadBackAfterRestartAndByTheEngine()
     {
         frmpreferences f = Open<frmpreferences>();
+        Assert.Equal("Backup Server URL", Get<Label>(f, "lblBackupServerURL").Text);   // the culture file's default
         Get<CheckBox>(f, "chklockrunnow").Checked = true;
         Get<RichTextBox>(f, "rchTxtWildcardFileExclusions").Text = "*.tmp";
+        Get<RichTextBox>(f, "rchtxtWildcardFolderExclusions").Text = "Cache";
+        Get<CheckBox>(f, "chkHidden").Checked = true;
         foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
             Get<TextBox>(f, v.Item1).Text = v.Item2;
         Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
         f.Dispose();
 
+        using (RegistryKey k = Registry.LocalMachine.OpenSubKey(ClientSettings.Key))   // as the engine reads them
+        {
+            Assert.Equal("True", k.GetValue("SkipHidden"));
+            Assert.Equal("20", k.GetValue("StoreNameChars"));
+        }
+        Assert.Equal(1, new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'WILDCARDS' AND [FileName] = '?Cache?'").Rows.Count);
+        Global.SkipHidden = false;
+        Common.ReadAllRegistry();   // as the client starts
+        DBModule.LoadPreferences();
+        Assert.Equal("secret", rClient.Preferences.UserPassword);   // the account logon stays
         frmpreferences g = Open<frmpreferences>();
         Assert.True(Get<CheckBox>(g, "chklockrunnow").Checked);
         Assert.Equal("*.tmp", Get<RichTextBox>(g, "rchTxtWildcardFileExclusions").Text);
+        Assert.Equal("?Cache?", Get<RichTextBox>(g, "rchtxtWildcardFolderExclusions").Text);
+        Assert.True(Get<CheckBox>(g, "chkHidden").Checked);
+        Assert.Equal("20", Get<TextBox>(g, "txtStoreNameChars").Text);
+    }
+
+    [Fact]
+    public void Preferences_CreateSupportPack_OpensSendDiagnostics()
+    {
+        File.WriteAllText(Path.Combine(dir, "SendDiagnostics.exe"), "");   // the installed sender
+        Open<frmRbclient>();
+        frmpreferences f = Open<frmpreferences>();
+        Within<frmSendDiagLogon>(() => Call(f, "btncreatesupportpack_Click", null, EventArgs.Empty), d => { });
     }
 
     [Fact]
