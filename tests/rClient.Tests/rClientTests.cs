@@ -156,20 +156,26 @@ public class rClientTests : IDisposable
         }
     }
 
+    /// <summary>A set chosen in the set combo, which has the focus first (Mono raises no MouseClick on it).</summary>
+    static ComboBox Choose(frmRbclient f, int setId)
+    {
+        ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
+        sets.Focus();
+        sets.SelectedValue = setId;
+        Application.DoEvents();
+        return sets;
+    }
+
     [Fact]
     public void SwitchSet_LoadsItsSelectionAndAutoSelect()
     {
         Registered();
         using (frmRbclient f = Open())
         {
-            ComboBox sets = Get<ComboBox>(f, "cmbbackupset");
-            Global.bSetChangeInProgress = true;
-            sets.SelectedValue = 2;
-            Application.DoEvents();
+            ComboBox sets = Choose(f, 2);
             Assert.Equal(2, Global.StartupSetID);
             Assert.Equal("Photos", Global.StartupSetName);
             Assert.True(CBUSet.AutoSelect);
-            Global.bSetChangeInProgress = true;
             sets.SelectedValue = 1;
             Application.DoEvents();
             Assert.Equal(1, Global.StartupSetID);
@@ -177,6 +183,85 @@ public class rClientTests : IDisposable
             Call(f, "ApplyAutoSelect", true);
             Assert.True(CBUSet.AutoSelect);
             Assert.Equal("1", new DBModule().get_Scalar("SELECT [AutoSelect] FROM [SetNames] WHERE [ID] = 1").Split('.')[0]);
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    [Fact]
+    public void Restart_OpensTheSetLastUsed()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            Choose(f, 2);
+            Global.bCBClosing = true;
+            f.Close();
+        }
+        Global.StartupSetID = 0;
+        Global.bCBClosing = false;
+        using (frmRbclient f = Open())
+        {
+            Assert.Equal("Photos", Get<ComboBox>(f, "cmbbackupset").Text);
+            Assert.True(CBUSet.AutoSelect);
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    [Fact]
+    public void DeleteSet_ShowsTheNextSetWithItsOwnSelection()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            ShowFolder(f).Selected = true;
+            Set(f, "mFocus", 2);
+            Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty);
+            ComboBox sets = Choose(f, 2);
+            Assert.Equal(0, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
+            Global.OldBackupSetName = "Photos";
+            Call(new frmDeleteBackupSet(), "btnOK_Click", null, EventArgs.Empty);
+            Application.DoEvents();
+            Assert.Equal("Documents", sets.Text);
+            Assert.Equal(2, CBUSet.CurrentStatus(win, "a.txt", ".txt", 1));
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    /// <summary>New Backup Set as the toolbar opens it; onShown runs once it shows (and closes it).</summary>
+    static void NewSet(frmRbclient f, Action<frmNewBackupset> onShown)
+    {
+        Timer t = new Timer { Interval = 100 };
+        t.Tick += (s, e) =>
+        {
+            frmNewBackupset d = Application.OpenForms.OfType<frmNewBackupset>().FirstOrDefault(x => x.Visible);
+            if (d != null) { t.Stop(); onShown(d); }
+        };
+        t.Start();
+        Call(f, "ToolStripbtnNewSet_Click", f, EventArgs.Empty);
+        Application.DoEvents();
+    }
+
+    [Fact]
+    public void NewSet_OfEachType_OpensInItsView_KeysReachTheWindowAfterward()
+    {
+        Registered();
+        using (frmRbclient f = Open())
+        {
+            TreeView tree = Get<TreeView>(f, "folderView1");
+            tree.Focus();
+            NewSet(f, d => d.Close());
+            Assert.True(tree.Focused);
+            string[] names = { "VMware", "Hyper-V", "Full Image Backup" };
+            for (int type = 1; type <= 3; type++)
+            {
+                NewSet(f, d => { d.cmbType.SelectedIndex = type; ((Button)d.AcceptButton).PerformClick(); });
+                Assert.Equal(names[type - 1], Get<ComboBox>(f, "cmbbackupset").Text);
+                Assert.Equal(type, Global.BACKUPSET_TYPE);
+                Assert.True(Get<TreeView>(f, "dTree").Visible);
+            }
             Global.bCBClosing = true;
             f.Close();
         }
@@ -194,9 +279,50 @@ public class rClientTests : IDisposable
             Assert.False(Get<ToolStripButton>(f, "ToolStripbtnInclude").Enabled);
             Assert.False(Get<ToolStripMenuItem>(f, "mnuRunNow").Enabled);
             Assert.True(Get<ToolStripMenuItem>(f, "mnuSchedule").Enabled);
+            Assert.True(Get<ToolStripMenuItem>(f, "mnuChangeKey").Available);   // Print Disaster Recovery Info
             Global.bCBClosing = true;
             f.Close();
         }
+    }
+
+    [Fact]
+    public void FastPickSchedule_IncludingAFolderAsksItsModificationDate()
+    {
+        Registered();
+        DateTime when = new DateTime(2021, 3, 4, 5, 6, 7);
+        Action<Form> answer = d => { if (d is frmModDate m) { m.dtpDate.Value = when; m.BeginInvoke((Action)(() => Call(m, "btnOK_Click", m, EventArgs.Empty))); } else d.DialogResult = DialogResult.No; };
+        using (frmRbclient f = Open())
+        {
+            // the schedule dialog saves Fast Pick: its first Apply adds the set's row, the next writes the file selection
+            Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
+            Global.SchedulestartupsetID = Global.StartupSetID;
+            for (int i = 0; i < 2; i++)
+                using (frmBackupSchedule s = new frmBackupSchedule())
+                {
+                    s.Show();
+                    Answering(() => Get<ComboBox>(s, "cmbFileSelection").SelectedIndex = 2, answer);
+                    Global.IsDirty = true;
+                    Answering(() => Call(s, "btnApply_Click", null, EventArgs.Empty), answer);
+                }
+            Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", null);
+            ShowFolder(f);
+            Get<LogicNP.FileViewControl.FileView>(f, "filevw").GetItemFromName("sub").Selected = true;
+            Set(f, "mFocus", 2);
+            Answering(() => Call(f, "ToolStripbtnIncludeSelectedItems_Click", f, EventArgs.Empty), answer);   // No: the date is given by hand
+            Assert.Equal(when, File.GetLastWriteTime(Path.Combine(data, "sub", "b.txt")));
+            Global.bCBClosing = true;
+            f.Close();
+        }
+    }
+
+    /// <summary>Runs act; each modal dialog it shows goes to answer, once.</summary>
+    static void Answering(Action act, Action<Form> answer)
+    {
+        var seen = new System.Collections.Generic.List<Form>();
+        Timer t = new Timer { Interval = 200 };
+        t.Tick += (s, e) => { foreach (Form d in Application.OpenForms.Cast<Form>().Where(x => x.Modal && x.Visible && !seen.Contains(x)).ToList()) { seen.Add(d); answer(d); } };
+        t.Start();
+        try { act(); } finally { t.Stop(); }
     }
 
     [Fact]
