@@ -280,6 +280,8 @@ namespace rClient
             int.TryParse(r.GetRegKeyValue(p, "BitSpeedLevel", "4"), out Global.BitSpeedLevel);
             double.TryParse(r.GetRegKeyValue(p, "MaxFileSizeLimit", "0"), out Global.MaxFileSize);   // megabytes
             Global.MaxFileSizeMB = Global.MaxFileSize;
+            Global.KeyEscrow = r.GetRegKeyValue(p, "KeyEscrow", "True").ToLower() == "true";
+            Global.pfmenu = r.GetRegKeyValue(p, "pfmenu", "True").ToLower() == "true";
         }
 
         /// <summary>Writes the Settings values the Preferences dialog and the key step change, as ReadAllRegistry and the engine
