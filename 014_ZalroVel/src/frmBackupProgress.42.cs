@@ -280,7 +280,7 @@ namespace ZalroVel
                                 // Without '*', text containing '\' is searched in the full path,
                                 // so "?\temp\?" matches any path containing "\temp\". Text without
                                 // '\' must equal one whole folder name, so "?cache?" matches
-                                // ...\cache\f.txt but not ...\cache2\f.txt.
+                                // ...\cache\f.txt but not ...\cache2\f.txt. The path is read in '\' form (Mono gives '/').
                                 if (Strings.InStr(wild1, "*", Constants.vbTextCompare) == 0)
                                 {
                                     try
@@ -288,7 +288,7 @@ namespace ZalroVel
                                         if (Strings.InStr(wild1, @"\", Constants.vbTextCompare) > 0)
                                         {
                                             string wildc = Strings.Mid(wildcard, 2, wildcard.Length - 2);
-                                            if (Strings.InStr(Strings.LCase(filename), Strings.LCase(wildc), Constants.vbTextCompare) > 0)
+                                            if (Strings.InStr(Strings.LCase(filename.Replace('/', '\\')), Strings.LCase(wildc), Constants.vbTextCompare) > 0)
                                             {
                                                 Ret = true;
                                                 return Ret;
@@ -301,7 +301,7 @@ namespace ZalroVel
                                                 string wildc = Strings.Mid(wildcard, 2, wildcard.Length - 2);
                                                 // Only DirectoryName is split, so the file name
                                                 // itself is never compared as a folder.
-                                                foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName, @"\", -1, Constants.vbTextCompare))
+                                                foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName.Replace('/', '\\'), @"\", -1, Constants.vbTextCompare))
                                                 {
                                                     if (Strings.LCase(Item) == Strings.LCase(wildc))
                                                     {
@@ -324,7 +324,7 @@ namespace ZalroVel
                                 if (Strings.Left(wild1, 1) != "*" && Strings.Right(wild1, 1) == "*")
                                 {
                                     string wild = Strings.Mid(wildcard, 2, wildcard.Length - 3);
-                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName, @"\", -1, Constants.vbTextCompare))
+                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName.Replace('/', '\\'), @"\", -1, Constants.vbTextCompare))
                                     {
                                         if (Strings.LCase(Strings.Left(Item, wild.Length)) == Strings.LCase(wild))
                                         {
@@ -341,7 +341,7 @@ namespace ZalroVel
                                 if (Strings.Left(wild1, 1) == "*" && Strings.Right(wild1, 1) == "*")
                                 {
                                     string wild = Strings.Mid(wildcard, 3, wildcard.Length - 4);
-                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName, @"\", -1, Constants.vbTextCompare))
+                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName.Replace('/', '\\'), @"\", -1, Constants.vbTextCompare))
                                     {
                                         if (Strings.InStr(Strings.LCase(Item), Strings.LCase(wild), Constants.vbTextCompare) > 0)
                                         {
@@ -358,7 +358,7 @@ namespace ZalroVel
                                 if (Strings.Left(wild1, 1) == "*" && Strings.Right(wild1, 1) != "*")
                                 {
                                     string wild = Strings.Mid(wildcard, 3, wildcard.Length - 3);
-                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName, @"\", -1, Constants.vbTextCompare))
+                                    foreach (string Item in Strings.Split(new Delimon.Win32.IO.FileInfo(filename).DirectoryName.Replace('/', '\\'), @"\", -1, Constants.vbTextCompare))
                                     {
                                         if (Strings.LCase(Strings.Right(Item, wild.Length)) == Strings.LCase(wild))
                                         {

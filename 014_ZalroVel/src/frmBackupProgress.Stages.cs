@@ -23,7 +23,8 @@ namespace ZalroVel
         #region Scan
 
         /// <summary>
-        /// The scan thread of a fresh run: schedule, first-run check, next subfolder, the set's log header and audit row, then the
+        /// The scan thread of a fresh run: schedule, first-run check, next subfolder, the set's log header and audit row, the
+        /// set's exclusions (its WILDCARDS and type rows, then its Status 1 rows), then the
         /// plugins (with their final update) when the set holds ADDED_PLUGINS rows, else the files. Both end with
         /// IsScanCompleted, and bPrepTmr hands the catalog to tmrPrep_Tick.
         /// </summary>
@@ -43,6 +44,8 @@ namespace ZalroVel
                 BackupAudit.PatchNumber = Sch_Prop.PatchNumber;
                 BackupAudit.FileSelection = Sch_Prop.FileSelection;
                 UpdateToolStripStatus("Scanning in progress...");
+                get_Other_Exclusions();
+                get_ExcludedFiles();
 
                 DataTable dt = RBScanningDAL.get_Data("SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath = 'ADDED_PLUGINS'", "Plugins");
                 if (dt != null && dt.Rows.Count > 0)
@@ -70,9 +73,12 @@ namespace ZalroVel
             Append_Catalog();
         }
 
-        /// <summary>Every file under an included path (or the path itself when it is a file), not yet excluded.</summary>
+        /// <summary>Every file under an included path (or the path itself when it is a file; a drive as DISKDRIVE\&lt;root&gt;, as
+        /// get_InclList_ForLogs reads it), not yet excluded; an excluded folder (Process_Excluded_Files' list, matched as
+        /// enum_Files_Delimon matches a file, in '\\' form) and a junction (whose files enum_Files_Delimon skips) are not entered.</summary>
         private List<Included_Files> EnumFiles_Included(string sData)
         {
+            if (sData.StartsWith("DISKDRIVE\\")) sData = sData.Substring(10);
             if (File.Exists(sData))
                 enum_Files_Delimon(sData, true, true);
             else if (Directory.Exists(sData))
@@ -82,10 +88,11 @@ namespace ZalroVel
                 while (dirs.Count > 0 && sBackupProgressStatus.ToUpper() != "CANCEL")
                 {
                     string sDir = dirs.Pop();
+                    if (lstExcludedFolders.Any(x => sDir.Replace('/', '\\').ToLower().Contains(x.ToLower()))) { log.WriteLog("SKIPPED(Folder excluded) - " + sDir, LOG0, BACKUP_LOG, "S"); continue; }
                     enum_Files_Delimon(sDir, false, true);
                     try
                     {
-                        foreach (string d in Directory.GetDirectories(sDir).Reverse()) dirs.Push(d);
+                        foreach (string d in Directory.GetDirectories(sDir).Where(x => !File.GetAttributes(x).HasFlag(FileAttributes.ReparsePoint)).Reverse()) dirs.Push(d);
                     }
                     catch (Exception ex) { log.WriteLog("SKIPPED(Folder) - " + sDir + " - " + ex.Message, LOG0, BACKUP_LOG, "S"); }
                 }

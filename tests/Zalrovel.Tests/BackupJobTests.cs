@@ -51,6 +51,9 @@ namespace Zalrovel.Tests
             new rClient.DBModule().update_Data("INSERT INTO [SetNames]([Name], [AutoSelect], [BUType], [PType]) VALUES ('Documents', 0, 3, 0)");
             rClient.Global.lstCBUSetItem.Clear();
             rClient.CBUSet.ChangeStatus(Work.Replace('/', '\\'), "data", "", 2, 2, 0, true);
+            // excluded in the folder tree's file list: a file and a sub-folder of the included folder
+            rClient.CBUSet.ChangeStatus(data.Replace('/', '\\'), "skip.txt", ".txt", 3, 1, 2, true);
+            rClient.CBUSet.ChangeStatus(data.Replace('/', '\\'), "old", "", 2, 1, 2, true);
             rClient.DBModule.SaveSet(1, 3, false);
             Sql(Path.Combine(app, "backup.mdb"),
                 "INSERT INTO [Schedule]([SetNameID], [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split]) " +
@@ -59,6 +62,8 @@ namespace Zalrovel.Tests
                     "', [Authentication] = '" + enc("grp1") + "', [TempPath] = '" + Path.Combine(Work, "temp") + "', [PatchRefPath] = '" + Path.Combine(Work, "temp") +
                     "', [EncryptPW] = '" + enc("0123456789abcdef0123456789abcdef") + "', [EncryptMethod] = 7, [HowHeard] = ''");
             for (int i = 1; i <= 3; i++) File.WriteAllText(Path.Combine(data, "file" + i + ".txt"), string.Concat(Enumerable.Repeat("line " + i + "\n", 200 * i)));
+            Directory.CreateDirectory(Path.Combine(data, "old"));
+            foreach (string f in new[] { "skip.txt", "old/file4.txt" }) File.WriteAllText(Path.Combine(data, f), "not to send");
         }
 
         public void Dispose()

@@ -15,15 +15,17 @@ namespace Zalrovel.Tests
         static object Call(object form, string method, params object[] args)
             => typeof(frmBackupProgress).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
 
-        /// <summary>The global WILDCARDS filter (CheckGlobalFilters): *name*, *.ext* and *.ext forms keep a file out.</summary>
+        /// <summary>The global WILDCARDS filter (CheckGlobalFilters): *name*, *.ext* and *.ext forms keep a file out, and a
+        /// folder name (Preferences' ?name?) every file under such a folder, also in the path Mono gives.</summary>
         [Fact]
         public void GlobalWildcardsExcludeByNamePartAndExtension()
         {
             frmBackupProgress form = (frmBackupProgress)FormatterServices.GetUninitializedObject(typeof(frmBackupProgress));
-            typeof(frmBackupProgress).GetField("arrWildCards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new ArrayList { "*cache*", "*.tmp" });
+            typeof(frmBackupProgress).GetField("arrWildCards", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, new ArrayList { "*cache*", "*.tmp", "?old?" });
             Assert.True((bool)Call(form, "CheckGlobalFilters", @"C:\Users\a\BrowserCache1.db"));
             Assert.True((bool)Call(form, "CheckGlobalFilters", @"C:\Users\a\work.TMP"));
             Assert.False((bool)Call(form, "CheckGlobalFilters", @"C:\Users\a\report.docx"));
+            Assert.True((bool)Call(form, "CheckGlobalFilters", "/home/a/old/report.docx"));
         }
 
         /// <summary>Without the set and mode arguments the engine does not run: it exits with code 1.</summary>
