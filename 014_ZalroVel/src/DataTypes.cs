@@ -306,18 +306,24 @@ namespace ZalroVel
             using (IDbConnection con = Open())
             using (IDbCommand cmd = con.CreateCommand())
             {
-                int n = 0;
-                cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + n++) : sQuery;
-                for (int i = 0; i < args.Length; i++)
-                {
-                    IDbDataParameter p = cmd.CreateParameter();
-                    p.ParameterName = "@p" + i;
-                    p.Value = args[i];
-                    cmd.Parameters.Add(p);
-                }
+                Bind(cmd, sQuery, args);
                 using (IDataReader rd = cmd.ExecuteReader()) dt.Load(rd);
             }
             return dt;
+        }
+
+        /// <summary>The command's text with its ? parameters (named @p0, @p1... for SQL Server) and their values.</summary>
+        public static void Bind(IDbCommand cmd, string sQuery, object[] args)
+        {
+            int n = 0;
+            cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + n++) : sQuery;
+            for (int i = 0; i < args.Length; i++)
+            {
+                IDbDataParameter p = cmd.CreateParameter();
+                p.ParameterName = "@p" + i;
+                p.Value = args[i];
+                cmd.Parameters.Add(p);
+            }
         }
 
         /// <summary>Runs an INSERT, UPDATE or DELETE and returns the rows it touched.</summary>

@@ -706,15 +706,7 @@ namespace ZalroVel
             using (IDbConnection con = DBConn.DB_Type == 1 ? (IDbConnection)new SqlConnection(DBConn.ConnectionString) : new OleDbConnection(DBConn.ConnectionString))
             using (IDbCommand cmd = con.CreateCommand())
             {
-                int i = 0;
-                cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + i++) : sQuery;
-                for (int j = 0; j < vals.Length; j++)
-                {
-                    IDbDataParameter p = cmd.CreateParameter();
-                    p.ParameterName = "@p" + j;
-                    p.Value = vals[j];
-                    cmd.Parameters.Add(p);
-                }
+                RBScanningDAL.Bind(cmd, sQuery, vals);
                 con.Open();
                 return cmd.ExecuteNonQuery();
             }
