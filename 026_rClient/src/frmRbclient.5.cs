@@ -94,12 +94,12 @@ namespace rClient
                         Logs.WriteLog("Loading " + Global.lstPlugIn[ixLP].FriendlyName + " Plugin...", 0, 0);
                         // Plugins named OFA or SharePointBackup, or whose first 10 characters are
                         // VssLibrary, skip the DLL check. Every other plugin needs <ClassName>.dll
-                        // in the ClientDB folder, or it drops to the missing-DLL branch below. All
-                        // names are compared case-insensitively.
+                        // in the ClientDB folder (its name in any case, as on Windows), or it drops to
+                        // the missing-DLL branch below. All names are compared case-insensitively.
                         if (Global.lstPlugIn[ixLP].ClassName.ToLower() == "OFA".ToLower()
                                     || Global.lstPlugIn[ixLP].ClassName.ToLower() == "SharePointBackup".ToLower()
                                     || Common.Left(Global.lstPlugIn[ixLP].ClassName.ToLower(), 10) == "VssLibrary".ToLower()
-                                    || File.Exists(Common.AppendBS(Global.ClientDB) + Global.lstPlugIn[ixLP].ClassName + ".dll"))
+                                    || System.IO.Directory.GetFiles(Global.ClientDB).Any(f => System.IO.Path.GetFileName(f).ToLower() == Global.lstPlugIn[ixLP].ClassName.ToLower() + ".dll"))
                         {
                             if (Global.DLog.ToLower() == "rclient")
                             {
