@@ -384,13 +384,14 @@ namespace rClient
             return Global.PSQLDBServer != "" || Global.MySQLDBServer != "";
         }
 
-        /// <summary>The SQL Server plug-in login (the Plugins\SQL Server key) into Global; false when none is stored.</summary>
+        /// <summary>The set's SQL Server plug-in login (SetNames, as frmSqlServerLogin keeps it) into Global; false when none is stored.</summary>
         public static bool LoadSQLParameters(int lngSetID)
         {
-            RBCommon.RKey r = new RBCommon.RKey();
-            Global.SQLDBServer = r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Server", "");
-            Global.SQLDBUsername = r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "User", "");
-            Global.SQLDBPassword = Crypto.StringCheckAndDecrypt(r.GetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Password", ""));
+            DataTable dt = Query("SELECT [SQLInstance], [SQLUser], [SQLPass] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
+            Func<string, string> s = n => dt.Rows.Count == 0 || dt.Rows[0][n] == DBNull.Value ? "" : Convert.ToString(dt.Rows[0][n]);
+            Global.SQLDBServer = s("SQLInstance");
+            Global.SQLDBUsername = Crypto.StringDecrypt(s("SQLUser"), true);
+            Global.SQLDBPassword = Crypto.StringDecrypt(s("SQLPass"), true);
             return Global.SQLDBServer != "";
         }
 

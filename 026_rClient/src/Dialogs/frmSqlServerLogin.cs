@@ -1,6 +1,7 @@
 // frmSqlServerLogin: the login of the SQL Server plug-in node. SQLConnect opens Global.ADODBConnection (ADODB, on the
 // SQL Server that Global.SQL_ConnectionString names, which LoadSQLDatabases reads again through OleDb) and keeps the
-// login under Plugins\SQL Server (Server, User, Password), as DBModule.LoadSQLParameters reads it.
+// login in the set's SetNames row (SQLInstance as it is, SQLUser and SQLPass with the CryptoSys string cipher), as
+// Zalrovel and DBModule.LoadSQLParameters read it.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -63,10 +64,8 @@ namespace rClient
                 Global.SQLDBServer = sServer;
                 Global.SQLDBUsername = sUser;
                 Global.SQLDBPassword = sPassword;
-                RBCommon.RKey r = new RBCommon.RKey();
-                r.SetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Server", sServer);
-                r.SetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "User", sUser);
-                r.SetRegKeyValue(RBCommon.RKey.REMOTE_BACKUP_SQL_SERVER, "Password", Crypto.StringEncrypt_DotNet(sPassword));
+                DBModule.Execute("UPDATE [SetNames] SET [SQLInstance] = @p0, [SQLUser] = @p1, [SQLPass] = @p2 WHERE [ID] = @p3",
+                    sServer, RBCommon.RKey.StringEncrypt(sUser), RBCommon.RKey.StringEncrypt(sPassword), lngSetID);
                 return true;
             }
             catch (Exception ex)
