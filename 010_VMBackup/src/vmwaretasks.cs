@@ -697,7 +697,7 @@ namespace VMBackup
 				System.Diagnostics.Process clsProcess = processes[i];
 				// The process name is lowercased but name is not, so callers must pass lowercase.
 				// It is a substring match, so "vmware" also matches "vmware-vmx".
-				if (clsProcess.ProcessName.ToLower().Contains(name)) {
+				if (ProgramName(clsProcess).ToLower().Contains(name)) {
 					WriteLog("IsProcessOpen : true");
 					return true;
 				}
@@ -706,6 +706,23 @@ namespace VMBackup
 			return false;
 		}
 		
+		/// <summary>
+		/// The program a process runs: Mono names a program it runs (rbClient.exe...) mono-sgen, such a one is known by the
+		/// .exe on its command line
+		/// </summary>
+		public static string ProgramName(System.Diagnostics.Process p)
+		{
+			try {
+				if (p.ProcessName.StartsWith("mono"))
+					foreach (string a in File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0'))
+						if (a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+							return Path.GetFileNameWithoutExtension(a.Replace('\\', '/'));
+				return p.ProcessName;
+			} catch (Exception) {
+				return "";
+			}
+		}
+
 		/// <summary>
 		/// Function to check whether the client is VM
 		/// </summary>

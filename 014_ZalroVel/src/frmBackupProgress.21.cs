@@ -416,9 +416,9 @@ namespace ZalroVel
             }
             log.WriteLog("Process_VMware() - Step 9", LOG2, BACKUP_LOG, "S");
             // Third wait: polls every half second until at least one *.vmx file appears in the
-            // export folder. It also stops early if the status turns to Error. There is no
-            // timeout.
-            while (bVM_Cnt_Status == false)
+            // export folder. It also stops early if the status turns to Error, or the helper
+            // cancelled (the final check below reports it). There is no timeout.
+            while (bVM_Cnt_Status == false && GetVMStatus() != "Cancelled")
             {
                 log.WriteLog("Process_VMware() => Loop 3", LOG2, BACKUP_LOG, "S");
                 Application.DoEvents();

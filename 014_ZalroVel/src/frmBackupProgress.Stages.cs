@@ -549,14 +549,10 @@ namespace ZalroVel
             catch (Exception) { TotalNumberOfBytes = 0; TotalNumberOfFreeBytes = 0; }
         }
 
-        // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: such a one is found by the .exe on its command line
+        // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: VMBackup's ProgramName knows it by the .exe on its command line
         private bool IsProcessOpen(string sName) => ProcessesByName(sName).Any();
 
-        private static IEnumerable<Process> ProcessesByName(string sName) => Process.GetProcessesByName(sName).Concat(Process.GetProcessesByName("mono-sgen").Where(p =>
-        {
-            try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Any(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && Path.GetFileNameWithoutExtension(a.Replace('\\', '/')).Equals(sName, StringComparison.OrdinalIgnoreCase)); }
-            catch (Exception) { return false; }
-        }));
+        private static IEnumerable<Process> ProcessesByName(string sName) => Process.GetProcesses().Where(p => global::VMBackup.vmwaretasks.ProgramName(p).Equals(sName, StringComparison.OrdinalIgnoreCase));
 
         private void FindKillProcess(string sName)
         {
