@@ -688,9 +688,10 @@ namespace ZalroVel
                     // -p is joined directly to the password; with a space between them, mysqldump
                     // would prompt for it instead. Passing it on the command line is what makes
                     // mysqldump write its password warning to stderr.
-                    // the port the set keeps goes with the host over TCP (as the tool connects on Windows, also to "localhost")
+                    // the port the set keeps goes with the host over TCP (as the tool connects on Windows, also to "localhost");
+                    // the result file as a full path of this system (mysqldump, a native program, takes it as it is)
                     sCMD_Args = String.Format("-h{0} --port={5} --protocol=tcp -u{1} -p{2} {3} --result-file={4}", QuoteArgument(BackupSet_Info.MySQL_Instance), QuoteArgument(BackupSet_Info.MySQL_User),
-                        QuoteArgument(BackupSet_Info.MySQL_Pass), QuoteArgument(objSQL.FileName), QuoteArgument(objSQL.FilePath), QuoteArgument(BackupSet_Info.MySQL_Port));
+                        QuoteArgument(BackupSet_Info.MySQL_Pass), QuoteArgument(objSQL.FileName), QuoteArgument(Path.GetFullPath(objSQL.FilePath)), QuoteArgument(BackupSet_Info.MySQL_Port));
 
                 }
                 else
