@@ -120,7 +120,9 @@ namespace rClient
             using (DbCommand cmd = Command(c, sql, values))
             using (DbDataReader r = cmd.ExecuteReader())
             {
-                DataTable dt = new DataTable();
+                // a reader without key information (as Jet and SQL Server give it) sets no constraints: SQLite marks
+                // every key column unique, so a join that repeats a row of one table (ErrorHandling x SetNames) failed
+                DataTable dt = new DataSet { EnforceConstraints = false }.Tables.Add();
                 dt.Load(r);
                 return dt;
             }
@@ -293,11 +295,16 @@ namespace rClient
             }
         }
 
-        /// <summary>The set to load: lngSetID when it exists, else the first set (0 when there is none).</summary>
+        /// <summary>
+        /// The set to load: lngSetID when it exists, else the first set (0 when there is none), with its selection loaded
+        /// (Global.lstCBUSetItem), as LoadBackupSet shows it: after a delete the callers load the set this gives.
+        /// </summary>
         public static int StartupSet(int lngSetID)
         {
             DataTable dt = Query("SELECT [ID] FROM [SetNames] ORDER BY CASE WHEN [ID] = @p0 THEN 0 ELSE 1 END, [ID]", lngSetID);
-            return dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+            int id = dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0][0]) : 0;
+            LoadGlobalArray(id);
+            return id;
         }
 
         public static int GetCBUType(int lngSetID)
