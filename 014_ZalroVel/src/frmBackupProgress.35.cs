@@ -124,9 +124,10 @@ namespace ZalroVel
 
                                     bIsOnline = false;
                                     // Tests a single raw attribute bit by masking the value cast
-                                    // to int, since the enum has no named member for it. A set bit
-                                    // marks the file as held offline.
-                                    if (((int)oAttrFile & 0x400000) != 0)
+                                    // to int, since the enum has no named member for it. A set bit,
+                                    // or an attribute value of the ODAttributes list, marks the file
+                                    // as held offline.
+                                    if (((int)oAttrFile & 0x400000) != 0 || BackupSetUp_INI_Info.ODAttributes.Contains(((int)oAttrFile).ToString()))
                                     {
                                         // Offline File
                                         bIsOnline = true;
@@ -410,7 +411,7 @@ namespace ZalroVel
                                             log.WriteLog("=> Attribute => " + oAttrFile.ToString(), LOG0, DEBUG_LOG, "S");
 
                                             bIsOnline = false;
-                                            if (((int)oAttrFile & 0x400000) != 0)
+                                            if (((int)oAttrFile & 0x400000) != 0 || BackupSetUp_INI_Info.ODAttributes.Contains(((int)oAttrFile).ToString()))
                                             {
                                                 // Offline File
                                                 bIsOnline = true;

@@ -1,5 +1,5 @@
 // Options - OneDrive: the current set's OneDrive for Business app (client id and secret, tenant, user), stored
-// encrypted in its SetNames row.
+// encrypted in its SetNames row with the business account's flag and local folder, as Zalrovel reads them.
 using System;
 using System.Data;
 using System.Windows.Forms;
@@ -29,10 +29,13 @@ namespace rClient
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            object[] v = new object[5];
+            object[] v = new object[6];
             for (int i = 0; i < 4; i++) v[i] = Crypto.StringEncrypt_DotNet(txtValues[i].Text.Trim());
             v[4] = Global.StartupSetID;
-            DBModule.Execute("UPDATE [SetNames] SET [OneDriveClientID] = @p0, [OneDriveClientSecret] = @p1, [OneDriveTenantID] = @p2, [OneDriveUserID] = @p3 WHERE [ID] = @p4", v);
+            // a business account's app, and the folder of it that Windows names in OneDriveCommercial (the one that shows this menu)
+            v[5] = System.IO.Path.GetFileName(Environment.GetEnvironmentVariable("OneDriveCommercial") ?? "");
+            DBModule.Execute("UPDATE [SetNames] SET [OneDriveClientID] = @p0, [OneDriveClientSecret] = @p1, [OneDriveTenantID] = @p2, [OneDriveUserID] = @p3, " +
+                "[IsOneDriveCorporateAccount] = 'True', [OneDriveUserRootFolder] = @p5 WHERE [ID] = @p4", v);
             DialogResult = DialogResult.OK;
             Close();
         }
