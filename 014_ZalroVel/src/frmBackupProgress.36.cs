@@ -222,6 +222,8 @@ namespace ZalroVel
                             {
                                 log.WriteLog("Excp(OD_FOLDERPATH) => " + exOD.Message.ToString(), LOG0, DEBUG_LOG, "S");
                             }
+                            // the file name goes also where this system's scan gives '/' before it
+                            sODFolderPath = sODFolderPath.Replace("/" + sODFileName, "");
 
                             log.WriteLog("OD_FILE_PATH      => " + sFilePath, LOG0, DEBUG_LOG, "S");
                             log.WriteLog("OD_FILE_NAME      => " + sODFileName, LOG0, DEBUG_LOG, "S");

@@ -44,16 +44,17 @@ namespace ZalroVel
                 BackupAudit.FileSelection = Sch_Prop.FileSelection;
                 UpdateToolStripStatus("Scanning in progress...");
 
-                DataTable dt = RBScanningDAL.get_Data("SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath = 'ADDED_PLUGINS'", "Plugins");
-                if (dt != null && dt.Rows.Count > 0)
-                {
-                    get_Included_Plugins();
-                    Scan_Final_Update();
-                }
-                else
-                {
+                string sRows = "SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath ";
+                DataTable dt = RBScanningDAL.get_Data(sRows + "= 'ADDED_PLUGINS'", "Plugins");
+                bool bPlugins = dt != null && dt.Rows.Count > 0;
+                if (bPlugins) get_Included_Plugins();
+                // the set's files and folders after its plug-ins (get_IncludedFiles ends the scan, after any OneDrive
+                // downloads); a set of plug-ins alone ends with Scan_Final_Update
+                dt = bPlugins ? RBScanningDAL.get_Data(sRows + "<> 'ADDED_PLUGINS'", "Include") : null;
+                if (!bPlugins || (dt != null && dt.Rows.Count > 0))
                     get_IncludedFiles();
-                }
+                else
+                    Scan_Final_Update();
                 bPrepTmr = true;
             }
             catch (Exception ex)
