@@ -208,13 +208,13 @@ namespace ZalroVel
 
             log.WriteLog("Processing VMWare Items (" + intSPrepCount.ToString() + " of " + VMWareFileCount.ToString() + ")... Please Wait", LOG0, BACKUP_LOG, "S");
             bool bIsProcStatus = false;
-            // First wait: bIsProcStatus becomes true as soon as an rbVMBackup process is seen. It
-            // also becomes true if the status reads Error first. With neither, the loop has no
-            // timeout.
+            // First wait: bIsProcStatus becomes true as soon as an rbVMBackup process is seen, or
+            // the helper already finished (a small machine's clone). It also becomes true if the
+            // status reads Error first. With none of these, the loop has no timeout.
             while (bIsProcStatus == false)
             {
                 log.WriteLog("Process_VMware() => Loop 1", LOG2, BACKUP_LOG, "S");
-                bIsProcStatus = IsProcessOpen("rbVMBackup");
+                bIsProcStatus = IsProcessOpen("rbVMBackup") || GetVMStatus() == "Completed";
                 // Error handling is the same in every phase. It logs the first non-empty value
                 // among ErrorMessage, ErrorMessage1 and ErrorMessage2, adds one to both exception
                 // counters and deletes VMInstances.ini so the next VM starts without stale status.
