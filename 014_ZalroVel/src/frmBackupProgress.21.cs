@@ -208,13 +208,13 @@ namespace ZalroVel
 
             log.WriteLog("Processing VMWare Items (" + intSPrepCount.ToString() + " of " + VMWareFileCount.ToString() + ")... Please Wait", LOG0, BACKUP_LOG, "S");
             bool bIsProcStatus = false;
-            // First wait: bIsProcStatus becomes true as soon as an rbVMBackup process is seen. It
-            // also becomes true if the status reads Error first. With neither, the loop has no
-            // timeout.
+            // First wait: bIsProcStatus becomes true as soon as an rbVMBackup process is seen, or
+            // the helper already finished (a small machine's clone). It also becomes true if the
+            // status reads Error first. With none of these, the loop has no timeout.
             while (bIsProcStatus == false)
             {
                 log.WriteLog("Process_VMware() => Loop 1", LOG2, BACKUP_LOG, "S");
-                bIsProcStatus = IsProcessOpen("rbVMBackup");
+                bIsProcStatus = IsProcessOpen("rbVMBackup") || GetVMStatus() == "Completed";
                 // Error handling is the same in every phase. It logs the first non-empty value
                 // among ErrorMessage, ErrorMessage1 and ErrorMessage2, adds one to both exception
                 // counters and deletes VMInstances.ini so the next VM starts without stale status.
@@ -416,9 +416,9 @@ namespace ZalroVel
             }
             log.WriteLog("Process_VMware() - Step 9", LOG2, BACKUP_LOG, "S");
             // Third wait: polls every half second until at least one *.vmx file appears in the
-            // export folder. It also stops early if the status turns to Error. There is no
-            // timeout.
-            while (bVM_Cnt_Status == false)
+            // export folder. It also stops early if the status turns to Error, or the helper
+            // cancelled (the final check below reports it). There is no timeout.
+            while (bVM_Cnt_Status == false && GetVMStatus() != "Cancelled")
             {
                 log.WriteLog("Process_VMware() => Loop 3", LOG2, BACKUP_LOG, "S");
                 Application.DoEvents();
