@@ -649,6 +649,8 @@ namespace CalbeZo
                 // tick, and the state machine stops advancing.
                 tmrProgress.Enabled = false;
                 NGrestoreUI.AddStatus(Manager.Restore_Complete_Status.Trim());
+                // shown now: the timer stops here, and the text read above may be from before the restore ended
+                toolStripStatusLabel1.Text = NGrestoreUI.Show_Status();
                 Manager.WriteLog("SW-STOP : " + Manager.Restore_Complete_Status);
                 NGrestoreUI.swElapsed.Stop();
 
