@@ -4,14 +4,16 @@ using System.Data.OleDb;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
 namespace Zalrovel.Tests
 {
     /// <summary>
-    /// A file backup of one set by Zalrovel.exe (its Main and frmBackupProgress, under Xvfb), with the catalog in a
-    /// temp folder (Data stand-in) and the backup server stand-in on a free loopback port.
+    /// A file backup of one set by Zalrovel.exe (its Main and frmBackupProgress, under Xvfb), with the catalog that rbClient's
+    /// code writes in a temp folder (Data stand-in) and the backup server stand-in on a free loopback port.
     /// </summary>
     public class BackupJobTests : IDisposable
     {
@@ -43,22 +45,48 @@ namespace Zalrovel.Tests
                 k.SetValue("LogLevel", "3");
                 k.SetValue("NGScheduleBackup", "True");
             }
-            DESBytes.clsDESBytes des = new DESBytes.clsDESBytes();
-            Func<string, string> enc = s => des.EncryptBYTES(ref s);
-            // the catalog and the TempDB templates as rbClient creates them (its DBModule), then a set as its dialogs save it:
-            // the folder included as the client's folder tree gives it ("\tmp\...\data")
+            // the catalog and the TempDB templates as rbClient creates them (its DBModule); the registration and the key as its key
+            // form stores them (Preferences, NP_UKey/NP_HKey); a set, its folder ("\tmp\...\data", as the client's folder tree
+            // gives it) and its schedule (server, modified date) as its dialogs save them
             ClientCatalog.Create(app);
-            new rClient.DBModule().update_Data("INSERT INTO [SetNames]([Name], [AutoSelect], [BUType], [PType]) VALUES ('Documents', 0, 3, 0)");
-            rClient.Global.lstCBUSetItem.Clear();
-            rClient.CBUSet.ChangeStatus(Work.Replace('/', '\\'), "data", "", 2, 2, 0, true);
-            rClient.DBModule.SaveSet(1, 3, false);
-            Sql(Path.Combine(app, "backup.mdb"),
-                "INSERT INTO [Schedule]([SetNameID], [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split]) " +
-                    "VALUES (1, '1000', 6, 7, 1, 0, 0, 0, 0, 0)",
-                "UPDATE [Preferences] SET [FTPLogin] = '" + enc("alice") + "', [FTPPassword] = '" + enc("s3cret") + "', [ServerURL] = '" + enc("127.0.0.1") + "', [FTPPort] = '" + server.Port +
-                    "', [Authentication] = '" + enc("grp1") + "', [TempPath] = '" + Path.Combine(Work, "temp") + "', [PatchRefPath] = '" + Path.Combine(Work, "temp") +
-                    "', [EncryptPW] = '" + enc("0123456789abcdef0123456789abcdef") + "', [EncryptMethod] = 7, [HowHeard] = ''");
+            Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(Work, "Tasks"));
+            rClient.Common.ReadAllRegistry();
+            rClient.DBModule.LoadPreferences();
+            rClient.frmRegistration.BACKUP_SERVER_URL = "127.0.0.1:" + server.Port;
+            rClient.frmRegistration.USERNAME = "alice";
+            rClient.frmRegistration.PASSWORD = "s3cret";
+            rClient.frmRegistration.AUTHENTICATION = "";
+            rClient.frmEncryptionKey key = new rClient.frmEncryptionKey();
+            foreach (string box in new[] { "txtEncryptionKey", "txtConfirmKey" }) Get<TextBox>(key, box).Text = Key;
+            Call(key, "btnOK_Click", null, EventArgs.Empty);
+            rClient.frmNewBackupset set = new rClient.frmNewBackupset();
+            set.txtSetName.Text = "Documents";
+            Call(set, "btnOK_Click", null, EventArgs.Empty);
+            Include("data");
+            rClient.frmBackupSchedule schedule = new rClient.frmBackupSchedule();
+            schedule.Show();
+            Application.DoEvents();
+            Get<CheckBox>(schedule, "chkServer").Checked = true;
+            Get<ComboBox>(schedule, "cmbFileSelection").SelectedIndex = 1;   // Modified Date/Time
+            rClient.Global.IsDirty = true;
+            Call(schedule, "btnApply_Click", null, EventArgs.Empty);
+            schedule.Dispose();
             for (int i = 1; i <= 3; i++) File.WriteAllText(Path.Combine(data, "file" + i + ".txt"), string.Concat(Enumerable.Repeat("line " + i + "\n", 200 * i)));
+        }
+
+        const string Key = "k3y-of-alice";
+
+        static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        static void Call(object o, string name, params object[] args) =>
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+
+        /// <summary>A folder of the work folder included in the set as the folder tree's Include saves it.</summary>
+        internal static void Include(string folder)
+        {
+            rClient.DBModule.LoadGlobalArray(1);
+            rClient.CBUSet.ChangeStatus(Work.Replace('/', '\\'), folder, "", 2, 2, 0, true);
+            rClient.DBModule.SaveSet(1, rClient.DBModule.GetCBUType(1), false);
         }
 
         public void Dispose()
@@ -112,22 +140,35 @@ namespace Zalrovel.Tests
             return string.Join("\n", Directory.GetFiles(logs, "*", SearchOption.AllDirectories).Select(f => "== " + f + "\n" + File.ReadAllText(f)));
         }
 
+        static string[] Stored(string dir) => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.rbx") : new string[0];
+
+        /// <summary>Run Now of a set of two folders (the catalog, registration, key and schedule as rbClient writes them), then
+        /// again after one file changed.</summary>
         [Fact]
         public void FileBackupScansPreparesSendsAndCatalogs()
         {
-            string log = Run("1", "N");
-            string[] sent = Directory.Exists(Path.Combine(storage, "alice")) ? Directory.GetFiles(Path.Combine(storage, "alice"), "*.rbx", SearchOption.AllDirectories) : new string[0];
-            DataTable cat = Query(Path.Combine(app, "backup.mdb"), "SELECT [Filename], [StoreName], [ProcessStage] FROM [Catalog] WHERE [SetNameID] = 1");
-            DataTable audit = Query(Path.Combine(app, "backup.mdb"), "SELECT [Status], [Selected], [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1");
-            Assert.True(sent.Length == 3, log);
+            Directory.CreateDirectory(Path.Combine(Work, "more"));
+            File.WriteAllText(Path.Combine(Work, "more", "notes.txt"), "notes");
+            Include("more");
+            string log = Run("1", "N"), mdb = Path.Combine(app, "backup.mdb"), session = Path.Combine(storage, "alice", "001");
+            DataTable audit = Query(mdb, "SELECT [Status], [Selected], [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1");
+            Assert.True(Stored(session).Length == 4, log);
             // the session's end sends the catalog copy, the logs and the session info into the session folder
-            Assert.True(new[] { "backup!mdb{1}(B).001", "logs.zip", "%session$info.ini" }.All(f => File.Exists(Path.Combine(storage, "alice", "001", f))), log);
-            Assert.Equal(1, audit.Rows.Count);
-            Assert.Equal(6, Convert.ToInt32(audit.Rows[0]["Status"]));
-            Assert.Equal(3, Convert.ToInt32(audit.Rows[0]["Selected"]));
+            Assert.True(new[] { "backup!mdb{1}(B).001", "logs.zip", "%session$info.ini" }.All(f => File.Exists(Path.Combine(session, f))), log);
+            Assert.Equal(new[] { 6, 4, 4 }, audit.Rows[0].ItemArray.Select(Convert.ToInt32));
             // the files reach the catalog once VelreVel counts them as sent
-            Assert.True(cat.Rows.Count == 3, log);
-            Assert.Equal(3, Convert.ToInt32(audit.Rows[0]["Transferred"]));
+            Assert.Equal(4, Query(mdb, "SELECT [ID] FROM [Catalog] WHERE [SetNameID] = 1 AND [Status] = 2").Rows.Count);
+            // the catalog copy is encrypted with the key of the key step, fitted to the catalog's method (AES-128) as Preferences fits it
+            short aes128 = 3;
+            string copy = Path.Combine(session, "backup!mdb{1}(B).001"), zip = Path.Combine(Work, "copy.zip"), hex = RBCommon.RKey.String2Hex(Key.PadRight(16, (char)219));
+            bool toFile = true, decrypt = false;
+            Assert.True(new RBSysLibNet82.cCryptoSys().EncryptFile(ref aes128, ref copy, ref zip, ref toFile, ref hex, ref decrypt));
+            Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(zip), 0, 2));
+
+            File.AppendAllText(Path.Combine(data, "file2.txt"), "changed\n");
+            log = Run("1", "N");
+            Assert.True(Stored(Path.Combine(storage, "alice", "002")).Length == 1, log);
+            Assert.Equal(new[] { 6, 1, 1 }, Query(mdb, "SELECT [Status], [Selected], [Transferred] FROM [BackupAudit] WHERE [Extension] = '002'").Rows[0].ItemArray.Select(Convert.ToInt32));
         }
     }
 }

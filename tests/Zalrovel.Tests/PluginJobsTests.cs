@@ -118,7 +118,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void SystemStateIsCollectedByRdllZippedAndCatalogued()
         {
-            string rbss = Path.Combine(work, "temp", "SystemState", "System State.rbss"), folder = rbss.Substring(0, rbss.Length - 5);
+            string rbss = Path.Combine(app, "Temp", "SystemState", "System State.rbss"), folder = rbss.Substring(0, rbss.Length - 5);
             Tool(Path.Combine(app, "rdll.exe"), "mkdir -p \"$2\" && echo hive > \"$2/SYSTEM\"");
             StartSession();
             AddPlugin(rbss, ".rbss");
@@ -146,7 +146,7 @@ namespace Zalrovel.Tests
                 k.SetValue("LocalTransferPath", mirror);
             }
             Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
-            // rbClient's BackupSetUp.ini in the client folder, as frmBackupProgress_Load finds it (the BMR settings take their defaults)
+            // rbClient's BackupSetUp.ini in the client folder, as frmBackupProgress_Load finds it
             File.WriteAllText(Path.Combine(app, "BackupSetUp.ini"), "[NGClient]\n");
             BackupSetUp_INI_Info.BackupSetUpINI_Name = "BackupSetUp.ini";
             BackupSetUp_INI_Info.BackupSetUpINI_Path = DBConn.DB_Path;
@@ -158,7 +158,8 @@ namespace Zalrovel.Tests
             string[] args = File.ReadAllLines(tool + ".args");
             Assert.Equal(drive + "\\", args[0]);
             Assert.StartsWith(mirror + "\\" + BackupSet_Info.Next_SubFolder + "\\" + drive, args[1]);
-            Assert.Equal(new[] { "Dynamic", "mbr", "Online", "1024", "false" }, args.Skip(2));
+            // the space mode as the schedule dialog saved it (its free-space box unticked: Fixed), the other BMR settings their defaults
+            Assert.Equal(new[] { "Fixed", "mbr", "Online", "1024", "false" }, args.Skip(2));
             DataTable dt = new DataTable();
             using (OleDbConnection c = new OleDbConnection(DBConn.ConnString_TransDB))
                 new OleDbDataAdapter("SELECT [Filename], [StoreName], [PrepSize] FROM [Catalog_Temp] WHERE [Plugin] = 'Full Image Backup'", c).Fill(dt);

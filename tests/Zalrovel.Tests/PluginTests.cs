@@ -223,7 +223,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void MySqlDatabaseIsDumpedAndCatalogued()
         {
-            string data = Path.Combine(work, "mysql"), port = FreePort().ToString(), dump = Path.Combine(work, "temp", "MySQL", "shop.mysql");
+            string data = Path.Combine(work, "mysql"), port = FreePort().ToString(), dump = Path.Combine(app, "Temp", "MySQL", "shop.mysql");
             Exec(null, "mariadb-install-db", "--no-defaults --datadir=" + data + " --user=root --auth-root-authentication-method=normal");
             System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mariadbd", "--no-defaults --datadir=" + data + " --user=root --port=" + port +
                 " --bind-address=127.0.0.1 --skip-name-resolve --socket=" + Path.Combine(data, "sock") + " --pid-file=" + Path.Combine(data, "pid")) { UseShellExecute = false, RedirectStandardError = true });
@@ -247,7 +247,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void PostgreSqlDatabaseIsDumpedAndCatalogued()
         {
-            string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin", port = FreePort().ToString(), dump = Path.Combine(work, "temp", "PostgreSQL", "shop.pgsql");
+            string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin", port = FreePort().ToString(), dump = Path.Combine(app, "Temp", "PostgreSQL", "shop.pgsql");
             // PostgreSQL runs as a user that is not root: its cluster sits in a folder of its own
             string pg = Path.Combine(Path.GetTempPath(), "pg_" + Guid.NewGuid().ToString("N")), user = Environment.UserName == "root" ? "postgres" : null;
             Directory.CreateDirectory(pg);
