@@ -34,6 +34,7 @@ namespace rClient
                     Global.bfrm_NewBackupSet = true;
                     Hide();
                     Parent = null;
+                    rbDialog.ReloadMainWindow();
                     bClose = true;
                     return;
                 }

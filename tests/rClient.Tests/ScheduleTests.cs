@@ -159,7 +159,10 @@ public class ScheduleTests : IDisposable
     public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
     {
         Answering(() => new frmLocalLocations("Menu") { chkLocalMirror = { Checked = true }, txtLocalPath = { Text = Path.Combine(dir, "mirror") } }.ShowDialog(), Ok);
+        CBUSet.mRunAllowed = false;   // the set has no schedule yet: Backup Now is not offered
         frmRbclient main = Open<frmRbclient>();
+        main.LoadBackupSet(setId);
+        Assert.False(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);
         frmBackupSchedule f = OpenSchedule(main);
         Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
         Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
@@ -175,6 +178,8 @@ public class ScheduleTests : IDisposable
         Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
         Assert.False(f.Visible);
         Assert.True(main.Enabled);
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the main window has the set's new schedule
 
         DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));

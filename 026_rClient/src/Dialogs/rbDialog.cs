@@ -129,7 +129,7 @@ namespace rClient
         /// The main window reloads the set after a dialog that set one of these flags, as its Activated handler
         /// does (frmRbclient.11.cs), unless that handler already did (Mono without a window manager activates no owner).
         /// </summary>
-        protected static void ReloadMainWindow()
+        internal static void ReloadMainWindow()
         {
             frmRbclient main = Application.OpenForms.OfType<frmRbclient>().FirstOrDefault();
             if (main == null || !main.IsHandleCreated) return;
