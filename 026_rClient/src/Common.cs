@@ -262,6 +262,8 @@ namespace rClient
             Global.LockOverride = r.GetRegKeyValue(p, "LockOverride", "False").ToLower() == "true";
             Global.LocalMirrorPath = r.GetRegKeyValue(p, "LocalTransferPath", "");
             Global.LocalMirror = Global.LocalMirrorPath != "";
+            Global.CloudServicesPath = r.GetRegKeyValue(p, "CSPath", "");
+            Global.CloudServices = r.GetRegKeyValue(p, "CS", "True").ToLower() == "true";   // as the engine reads it
             // the Preferences dialog's Advanced and stealth settings, under the names the engine reads (frmBackupProgress.6/.47)
             Func<string, bool> b = n => r.GetRegKeyValue(p, n, "False").ToLower() == "true";
             Global.SkipHidden = b("SkipHidden");

@@ -79,7 +79,6 @@ namespace rClient
         public static bool ResumeFlag;
         public static string NodeChangedText = "";
         public static string ScheduleDetails = "";
-        public static string sBackupLoc = "";
         public static DateTime setDate = DateTime.Now;
         public static bool bfrm_NewBackupSet;
         public static bool bfrm_DeleteBackupSet;

@@ -255,7 +255,7 @@ namespace rClient {
                             }
                             if (bLoading)
                             {
-                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && getBackupLoc(Global.sBackupLoc, 3))
+                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && Global.bCloudServe)
                                 {
                                     chkMapDrive.Checked = true;
                                 }
@@ -266,7 +266,7 @@ namespace rClient {
                                 // chkMapDrive is always set while bLoading is true. bLoading is
                                 // cleared again only if this method turned it on.
                                 bLoading = true;
-                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && getBackupLoc(Global.sBackupLoc, 3))
+                                if ((Global.CloudServices && (Global.CloudServicesPath != "")) && Global.bCloudServe)
                                 {
                                     chkMapDrive.Checked = true;
                                 }

@@ -23,7 +23,7 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
+        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "CSPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
             "StealthMode", "QuietMode", "StoreNameChars", "DrateRelFolderLimit", "BufferSize", "Priority", "BitMaxMemoryUsage", "BitSpeedLevel", "MaxFileSizeLimit" });
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();
@@ -256,6 +256,22 @@ public class ScheduleTests : IDisposable
             Assert.Equal(WhichWeek.FirstWeek, t.WeeksOfMonth);
             Assert.Equal(DaysOfTheWeek.Friday, t.DaysOfWeek);
         }
+    }
+
+    [Fact]
+    public void Schedule_MapDriveBox_SavesTheMappedDriveFolderAsTheCloudServicesPlace()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Answering(() => Click(Get<CheckBox>(f, "chkMapDrive")), d => d is frmCloudLocations c && (c.txtAccessKey.Text = dir) != "" && Ok(d));
+        Assert.True(Get<CheckBox>(f, "chkMapDrive").Checked);
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+
+        // BackupLocation's third place is the engine's cloud services folder (Settings CSPath); no cloud account is marked
+        DataRow r = Rows("[BackupLocation], [CloudBackupLocation]", "Schedule").Rows[0];
+        Assert.Equal(("1010", new string('0', 30)), (r[0], r[1]));
+        Assert.Equal(dir, Registry.LocalMachine.OpenSubKey(ClientSettings.Key).GetValue("CSPath"));
     }
 
     [Fact]

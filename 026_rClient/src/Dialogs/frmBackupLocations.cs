@@ -23,22 +23,23 @@ namespace rClient
         private Button btnOK;
         private Button btnCancel;
         private Label[] lblBoxes = new Label[4];
-        protected static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.GOOGLE_DRIVE, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX };
-        // the CloudType each is stored under: S3 1, Google Drive 2, S3-compatible (Wasabi) 5, Dropbox 3
-        private static readonly int[] Codes = { 1, 2, 5, 3 };
+        protected static readonly CLOUD_TYPE[] Types = { CLOUD_TYPE.AWS_S3, CLOUD_TYPE.GOOGLE_DRIVE, CLOUD_TYPE.WASABI, CLOUD_TYPE.DROPBOX, CLOUD_TYPE.MAP_DRIVE };
+        // the CloudType each is stored under: S3 1, Google Drive 2, S3-compatible (Wasabi) 5, Dropbox 3; the mapped drive
+        // (the schedule's Map Drive, BackupLocation's cloud services place) is the folder of the Settings value CSPath
+        private static readonly int[] Codes = { 1, 2, 5, 3, 0 };
         // the columns behind the four boxes (Google Drive's token goes to its FileDataStore), and their labels
         private static readonly string[][] Columns = {
             new[] { "AccessKey", "SecretKey", "BucketName", "Region" }, new[] { "AccessKey", "SecretKey", "RootFolder", "" },
-            new[] { "AccessKey", "SecretKey", "BucketName", "Region" }, new[] { "AccessKey", "SecretKey", "Dropbox_AccessToken", "Dropbox_RefreshToken" } };
+            new[] { "AccessKey", "SecretKey", "BucketName", "Region" }, new[] { "AccessKey", "SecretKey", "Dropbox_AccessToken", "Dropbox_RefreshToken" }, new[] { "CSPath", "", "", "" } };
         private static readonly string[][] Labels = {
             new[] { "Access Key", "Secret Key", "Bucket Name", "Region" }, new[] { "Client ID", "Client Secret", "Root Folder ID", "Access Token" },
-            new[] { "Access Key", "Secret Key", "Bucket Name", "Endpoint" }, new[] { "App Key", "App Secret", "Access Token", "Refresh Token" } };
+            new[] { "Access Key", "Secret Key", "Bucket Name", "Endpoint" }, new[] { "App Key", "App Secret", "Access Token", "Refresh Token" }, new[] { "Folder", "", "", "" } };
 
         public frmBackupLocations(string sOption) : base("BackupLocations", "lblHeader", "Cloud Backup Options", 500, 260)
         {
             AddLabel(T("BackupLocations", "lblCloud", "Cloud") + " (" + Global.StartupSetName + ")", 20, 12, 200);
             cmbCloud = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Font = colors.FONT_INPUT_CONTROLS };
-            cmbCloud.Items.AddRange(new object[] { "Amazon S3", "Google Drive", "Wasabi", "Dropbox" });
+            cmbCloud.Items.AddRange(new object[] { "Amazon S3", "Google Drive", "Wasabi", "Dropbox", "Map Drive" });
             cmbCloud.SetBounds(220, 10, 250, 22);
             pnlMain.Controls.Add(cmbCloud);
             TextBox[] boxes = new TextBox[4];
@@ -68,7 +69,10 @@ namespace rClient
             {
                 lblBoxes[i].Text = T("BackupLocations", "lbl" + Labels[t][i].Replace(" ", ""), Labels[t][i]);
                 string c = Columns[t][i], v = "";
-                if (dt.Rows.Count > 0 && c == "" && Types[t] == CLOUD_TYPE.GOOGLE_DRIVE)
+                Boxes[i].Visible = lblBoxes[i].Text != "";
+                if (Types[t] == CLOUD_TYPE.MAP_DRIVE)
+                    v = c == "" ? "" : rKey.GetRegKeyValue(RKey.QUADAVIO_SETTINGS, c, "");
+                else if (dt.Rows.Count > 0 && c == "" && Types[t] == CLOUD_TYPE.GOOGLE_DRIVE)
                     v = Token(dt.Rows[0]["CloudID"]).GetAsync<TokenResponse>("user").Result?.AccessToken ?? "";
                 else if (dt.Rows.Count > 0 && dt.Rows[0][c] != DBNull.Value)
                     v = c == "RootFolder" ? Convert.ToString(dt.Rows[0][c]) : Crypto.StringCheckAndDecrypt(Convert.ToString(dt.Rows[0][c]));
@@ -78,6 +82,18 @@ namespace rClient
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE)
+            {
+                if (!Directory.Exists(txtAccessKey.Text.Trim()))
+                {
+                    Message(T("BackupLocations", "strMSG2", "Please enter a folder of the mapped drive."));
+                    return;
+                }
+                rKey.SetRegKeyValue(RKey.QUADAVIO_SETTINGS, "CSPath", Global.CloudServicesPath = txtAccessKey.Text.Trim());
+                DialogResult = DialogResult.OK;
+                Close();
+                return;
+            }
             if (txtAccessKey.Text.Trim() == "" || txtSecretKey.Text.Trim() == "")
             {
                 Message(T("BackupLocations", "strMSG1", "Please enter the access key and the secret key."));
