@@ -123,6 +123,9 @@ namespace rClient
                 PreWork();
                 ControlStyle();
                 LoadImages_New();
+                // the menu's items stand their images above their texts (taller than the designer drew them): the
+                // window opens tall enough for every item, the menu strip being anchored to its top and bottom
+                Height += Math.Max(0, menuStripVertical.GetPreferredSize(Size.Empty).Height - menuStripVertical.Height);
                 ChangeCulture();
                 SetCaption();
                 CallReg();
