@@ -209,8 +209,6 @@ namespace Zalrovel.Tests
             rClient.Global.StartupSetID = 1;
             rClient.Global.CLOUD_SELECTED_INDEX = (int)cloud;
             rClient.Global.stCloudBackupLocation = new string('0', 30);
-            // the table as rbClient's catalog has it
-            Sql("DROP TABLE [CloudDrive]", ((string[])typeof(rClient.DBModule).GetField("Schema", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).First(t => t.StartsWith("CREATE TABLE [CloudDrive]")));
             rClient.frmCloudLocations f = new rClient.frmCloudLocations();
             TextBox[] text = { f.txtAccessKey, f.txtSecretKey, f.txtBucketName, f.txtRegion };
             for (int i = 0; i < boxes.Length; i++) text[i].Text = boxes[i];
