@@ -673,7 +673,7 @@ namespace rClient
 
             //11
 
-            string stemp = inifile.IniReadValue("MainForm", "tlstrpStatusMessage5", "Schedule");
+            string stemp = inifile.IniReadValue("MainForm", "tlstrpStatusMessage5", "Schedule:");
 
             mnuSetMenu.ToolTipText = inifile.IniReadValue("MainForm", "lblBackupset", "Backupset");
             mnuSetMenu.Text = mnuSetMenu.ToolTipText;

@@ -510,7 +510,7 @@ namespace rClient
             ToolStripbtnSave.Text = inifile.IniReadValue("MainForm", "mnuSaveSet", "Save") + " - " + cmbbackupset.Text.Replace("&", "&&");
             ToolStripbtnSave.ToolTipText = inifile.IniReadValue("MainForm", "mnuSaveSet", "Save") + " - " + cmbbackupset.Text.Replace("&", "&&");
 
-            string strSchedule = inifile.IniReadValue("MainForm", "tlstrpStatusMessage5", "Schedule");
+            string strSchedule = inifile.IniReadValue("MainForm", "tlstrpStatusMessage5", "Schedule:");
             
             mnuSetMenu.ToolTipText = inifile.IniReadValue("MainForm", "lblBackupset", "Backupset");
             mnuSetMenu.Text = mnuSetMenu.ToolTipText;
