@@ -44,16 +44,17 @@ namespace ZalroVel
                 BackupAudit.FileSelection = Sch_Prop.FileSelection;
                 UpdateToolStripStatus("Scanning in progress...");
 
-                DataTable dt = RBScanningDAL.get_Data("SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath = 'ADDED_PLUGINS'", "Plugins");
-                if (dt != null && dt.Rows.Count > 0)
-                {
-                    get_Included_Plugins();
-                    Scan_Final_Update();
-                }
-                else
-                {
+                string sRows = "SELECT ID FROM BackupSet WHERE Status = 2 AND SetNameID = " + BackupSet_Info.SetNameID + " AND FilePath ";
+                DataTable dt = RBScanningDAL.get_Data(sRows + "= 'ADDED_PLUGINS'", "Plugins");
+                bool bPlugins = dt != null && dt.Rows.Count > 0;
+                if (bPlugins) get_Included_Plugins();
+                // the set's files and folders after its plug-ins (get_IncludedFiles ends the scan, after any OneDrive
+                // downloads); a set of plug-ins alone ends with Scan_Final_Update
+                dt = bPlugins ? RBScanningDAL.get_Data(sRows + "<> 'ADDED_PLUGINS'", "Include") : null;
+                if (!bPlugins || (dt != null && dt.Rows.Count > 0))
                     get_IncludedFiles();
-                }
+                else
+                    Scan_Final_Update();
                 bPrepTmr = true;
             }
             catch (Exception ex)
@@ -550,14 +551,10 @@ namespace ZalroVel
             catch (Exception) { TotalNumberOfBytes = 0; TotalNumberOfFreeBytes = 0; }
         }
 
-        // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: such a one is found by the .exe on its command line
+        // Mono names a program it runs (rbVMBackup.exe...) mono-sgen: VMBackup's ProgramName knows it by the .exe on its command line
         private bool IsProcessOpen(string sName) => ProcessesByName(sName).Any();
 
-        private static IEnumerable<Process> ProcessesByName(string sName) => Process.GetProcessesByName(sName).Concat(Process.GetProcessesByName("mono-sgen").Where(p =>
-        {
-            try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Any(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && Path.GetFileNameWithoutExtension(a.Replace('\\', '/')).Equals(sName, StringComparison.OrdinalIgnoreCase)); }
-            catch (Exception) { return false; }
-        }));
+        private static IEnumerable<Process> ProcessesByName(string sName) => Process.GetProcesses().Where(p => global::VMBackup.vmwaretasks.ProgramName(p).Equals(sName, StringComparison.OrdinalIgnoreCase));
 
         private void FindKillProcess(string sName)
         {
@@ -706,15 +703,7 @@ namespace ZalroVel
             using (IDbConnection con = DBConn.DB_Type == 1 ? (IDbConnection)new SqlConnection(DBConn.ConnectionString) : new OleDbConnection(DBConn.ConnectionString))
             using (IDbCommand cmd = con.CreateCommand())
             {
-                int i = 0;
-                cmd.CommandText = DBConn.DB_Type == 1 ? System.Text.RegularExpressions.Regex.Replace(sQuery, @"\?", m => "@p" + i++) : sQuery;
-                for (int j = 0; j < vals.Length; j++)
-                {
-                    IDbDataParameter p = cmd.CreateParameter();
-                    p.ParameterName = "@p" + j;
-                    p.Value = vals[j];
-                    cmd.Parameters.Add(p);
-                }
+                RBScanningDAL.Bind(cmd, sQuery, vals);
                 con.Open();
                 return cmd.ExecuteNonQuery();
             }
