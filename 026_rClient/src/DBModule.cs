@@ -45,7 +45,7 @@ namespace rClient
             "CREATE TABLE [ErrorHandling]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[ErrorMsg] Memo,[ErrorCode] Text(255),[Status] Long)",
             "CREATE TABLE [RSplit]([RSplitID] Autoincrement,[BBCatID] Long,[SplitName] Memo,[SplitSize] Number,[Status] Long)",
             // the demo key until registration, AES 128 (the one method the retail build offers), the temp folders beside the catalog
-            "INSERT INTO [Preferences]([EncryptPW],[EncryptMethod],[Timeout],[TempPath],[PatchRefPath]) VALUES ('DEMO','5','90',@p0,@p0)",
+            "INSERT INTO [Preferences]([EncryptPW],[EncryptMethod],[Timeout],[TempPath],[PatchRefPath],[FIBTempPath]) VALUES ('DEMO','5','90',@p0,@p0,@p0)",
             // Jet stores the date text the schedule dialogs write (MM/dd/yyyy, HH:mm, ...) as a date: so do these columns
             "CREATE TRIGGER [Schedule_insert] AFTER INSERT ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
             "CREATE TRIGGER [Schedule_update] AFTER UPDATE ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",

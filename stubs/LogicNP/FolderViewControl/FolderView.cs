@@ -2,6 +2,7 @@
 // system ("Computer", its drives, their folders listed when first expanded), with the custom nodes, icons and overlays
 // the code adds, its selection/expand/click events, and a linked FileView that shows the selected folder.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -50,6 +51,7 @@ namespace LogicNP.FolderViewControl
         static long lastId;
         internal readonly bool custom;
         internal bool filled;
+        internal readonly HashSet<string> listed = new HashSet<string>(StringComparer.OrdinalIgnoreCase); // the sub-folders offered to NodeAdd
         readonly int icon, selectedIcon;
         OverlayIcons overlay;
 
@@ -264,7 +266,7 @@ namespace LogicNP.FolderViewControl
             try
             {
                 foreach (var t in node.Nodes.Cast<TreeNode>().Where(t => !(t is FOVTreeNode)).ToList()) t.Remove();
-                foreach (var p in Folders(node)) AddFolder(node, p);
+                foreach (var p in Folders(node)) { node.listed.Add(p); AddFolder(node, p); }
             }
             finally { EndUpdate(); }
         }
@@ -280,7 +282,8 @@ namespace LogicNP.FolderViewControl
             NodeAdd?.Invoke(this, new FolderViewEventArgs(n));
         }
 
-        // reads the listed folders again: nodes of folders gone are removed, new folders added
+        // reads the expanded folders again: nodes of folders gone are removed, folders made since they were listed added
+        // (a node the NodeAdd handler deleted is not offered again)
         public void RefreshTree()
         {
             foreach (var n in Nodes.Cast<TreeNode>().OfType<FOVTreeNode>().ToList()) Sync(n);
@@ -288,11 +291,12 @@ namespace LogicNP.FolderViewControl
 
         void Sync(FOVTreeNode node)
         {
-            if (node.custom || !node.filled) return;
+            if (node.custom || !node.filled || !node.IsExpanded) return;
             var paths = Folders(node);
-            var children = node.Nodes.Cast<TreeNode>().OfType<FOVTreeNode>().Where(x => !x.custom).ToList();
-            foreach (var c in children.Where(c => !paths.Any(p => Shell.Same(p, c.Path)))) c.Remove();
-            foreach (var p in paths.Where(p => !children.Any(c => Shell.Same(p, c.Path)))) AddFolder(node, p);
+            var now = new HashSet<string>(paths, StringComparer.OrdinalIgnoreCase);
+            foreach (var c in node.Nodes.Cast<TreeNode>().OfType<FOVTreeNode>().Where(c => !c.custom && !now.Contains(c.Path)).ToList()) c.Remove();
+            node.listed.IntersectWith(now);
+            foreach (var p in paths.Where(node.listed.Add)) AddFolder(node, p);
             foreach (var c in node.Nodes.Cast<TreeNode>().OfType<FOVTreeNode>().ToList()) Sync(c);
         }
 
