@@ -37,7 +37,7 @@ public class ScheduleTests : IDisposable
         DBModule db = new DBModule();
         db.update_Data("UPDATE [Preferences] SET [ServerURL] = '" + Crypto.StringEncrypt_DotNet("127.0.0.1") + "', [FTPLogin] = '" + Crypto.StringEncrypt_DotNet("alice") +
             "', [FTPPassword] = '" + Crypto.StringEncrypt_DotNet("secret") +
-            "', [UserLogin] = '" + Crypto.StringEncrypt_DotNet("alice") + "', [UserPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [FIBTempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
+            "', [UserLogin] = '" + Crypto.StringEncrypt_DotNet("alice") + "', [UserPassword] = '" + Crypto.StringEncrypt_DotNet("secret") + "', [EncryptPW] = '" + Crypto.StringEncrypt_DotNet("key12345") + "', [TempPath] = '" + dir + "', [PatchRefPath] = '" + dir + "'");
         db.update_Data("INSERT INTO [SetNames]([Name], [PType], [AutoSelect]) VALUES ('Documents', 0, 0)");
         setId = Convert.ToInt32(db.get_Scalar("SELECT [ID] FROM [SetNames] WHERE [Name] = 'Documents'"));
         DBModule.LoadPreferences();
