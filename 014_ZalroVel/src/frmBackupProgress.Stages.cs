@@ -348,7 +348,7 @@ namespace ZalroVel
             DataTable dt = get_Data_MainDB("SELECT TOP 1 * FROM [" + sTableName + "]", sTableName);
             if (dt != null) return;
             if (sTableName == "BTemp")
-                set_Data_MainDB("CREATE TABLE [BTemp]([ID] INT IDENTITY(1,1) PRIMARY KEY, [SetID] INT, [Extension] NVARCHAR(50), [DBName] NVARCHAR(255), [TableName] NVARCHAR(255), [Records] BIGINT, [Status] INT)");
+                set_Data_MainDB("CREATE TABLE [BTemp]([SNo] BIGINT IDENTITY(1,1) NOT NULL, [DBName] VARCHAR(50), [TableName] VARCHAR(50), [ID_From] BIGINT, [ID_To] BIGINT, [RecordsCount] BIGINT, [RecordsSize] BIGINT, [Status] INT, [SetID] INT, [Extension] VARCHAR(10))");
             else
                 set_Data_MainDB("SELECT TOP 0 *, CAST(0 AS INT) AS IsScan, CAST(0 AS INT) AS IsPrep, CAST(0 AS INT) AS IsTrans INTO [" + sTableName + "] FROM [Catalog]");
         }
@@ -379,8 +379,8 @@ namespace ZalroVel
                 using (SqlConnection con = new SqlConnection(DBConn.ConnectionString))
                 {
                     con.Open();
-                    SqlCommand cmd = new SqlCommand("UPDATE [BTemp] SET [Records] = @Records WHERE [SetID] = @SetID AND [DBName] = @DBName AND [TableName] = @TableName; " +
-                        "IF @@ROWCOUNT = 0 INSERT INTO [BTemp]([SetID], [Extension], [DBName], [TableName], [Records], [Status]) VALUES (@SetID, @Extension, @DBName, @TableName, @Records, 0)", con);
+                    SqlCommand cmd = new SqlCommand("UPDATE [BTemp] SET [RecordsCount] = @Records WHERE [SetID] = @SetID AND [DBName] = @DBName AND [TableName] = @TableName; " +
+                        "IF @@ROWCOUNT = 0 INSERT INTO [BTemp]([SetID], [Extension], [DBName], [TableName], [RecordsCount], [Status]) VALUES (@SetID, @Extension, @DBName, @TableName, @Records, 0)", con);
                     cmd.Parameters.AddWithValue("@SetID", BackupSet_Info.SetNameID);
                     cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                     cmd.Parameters.AddWithValue("@DBName", DBConn.SQL_TempDB_DBName);
