@@ -256,6 +256,12 @@ public class ScheduleTests : IDisposable
             Assert.Equal(WhichWeek.FirstWeek, t.WeeksOfMonth);
             Assert.Equal(DaysOfTheWeek.Friday, t.DaysOfWeek);
         }
+        // unticked, its Cloud Backup Options cancelled: the box stays off and the set no longer goes to S3
+        Answering(() => Click(Get<CheckBox>(f, "chkAmazonS3")));
+        Assert.False(Get<CheckBox>(f, "chkAmazonS3").Checked);
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Assert.StartsWith("0", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
     }
 
     [Fact]

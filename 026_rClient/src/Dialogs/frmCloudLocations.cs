@@ -1,7 +1,8 @@
 // Schedule - a cloud box ticked: Cloud Backup Options opened on the cloud the box names (Global.CLOUD_SELECTED_INDEX,
 // a CLOUD_TYPE). Saving its keys marks that cloud in the set's location flags (Global.stCloudBackupLocation, one
-// "0"/"1" a CLOUD_TYPE), which Cloud_Activated reads back into the boxes. The Map Drive box's choice is Global.bCloudServe
-// (BackupLocation's cloud services place, the folder saved as CSPath), not a cloud flag.
+// "0"/"1" a CLOUD_TYPE), Cancel clears it (a box unticked stays off), and Cloud_Activated reads them back into the boxes.
+// The Map Drive box's choice is Global.bCloudServe (BackupLocation's cloud services place, the folder saved as CSPath),
+// not a cloud flag.
 using System;
 using System.Windows.Forms;
 
@@ -16,9 +17,9 @@ namespace rClient
             FormClosed += (s, e) =>
             {
                 if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE) Global.bCloudServe = DialogResult == DialogResult.OK;
-                if (DialogResult != DialogResult.OK || Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE) return;
+                if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE) return;
                 char[] flags = Global.stCloudBackupLocation.PadRight(30, '0').ToCharArray();
-                flags[(int)Types[cmbCloud.SelectedIndex]] = '1';
+                flags[(int)Types[cmbCloud.SelectedIndex]] = DialogResult == DialogResult.OK ? '1' : '0';
                 Global.stCloudBackupLocation = new string(flags);
             };
         }
