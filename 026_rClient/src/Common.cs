@@ -283,7 +283,6 @@ namespace rClient
             double.TryParse(r.GetRegKeyValue(p, "MaxFileSizeLimit", "0"), out Global.MaxFileSize);   // megabytes
             Global.MaxFileSizeMB = Global.MaxFileSize;
             Global.KeyEscrow = r.GetRegKeyValue(p, "KeyEscrow", "True").ToLower() == "true";
-            Global.pfmenu = r.GetRegKeyValue(p, "pfmenu", "True").ToLower() == "true";
         }
 
         /// <summary>Writes the Settings values the Preferences dialog and the key step change, as ReadAllRegistry and the engine

@@ -128,7 +128,7 @@ namespace rClient
         public static bool RequestKey;
         public static bool KeyEscrow;
         public static bool drCheck;
-        public static bool pfmenu;
+        public static bool pfmenu = true;   // nothing in the product sets it: Change Key / Print Disaster Recovery Info stays offered
         public static bool pfonly;
         public static int SwitchRestore;
 
