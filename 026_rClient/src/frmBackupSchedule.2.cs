@@ -1038,6 +1038,7 @@ namespace rClient
                 // Encryption shows as on for a stored value of 1 or 10, and off for anything else.
                 if (tmpEnBackupFiles == 1) tsEncryption.Checked = true;
                 else if (tmpEnBackupFiles == 10) tsEncryption.Checked = true; else tsEncryption.Checked = false;
+                cmbEncryptionMethod.SelectedValue = Preferences.EncryptMethod;   // the method of the key, as Preferences' Apply sets it in every schedule
 
                 // Compression levels 0, 3, 6 and 9 map to indexes 0 to 3. Any other level shows as
                 // index 0.

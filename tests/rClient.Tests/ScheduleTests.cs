@@ -181,8 +181,9 @@ public class ScheduleTests : IDisposable
         for (int i = 0; i < 5; i++) Application.DoEvents();
         Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the main window has the set's new schedule
 
-        DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
+        DataRow r = Rows("[Frequency], [BackupLocation], [EncryptMethod]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
+        Assert.Equal(5, Convert.ToInt32(r["EncryptMethod"]));   // the key's method (Preferences), as the engine encrypts the set's files
         Assert.Equal("1100", r["BackupLocation"]);
         using (TaskService ts = new TaskService())
         {
