@@ -41,7 +41,6 @@ namespace Zalrovel.Tests
             }
         }
 
-        static string Enc(string s) => new RBSysLibNet82.cCryptoSys().stringEncrypt(s, "DECRYPTION_KEY_PLACEHOLDER");
 
         /// <summary>The session's set-up up to its scan (frmBackupProgress_Load, Start_Scan), with the transaction database made.</summary>
         void StartSession(params string[] more)
@@ -77,8 +76,9 @@ namespace Zalrovel.Tests
             File.WriteAllText(Path.Combine(graph, "apps.txt"), "contoso app-1 s3cret\n");
             File.WriteAllText(Path.Combine(docs, "Report.docx"), string.Concat(Enumerable.Repeat("report ", 5000)));
             Environment.SetEnvironmentVariable("GRAPH_DRIVE_ROOT", graph);
-            Sql("UPDATE [SetNames] SET [OneDriveClientID] = '" + Enc("app-1") + "', [OneDriveClientSecret] = '" + Enc("s3cret") + "', [OneDriveTenantID] = '" + Enc("contoso") +
-                "', [OneDriveUserID] = '" + Enc("alice@contoso.com") + "', [IsOneDriveCorporateAccount] = 'True'");
+            // the set's app as rbClient's OneDrive Options keep it
+            rClient.Global.StartupSetID = 1;
+            ClientWindow.OneDriveOptions("app-1", "s3cret", "contoso", "alice@contoso.com");
             StartSession("LoadOneDriveParamaters", "gen_Trans_DB");
             // the scan's filter with the files that the enumeration found offline (files on demand: no local data)
             foreach (string f in new[] { "Report.docx", "Gone.xlsx" })

@@ -13,17 +13,20 @@ using ZalroVel;
 namespace Zalrovel.Tests
 {
     /// <summary>
-    /// The plug-in jobs of a session: the set holds one ADDED_PLUGINS row, the form (in this process, not shown) is set up as
-    /// frmBackupProgress_Load and Start_Scan set it up, then its own get_Included_Plugins dispatches the row; the plug-in's
-    /// files land in the session's transaction database (Catalog) with the plug-in's name.
+    /// The plug-in jobs of a session, set up as a user sets them up: the plug-ins and their servers as their installers leave
+    /// them, the items and logins chosen in rbClient's window (in this process), then Zalrovel.exe backs the set up to the
+    /// backup server stand-in. BackupJobTests' catalog (as rbClient creates it) and set 1 with its data folder.
     /// </summary>
-    public class PluginTests : IDisposable
+    public class PluginTests : IDisposable, IClassFixture<DbServers>
     {
         readonly BackupJobTests env = new BackupJobTests();
-        readonly string app, work;
+        readonly DbServers servers;
+        readonly string app, work, images;
 
-        public PluginTests()
+        public PluginTests(DbServers servers)
         {
+            this.servers = servers;
+            images = ClientWindow.Images();
             app = Field<string>(env, "app");
             work = Path.GetDirectoryName(app);
             // Mono keeps the plug-in keys that an earlier test wrote open: their folders must stand when a test writes them
@@ -31,7 +34,11 @@ namespace Zalrovel.Tests
                 Directory.CreateDirectory(Path.Combine(work, "reg", "LocalMachine", "software", "quantum tech, inc.", "remote backup", "plugins", k));
         }
 
-        public void Dispose() { env.Dispose(); }
+        public void Dispose()
+        {
+            env.Dispose();
+            if (images != null) try { Directory.Delete(images, true); } catch { }
+        }
 
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).GetValue(o);
         static object Call(object form, string method, params object[] args)
@@ -46,7 +53,8 @@ namespace Zalrovel.Tests
             }
         }
 
-        /// <summary>Adds the plug-in row to set 1 and runs the session's scan part for it: the rows the plug-in put in the catalog.</summary>
+        /// <summary>Adds the plug-in row to set 1 (for a plug-in no node of this host shows) and runs the session's scan part for it
+        /// in this process (the form not shown): the rows the plug-in put in the session's transaction database.</summary>
         DataTable RunPlugin(string name, string ext)
         {
             Sql("DELETE FROM [BackupSet]", "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, 'ADDED_PLUGINS', '" + name + "', '" + ext + "', 5, 2)");
@@ -69,9 +77,131 @@ namespace Zalrovel.Tests
         string Logs() => string.Join("\n", Directory.GetFiles(Path.Combine(work, "logs"), "*", SearchOption.AllDirectories).Concat(Directory.GetFiles(app, "*.log"))
             .Select(f => "== " + f + "\n" + File.ReadAllText(f)));
 
-        /// <summary>Hyper-V (Process_Hyperv): the machine that the PowerShell stand-in holds is exported and its disk catalogued.</summary>
+        /// <summary>Zalrovel.exe for the set, as rbService starts it: the set's Catalog rows (Status 2) and the session's log.</summary>
+        DataRow[] Run(int set, out string log)
+        {
+            log = (string)typeof(BackupJobTests).GetMethod("Run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env, new object[] { new[] { set.ToString(), "N" } });
+            return new rClient.DBModule().get_Data("SELECT [Filename], [Plugin] FROM [Catalog] WHERE [Status] = 2 AND [SetNameID] = " + set).Rows.Cast<DataRow>().ToArray();
+        }
+
+        /// <summary>The store files the server keeps for the account.</summary>
+        string[] Stored() => Directory.GetFiles(Path.Combine(work, "server", "alice"), "*.rbx", SearchOption.AllDirectories);
+
+        /// <summary>A set of the type made in the window with its machine ticked and saved, and the schedule set 1 has.</summary>
+        void VmSet(int type, string machine, string save)
+        {
+            Assert.Contains(machine, ClientWindow.SaveMachine(type, machine, save));
+            Sql("INSERT INTO [Schedule]([SetNameID], [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split]) " +
+                "SELECT 2, [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split] FROM [Schedule] WHERE [SetNameID] = 1");
+        }
+
+        /// <summary>The Done-when of the plug-ins: two PostgreSQL and two MySQL databases (dumps), two SQL Server databases (.bak),
+        /// two Exchange mailboxes, each node's login given in its dialog, and a OneDrive file of the folder that the OneDrive
+        /// Options name (downloaded through Graph), all in set 1 beside its data folder: one session sends and catalogues them.</summary>
         [Fact]
-        public void HypervMachineIsExportedAndCatalogued()
+        public void DatabasesMailboxesAndAOneDriveFileChosenInRbClientAreSentAndCatalogued()
+        {
+            servers.StartPostgres();
+            using (var c = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=" + DbServers.PgPort + ";Username=postgres;Password=pgpw;Database=sales"))
+            {
+                c.Open();
+                new Npgsql.NpgsqlCommand("CREATE DATABASE hr; CREATE TABLE orders (id int, item text); INSERT INTO orders VALUES (1, 'pen')", c).ExecuteNonQuery();
+            }
+            servers.StartMariaDb();
+            servers.MySql("CREATE DATABASE crm; CREATE TABLE shop.items (id int, name varchar(20)); INSERT INTO shop.items VALUES (1, 'pen')");
+            // the installers' registrations: the dump tools beside each service's program, SQL Server and Exchange found
+            string tools = Path.Combine(work, "tools");
+            Directory.CreateDirectory(tools);
+            DbServers.Run("ln", "-s " + DbServers.PgTool("pg_dump") + " \"" + Path.Combine(tools, "pg_dump.exe") + "\"");
+            DbServers.Run("ln", "-s /usr/bin/mysqldump \"" + Path.Combine(tools, "mysqldump.exe") + "\"");
+            ClientWindow.Plugin(app, "PostgreSQL Server", "npgsql", ClientWindow.Services + "postgresql-x64-15", "DisplayName", "Npgsql");
+            ClientWindow.Plugin(app, "MySQL Server", "mysqlbackup", ClientWindow.Services + "MySQL80", "DisplayName");
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ClientWindow.Services + "postgresql-x64-15"))
+                k.SetValue("ImagePath", "\"" + tools + "/pg_ctl.exe\" runservice -N \"postgresql-x64-15\"");
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ClientWindow.Services + "MySQL80"))
+                k.SetValue("ImagePath", "\"" + tools + "/mysqld.exe\" --defaults-file=my.ini MySQL80");
+            ClientWindow.Plugin(app, "SQL Server", "SQLBackupAgent", @"SOFTWARE\Microsoft\Microsoft SQL Server", "InstalledInstances");
+            ClientWindow.Plugin(app, "Exchange Server", "RBS ExchangeBackup", @"SOFTWARE\Microsoft\ExchangeServer\v14\Setup", "Services");
+            // the SQL Server stand-in's databases
+            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.Combine(work, "sqlserver"));
+            using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=(local);Integrated security=SSPI;database=master"))
+            {
+                c.Open();
+                new System.Data.SqlClient.SqlCommand("CREATE DATABASE Payroll; CREATE DATABASE Stock", c).ExecuteNonQuery();
+                c.ChangeDatabase("Payroll");
+                new System.Data.SqlClient.SqlCommand("CREATE TABLE Pay (ID int, Item nvarchar(50)); INSERT INTO Pay VALUES (1, N'pen')", c).ExecuteNonQuery();
+            }
+            // the Exchange organisation (server "tmp": its share \\tmp\ExchTemp is /tmp/ExchTemp under MONO_IOMAP)
+            string exch = Path.Combine(work, "exch");
+            foreach (string m in new[] { "Carol", "Dave" })
+            {
+                Directory.CreateDirectory(Path.Combine(exch, "Servers", "tmp", "DB01", m, "Inbox"));
+                File.WriteAllText(Path.Combine(exch, "Servers", "tmp", "DB01", m, "Inbox", "1.eml"), "mail of " + m);
+            }
+            File.WriteAllText(Path.Combine(exch, "Accounts.txt"), "corp.local\\admin=Secret1\n");
+            Directory.CreateDirectory("/tmp/ExchTemp");
+            Environment.SetEnvironmentVariable("EXCHANGE_STORE", exch);
+            // OneDrive for Business: the app, the user's drive, the signed-in folder with the file online only
+            string graph = Path.Combine(work, "graph"), onedrive = Path.Combine(work, "home", "OneDrive - Contoso");
+            Directory.CreateDirectory(Path.Combine(graph, "users", "alice@contoso.com", "Docs"));
+            File.WriteAllText(Path.Combine(graph, "apps.txt"), "contoso app-1 s3cret\n");
+            File.WriteAllText(Path.Combine(graph, "users", "alice@contoso.com", "Docs", "Report.docx"), string.Concat(Enumerable.Repeat("report ", 5000)));
+            Directory.CreateDirectory(Path.Combine(onedrive, "Docs"));
+            File.WriteAllText(Path.Combine(onedrive, "Docs", "Report.docx"), "");
+            Environment.SetEnvironmentVariable("GRAPH_DRIVE_ROOT", graph);
+            Environment.SetEnvironmentVariable("OneDriveCommercial", onedrive);
+            // the attribute value this system gives such a file (Mono reports no 0x400000): README
+            File.WriteAllText(Path.Combine(app, "BackupSetUp.ini"), "[NGClient]\nODAttributes=128\n");
+            try
+            {
+                // the OneDrive folder included as the folder tree gives it
+                rClient.CBUSet.ChangeStatus(Path.GetDirectoryName(onedrive).Replace('/', '\\'), "OneDrive - Contoso", "", 2, 2, 0, true);
+                rClient.DBModule.SaveSet(1, 3, false);
+                using (rClient.frmRbclient f = ClientWindow.Open())
+                {
+                    Assert.Equal(new[] { "hr", "sales" }, ClientWindow.OpenNode(f, "PostgreSQL Server", d => { if (d is rClient.frmPSQLLogin) ClientWindow.Login(d, "txtServer", "localhost", "txtPort", DbServers.PgPort.ToString(), "txtUser", "postgres", "txtPassword", "pgpw"); }).OrderBy(n => n));
+                    ClientWindow.Include(f, "sales", "hr");
+                    ClientWindow.OpenNode(f, "MySQL Server", d => { if (d is rClient.frmPSQLLogin) ClientWindow.Login(d, "txtServer", "localhost", "txtPort", DbServers.MyPort.ToString(), "txtUser", "rb", "txtPassword", "mypw"); });
+                    ClientWindow.Include(f, "shop", "crm");
+                    ClientWindow.OpenNode(f, "SQL Server", d => { if (d is rClient.frmSqlServerLogin) ClientWindow.Login(d, "cmbServer", ".", "txtUser", "sa", "txtPassword", "pw"); });
+                    ClientWindow.Include(f, "Payroll", "Stock");
+                    ClientWindow.OpenNode(f, "Exchange Server", d => ClientWindow.Login(d, "txtServer", "tmp", "txtUser", "corp.local\\admin", "txtPassword", "Secret1"));
+                    LogicNP.FolderViewControl.FolderView tree = ClientWindow.Get<LogicNP.FolderViewControl.FolderView>(f, "folderView1");
+                    tree.SelectedNode = (LogicNP.FolderViewControl.FOVTreeNode)tree.Nodes.Cast<LogicNP.FolderViewControl.FOVTreeNode>().First(x => x.Text == "Exchange Server").Nodes[0];
+                    System.Windows.Forms.Application.DoEvents();
+                    ClientWindow.Include(f, "Carol", "Dave");
+                    ClientWindow.OneDriveOptions("app-1", "s3cret", "contoso", "alice@contoso.com");
+                    ClientWindow.Close(f);
+                }
+                DataRow[] cat = Run(1, out string log);
+                foreach (string plugin in new[] { "PostgreSQL", "MySQL", "SQL Server", "Exchange Server" })
+                    Assert.True(cat.Count(r => Convert.ToString(r["Plugin"]) == plugin) == 2, plugin + "\n" + log);
+                Assert.True(cat.Any(r => ((string)r["Filename"]).EndsWith("Docs/Report.docx")) && log.Contains("=> OneDrive => DOWNLOADED"), log);
+                Assert.Equal(cat.Length, Stored().Length);
+                // the dumps: a tar archive of pg_dump, mysqldump's statements, a .bak with its log (.rbsqlx) that restores
+                Func<string, string> dump = plugin => File.ReadAllText((string)cat.First(r => (string)r["Plugin"] == plugin && ((string)r["Filename"]).Contains(plugin == "PostgreSQL" ? "sales" : "shop"))["Filename"]);
+                Assert.Contains("1\tpen", dump("PostgreSQL"));
+                Assert.Contains("INSERT INTO `items` VALUES", dump("MySQL"));
+                string bak = Path.Combine(work, "F-Payroll.bak");
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)cat.First(r => ((string)r["Filename"]).EndsWith("Payroll.rbsqlx"))["Filename"]))
+                using (Stream z = zip.Entries.Single(e => e.Name == "F-Payroll.rbsql").Open()) using (Stream b = File.Create(bak)) z.CopyTo(b);
+                using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=(local);Integrated security=SSPI;database=master"))
+                {
+                    c.Open();
+                    new System.Data.SqlClient.SqlCommand("RESTORE DATABASE Payroll2 FROM DISK = '" + bak + "'", c).ExecuteNonQuery();
+                    c.ChangeDatabase("Payroll2");
+                    Assert.Equal("pen", new System.Data.SqlClient.SqlCommand("SELECT Item FROM Pay WHERE ID = 1", c).ExecuteScalar());
+                }
+            }
+            finally
+            {
+                foreach (string v in new[] { "RB_SQLSERVER_DIR", "EXCHANGE_STORE", "GRAPH_DRIVE_ROOT", "OneDriveCommercial" }) Environment.SetEnvironmentVariable(v, null);
+            }
+        }
+
+        /// <summary>Hyper-V (Process_Hyperv): the machine of the PowerShell stand-in, ticked in a Hyper-V set, is exported, sent and catalogued.</summary>
+        [Fact]
+        public void HypervMachineOfAHypervSetIsExportedSentAndCatalogued()
         {
             string store = Path.Combine(work, "hv"), disks = Path.Combine(work, "VM1-disks"), id = Guid.NewGuid().ToString().ToUpper();
             Directory.CreateDirectory(Path.Combine(store, id));
@@ -79,55 +209,36 @@ namespace Zalrovel.Tests
             File.WriteAllText(Path.Combine(store, id, id + ".vmcx"), "Name=VM1\nDisks=" + disks);
             File.WriteAllText(Path.Combine(disks, "vm1.vhdx"), "disk data");
             Environment.SetEnvironmentVariable("HYPERV_VM_STORE", store);
-            DataTable cat = RunPlugin("VM1", ".vhdx");
-            Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "Hyperv" && ((string)r["Filename"]).EndsWith("vm1.vhdx") && File.Exists((string)r["Filename"])), Logs());
+            VmSet(2, "VM1", "SaveBackupSet_HyperV");
+            DataRow[] cat = Run(2, out string log);
+            Assert.True(cat.Any(r => (string)r["Plugin"] == "Hyperv" && ((string)r["Filename"]).EndsWith("vm1.vhdx")), log);
+            Assert.Equal(cat.Length, Stored().Length);
         }
 
-        /// <summary>VMware (Process_VMware): rbVMBackup.exe "&lt;vmx&gt;$$$&lt;folder&gt;" clones the machine that the VMware stand-in holds,
-        /// VMInstances.ini reports it done, and the clone's files are catalogued.</summary>
+        /// <summary>VMware (Process_VMware): rbVMBackup.exe I lists the running machine of the VMware stand-in, it is ticked in a
+        /// VMware set; while rbClient runs, rbVMBackup "&lt;vmx&gt;$$$&lt;folder&gt;" clones it (a small machine: done before the
+        /// engine's first look) and the clone is sent and catalogued.</summary>
         [Fact]
-        public void VMwareMachineIsClonedAndCatalogued()
+        public void VMwareMachineOfAVMwareSetIsClonedWhileTheClientRuns()
         {
             string vms = Path.Combine(work, "vms"), bin = Path.GetDirectoryName(new Uri(typeof(PluginTests).Assembly.CodeBase).LocalPath), vmx = Path.Combine(vms, "Win7", "Win7.vmx");
             Directory.CreateDirectory(Path.GetDirectoryName(vmx));
-            File.WriteAllText(vmx, ".encoding = \"UTF-8\"\ndisplayName = \"Windows 7\"\nmemsize = \"2048\"\n");
-            // a disk of a real machine's size: its copy outlasts rbVMBackup's first status look (100 ms), as a real clone does
-            using (FileStream disk = File.Create(Path.Combine(vms, "Win7", "Win7.vmdk"))) disk.SetLength(512L << 20);
+            File.WriteAllText(vmx, ".encoding = \"UTF-8\"\ndisplayName = \"Windows 7\"\nrunning = \"TRUE\"\n");
+            File.WriteAllText(Path.Combine(vms, "Win7", "Win7.vmdk"), "disk data");
             File.Copy(Path.Combine(bin, "rbVMBackup.exe"), Path.Combine(app, "rbVMBackup.exe"));
             Environment.SetEnvironmentVariable("VMWARE_VM_FOLDER", vms);
             Environment.SetEnvironmentVariable("MONO_PATH", bin);
-            // rbVMBackup cancels the clone once no rbclient process runs: stand in for the running client
-            File.Copy("/bin/sleep", Path.Combine(work, "rbclient"));
-            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(work, "rbclient")).WaitForExit();
-            using (System.Diagnostics.Process rbclient = System.Diagnostics.Process.Start(Path.Combine(work, "rbclient"), "300"))
-                try
-                {
-                    DataTable cat = RunPlugin(vmx, ".vmx");
-                    Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "VMBackup" && ((string)r["Filename"]).EndsWith("Win7.vmdk") && File.Exists((string)r["Filename"])), Logs());
-                }
-                finally { rbclient.Kill(); }
-        }
-
-        /// <summary>Exchange mailboxes (Process_ExchangeServer_Mailboxes): RBExch2010.session, with the connection saved in the
-        /// Exchange plug-in settings, exports the mailbox of the PowerShell stand-in's organisation and the .pst is catalogued.</summary>
-        [Fact]
-        public void ExchangeMailboxIsExportedAndCatalogued()
-        {
-            string store = Path.Combine(work, "exch");
-            Directory.CreateDirectory(Path.Combine(store, "Servers", "tmp", "DB01", "Alice", "Inbox"));
-            File.WriteAllText(Path.Combine(store, "Servers", "tmp", "DB01", "Alice", "Inbox", "1.eml"), "mail of Alice");
-            File.WriteAllText(Path.Combine(store, "Accounts.txt"), "corp.local\\admin=Secret1\n");
-            // the server "tmp": its share \\tmp\ExchTemp is /tmp/ExchTemp under MONO_IOMAP
-            Directory.CreateDirectory("/tmp/ExchTemp");
-            Environment.SetEnvironmentVariable("EXCHANGE_STORE", store);
-            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Plugins\Exchange Server"))
+            DbServers.Run("mono", "\"" + Path.Combine(app, "rbVMBackup.exe") + "\" I");
+            VmSet(1, vmx, "SaveBackupSet_VMWare");
+            // the running client (rbVMBackup cancels once no rbClient runs)
+            System.Diagnostics.Process rbclient = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(bin, "rbClient.exe") + "\"") { UseShellExecute = false });
+            try
             {
-                k.SetValue("ExchServer", "tmp");
-                k.SetValue("ExchUser", "corp.local\\admin");
-                k.SetValue("ExchPassword", RBCommon.RKey.StringEncrypt("Secret1"));
+                DataRow[] cat = Run(2, out string log);
+                Assert.True(cat.Any(r => (string)r["Plugin"] == "VMBackup" && ((string)r["Filename"]).EndsWith("Win7.vmdk")), log);
+                Assert.Equal(cat.Length, Stored().Length);
             }
-            DataTable cat = RunPlugin("C:\\Exchange Server\\MailBoxes\\Alice", ".rbexag");
-            Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "Exchange Server" && ((string)r["Filename"]).EndsWith("Alice.pst")), Logs());
+            finally { rbclient.Kill(); rbclient.Dispose(); }
         }
 
         /// <summary>Exchange database level (Process_ExchangeServer_DatabaseLevel): the 64-bit VSS client backs up the Exchange writer
@@ -149,131 +260,6 @@ namespace Zalrovel.Tests
             Assert.True(row != null, Logs());
             using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)row["Filename"]))
                 Assert.Equal(new[] { "E00.log", "Mailbox Database.edb" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
-        }
-
-        /// <summary>SQL Server (Process_SQL_Plugin_Files): the database of the SQL Server stand-in is backed up through SQLBackupAgent
-        /// to a .rbsql (a .bak) in the temp folder, catalogued, and the .bak restores with its rows.</summary>
-        [Fact]
-        public void SqlServerDatabaseIsBackedUpToABakThatRestores()
-        {
-            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.Combine(work, "sqlserver"));
-            using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=(local);Integrated security=SSPI;database=master"))
-            {
-                c.Open();
-                new System.Data.SqlClient.SqlCommand("CREATE DATABASE SALES", c).ExecuteNonQuery();
-                c.ChangeDatabase("SALES");
-                new System.Data.SqlClient.SqlCommand("CREATE TABLE Orders (ID int, Item nvarchar(50)); INSERT INTO Orders VALUES (1, N'pen')", c).ExecuteNonQuery();
-            }
-            Sql("UPDATE [SetNames] SET [SQLInstance] = '(local)', [SQLUser] = '', [SQLPass] = ''");
-            DataTable cat = RunPlugin("SALES.rbsql", ".rbsql");
-            DataRow row = cat.Rows.Cast<DataRow>().FirstOrDefault(r => (string)r["Plugin"] == "SQL Server");
-            Assert.True(row != null && File.Exists((string)row["Filename"]), Logs());
-            // a full recovery model database: the full backup and its log travel zipped together (.rbsqlx)
-            string bak = Path.Combine(work, "F-SALES.bak");
-            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)row["Filename"]))
-                using (Stream z = zip.Entries.Single(e => e.Name == "F-SALES.rbsql").Open()) using (Stream f = File.Create(bak)) z.CopyTo(f);
-            using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=(local);Integrated security=SSPI;database=master"))
-            {
-                c.Open();
-                new System.Data.SqlClient.SqlCommand("RESTORE DATABASE SALES2 FROM DISK = '" + bak + "'", c).ExecuteNonQuery();
-                c.ChangeDatabase("SALES2");
-                Assert.Equal("pen", new System.Data.SqlClient.SqlCommand("SELECT Item FROM Orders WHERE ID = 1", c).ExecuteScalar());
-            }
-        }
-
-        // the database plug-ins: Debian's servers, started here on a free loopback port in temp folders
-
-        static int FreePort()
-        {
-            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        /// <summary>Runs a program (as user when given, through runuser) to its end; its output when it fails.</summary>
-        static void Exec(string user, string exe, string args)
-        {
-            System.Diagnostics.ProcessStartInfo psi = user == null ? new System.Diagnostics.ProcessStartInfo(exe, args) : new System.Diagnostics.ProcessStartInfo("runuser", "-u " + user + " -- " + exe + " " + args);
-            psi.UseShellExecute = false;
-            psi.RedirectStandardOutput = psi.RedirectStandardError = true;
-            using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
-            {
-                System.Threading.Tasks.Task<string> err = p.StandardError.ReadToEndAsync();
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(120000) && p.ExitCode == 0, exe + " " + args + "\n" + output + err.Result);
-            }
-        }
-
-        /// <summary>The dump tool's folder as the Windows service's ImagePath names it (the code takes mysqldump.exe / pg_dump.exe beside it).</summary>
-        string ToolFolder(string service, string imagePath, string tool, string target)
-        {
-            string dir = Path.Combine(work, "tools");
-            Directory.CreateDirectory(dir);
-            Exec(null, "ln", "-s " + target + " \"" + Path.Combine(dir, tool) + "\"");
-            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\" + service))
-                k.SetValue("ImagePath", string.Format(imagePath, dir));
-            return dir;
-        }
-
-        static string Enc(string s) => new RBSysLibNet82.cCryptoSys().stringEncrypt(s, "DECRYPTION_KEY_PLACEHOLDER");
-
-        /// <summary>MySQL (Process_Other_SQL_Plugins): mysqldump dumps the database that the test made on MariaDB into the set's .mysql file.</summary>
-        [Fact]
-        public void MySqlDatabaseIsDumpedAndCatalogued()
-        {
-            string data = Path.Combine(work, "mysql"), port = FreePort().ToString(), dump = Path.Combine(work, "temp", "MySQL", "shop.mysql");
-            Exec(null, "mariadb-install-db", "--no-defaults --datadir=" + data + " --user=root --auth-root-authentication-method=normal");
-            System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mariadbd", "--no-defaults --datadir=" + data + " --user=root --port=" + port +
-                " --bind-address=127.0.0.1 --skip-name-resolve --socket=" + Path.Combine(data, "sock") + " --pid-file=" + Path.Combine(data, "pid")) { UseShellExecute = false, RedirectStandardError = true });
-            try
-            {
-                for (int i = 0; i < 60 && !File.Exists(Path.Combine(data, "sock")); i++) System.Threading.Thread.Sleep(500);
-                Exec(null, "mariadb", "-h127.0.0.1 -P" + port + " -uroot -e \"CREATE DATABASE shop; CREATE TABLE shop.items (id int, name varchar(20)); INSERT INTO shop.items VALUES (1, 'pen'); " +
-                    "CREATE USER 'rb'@'127.0.0.1' IDENTIFIED BY 'Secret1'; GRANT ALL ON *.* TO 'rb'@'127.0.0.1'\"");
-                Environment.SetEnvironmentVariable("MYSQL_TCP_PORT", port);
-                ToolFolder("MYSQL80", "\"{0}/mysqld.exe\" --defaults-file=my.ini MySQL80", "mysqldump.exe", "/usr/bin/mysqldump");
-                Directory.CreateDirectory(Path.GetDirectoryName(dump));
-                Sql("UPDATE [SetNames] SET [MySQLInstance] = '127.0.0.1', [MySQLUser] = '" + Enc("rb") + "', [MySQLPass] = '" + Enc("Secret1") + "', [MySQLPort] = '" + port + "'");
-                DataTable cat = RunPlugin(dump, ".mysql");
-                Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "MySQL" && (string)r["Filename"] == dump), Logs());
-                Assert.Contains("INSERT INTO `items` VALUES", File.ReadAllText(dump));
-            }
-            finally { server.Kill(); server.WaitForExit(); }
-        }
-
-        /// <summary>PostgreSQL (Process_Other_SQL_Plugins): pg_dump dumps the database that the test made into a tar archive, the set's .pgsql file.</summary>
-        [Fact]
-        public void PostgreSqlDatabaseIsDumpedAndCatalogued()
-        {
-            string bin = Directory.GetDirectories("/usr/lib/postgresql").OrderBy(d => d).Last() + "/bin", port = FreePort().ToString(), dump = Path.Combine(work, "temp", "PostgreSQL", "shop.pgsql");
-            // PostgreSQL runs as a user that is not root: its cluster sits in a folder of its own
-            string pg = Path.Combine(Path.GetTempPath(), "pg_" + Guid.NewGuid().ToString("N")), user = Environment.UserName == "root" ? "postgres" : null;
-            Directory.CreateDirectory(pg);
-            File.WriteAllText(Path.Combine(pg, "pw"), "Secret1");
-            if (user != null) Exec(null, "chown", "-R " + user + " " + pg);
-            Exec(user, bin + "/initdb", "-D " + pg + "/data -U rb --auth=md5 --pwfile=" + pg + "/pw");
-            Exec(user, bin + "/pg_ctl", "-D " + pg + "/data -l " + pg + "/log -w start -o \"-p " + port + " -k " + pg + " -c listen_addresses=127.0.0.1\"");
-            try
-            {
-                Environment.SetEnvironmentVariable("PGPASSWORD", "Secret1");
-                Exec(null, bin + "/createdb", "-h 127.0.0.1 -p " + port + " -U rb shop");
-                Exec(null, bin + "/psql", "-h 127.0.0.1 -p " + port + " -U rb -d shop -c \"CREATE TABLE items (id int, name text); INSERT INTO items VALUES (1, 'pen')\"");
-                Environment.SetEnvironmentVariable("PGPASSWORD", null);
-                ToolFolder("postgresql-x64-15", "\"{0}/pg_ctl.exe\" runservice -N \"postgresql-x64-15\"", "pg_dump.exe", bin + "/pg_dump");
-                Directory.CreateDirectory(Path.GetDirectoryName(dump));
-                Sql("UPDATE [SetNames] SET [PSQLInstance] = '127.0.0.1', [PSQLUser] = '" + Enc("rb") + "', [PSQLPass] = '" + Enc("Secret1") + "', [PSQLPort] = '" + port + "'");
-                DataTable cat = RunPlugin(dump, ".pgsql");
-                Assert.True(cat.Rows.Cast<DataRow>().Any(r => (string)r["Plugin"] == "PostgreSQL" && (string)r["Filename"] == dump), Logs());
-                // a tar archive (-F t) holding the table's rows
-                Assert.Contains("1\tpen", File.ReadAllText(dump));
-            }
-            finally
-            {
-                Exec(user, bin + "/pg_ctl", "-D " + pg + "/data -m immediate stop");
-                Directory.Delete(pg, true);
-            }
         }
     }
 }

@@ -9,99 +9,25 @@ using Microsoft.Win32;
 using rClient;
 using Xunit;
 
-// PostgreSQL (initdb/pg_ctl) and MariaDB (mariadb-install-db/mariadbd) of Debian, started once on loopback ports.
-public class DbServers : IDisposable
-{
-    public const int PgPort = 55432, MyPort = 53306;
-    public readonly string Root = Path.Combine(Path.GetTempPath(), "rbdb-" + Guid.NewGuid().ToString("N"));
-    readonly bool root = Environment.UserName == "root";
-    bool pg, my;
-
-    static void Run(string exe, string args)
-    {
-        using (Process p = Process.Start(new ProcessStartInfo(exe, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
-        {
-            string err = p.StandardError.ReadToEnd() + p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            if (p.ExitCode != 0) throw new Exception(exe + " " + args + ": " + err);
-        }
-    }
-
-    // initdb and pg_ctl refuse root: run them as postgres
-    void Pg(string tool, string args)
-    {
-        string exe = File.Exists("/usr/local/bin/" + tool) ? "/usr/local/bin/" + tool : Directory.GetFiles("/usr/lib/postgresql", tool, SearchOption.AllDirectories).First();
-        if (root) Run("runuser", "-u postgres -- " + exe + " " + args); else Run(exe, args);
-    }
-
-    public void StartPostgres()
-    {
-        if (pg) return;
-        string d = Path.Combine(Root, "pg");
-        Directory.CreateDirectory(d);
-        File.WriteAllText(Path.Combine(d, "pw"), "pgpw\n");
-        if (root) Run("chown", "-R postgres \"" + Root + "\"");
-        Pg("initdb", "-D \"" + d + "/data\" -A scram-sha-256 -U postgres --pwfile=\"" + d + "/pw\"");
-        Pg("pg_ctl", "-D \"" + d + "/data\" -o \"-p " + PgPort + " -k " + d + " -c listen_addresses=127.0.0.1\" -l \"" + d + "/log\" -w start");
-        pg = true;
-        using (var c = new Npgsql.NpgsqlConnection("Host=127.0.0.1;Port=" + PgPort + ";Username=postgres;Password=pgpw;Database=postgres"))
-        {
-            c.Open();
-            new Npgsql.NpgsqlCommand("CREATE DATABASE sales", c).ExecuteNonQuery();
-        }
-    }
-
-    public void StartMariaDb()
-    {
-        if (my) return;
-        string d = Path.Combine(Root, "my");
-        Directory.CreateDirectory(d);
-        string user = root ? "--user=root" : "";
-        Run("mariadb-install-db", "--no-defaults --datadir=\"" + d + "/data\" " + user + " --auth-root-authentication-method=socket");
-        Process.Start(new ProcessStartInfo("mariadbd", "--no-defaults --datadir=\"" + d + "/data\" --port=" + MyPort + " --bind-address=127.0.0.1 --socket=\"" + d + "/sock\" --pid-file=\"" + d + "/pid\" " + user) { UseShellExecute = false, RedirectStandardError = true }).Dispose();
-        my = true;
-        for (int i = 0; i < 100 && !File.Exists(d + "/sock"); i++) System.Threading.Thread.Sleep(100);
-        Run("mariadb", "--socket=\"" + d + "/sock\" -u root -e \"CREATE USER 'rb'@'127.0.0.1' IDENTIFIED BY 'mypw'; GRANT ALL ON *.* TO 'rb'@'127.0.0.1'; CREATE DATABASE shop;\"");
-    }
-
-    public void Dispose()
-    {
-        try { if (pg) Pg("pg_ctl", "-D \"" + Path.Combine(Root, "pg", "data") + "\" -m fast -w stop"); } catch { }
-        try { if (my) Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(Root, "my", "pid")).Trim())).Kill(); } catch { }
-        System.Threading.Thread.Sleep(500);
-        try { Directory.Delete(Root, true); } catch { }
-    }
-}
-
 // The plug-in nodes of rbClient's folder tree as LoadPlugins adds them: opening a node lists what it holds, including
 // an item and saving writes its BackupSet row (FilePath ADDED_PLUGINS, the plug-in's extension).
 [Collection("rbClient")]
 public class PluginTests : IDisposable, IClassFixture<DbServers>
 {
-    const string Vendor = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\";
-    const string Services = @"SYSTEM\CurrentControlSet\Services\";
+    const string Services = ClientWindow.Services;
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbp-" + Guid.NewGuid().ToString("N"));
     readonly DbServers servers;
     readonly string images;
-    readonly bool madeImages;
     readonly ClientSettings settings;
     readonly System.Collections.Generic.List<string[]> detected = new System.Collections.Generic.List<string[]>();
 
     public PluginTests(DbServers servers)
     {
         this.servers = servers;
-        // the plug-in icons rbClient loads from <its folder>\images (here the runner's folder), as its build ships them
-        images = Path.Combine(Application.StartupPath, "images");
-        madeImages = !Directory.Exists(images);
-        Directory.CreateDirectory(images);
-        string repo = Path.GetDirectoryName(new Uri(typeof(PluginTests).Assembly.CodeBase).LocalPath);
-        while (repo != null && !Directory.Exists(Path.Combine(repo, "out", "images"))) repo = Path.GetDirectoryName(repo);
-        foreach (string ico in Directory.GetFiles(Path.Combine(repo ?? Directory.GetCurrentDirectory(), "out", "images"), "*.ico"))
-            if (!File.Exists(Path.Combine(images, Path.GetFileName(ico))))
-                File.Copy(ico, Path.Combine(images, Path.GetFileName(ico)));
+        images = ClientWindow.Images();
         Directory.CreateDirectory(dir);
         settings = new ClientSettings(dir + "/", "LOGFolder");
-        Registry.LocalMachine.DeleteSubKeyTree(Vendor + "Plugins", false);
+        Registry.LocalMachine.DeleteSubKeyTree(ClientWindow.Plugins, false);
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
         Global.lstCBUSetItem.Clear();
@@ -123,78 +49,42 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     public void Dispose()
     {
         settings.Dispose();
-        Registry.LocalMachine.DeleteSubKeyTree(Vendor + "Plugins", false);
+        Registry.LocalMachine.DeleteSubKeyTree(ClientWindow.Plugins, false);
         foreach (string s in new[] { "postgresql-x64-15", "MySQL80" }) Registry.LocalMachine.DeleteSubKeyTree(Services + s, false);
         foreach (string[] v in detected)
             using (RegistryKey k = Registry.LocalMachine.OpenSubKey(v[0], true)) k?.DeleteValue(v[1], false);
         Global.PSQLConnection?.Close();
         Global.MySQLConnection?.Close();
         Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", null);
-        if (madeImages) try { Directory.Delete(images, true); } catch { }
+        if (images != null) try { Directory.Delete(images, true); } catch { }
         try { Directory.Delete(dir, true); } catch { }
     }
 
-    static T Get<T>(object o, string name) =>
-        (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+    static T Get<T>(object o, string name) => ClientWindow.Get<T>(o, name);
 
-    /// <summary>A plug-in as its installer registers it (Plugins key, its DLL in ClientDB) and the server it detects.</summary>
-    void Plugin(string friendly, string cls, string detectKey, string detectValue)
+    void Plugin(string friendly, string cls, string detectKey, string detectValue, string dll = null)
     {
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Vendor + @"Plugins\" + friendly))
-        {
-            k.SetValue("ClassName", cls);
-            k.SetValue("FriendlyName", friendly);
-        }
-        File.WriteAllText(Path.Combine(dir, cls + ".dll"), "");
-        if (detectKey == null) return;
-        using (RegistryKey k = Registry.LocalMachine.CreateSubKey(detectKey))
-            k.SetValue(detectValue, "installed");
-        detected.Add(new[] { detectKey, detectValue });
+        ClientWindow.Plugin(dir, friendly, cls, detectKey, detectValue, dll);
+        if (detectKey != null) detected.Add(new[] { detectKey, detectValue });
     }
 
-    /// <summary>Opens the window, selects the plug-in node (any dialog or message it raises is cancelled) and returns the listed names.</summary>
+    /// <summary>Selects the plug-in node and returns the listed names.</summary>
     string[] OpenNode(frmRbclient f, string node, Action<Form> onDialog = null)
     {
-        LogicNP.FolderViewControl.FolderView tree = Get<LogicNP.FolderViewControl.FolderView>(f, "folderView1");
-        LogicNP.FolderViewControl.FOVTreeNode n = tree.Nodes.Cast<LogicNP.FolderViewControl.FOVTreeNode>().FirstOrDefault(x => x.Text == node);
-        Assert.True(n != null, string.Join("\n", Directory.GetFiles(Path.Combine(dir, "Logs")).Select(File.ReadAllText)));
-        Assert.True(n.IsCustom());
-        Timer t = new Timer { Interval = 200 };
-        t.Tick += (s, e) =>
-        {
-            foreach (Form d in Application.OpenForms.Cast<Form>().Where(x => x != f && x.Modal).ToList())
-            {
-                onDialog?.Invoke(d);
-                d.Close();
-            }
-        };
-        t.Start();
-        tree.SelectedNode = n;
-        t.Stop();
-        Application.DoEvents();
-        return Get<LogicNP.FileViewControl.FileView>(f, "filevw").Items.Cast<LogicNP.FileViewControl.ListItem>().Select(i => i.Text).ToArray();
+        string[] listed = ClientWindow.OpenNode(f, node, onDialog);
+        Assert.True(listed != null, string.Join("\n", Directory.GetFiles(Path.Combine(dir, "Logs")).Select(File.ReadAllText)));
+        return listed;
     }
 
-    /// <summary>Includes the listed item, saves the set and returns its plug-in rows.</summary>
+    /// <summary>Includes the listed item, saves the set, closes the window and returns the set's plug-in rows.</summary>
     DataRow[] Include(frmRbclient f, string item)
     {
-        LogicNP.FileViewControl.FileView list = Get<LogicNP.FileViewControl.FileView>(f, "filevw");
-        list.GetItemFromName(item).Selected = true;
-        f.GetType().GetField("mFocus", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(f, 2);
-        f.GetType().GetMethod("ToolStripbtnIncludeSelectedItems_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
-        f.GetType().GetMethod("ToolStripbtnSave_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty });
-        Global.bCBClosing = true;
-        f.Close();
+        ClientWindow.Include(f, item);
+        ClientWindow.Close(f);
         return new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>().ToArray();
     }
 
-    static frmRbclient Open()
-    {
-        frmRbclient f = new frmRbclient();
-        f.Show();
-        for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-        return f;
-    }
+    static frmRbclient Open() => ClientWindow.Open();
 
     void SavedLogin(string prefix, int port, string user, string pass)
     {
@@ -207,7 +97,8 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     public void PostgreSQL_ListsUserDatabases_IncludeWritesPgsqlRow()
     {
         servers.StartPostgres();
-        Plugin("PostgreSQL Server", "npgsql", Services + "postgresql-x64-15", "DisplayName");
+        // its DLL is the Npgsql.dll the build ships
+        Plugin("PostgreSQL Server", "npgsql", Services + "postgresql-x64-15", "DisplayName", "Npgsql");
         using (frmRbclient f = Open())
         {
             SavedLogin("PSQL", DbServers.PgPort, "postgres", "pgpw");
@@ -267,8 +158,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         Plugin("SQL Server", "SQLBackupAgent", @"SOFTWARE\Microsoft\Microsoft SQL Server", "InstalledInstances");
         using (frmRbclient f = Open())
         {
-            Assert.True(new frmSqlServerLogin().SQLConnect(".", "sa", "pw", Global.StartupSetID, false));
-            string[] listed = OpenNode(f, "SQL Server");
+            string[] listed = OpenNode(f, "SQL Server", d => ClientWindow.Login(d, "cmbServer", ".", "txtUser", "sa", "txtPassword", "pw"));
             Assert.Equal(new[] { "Payroll" }, listed);
             DataRow row = Assert.Single(Include(f, "Payroll"));
             Assert.Equal(".rbsql", row["FileExt"]);
@@ -277,19 +167,10 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         Assert.Equal("pw", Global.SQLDBPassword);
     }
 
-    /// <summary>A virtual-machine set (PType 1 VMware, 2 Hyper-V): its machines listed when it opens; a ticked one saved.</summary>
-    DataRow VmSet(int pType, string machine, string save)
+    /// <summary>A virtual-machine set (New Backup Set's type 1 VMware, 2 Hyper-V): its machines listed when it opens; a ticked one saved.</summary>
+    DataRow VmSet(int type, string machine, string save)
     {
-        new DBModule().update_Data("UPDATE [SetNames] SET [PType] = " + pType);
-        using (frmRbclient f = Open())
-        {
-            LogicNP.FileViewControl.FileView list = Get<LogicNP.FileViewControl.FileView>(f, "filevw");
-            Assert.Equal(new[] { machine }, list.Items.Cast<LogicNP.FileViewControl.ListItem>().Select(i => i.Text).ToArray());
-            list.GetItemFromName(machine).Checked = true;
-            f.GetType().GetMethod(save).Invoke(f, null);
-            Global.bCBClosing = true;
-            f.Close();
-        }
+        Assert.Equal(new[] { machine }, ClientWindow.SaveMachine(type, machine, save));
         return Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
     }
 
@@ -336,13 +217,8 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         {
             using (frmRbclient f = Open())
             {
-                OpenNode(f, "Exchange Server", d =>
-                {
-                    // the login dialog: the user's entries, then OK
-                    foreach (var v in new[] { new[] { "txtServer", "tmp" }, new[] { "txtUser", "corp.local\\admin" }, new[] { "txtPassword", "Secret1" } })
-                        Get<TextBox>(d, v[0]).Text = v[1];
-                    ((Button)d.AcceptButton).PerformClick();
-                });
+                // the login dialog: the user's entries, then OK
+                OpenNode(f, "Exchange Server", d => ClientWindow.Login(d, "txtServer", "tmp", "txtUser", "corp.local\\admin", "txtPassword", "Secret1"));
                 Assert.True(ExchangeServer.Exch2010Connected);
                 LogicNP.FolderViewControl.FolderView tree = Get<LogicNP.FolderViewControl.FolderView>(f, "folderView1");
                 tree.SelectedNode = (LogicNP.FolderViewControl.FOVTreeNode)tree.Nodes.Cast<LogicNP.FolderViewControl.FOVTreeNode>().First(x => x.Text == "Exchange Server").Nodes[0];
@@ -364,10 +240,10 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     [Fact]
     public void FullImage_ListsThisMachinesDisksAndVolumes_TickedOneSavedAsVhd()
     {
-        new DBModule().update_Data("UPDATE [SetNames] SET [PType] = 3");
         string volume;
         using (frmRbclient f = Open())
         {
+            ClientWindow.NewSet(f, 3);
             // the disks in the tree, a disk's volumes in the list when it is clicked
             TreeNode disk = Get<TreeView>(f, "dTree").Nodes[0];
             f.GetType().GetMethod("dTree_NodeMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, new TreeNodeMouseClickEventArgs(disk, MouseButtons.Left, 1, 0, 0) });
@@ -375,8 +251,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
             volume = item.Text;
             item.Checked = true;
             f.SaveBackupSet_BMR();
-            Global.bCBClosing = true;
-            f.Close();
+            ClientWindow.Close(f);
         }
         DataRow row = Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
         // the item is named after the drive ("C:.vhd", as Zalrovel's Backup_BMRFiles images it), not its volume label
