@@ -262,6 +262,9 @@ namespace Zalrovel.Tests
             Process node = S3rver(dir, out string url);
             try
             {
+                // S3, then Wasabi, then S3 again with a wrong secret: the session uses the S3 account chosen last
+                CloudSet(rClient.CLOUD_TYPE.AWS_S3, "S3RVER", "S3RVER", "rb-bucket", url);
+                CloudSet(rClient.CLOUD_TYPE.WASABI, "S3RVER", "S3RVER", "rb-bucket", url);
                 CloudSet(rClient.CLOUD_TYPE.AWS_S3, "S3RVER", "not-the-secret", "rb-bucket", url);
                 string log = Run();
                 Assert.True(log.Contains("SignatureDoesNotMatch"), log);

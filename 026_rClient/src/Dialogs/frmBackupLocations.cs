@@ -104,6 +104,9 @@ namespace rClient
             object[] values = cols.Select((c, i) => (object)(c == "RootFolder" ? Boxes[i].Text.Trim() : Crypto.StringEncrypt_DotNet(Boxes[i].Text.Trim())))
                 .Concat(new object[] { DateTime.Now, Global.StartupSetID, Codes[t] }).ToArray();
             int n = cols.Length;
+            // the engine takes one S3-style account a set (the last active S3 or S3-compatible row): the one saved
+            if (Codes[t] == 1 || Codes[t] == 5)
+                DBModule.Execute("UPDATE [CloudDrive] SET [Status] = 0 WHERE [SetID] = @p0 AND [CloudType] IN (1, 5)", Global.StartupSetID);
             if (Row().Rows.Count > 0)
                 DBModule.Execute("UPDATE [CloudDrive] SET " + string.Join(", ", cols.Select((c, i) => "[" + c + "] = @p" + i)) + ", [UpdatedDate] = @p" + n + ", [Status] = 1 WHERE [SetID] = @p" + (n + 1) + " AND [CloudType] = @p" + (n + 2), values);
             else
