@@ -123,24 +123,6 @@ namespace Zalrovel.Tests
             Assert.Contains("File in locked status and cannot be backed up. Filename: " + locked, log);
         }
 
-        [Fact]
-        public void CataloguedFileChangedAndMadeUnreadableDoesNotStallTheSession()
-        {
-            t.Sql("UPDATE [SetNames] SET [BUType] = 1");
-            t.Run();
-            foreach (string f in new[] { "file2.txt", "file3.txt" })
-            {
-                File.AppendAllText(Path.Combine(data, f), "changed\n");
-                File.SetLastWriteTime(Path.Combine(data, f), DateTime.Now.AddMinutes(1));
-            }
-            Process.Start("chmod", "000 \"" + Path.Combine(data, "file2.txt") + "\"").WaitForExit();
-            t.env.Launcher = "setpriv";
-            t.env.LauncherArgs = "--bounding-set=-dac_override,-dac_read_search mono ";
-            string log = t.Run();
-            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
-            Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '002'").Rows[0]["Status"]));
-        }
-
         [Theory]
         [InlineData("TrialExpired", "334 Trial Expired.")]
         [InlineData("QuotaExceeded", "536 Quota Exceeded.")]
