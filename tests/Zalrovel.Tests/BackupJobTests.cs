@@ -63,6 +63,11 @@ namespace Zalrovel.Tests
             set.txtSetName.Text = "Documents";
             Call(set, "btnOK_Click", null, EventArgs.Empty);
             Include("data");
+            // excluded in the folder tree's file list: a file and a sub-folder of the included folder
+            rClient.DBModule.LoadGlobalArray(1);
+            rClient.CBUSet.ChangeStatus(data.Replace('/', '\\'), "skip.txt", ".txt", 3, 1, 2, true);
+            rClient.CBUSet.ChangeStatus(data.Replace('/', '\\'), "old", "", 2, 1, 2, true);
+            rClient.DBModule.SaveSet(1, rClient.DBModule.GetCBUType(1), false);
             rClient.frmBackupSchedule schedule = new rClient.frmBackupSchedule();
             schedule.Show();
             Application.DoEvents();
@@ -72,6 +77,8 @@ namespace Zalrovel.Tests
             Call(schedule, "btnApply_Click", null, EventArgs.Empty);
             schedule.Dispose();
             for (int i = 1; i <= 3; i++) File.WriteAllText(Path.Combine(data, "file" + i + ".txt"), string.Concat(Enumerable.Repeat("line " + i + "\n", 200 * i)));
+            Directory.CreateDirectory(Path.Combine(data, "old"));
+            foreach (string f in new[] { "skip.txt", "old/file4.txt" }) File.WriteAllText(Path.Combine(data, f), "not to send");
         }
 
         const string Key = "k3y-of-alice";
