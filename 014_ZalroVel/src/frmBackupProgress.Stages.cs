@@ -410,7 +410,8 @@ namespace ZalroVel
         /// <summary>
         /// Hands the next scanned transaction database to preparation. The DBTemp database lists them in DBNames
         /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
-        /// the scan closes one). Being called again means the engine finished the one handed last: it becomes '2'.
+        /// the scan closes one). The one handed last becomes '2' once the engine has ended its pass on it (PrepTmr, which
+        /// a pass sets at its end, and Ready): the scan's end and a resume arm this again while the engine is still at work.
         /// With none left once the scan is complete, preparation is complete.
         /// </summary>
         private bool BatchPrepration(int iSetID, string sExt, string sDBFolder)
@@ -424,6 +425,7 @@ namespace ZalroVel
                 if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp)) return false;
                 if (!string.IsNullOrEmpty(sPrepTempDBName))
                 {
+                    if (objPrepSet != null && !(objPrepSet.PrepTmr && objPrepSet.PreprationStatus == "Ready")) return false;
                     Updates_DBTemp("UPDATE [DBNames] SET [Status] = '2' WHERE [DBName] = '" + EscapeDBTempValue(sPrepTempDBName) + "' AND [Status] = '1'");
                     sPrepTempDBName = "";
                 }
@@ -438,6 +440,7 @@ namespace ZalroVel
                 string sName = Convert.ToString(dt.Rows[0]["DBName"]);
                 Updates_DBTemp("UPDATE [DBNames] SET [Status] = '1' WHERE [DBName] = '" + EscapeDBTempValue(sName) + "'");
                 sPrepTempDBName = sName;
+                if (objPrepSet != null) objPrepSet.PrepTmr = false;
                 return File.Exists(sDBFolder + sName);
             }
             catch (Exception ex)

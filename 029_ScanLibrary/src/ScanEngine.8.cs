@@ -182,7 +182,7 @@ namespace ScanLibrary
                             dtbls = getDataforBatch_SQL(strSqls, "BackupAuditLog", _ConnString_MainDB);
                         }
 
-                        if (dtbls == null || dtbls.Rows.Count <= 0)
+                        if (dtbls == null || dtbls.Select("[Extension] = '" + Extension + "'").Length == 0)
                         {
                             lngExpCount++;
                             try
@@ -317,7 +317,7 @@ namespace ScanLibrary
                             dtbl = getDataforBatch_SQL(strSql2, "BackupAuditLog", _ConnString_MainDB);
                         }
 
-                        if (dtbl == null || dtbl.Rows.Count <= 0)
+                        if (dtbl == null || dtbl.Select("[Extension] = '" + Extension + "'").Length == 0)
                         {
                             blnCatGo = true;
                         }
@@ -399,7 +399,7 @@ namespace ScanLibrary
                     dtbl = getDataforBatch_SQL(strSql, "BackupAuditLog", _ConnString_MainDB);
                 }
 
-                if (dtbl == null || dtbl.Rows.Count <= 0)
+                if (dtbl == null || dtbl.Select("[Extension] = '" + Extension + "'").Length == 0)
                 {
                     lngExpCount++;
                     clsLog.WriteLog("Exception during compression[ZipExcep-2]. Filename: " + fname + " ExcpMessage: " + ExcepMessage, 0, 0);

@@ -121,6 +121,16 @@ namespace Zalrovel.Tests
             Assert.True(TargetTests.Stored(alice).Length == 2, log);
             Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdb{1}(B).001")), log);
             Assert.Contains("File in locked status and cannot be backed up. Filename: " + locked, log);
+            // changed and still unreadable (the first session's audit log names it already), with file3 changed too: the
+            // next session counts it as not prepared again, so its preparation ends and file3 is sent
+            foreach (string f in new[] { locked, Path.Combine(data, "file3.txt") })
+            {
+                File.AppendAllText(f, "changed\n");
+                File.SetLastWriteTime(f, DateTime.Now.AddMinutes(1));
+            }
+            log = t.Run();
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            Assert.Equal(1, Query("SELECT [ID] FROM [BackupAuditLog] WHERE [SetNameID] = 1 AND [Extension] = '002' AND [ExcepCode] = 527").Rows.Count);
         }
 
         [Theory]
