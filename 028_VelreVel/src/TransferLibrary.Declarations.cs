@@ -216,15 +216,16 @@ namespace VelreVel
                 WriteLogFile((e.Sent ? "> " : "< ") + System.Text.Encoding.Default.GetString(e.Buffer).Trim(), 0, 1);
         }
 
-        /// <summary>014: the catalog zip in sTempPath (sFile its name) encrypted into sTempPath with the product's method number
+        /// <summary>014: the catalog zip in sTempPath (sFile its name) encrypted in place with the product's method number
         /// (0 and 2..7 = DES, TDES, Blowfish, AES-128/192/256) and the key as the catalog stores it (Preferences.EncryptPW,
-        /// encrypted); "" when it fails.</summary>
+        /// encrypted), so that every copy (server, local mirror, cloud) keeps the server's name that garleRix looks for; ""
+        /// when it fails.</summary>
         public string BCEncrypt(string sFile, string sTempPath, string sKey, int iEncMethod)
         {
             try
             {
                 short hCrypSys = (short)(iEncMethod == 0 ? 0 : iEncMethod - 2);
-                string sIn = AppendBS(sTempPath) + Path.GetFileName(sFile), sOut = sIn + ".enc", sKeyHex = Reg_String2Hex(DecryptString(sKey));
+                string sIn = AppendBS(sTempPath) + Path.GetFileName(sFile), sOut = sIn, sKeyHex = Reg_String2Hex(DecryptString(sKey));
                 bool bFileOut = true, bEncrypt = true;
                 if (iEncMethod == 1 || iEncMethod < 0 || iEncMethod > 7 || !LibObj.EncryptFile(ref hCrypSys, ref sIn, ref sOut, ref bFileOut, ref sKeyHex, ref bEncrypt))
                     return "";

@@ -54,6 +54,10 @@ namespace Zalrovel.Tests
             Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
             string log = Run();
             Assert.True(Stored(local).Length == 3, log + "\n" + string.Join("\n", Directory.GetFiles(work, "*", SearchOption.AllDirectories)));
+            // the catalog copy is there under its server name, where garleRix's recovery from a folder looks for it
+            string copy = null;
+            using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
+                Assert.Equal(Path.Combine(local, "001"), dr.GetLatestFolder_Access(local, ref copy));
         }
 
         [Fact]
@@ -249,7 +253,7 @@ namespace Zalrovel.Tests
                 // s3rver keeps an object <key> as the file <key>._S3rver_object
                 string[] objects = Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories).Select(o => Path.GetFileName(o)).ToArray();
                 Assert.True(objects.Count(o => o.Contains(".rbx")) == 3, log + "\n" + string.Join("\n", objects));
-                Assert.Contains("backup!mdb{1}(B).001.enc._S3rver_object", objects);
+                Assert.Contains("backup!mdb{1}(B).001._S3rver_object", objects);
             }
             finally { node.Kill(); node.WaitForExit(5000); }
         }
