@@ -1151,10 +1151,11 @@ namespace rClient
 				}
 				else
 				{
-					// With no schedule row, frequency 3 and yesterday's date are stored.
-					// mRunAllowed is not touched and keeps its previous value.
+					// With no schedule row, frequency 3 and yesterday's date are stored: the
+					// set may not run, as for a once-only schedule whose date has passed.
 					mSchFreq = 3;
 					mSchBUDate = Convert.ToDateTime(DateTime.Now.AddDays(-1.0));
+					mRunAllowed = false;
 				}
 			}
 			catch (Exception ex)

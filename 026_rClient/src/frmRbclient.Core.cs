@@ -199,7 +199,7 @@ namespace rClient
 
         private void RunMenuEnabled(bool bEnabled)
         {
-            mnuRunNow.Enabled = bEnabled;
+            mnuRunNow.Enabled = bEnabled && CBUSet.mRunAllowed;
             mnuResumeLast.Enabled = bEnabled && Global.NeedsResume;
             mnuLocal.Enabled = bEnabled;
             mnuCancelLast.Enabled = bEnabled;
@@ -468,7 +468,7 @@ namespace rClient
 
         private void mnubackupLog3_Click_1(object sender, EventArgs e) => mnubackupLog3_Click(sender, e);
 
-        /// <summary>Once rbService.exe has taken the run request, the run menu is offered again.</summary>
+        /// <summary>Once rbService.exe has taken the run request, the run menu is offered again (Run Now as the set's schedule allows).</summary>
         private void tmrMain_Tick(object sender, EventArgs e)
         {
             if (!mnuRunNow.Enabled && File.Exists(NGBackuprunINIPath) && string.IsNullOrEmpty(new INIFile(NGBackuprunINIPath).IniReadValue("NGRunBackup", "SetID", "")))

@@ -155,14 +155,36 @@ public class ScheduleTests : IDisposable
         return Application.OpenForms.OfType<frmBackupSchedule>().Last(x => x.Visible);
     }
 
+    // Backup Now is offered for a set with a schedule only: not for a new set made after a scheduled one, nor once
+    // rbService has taken the scheduled set's request
+    [Fact]
+    public void RunNow_OnlyForASetWithASchedule()
+    {
+        frmRbclient main = Open<frmRbclient>();
+        main.LoadBackupSet(setId);
+        frmBackupSchedule f = OpenSchedule(main);
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
+        Call(main, "mnuRunNow_Click", null, EventArgs.Empty);
+        System.Threading.Thread.Sleep(1100);
+        Assert.Equal(setId + " N", RBService.Program.TakeRequest(Path.Combine(dir, "NGBackuprun.ini")));
+        Call(new frmNewBackupset { txtSetName = { Text = "Photos" } }, "btnOK_Click", null, EventArgs.Empty);
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        Call(main, "tmrMain_Tick", null, EventArgs.Empty);
+        ToolStripMenuItem runNow = Get<ToolStripMenuItem>(main, "mnuRunNow");
+        Assert.Equal("Backup Now - Photos", runNow.Text);
+        Assert.False(runNow.Enabled);
+    }
+
     [Fact]
     public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
     {
         Answering(() => new frmLocalLocations("Menu") { chkLocalMirror = { Checked = true }, txtLocalPath = { Text = Path.Combine(dir, "mirror") } }.ShowDialog(), Ok);
-        CBUSet.mRunAllowed = false;   // the set has no schedule yet: Backup Now is not offered
         frmRbclient main = Open<frmRbclient>();
         main.LoadBackupSet(setId);
-        Assert.False(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);
+        Assert.False(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the set has no schedule yet
         frmBackupSchedule f = OpenSchedule(main);
         Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
         Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
