@@ -411,7 +411,8 @@ namespace ZalroVel
         /// Hands the next scanned transaction database to preparation. The DBTemp database lists them in DBNames
         /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
         /// the scan closes one). Being called again means the engine finished the one handed last: it becomes '2'.
-        /// With none left once the scan is complete, preparation is complete.
+        /// With none left once the scan is complete, preparation is complete; so too with no list at all (gen_DBTemp
+        /// makes it with the first transaction database: a session that selected no file has none).
         /// </summary>
         private bool BatchPrepration(int iSetID, string sExt, string sDBFolder)
         {
@@ -421,7 +422,6 @@ namespace ZalroVel
                 string sDBTemp = AppendBS(DBConn.DBTempPath) + "DBTemp_" + iSetID + "_" + sExt + ".mdb";
                 if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp) && File.Exists(sDBTemp))
                     DBConn.ConnString_DBTemp = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + sDBTemp + "; Mode=16";
-                if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp)) return false;
                 if (!string.IsNullOrEmpty(sPrepTempDBName))
                 {
                     Updates_DBTemp("UPDATE [DBNames] SET [Status] = '2' WHERE [DBName] = '" + EscapeDBTempValue(sPrepTempDBName) + "' AND [Status] = '1'");
@@ -429,7 +429,7 @@ namespace ZalroVel
                 }
                 string sqlQuery = "SELECT [DBName] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' AND RecordsCount > 0 ORDER BY [ID]";
                 log.WriteLog("BatchPrepration-strQuery = " + sqlQuery, LOG3, SESSION_LOG, "P");
-                DataTable dt = Select_DBTemp(sqlQuery);
+                DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
                 {
                     if (IsScanCompleted) IsPrepCompleted = true;

@@ -62,6 +62,15 @@ namespace Zalrovel.Tests
         }
 
         [Fact]
+        public void RunWithNothingChangedEndsAndSendsTheCatalogCopy()
+        {
+            // the second run selects no file (nothing changed): no transaction database, so no DBTemp list of them
+            t.Run();
+            string log = t.Run();
+            Assert.True(File.Exists(Path.Combine(alice, "002", "backup!mdb{1}(B).002")), log);
+        }
+
+        [Fact]
         public void SessionQuotaStopsTheScanWhenFilled()
         {
             // a quota of 1 MB and three files of 520,000 bytes: two of them fill 99% of it, and the scan stops there
