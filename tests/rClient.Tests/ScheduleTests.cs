@@ -203,8 +203,9 @@ public class ScheduleTests : IDisposable
         for (int i = 0; i < 5; i++) Application.DoEvents();
         Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the main window has the set's new schedule
 
-        DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
+        DataRow r = Rows("[Frequency], [BackupLocation], [EncryptMethod]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
+        Assert.Equal(5, Convert.ToInt32(r["EncryptMethod"]));   // the key's method (Preferences), as the engine encrypts the set's files
         Assert.Equal("1100", r["BackupLocation"]);
         using (TaskService ts = new TaskService())
         {
@@ -278,6 +279,12 @@ public class ScheduleTests : IDisposable
             Assert.Equal(WhichWeek.FirstWeek, t.WeeksOfMonth);
             Assert.Equal(DaysOfTheWeek.Friday, t.DaysOfWeek);
         }
+        // unticked, its Cloud Backup Options cancelled: the box stays off and the set no longer goes to S3
+        Answering(() => Click(Get<CheckBox>(f, "chkAmazonS3")));
+        Assert.False(Get<CheckBox>(f, "chkAmazonS3").Checked);
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Assert.StartsWith("0", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
     }
 
     [Fact]
