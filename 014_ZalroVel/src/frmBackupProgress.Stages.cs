@@ -412,7 +412,8 @@ namespace ZalroVel
         /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
         /// the scan closes one). The one handed last becomes '2' once the engine has ended its pass on it (PrepTmr, which
         /// a pass sets at its end, and Ready): the scan's end and a resume arm this again while the engine is still at work.
-        /// With none left once the scan is complete, preparation is complete.
+        /// With none left once the scan is complete, preparation is complete; so too with no list at all (gen_DBTemp
+        /// makes it with the first transaction database: a session that selected no file has none).
         /// </summary>
         private bool BatchPrepration(int iSetID, string sExt, string sDBFolder)
         {
@@ -422,7 +423,6 @@ namespace ZalroVel
                 string sDBTemp = AppendBS(DBConn.DBTempPath) + "DBTemp_" + iSetID + "_" + sExt + ".mdb";
                 if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp) && File.Exists(sDBTemp))
                     DBConn.ConnString_DBTemp = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + sDBTemp + "; Mode=16";
-                if (string.IsNullOrEmpty(DBConn.ConnString_DBTemp)) return false;
                 if (!string.IsNullOrEmpty(sPrepTempDBName))
                 {
                     if (objPrepSet != null && !(objPrepSet.PrepTmr && objPrepSet.PreprationStatus == "Ready")) return false;
@@ -431,7 +431,7 @@ namespace ZalroVel
                 }
                 string sqlQuery = "SELECT [DBName] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' AND RecordsCount > 0 ORDER BY [ID]";
                 log.WriteLog("BatchPrepration-strQuery = " + sqlQuery, LOG3, SESSION_LOG, "P");
-                DataTable dt = Select_DBTemp(sqlQuery);
+                DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
                 {
                     if (IsScanCompleted) IsPrepCompleted = true;

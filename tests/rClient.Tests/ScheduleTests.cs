@@ -155,14 +155,36 @@ public class ScheduleTests : IDisposable
         return Application.OpenForms.OfType<frmBackupSchedule>().Last(x => x.Visible);
     }
 
+    // Backup Now is offered for a set with a schedule only: not for a new set made after a scheduled one, nor once
+    // rbService has taken the scheduled set's request
+    [Fact]
+    public void RunNow_OnlyForASetWithASchedule()
+    {
+        frmRbclient main = Open<frmRbclient>();
+        main.LoadBackupSet(setId);
+        frmBackupSchedule f = OpenSchedule(main);
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
+        Call(main, "mnuRunNow_Click", null, EventArgs.Empty);
+        System.Threading.Thread.Sleep(1100);
+        Assert.Equal(setId + " N", RBService.Program.TakeRequest(Path.Combine(dir, "NGBackuprun.ini")));
+        Call(new frmNewBackupset { txtSetName = { Text = "Photos" } }, "btnOK_Click", null, EventArgs.Empty);
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        Call(main, "tmrMain_Tick", null, EventArgs.Empty);
+        ToolStripMenuItem runNow = Get<ToolStripMenuItem>(main, "mnuRunNow");
+        Assert.Equal("Backup Now - Photos", runNow.Text);
+        Assert.False(runNow.Enabled);
+    }
+
     [Fact]
     public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
     {
         Answering(() => new frmLocalLocations("Menu") { chkLocalMirror = { Checked = true }, txtLocalPath = { Text = Path.Combine(dir, "mirror") } }.ShowDialog(), Ok);
-        CBUSet.mRunAllowed = false;   // the set has no schedule yet: Backup Now is not offered
         frmRbclient main = Open<frmRbclient>();
         main.LoadBackupSet(setId);
-        Assert.False(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);
+        Assert.False(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the set has no schedule yet
         frmBackupSchedule f = OpenSchedule(main);
         Assert.Equal("Documents", Get<ComboBox>(f, "cmbBackupSet").Text);
         Assert.False(Get<CheckBox>(f, "chkGoogleDrive").Checked);
@@ -181,8 +203,9 @@ public class ScheduleTests : IDisposable
         for (int i = 0; i < 5; i++) Application.DoEvents();
         Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);   // the main window has the set's new schedule
 
-        DataRow r = Rows("[Frequency], [BackupLocation]", "Schedule").Rows[0];
+        DataRow r = Rows("[Frequency], [BackupLocation], [EncryptMethod]", "Schedule").Rows[0];
         Assert.Equal(0, Convert.ToInt32(r["Frequency"]));
+        Assert.Equal(5, Convert.ToInt32(r["EncryptMethod"]));   // the key's method (Preferences), as the engine encrypts the set's files
         Assert.Equal("1100", r["BackupLocation"]);
         using (TaskService ts = new TaskService())
         {
@@ -256,6 +279,12 @@ public class ScheduleTests : IDisposable
             Assert.Equal(WhichWeek.FirstWeek, t.WeeksOfMonth);
             Assert.Equal(DaysOfTheWeek.Friday, t.DaysOfWeek);
         }
+        // unticked, its Cloud Backup Options cancelled: the box stays off and the set no longer goes to S3
+        Answering(() => Click(Get<CheckBox>(f, "chkAmazonS3")));
+        Assert.False(Get<CheckBox>(f, "chkAmazonS3").Checked);
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Assert.StartsWith("0", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
     }
 
     [Fact]
