@@ -87,12 +87,11 @@ namespace Zalrovel.Tests
         /// <summary>The store files the server keeps for the account.</summary>
         string[] Stored() => Directory.GetFiles(Path.Combine(work, "server", "alice"), "*.rbx", SearchOption.AllDirectories);
 
-        /// <summary>A set of the type made in the window with its machine ticked and saved, and the schedule set 1 has.</summary>
+        /// <summary>A set of the type made in the window with its machine ticked and saved, and its schedule saved in Backup Schedule.</summary>
         void VmSet(int type, string machine, string save)
         {
             Assert.Contains(machine, ClientWindow.SaveMachine(type, machine, save));
-            Sql("INSERT INTO [Schedule]([SetNameID], [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split]) " +
-                "SELECT 2, [BackupLocation], [CompLevel], [EncryptMethod], [FileSelection], [PatchMode], [Permanent], [SizeLimit], [StoreMethod], [Split] FROM [Schedule] WHERE [SetNameID] = 1");
+            ClientWindow.Schedule();
         }
 
         /// <summary>The Done-when of the plug-ins: two PostgreSQL and two MySQL databases (dumps), two SQL Server databases (.bak),

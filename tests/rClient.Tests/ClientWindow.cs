@@ -202,6 +202,20 @@ public static class ClientWindow
         }
     }
 
+    /// <summary>Backup Schedule of the current set: Offsite Server ticked, File Selection Modified Date/Time (Mono sets no
+    /// archive bit), then Apply.</summary>
+    public static void Schedule()
+    {
+        frmBackupSchedule s = new frmBackupSchedule();
+        s.Show();
+        Application.DoEvents();
+        Get<CheckBox>(s, "chkServer").Checked = true;
+        Get<ComboBox>(s, "cmbFileSelection").SelectedIndex = 1;
+        Global.IsDirty = true;
+        s.GetType().GetMethod("btnApply_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, new object[] { null, EventArgs.Empty });
+        s.Dispose();
+    }
+
     /// <summary>Backupset &gt; OneDrive Options of the current set: client ID, secret, tenant and user given, then OK.</summary>
     public static void OneDriveOptions(params string[] values)
     {
