@@ -499,7 +499,7 @@ namespace SendDiagnostics
             // SendDiagnostics
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(6.0f, 13.0f);
-            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             BackColor = System.Drawing.Color.White;
             ClientSize = new System.Drawing.Size(346, 323);
             Controls.Add(pnlMain);

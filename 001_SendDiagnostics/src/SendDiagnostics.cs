@@ -1039,6 +1039,7 @@ namespace SendDiagnostics
                 frSendFile.Visible = false;
                 Height = Conversions.ToInteger(Math.Round(Support.TwipsToPixelsY(4575d)));
                 Width = Conversions.ToInteger(Math.Round(Support.TwipsToPixelsX(4890d)));
+                frSendDiagnostics.Top = Conversions.ToInteger(Math.Round(Support.TwipsToPixelsY(2160d)));
                 vbAdditonalInformation.Visible = false;
             }
             else

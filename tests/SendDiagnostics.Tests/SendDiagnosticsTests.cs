@@ -87,6 +87,15 @@ public class SendDiagnosticsTests : IDisposable
     }
 
     [Fact]
+    public void AfterThePasswordTheSendButtonLiesInsideTheForm()
+    {
+        form.txtPassword.Text = "<SUPPORT_PASSWORD_1>";
+        Call(form, "cmdOK_Click", form.cmdOK, EventArgs.Empty);
+        var send = form.RectangleToClient(form.Command1.RectangleToScreen(form.Command1.ClientRectangle));
+        Assert.True(form.ClientRectangle.Contains(send), send + " outside " + form.ClientRectangle);
+    }
+
+    [Fact]
     public void AdditionalInformationShowsTheFileFrame()
     {
         form.vbAdditonalInformation.CheckState = CheckState.Checked;
