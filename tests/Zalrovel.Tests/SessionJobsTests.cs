@@ -62,6 +62,15 @@ namespace Zalrovel.Tests
         }
 
         [Fact]
+        public void RunWithNothingChangedEndsAndSendsTheCatalogCopy()
+        {
+            // the second run selects no file (nothing changed): no transaction database, so no DBTemp list of them
+            t.Run();
+            string log = t.Run();
+            Assert.True(File.Exists(Path.Combine(alice, "002", "backup!mdb{1}(B).002")), log);
+        }
+
+        [Fact]
         public void SessionQuotaStopsTheScanWhenFilled()
         {
             // a quota of 1 MB and three files of 520,000 bytes: two of them fill 99% of it, and the scan stops there
@@ -121,24 +130,16 @@ namespace Zalrovel.Tests
             Assert.True(TargetTests.Stored(alice).Length == 2, log);
             Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdb{1}(B).001")), log);
             Assert.Contains("File in locked status and cannot be backed up. Filename: " + locked, log);
-        }
-
-        [Fact]
-        public void CataloguedFileChangedAndMadeUnreadableDoesNotStallTheSession()
-        {
-            t.Sql("UPDATE [SetNames] SET [BUType] = 1");
-            t.Run();
-            foreach (string f in new[] { "file2.txt", "file3.txt" })
+            // changed and still unreadable (the first session's audit log names it already), with file3 changed too: the
+            // next session counts it as not prepared again, so its preparation ends and file3 is sent
+            foreach (string f in new[] { locked, Path.Combine(data, "file3.txt") })
             {
-                File.AppendAllText(Path.Combine(data, f), "changed\n");
-                File.SetLastWriteTime(Path.Combine(data, f), DateTime.Now.AddMinutes(1));
+                File.AppendAllText(f, "changed\n");
+                File.SetLastWriteTime(f, DateTime.Now.AddMinutes(1));
             }
-            Process.Start("chmod", "000 \"" + Path.Combine(data, "file2.txt") + "\"").WaitForExit();
-            t.env.Launcher = "setpriv";
-            t.env.LauncherArgs = "--bounding-set=-dac_override,-dac_read_search mono ";
-            string log = t.Run();
+            log = t.Run();
             Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
-            Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '002'").Rows[0]["Status"]));
+            Assert.Equal(1, Query("SELECT [ID] FROM [BackupAuditLog] WHERE [SetNameID] = 1 AND [Extension] = '002' AND [ExcepCode] = 527").Rows.Count);
         }
 
         [Theory]
