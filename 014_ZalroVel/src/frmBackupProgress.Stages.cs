@@ -189,6 +189,8 @@ namespace ZalroVel
         private void tmrSynch_Tick(object sender, EventArgs e)
         {
             tmrSynch.Enabled = false;
+            // the end's status and figures stay: CallSyncProcess stops tmr_Progress only when every file was sent
+            tmr_Progress.Enabled = false;
             log.WriteLog("Calling tmrSynch_Tick()...", LOG3, SESSION_LOG, "T");
             try
             {
@@ -223,7 +225,7 @@ namespace ZalroVel
         /// <summary>The BackupAudit status of the run: 6 done, 4 scanned, 1 running.</summary>
         private void UpdateBackupStatus()
         {
-            // CallSyncProcess (which then stops tmr_Progress) comes up to a second after the last progress tick: one more tick
+            // CallSyncProcess (which then stops tmr_Progress, or tmrSynch_Tick does) comes up to a second after the last progress tick: one more tick
             // brings the window's figures and the BA_ counters to the session's end values before its row is closed (Status 6
             // rows are not written again)
             tmr_Progress_Tick(this, EventArgs.Empty);
@@ -434,7 +436,9 @@ namespace ZalroVel
                 DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
                 {
-                    if (IsScanCompleted) IsPrepCompleted = true;
+                    // the scan is complete before it counts its last one (UpdateCount_DBTemp; Check_ZeroCountRecords_DBTemp then
+                    // drops an empty one): one still at '0' waits
+                    if (IsScanCompleted && (dt == null || Select_DBTemp(sqlQuery.Replace(" AND RecordsCount > 0", "")).Rows.Count == 0)) IsPrepCompleted = true;
                     return false;
                 }
                 string sName = Convert.ToString(dt.Rows[0]["DBName"]);

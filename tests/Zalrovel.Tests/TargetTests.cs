@@ -272,6 +272,8 @@ namespace Zalrovel.Tests
                 CloudSet(rClient.CLOUD_TYPE.AWS_S3, "S3RVER", "not-the-secret", "rb-bucket", url);
                 string log = Run();
                 Assert.True(log.Contains("SignatureDoesNotMatch"), log);
+                // each store file is prepared and refused (the session did not end before preparing them)
+                Assert.True(System.Text.RegularExpressions.Regex.Matches(log, @"Upload to S3 failed for \S+\.rbx").Count == 3, log);
                 Assert.Empty(Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories));
             }
             finally { node.Kill(); node.WaitForExit(5000); }
