@@ -147,7 +147,8 @@ namespace ZalroVel
                 if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_Priority = Convert.ToInt16(sTemp); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "NP_BackupLog", "");
-                if (!String.IsNullOrEmpty(sTemp)) { RKey.PreBackupLog = sTemp; }
+                // a resume writes on in this backup log (get_Schedule_Info); without NP_BackupLog it is the one set above
+                RKey.PreBackupLog = String.IsNullOrEmpty(sTemp) ? System.IO.Path.GetFileName(LogWriter.BACKUP_LOG_PATH) : sTemp;
 
                 RKey.gSQLVersion = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "SQLServerVersion", "");
 

@@ -71,7 +71,7 @@ namespace RBSyncPurge
                 else
                     BackupSet_Info.Long_Path_Length = 150;
 
-                strBuf = GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "NP_BackupLog", "");
+                strBuf = GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "NP_BackupLog", "BackupLog.log");
                 LogWriter.BACKUP_LOG_PATH = strBuf;
 
                 // LOGFolder already falls back to DB_Path, so this branch is reached only when

@@ -113,6 +113,9 @@ namespace Zalrovel.Tests
                 string log = t.env.Logs();
                 Assert.True(TargetTests.Stored(Path.Combine(alice, "001")).Length == 3, log);
                 Assert.False(Directory.Exists(Path.Combine(alice, "002")));
+                // the resumed run writes on in the session's backup log, the synchronization too
+                Assert.Contains("FILE INTEGRITY VERIFIED: " + Path.Combine(data, "file1.txt"), log);
+                Assert.Contains("Backup completed - Documents", log);
                 Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
             }
             finally { server.Stop(); }
