@@ -410,7 +410,8 @@ namespace ZalroVel
         /// <summary>
         /// Hands the next scanned transaction database to preparation. The DBTemp database lists them in DBNames
         /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
-        /// the scan closes one). The one handed last becomes '2' once the engine has ended its pass on it (PrepTmr, which
+        /// the scan closes one; the scan's end sets IsScanCompleted before it writes the last count and drops empty ones,
+        /// so a row not yet counted is waited for). The one handed last becomes '2' once the engine has ended its pass on it (PrepTmr, which
         /// a pass sets at its end, and Ready): the scan's end and a resume arm this again while the engine is still at work.
         /// With none left once the scan is complete, preparation is complete; so too with no list at all (gen_DBTemp
         /// makes it with the first transaction database: a session that selected no file has none).
@@ -429,7 +430,7 @@ namespace ZalroVel
                     Updates_DBTemp("UPDATE [DBNames] SET [Status] = '2' WHERE [DBName] = '" + EscapeDBTempValue(sPrepTempDBName) + "' AND [Status] = '1'");
                     sPrepTempDBName = "";
                 }
-                string sqlQuery = "SELECT [DBName] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' AND RecordsCount > 0 ORDER BY [ID]";
+                string sqlQuery = "SELECT [DBName], [RecordsCount] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' ORDER BY [ID]";
                 log.WriteLog("BatchPrepration-strQuery = " + sqlQuery, LOG3, SESSION_LOG, "P");
                 DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
@@ -437,6 +438,7 @@ namespace ZalroVel
                     if (IsScanCompleted) IsPrepCompleted = true;
                     return false;
                 }
+                if (!(long.TryParse(Convert.ToString(dt.Rows[0]["RecordsCount"]), out long n) && n > 0)) return false;
                 string sName = Convert.ToString(dt.Rows[0]["DBName"]);
                 Updates_DBTemp("UPDATE [DBNames] SET [Status] = '1' WHERE [DBName] = '" + EscapeDBTempValue(sName) + "'");
                 sPrepTempDBName = sName;
