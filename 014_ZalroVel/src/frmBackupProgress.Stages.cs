@@ -437,9 +437,7 @@ namespace ZalroVel
                 DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
                 {
-                    // the scan is complete before it counts its last one (UpdateCount_DBTemp; Check_ZeroCountRecords_DBTemp then
-                    // drops an empty one): one still at '0' waits
-                    if (IsScanCompleted && (dt == null || Select_DBTemp(sqlQuery.Replace(" AND RecordsCount > 0", "")).Rows.Count == 0)) IsPrepCompleted = true;
+                    if (IsScanCompleted) IsPrepCompleted = true;
                     return false;
                 }
                 if (!(long.TryParse(Convert.ToString(dt.Rows[0]["RecordsCount"]), out long n) && n > 0)) return false;
