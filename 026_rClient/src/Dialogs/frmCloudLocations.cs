@@ -16,8 +16,11 @@ namespace rClient
             if (i >= 0) cmbCloud.SelectedIndex = i;
             FormClosed += (s, e) =>
             {
-                if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE) Global.bCloudServe = DialogResult == DialogResult.OK;
-                if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE) return;
+                if (Types[cmbCloud.SelectedIndex] == CLOUD_TYPE.MAP_DRIVE)
+                {
+                    Global.bCloudServe = DialogResult == DialogResult.OK;
+                    return;
+                }
                 char[] flags = Global.stCloudBackupLocation.PadRight(30, '0').ToCharArray();
                 flags[(int)Types[cmbCloud.SelectedIndex]] = DialogResult == DialogResult.OK ? '1' : '0';
                 Global.stCloudBackupLocation = new string(flags);
