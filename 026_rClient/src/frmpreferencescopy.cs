@@ -240,7 +240,7 @@ namespace rClient
                 LoadLocks(Preferences.LockFeature);                
                 LoadAdvancedOptions();
                 LoadBackupExclusions();
-                LoadWildCards(Global.StartupSetID);
+                LoadWildCards(ExclusionSetID);
 
                 // The "user" level opens on the advanced options page with every other page tab
                 // disabled. "admin" and any other level get all pages.

@@ -406,6 +406,23 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Preferences_ApplyWithAVMwareSetCurrent_LeavesTheFilesSetsMasks()
+    {
+        frmAutoSelectFilters a = new frmAutoSelectFilters();
+        a.lstFilters.Items.Add("*.doc");
+        Call(a, "btnOK_Click", null, EventArgs.Empty);
+        frmNewBackupset n = new frmNewBackupset();
+        n.cmbType.SelectedIndex = 1;   // VMware: the exclusions tab does not list it
+        Call(n, "btnOK_Click", null, EventArgs.Empty);
+        frmpreferences f = Open<frmpreferences>();
+        Assert.Equal("*.doc", Get<RichTextBox>(f, "rchTxtWildcardFileExclusions").Text);   // the masks of the set the tab names
+        foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
+            Get<TextBox>(f, v.Item1).Text = v.Item2;
+        Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
+        Assert.Equal("*.doc", Rows("[FileName]", "BackupSet").Rows.Cast<DataRow>().Single()[0]);
+    }
+
+    [Fact]
     public void Preferences_CreateSupportPack_OpensSendDiagnostics()
     {
         File.WriteAllText(Path.Combine(dir, "SendDiagnostics.exe"), "");   // the installed sender
