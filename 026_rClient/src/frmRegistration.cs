@@ -34,6 +34,8 @@ namespace rClient
         private Panel pnlRegistration;
         private TextBox txtConfirmPassword;
         private Label lblConfirmPassword;
+        private TextBox txtAccountGroup;
+        private Label lblAccountGroup;
         private TextBox txtPassword;
         private Label lblPassword;
         private TextBox txtUsername;
@@ -144,6 +146,7 @@ namespace rClient
                 USERNAME = txtUsername.Text;
                 PASSWORD = txtPassword.Text;
                 sConfirmPassword = txtConfirmPassword.Text;
+                AUTHENTICATION = txtAccountGroup.Text;
 
                 string sCaption = sHeader;
 
@@ -241,10 +244,10 @@ namespace rClient
         {
             try
             {
-                // Register is enabled only when all four boxes hold non-whitespace text. The same
-                // rule is repeated in the other three TextChanged handlers, so a change here must
-                // be made in all four.
-                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()))                
+                // Register is enabled only when all five boxes hold non-whitespace text. The same
+                // rule is repeated in the other three TextChanged handlers (the Account Group box
+                // uses txtConfirmPassword's), so a change here must be made in all four.
+                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()) && !string.IsNullOrEmpty(txtAccountGroup.Text.Trim()))                
                 {
                     btnRegister.Enabled = true;
                 }
@@ -262,7 +265,7 @@ namespace rClient
         {
             try
             {                
-                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()))
+                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()) && !string.IsNullOrEmpty(txtAccountGroup.Text.Trim()))
                 {
                     btnRegister.Enabled = true;
                 }
@@ -280,7 +283,7 @@ namespace rClient
             try
             {
                    
-                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()))
+                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()) && !string.IsNullOrEmpty(txtAccountGroup.Text.Trim()))
                 {
                     btnRegister.Enabled = true;
                 }
@@ -297,7 +300,7 @@ namespace rClient
         {
             try
             {
-                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()))
+                if (!string.IsNullOrEmpty(txtBackupServerURL.Text.Trim()) && !string.IsNullOrEmpty(txtUsername.Text.Trim()) && !string.IsNullOrEmpty(txtPassword.Text.Trim()) && !string.IsNullOrEmpty(txtConfirmPassword.Text.Trim()) && !string.IsNullOrEmpty(txtAccountGroup.Text.Trim()))
                 {
                     btnRegister.Enabled = true;
                 }
@@ -491,6 +494,10 @@ namespace rClient
                 txtConfirmPassword.ForeColor = colors.FORE_COLOR_BLACK;
                 txtConfirmPassword.Font = colors.FONT_INPUT_CONTROLS;
                 txtConfirmPassword.BackColor = colors.BACK_COLOR_WHITE;
+
+                txtAccountGroup.ForeColor = colors.FORE_COLOR_BLACK;
+                txtAccountGroup.Font = colors.FONT_INPUT_CONTROLS;
+                txtAccountGroup.BackColor = colors.BACK_COLOR_WHITE;
                                
                 lblRegistration.ForeColor = colors.FORE_COLOR_BLACK;
                 lblRegistration.Font = colors.FONT_LABEL;
@@ -511,6 +518,10 @@ namespace rClient
                 lblConfirmPassword.ForeColor = colors.FORE_COLOR_BLACK;
                 lblConfirmPassword.Font = colors.FONT_LABEL;
                 lblConfirmPassword.BackColor = colors.BACK_COLOR_WHITE;
+
+                lblAccountGroup.ForeColor = colors.FORE_COLOR_BLACK;
+                lblAccountGroup.Font = colors.FONT_LABEL;
+                lblAccountGroup.BackColor = colors.BACK_COLOR_WHITE;
               
             }
             catch
@@ -542,6 +553,7 @@ namespace rClient
                 lblUsername.Text = iniFile.IniReadValue("NewReg", "lblUserName", "Username");
                 lblPassword.Text = iniFile.IniReadValue("NewReg", "lblPassword", "Password");
                 lblConfirmPassword.Text = iniFile.IniReadValue("NewReg", "lblConfirmPassword", "Confirm Password");                
+                lblAccountGroup.Text = iniFile.IniReadValue("NewReg", "lblAccountGroup", "Account Group");
                 btnRegister.Text = iniFile.IniReadValue("NewReg", "btnRegister", "Register");
                 btnCancel.Text = iniFile.IniReadValue("NewReg", "btnCancel", "Cancel");               
             }
@@ -762,6 +774,8 @@ namespace rClient
             this.btnRegister = new System.Windows.Forms.Button();
             this.txtConfirmPassword = new System.Windows.Forms.TextBox();
             this.lblConfirmPassword = new System.Windows.Forms.Label();
+            this.txtAccountGroup = new System.Windows.Forms.TextBox();
+            this.lblAccountGroup = new System.Windows.Forms.Label();
             this.txtPassword = new System.Windows.Forms.TextBox();
             this.lblPassword = new System.Windows.Forms.Label();
             this.txtUsername = new System.Windows.Forms.TextBox();
@@ -841,6 +855,8 @@ namespace rClient
            
             this.pnlRegistration.Controls.Add(this.btnCancel);
             this.pnlRegistration.Controls.Add(this.btnRegister);
+            this.pnlRegistration.Controls.Add(this.txtAccountGroup);
+            this.pnlRegistration.Controls.Add(this.lblAccountGroup);
             this.pnlRegistration.Controls.Add(this.txtConfirmPassword);
             this.pnlRegistration.Controls.Add(this.lblConfirmPassword);            
             this.pnlRegistration.Controls.Add(this.txtPassword);
@@ -852,17 +868,17 @@ namespace rClient
             this.pnlRegistration.Controls.Add(this.lblRegistration);
             this.pnlRegistration.Location = new System.Drawing.Point(3, 40);
             this.pnlRegistration.Name = "pnlRegistration";
-            this.pnlRegistration.Size = new System.Drawing.Size(544, 357);
+            this.pnlRegistration.Size = new System.Drawing.Size(544, 419);
             this.pnlRegistration.TabIndex = 96;
             // 
             // btnCancel
             // 
             this.btnCancel.FlatAppearance.BorderSize = 2;
             this.btnCancel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.btnCancel.Location = new System.Drawing.Point(276, 308);
+            this.btnCancel.Location = new System.Drawing.Point(276, 370);
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Size = new System.Drawing.Size(166, 32);
-            this.btnCancel.TabIndex = 11;
+            this.btnCancel.TabIndex = 13;
             this.btnCancel.Text = "&Cancel";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
@@ -874,10 +890,10 @@ namespace rClient
             
             this.btnRegister.FlatAppearance.BorderSize = 2;
             this.btnRegister.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.btnRegister.Location = new System.Drawing.Point(89, 308);
+            this.btnRegister.Location = new System.Drawing.Point(89, 370);
             this.btnRegister.Name = "btnRegister";
             this.btnRegister.Size = new System.Drawing.Size(181, 32);
-            this.btnRegister.TabIndex = 10;
+            this.btnRegister.TabIndex = 12;
             this.btnRegister.Text = "&Register";
             this.btnRegister.UseVisualStyleBackColor = true;
             this.btnRegister.Click += new System.EventHandler(this.btnRegister_Click);
@@ -892,6 +908,22 @@ namespace rClient
             this.txtConfirmPassword.TabIndex = 9;
             this.txtConfirmPassword.UseSystemPasswordChar = true;
             this.txtConfirmPassword.TextChanged += new System.EventHandler(this.txtConfirmPassword_TextChanged);
+            // 
+            // txtAccountGroup
+            // 
+            this.txtAccountGroup.Location = new System.Drawing.Point(89, 327);
+            this.txtAccountGroup.Name = "txtAccountGroup";
+            this.txtAccountGroup.Size = new System.Drawing.Size(353, 20);
+            this.txtAccountGroup.TabIndex = 11;
+            this.txtAccountGroup.TextChanged += new System.EventHandler(this.txtConfirmPassword_TextChanged);
+            // 
+            // lblAccountGroup
+            // 
+            this.lblAccountGroup.Location = new System.Drawing.Point(86, 305);
+            this.lblAccountGroup.Name = "lblAccountGroup";
+            this.lblAccountGroup.Size = new System.Drawing.Size(339, 19);
+            this.lblAccountGroup.TabIndex = 10;
+            this.lblAccountGroup.Text = "Account Group";
             // 
             // lblConfirmPassword
             // 
@@ -963,7 +995,7 @@ namespace rClient
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.Color.White;
-            this.ClientSize = new System.Drawing.Size(550, 400);
+            this.ClientSize = new System.Drawing.Size(550, 462);
             this.Controls.Add(this.pnlRegistration);
             this.Controls.Add(this.pnltopPanel);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;

@@ -117,6 +117,55 @@ public class DialogTests : IDisposable
     }
 
     [Fact]
+    public void RegistrationGate_SendsTheAccountGroup_AnotherIsRefused_PreferencesShowIt()
+    {
+        string storage = Path.Combine(dir, "server");
+        Directory.CreateDirectory(storage);
+        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=group1\nStatus=Active\n");
+        FtpServer server = new FtpServer(storage, 0);
+        server.Start();
+        frmRbclient main = new frmRbclient();
+        Action gate = () => typeof(frmRbclient).GetMethod("CheckAndEncryptNewDatabase", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { false, false });
+        // the registration form and then the key form, as the gate opens them: their boxes typed, then Register and OK
+        Func<Form, string, TextBox> box = (f, name) => (TextBox)f.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+        string group = "group2";
+        Timer typing = new Timer { Interval = 100 };
+        typing.Tick += (s, e) =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Tag == null && (f is frmRegistration || f is frmEncryptionKey)).ToList())
+            {
+                f.Tag = "typed";
+                var texts = f is frmRegistration ? new[] { ("txtBackupServerURL", "127.0.0.1:" + server.Port), ("txtUsername", "alice"), ("txtPassword", "secret"), ("txtConfirmPassword", "secret"), ("txtAccountGroup", group) }
+                    : new[] { ("txtEncryptionKey", "k3y"), ("txtConfirmKey", "k3y") };
+                foreach (var t in texts) box(f, t.Item1).Text = t.Item2;
+                f.BeginInvoke((Action)(() => Click(f, f is frmRegistration ? "btnRegister_Click" : "btnOK_Click")));
+            }
+        };
+        typing.Start();
+        try
+        {
+            gate();
+            Assert.Equal(1, messages);   // the server's 530
+            Assert.Equal("DEMO", rClient.Preferences.EncryptPW);
+            group = "group1";
+            gate();   // the client started again
+            Assert.Equal(1, messages);
+            Assert.Equal("group1", rClient.Preferences.Authentication);
+            using (frmpreferences p = new frmpreferences())
+            {
+                p.Show();
+                Assert.Equal("group1", box(p, "txtAccountGroup").Text);
+            }
+        }
+        finally
+        {
+            typing.Stop();
+            server.Stop();
+            main.Dispose();
+        }
+    }
+
+    [Fact]
     public void NewRenameDeleteSet_EmptyNameRefused()
     {
         frmNewBackupset n = new frmNewBackupset();

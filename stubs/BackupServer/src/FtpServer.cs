@@ -255,7 +255,7 @@ namespace BackupServer
         {
             if (!passed) { Reply("503 Login with USER and PASS first."); return; }
             passed = false;
-            // a registration knows no group (rbClient's and rbRegWizard's forms ask none): an empty ACCT takes the account
+            // rbRegWizard's registration knows no group (its form asks none): an empty ACCT takes the account
             if (account.Group != "" && arg.Trim() != "" && !string.Equals(account.Group, arg.Trim(), StringComparison.OrdinalIgnoreCase)) { Reply("530 Login incorrect."); return; }
             string r = account.AcctReply();
             loggedIn = r.StartsWith("230");
