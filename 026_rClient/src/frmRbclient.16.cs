@@ -78,7 +78,7 @@ namespace rClient
                     if (System.IO.File.Exists(sWrite))
                     {
                         sData = "<ESCROW_KEY>";
-                        sEncryptedFile = Common.AppendBS(Global.ClientDB) + "Escrow.dat";
+                        sEncryptedFile = Common.AppendBS(Global.ClientDB) + "escrow.dat";
                         try
                         {
                             if (System.IO.File.Exists(sEncryptedFile))

@@ -149,6 +149,22 @@ namespace Zalrovel.Tests
 
         static string[] Stored(string dir) => Directory.Exists(dir) ? Directory.GetFiles(dir, "*.rbx") : new string[0];
 
+        /// <summary>The key step as the registration gate opens it (rbClient's main window behind it), then the first session.</summary>
+        [Fact]
+        public void FirstSessionAfterTheKeyStepSendsTheEscrowFile()
+        {
+            using (rClient.frmRbclient main = new rClient.frmRbclient())
+            {
+                main.Show();
+                rClient.frmEncryptionKey key = new rClient.frmEncryptionKey();
+                foreach (string box in new[] { "txtEncryptionKey", "txtConfirmKey" }) Get<TextBox>(key, box).Text = Key;
+                Call(key, "btnOK_Click", null, EventArgs.Empty);
+            }
+            string log = Run("1", "N");
+            Assert.True(File.Exists(Path.Combine(storage, "alice", "escrow.x01")), log);
+            Assert.DoesNotContain("Unable to create Escrow file", log);
+        }
+
         /// <summary>Run Now of a set of two folders (the catalog, registration, key and schedule as rbClient writes them), then
         /// again after one file changed.</summary>
         [Fact]

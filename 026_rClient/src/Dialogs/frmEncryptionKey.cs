@@ -5,6 +5,7 @@
 // Preferences saves it), so the registration gate stays closed until the server takes the account. A refused login
 // closes the form: the registration form comes back.
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Dart.PowerTCP.Ftp;
 
@@ -81,6 +82,8 @@ namespace rClient
                 Common.EncryptAndCheck(sURL), port.ToString(), Common.EncryptAndCheck(sUser), Common.EncryptAndCheck(sPassword), Common.EncryptAndCheck(sAccount), Common.EncryptAndCheck(sKey));
             DBModule.LoadPreferences();
             Common.SaveRegValues(false);
+            // the new key's escrow file, as the registration gate writes it for a key it makes (CreateEscrow); the engine sends it
+            Application.OpenForms.OfType<frmRbclient>().FirstOrDefault()?.CreateEscrow(sKey);
             Global.RequestKey = false;
             Logs.WriteLog("Registration saved for " + sUser + " at " + sURL + ":" + port, 0, 0);
             DialogResult = DialogResult.OK;
