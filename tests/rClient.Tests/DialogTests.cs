@@ -73,14 +73,21 @@ public class DialogTests : IDisposable
 
     static DataTable Rows(string sql) => new DBModule().get_Data(sql);
 
-    [Fact]
-    public void EncryptionKey_StoresTheRegistrationOnlyAfterTheServerTakesTheLogin()
+    /// <summary>The backup server stand-in with the README's account (alice, secret, group1), started on a free port.</summary>
+    FtpServer Server()
     {
         string storage = Path.Combine(dir, "server");
         Directory.CreateDirectory(storage);
         File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=group1\nStatus=Active\n");
         FtpServer server = new FtpServer(storage, 0);
         server.Start();
+        return server;
+    }
+
+    [Fact]
+    public void EncryptionKey_StoresTheRegistrationOnlyAfterTheServerTakesTheLogin()
+    {
+        FtpServer server = Server();
         try
         {
             frmRegistration.BACKUP_SERVER_URL = "127.0.0.1:" + server.Port;
@@ -119,11 +126,7 @@ public class DialogTests : IDisposable
     [Fact]
     public void RegistrationGate_SendsTheAccountGroup_AnotherIsRefused_PreferencesShowIt()
     {
-        string storage = Path.Combine(dir, "server");
-        Directory.CreateDirectory(storage);
-        File.WriteAllText(Path.Combine(storage, "accounts.ini"), "[alice]\nPassword=secret\nAccount=group1\nStatus=Active\n");
-        FtpServer server = new FtpServer(storage, 0);
-        server.Start();
+        FtpServer server = Server();
         frmRbclient main = new frmRbclient();
         Action gate = () => typeof(frmRbclient).GetMethod("CheckAndEncryptNewDatabase", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(main, new object[] { false, false });
         // the registration form and then the key form, as the gate opens them: their boxes typed, then Register and OK
