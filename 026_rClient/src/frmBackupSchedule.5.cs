@@ -608,6 +608,9 @@ namespace rClient
                         lblApply.Text = "Close";
                         lblApply.Tag = "Close";
                         btnCancel.Enabled = true;
+                        // the main window works out its Run menu again for the saved schedule (Backup Now), as after Close
+                        Global.bfrm_NewBackupSet = true;
+                        rbDialog.ReloadMainWindow();
                     }
                     // Cleared on every path that reaches here, so a later open does not reuse the
                     // new-set id.

@@ -468,11 +468,22 @@ namespace rClient
 
         private void mnubackupLog3_Click_1(object sender, EventArgs e) => mnubackupLog3_Click(sender, e);
 
-        /// <summary>Once rbService.exe has taken the run request, the run menu is offered again (Run Now as the set's schedule allows).</summary>
+        private int iSetTempDBs = -1;
+
+        /// <summary>Once rbService.exe has taken the run request, the run menu is offered again (Run Now as the set's schedule allows).
+        /// A session of the set makes its TempDB\&lt;set&gt;_*.mdb and removes them when it ends, a cancelled one leaves them: when
+        /// they change, Resume Last is worked out again as the set's load does.</summary>
         private void tmrMain_Tick(object sender, EventArgs e)
         {
             if (!mnuRunNow.Enabled && File.Exists(NGBackuprunINIPath) && string.IsNullOrEmpty(new INIFile(NGBackuprunINIPath).IniReadValue("NGRunBackup", "SetID", "")))
                 RunMenuEnabled(true);
+            string sTempDB = Common.AppendBS(Global.ClientDB) + "TempDB";
+            int iTempDBs = Directory.Exists(sTempDB) ? Directory.GetFiles(sTempDB, Global.StartupSetID + "_*.mdb").Length : 0;
+            if (mnuLocal.Enabled && iTempDBs != iSetTempDBs)
+            {
+                iSetTempDBs = iTempDBs;
+                ResumeFlag(DBModule.ResumeSet(Global.StartupSetID, false) > 0);
+            }
         }
 
         private void spltmaincontainer_SplitterMoved(object sender, SplitterEventArgs e)

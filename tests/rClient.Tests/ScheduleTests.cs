@@ -178,6 +178,25 @@ public class ScheduleTests : IDisposable
         Assert.False(runNow.Enabled);
     }
 
+    // within one run of the window: Backup Now once the set's first schedule is applied (the dialog still open), Resume
+    // Last once a session of the set is left unfinished (its transaction database stays in TempDB)
+    [Fact]
+    public void RunMenu_FollowsTheAppliedScheduleAndAnUnfinishedSession()
+    {
+        frmRbclient main = Open<frmRbclient>();
+        main.LoadBackupSet(setId);
+        frmBackupSchedule f = OpenSchedule(main);
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        for (int i = 0; i < 5; i++) Application.DoEvents();
+        Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);
+        Assert.False(Get<ToolStripMenuItem>(main, "mnuResumeLast").Enabled);
+        File.Copy(Path.Combine(dir, "TempDB", "tempDB.mdb"), Path.Combine(dir, "TempDB", setId + "_001.mdb"));
+        Call(main, "tmrMain_Tick", null, EventArgs.Empty);
+        Assert.True(Get<ToolStripMenuItem>(main, "mnuResumeLast").Enabled);
+    }
+
     [Fact]
     public void Menu_ScheduleOpensTheSetsDialog_DailyApplyCloseLeavesMainUsable_ReopenShowsIt()
     {
