@@ -3,7 +3,8 @@
 # First seeds the Settings values that an installer would have written, where they are absent:
 # ApplicationFolder and ClientDB (out/), DBType 0 (local catalog) and Culture "English US"; and the default SQL
 # Server instance (Instance Names\SQL: MSSQLSERVER), which the SQL Server stand-in answers.
-# Under no display it runs inside xvfb-run.
+# It runs in out/ (its working folder), where Mono's Process.Start finds a program named without a folder, such as
+# notepad.exe (stubs/Notepad); under no display it runs inside xvfb-run.
 set -u
 cd "$(dirname "$0")"
 out="$(pwd)/out"
@@ -32,5 +33,6 @@ PY
 export MONO_IOMAP=all
 # programs start each other as <ClientDB>\X.exe: let Mono find their libraries in out/ whatever the path
 export MONO_PATH="$out${MONO_PATH:+:$MONO_PATH}"
-if [ -z "${DISPLAY:-}" ]; then exec xvfb-run -a mono "out/$1" "${@:2}"; fi
-exec mono "out/$1" "${@:2}"
+cd "$out"
+if [ -z "${DISPLAY:-}" ]; then exec xvfb-run -a mono "$out/$1" "${@:2}"; fi
+exec mono "$out/$1" "${@:2}"

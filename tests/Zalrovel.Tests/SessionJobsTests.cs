@@ -258,25 +258,13 @@ namespace Zalrovel.Tests
         [Fact]
         public void ViewLogsOpensTheSessionExceptionsInNotepad()
         {
-            // notepad.exe of this machine: a script that keeps what it was asked to open
-            string bin = Path.Combine(t.work, "bin"), opened = Path.Combine(t.work, "opened.txt");
-            Directory.CreateDirectory(bin);
-            File.WriteAllText(Path.Combine(bin, "notepad.exe"), "#!/bin/sh\nprintf '%s' \"$1\" > \"" + opened + "\"\n");
-            Process.Start("chmod", "+x \"" + Path.Combine(bin, "notepad.exe") + "\"").WaitForExit();
-            string path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
-            try
-            {
-                t.Sql("INSERT INTO [BackupAuditLog]([DateStamp], [SetNameID], [Extension], [Filename], [Exception], [ExcepCode]) VALUES (Now(), 1, '001', 'C:\\data\\file2.txt', 'Access denied', 527)");
-                frmBackupProgress f = InSession();
-                typeof(frmBackupProgress).GetMethod("lnkViewLogs_LinkClicked", TargetTests.Own).Invoke(f, new object[] { f, new LinkLabelLinkClickedEventArgs(null) });
-                string ini = Path.Combine(t.app, "Exceptions.ini");
-                for (int i = 0; i < 50 && !File.Exists(opened); i++) System.Threading.Thread.Sleep(100);
-                Assert.Equal(ini, File.ReadAllText(opened).Replace('\\', '/').Replace("//", "/"));
-                Assert.Equal("527", new INIFile(ini).IniReadValue("Excp1", "Error Code", ""));
-                Assert.Equal("Access denied", new INIFile(ini).IniReadValue("Excp1", "Message", ""));
-            }
-            finally { Environment.SetEnvironmentVariable("PATH", path); }
+            t.Sql("INSERT INTO [BackupAuditLog]([DateStamp], [SetNameID], [Extension], [Filename], [Exception], [ExcepCode]) VALUES (Now(), 1, '001', 'C:\\data\\file2.txt', 'Access denied', 527)");
+            frmBackupProgress f = InSession();
+            string opened = StandInNotepad.Opened(() => typeof(frmBackupProgress).GetMethod("lnkViewLogs_LinkClicked", TargetTests.Own).Invoke(f, new object[] { f, new LinkLabelLinkClickedEventArgs(null) }));
+            string ini = Path.Combine(t.app, "Exceptions.ini");
+            Assert.Equal(ini, opened.Replace('\\', '/').Replace("//", "/"));
+            Assert.Equal("527", new INIFile(ini).IniReadValue("Excp1", "Error Code", ""));
+            Assert.Equal("Access denied", new INIFile(ini).IniReadValue("Excp1", "Message", ""));
         }
     }
 }

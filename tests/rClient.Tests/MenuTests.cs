@@ -231,28 +231,15 @@ public class MenuTests : IDisposable
     [Fact]
     public void LogMenus_OpenTheLatestRestoreLogAndTheSetsBackupLogInNotepad()
     {
-        // notepad.exe as a program on the PATH that writes what it was given
-        string bin = Path.Combine(dir, "bin"), path = Environment.GetEnvironmentVariable("PATH");
-        Directory.CreateDirectory(bin);
-        File.WriteAllText(Path.Combine(bin, "notepad.exe"), "#!/bin/sh\necho \"$@\" > '" + Path.Combine(dir, "notepad.args") + "'\n");
-        Process.Start("chmod", "+x \"" + Path.Combine(bin, "notepad.exe") + "\"").WaitForExit();
         Global.LOGFolder = Path.Combine(dir, "Logs") + "/"; // Mono's start of a program reads a backslash in its arguments as an escape
         Directory.CreateDirectory(Global.LOGFolder);
         File.WriteAllText(Path.Combine(Global.LOGFolder, "RestoreLog.log_1"), "r");
-        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
-        try
-        {
-            Click("mnuRestoreLog_Click");
-            Assert.Equal(Global.LOGFolder + "RestoreLog.log_1", Wait(Path.Combine(dir, "notepad.args")));
-            File.Delete(Path.Combine(dir, "notepad.args"));
-            // a session of the set in BackupAudit and its log: the Backup Logs menu as the set's load fills it
-            new DBModule().update_Data("INSERT INTO [BackupAudit]([SetNameID], [Extension], [DateStamp]) VALUES (1, 'N', '2026-01-02 03:04:05')");
-            File.WriteAllText(Path.Combine(Global.LOGFolder, "20260102N_1.log"), "b");
-            f.GetType().GetMethod("LoadBackupLogMenus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { 1L });
-            Click("mnubackupLog1_Click_1");
-            Assert.Equal(Global.LOGFolder + "20260102N_1.log", Wait(Path.Combine(dir, "notepad.args")));
-        }
-        finally { Environment.SetEnvironmentVariable("PATH", path); }
+        Assert.Equal(Global.LOGFolder + "RestoreLog.log_1", StandInNotepad.Opened(() => Click("mnuRestoreLog_Click")));
+        // a session of the set in BackupAudit and its log: the Backup Logs menu as the set's load fills it
+        new DBModule().update_Data("INSERT INTO [BackupAudit]([SetNameID], [Extension], [DateStamp]) VALUES (1, 'N', '2026-01-02 03:04:05')");
+        File.WriteAllText(Path.Combine(Global.LOGFolder, "20260102N_1.log"), "b");
+        f.GetType().GetMethod("LoadBackupLogMenus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { 1L });
+        Assert.Equal(Global.LOGFolder + "20260102N_1.log", StandInNotepad.Opened(() => Click("mnubackupLog1_Click_1")));
     }
 
     [Fact]
