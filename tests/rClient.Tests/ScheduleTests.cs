@@ -155,17 +155,24 @@ public class ScheduleTests : IDisposable
         return Application.OpenForms.OfType<frmBackupSchedule>().Last(x => x.Visible);
     }
 
+    /// <summary>The main window on the set, and the Schedule menu's dialog (still open) after the set's first schedule (Server) is applied.</summary>
+    frmRbclient ServerScheduleApplied(out frmBackupSchedule f)
+    {
+        frmRbclient main = Open<frmRbclient>();
+        main.LoadBackupSet(setId);
+        frmBackupSchedule d = f = OpenSchedule(main);
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Global.IsDirty = true;
+        Answering(() => Call(d, "btnApply_Click", null, EventArgs.Empty));
+        return main;
+    }
+
     // Backup Now is offered for a set with a schedule only: not for a new set made after a scheduled one, nor once
     // rbService has taken the scheduled set's request
     [Fact]
     public void RunNow_OnlyForASetWithASchedule()
     {
-        frmRbclient main = Open<frmRbclient>();
-        main.LoadBackupSet(setId);
-        frmBackupSchedule f = OpenSchedule(main);
-        Get<CheckBox>(f, "chkServer").Checked = true;
-        Global.IsDirty = true;
-        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        frmRbclient main = ServerScheduleApplied(out frmBackupSchedule f);
         Call(f, "btnApply_Click", null, EventArgs.Empty);   // now its Close
         Call(main, "mnuRunNow_Click", null, EventArgs.Empty);
         System.Threading.Thread.Sleep(1100);
@@ -183,12 +190,7 @@ public class ScheduleTests : IDisposable
     [Fact]
     public void RunMenu_FollowsTheAppliedScheduleAndAnUnfinishedSession()
     {
-        frmRbclient main = Open<frmRbclient>();
-        main.LoadBackupSet(setId);
-        frmBackupSchedule f = OpenSchedule(main);
-        Get<CheckBox>(f, "chkServer").Checked = true;
-        Global.IsDirty = true;
-        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        frmRbclient main = ServerScheduleApplied(out _);
         for (int i = 0; i < 5; i++) Application.DoEvents();
         Assert.True(Get<ToolStripMenuItem>(main, "mnuRunNow").Enabled);
         Assert.False(Get<ToolStripMenuItem>(main, "mnuResumeLast").Enabled);
