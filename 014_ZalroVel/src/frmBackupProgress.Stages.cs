@@ -146,7 +146,8 @@ namespace ZalroVel
                     if (objTransfer.ST_TransferStatus == "") return;
                     bTransferRunning = false;
                     log.WriteLog("Transfer of " + sTransferDBName + " - " + objTransfer.ST_TransferStatus, LOG3, SESSION_LOG, "T");
-                    if (objTransfer.ST_TransferStatus == "Completed" && ST_PrepStatus == "2")
+                    // a loop that read "Cancel" ended early and marked the databases it left '5' (not sent): that stays
+                    if (objTransfer.ST_TransferStatus == "Completed" && ST_PrepStatus == "2" && sBackupProgressStatus.ToUpper() != "CANCEL")
                         Updates_DBTemp("UPDATE [DBNames] SET [Status] = '4' WHERE [DBName] = '" + EscapeDBTempValue(sTransferDBName) + "'");
                 }
                 if (sBackupProgressStatus.ToUpper() == "CANCEL")
@@ -413,10 +414,13 @@ namespace ZalroVel
         /// Hands the next scanned transaction database to preparation. The DBTemp database lists them in DBNames
         /// (Status '0' scanned, '1' in preparation, '2' prepared, '4' sent, '5' cancelled; RecordsCount is set when
         /// the scan closes one; the scan's end sets IsScanCompleted before it writes the last count and drops empty ones,
-        /// so a row not yet counted is waited for). The one handed last becomes '2' once the engine has ended its pass on it (PrepTmr, which
-        /// a pass sets at its end, and Ready): the scan's end and a resume arm this again while the engine is still at work.
+        /// so a row not yet counted is waited for). The one handed last becomes '2' once the engine has ended its passes on it (PrepTmr, which
+        /// a pass sets at its end, and Ready) and its Catalog is empty: the scan's end and a resume arm this again while the engine is still at work.
         /// With none left once the scan is complete, preparation is complete; so too with no list at all (gen_DBTemp
         /// makes it with the first transaction database: a session that selected no file has none).
+        /// A resumed run (R) scans nothing: it hands on, uncounted or not, those the last run left at '0', at '1' (its
+        /// process stopped during their preparation, or the cancel stopped it) and at '5' (a cancel during their
+        /// transfer): the engine prepares what they still hold and the transfer sends their prepared rows.
         /// </summary>
         private bool BatchPrepration(int iSetID, string sExt, string sDBFolder)
         {
@@ -429,10 +433,18 @@ namespace ZalroVel
                 if (!string.IsNullOrEmpty(sPrepTempDBName))
                 {
                     if (objPrepSet != null && !(objPrepSet.PrepTmr && objPrepSet.PreprationStatus == "Ready")) return false;
+                    // a pass moves at most BatchCount rows of its Catalog into Catalog_Temp, and none while Catalog_Temp holds
+                    // rows not yet sent (those a resumed database still has): it goes to the engine again until its Catalog is empty
+                    DataTable dtLeft = getDataforBatch_OLDB("SELECT TOP 1 [ID] FROM [Catalog]", "Catalog", "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + sDBFolder + sPrepTempDBName + "; Mode=16");
+                    if (dtLeft != null && dtLeft.Rows.Count > 0)
+                    {
+                        if (objPrepSet != null) objPrepSet.PrepTmr = false;
+                        return File.Exists(sDBFolder + sPrepTempDBName);
+                    }
                     Updates_DBTemp("UPDATE [DBNames] SET [Status] = '2' WHERE [DBName] = '" + EscapeDBTempValue(sPrepTempDBName) + "' AND [Status] = '1'");
                     sPrepTempDBName = "";
                 }
-                string sqlQuery = "SELECT [DBName], [RecordsCount] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] = '0' ORDER BY [ID]";
+                string sqlQuery = "SELECT [DBName], [RecordsCount] FROM [DBNames] WHERE [SetNameID] = " + iSetID + " AND [Extension] = '" + EscapeDBTempValue(sExt) + "' AND [Status] " + (IsResumeLast ? "IN ('0', '1', '5')" : "= '0'") + " ORDER BY [ID]";
                 log.WriteLog("BatchPrepration-strQuery = " + sqlQuery, LOG3, SESSION_LOG, "P");
                 DataTable dt = string.IsNullOrEmpty(DBConn.ConnString_DBTemp) ? null : Select_DBTemp(sqlQuery);
                 if (dt == null || dt.Rows.Count == 0)
@@ -440,7 +452,7 @@ namespace ZalroVel
                     if (IsScanCompleted) IsPrepCompleted = true;
                     return false;
                 }
-                if (!(long.TryParse(Convert.ToString(dt.Rows[0]["RecordsCount"]), out long n) && n > 0)) return false;
+                if (!IsResumeLast && !(long.TryParse(Convert.ToString(dt.Rows[0]["RecordsCount"]), out long n) && n > 0)) return false;
                 string sName = Convert.ToString(dt.Rows[0]["DBName"]);
                 Updates_DBTemp("UPDATE [DBNames] SET [Status] = '1' WHERE [DBName] = '" + EscapeDBTempValue(sName) + "'");
                 sPrepTempDBName = sName;
