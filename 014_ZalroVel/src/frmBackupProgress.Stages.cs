@@ -206,6 +206,9 @@ namespace ZalroVel
                 // the transfer stage dropped objTransfer; the catalog send uses it (as tmr_Progress_Tick makes it on first use)
                 if (objTransfer == null) ServerTransfer_For_SendDB();
                 if (IsCloudBackup && !IsServerBackup) Send_Catalog_Cloud(); else Send_Catalog();
+                // the catalog copy, encrypted in place (no zip any more), leaves the temp folder once sent, as Send_Catalog_Cloud's
+                // does: a resumed session of the same extension zips its own copy under that name
+                if (File.Exists(sEncryptedFilepath)) File.Delete(sEncryptedFilepath);
                 ST_TransCompleted = true;
                 UpdateToolStripStatus(sBackupProgressStatus.ToUpper() == "CANCEL" ? "Backup cancelled." : "Backup completed.");
                 log.WriteLog("Backup completed - " + BackupSet_Info.BackupSetName, LOG0, BACKUP_LOG, "T");
