@@ -121,6 +121,48 @@ namespace Zalrovel.Tests
             finally { server.Stop(); }
         }
 
+        static string Xdo(string args)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string s = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return s.Trim().Split('\n')[0];
+            }
+        }
+
+        [Fact]
+        public void ResumeAfterACancelSendsAndCataloguesWhatTheCancelledSessionHadNotSent()
+        {
+            // enough files that the session is still sending when its window's Cancel is clicked and answered Yes
+            for (int i = 0; i < 300; i++) File.WriteAllText(Path.Combine(data, "more" + i + ".txt"), string.Concat(Enumerable.Repeat("more " + i + "\n", 300)));
+            string session = Path.Combine(alice, "001"), done = "Backup completed - Documents";
+            using (Process p = t.env.Start("1", "N"))
+            {
+                for (int i = 0; i < 600 && TargetTests.Stored(session).Length < 20; i++) System.Threading.Thread.Sleep(100);
+                Xdo("mousemove --window " + Xdo("search --onlyvisible --pid " + p.Id + " --name ^Backup.Progress$") + " 582 313 click 1");
+                string yes = "";
+                for (int i = 0; i < 50 && yes == ""; i++) { System.Threading.Thread.Sleep(200); yes = Xdo("search --onlyvisible --name ^Yes$"); }
+                Xdo("mousemove --window " + yes + " 5 5 click 1");
+                // a fresh run ticks "close when finished": the cancelled session's window ends the process
+                if (!p.WaitForExit(180000)) p.Kill();
+            }
+            Assert.InRange(TargetTests.Stored(session).Length, 1, 302);
+            using (Process p = t.env.Start("1", "R"))
+            {
+                for (int i = 0; i < 120 && t.env.Logs().Split(new[] { done }, StringSplitOptions.None).Length < 3; i++) System.Threading.Thread.Sleep(1000);
+                p.Kill();
+                p.WaitForExit();
+            }
+            string log = t.env.Logs();
+            // every file once on the server and in the catalog, and the resumed session's catalog copy sent
+            Assert.True(TargetTests.Stored(session).Length == 303, log);
+            DataTable cat = Query("SELECT [Filename] FROM [Catalog] WHERE [SetNameID] = 1 AND [Status] = 2");
+            Assert.Equal(303, cat.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Filename"])).Distinct().Count());
+            Assert.Equal(303, cat.Rows.Count);
+            Assert.DoesNotContain("Excp(Compress_File)", log);
+        }
+
         [Fact]
         public void FileThatCannotBeReadIsLoggedAsFailedAndTheSessionGoesOn()
         {
