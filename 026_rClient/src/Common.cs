@@ -249,7 +249,8 @@ namespace rClient
             Global.ClientDB = r.GetRegKeyValue(p, "ClientDB", Global.ApplicationFolder);
             int.TryParse(r.GetRegKeyValue(p, "DBType", "0"), out Global.intDBType);
             Global.strCulture = r.GetRegKeyValue(p, "Culture", "English US");
-            Global.LOGFolder = r.GetRegKeyValue(p, "LOGFolder", AppendBS(Global.ClientDB) + "Logs");
+            // as the engine, purge and restore read it; ending in the system's separator, since Mono drops the backslash AppendBS would add from the file names the log menus give notepad.exe
+            Global.LOGFolder = r.GetRegKeyValue(p, "LogFolder", Global.ClientDB).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
             Global.DLog = r.GetRegKeyValue(p, "DLog", "");
             int.TryParse(r.GetRegKeyValue(p, "LOG_LEVEL", "0"), out Global.LOG_LEVEL);
             Global.C2DPath = r.GetRegKeyValue(p, "C2DPath", "");

@@ -15,7 +15,7 @@ using Xunit;
 public class DialogTests : IDisposable
 {
     const string Settings = @"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings";
-    static readonly string[] Names = { "ClientDB", "LOGFolder", "LocalTransferPath", "NP_UKey", "NP_HKey", "C2DPath", "Culture" };
+    static readonly string[] Names = { "ClientDB", "LogFolder", "LocalTransferPath", "NP_UKey", "NP_HKey", "C2DPath", "Culture" };
     readonly string dir = Path.Combine(Path.GetTempPath(), "rbd-" + Guid.NewGuid().ToString("N")) + "/";
     readonly object[] saved;
     readonly Timer dismiss = new Timer { Interval = 100 };
@@ -297,7 +297,7 @@ public class DialogTests : IDisposable
         frmViewLogFolder v = new frmViewLogFolder();
         v.txtLogFolder.Text = dir + "logs";
         Click(v);
-        Assert.Equal(dir + "logs", rKey.GetRegKeyValue(Global.REMOTE_BACKUP_SETTINGS, "LOGFolder"));
+        Assert.Equal(dir + "logs", rKey.GetRegKeyValue(Global.REMOTE_BACKUP_SETTINGS, "LogFolder"));
 
         new DBModule().update_Data("CREATE TABLE [ErrorHandling]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Number,[ErrorCode] Text(255),[ErrorMsg] Memo,[Status] Number)");
         new DBModule().update_Data("INSERT INTO [ErrorHandling]([SetNameID], [ErrorCode], [ErrorMsg], [Status]) VALUES (" + Global.StartupSetID + ", 'E1', 'Virus found', 1)");

@@ -26,7 +26,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         this.servers = servers;
         images = ClientWindow.Images();
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder");
+        settings = new ClientSettings(dir + "/", "LogFolder");
         Registry.LocalMachine.DeleteSubKeyTree(ClientWindow.Plugins, false);
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
@@ -72,7 +72,7 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     string[] OpenNode(frmRbclient f, string node, Action<Form> onDialog = null)
     {
         string[] listed = ClientWindow.OpenNode(f, node, onDialog);
-        Assert.True(listed != null, string.Join("\n", Directory.GetFiles(Path.Combine(dir, "Logs")).Select(File.ReadAllText)));
+        Assert.True(listed != null, string.Join("\n", Directory.GetFiles(dir, "rClient.log").Select(File.ReadAllText)));
         return listed;
     }
 

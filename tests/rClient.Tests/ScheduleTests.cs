@@ -23,7 +23,7 @@ public class ScheduleTests : IDisposable
     public ScheduleTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", new[] { "LOGFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "CS", "CSPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
+        settings = new ClientSettings(dir + "/", new[] { "LogFolder", "C2DPath", "EncryptionChange", "LocalTransferPath", "CS", "CSPath", "SkipHidden", "SkipReadOnly", "SkipSystem", "SkipTemporary",
             "StealthMode", "QuietMode", "StoreNameChars", "DrateRelFolderLimit", "BufferSize", "Priority", "BitMaxMemoryUsage", "BitSpeedLevel", "MaxFileSizeLimit" });
         Environment.SetEnvironmentVariable("TASKSCHEDULER_FOLDER", Path.Combine(dir, "Tasks"));
         Common.ReadAllRegistry();

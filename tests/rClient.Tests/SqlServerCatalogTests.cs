@@ -22,7 +22,7 @@ public class SqlServerCatalogTests : IDisposable
     {
         Directory.CreateDirectory(dir);
         Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.Combine(dir, "sqlserver"));
-        settings = new ClientSettings(dir + "/", "LOGFolder", "DBName", "DBServer", "DBUser", "DBPass");
+        settings = new ClientSettings(dir + "/", "LogFolder", "DBName", "DBServer", "DBUser", "DBPass");
         using (RegistryKey k = Registry.LocalMachine.CreateSubKey(InstanceNames))
         {
             instance = k.GetValue("MSSQLSERVER");

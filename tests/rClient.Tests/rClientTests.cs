@@ -24,7 +24,7 @@ public class rClientTests : IDisposable
         Directory.CreateDirectory(Path.Combine(data, "sub"));
         File.WriteAllText(Path.Combine(data, "a.txt"), "a");
         File.WriteAllText(Path.Combine(data, "sub", "b.txt"), "b");
-        settings = new ClientSettings(dir + "/", "LOGFolder");
+        settings = new ClientSettings(dir + "/", "LogFolder");
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
         Global.lstCBUSetItem.Clear();
@@ -338,7 +338,7 @@ public class rClientTests : IDisposable
         using (var p = System.Diagnostics.Process.Start(psi))
         {
             Assert.True(p.WaitForExit(60000));
-            Assert.True(p.ExitCode == 0, File.Exists(Path.Combine(dir, "Logs", "rClient.log")) ? File.ReadAllText(Path.Combine(dir, "Logs", "rClient.log")) : "no log");
+            Assert.True(p.ExitCode == 0, File.Exists(Path.Combine(dir, "rClient.log")) ? File.ReadAllText(Path.Combine(dir, "rClient.log")) : "no log");
         }
         INIFile ini = new INIFile(Path.Combine(dir, "NGBackuprun.ini"));
         Assert.Equal("2", ini.IniReadValue("NGRunBackup", "SetID", ""));

@@ -1,4 +1,4 @@
-// Logs - View/Edit Log Folder: the folder the client's logs go to (Settings value LOGFolder, Global.LOGFolder);
+// Logs - View/Edit Log Folder: the folder the client's logs go to (Settings value LogFolder, Global.LOGFolder);
 // Open shows it, Browse picks another, OK stores it.
 using System;
 using System.Diagnostics;
@@ -47,8 +47,8 @@ namespace rClient
                 Message(T("ViewLogFolder", "strMSG1", "The folder can not be used") + ": " + ex.Message);
                 return;
             }
-            Global.LOGFolder = sFolder;
-            rKey.SetRegKeyValue(Global.REMOTE_BACKUP_SETTINGS, "LOGFolder", sFolder);
+            Global.LOGFolder = sFolder.TrimEnd('\\', '/') + Path.DirectorySeparatorChar;   // as ReadAllRegistry reads it
+            rKey.SetRegKeyValue(Global.REMOTE_BACKUP_SETTINGS, "LogFolder", sFolder);
             DialogResult = DialogResult.OK;
             Close();
         }
