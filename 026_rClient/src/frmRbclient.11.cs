@@ -71,13 +71,13 @@ namespace rClient
             try
             {
                 DirectoryInfo dInfo = new DirectoryInfo(Global.LOGFolder);
-                // Opens the most recently written SessionLog file with its associated program.
+                // Opens the most recently written SessionLog file in Notepad, as the other log menus open theirs.
                 // With no matching file, First throws, and the exception is logged.
                 FileInfo latestLogFile = dInfo.GetFiles("SessionLog.*")
                                     .OrderByDescending(f => f.LastWriteTime)
                                     .First<FileInfo>();
 
-                System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
+                System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (System.Exception ex)
             {
@@ -749,7 +749,7 @@ namespace rClient
                 // A zero-length latest session log is not opened, and nothing is shown to the
                 // user.
                 if (latestLogFile.Length > 0)
-                    System.Diagnostics.Process.Start(Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
+                    System.Diagnostics.Process.Start("notepad.exe", Common.AppendBS(Global.LOGFolder) + latestLogFile.Name);
             }
             catch (Exception ex)
             {
