@@ -77,7 +77,8 @@ namespace ZalroVel
                 else { DRATEREL_TEMPPATH = @"C:\Temp\DrateRel"; }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "NP_BackupLog", "");
-                LogWriter.BACKUP_LOG_PATH = sTemp;
+                // a name in the log folder, as the synchronization and a resume take it
+                LogWriter.BACKUP_LOG_PATH = String.IsNullOrEmpty(sTemp) ? "" : AppendBS(RKey.LOGFolder) + sTemp;
                 // The check is on LOGFolder, which was already replaced by DB_Path above when
                 // empty. In the shown code this branch is reached only when DB_Path is empty as
                 // well.

@@ -193,5 +193,21 @@ namespace Zalrovel.Tests
             Assert.True(Stored(Path.Combine(storage, "alice", "002")).Length == 1, log);
             Assert.Equal(new[] { 6, 1, 1 }, Query(mdb, "SELECT [Status], [Selected], [Transferred] FROM [BackupAudit] WHERE [Extension] = '002'").Rows[0].ItemArray.Select(Convert.ToInt32));
         }
+
+        /// <summary>After a session, rbClient's window (its set loaded) lists the session under Backup Logs and opens its backup log,
+        /// and Session Log the session log, in notepad.exe.</summary>
+        [Fact]
+        public void LogMenusOpenTheSessionsBackupLogAndTheSessionLog()
+        {
+            string log = Run("1", "N");
+            using (rClient.frmRbclient main = new rClient.frmRbclient())
+            {
+                main.Show();
+                Application.DoEvents();
+                string opened = StandInNotepad.Opened(() => Call(main, "mnubackupLog1_Click_1", main, EventArgs.Empty));
+                Assert.True(opened == Path.Combine(logs, DateTime.Now.ToString("yyyyMMdd") + "001.log") && File.ReadAllText(opened).Contains("Backup completed"), opened + "\n" + log);
+                Assert.Equal(Path.Combine(logs, "SessionLog.txt"), StandInNotepad.Opened(() => Call(main, "mnuSessionLog_Click", main, EventArgs.Empty)));
+            }
+        }
     }
 }

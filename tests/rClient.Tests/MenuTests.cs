@@ -20,7 +20,7 @@ public class MenuTests : IDisposable
     public MenuTests()
     {
         Directory.CreateDirectory(dir);
-        settings = new ClientSettings(dir + "/", "LOGFolder", "SwitchRestore", "SwitchDelete", "C2DPath");
+        settings = new ClientSettings(dir + "/", "LogFolder", "SwitchRestore", "SwitchDelete", "C2DPath");
         Global.ClientDB = dir + "/";
         Global.intDBType = 0;
         Global.lstCBUSetItem.Clear();
@@ -229,17 +229,12 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
-    public void LogMenus_OpenTheLatestRestoreLogAndTheSetsBackupLogInNotepad()
+    public void LogMenus_OpenTheLatestRestoreLogInNotepad()
     {
         Global.LOGFolder = Path.Combine(dir, "Logs") + "/"; // Mono's start of a program reads a backslash in its arguments as an escape
         Directory.CreateDirectory(Global.LOGFolder);
         File.WriteAllText(Path.Combine(Global.LOGFolder, "RestoreLog.log_1"), "r");
         Assert.Equal(Global.LOGFolder + "RestoreLog.log_1", StandInNotepad.Opened(() => Click("mnuRestoreLog_Click")));
-        // a session of the set in BackupAudit and its log: the Backup Logs menu as the set's load fills it
-        new DBModule().update_Data("INSERT INTO [BackupAudit]([SetNameID], [Extension], [DateStamp]) VALUES (1, 'N', '2026-01-02 03:04:05')");
-        File.WriteAllText(Path.Combine(Global.LOGFolder, "20260102N_1.log"), "b");
-        f.GetType().GetMethod("LoadBackupLogMenus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { 1L });
-        Assert.Equal(Global.LOGFolder + "20260102N_1.log", StandInNotepad.Opened(() => Click("mnubackupLog1_Click_1")));
     }
 
     [Fact]
