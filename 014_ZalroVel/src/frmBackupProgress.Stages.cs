@@ -35,13 +35,13 @@ namespace ZalroVel
             {
                 if (string.IsNullOrEmpty(DBConn.DBTempName)) DBConn.DBTempName = "DBTemp.mdb";
                 get_Schedule_Info();
-                check_Incremental_FirstTime();
                 get_Next_SubFolder();
-                // the session's backup log is named by its date and extension, as rbClient's Backup Logs looks for it; the
-                // synchronization and a resume of the session write on in it (NP_BackupLog, a name in the log folder)
+                // the session's backup log is named by its date and extension, as rbClient's Backup Logs looks for it, before the
+                // session writes to it; the synchronization and a resume of the session write on in it (NP_BackupLog, a name in the log folder)
                 string sBackupLog = DateTime.Now.ToString("yyyyMMdd") + BackupSet_Info.Next_Extension + ".log";
                 LogWriter.BACKUP_LOG_PATH = AppendBS(RKey.LOGFolder) + sBackupLog;
                 SetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "NP_BackupLog", sBackupLog);
+                check_Incremental_FirstTime();
                 log_BackupSet_Info();
                 // the session's BackupAudit row, as the plugin and virtual-machine paths write it
                 if (bSetAudit == false) set_Backup_Audit();

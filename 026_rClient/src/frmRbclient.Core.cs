@@ -95,6 +95,8 @@ namespace rClient
             // the tree shows its selected folder in the file list (the link the code detaches and attaches again
             // around plug-in nodes)
             folderView1.FileView = filevw;
+            // Log Details lists the set's backup logs again as it opens, as the set's load does (a session may have ended since)
+            mnuView.DropDownOpening += (s, e) => LoadBackupLogMenus(Global.StartupSetID);
         }
 
         /// <summary>
@@ -472,7 +474,7 @@ namespace rClient
 
         /// <summary>Once rbService.exe has taken the run request, the run menu is offered again (Run Now as the set's schedule allows).
         /// A session of the set makes its TempDB\&lt;set&gt;_*.mdb and removes them when it ends, a cancelled one leaves them: when
-        /// they change, Resume Last and the Backup Logs are worked out again as the set's load does.</summary>
+        /// they change, Resume Last is worked out again as the set's load does.</summary>
         private void tmrMain_Tick(object sender, EventArgs e)
         {
             if (!mnuRunNow.Enabled && File.Exists(NGBackuprunINIPath) && string.IsNullOrEmpty(new INIFile(NGBackuprunINIPath).IniReadValue("NGRunBackup", "SetID", "")))
@@ -483,7 +485,6 @@ namespace rClient
             {
                 iSetTempDBs = iTempDBs;
                 ResumeFlag(DBModule.ResumeSet(Global.StartupSetID, false) > 0);
-                LoadBackupLogMenus(Global.StartupSetID);
             }
         }
 
