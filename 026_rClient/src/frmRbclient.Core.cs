@@ -95,6 +95,8 @@ namespace rClient
             // the tree shows its selected folder in the file list (the link the code detaches and attaches again
             // around plug-in nodes)
             folderView1.FileView = filevw;
+            // Log Details lists the set's backup logs again as it opens, as the set's load does (a session may have ended since)
+            mnuView.DropDownOpening += (s, e) => LoadBackupLogMenus(Global.StartupSetID);
         }
 
         /// <summary>
