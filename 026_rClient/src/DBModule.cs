@@ -19,14 +19,26 @@ namespace rClient
         private const string CatalogColumns = "[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Restore] Bit DEFAULT 0,[Delete] Bit DEFAULT 0,[Status] Long,[Attributes] Text(255),[Filename] Memo,[StoreMethod] Long,[StoreName] Memo,[LongPathID] Long,[OrigSize] Number,[PrepSize] Number,[TrfResult] Long,[PrepResult] Long,[Patch] Long,[FullPFolder] Memo,[SubFolder] Memo,[EncryptMethod] Long,[Plugin] Text(255),[ModifiedDate] DateTime,[PatchName] Memo,[DependentFolder] Memo,[DependentSN] Text(100),[BackupLocation] Memo,[LPathID] Long,[FileIndex] Long,[PatchResult] Number,[PartialPurge] Text(1),[FileVersion] Text(50),[ProcessStage] Text(1),[Split] Bit DEFAULT 0,[DrateRelModule] Long,[RStatus] Long,[SplitCount] Long DEFAULT 0,[CloudBackupLocation] Text(50),[S3ID] Long,[DBXID] Long,[ODID] Long,[GDID] Long,[OneDriveFileID] Text(255),[GoogleDriveFileID] Text(255),[BBCatID] Long,[BBChunkCount] Long,[OneDriveDownloadFileID] Text(150),[HyperVCatID] Long,[ExchFileName] Memo,[BBOrigName] Memo";
 
         /// <summary>The tables of a TempDB transaction database (TempDB\tempDB.mdb, which the engine copies for each batch), besides Catalog_Temp.</summary>
-        private static readonly string[] TransactionTables =
+        private static readonly string[] TransactionTables = new[]
         {
             "CREATE TABLE [Catalog]([ID] Autoincrement," + CatalogColumns + ")",
             "CREATE TABLE [BackupAuditLog]([ID] Autoincrement,[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(50),[File] Memo,[Retry] Bit,[Status] Long,[CatalogID] Long,[Attributes] Text(255),[Filename] Memo,[Exception] Memo,[ExcepCode] Long)",
             "CREATE TABLE [Split_Data]([SplitID] Autoincrement,[CatID] Long,[SplitName] Text(255),[StoreName] Text(255),[SplitSize] Number,[SplitType] Text(5),[CreatedDate] Text(30),[RStatus] Long,[GoogleDriveFileID] Text(255),[OneDriveFileID] Text(255))",
             "CREATE TABLE [LongPaths]([PathID] Autoincrement,[LongPath] Memo)",
             "CREATE TABLE [Patch]([SetNameID] Long,[CatalogID] Long,[FileName] Memo,[BasePatchName] Memo,[PatchCount] Long,[PatchStatus] Long,[LastBaseName] Memo)",
-        };
+        }.Concat(JetDates("Catalog", "DateStamp", "ModifiedDate")).Concat(JetDates("BackupAuditLog", "DateStamp")).ToArray();
+
+        /// <summary>Jet stores the date text that the programs write into a date column (the client's dialogs MM/dd/yyyy, HH:mm..., the engine
+        /// DateTime.Now.ToString()) as a date: so do these columns of the table, on insert and on update, so that their readers compare and order dates.</summary>
+        private static string[] JetDates(string table, params string[] columns)
+        {
+            string set = "UPDATE [" + table + "] SET " + string.Join(", ", columns.Select(c => "[" + c + "] = JETDATE([" + c + "])")) + " WHERE rowid = NEW.rowid; END";
+            return new[]
+            {
+                "CREATE TRIGGER [" + table + "_insert] AFTER INSERT ON [" + table + "] BEGIN " + set,
+                "CREATE TRIGGER [" + table + "_update] AFTER UPDATE OF " + string.Join(", ", columns.Select(c => "[" + c + "]")) + " ON [" + table + "] BEGIN " + set,
+            };
+        }
 
         /// <summary>The tables of the installer's backup.mdb (createtable adds the later ones to an older catalog): what the client, the engine, purge,
         /// transfer, restore, delete and DR read and write, with the columns RBDBConvert copies; then the first Preferences row of an install.</summary>
@@ -46,18 +58,17 @@ namespace rClient
             "CREATE TABLE [RSplit]([RSplitID] Autoincrement,[BBCatID] Long,[SplitName] Memo,[SplitSize] Number,[Status] Long)",
             // the demo key until registration, AES 128 (the one method the retail build offers), the temp folders beside the catalog
             "INSERT INTO [Preferences]([EncryptPW],[EncryptMethod],[Timeout],[TempPath],[PatchRefPath],[FIBTempPath]) VALUES ('DEMO','5','90',@p0,@p0,@p0)",
-            // Jet stores the date text the schedule dialogs write (MM/dd/yyyy, HH:mm, ...) as a date: so do these columns
-            "CREATE TRIGGER [Schedule_insert] AFTER INSERT ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
-            "CREATE TRIGGER [Schedule_update] AFTER UPDATE ON [Schedule] BEGIN UPDATE [Schedule] SET [SetDate] = JETDATE([SetDate]), [StartTime] = JETDATE([StartTime]), [ServerTime] = JETDATE([ServerTime]) WHERE [ID] = NEW.[ID]; END",
-            "CREATE TRIGGER [PauseSchedule_insert] AFTER INSERT ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
-            "CREATE TRIGGER [PauseSchedule_update] AFTER UPDATE ON [PauseSchedule] BEGIN UPDATE [PauseSchedule] SET [RescheduleDate] = JETDATE([RescheduleDate]), [Break1Pause] = JETDATE([Break1Pause]), [Break1Resume] = JETDATE([Break1Resume]), [Break2Pause] = JETDATE([Break2Pause]), [Break2Resume] = JETDATE([Break2Resume]), [CreationDate] = JETDATE([CreationDate]), [UpdatedDate] = JETDATE([UpdatedDate]) WHERE [ID] = NEW.[ID]; END",
-        }).ToArray();
+        }).Concat(JetDates("Schedule", "SetDate", "StartTime", "ServerTime"))
+            .Concat(JetDates("PauseSchedule", "RescheduleDate", "Break1Pause", "Break1Resume", "Break2Pause", "Break2Resume", "CreationDate", "UpdatedDate"))
+            .Concat(JetDates("BackupAudit", "DateStamp", "StartTimeStamp")).Concat(JetDates("BBCatalog", "DateStamp")).ToArray();
 
         /// <summary>The installer's TempDB templates beside the catalog: tempDB.mdb (a transaction database) and DBTemp.mdb (the list of them).</summary>
         private static readonly (string File, string[] Tables)[] Templates =
         {
-            ("tempDB.mdb", TransactionTables.Concat(new[] { "CREATE TABLE [Catalog_Temp]([ID] Autoincrement,[CatID] Long," + CatalogColumns + ")" }).ToArray()),
-            ("DBTemp.mdb", new[] { "CREATE TABLE [DBNames]([ID] Autoincrement,[DBName] Text(255),[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(10),[RecordsCount] Long,[Status] Text(2))" }),
+            ("tempDB.mdb", TransactionTables.Concat(new[] { "CREATE TABLE [Catalog_Temp]([ID] Autoincrement,[CatID] Long," + CatalogColumns + ")" })
+                .Concat(JetDates("Catalog_Temp", "DateStamp", "ModifiedDate")).ToArray()),
+            ("DBTemp.mdb", new[] { "CREATE TABLE [DBNames]([ID] Autoincrement,[DBName] Text(255),[DateStamp] DateTime,[SetNameID] Long,[Extension] Text(10),[RecordsCount] Long,[Status] Text(2))" }
+                .Concat(JetDates("DBNames", "DateStamp")).ToArray()),
         };
 
         public static string CatalogPath => Common.AppendBS(Global.ClientDB) + "backup.mdb";

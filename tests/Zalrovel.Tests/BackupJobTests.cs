@@ -131,6 +131,9 @@ namespace Zalrovel.Tests
         /// <summary>The program that runs Zalrovel.exe and its arguments before it: mono, or setpriv running mono without root's file-read override.</summary>
         internal string Launcher = "mono", LauncherArgs = "";
 
+        /// <summary>When set ("yyyy-MM-dd HH:mm:ss"), the time the session starts at: its clock is moved there (libfaketime, Debian's faketime).</summary>
+        internal string Clock;
+
         /// <summary>Starts out/Zalrovel.exe with the arguments (the caller waits for it or ends it).</summary>
         internal Process Start(params string[] args)
         {
@@ -138,6 +141,12 @@ namespace Zalrovel.Tests
             ProcessStartInfo psi = new ProcessStartInfo(Launcher, LauncherArgs + "\"" + exe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
             psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Work, "reg");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (Clock != null)
+            {
+                psi.EnvironmentVariables["LD_PRELOAD"] = "/usr/lib/x86_64-linux-gnu/faketime/libfaketime.so.1";
+                psi.EnvironmentVariables["FAKETIME"] = "@" + Clock;
+                psi.EnvironmentVariables["NO_FAKE_STAT"] = "1";   // the files keep their own times
+            }
             return Process.Start(psi);
         }
 

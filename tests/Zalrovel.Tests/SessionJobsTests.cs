@@ -121,6 +121,58 @@ namespace Zalrovel.Tests
             finally { server.Stop(); }
         }
 
+        /// <summary>A session of set 1 on the given day (its clock moved there); file2 changed first when asked.</summary>
+        string RunOn(string day, bool change = false)
+        {
+            if (change) File.AppendAllText(Path.Combine(data, "file2.txt"), "changed on " + day + "\n");
+            t.env.Clock = day + " 10:00:00";
+            return t.Run();
+        }
+
+        [Fact]
+        public void RestoreSearchesByDateAndLatestVersionAcrossTheNewYear()
+        {
+            RunOn("2026-12-30");
+            string log = RunOn("2027-01-02", true);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            // the restore window as rbClient opens it; each search lists the sessions' versions as (file, session)
+            Restore.UIControls.Manager.RUN_Via_SourceCode = true;
+            using (CalbeZo.calbeZo window = new CalbeZo.calbeZo())
+            {
+                Restore.UIControls.NGRestoreUI ui = (Restore.UIControls.NGRestoreUI)typeof(CalbeZo.calbeZo).GetField("NGrestoreUI", TargetTests.Own).GetValue(window);
+                Func<string, object> c = name => typeof(Restore.UIControls.NGRestoreUI).GetField(name, TargetTests.Own).GetValue(ui);
+                Func<bool> idle = () => Restore.UIControls.Manager.ENH_Status == "" && Restore.UIControls.Manager.ENH_SubStatus == "";
+                window.Show();
+                Pump(idle);
+                Func<string, bool, DateTime, DateTime, string[]> search = (date, latest, from, to) =>
+                {
+                    ((ComboBox)c("cmbDate")).SelectedItem = date;
+                    ((CheckBox)c("chkLatest")).Checked = latest;
+                    ((DateTimePicker)c("dtpFrom")).Value = from;
+                    ((DateTimePicker)c("dtpTo")).Value = to;
+                    ((Button)c("btnSearch")).PerformClick();
+                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == "" && ui.cRestoreList.Count > 0);
+                    return ui.cRestoreList.Select(r => Path.GetFileName(r.FileName.Replace('\\', '/')) + " " + r.Ext).OrderBy(r => r).ToArray();
+                };
+                DateTime first = new DateTime(2026, 12, 30), second = new DateTime(2027, 1, 2);
+                string[] session1 = { "file1.txt 001", "file2.txt 001", "file3.txt 001" };
+                Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, search("All", true, first, first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("On", false, second, second));
+                Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
+                Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
+            }
+        }
+
+        static void Pump(Func<bool> until)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(60); !until(); System.Threading.Thread.Sleep(10))
+            {
+                Assert.True(DateTime.Now < end, "restore window: " + Restore.UIControls.Manager.ENH_Status + " / " + Restore.UIControls.Manager.ENH_SubStatus);
+                Application.DoEvents();
+            }
+        }
+
         [Fact]
         public void FileThatCannotBeReadIsLoggedAsFailedAndTheSessionGoesOn()
         {
