@@ -91,6 +91,9 @@ namespace rClient
             {
                 string dir = Path.GetDirectoryName(Path.GetFullPath(file)), tempDB = Path.Combine(dir, "TempDB");
                 Create(file, Schema, Path.Combine(dir, "Temp"));
+                // the first Preferences row names Temp as the DrateRel reference path: its DrateRel folder, as Preferences makes it
+                // (the SQL Server catalog's BACKUP DATABASE writes the catalog copy there)
+                Directory.CreateDirectory(Path.Combine(dir, "Temp", "DrateRel"));
                 Directory.CreateDirectory(tempDB);
                 foreach (var t in Templates)
                     if (!File.Exists(Path.Combine(tempDB, t.File))) Create(Path.Combine(tempDB, t.File), t.Tables);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -161,6 +162,50 @@ namespace Zalrovel.Tests
                 Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
                 Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
                 Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
+            }
+        }
+
+        [Fact]
+        public void SqlServerClientSendsItsCatalogCopyAndDrRecoversIt()
+        {
+            string sql = Path.Combine(t.work, "sqlserver"), instances = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
+            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", sql);
+            try
+            {
+                // the default instance as SQL Server setup names it; RBDBConvert's page 1 finds backup.mdb, page 2 (Windows login) converts
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(instances)) k.SetValue("MSSQLSERVER", "MSSQL.1");
+                using (DBConvert.frmDBConvert w = new DBConvert.frmDBConvert())
+                {
+                    w.Show();
+                    MethodInfo next = typeof(DBConvert.frmDBConvert).GetMethod("btnNext_Click", TargetTests.Own);
+                    next.Invoke(w, new object[] { w, EventArgs.Empty });
+                    next.Invoke(w, new object[] { w, EventArgs.Empty });
+                    Assert.True(((Button)typeof(DBConvert.frmDBConvert).GetField("btnFinish", TargetTests.Own).GetValue(w)).Enabled);
+                    w.Close();
+                }
+                // Mono writes the key's values (DBType 1, DBServer, DBName) to disk some seconds later: Zalrovel.exe reads the disk
+                using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", true)) k.Flush();
+                string log = t.Run();
+                Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdf{1}(B).001")), log);
+                // the client's database is lost: garleRix's disaster recovery with SQL Server, as its wizard calls it with its boxes
+                File.Move(Path.Combine(sql, "RBBACKUP.mdf"), Path.Combine(t.work, "lost.mdf"));
+                string temp = Path.Combine(t.work, "dr");
+                Directory.CreateDirectory(temp);
+                string key = (string)typeof(BackupJobTests).GetField("Key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
+                    Assert.NotEqual("Error", dr.DoDisaster_SQL(temp + "/", "alice", key, true, 0, "90", false, "127.0.0.1", t.Field<BackupServer.FtpServer>("server").Port.ToString(),
+                        "alice", "s3cret", "grp1", Environment.MachineName, "RBBACKUP", "", "", "", key));
+                using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=" + Environment.MachineName + ";Integrated security=SSPI;database=RBBACKUP"))
+                {
+                    c.Open();
+                    Assert.Equal("Documents", new System.Data.SqlClient.SqlCommand("SELECT [Name] FROM [SetNames]", c).ExecuteScalar());
+                    Assert.Equal(3, Convert.ToInt32(new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM [Catalog] WHERE [Status] = 2", c).ExecuteScalar()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", null);
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(instances)) k.DeleteValue("MSSQLSERVER", false);
             }
         }
 
