@@ -165,6 +165,30 @@ namespace Zalrovel.Tests
             }
         }
 
+        [Theory]
+        [InlineData("rbPurgeFilesolderthan", "txtPurgeDays", "3")]
+        [InlineData("rbNumberOfBackupSetstoKeepOnline", "txtNoOfBackupSetstoKeepOnline", "2")]
+        public void PurgeAcrossTheNewYearPurgesTheOldestSessionOnly(string rule, string box, string value)
+        {
+            // Backup Schedule > Purge & Retention: Purge Files older than 3 days, or keep 2 backup sets online
+            rClient.frmBackupSchedule schedule = new rClient.frmBackupSchedule();
+            schedule.Show();
+            Application.DoEvents();
+            ((RadioButton)typeof(rClient.frmBackupSchedule).GetField(rule, TargetTests.Own).GetValue(schedule)).Checked = true;
+            ((TextBox)typeof(rClient.frmBackupSchedule).GetField(box, TargetTests.Own).GetValue(schedule)).Text = value;
+            rClient.Global.IsDirty = true;
+            typeof(rClient.frmBackupSchedule).GetMethod("btnApply_Click", TargetTests.Own).Invoke(schedule, new object[] { null, EventArgs.Empty });
+            schedule.Dispose();
+            RunOn("2026-12-29");
+            RunOn("2026-12-31", true);
+            // the third session's synchronization: the first is 4 days old and the third set back
+            string log = RunOn("2027-01-02", true);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "003")).Length == 1, log);
+            Assert.Equal(new[] { "002", "003" }, Query("SELECT [Extension] FROM [Catalog] ORDER BY [Extension]").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+            Assert.Empty(TargetTests.Stored(Path.Combine(alice, "001")));
+            Assert.Single(TargetTests.Stored(Path.Combine(alice, "002")));
+        }
+
         [Fact]
         public void SqlServerClientSendsItsCatalogCopyAndDrRecoversIt()
         {
