@@ -143,7 +143,7 @@ namespace ScanLibrary
                     clsLog.WriteLog("[Debug-Prep] - EncError: [FilesNOTPrepared] " + mcPrepSet.FilesNotPrepared.ToString() + " [BatchFilesProcessed] " + mcPrepSet.BatchFilesProcessed.ToString() , 0, 2);
                 }
                 //'send along the storename so that RBS can recover gracefully
-                encError.Invoke(filename, storename, moddate.ToString(), excpmessage);
+                encError?.Invoke(filename, storename, moddate.ToString(), excpmessage);
 
                 // This check only logs completion; it does not change any state. It assumes
                 // mcPrepSet is set, and if it is not, the outer catch takes over.

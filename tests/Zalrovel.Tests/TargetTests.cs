@@ -274,6 +274,8 @@ namespace Zalrovel.Tests
                 Assert.True(log.Contains("SignatureDoesNotMatch"), log);
                 // each store file is prepared and refused (the session did not end before preparing them)
                 Assert.True(System.Text.RegularExpressions.Regex.Matches(log, @"Upload to S3 failed for \S+\.rbx").Count == 3, log);
+                // the engine's encError has no handler in Zalrovel: it is not raised
+                Assert.DoesNotContain("Exception in EncError", log);
                 Assert.Empty(Directory.GetFiles(Path.Combine(dir, "rb-bucket"), "*._S3rver_object", SearchOption.AllDirectories));
             }
             finally { node.Kill(); node.WaitForExit(5000); }
