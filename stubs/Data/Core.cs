@@ -612,6 +612,18 @@ namespace DataStandIn
                 o.RowCount = n;
                 if (!o.NoCount && !Regex.IsMatch(masked, @"^(CREATE|DROP|ALTER)\b", I)) o.Affected = Math.Max(o.Affected, 0) + n;
             }
+            if ((m = Regex.Match(masked, @"^CREATE\s+TABLE\s+(\[?dbo\]?\s*\.\s*)?\[?(\w+)\]?\s*\(", I)).Success) DateColumns(conn.Db, m.Groups[2].Value, masked);
+        }
+
+        /// <summary>SQL Server keeps the text written into a datetime column as a date: the table's datetime columns get the
+        /// JETDATE triggers that the Jet catalog's date columns have (rClient's DBModule).</summary>
+        static void DateColumns(SqliteConnection db, string table, string masked)
+        {
+            var cols = Regex.Matches(masked, @"[(,]\s*\[?(\w+)\]?\s+\[?(datetime|datetime2|smalldatetime|date)\]?(?![\w(])", I).Cast<Match>().Select(c => "[" + c.Groups[1].Value + "]").ToList();
+            if (cols.Count == 0) return;
+            string set = "UPDATE [" + table + "] SET " + string.Join(", ", cols.Select(c => c + " = JETDATE(" + c + ")")) + " WHERE rowid = NEW.rowid; END";
+            Run(db, "CREATE TRIGGER [" + table + "_insert_dates] AFTER INSERT ON [" + table + "] BEGIN " + set + "; " +
+                "CREATE TRIGGER [" + table + "_update_dates] AFTER UPDATE OF " + string.Join(", ", cols) + " ON [" + table + "] BEGIN " + set);
         }
 
         static DataTable Query(string masked, List<string> lits, Outcome o)

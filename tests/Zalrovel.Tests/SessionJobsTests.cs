@@ -136,32 +136,39 @@ namespace Zalrovel.Tests
             RunOn("2026-12-30");
             string log = RunOn("2027-01-02", true);
             Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
-            // the restore window as rbClient opens it; each search lists the sessions' versions as (file, session)
+            DateTime first = new DateTime(2026, 12, 30), second = new DateTime(2027, 1, 2);
+            string[] session1 = { "file1.txt 001", "file2.txt 001", "file3.txt 001" };
+            InRestoreWindow(search =>
+            {
+                Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, search("All", true, first, first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("On", false, second, second));
+                Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
+                Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
+            });
+        }
+
+        /// <summary>The restore window as rbClient opens it; search(date, latest only, from, to) lists the versions it finds as "file session"
+        /// once the window's search state is <paramref name="searched"/>.</summary>
+        static void InRestoreWindow(Action<Func<string, bool, DateTime, DateTime, string[]>> use, string searched = "")
+        {
             Restore.UIControls.Manager.RUN_Via_SourceCode = true;
             using (CalbeZo.calbeZo window = new CalbeZo.calbeZo())
             {
                 Restore.UIControls.NGRestoreUI ui = (Restore.UIControls.NGRestoreUI)typeof(CalbeZo.calbeZo).GetField("NGrestoreUI", TargetTests.Own).GetValue(window);
                 Func<string, object> c = name => typeof(Restore.UIControls.NGRestoreUI).GetField(name, TargetTests.Own).GetValue(ui);
-                Func<bool> idle = () => Restore.UIControls.Manager.ENH_Status == "" && Restore.UIControls.Manager.ENH_SubStatus == "";
                 window.Show();
-                Pump(idle);
-                Func<string, bool, DateTime, DateTime, string[]> search = (date, latest, from, to) =>
+                Pump(() => Restore.UIControls.Manager.ENH_Status == "" && Restore.UIControls.Manager.ENH_SubStatus == "");
+                use((date, latest, from, to) =>
                 {
                     ((ComboBox)c("cmbDate")).SelectedItem = date;
                     ((CheckBox)c("chkLatest")).Checked = latest;
                     ((DateTimePicker)c("dtpFrom")).Value = from;
                     ((DateTimePicker)c("dtpTo")).Value = to;
                     ((Button)c("btnSearch")).PerformClick();
-                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == "" && ui.cRestoreList.Count > 0);
+                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == searched && ui.cRestoreList.Count > 0);
                     return ui.cRestoreList.Select(r => Path.GetFileName(r.FileName.Replace('\\', '/')) + " " + r.Ext).OrderBy(r => r).ToArray();
-                };
-                DateTime first = new DateTime(2026, 12, 30), second = new DateTime(2027, 1, 2);
-                string[] session1 = { "file1.txt 001", "file2.txt 001", "file3.txt 001" };
-                Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, search("All", true, first, first));
-                Assert.Equal(new[] { "file2.txt 002" }, search("On", false, second, second));
-                Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
-                Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
-                Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
+                });
             }
         }
 
@@ -211,6 +218,9 @@ namespace Zalrovel.Tests
                 using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", true)) k.Flush();
                 string log = t.Run();
                 Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdf{1}(B).001")), log);
+                // the converted client's restore window finds the session's files by their day (SQL Server keeps the text the engine
+                // writes as dates); its SQL Server loader leaves the search state at "Start_Search Started" (it raises no SearchFinished)
+                InRestoreWindow(search => Assert.Equal(new[] { "file1.txt 001", "file2.txt 001", "file3.txt 001" }, search("On", false, DateTime.Today, DateTime.Today)), "Start_Search Started");
                 // the client's database is lost: garleRix's disaster recovery with SQL Server, as its wizard calls it with its boxes
                 File.Move(Path.Combine(sql, "RBBACKUP.mdf"), Path.Combine(t.work, "lost.mdf"));
                 string temp = Path.Combine(t.work, "dr");
