@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
@@ -161,6 +162,136 @@ namespace Zalrovel.Tests
             Assert.Equal(303, cat.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Filename"])).Distinct().Count());
             Assert.Equal(303, cat.Rows.Count);
             Assert.DoesNotContain("Excp(Compress_File)", log);
+        }
+
+        /// <summary>A session of set 1 on the given day (its clock moved there); file2 changed first when asked.</summary>
+        string RunOn(string day, bool change = false)
+        {
+            if (change) File.AppendAllText(Path.Combine(data, "file2.txt"), "changed on " + day + "\n");
+            t.env.Clock = day + " 10:00:00";
+            return t.Run();
+        }
+
+        [Fact]
+        public void RestoreSearchesByDateAndLatestVersionAcrossTheNewYear()
+        {
+            RunOn("2026-12-30");
+            string log = RunOn("2027-01-02", true);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            DateTime first = new DateTime(2026, 12, 30), second = new DateTime(2027, 1, 2);
+            string[] session1 = { "file1.txt 001", "file2.txt 001", "file3.txt 001" };
+            InRestoreWindow(search =>
+            {
+                Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, search("All", true, first, first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("On", false, second, second));
+                Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
+                Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
+                Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
+            });
+        }
+
+        /// <summary>The restore window as rbClient opens it; search(date, latest only, from, to) lists the versions it finds as "file session"
+        /// once the window's search state is <paramref name="searched"/>.</summary>
+        static void InRestoreWindow(Action<Func<string, bool, DateTime, DateTime, string[]>> use, string searched = "")
+        {
+            Restore.UIControls.Manager.RUN_Via_SourceCode = true;
+            using (CalbeZo.calbeZo window = new CalbeZo.calbeZo())
+            {
+                Restore.UIControls.NGRestoreUI ui = (Restore.UIControls.NGRestoreUI)typeof(CalbeZo.calbeZo).GetField("NGrestoreUI", TargetTests.Own).GetValue(window);
+                Func<string, object> c = name => typeof(Restore.UIControls.NGRestoreUI).GetField(name, TargetTests.Own).GetValue(ui);
+                window.Show();
+                Pump(() => Restore.UIControls.Manager.ENH_Status == "" && Restore.UIControls.Manager.ENH_SubStatus == "");
+                use((date, latest, from, to) =>
+                {
+                    ((ComboBox)c("cmbDate")).SelectedItem = date;
+                    ((CheckBox)c("chkLatest")).Checked = latest;
+                    ((DateTimePicker)c("dtpFrom")).Value = from;
+                    ((DateTimePicker)c("dtpTo")).Value = to;
+                    ((Button)c("btnSearch")).PerformClick();
+                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == searched && ui.cRestoreList.Count > 0);
+                    return ui.cRestoreList.Select(r => Path.GetFileName(r.FileName.Replace('\\', '/')) + " " + r.Ext).OrderBy(r => r).ToArray();
+                });
+            }
+        }
+
+        [Theory]
+        [InlineData("rbPurgeFilesolderthan", "txtPurgeDays", "3")]
+        [InlineData("rbNumberOfBackupSetstoKeepOnline", "txtNoOfBackupSetstoKeepOnline", "2")]
+        public void PurgeAcrossTheNewYearPurgesTheOldestSessionOnly(string rule, string box, string value)
+        {
+            // Backup Schedule > Purge & Retention: Purge Files older than 3 days, or keep 2 backup sets online
+            rClient.frmBackupSchedule schedule = new rClient.frmBackupSchedule();
+            schedule.Show();
+            Application.DoEvents();
+            ((RadioButton)typeof(rClient.frmBackupSchedule).GetField(rule, TargetTests.Own).GetValue(schedule)).Checked = true;
+            ((TextBox)typeof(rClient.frmBackupSchedule).GetField(box, TargetTests.Own).GetValue(schedule)).Text = value;
+            rClient.Global.IsDirty = true;
+            typeof(rClient.frmBackupSchedule).GetMethod("btnApply_Click", TargetTests.Own).Invoke(schedule, new object[] { null, EventArgs.Empty });
+            schedule.Dispose();
+            RunOn("2026-12-29");
+            RunOn("2026-12-31", true);
+            // the third session's synchronization: the first is 4 days old and the third set back
+            string log = RunOn("2027-01-02", true);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "003")).Length == 1, log);
+            Assert.Equal(new[] { "002", "003" }, Query("SELECT [Extension] FROM [Catalog] ORDER BY [Extension]").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+            Assert.Empty(TargetTests.Stored(Path.Combine(alice, "001")));
+            Assert.Single(TargetTests.Stored(Path.Combine(alice, "002")));
+        }
+
+        [Fact]
+        public void SqlServerClientSendsItsCatalogCopyAndDrRecoversIt()
+        {
+            string sql = Path.Combine(t.work, "sqlserver"), instances = @"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL";
+            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", sql);
+            try
+            {
+                // the default instance as SQL Server setup names it; RBDBConvert's page 1 finds backup.mdb, page 2 (Windows login) converts
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(instances)) k.SetValue("MSSQLSERVER", "MSSQL.1");
+                using (DBConvert.frmDBConvert w = new DBConvert.frmDBConvert())
+                {
+                    w.Show();
+                    MethodInfo next = typeof(DBConvert.frmDBConvert).GetMethod("btnNext_Click", TargetTests.Own);
+                    next.Invoke(w, new object[] { w, EventArgs.Empty });
+                    next.Invoke(w, new object[] { w, EventArgs.Empty });
+                    Assert.True(((Button)typeof(DBConvert.frmDBConvert).GetField("btnFinish", TargetTests.Own).GetValue(w)).Enabled);
+                    w.Close();
+                }
+                // Mono writes the key's values (DBType 1, DBServer, DBName) to disk some seconds later: Zalrovel.exe reads the disk
+                using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", true)) k.Flush();
+                string log = t.Run();
+                Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdf{1}(B).001")), log);
+                // the converted client's restore window finds the session's files by their day (SQL Server keeps the text the engine
+                // writes as dates); its SQL Server loader leaves the search state at "Start_Search Started" (it raises no SearchFinished)
+                InRestoreWindow(search => Assert.Equal(new[] { "file1.txt 001", "file2.txt 001", "file3.txt 001" }, search("On", false, DateTime.Today, DateTime.Today)), "Start_Search Started");
+                // the client's database is lost: garleRix's disaster recovery with SQL Server, as its wizard calls it with its boxes
+                File.Move(Path.Combine(sql, "RBBACKUP.mdf"), Path.Combine(t.work, "lost.mdf"));
+                string temp = Path.Combine(t.work, "dr");
+                Directory.CreateDirectory(temp);
+                string key = (string)typeof(BackupJobTests).GetField("Key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
+                    Assert.NotEqual("Error", dr.DoDisaster_SQL(temp + "/", "alice", key, true, 0, "90", false, "127.0.0.1", t.Field<BackupServer.FtpServer>("server").Port.ToString(),
+                        "alice", "s3cret", "grp1", Environment.MachineName, "RBBACKUP", "", "", "", key));
+                using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=" + Environment.MachineName + ";Integrated security=SSPI;database=RBBACKUP"))
+                {
+                    c.Open();
+                    Assert.Equal("Documents", new System.Data.SqlClient.SqlCommand("SELECT [Name] FROM [SetNames]", c).ExecuteScalar());
+                    Assert.Equal(3, Convert.ToInt32(new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM [Catalog] WHERE [Status] = 2", c).ExecuteScalar()));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", null);
+                using (RegistryKey k = Registry.LocalMachine.CreateSubKey(instances)) k.DeleteValue("MSSQLSERVER", false);
+            }
+        }
+
+        static void Pump(Func<bool> until)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(60); !until(); System.Threading.Thread.Sleep(10))
+            {
+                Assert.True(DateTime.Now < end, "restore window: " + Restore.UIControls.Manager.ENH_Status + " / " + Restore.UIControls.Manager.ENH_SubStatus);
+                Application.DoEvents();
+            }
         }
 
         [Fact]
