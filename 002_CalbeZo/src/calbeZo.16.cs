@@ -472,8 +472,7 @@ namespace CalbeZo
         /// <summary>
         /// This is the SQL Server version of the loader. Every column is checked for DBNull and for
         /// empty text before it is converted, so a missing value gets a default instead of dropping
-        /// the row. There is no per-row try block, so an exception ends the whole load. This method
-        /// does not raise SearchFinishedDelegate and does not post the final status.
+        /// the row. There is no per-row try block, so an exception ends the whole load.
         /// </summary>
         public void get_Million_Data(SqlDataReader sqlReader)
         {
@@ -847,6 +846,12 @@ namespace CalbeZo
                     
                     sqlReader.Close();
                 }
+
+                // As the Access loader: the final count, then the UI is told that loading has finished.
+                sMsg1 = bLoadCustom ? getcultureText(langfile, "NGRestore", "toolStripStatusLabel32", "Select files to restore") : "Select files to restore";
+                sMsg2 = bLoadCustom ? " " + getcultureText(langfile, "NGRestore", "msgfileselection2", "Files") + ")" : " Files)";
+                NGrestoreUI.AddStatus(sMsg1 + " (" + lCount + sMsg2);
+                NGrestoreUI.SearchFinishedDelegate();
             }
             catch (Exception ex)
             {

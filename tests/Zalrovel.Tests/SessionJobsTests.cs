@@ -191,8 +191,8 @@ namespace Zalrovel.Tests
         }
 
         /// <summary>The restore window as rbClient opens it; search(date, latest only, from, to) lists the versions it finds as "file session"
-        /// once the window's search state is <paramref name="searched"/>.</summary>
-        static void InRestoreWindow(Action<Func<string, bool, DateTime, DateTime, string[]>> use, string searched = "")
+        /// once the window's search has finished.</summary>
+        static void InRestoreWindow(Action<Func<string, bool, DateTime, DateTime, string[]>> use)
         {
             Restore.UIControls.Manager.RUN_Via_SourceCode = true;
             using (CalbeZo.calbeZo window = new CalbeZo.calbeZo())
@@ -208,7 +208,7 @@ namespace Zalrovel.Tests
                     ((DateTimePicker)c("dtpFrom")).Value = from;
                     ((DateTimePicker)c("dtpTo")).Value = to;
                     ((Button)c("btnSearch")).PerformClick();
-                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == searched && ui.cRestoreList.Count > 0);
+                    Pump(() => Restore.UIControls.Manager.ENH_SubStatus == "" && ui.cRestoreList.Count > 0);
                     return ui.cRestoreList.Select(r => Path.GetFileName(r.FileName.Replace('\\', '/')) + " " + r.Ext).OrderBy(r => r).ToArray();
                 });
             }
@@ -261,8 +261,8 @@ namespace Zalrovel.Tests
                 string log = t.Run();
                 Assert.True(File.Exists(Path.Combine(alice, "001", "backup!mdf{1}(B).001")), log);
                 // the converted client's restore window finds the session's files by their day (SQL Server keeps the text the engine
-                // writes as dates); its SQL Server loader leaves the search state at "Start_Search Started" (it raises no SearchFinished)
-                InRestoreWindow(search => Assert.Equal(new[] { "file1.txt 001", "file2.txt 001", "file3.txt 001" }, search("On", false, DateTime.Today, DateTime.Today)), "Start_Search Started");
+                // writes as dates) and finishes its search
+                InRestoreWindow(search => Assert.Equal(new[] { "file1.txt 001", "file2.txt 001", "file3.txt 001" }, search("On", false, DateTime.Today, DateTime.Today)));
                 // the client's database is lost: garleRix's disaster recovery with SQL Server, as its wizard calls it with its boxes
                 File.Move(Path.Combine(sql, "RBBACKUP.mdf"), Path.Combine(t.work, "lost.mdf"));
                 string temp = Path.Combine(t.work, "dr");
