@@ -243,7 +243,7 @@ public class MenuTests : IDisposable
         // Settings KeyEscrow (the engine's flag too) is True unless set otherwise
         Assert.True((bool)f.GetType().GetMethod("CreateEscrow", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { "key12345", 0 }));
         Assert.Contains("Encryption Key (ASCII):  key12345", File.ReadAllText(Path.Combine(dir, "Recover.clr")));
-        string escrow = File.ReadAllText(Path.Combine(dir, "Escrow.dat"));
+        string escrow = File.ReadAllText(Path.Combine(dir, "escrow.dat"));
         Assert.NotEqual("", escrow);
         Assert.DoesNotContain("key12345", escrow);
     }
