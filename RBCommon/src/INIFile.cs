@@ -17,10 +17,12 @@ public class INIFile
         path = INIPath;
     }
 
-    /// <summary>Writes Key=Value in [Section]; the file and the section are made when missing.</summary>
+    /// <summary>Writes Key=Value in [Section]; the file and the section are made when missing. A write that fails (the file
+    /// open elsewhere) is left undone without an exception, as WritePrivateProfileString returns 0.</summary>
     public void IniWriteValue(string Section, string Key, string Value)
     {
         lock (oLock)
+        try
         {
             Encoding enc;
             var lines = Load(out enc);
@@ -43,6 +45,9 @@ public class INIFile
             while (end > start && lines[end - 1].Trim().Length == 0) end--;
             lines.Insert(end, entry);
             Save(lines, enc);
+        }
+        catch (IOException)
+        {
         }
     }
 
