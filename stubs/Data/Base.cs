@@ -234,6 +234,7 @@ namespace DataStandIn
                     using (cmd)
                     {
                         int count = cmd.ExecuteNonQuery();
+                        Engine.JetViewNames(Conn.Db, sql);
                         return new StandInReader(null, null, close, Regex.IsMatch(sql, @"^\s*(CREATE|DROP|ALTER)\b", RegexOptions.IgnoreCase) ? 0 : count);
                     }
                 }

@@ -626,6 +626,25 @@ namespace DataStandIn
                 "CREATE TRIGGER [" + table + "_update_dates] AFTER UPDATE OF " + string.Join(", ", cols) + " ON [" + table + "] BEGIN " + set);
         }
 
+        /// <summary>Jet names a saved query's column after the column it selects, where SQLite names a column that a parenthesized
+        /// join holds twice "name:1": such a view is made again with Jet's names.</summary>
+        internal static void JetViewNames(SqliteConnection db, string sql)
+        {
+            var m = Regex.Match(sql, @"^\s*CREATE\s+VIEW\s+(\[[^\]]*\]|\w+)\s+AS\b(.*)$", I | RegexOptions.Singleline);
+            if (!m.Success) return;
+            var cols = new List<string>();
+            try
+            {
+                using (var cmd = new SqliteCommand("PRAGMA table_info(" + m.Groups[1].Value + ")", db))
+                using (var r = cmd.ExecuteReader())
+                    while (r.Read()) cols.Add(r.GetString(1));
+            }
+            catch (SqliteException) { return; }   // a saved query over what is not there yet stays as saved, as Jet keeps it
+            var names = cols.Select(c => Regex.Replace(c, @":\d+$", "")).ToList();
+            if (names.SequenceEqual(cols) || names.Distinct(StringComparer.OrdinalIgnoreCase).Count() < names.Count) return;
+            Run(db, "DROP VIEW " + m.Groups[1].Value + "; CREATE VIEW " + m.Groups[1].Value + "(" + string.Join(", ", names.Select(c => "[" + c + "]")) + ") AS" + m.Groups[2].Value);
+        }
+
         static DataTable Query(string masked, List<string> lits, Outcome o)
         {
             using (var cmd = Prepare(Unmask(masked, lits), o))
