@@ -331,7 +331,7 @@ namespace CalbeZo
                                 sSQL = sSQL + "First(FullCatalog.StoreMethod) AS StoreMethod, First(FullCatalog.StoreName) AS StoreName, ";
                                 sSQL = sSQL + "First(FullCatalog.LPathID) AS LPathID, First(FullCatalog.SetName) AS SetName, First(FullCatalog.SubFolder) AS SubFolder, First(FullCatalog.FullPFolder) AS FullPFolder, ";
                                 sSQL = sSQL + "First(FullCatalog.Plugin) AS Plugin, First(FullCatalog.PatchName) AS PatchName, First(FullCatalog.DependentFolder) as DependentFolder, First(FullCatalog.Patch) AS Patch, First(FullCatalog.EncryptMethod) AS EncryptMethod, ";
-                                sSQL = sSQL + "First(FullCatalog.[Delete]) AS [Delete], First(FullCatalog.[FileIndex]) AS [FileIndex], ";
+                                sSQL = sSQL + "First(FullCatalog.[Delete]) AS [Delete], First(FullCatalog.[FileIndex]) AS [FileIndex], First(FullCatalog.BackupLocation) AS BackupLocation, ";
                                 sSQL = sSQL + "First(FullCatalog.[SourceFolder]) AS [SourceFolder], First(FullCatalog.[SourceFile]) AS [SourceFile] ";
                                 
                                 // The join on ID keeps one catalog row per OrigName: the row whose
@@ -537,7 +537,7 @@ namespace CalbeZo
                                 sSQL = sSQL + "First(FullCatalogBySet.StoreMethod) AS StoreMethod, First(FullCatalogBySet.StoreName) AS StoreName, ";
                                 sSQL = sSQL + "First(FullCatalogBySet.LPathID) AS LPathID, First(FullCatalogBySet.SetName) AS SetName, First(FullCatalogBySet.FullPFolder) AS FullPFolder, ";
                                 sSQL = sSQL + "First(FullCatalogBySet.Plugin) AS Plugin, First(FullCatalogBySet.PatchName) AS PatchName, First(FullCatalogBySet.DependentFolder) as DependentFolder, First(FullCatalogBySet.Patch) AS Patch, First(FullCatalogBySet.SubFolder) AS SubFolder, First(FullCatalogBySet.EncryptMethod) AS EncryptMethod, ";
-                                sSQL = sSQL + "First(FullCatalogBySet.[Delete]) AS [Delete], First(FullCatalogBySet.[FileIndex]) AS [FileIndex], ";
+                                sSQL = sSQL + "First(FullCatalogBySet.[Delete]) AS [Delete], First(FullCatalogBySet.[FileIndex]) AS [FileIndex], First(FullCatalogBySet.BackupLocation) AS BackupLocation, ";
                                 sSQL = sSQL + "First(FullCatalogBySet.[SourceFolder]) As [SourceFolder], First(FullCatalogBySet.[SourceFile]) As [SourceFile] ";                               
 
                                 // The FullCatalogBySet view feeds qryGetLatestBySet, so the newest

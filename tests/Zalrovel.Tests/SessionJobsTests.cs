@@ -190,6 +190,24 @@ namespace Zalrovel.Tests
             });
         }
 
+        /// <summary>The delete window as rbClient's Options > Delete opens it: "Latest versions only" lists each file's newest version.</summary>
+        [Fact]
+        public void DeleteWindowListsTheLatestVersionsAcrossTheNewYear()
+        {
+            RunOn("2026-12-30");
+            string log = RunOn("2027-01-02", true);
+            Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 1, log);
+            using (RBDeleteControl.rbDeleteControl window = new RBDeleteControl.rbDeleteControl())
+            {
+                window.Show();
+                Application.DoEvents();
+                Delete.UIControls.RestoreUI ui = (Delete.UIControls.RestoreUI)typeof(RBDeleteControl.rbDeleteControl).GetField("RBrestoreUI", TargetTests.Own).GetValue(window);
+                ((CheckBox)typeof(Delete.UIControls.RestoreUI).GetField("chkLatest", TargetTests.Own).GetValue(ui)).Checked = true;
+                ((Button)typeof(Delete.UIControls.RestoreUI).GetField("btnSearch", TargetTests.Own).GetValue(ui)).PerformClick();
+                Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, ui.cRestoreList.Select(r => Path.GetFileName(r.FileName.Replace('\\', '/')) + " " + r.Ext).OrderBy(r => r));
+            }
+        }
+
         /// <summary>The restore window as rbClient opens it; search(date, latest only, from, to) lists the versions it finds as "file session"
         /// once the window's search has finished.</summary>
         static void InRestoreWindow(Action<Func<string, bool, DateTime, DateTime, string[]>> use)
