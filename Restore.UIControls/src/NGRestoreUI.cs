@@ -264,7 +264,7 @@ namespace Restore.UIControls
         }
 
         /// <summary>The search rows of the chosen set, name mask and date for calbeZo's get_Million_Data: the catalog
-        /// columns with OrigName and SetName; "Latest versions only" keeps the newest row of each file.</summary>
+        /// columns with OrigName and SetName; "Latest versions only" keeps the newest row of each file within the dates.</summary>
         private string SearchSql(out List<object> args)
         {
             args = new List<object>();
@@ -272,12 +272,17 @@ namespace Restore.UIControls
             if (Manager.Filters_SetName != "" && Manager.Filters_SetName != "All") { sql += " AND [SetNames].[Name] = @set"; args.Add("@set"); args.Add(Manager.Filters_SetName); }
             if (Manager.Filters_Filename != "") { sql += " AND [Catalog].[Filename] LIKE @mask"; args.Add("@mask"); args.Add("%" + Manager.Filters_Filename.Replace("*", "%") + "%"); }
             string d = Manager.Filters_Date;
+            int at = sql.Length, n = args.Count;
             if (d == "On") { sql += " AND [Catalog].[DateStamp] >= @d1 AND [Catalog].[DateStamp] < @d2"; args.AddRange(new object[] { "@d1", Manager.dtpFrom.Date, "@d2", Manager.dtpFrom.Date.AddDays(1) }); }
             else if (d == "Before") { sql += " AND [Catalog].[DateStamp] < @d1"; args.AddRange(new object[] { "@d1", Manager.dtpFrom.Date }); }
             else if (d == "After") { sql += " AND [Catalog].[DateStamp] >= @d1"; args.AddRange(new object[] { "@d1", Manager.dtpFrom.Date.AddDays(1) }); }
             else if (d == "Between") { sql += " AND [Catalog].[DateStamp] >= @d1 AND [Catalog].[DateStamp] < @d2"; args.AddRange(new object[] { "@d1", Manager.dtpFrom.Date, "@d2", Manager.dtpTo.Date.AddDays(1) }); }
             if (Manager.RES_OMRV)
-                sql += " AND [Catalog].[DateStamp] = (SELECT MAX(c2.[DateStamp]) FROM [Catalog] AS c2 WHERE c2.[Filename] = [Catalog].[Filename] AND c2.[SetNameID] = [Catalog].[SetNameID])";
+            {
+                // the newest version within the chosen dates
+                sql += " AND [Catalog].[DateStamp] = (SELECT MAX(c2.[DateStamp]) FROM [Catalog] AS c2 WHERE c2.[Filename] = [Catalog].[Filename] AND c2.[SetNameID] = [Catalog].[SetNameID]" + sql.Substring(at).Replace("[Catalog].", "c2.").Replace("@d", "@l") + ")";
+                for (int i = n, end = args.Count; i < end; i += 2) args.AddRange(new[] { ((string)args[i]).Replace("@d", "@l"), args[i + 1] });
+            }
             return sql + " ORDER BY [Catalog].[Filename], [Catalog].[DateStamp] DESC";
         }
 

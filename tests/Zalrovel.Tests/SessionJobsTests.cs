@@ -185,6 +185,7 @@ namespace Zalrovel.Tests
                 Assert.Equal(new[] { "file1.txt 001", "file2.txt 002", "file3.txt 001" }, search("All", true, first, first));
                 Assert.Equal(new[] { "file2.txt 002" }, search("On", false, second, second));
                 Assert.Equal(session1, search("Before", false, new DateTime(2027, 1, 1), first));
+                Assert.Equal(session1, search("Before", true, new DateTime(2027, 1, 1), first));
                 Assert.Equal(new[] { "file2.txt 002" }, search("After", false, new DateTime(2026, 12, 31), first));
                 Assert.Equal(session1, search("Between", false, first.AddDays(-1), first));
             });
