@@ -452,8 +452,10 @@ namespace ZalroVel
 					                log.WriteLog("tmrPrep_Tick-False Check [Counter.Files_Inserted] = " + Counter.Files_Inserted.ToString(), LOG3, SESSION_LOG, "P");
 					                log.WriteLog("tmrPrep_Tick-False Check [IsPrepCompleted] = " + IsPrepCompleted.ToString(), LOG3, SESSION_LOG, "P");
 					                // A completed scan that inserted no files leaves nothing to
-					                // prepare, so preparation is marked done.
-					                if (IsScanCompleted && Counter.Files_Inserted == 0) {
+					                // prepare, so preparation is marked done. A resumed run scans nothing (its
+					                // IsScanCompleted is set at its start, its count by ResumeLast's thread, which
+					                // this tick may come before): BatchPrepration ends its preparation.
+					                if (IsScanCompleted && Counter.Files_Inserted == 0 && !IsResumeLast) {
 						                IsPrepCompleted = true;
 					                }
 				                }
