@@ -17,17 +17,21 @@ namespace Notepad
             // as Notepad, the whole command line is the file name (a path with spaces comes unquoted, in several arguments)
             string file = string.Join(" ", args);
             TextBox text = new TextBox { Multiline = true, ReadOnly = true, WordWrap = false, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericMonospace, 10) };
-            try
-            {
-                if (file != "") text.Text = File.ReadAllText(file);
-            }
-            catch (Exception ex)
-            {
-                text.Text = ex.Message;
-            }
             Form form = new Form { Text = (file == "" ? "Untitled" : Path.GetFileName(file)) + " - Notepad", ClientSize = new Size(800, 600) };
             form.Controls.Add(text);
-            form.Shown += (s, e) => text.Select(0, 0);
+            // the text goes in once the window shows: Mono's TextBox fills a shown box several times faster (a session log of 300 KB)
+            form.Shown += (s, e) =>
+            {
+                try
+                {
+                    if (file != "") text.Text = File.ReadAllText(file);
+                }
+                catch (Exception ex)
+                {
+                    text.Text = ex.Message;
+                }
+                text.Select(0, 0);
+            };
             Application.Run(form);
         }
     }
