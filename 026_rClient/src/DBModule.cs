@@ -334,7 +334,9 @@ namespace rClient
             return dt.Rows.Count > 0 ? Convert.ToString(dt.Rows[0][0]) : "";
         }
 
-        /// <summary>Loads the set's BackupSet rows into Global.lstCBUSetItem, with its AutoSelect and type.</summary>
+        /// <summary>Loads the set's BackupSet rows into Global.lstCBUSetItem, with its AutoSelect and type. The WILDCARDS rows
+        /// (Preferences' exclusion masks, Status 0) stay out of the selection, as the engine's selection readers leave them:
+        /// SaveBUItems deletes a Status-0 item that is not USER_TYPE.</summary>
         public static void LoadGlobalArray(int lngSetID)
         {
             Global.lstCBUSetItem.Clear();
@@ -342,7 +344,7 @@ namespace rClient
             CBUSet.BUType = GetCBUType(lngSetID);
             DataTable dt = Query("SELECT [AutoSelect] FROM [SetNames] WHERE [ID] = @p0", lngSetID);
             CBUSet.AutoSelect = dt.Rows.Count > 0 && dt.Rows[0][0] != DBNull.Value && Convert.ToInt32(dt.Rows[0][0]) != 0;
-            foreach (DataRow r in Query("SELECT [ID], [FilePath], [FileName], [FileExt], [Type], [Status] FROM [BackupSet] WHERE [SetNameID] = @p0 ORDER BY [ID]", lngSetID).Rows)
+            foreach (DataRow r in Query("SELECT [ID], [FilePath], [FileName], [FileExt], [Type], [Status] FROM [BackupSet] WHERE [SetNameID] = @p0 AND [FilePath] <> 'WILDCARDS' ORDER BY [ID]", lngSetID).Rows)
                 CBUSet.BUItemLoad(Convert.ToInt32(r["ID"]), Convert.ToString(r["FilePath"]), Convert.ToString(r["FileName"]), Convert.ToString(r["FileExt"]),
                     r["Type"] == DBNull.Value ? 0 : Convert.ToInt32(r["Type"]), r["Status"] == DBNull.Value ? 0 : Convert.ToInt32(r["Status"]));
         }

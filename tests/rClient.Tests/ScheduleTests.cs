@@ -443,6 +443,23 @@ public class ScheduleTests : IDisposable
         Assert.Equal("*.doc", Rows("[FileName]", "BackupSet").Rows.Cast<DataRow>().Single()[0]);
     }
 
+    // the masks Preferences saved stay when the main window, opened on the set after, saves its selection in the schedule's Apply
+    [Fact]
+    public void Preferences_ExclusionMasks_StayAfterTheSchedulesApply()
+    {
+        frmpreferences f = Open<frmpreferences>();
+        Get<RichTextBox>(f, "rchTxtWildcardFileExclusions").Text = "*.tmp";
+        Get<RichTextBox>(f, "rchtxtWildcardFolderExclusions").Text = "cache";
+        foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
+            Get<TextBox>(f, v.Item1).Text = v.Item2;
+        Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
+        f.Dispose();
+
+        ServerScheduleApplied(out _);
+        DataTable masks = new DBModule().get_Data("SELECT [FileName] FROM [BackupSet] WHERE [SetNameID] = " + setId + " AND [FilePath] = 'WILDCARDS' ORDER BY [FileName]");
+        Assert.Equal(new[] { "*.tmp", "?cache?" }, masks.Rows.Cast<DataRow>().Select(r => (string)r[0]));
+    }
+
     [Fact]
     public void Preferences_CreateSupportPack_OpensSendDiagnostics()
     {
