@@ -79,7 +79,7 @@ namespace DataStandIn
             {
                 string n = Path.GetFileNameWithoutExtension(file).Replace("'", "''"), f = file.Replace("'", "''");
                 Run(c, "PRAGMA foreign_keys=ON; CREATE TABLE IF NOT EXISTS __procs(name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);" +
-                    "CREATE TEMP TABLE sysdatabases(name TEXT, dbid INTEGER, database_id INTEGER, filename TEXT);" +
+                    "CREATE TEMP TABLE sysdatabases(name TEXT, dbid INTEGER, database_id INTEGER, filename TEXT, recovery_model_desc TEXT);" +
                     "CREATE TEMP VIEW sysobjects AS SELECT name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS type, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype, rowid AS id FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_%' ESCAPE '!' UNION ALL SELECT name, 'P', 'P', -rowid FROM main.__procs;" +
                     "CREATE TEMP VIEW sys_objects AS SELECT name, id AS object_id, type FROM sysobjects;" +
                     "CREATE TEMP VIEW sys_views AS SELECT name, id AS object_id FROM sysobjects WHERE type = 'V';" +
@@ -99,12 +99,27 @@ namespace DataStandIn
             Run(c, "DELETE FROM temp.sysdatabases");
             int id = 0;
             foreach (var d in Databases())
-                using (var cmd = new SqliteCommand("INSERT INTO temp.sysdatabases VALUES (@n, @i, @i, @f)", c))
+                // the recovery model SQL Server gives a new database (model's): FULL
+                using (var cmd = new SqliteCommand("INSERT INTO temp.sysdatabases VALUES (@n, @i, @i, @f, 'FULL')", c))
                 {
                     cmd.Parameters.Add(new SqliteParameter("@n", d)); cmd.Parameters.Add(new SqliteParameter("@i", ++id));
                     cmd.Parameters.Add(new SqliteParameter("@f", DbFile(d)));
                     cmd.ExecuteNonQuery();
                 }
+        }
+
+        /// <summary>msdb, the database where the server keeps its backup history (backupset: a row each BACKUP), attached to a
+        /// connection whose statement names it.</summary>
+        static void Msdb(SqliteConnection c)
+        {
+            using (var cmd = new SqliteCommand("SELECT 1 FROM pragma_database_list WHERE name = 'msdb'", c))
+                if (cmd.ExecuteScalar() != null) return;
+            using (var cmd = new SqliteCommand("ATTACH DATABASE @f AS msdb", c))
+            {
+                cmd.Parameters.Add(new SqliteParameter("@f", DbFile("msdb")));
+                cmd.ExecuteNonQuery();
+            }
+            Run(c, "CREATE TABLE IF NOT EXISTS msdb.backupset(database_name TEXT COLLATE NOCASE, type TEXT, checkpoint_lsn INTEGER, database_backup_lsn INTEGER, backup_finish_date TEXT)");
         }
 
         internal static object ToDb(object v, bool jet)
@@ -414,6 +429,7 @@ namespace DataStandIn
         {
             db = db ?? o.Conn.Db;
             if (Regex.IsMatch(translated, @"\bsysdatabases\b", I)) RefreshDatabases(db);
+            if (Regex.IsMatch(Mask(translated, new List<string>()), @"\bmsdb\s*\.", I)) Msdb(db);
             var cmd = new SqliteCommand(translated, db);
             foreach (var name in Regex.Matches(Mask(translated, new List<string>()), @"(?<![@\w])@(\w+)").Cast<Match>().Select(x => x.Groups[1].Value).Distinct(StringComparer.OrdinalIgnoreCase))
                 cmd.Parameters.Add(new SqliteParameter("@" + name, name == "__rowcount" ? o.RowCount : o.Vars.TryGetValue(name, out var v) ? ToDb(v, false) : DBNull.Value));
@@ -544,13 +560,31 @@ namespace DataStandIn
                 string disk = LocalPath(Convert.ToString(Eval(m.Groups[5].Value, o)));
                 if (m.Groups[3].Success)
                 {
-                    string f = DbFile(m.Groups[3].Value);
+                    string f = DbFile(m.Groups[3].Value), name = Path.GetFileNameWithoutExtension(f);
                     if (!File.Exists(f)) throw conn.Error("Database '" + DbName(m.Groups[3].Value) + "' does not exist. Make sure that the name is entered correctly.", 911);
+                    // D full, I differential, L log; a differential and a log backup rest on the last full (its checkpoint LSN)
+                    string type = m.Groups[2].Value.ToUpper() == "LOG" ? "L" : Regex.IsMatch(text.Substring(m.Length), @"\bDIFFERENTIAL\b", I) ? "I" : "D";
+                    Msdb(conn.Db);
+                    object full;
+                    using (var cmd = new SqliteCommand("SELECT checkpoint_lsn FROM msdb.backupset WHERE database_name = @n AND type = 'D' ORDER BY rowid DESC LIMIT 1", conn.Db))
+                    {
+                        cmd.Parameters.Add(new SqliteParameter("@n", name));
+                        full = cmd.ExecuteScalar();
+                    }
+                    if (full == null && type == "I") throw conn.Error("Cannot perform a differential backup for database \"" + name + "\", because a current database backup does not exist.", 3035);
+                    if (full == null && type == "L") throw conn.Error("BACKUP LOG cannot be performed because there is no current database backup.", 4214);
                     File.Delete(disk);
                     using (var src = f == conn.DbFile ? null : Open(f, false))
                     using (var cmd = new SqliteCommand("VACUUM INTO @disk", src ?? conn.Db))
                     {
                         cmd.Parameters.Add(new SqliteParameter("@disk", disk));
+                        cmd.ExecuteNonQuery();
+                    }
+                    // the history row: each backup takes a checkpoint at a log sequence number past the database's last
+                    using (var cmd = new SqliteCommand("INSERT INTO msdb.backupset SELECT @n, @t, COALESCE(MAX(checkpoint_lsn), 0) + 1, @full, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime') FROM msdb.backupset WHERE database_name = @n", conn.Db))
+                    {
+                        cmd.Parameters.Add(new SqliteParameter("@n", name)); cmd.Parameters.Add(new SqliteParameter("@t", type));
+                        cmd.Parameters.Add(new SqliteParameter("@full", full ?? DBNull.Value));
                         cmd.ExecuteNonQuery();
                     }
                 }
