@@ -81,7 +81,7 @@ namespace Zalrovel.Tests
         DataRow[] Run(int set, out string log)
         {
             log = (string)typeof(BackupJobTests).GetMethod("Run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env, new object[] { new[] { set.ToString(), "N" } });
-            return new rClient.DBModule().get_Data("SELECT [Filename], [Plugin] FROM [Catalog] WHERE [Status] = 2 AND [SetNameID] = " + set).Rows.Cast<DataRow>().ToArray();
+            return new rClient.DBModule().get_Data("SELECT [Filename], [Plugin], [OrigSize], [DependentFolder] FROM [Catalog] WHERE [Status] = 2 AND [SetNameID] = " + set).Rows.Cast<DataRow>().ToArray();
         }
 
         /// <summary>The store files the server keeps for the account.</summary>
@@ -155,7 +155,7 @@ namespace Zalrovel.Tests
             {
                 // the OneDrive folder included as the folder tree gives it
                 rClient.CBUSet.ChangeStatus(Path.GetDirectoryName(onedrive).Replace('/', '\\'), "OneDrive - Contoso", "", 2, 2, 0, true);
-                rClient.DBModule.SaveSet(1, 3, false);
+                rClient.DBModule.SaveSet(1, rClient.DBModule.GetCBUType(1), false);
                 using (rClient.frmRbclient f = ClientWindow.Open())
                 {
                     Assert.Equal(new[] { "hr", "sales" }, ClientWindow.OpenNode(f, "PostgreSQL Server", d => { if (d is rClient.frmPSQLLogin) ClientWindow.Login(d, "txtServer", "localhost", "txtPort", DbServers.PgPort.ToString(), "txtUser", "postgres", "txtPassword", "pgpw"); }).OrderBy(n => n));
@@ -182,8 +182,11 @@ namespace Zalrovel.Tests
                 Assert.Contains("1\tpen", dump("PostgreSQL"));
                 Assert.Contains("INSERT INTO `items` VALUES", dump("MySQL"));
                 string bak = Path.Combine(work, "F-Payroll.bak");
-                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)cat.First(r => ((string)r["Filename"]).EndsWith("Payroll.rbsqlx"))["Filename"]))
+                DataRow payroll = cat.First(r => ((string)r["Filename"]).EndsWith("Payroll.rbsqlx"));
+                using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)payroll["Filename"]))
                 using (Stream z = zip.Entries.Single(e => e.Name == "F-Payroll.rbsql").Open()) using (Stream b = File.Create(bak)) z.CopyTo(b);
+                // catalogued with the size of the database backup it holds
+                Assert.True(new FileInfo(bak).Length == Convert.ToInt64(payroll["OrigSize"]), log);
                 using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection("Server=(local);Integrated security=SSPI;database=master"))
                 {
                     c.Open();
@@ -191,6 +194,9 @@ namespace Zalrovel.Tests
                     c.ChangeDatabase("Payroll2");
                     Assert.Equal("pen", new System.Data.SqlClient.SqlCommand("SELECT Item FROM Pay WHERE ID = 1", c).ExecuteScalar());
                 }
+                // the next session finds the full backup's stamp and takes a differential on it
+                cat = Run(1, out log);
+                Assert.True(cat.Any(r => ((string)r["Filename"]).EndsWith("Payroll.rbsqlx") && (string)r["DependentFolder"] != "Full"), log);
             }
             finally
             {
