@@ -161,15 +161,16 @@ namespace ZalroVel
 
                             // The resume values are read after the bit clearing above. A resumed
                             // BackupLocation therefore keeps every destination bit it was saved
-                            // with, whatever bCloudServices and bLocalTransfer say now.
+                            // with, whatever bCloudServices and bLocalTransfer say now; a file
+                            // without them keeps the schedule's, as when there is no file.
                             if (IsResumeLast)
                             {
                                 if (System.IO.File.Exists(AppendBS(gsClientPath) + "%session$info.ini"))
                                 {
                                     log.WriteLog("get_Schedule_Info() Check BackupLocation from sessioninfo : ", LOG3, SESSION_LOG, "S");
                                     INIFile objSesInfoIni = new INIFile(AppendBS(gsClientPath) + "%session$info.ini");
-                                    Sch_Prop.BackupLocation = objSesInfoIni.IniReadValue("Session", "BLocation");
-                                    Sch_Prop.CloudBackupLocation = objSesInfoIni.IniReadValue("Session", "CloudBackupLocation");
+                                    Sch_Prop.BackupLocation = objSesInfoIni.IniReadValue("Session", "BLocation", Sch_Prop.BackupLocation);
+                                    Sch_Prop.CloudBackupLocation = objSesInfoIni.IniReadValue("Session", "CloudBackupLocation", Sch_Prop.CloudBackupLocation);
                                     log.WriteLog("get_Schedule_Info() Resume BackupLocation : " + Sch_Prop.BackupLocation.ToString(), LOG3, SESSION_LOG, "S");
                                 }
                             }
