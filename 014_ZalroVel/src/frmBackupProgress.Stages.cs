@@ -206,7 +206,7 @@ namespace ZalroVel
                     objRBSyncPurge.Start_Sync(BackupSet_Info.SetNameID, BackupSet_Info.Next_Extension);
                     NSync_Progress = "Completed";
                 }
-                if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
+                Update_BackupAudit();
                 UpdateToolStripStatus("Compressing Catalog...");
                 // the transfer stage dropped objTransfer; the catalog send uses it (as tmr_Progress_Tick makes it on first use)
                 if (objTransfer == null) ServerTransfer_For_SendDB();
@@ -215,8 +215,9 @@ namespace ZalroVel
                 // does: a resumed session of the same extension zips its own copy under that name
                 if (File.Exists(sEncryptedFilepath)) File.Delete(sEncryptedFilepath);
                 ST_TransCompleted = true;
-                UpdateToolStripStatus(sBackupProgressStatus.ToUpper() == "CANCEL" ? "Backup cancelled." : "Backup completed.");
-                log.WriteLog("Backup completed - " + BackupSet_Info.BackupSetName, LOG0, BACKUP_LOG, "T");
+                bool bCancelled = sBackupProgressStatus.ToUpper() == "CANCEL";
+                UpdateToolStripStatus(bCancelled ? "Backup cancelled." : "Backup completed.");
+                log.WriteLog((bCancelled ? "Backup cancelled - " : "Backup completed - ") + BackupSet_Info.BackupSetName, LOG0, BACKUP_LOG, "T");
                 // View Logs (get_Exception_Info) with the count of the session's exceptions
                 lnkViewLogs.Text = "Exception(s): " + RBScanningDAL.get_Data("SELECT [ID] FROM [BackupAuditLog] WHERE [SetNameID] = ? AND [Extension] = ?", "BackupAuditLog",
                     BackupSet_Info.SetNameID, BackupSet_Info.Next_Extension.Replace("/", "")).Rows.Count;
@@ -231,15 +232,24 @@ namespace ZalroVel
             }
         }
 
-        /// <summary>The BackupAudit status of the run: 6 done, 4 scanned, 1 running.</summary>
+        /// <summary>The BackupAudit row of the run at its end.</summary>
         private void UpdateBackupStatus()
         {
             // CallSyncProcess (which then stops tmr_Progress, or tmrSynch_Tick does) comes up to a second after the last progress tick: one more tick
             // brings the window's figures and the BA_ counters to the session's end values before its row is closed (Status 6
             // rows are not written again)
             tmr_Progress_Tick(this, EventArgs.Empty);
-            BA_Status = isTransCompleted ? 6 : IsScanCompleted ? 4 : 1;
-            if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
+            Update_BackupAudit();
+        }
+
+        /// <summary>Writes the BackupAudit row with the status Update_BackupAudit_MDB/SQL give it (6 done, 4 scanned, 1 running). A cancelled
+        /// run has not finished (Resume Last sends the rest): its row keeps the status of an unfinished one, which the resume's update closes.</summary>
+        private void Update_BackupAudit()
+        {
+            bool bDone = isTransCompleted;
+            isTransCompleted = bDone && sBackupProgressStatus.ToUpper() != "CANCEL";
+            try { if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL(""); }
+            finally { isTransCompleted = bDone; }
         }
 
         /// <summary>Refreshes the session figures in %session$info.ini before it is sent.</summary>

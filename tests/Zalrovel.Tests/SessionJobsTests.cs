@@ -151,7 +151,7 @@ namespace Zalrovel.Tests
             Assert.InRange(TargetTests.Stored(session).Length, 1, 302);
             using (Process p = t.env.Start("1", "R"))
             {
-                for (int i = 0; i < 120 && t.env.Logs().Split(new[] { done }, StringSplitOptions.None).Length < 3; i++) System.Threading.Thread.Sleep(1000);
+                for (int i = 0; i < 120 && !t.env.Logs().Contains(done); i++) System.Threading.Thread.Sleep(1000);
                 p.Kill();
                 p.WaitForExit();
             }
@@ -162,6 +162,9 @@ namespace Zalrovel.Tests
             Assert.Equal(303, cat.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Filename"])).Distinct().Count());
             Assert.Equal(303, cat.Rows.Count);
             Assert.DoesNotContain("Excp(Compress_File)", log);
+            // the cancelled session's log tells it; the resume closes the session's audit row with what was sent
+            Assert.Contains("Backup cancelled - Documents", log);
+            Assert.Equal(new[] { 6, 303 }, Query("SELECT [Status], [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0].ItemArray.Select(Convert.ToInt32));
         }
 
         /// <summary>A session of set 1 on the given day (its clock moved there); file2 changed first when asked.</summary>
@@ -368,7 +371,8 @@ namespace Zalrovel.Tests
             TargetTests.Set(f, "bTransferRunning", false);
             TargetTests.Handler(f, "tmrTransfer_Tick");
             Assert.True(((Timer)TargetTests.Get(f, "tmrSynch")).Enabled);
-            Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
+            // a cancelled session is unfinished (scanned): Resume Last closes its row
+            Assert.Equal(4, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
             using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
                 Assert.Equal("True", k.GetValue("BCComplete"));
         }
