@@ -34,6 +34,13 @@ namespace ZalroVel
             try
             {
                 if (string.IsNullOrEmpty(DBConn.DBTempName)) DBConn.DBTempName = "DBTemp.mdb";
+                // a fresh session drops the set's unfinished one, as get_BackupSetUpINI_Info drops the SQL temp databases
+                // (Drop_SQLTempDB): its transaction databases go, and Resume Last with them (this session selects their files again)
+                foreach (string sOld in Directory.Exists(DBConn.DBTempPath) ? Directory.GetFiles(DBConn.DBTempPath, BackupSet_Info.SetNameID + "_*.mdb") : new string[0])
+                {
+                    try { File.Delete(sOld); log.WriteLog("DELE(unfinished) - " + Path.GetFileName(sOld), LOG2, SESSION_LOG, "S"); }
+                    catch (Exception ex) { log.WriteLog("Excp(Start_Scan) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
+                }
                 get_Schedule_Info();
                 get_Next_SubFolder();
                 // the session's backup log is named by its date and extension, as rbClient's Backup Logs looks for it, before the

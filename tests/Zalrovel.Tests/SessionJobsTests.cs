@@ -82,10 +82,10 @@ namespace Zalrovel.Tests
             Assert.Contains("Backup completed - Session quota limit reached.", log);
         }
 
-        [Fact]
-        public void ResumeSendsWhatTheStoppedSessionScanned()
+        /// <summary>Session 001 ended while it connects for its transfer (the server takes the connection but never answers), after its
+        /// scan; then the server answers again (the caller stops it).</summary>
+        BackupServer.FtpServer StoppedSession()
         {
-            // the server takes the connection but never answers: the session scans, hangs connecting for its transfer and is ended there
             BackupServer.FtpServer server = t.Field<BackupServer.FtpServer>("server");
             int port = server.Port;
             server.Stop();
@@ -102,6 +102,13 @@ namespace Zalrovel.Tests
             Assert.Empty(TargetTests.Stored(alice));
             server = new BackupServer.FtpServer(t.Field<string>("storage"), port);
             server.Start();
+            return server;
+        }
+
+        [Fact]
+        public void ResumeSendsWhatTheStoppedSessionScanned()
+        {
+            BackupServer.FtpServer server = StoppedSession();
             try
             {
                 // a resumed run does not close its window at the end (only a fresh scheduled run ticks "close when finished")
@@ -118,6 +125,20 @@ namespace Zalrovel.Tests
                 Assert.Contains("FILE INTEGRITY VERIFIED: " + Path.Combine(data, "file1.txt"), log);
                 Assert.Contains("Backup completed - Documents", log);
                 Assert.Equal(6, Convert.ToInt32(Query("SELECT [Status] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0]["Status"]));
+            }
+            finally { server.Stop(); }
+        }
+
+        [Fact]
+        public void NewSessionAfterAStoppedOneLeavesNothingToResume()
+        {
+            BackupServer.FtpServer server = StoppedSession();
+            try
+            {
+                // the next session (002) sends the stopped one's files; a Resume Last after it would send them again
+                string log = t.Run();
+                Assert.True(TargetTests.Stored(Path.Combine(alice, "002")).Length == 3, log);
+                Assert.Equal(0, rClient.DBModule.ResumeSet(1, false));
             }
             finally { server.Stop(); }
         }
