@@ -275,6 +275,27 @@ namespace BackupServer
             }
         }
 
+        static readonly object recordLock = new object();
+
+        // The server keeps a record of each session: a session info that comes without its record ID (none, or 0 as the
+        // client writes it when it knows none) gets the one of its session (SetID and Ext), which the client reads back
+        // (014 RCDProcess, 028 StartTransfer/StartBatchTransfer) and logs in with ("...$V.<version>[rcdid]"). The record
+        // ID is the session's line in <storage>/<name>.sessions, out of the client's sight: a new session gets the next.
+        void GiveRecordID(string stored)
+        {
+            INIFile info = new INIFile(stored);
+            string given = info.IniReadValue("Session", "RcdID"), session = info.IniReadValue("Session", "SetID") + " " + info.IniReadValue("Session", "Ext");
+            if (given != "" && given != "0") return;
+            lock (recordLock)
+            {
+                string records = Path.Combine(storage, account.Name + ".sessions");
+                List<string> known = File.Exists(records) ? File.ReadAllLines(records).ToList() : new List<string>();
+                int id = known.IndexOf(session) + 1;
+                if (id == 0) { File.AppendAllText(records, session + "\n"); id = known.Count + 1; }
+                info.IniWriteValue("Session", "RcdID", id.ToString());
+            }
+        }
+
         string Virt(string a)
         {
             List<string> parts = new List<string>();
@@ -419,6 +440,7 @@ namespace BackupServer
                     // the client sends store files under their new-extension name (store name + "1", 028 sFileExt);
                     // the server keeps them under the store name, which the client verifies, syncs and restores
                     if (Regex.IsMatch(stored, @"\.rb[a-z]*1$", RegexOptions.IgnoreCase)) { File.Delete(stored.Remove(stored.Length - 1)); File.Move(stored, stored.Remove(stored.Length - 1)); }
+                    if (string.Equals(Path.GetFileName(stored), "%session$info.ini", StringComparison.OrdinalIgnoreCase)) GiveRecordID(stored);
                     Reply("226 Transfer complete.");
                     break;
                 case "DELE": File.Delete(Existing(arg)); Reply("250 DELE command successful."); break;
