@@ -183,9 +183,10 @@ namespace Zalrovel.Tests
             Assert.Equal(303, cat.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["Filename"])).Distinct().Count());
             Assert.Equal(303, cat.Rows.Count);
             Assert.DoesNotContain("Excp(Compress_File)", log);
-            // the cancelled session's log tells it; the resume closes the session's audit row with what was sent
+            // the cancelled session's log tells it; the resume closes the session's audit row with what was sent, and with the
+            // session's record ID that the server gave its session info (the account's first)
             Assert.Contains("Backup cancelled - Documents", log);
-            Assert.Equal(new[] { 6, 303 }, Query("SELECT [Status], [Transferred] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0].ItemArray.Select(Convert.ToInt32));
+            Assert.Equal(new[] { 6, 303, 1 }, Query("SELECT [Status], [Transferred], [HostRcdID] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0].ItemArray.Select(Convert.ToInt32));
         }
 
         /// <summary>A session of set 1 on the given day (its clock moved there); file2 changed first when asked.</summary>
