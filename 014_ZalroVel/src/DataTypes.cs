@@ -157,7 +157,10 @@ namespace ZalroVel
         /// <summary>The imaging tool's config file ([BMR] Ftype), where it reports Status and Progress: beside the tool that
         /// Settings\bmrFilePath names, with the extension .ini. Read afresh by every new BMR_Info (Process_BMR_Files).</summary>
         public string BMR_INIPath => System.IO.Path.ChangeExtension(new RKey().GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "bmrFilePath", ""), ".ini");
-        public string Image_Badblocklimit, Image_Bkup_Mode, Image_Bkup_Type, Image_ForceVHDX, Image_Partitioning, Image_Retry, Image_VerboseLog;
+        public string Image_Bkup_Mode, Image_Bkup_Type, Image_Partitioning;
+        /// <summary>BackupSetUp.ini's BMR settings (get_BackupSetUpINI_Info), from the defaults it gives a missing key: a client
+        /// folder without that file takes them too.</summary>
+        public string Image_Badblocklimit = "1024", Image_ForceVHDX = "false", Image_Retry = "5", Image_VerboseLog = "false";
     }
 
     /// <summary>A BBCatalog row read back for a reverse split.</summary>
