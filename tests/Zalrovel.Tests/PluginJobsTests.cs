@@ -18,7 +18,10 @@ namespace Zalrovel.Tests
     {
         readonly BackupJobTests env = new BackupJobTests();
         readonly string app, work;
-        readonly frmBackupProgress form = new frmBackupProgress();
+        frmBackupProgress window;
+
+        /// <summary>The form, made when a test first uses it: its timers (preparation, transfer) tick in every message loop after that.</summary>
+        frmBackupProgress form => window ?? (window = new frmBackupProgress());
 
         public PluginJobsTests()
         {
@@ -26,27 +29,40 @@ namespace Zalrovel.Tests
             work = Path.GetDirectoryName(app);
         }
 
-        public void Dispose() { form.Dispose(); env.Dispose(); }
+        public void Dispose() { window?.Dispose(); env.Dispose(); }
 
         object Field(string name) => typeof(frmBackupProgress).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         void SetField(string name, object value) => typeof(frmBackupProgress).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, value);
         object Call(string method, params object[] args) => typeof(frmBackupProgress).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(form, args);
 
-        void Sql(params string[] sql)
+        /// <summary>Options &gt; Local Mirror Options (the folder), then Backup Schedule of the current set: Local ticked, Server not, Apply.</summary>
+        static void LocalMirror(string folder)
         {
-            using (OleDbConnection c = new OleDbConnection("Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + Path.Combine(app, "backup.mdb") + "; Mode=16"))
-            {
-                c.Open();
-                foreach (string s in sql) new OleDbCommand(s, c).ExecuteNonQuery();
-            }
+            rClient.frmLocalLocations l = new rClient.frmLocalLocations("LocalMirrorOption");
+            l.chkLocalMirror.Checked = true;
+            l.txtLocalPath.Text = folder;
+            System.Windows.Forms.Timer ok = new System.Windows.Forms.Timer { Interval = 50 };
+            ok.Tick += (o, e) => { if (l.Visible) { ok.Stop(); ((System.Windows.Forms.Button)l.AcceptButton).PerformClick(); } };
+            ok.Start();
+            l.ShowDialog();
+            rClient.frmBackupSchedule s = new rClient.frmBackupSchedule();
+            s.Show();
+            System.Windows.Forms.Application.DoEvents();
+            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "chkServer").Checked = false;
+            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "chkLocal").Checked = true;
+            rClient.Global.IsDirty = true;
+            s.GetType().GetMethod("btnApply_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, new object[] { null, EventArgs.Empty });
+            s.Dispose();
         }
 
 
         /// <summary>The session's set-up up to its scan (frmBackupProgress_Load, Start_Scan), with the transaction database made.</summary>
-        void StartSession(params string[] more)
+        void StartSession(params string[] more) => StartSession(1, more);
+
+        void StartSession(int set, params string[] more)
         {
             SetField("log", new LogWriter());
-            BackupSet_Info.SetNameID = 1;
+            BackupSet_Info.SetNameID = set;
             DBConn.DBTempPath = Path.Combine(app, "TempDB");
             DBConn.DBTempName = "DBTemp.mdb";
             SetField("sTrans_DB_Path", Path.Combine(app, "TempDB", "tempDB.mdb"));
@@ -103,68 +119,70 @@ namespace Zalrovel.Tests
             Assert.Contains("EXCP(ONEDRIVE DOWNLOAD FAILED) FILE: " + @"C:\Users\alice\OneDrive\Docs\Gone.xlsx", Logs());
         }
 
-        /// <summary>Writes a small program (a shell script) that stands in for a Windows host tool: it records its arguments in
-        /// &lt;path&gt;.args, then runs the commands given.</summary>
-        static void Tool(string path, string commands)
+        /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
+        string Installed(string exe)
         {
-            File.WriteAllText(path, "#!/bin/sh\nprintf '%s\\n' \"$@\" > '" + path + ".args'\n" + commands + "\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(PluginJobsTests).Assembly.Location), exe), Path.Combine(app, exe), true);
+            return Path.Combine(app, exe);
         }
 
-        void AddPlugin(string name, string ext) => Sql("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status]) VALUES (1, 'ADDED_PLUGINS', '" + name + "', '" + ext + "', 5, 2)");
-
-        /// <summary>System State (get_Included_Plugins' .rbss branch, Process_SystemState_Plugin_Files): rdll.exe in the client folder
-        /// collects the state into the item's folder ("-backup &lt;folder&gt;"), the folder is zipped into the .rbss and catalogued.</summary>
+        /// <summary>System State (get_Included_Plugins' .rbss branch, Process_SystemState_Plugin_Files): the node ticked in rbClient's
+        /// folder tree; Zalrovel.exe, as rbService starts it, has rdll.exe of the client folder collect the state into the item's
+        /// folder, zips that folder into the .rbss, sends it and catalogues it.</summary>
         [Fact]
-        public void SystemStateIsCollectedByRdllZippedAndCatalogued()
+        public void SystemStateTickedInRbClientIsCollectedByRdllZippedSentAndCatalogued()
         {
-            string rbss = Path.Combine(app, "Temp", "SystemState", "System State.rbss"), folder = rbss.Substring(0, rbss.Length - 5);
-            Tool(Path.Combine(app, "rdll.exe"), "mkdir -p \"$2\" && echo hive > \"$2/SYSTEM\"");
-            StartSession();
-            AddPlugin(rbss, ".rbss");
-            Call("get_Included_Plugins");
-            Assert.True(File.Exists(Path.Combine(app, "rdll.exe.args")), Logs());
-            Assert.Equal("-backup\n" + folder + "\n", File.ReadAllText(Path.Combine(app, "rdll.exe.args")));
-            Assert.True(Catalog().Rows.Cast<DataRow>().Any(r => (string)r["Filename"] == rbss), Logs());
-            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(rbss))
-                Assert.Equal("SYSTEM", zip.Entries.Single().FullName);
-            Assert.False(Directory.Exists(folder));
-        }
-
-        /// <summary>Full image (get_Included_Plugins' .vhd branch, Process_BMR_Files, Backup_BMRFiles): the imaging tool that
-        /// Settings\bmrFilePath names images the volume into the local mirror's session folder, reports success in its .ini beside
-        /// it, and the image is catalogued for transfer; the volume's size comes from the drive list (update_BMR_Mode).</summary>
-        [Fact]
-        public void FullImageRunsTheImagingToolAndIsCatalogued()
-        {
-            string tool = Path.Combine(app, "imaging.exe"), mirror = Path.Combine(work, "mirror"), drive = DriveInfo.GetDrives().First(d => d.IsReady && d.DriveType == DriveType.Fixed).Name.TrimEnd('\\');
-            Tool(tool, "t=$(printf '%s' \"$2\" | tr '\\\\' /)\nmkdir -p \"$(dirname \"$t\")\" && echo image > \"$t\"\n" +
-                "printf '[BMR]\\nStatus=Backup operation finished successfully!\\nProgress=100.00%%\\nFtype=VHD\\n' > '" + Path.ChangeExtension(tool, ".ini") + "'");
-            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
+            Installed("rdll.exe");
+            string images = ClientWindow.Images();
+            try
             {
-                k.SetValue("bmrFilePath", tool);
-                k.SetValue("LocalTransferPath", mirror);
+                // the plug-in as its installer registers it; its node and item in the window, included and saved
+                ClientWindow.Plugin(app, "System State", "rdll", null, null);
+                using (rClient.frmRbclient f = ClientWindow.Open())
+                {
+                    Assert.Equal(new[] { "System State" }, ClientWindow.OpenNode(f, "System State"));
+                    ClientWindow.Include(f, "System State");
+                    ClientWindow.Close(f);
+                }
             }
-            Sql("UPDATE [Schedule] SET [BackupLocation] = '0100'");
-            // rbClient's BackupSetUp.ini in the client folder, as frmBackupProgress_Load finds it
-            File.WriteAllText(Path.Combine(app, "BackupSetUp.ini"), "[NGClient]\n");
-            BackupSetUp_INI_Info.BackupSetUpINI_Name = "BackupSetUp.ini";
-            BackupSetUp_INI_Info.BackupSetUpINI_Path = DBConn.DB_Path;
+            finally { if (images != null) Directory.Delete(images, true); }
+            string log = (string)typeof(BackupJobTests).GetMethod("Run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env, new object[] { new[] { "1", "N" } });
+            string rbss = new rClient.DBModule().get_Data("SELECT [Filename] FROM [Catalog] WHERE [Status] = 2 AND [Filename] LIKE '%.rbss'").Rows.Cast<DataRow>()
+                .Select(r => (string)r["Filename"]).SingleOrDefault();
+            Assert.True(rbss != null && rbss.Replace('\\', '/').EndsWith("/System State/System State.rbss"), log);
+            Assert.Equal(new rClient.DBModule().get_Data("SELECT [ID] FROM [Catalog] WHERE [Status] = 2").Rows.Count,
+                Directory.GetFiles(Path.Combine(work, "server", "alice"), "*.rbx", SearchOption.AllDirectories).Length);
+            // the zip holds what rdll.exe collected; its folder is gone
+            using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead(rbss))
+                Assert.Contains("SOFTWARE.reg", zip.Entries.Select(e => e.FullName));
+            Assert.False(Directory.Exists(rbss.Substring(0, rbss.Length - 5)));
+        }
+
+        /// <summary>Full image (get_Included_Plugins' .vhd branch, Process_BMR_Files, Backup_BMRFiles): a Full Image set with a volume
+        /// ticked, its local mirror and schedule set in rbClient's dialogs; the imaging tool that Settings\bmrFilePath names (an
+        /// installer setting) images the volume into the mirror's session folder with the set's options, reports success in its
+        /// .ini beside it, and the image is catalogued for transfer; the volume's size comes from the drive list (update_BMR_Mode).</summary>
+        [Fact]
+        public void FullImageOfAVolumeTickedInRbClientRunsTheImagingToolAndIsCatalogued()
+        {
+            string mirror = Path.Combine(work, "mirror");
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
+                k.SetValue("bmrFilePath", Installed("VolumeImage.exe"));
+            string volume = ClientWindow.SaveVolume();
+            LocalMirror(mirror);
             Call("Load_Registry");
-            StartSession();
-            AddPlugin(drive + ".vhd", ".vhd");
+            StartSession(2);
             Call("get_Included_Plugins");
-            Assert.True(File.Exists(tool + ".args"), Logs());
-            string[] args = File.ReadAllLines(tool + ".args");
-            Assert.Equal(drive + "\\", args[0]);
-            Assert.StartsWith(mirror + "\\" + BackupSet_Info.Next_SubFolder + "\\" + drive, args[1]);
-            // the space mode as the schedule dialog saved it (its free-space box unticked: Fixed), the other BMR settings their defaults
-            Assert.Equal(new[] { "Fixed", "mbr", "Online", "1024", "false" }, args.Skip(2));
             DataTable dt = new DataTable();
             using (OleDbConnection c = new OleDbConnection(DBConn.ConnString_TransDB))
-                new OleDbDataAdapter("SELECT [Filename], [StoreName], [PrepSize] FROM [Catalog_Temp] WHERE [Plugin] = 'Full Image Backup'", c).Fill(dt);
-            Assert.True(dt.Rows.Count == 1 && args[1].EndsWith((string)dt.Rows[0]["StoreName"]) && Convert.ToInt64(dt.Rows[0]["PrepSize"]) == 6, Logs());
-            Assert.Contains("Calling(calc_BMR_DriveSize) - " + new DriveInfo(drive).TotalSize / 1048576 + " MB", Logs());
+                new OleDbDataAdapter("SELECT [StoreName], [PrepSize] FROM [Catalog_Temp] WHERE [Plugin] = 'Full Image Backup'", c).Fill(dt);
+            Assert.True(dt.Rows.Count == 1, Logs());
+            // the image in the session folder under its store name, written with the volume and the schedule's options
+            string image = Directory.GetFiles(Path.Combine(mirror, BackupSet_Info.Next_SubFolder), "*", SearchOption.AllDirectories).Single();
+            Assert.EndsWith((string)dt.Rows[0]["StoreName"], image.Replace('\\', '/'));
+            Assert.Equal(new FileInfo(image).Length, Convert.ToInt64(dt.Rows[0]["PrepSize"]));
+            Assert.Equal(new[] { "Volume image of " + volume + "\\", "Options=Dynamic mbr Online 1024 false" }, File.ReadLines(image).Take(2));
+            Assert.Contains("Calling(calc_BMR_DriveSize) - " + new DriveInfo(volume).TotalSize / 1048576 + " MB", Logs());
         }
     }
 }

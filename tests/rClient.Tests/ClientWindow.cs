@@ -202,6 +202,23 @@ public static class ClientWindow
         }
     }
 
+    /// <summary>A new Full Image set (New Backup Set's type 3): the first disk of its tree clicked, the first volume its list shows
+    /// ticked and saved (SaveBackupSet_BMR); the volume's name.</summary>
+    public static string SaveVolume()
+    {
+        using (frmRbclient f = Open())
+        {
+            NewSet(f, 3);
+            TreeNode disk = Get<TreeView>(f, "dTree").Nodes[0];
+            f.GetType().GetMethod("dTree_NodeMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, new TreeNodeMouseClickEventArgs(disk, MouseButtons.Left, 1, 0, 0) });
+            LogicNP.FileViewControl.ListItem item = Get<LogicNP.FileViewControl.FileView>(f, "filevw").GetListItem(1);
+            item.Checked = true;
+            f.SaveBackupSet_BMR();
+            Close(f);
+            return item.Text;
+        }
+    }
+
     /// <summary>Backup Schedule of the current set: Offsite Server ticked, File Selection Modified Date/Time (Mono sets no
     /// archive bit), then Apply.</summary>
     public static void Schedule()

@@ -240,19 +240,8 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
     [Fact]
     public void FullImage_ListsThisMachinesDisksAndVolumes_TickedOneSavedAsVhd()
     {
-        string volume;
-        using (frmRbclient f = Open())
-        {
-            ClientWindow.NewSet(f, 3);
-            // the disks in the tree, a disk's volumes in the list when it is clicked
-            TreeNode disk = Get<TreeView>(f, "dTree").Nodes[0];
-            f.GetType().GetMethod("dTree_NodeMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, new TreeNodeMouseClickEventArgs(disk, MouseButtons.Left, 1, 0, 0) });
-            LogicNP.FileViewControl.ListItem item = Get<LogicNP.FileViewControl.FileView>(f, "filevw").GetListItem(1);
-            volume = item.Text;
-            item.Checked = true;
-            f.SaveBackupSet_BMR();
-            ClientWindow.Close(f);
-        }
+        // the disks in the tree, a disk's volumes in the list when it is clicked
+        string volume = ClientWindow.SaveVolume();
         DataRow row = Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
         // the item is named after the drive ("C:.vhd", as Zalrovel's Backup_BMRFiles images it), not its volume label
         Assert.Contains(volume, DriveInfo.GetDrives().Select(d => d.Name.TrimEnd('\\')));
