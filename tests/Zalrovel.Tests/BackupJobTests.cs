@@ -143,7 +143,8 @@ namespace Zalrovel.Tests
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             if (Clock != null)
             {
-                psi.EnvironmentVariables["LD_PRELOAD"] = "/usr/lib/x86_64-linux-gnu/faketime/libfaketime.so.1";
+                // where Debian's faketime package puts it: /usr/lib/<this machine's multiarch name>/faketime
+                psi.EnvironmentVariables["LD_PRELOAD"] = Directory.GetDirectories("/usr/lib").Select(d => Path.Combine(d, "faketime", "libfaketime.so.1")).First(File.Exists);
                 psi.EnvironmentVariables["FAKETIME"] = "@" + Clock;
                 psi.EnvironmentVariables["NO_FAKE_STAT"] = "1";   // the files keep their own times
             }
