@@ -177,12 +177,16 @@ namespace ZalroVel
         }
     }
 
-    /// <summary>The local fixed and removable drives of the machine (bare-metal drive list), one entry a drive, as
-    /// update_BMR_Mode splits it at '=': drive (C:), volume label, drive type (Fixed, Removable), free space, total size.</summary>
+    /// <summary>The local fixed and removable drives of the machine (bare-metal drive list, RBCommon's LocalVolumes, named as
+    /// rbClient's list names them), one entry a drive, as update_BMR_Mode splits it at '=': drive (C:), volume label, drive
+    /// type (Fixed, Removable), free space, total size.</summary>
     public class clsDiskInfoEx
     {
-        public string[] GetAllLocalDrives() => System.IO.DriveInfo.GetDrives().Where(d => d.IsReady && (d.DriveType == System.IO.DriveType.Fixed || d.DriveType == System.IO.DriveType.Removable))
-            .Select(d => d.Name.TrimEnd('\\') + "=" + d.VolumeLabel + "=" + d.DriveType + "=" + d.AvailableFreeSpace / 1048576 + " MB=" + d.TotalSize / 1048576 + " MB").ToArray();
+        public string[] GetAllLocalDrives()
+        {
+            System.IO.DriveInfo[] drives = LocalVolumes.Drives();
+            return drives.Select((d, i) => LocalVolumes.Name(drives, i) + "=" + d.VolumeLabel + "=" + d.DriveType + "=" + d.AvailableFreeSpace / 1048576 + " MB=" + d.TotalSize / 1048576 + " MB").ToArray();
+        }
     }
 
     public enum BACKUP_TYPE { MDB = 0, SQL = 1 }

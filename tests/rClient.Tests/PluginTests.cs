@@ -243,8 +243,9 @@ public class PluginTests : IDisposable, IClassFixture<DbServers>
         // the disks in the tree, a disk's volumes in the list when it is clicked
         string volume = ClientWindow.SaveVolume();
         DataRow row = Assert.Single(new DBModule().get_Data("SELECT * FROM [BackupSet] WHERE [FilePath] = 'ADDED_PLUGINS'").Rows.Cast<DataRow>());
-        // the item is named after the drive ("C:.vhd", as Zalrovel's Backup_BMRFiles images it), not its volume label
-        Assert.Contains(volume, DriveInfo.GetDrives().Select(d => d.Name.TrimEnd('\\')));
+        // the item is named after the drive's letter ("C:.vhd", as Zalrovel's Backup_BMRFiles images it; a mount point is given
+        // one), not its volume label
+        Assert.Matches("^[C-Z]:$", volume);
         Assert.Equal(volume + ".vhd", row["FileName"]);
         Assert.Equal(".vhd", row["FileExt"]);
     }

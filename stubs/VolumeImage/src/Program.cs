@@ -3,7 +3,8 @@
 //   VolumeImage.exe "<volume root>" "<image file>" <type> <partitioning> <mode> <bad block limit> <verbose>
 // (type Fixed or Dynamic, fixedx or dynamicx for a VHDX image), waits for it, then reads [BMR] Status, Progress and Ftype in
 // the .ini of the tool's own name beside it: "Backup operation finished successfully!" at "100.00%" is a finished image, a
-// status with "failed" a warning. Reading a volume's sectors under a snapshot is Windows' work and is not done here: the image
+// status with "failed" a warning. The volume is named as rbClient's and Zalrovel's lists name it (RBCommon's LocalVolumes:
+// under Mono "/" is C:). Reading a volume's sectors under a snapshot is Windows' work and is not done here: the image
 // file holds the volume as this machine reports it (drive, label, file system, size, used space) and the options given.
 using System;
 using System.IO;
@@ -21,8 +22,9 @@ namespace VolumeImage
             try
             {
                 if (args.Length < 2) throw new ArgumentException("usage: VolumeImage <volume> <image file> [type partitioning mode badblocks verbose]");
-                string volume = args[0].TrimEnd('\\');
-                DriveInfo drive = DriveInfo.GetDrives().FirstOrDefault(d => d.IsReady && d.Name.TrimEnd('\\') == volume);
+                // the volume as the Full Image lists name it (C:\), back to this machine's drive (under Mono a mount point, /)
+                DriveInfo[] drives = LocalVolumes.Drives();
+                DriveInfo drive = drives.Where((d, i) => LocalVolumes.Name(drives, i).Equals(args[0].TrimEnd('\\'), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
                 if (drive == null) throw new IOException("volume " + args[0] + " not found");
                 File.WriteAllText(args[1], "Volume image of " + args[0] + "\r\nOptions=" + string.Join(" ", args.Skip(2)) + "\r\nDrive=" + drive.Name +
                     "\r\nLabel=" + drive.VolumeLabel + "\r\nFormat=" + drive.DriveFormat + "\r\nTotalSize=" + drive.TotalSize +
