@@ -168,8 +168,10 @@ namespace ZalroVel
                     swTransferPoll.Restart();
                     ConnectServerFTP();
                 }
-                // the list of transaction databases is read at most once a second, once preparation has begun
-                if ((string.IsNullOrEmpty(sPrepTempDBName) && !IsPrepCompleted) || swTransferPoll.ElapsedMilliseconds < 1000) return;
+                // the list of transaction databases is read at most once a second, once preparation has begun, or is over and so
+                // is the scan (th_Main stopped): a Full Image catalogued at its destination (Append_Catalog_BMR) marks preparation
+                // over while the scan runs, and ST_TempdbNameforTransfer then took the database its end counts for all sent
+                if ((string.IsNullOrEmpty(sPrepTempDBName) && !(IsPrepCompleted && th_Main?.ThreadState == System.Threading.ThreadState.Stopped)) || swTransferPoll.ElapsedMilliseconds < 1000) return;
                 swTransferPoll.Restart();
                 if (objTransfer.ST_TransferStatus == "Disconnected" && !ConnectServerFTP()) return;
                 // a resumed run connects here: tmrStartScan_Tick connects only a fresh run
