@@ -35,34 +35,11 @@ namespace Zalrovel.Tests
         void SetField(string name, object value) => typeof(frmBackupProgress).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, value);
         object Call(string method, params object[] args) => typeof(frmBackupProgress).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(form, args);
 
-        /// <summary>Options &gt; Local Mirror Options (the folder), then Backup Schedule of the current set: Local ticked, Server not, Apply.</summary>
-        static void LocalMirror(string folder)
-        {
-            rClient.frmLocalLocations l = new rClient.frmLocalLocations("LocalMirrorOption");
-            l.chkLocalMirror.Checked = true;
-            l.txtLocalPath.Text = folder;
-            System.Windows.Forms.Timer ok = new System.Windows.Forms.Timer { Interval = 50 };
-            ok.Tick += (o, e) => { if (l.Visible) { ok.Stop(); ((System.Windows.Forms.Button)l.AcceptButton).PerformClick(); } };
-            ok.Start();
-            l.ShowDialog();
-            rClient.frmBackupSchedule s = new rClient.frmBackupSchedule();
-            s.Show();
-            System.Windows.Forms.Application.DoEvents();
-            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "chkServer").Checked = false;
-            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "chkLocal").Checked = true;
-            rClient.Global.IsDirty = true;
-            s.GetType().GetMethod("btnApply_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, new object[] { null, EventArgs.Empty });
-            s.Dispose();
-        }
-
-
         /// <summary>The session's set-up up to its scan (frmBackupProgress_Load, Start_Scan), with the transaction database made.</summary>
-        void StartSession(params string[] more) => StartSession(1, more);
-
-        void StartSession(int set, params string[] more)
+        void StartSession(params string[] more)
         {
             SetField("log", new LogWriter());
-            BackupSet_Info.SetNameID = set;
+            BackupSet_Info.SetNameID = 1;
             DBConn.DBTempPath = Path.Combine(app, "TempDB");
             DBConn.DBTempName = "DBTemp.mdb";
             SetField("sTrans_DB_Path", Path.Combine(app, "TempDB", "tempDB.mdb"));
@@ -159,30 +136,37 @@ namespace Zalrovel.Tests
         }
 
         /// <summary>Full image (get_Included_Plugins' .vhd branch, Process_BMR_Files, Backup_BMRFiles): a Full Image set with a volume
-        /// ticked, its local mirror and schedule set in rbClient's dialogs; the imaging tool that Settings\bmrFilePath names (an
-        /// installer setting) images the volume into the mirror's session folder with the set's options, reports success in its
-        /// .ini beside it, and the image is catalogued for transfer; the volume's size comes from the drive list (update_BMR_Mode).</summary>
+        /// ticked in rbClient, its schedule's Server ticked with the chunking the schedule asks for then; Zalrovel.exe, as rbService
+        /// starts it, has the imaging tool that Settings\bmrFilePath names (an installer setting) image the volume with the set's
+        /// options, then prepares, sends and catalogues the image.</summary>
         [Fact]
-        public void FullImageOfAVolumeTickedInRbClientRunsTheImagingToolAndIsCatalogued()
+        public void FullImageOfAVolumeTickedInRbClientIsImagedSentAndCatalogued()
         {
-            string mirror = Path.Combine(work, "mirror");
+            // the tool and the product's library it uses
+            Installed("RBCommon.dll");
             using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings"))
                 k.SetValue("bmrFilePath", Installed("VolumeImage.exe"));
             string volume = ClientWindow.SaveVolume();
-            LocalMirror(mirror);
-            Call("Load_Registry");
-            StartSession(2);
-            Call("get_Included_Plugins");
-            DataTable dt = new DataTable();
-            using (OleDbConnection c = new OleDbConnection(DBConn.ConnString_TransDB))
-                new OleDbDataAdapter("SELECT [StoreName], [PrepSize] FROM [Catalog_Temp] WHERE [Plugin] = 'Full Image Backup'", c).Fill(dt);
-            Assert.True(dt.Rows.Count == 1, Logs());
-            // the image in the session folder under its store name, written with the volume and the schedule's options
-            string image = Directory.GetFiles(Path.Combine(mirror, BackupSet_Info.Next_SubFolder), "*", SearchOption.AllDirectories).Single();
-            Assert.EndsWith((string)dt.Rows[0]["StoreName"], image.Replace('\\', '/'));
-            Assert.Equal(new FileInfo(image).Length, Convert.ToInt64(dt.Rows[0]["PrepSize"]));
-            Assert.Equal(new[] { "Volume image of " + volume + "\\", "Options=Dynamic mbr Online 1024 false" }, File.ReadLines(image).Take(2));
-            Assert.Contains("Calling(calc_BMR_DriveSize) - " + new DriveInfo(volume).TotalSize / 1048576 + " MB", Logs());
+            rClient.frmBackupSchedule s = new rClient.frmBackupSchedule();
+            s.Show();
+            System.Windows.Forms.Application.DoEvents();
+            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "chkServer").Checked = true;
+            // chunking with the compression level it asks for
+            ClientWindow.Get<System.Windows.Forms.ComboBox>(s, "cmbCompressionLevel").SelectedIndex = 2;
+            ClientWindow.Get<System.Windows.Forms.CheckBox>(s, "cbSplit").Checked = true;
+            rClient.Global.IsDirty = true;
+            s.GetType().GetMethod("btnApply_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, new object[] { null, EventArgs.Empty });
+            s.Dispose();
+            // a chunked image is catalogued after Append_Catalog_BMR_Split's five-minute wait for a prepared size
+            using (System.Diagnostics.Process p = env.Start("2", "N"))
+                if (!p.WaitForExit(900000)) p.Kill();
+            DataRow row = new rClient.DBModule().get_Data("SELECT [Filename], [StoreName], [SubFolder], [PrepSize] FROM [Catalog] WHERE [Status] = 2 AND [Plugin] = 'Full Image Backup'")
+                .Rows.Cast<DataRow>().SingleOrDefault();
+            Assert.True(row != null, env.Logs());
+            // on the server in the account's session folder, of its prepared size; the image holds the volume and the set's options
+            FileInfo sent = new FileInfo(Path.Combine(work, "server", "alice", ((string)row["SubFolder"]).Trim('/'), (string)row["StoreName"]));
+            Assert.True(sent.Exists && sent.Length == Convert.ToInt64(row["PrepSize"]), env.Logs());
+            Assert.Equal(new[] { "Volume image of " + volume + "\\", "Options=Dynamic mbr Online 1024 false" }, File.ReadLines(((string)row["Filename"]).Replace('\\', '/')).Take(2));
         }
     }
 }
