@@ -157,7 +157,10 @@ namespace ZalroVel
         /// <summary>The imaging tool's config file ([BMR] Ftype), where it reports Status and Progress: beside the tool that
         /// Settings\bmrFilePath names, with the extension .ini. Read afresh by every new BMR_Info (Process_BMR_Files).</summary>
         public string BMR_INIPath => System.IO.Path.ChangeExtension(new RKey().GetRegKeyValue(RKey.REMOTE_BACKUP_SETTINGS, "bmrFilePath", ""), ".ini");
-        public string Image_Badblocklimit, Image_Bkup_Mode, Image_Bkup_Type, Image_ForceVHDX, Image_Partitioning, Image_Retry, Image_VerboseLog;
+        public string Image_Bkup_Mode, Image_Bkup_Type, Image_Partitioning;
+        /// <summary>BackupSetUp.ini's BMR settings (get_BackupSetUpINI_Info), from the defaults it gives a missing key: a client
+        /// folder without that file takes them too.</summary>
+        public string Image_Badblocklimit = "1024", Image_ForceVHDX = "false", Image_Retry = "5", Image_VerboseLog = "false";
     }
 
     /// <summary>A BBCatalog row read back for a reverse split.</summary>
@@ -174,12 +177,16 @@ namespace ZalroVel
         }
     }
 
-    /// <summary>The local fixed and removable drives of the machine (bare-metal drive list), one entry a drive, as
-    /// update_BMR_Mode splits it at '=': drive (C:), volume label, drive type (Fixed, Removable), free space, total size.</summary>
+    /// <summary>The local fixed and removable drives of the machine (bare-metal drive list, RBCommon's LocalVolumes, named as
+    /// rbClient's list names them), one entry a drive, as update_BMR_Mode splits it at '=': drive (C:), volume label, drive
+    /// type (Fixed, Removable), free space, total size.</summary>
     public class clsDiskInfoEx
     {
-        public string[] GetAllLocalDrives() => System.IO.DriveInfo.GetDrives().Where(d => d.IsReady && (d.DriveType == System.IO.DriveType.Fixed || d.DriveType == System.IO.DriveType.Removable))
-            .Select(d => d.Name.TrimEnd('\\') + "=" + d.VolumeLabel + "=" + d.DriveType + "=" + d.AvailableFreeSpace / 1048576 + " MB=" + d.TotalSize / 1048576 + " MB").ToArray();
+        public string[] GetAllLocalDrives()
+        {
+            System.IO.DriveInfo[] drives = LocalVolumes.Drives();
+            return drives.Select((d, i) => LocalVolumes.Name(drives, i) + "=" + d.VolumeLabel + "=" + d.DriveType + "=" + d.AvailableFreeSpace / 1048576 + " MB=" + d.TotalSize / 1048576 + " MB").ToArray();
+        }
     }
 
     public enum BACKUP_TYPE { MDB = 0, SQL = 1 }
