@@ -111,6 +111,7 @@ namespace LogicNP.FileViewControl
         PIDL startingPidl;
         int selCursor;
         bool initialized;
+        bool checkBoxDown;
 
         public event EventHandler<InitializeEventArgs> Initialize;
         public event EventHandler<ColumnAddEventArgs> BeforeColumnAdd;
@@ -253,8 +254,25 @@ namespace LogicNP.FileViewControl
             Initialize?.Invoke(this, new InitializeEventArgs());
         }
 
+        // a click on an item's check box toggles it (on the mouse down, after this) with no Click, which the real control
+        // raises: Click follows the toggle the user's mouse makes, not one the code makes
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            checkBoxDown = e.Button == MouseButtons.Left && HitTest(e.Location).Location == ListViewHitTestLocations.StateImage;
+            base.OnMouseDown(e);
+        }
+
+        protected override void OnItemChecked(ItemCheckedEventArgs e)
+        {
+            base.OnItemChecked(e);
+            if (!checkBoxDown) return;
+            checkBoxDown = false;
+            OnClick(EventArgs.Empty);
+        }
+
         protected override void OnMouseUp(MouseEventArgs e)
         {
+            checkBoxDown = false;
             base.OnMouseUp(e);
             if (e.Button != MouseButtons.Right || !(GetItemAt(e.X, e.Y) is ListItem item)) return;
             var a = new FileViewCancelEventArgs(item);
