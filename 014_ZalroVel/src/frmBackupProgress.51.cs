@@ -640,7 +640,9 @@ namespace ZalroVel
                 {
                     IsScanCompleted = true;
                 }
-                if (isTransCompleted)
+                // a cancelled run has not finished (Resume Last sends the rest): it keeps an unfinished run's status, which
+                // the resume's update closes (a Status 6 row is not written again)
+                if (isTransCompleted && sBackupProgressStatus.ToUpper() != "CANCEL")
                 {
                     BA_Status = 6;
                 }
@@ -839,7 +841,7 @@ namespace ZalroVel
                 {
                     IsScanCompleted = true;
                 }
-                if (isTransCompleted)
+                if (isTransCompleted && sBackupProgressStatus.ToUpper() != "CANCEL")
                 {
                     BA_Status = 6;
                 }

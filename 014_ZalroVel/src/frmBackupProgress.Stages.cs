@@ -215,7 +215,7 @@ namespace ZalroVel
                     objRBSyncPurge.Start_Sync(BackupSet_Info.SetNameID, BackupSet_Info.Next_Extension);
                     NSync_Progress = "Completed";
                 }
-                Update_BackupAudit();
+                if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
                 UpdateToolStripStatus("Compressing Catalog...");
                 // the transfer stage dropped objTransfer; the catalog send uses it (as tmr_Progress_Tick makes it on first use)
                 if (objTransfer == null) ServerTransfer_For_SendDB();
@@ -248,17 +248,7 @@ namespace ZalroVel
             // brings the window's figures and the BA_ counters to the session's end values before its row is closed (Status 6
             // rows are not written again)
             tmr_Progress_Tick(this, EventArgs.Empty);
-            Update_BackupAudit();
-        }
-
-        /// <summary>Writes the BackupAudit row with the status Update_BackupAudit_MDB/SQL give it (6 done, 4 scanned, 1 running). A cancelled
-        /// run has not finished (Resume Last sends the rest): its row keeps the status of an unfinished one, which the resume's update closes.</summary>
-        private void Update_BackupAudit()
-        {
-            bool bDone = isTransCompleted;
-            isTransCompleted = bDone && sBackupProgressStatus.ToUpper() != "CANCEL";
-            try { if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL(""); }
-            finally { isTransCompleted = bDone; }
+            if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
         }
 
         /// <summary>Refreshes the session figures in %session$info.ini before it is sent.</summary>
