@@ -429,9 +429,10 @@ namespace DataStandIn
         {
             db = db ?? o.Conn.Db;
             if (Regex.IsMatch(translated, @"\bsysdatabases\b", I)) RefreshDatabases(db);
-            if (Regex.IsMatch(Mask(translated, new List<string>()), @"\bmsdb\s*\.", I)) Msdb(db);
+            string masked = Mask(translated, new List<string>());
+            if (Regex.IsMatch(masked, @"\bmsdb\s*\.", I)) Msdb(db);
             var cmd = new SqliteCommand(translated, db);
-            foreach (var name in Regex.Matches(Mask(translated, new List<string>()), @"(?<![@\w])@(\w+)").Cast<Match>().Select(x => x.Groups[1].Value).Distinct(StringComparer.OrdinalIgnoreCase))
+            foreach (var name in Regex.Matches(masked, @"(?<![@\w])@(\w+)").Cast<Match>().Select(x => x.Groups[1].Value).Distinct(StringComparer.OrdinalIgnoreCase))
                 cmd.Parameters.Add(new SqliteParameter("@" + name, name == "__rowcount" ? o.RowCount : o.Vars.TryGetValue(name, out var v) ? ToDb(v, false) : DBNull.Value));
             return cmd;
         }
