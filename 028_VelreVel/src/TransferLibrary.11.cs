@@ -354,15 +354,9 @@ namespace VelreVel
 										}
 										break;
 									}
-									// Pause button is pressed - STAY IN THIS LOOP UNTIL USER CLICKS ON THE RESUME BUTTON
-									else if (BackupProgressStatus == "Pause")
-									{
-										// A pause that arrives after a successful upload still
-										// lets this file be verified and catalogued below. Because
-										// the index is stepped back, the same row is visited again
-										// once the pause is lifted.
-										i--;
-									}
+									// A pause that arrives after a successful upload lets this file be
+									// verified and catalogued below (row i) and holds the next row at
+									// the loop's top.
 
 									WriteLogFile("StartTransfer(). --> ST_VerifyFileinServer : " + ST_VerifyFileinServer, 3);
 									if (ST_VerifyFileinServer)

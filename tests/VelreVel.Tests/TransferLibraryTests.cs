@@ -169,7 +169,9 @@ namespace VelreVel.Tests
 
         // 014 RCDProcess: the prepared files of a batch wait in the cache folder, listed in the batch database's
         // Catalog_Temp; TransferProcess uploads them and moves their rows into the catalog. Rows 1..rows, files only
-        // for the rows in prepared.
+        // for the rows in prepared; during runs while the upload loop does.
+        Action<TransferLibrary> during;
+
         TransferLibrary Batch(int rows, params int[] prepared)
         {
             string dbFolder = Path.Combine(work, "db"), cache = Path.Combine(work, "cache");
@@ -190,8 +192,11 @@ namespace VelreVel.Tests
             t.SR_TempDBLocation = dbFolder;
             t.SR_TempDBName = "Batch1.mdb";
             t.SR_TemPath = cache;
+            // 10 bytes a second while during runs: S2 takes two seconds
+            if (during != null) t.Throttle = 10;
             Assert.True(t.ConnectFTP());
             Assert.True(t.TransferProcess());
+            if (during != null) during(t);
             Stopwatch sw = Stopwatch.StartNew();
             while (t.ST_TransferStatus != "Completed" && t.ST_TransferStatus != "Error" && sw.Elapsed.TotalSeconds < 60) Thread.Sleep(100);
             Assert.Equal("Completed", t.ST_TransferStatus);
@@ -201,6 +206,15 @@ namespace VelreVel.Tests
         [Fact]
         public void TransferProcessUploadsBatchAndCatalogsIt()
         {
+            // the window's Pause reaches the loop while S2 is sent, its Resume once S2 is catalogued
+            during = t =>
+            {
+                Stopwatch sw = Stopwatch.StartNew();
+                while (!File.Exists(Path.Combine(storage, "alice", "set1", "S2.rbz")) && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(10);
+                t.BackupProgressStatus = "Pause";
+                while (Query(Path.Combine(client, "backup.mdb"), "SELECT [ID] FROM [Catalog]").Rows.Count < 2 && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(100);
+                t.BackupProgressStatus = "Resume";
+            };
             TransferLibrary t = Batch(2, 1, 2);
             Assert.Equal(new string('x', 20), File.ReadAllText(Path.Combine(storage, "alice", "set1", "S2.rbz")));
             DataTable cat = Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName], [Status], [ProcessStage] FROM [Catalog] ORDER BY [StoreName]");
@@ -208,6 +222,7 @@ namespace VelreVel.Tests
             Assert.Equal(0, Query(Path.Combine(work, "db", "Batch1.mdb"), "SELECT * FROM [Catalog_Temp]").Rows.Count);
             Assert.False(File.Exists(Path.Combine(work, "cache", "set1", "S1.rbz")));
             Assert.Equal(2, t.FilesTransferred);
+            Assert.Equal(0, Query(Path.Combine(client, "backup.mdb"), "SELECT * FROM [BackupAuditLog]").Rows.Count);
         }
 
         [Fact]
