@@ -119,7 +119,7 @@ namespace DataStandIn
                 cmd.Parameters.Add(new SqliteParameter("@f", DbFile("msdb")));
                 cmd.ExecuteNonQuery();
             }
-            Run(c, "CREATE TABLE IF NOT EXISTS msdb.backupset(database_name TEXT COLLATE NOCASE, type TEXT, checkpoint_lsn INTEGER, database_backup_lsn INTEGER, backup_finish_date TEXT)");
+            Run(c, "CREATE TABLE IF NOT EXISTS msdb.backupset(database_name TEXT COLLATE NOCASE, type TEXT, checkpoint_lsn INTEGER, database_backup_lsn INTEGER, backup_finish_date TEXT, physical_device_name TEXT COLLATE NOCASE)");
         }
 
         internal static object ToDb(object v, bool jet)
@@ -556,9 +556,9 @@ namespace DataStandIn
                 return;
             }
             if (Regex.IsMatch(text, @"^(ALTER\s+DATABASE|PRINT|DBCC\s+(?!CHECKIDENT))\b", I)) return;   // database options: nothing to set on a file
-            if ((m = Regex.Match(text, @"^(BACKUP\s+(DATABASE|LOG)\s+(\S+)\s+TO|RESTORE\s+DATABASE\s+(\S+)\s+FROM)\s+DISK\s*=\s*(N?'(?:[^']|'')*'|@\w+)", I)).Success)
+            if ((m = Regex.Match(text, @"^(BACKUP\s+(DATABASE|LOG)\s+(\S+)\s+TO|RESTORE\s+(DATABASE\s+(\S+)|VERIFYONLY|HEADERONLY)\s+FROM)\s+DISK\s*=\s*(N?'(?:[^']|'')*'|@\w+)", I)).Success)
             {
-                string disk = LocalPath(Convert.ToString(Eval(m.Groups[5].Value, o)));
+                string disk = LocalPath(Convert.ToString(Eval(m.Groups[6].Value, o)));
                 if (m.Groups[3].Success)
                 {
                     string f = DbFile(m.Groups[3].Value), name = Path.GetFileNameWithoutExtension(f);
@@ -582,9 +582,9 @@ namespace DataStandIn
                         cmd.ExecuteNonQuery();
                     }
                     // the history row: each backup takes a checkpoint at a log sequence number past the database's last
-                    using (var cmd = new SqliteCommand("INSERT INTO msdb.backupset SELECT @n, @t, COALESCE(MAX(checkpoint_lsn), 0) + 1, @full, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime') FROM msdb.backupset WHERE database_name = @n", conn.Db))
+                    using (var cmd = new SqliteCommand("INSERT INTO msdb.backupset SELECT @n, @t, COALESCE(MAX(checkpoint_lsn), 0) + 1, @full, strftime('%Y-%m-%d %H:%M:%f', 'now', 'localtime'), @disk FROM msdb.backupset WHERE database_name = @n", conn.Db))
                     {
-                        cmd.Parameters.Add(new SqliteParameter("@n", name)); cmd.Parameters.Add(new SqliteParameter("@t", type));
+                        cmd.Parameters.Add(new SqliteParameter("@n", name)); cmd.Parameters.Add(new SqliteParameter("@t", type)); cmd.Parameters.Add(new SqliteParameter("@disk", disk));
                         cmd.Parameters.Add(new SqliteParameter("@full", full ?? DBNull.Value));
                         cmd.ExecuteNonQuery();
                     }
@@ -592,8 +592,32 @@ namespace DataStandIn
                 else
                 {
                     if (!File.Exists(disk)) throw conn.Error("Cannot open backup device '" + disk + "'. Operating system error 2(The system cannot find the file specified.).", 3201);
+                    if (!m.Groups[5].Success)
+                    {
+                        // the file's header (the LSNs its callers read): the history row of the BACKUP that wrote it, while the file is still a database copy
+                        var head = new DataTable();
+                        Msdb(conn.Db);
+                        using (var cmd = new SqliteCommand("SELECT checkpoint_lsn AS CheckpointLSN, database_backup_lsn AS DatabaseBackupLSN FROM msdb.backupset WHERE physical_device_name = @disk ORDER BY rowid DESC LIMIT 1", conn.Db))
+                        {
+                            cmd.Parameters.Add(new SqliteParameter("@disk", disk));
+                            using (var r = cmd.ExecuteReader()) head.Load(r);
+                        }
+                        try
+                        {
+                            using (var b = new SqliteConnection("Data Source=" + disk + ";Read Only=True"))
+                            using (var cmd = new SqliteCommand("PRAGMA quick_check", b))
+                            {
+                                lock (typeof(SqliteFunction)) b.Open();
+                                if ((string)cmd.ExecuteScalar() != "ok") head.Clear();
+                            }
+                        }
+                        catch (SqliteException) { head.Clear(); }
+                        if (head.Rows.Count == 0) throw conn.Error("The media family on device '" + disk + "' is incorrectly formed. SQL Server cannot process this media family.", 3241);
+                        if (m.Groups[4].Value.ToUpper() == "HEADERONLY") o.Tables.Add(head);
+                        return;
+                    }
                     SqliteConnection.ClearAllPools();
-                    string f = DbFile(m.Groups[4].Value);
+                    string f = DbFile(m.Groups[5].Value);
                     foreach (var x in new[] { f + "-wal", f + "-shm" }) File.Delete(x);
                     File.Copy(disk, f, true);
                 }
