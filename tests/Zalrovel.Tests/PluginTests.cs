@@ -197,6 +197,11 @@ namespace Zalrovel.Tests
                 // the next session finds the full backup's stamp and takes a differential on it
                 cat = Run(1, out log);
                 Assert.True(cat.Any(r => ((string)r["Filename"]).EndsWith("Payroll.rbsqlx") && (string)r["DependentFolder"] != "Full"), log);
+                // the administrator's UseSQLBackupAgent (README): the agent's verified full, then its differential on that full's LSN
+                File.AppendAllText(Path.Combine(app, "BackupSetUp.ini"), "UseSQLBackupAgent=True\n");
+                Run(1, out log);
+                cat = Run(1, out log);
+                Assert.True(cat.Any(r => ((string)r["Filename"]).EndsWith("Payroll.rbsql") && (string)r["DependentFolder"] != "Full") && !log.Contains("Verfication Failed"), log);
             }
             finally
             {
