@@ -8,6 +8,8 @@ dotnet build All.sln -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 # One Mono process a test assembly, with its own AppDomain. Mono can hang unloading that domain after the tests have
 # finished, so a process still running a minute after its "Finished:" line is ended; results are read from -verbose.
+# Xvfb runs with -noreset: by default it resets when its last client leaves and drops a client connecting meanwhile, as
+# a WinForms process's first form does (libgdiplus opens and closes the display, then Mono opens it again).
 tests=$(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.csproj$' | sed 's|^\(.*\)/\([^/]*\)\.csproj$|\1/bin/Debug/net48/\2.dll|')
 python3 - "$runner" $tests -- "$@" <<'PY'
 import os, signal, subprocess, sys, threading
@@ -15,7 +17,8 @@ runner, args = sys.argv[1], sys.argv[2:]
 dlls, extra = args[:args.index("--")], args[args.index("--") + 1:]
 passed = failed = 0
 for dll in dlls:
-    proc = subprocess.Popen(["xvfb-run", "-a", "mono", runner, dll, "-noshadow", "-parallel", "none", "-verbose"] + extra,
+    proc = subprocess.Popen(["xvfb-run", "-a", "-s", "-screen 0 1280x1024x24 -noreset",
+                             "mono", runner, dll, "-noshadow", "-parallel", "none", "-verbose"] + extra,
                             stdin=subprocess.DEVNULL, stdout=subprocess.PIPE, stderr=subprocess.STDOUT, start_new_session=True,
                             text=True, errors="replace")
     end = lambda: proc.poll() is None and os.killpg(proc.pid, signal.SIGKILL)
