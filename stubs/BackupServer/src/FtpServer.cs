@@ -296,6 +296,14 @@ namespace BackupServer
             }
         }
 
+        // A session's copy in its folder comes at its end (014 Send_SessionInfo, or the next session's recovery of one that did not
+        // reach it): the account's root copy, which stands for a session not ended, goes.
+        void EndSession(string stored)
+        {
+            string open = Path.Combine(root, "%session$info.ini");
+            if (stored != open) File.Delete(open);
+        }
+
         string Virt(string a)
         {
             List<string> parts = new List<string>();
@@ -440,7 +448,7 @@ namespace BackupServer
                     // the client sends store files under their new-extension name (store name + "1", 028 sFileExt);
                     // the server keeps them under the store name, which the client verifies, syncs and restores
                     if (Regex.IsMatch(stored, @"\.rb[a-z]*1$", RegexOptions.IgnoreCase)) { File.Delete(stored.Remove(stored.Length - 1)); File.Move(stored, stored.Remove(stored.Length - 1)); }
-                    if (string.Equals(Path.GetFileName(stored), "%session$info.ini", StringComparison.OrdinalIgnoreCase)) GiveRecordID(stored);
+                    if (string.Equals(Path.GetFileName(stored), "%session$info.ini", StringComparison.OrdinalIgnoreCase)) { GiveRecordID(stored); EndSession(stored); }
                     Reply("226 Transfer complete.");
                     break;
                 case "DELE": File.Delete(Existing(arg)); Reply("250 DELE command successful."); break;
