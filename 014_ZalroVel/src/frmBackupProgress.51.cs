@@ -220,7 +220,8 @@ namespace ZalroVel
                     objTransfer.ST_LogSize = (long)RKey.LOG_SIZE;
 
                     // The session file is written only if it does not exist, so a file left by an
-                    // earlier call or run is reused unchanged, including its SessionStart.
+                    // earlier call or by the run a resume goes on with is reused unchanged, including
+                    // its SessionStart (a fresh run's Start_Scan drops the last run's).
                     if (!File.Exists(AppendBS(gsClientPath) + @"%session$info.ini"))
                     {
                         string strRcdID = "";

@@ -41,6 +41,8 @@ namespace ZalroVel
                     try { File.Delete(sOld); log.WriteLog("DELE(unfinished) - " + Path.GetFileName(sOld), LOG2, SESSION_LOG, "S"); }
                     catch (Exception ex) { log.WriteLog("Excp(Start_Scan) - " + ex.Message, LOG0, SESSION_LOG, "S"); }
                 }
+                // and the last session's info (a stopped one's too): RCDProcess makes this session's own where there is none
+                File.Delete(AppendBS(gsClientPath) + "%session$info.ini");
                 get_Schedule_Info();
                 get_Next_SubFolder();
                 // the session's backup log is named by its date and extension, as rbClient's Backup Logs looks for it, before the
@@ -251,7 +253,7 @@ namespace ZalroVel
             if (DBConn.DB_Type == 0) Update_BackupAudit_MDB(""); else Update_BackupAudit_SQL("");
         }
 
-        /// <summary>Refreshes the session figures in %session$info.ini before it is sent.</summary>
+        /// <summary>Refreshes the session figures and its completion in %session$info.ini before it is sent.</summary>
         private void SessionInfoUpdate()
         {
             try
@@ -267,6 +269,8 @@ namespace ZalroVel
                 ini.IniWriteValue("Session", "FilesNotTransferred", intErrorCount.ToString());
                 ini.IniWriteValue("Session", "BytesNotTransferred", lngTraErrOrigSize.ToString());
                 ini.IniWriteValue("Session", "Elapsed", sw1.Elapsed.ToString(@"d\:hh\:mm\:ss"));
+                // completed when its row is closed (6), not when cancelled (Resume Last sends the rest)
+                ini.IniWriteValue("Session", "Completed", (BA_Status == 6).ToString());
             }
             catch (Exception ex) { log.WriteLog("Excp(SessionInfoUpdate) - " + ex.Message, LOG0, SESSION_LOG, "T"); }
         }

@@ -69,6 +69,12 @@ namespace Zalrovel.Tests
             t.Run();
             string log = t.Run();
             Assert.True(File.Exists(Path.Combine(alice, "002", "backup!mdb{1}(B).002")), log);
+            // each session ended: its own session info (record ID, in its audit row too) in its folder, completed and not taken
+            // for a failed one by the next; none left in the account's root
+            Assert.False(File.Exists(Path.Combine(alice, "%session$info.ini")), log);
+            foreach (int n in new[] { 1, 2 })
+                Assert.Matches("(?s)^(?!.*Exception=)(?=.*Completed=True).*RcdID=" + n + "\\b", File.ReadAllText(Path.Combine(alice, "00" + n, "%session$info.ini")));
+            Assert.Equal(new[] { 1, 2 }, Query("SELECT [HostRcdID] FROM [BackupAudit] ORDER BY [Extension]").Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])));
         }
 
         [Fact]
