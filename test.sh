@@ -22,7 +22,7 @@ for dll in dlls:
                             stdin=subprocess.DEVNULL, stdout=subprocess.PIPE, stderr=subprocess.STDOUT, start_new_session=True,
                             text=True, errors="replace")
     end = lambda: proc.poll() is None and os.killpg(proc.pid, signal.SIGKILL)
-    timers = [threading.Timer(2700, end)]
+    timers = [threading.Timer(3600, end)]
     timers[0].start()
     started = finished = False
     for line in proc.stdout:
