@@ -717,6 +717,9 @@ namespace ZalroVel
                 log.WriteLog("DB=> Prepsize  => " + lngFilesize, LOG3, SESSION_LOG, "S");
 
                 objTransfer.IsRestore = true;
+                // a resumed session replaces what the cancelled run's end sent into the session folder under the same name,
+                // which the upload (Restart) would otherwise only add the tail to
+                if (IsResumeLast && subfolder != "") objTransfer.TC_DeleteFileinServer(subfolder, sDestname);
 
                 if (objTransfer.TC_TransferFiletoServer_SendDB(
                             sFile, subfolder, sDestname, objTransfer.Throttle, objTransfer.Timeout, sFile, lngFilesize))

@@ -193,6 +193,18 @@ namespace Zalrovel.Tests
             // session's record ID that the server gave its session info (the account's first)
             Assert.Contains("Backup cancelled - Documents", log);
             Assert.Equal(new[] { 6, 303, 1 }, Query("SELECT [Status], [Transferred], [HostRcdID] FROM [BackupAudit] WHERE [SetNameID] = 1 AND [Extension] = '001'").Rows[0].ItemArray.Select(Convert.ToInt32));
+            // the resumed session's end replaces what the cancelled one's end had sent into the folder: whole logs, a completed
+            // session info with its counts, and a catalog copy (decrypted with the key by garleRix's recovery) that holds every file's row
+            using (System.IO.Compression.ZipArchive z = System.IO.Compression.ZipFile.OpenRead(Path.Combine(session, "logs.zip")))
+                foreach (System.IO.Compression.ZipArchiveEntry e in z.Entries) using (Stream s = e.Open()) s.CopyTo(Stream.Null);
+            Assert.Matches("(?s)^(?!.*Elapsed=.*Elapsed=)(?=.*Completed=True).*FilesTransferred=303\\b", File.ReadAllText(Path.Combine(session, "%session$info.ini")));
+            string key = (string)typeof(BackupJobTests).GetField("Key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), temp = Path.Combine(t.work, "dr");
+            Directory.CreateDirectory(temp);
+            using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
+            {
+                string mdb = dr.DoDisaster_Access(temp + "/", "alice", key, true, 0, "90", false, "127.0.0.1", t.Field<BackupServer.FtpServer>("server").Port.ToString(), "alice", "s3cret", "grp1", key);
+                Assert.Equal(303, ((DataTable)t.Env("Query", mdb, "SELECT [ID] FROM [Catalog] WHERE [SetNameID] = 1 AND [Status] = 2")).Rows.Count);
+            }
         }
 
         /// <summary>A session of set 1 on the given day (its clock moved there); file2 changed first when asked.</summary>
