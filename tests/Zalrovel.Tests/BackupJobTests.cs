@@ -81,7 +81,7 @@ namespace Zalrovel.Tests
             foreach (string f in new[] { "skip.txt", "old/file4.txt" }) File.WriteAllText(Path.Combine(data, f), "not to send");
         }
 
-        const string Key = "k3y-of-alice";
+        internal const string Key = "k3y-of-alice";
 
         static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 

@@ -198,7 +198,7 @@ namespace Zalrovel.Tests
             using (System.IO.Compression.ZipArchive z = System.IO.Compression.ZipFile.OpenRead(Path.Combine(session, "logs.zip")))
                 foreach (System.IO.Compression.ZipArchiveEntry e in z.Entries) using (Stream s = e.Open()) s.CopyTo(Stream.Null);
             Assert.Matches("(?s)^(?!.*Elapsed=.*Elapsed=)(?=.*Completed=True).*FilesTransferred=303\\b", File.ReadAllText(Path.Combine(session, "%session$info.ini")));
-            string key = (string)typeof(BackupJobTests).GetField("Key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), temp = Path.Combine(t.work, "dr");
+            string key = BackupJobTests.Key, temp = Path.Combine(t.work, "dr");
             Directory.CreateDirectory(temp);
             using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
             {
@@ -329,7 +329,7 @@ namespace Zalrovel.Tests
                 File.Move(Path.Combine(sql, "RBBACKUP.mdf"), Path.Combine(t.work, "lost.mdf"));
                 string temp = Path.Combine(t.work, "dr");
                 Directory.CreateDirectory(temp);
-                string key = (string)typeof(BackupJobTests).GetField("Key", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                string key = BackupJobTests.Key;
                 using (garleRix.frmEncryptionKey dr = new garleRix.frmEncryptionKey())
                     Assert.NotEqual("Error", dr.DoDisaster_SQL(temp + "/", "alice", key, true, 0, "90", false, "127.0.0.1", t.Field<BackupServer.FtpServer>("server").Port.ToString(),
                         "alice", "s3cret", "grp1", Environment.MachineName, "RBBACKUP", "", "", "", key));
