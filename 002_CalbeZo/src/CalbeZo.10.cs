@@ -135,9 +135,9 @@ namespace CalbeZo
 					System.Data.OleDb.OleDbDataReader oreader = oleCommand.ExecuteReader();
 					if (oreader.HasRows)
 					{
-						// Every row overwrites bBaseExists, so the result reflects only the last
-						// row read, not any matching row.
-						while (oreader.Read())
+						// Reading stops once a row matching the catalog ID has an existing patch
+						// file, so a later row cannot reset bBaseExists.
+						while (!bBaseExists && oreader.Read())
 						{
 							if (lRcdID == oreader.GetInt32(oreader.GetOrdinal("CatalogID")))
 							{
@@ -302,7 +302,7 @@ namespace CalbeZo
 							// selected file's extension (sExt), not the base's own Extension.
 							if (iBaseStoreMethod == 0)
 							{
-								sBaseStoreName = oreader.GetString(oreader.GetOrdinal("Filename")) + "." + sExt;
+								sBaseStoreName = sBackupSetName + "." + sExt;
 							}
 							else
 							{
@@ -346,20 +346,10 @@ namespace CalbeZo
 								dBasePrepSize = Convert.ToDouble(oreader["PrepSize"]);
 							}
 
-							// Same 250-character truncation rule as the Patch lookups above.
-							if (sBackupSetName.Length > 255)
-							{
-								sTmpFileName = sBackupSetName.Substring(0, 250);
-							}
-							else
-							{
-								sTmpFileName = sBackupSetName;
-							}
-
 							oreader.Close();
 
-							// The long path replaces the backup set name, but the Patch query
-							// below still uses sTmpFileName taken from the Filename column.
+							// The long path replaces the backup set name, and the Patch query
+							// below uses sTmpFileName taken from that name.
 							if (lLPathID > 0)
 							{
 								oleCommand.CommandText = "SELECT * FROM LongPaths WHERE PathID = " + lLPathID;
@@ -378,6 +368,16 @@ namespace CalbeZo
 								oldreader.Close();
 							}
 
+							// Same 250-character truncation rule as the Patch lookups above.
+							if (sBackupSetName.Length > 255)
+							{
+								sTmpFileName = sBackupSetName.Substring(0, 250);
+							}
+							else
+							{
+								sTmpFileName = sBackupSetName;
+							}
+
 							// The patch file is matched by the base record's ID (lFileID) rather
 							// than the selected record's ID.
 							oleCommand.CommandText = "SELECT * FROM Patch WHERE FileName = '" +
@@ -393,7 +393,7 @@ namespace CalbeZo
 							var pReader = oleCommand.ExecuteReader();
 							if (pReader.HasRows)
 							{
-								while (pReader.Read())
+								while (!bBaseExists && pReader.Read())
 								{
 									if (lFileID == pReader.GetInt32(pReader.GetOrdinal("CatalogID")))
 									{
@@ -570,7 +570,7 @@ namespace CalbeZo
 
 							if (iBaseStoreMethod == 0)
 							{
-								sBaseStoreName = oreader.GetString(oreader.GetOrdinal("Filename")) + "." + sExt;
+								sBaseStoreName = sBackupSetName + "." + sExt;
 							}
 							else
 							{
@@ -625,7 +625,7 @@ namespace CalbeZo
 								lCount = oreader.GetInt32(oreader.GetOrdinal("Patch"));
 							}
 
-							if (sBackupSetName.Length > 255)
+							if (sBackupSetName != null && sBackupSetName.Length > 255)
 							{
 								sTmpFileName = sBackupSetName.Substring(0, 250);
 							}
@@ -634,6 +634,10 @@ namespace CalbeZo
 								sTmpFileName = sBackupSetName;
 							}
 
+							oreader.Close();
+						}
+						else
+						{
 							oreader.Close();
 						}
 
@@ -781,6 +785,12 @@ namespace CalbeZo
 			catch (System.Exception e)
 			{
 				Restore.UIControls.Manager.WriteLog("Error in PopulateRestore(cRestore) - " + e.Message);
+				// Closing the connection also closes any reader still open on it; the
+				// commands here reopen the connection when needed.
+				if (oleCommand.Connection.State != System.Data.ConnectionState.Closed)
+				{
+					oleCommand.Connection.Close();
+				}
 				// Callers have to check HasFullInformation, because on an error this object
 				// carries none of the catalog values.
 				cRet = new Restore.UIControls.cRestore();
