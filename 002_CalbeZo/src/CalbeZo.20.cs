@@ -143,10 +143,9 @@ namespace CalbeZo
                         Manager.WriteLog("sqlReader1.HasRows - " + sqlReader.HasRows.ToString());
                         if (sqlReader.HasRows)
                         {
-                            // Every row is visited, and each one overwrites bHasPatches. The
-                            // result therefore reflects only the last row read. A matching row
-                            // followed by a non-matching one ends as false.
-                            while (sqlReader.Read())
+                            // Rows are read until one sets bHasPatches to true, so a matching
+                            // row is not undone by a later non-matching one.
+                            while (!bHasPatches && sqlReader.Read())
                             {
                                 Manager.WriteLog("step 1 - " + t.ToString());
                                 long CatID = 0;
@@ -213,9 +212,8 @@ namespace CalbeZo
                     try
                     {
                         // FullPFolder is rewritten in place into a SQL LIKE condition. From here
-                        // on it holds SQL text, not a folder, including when FirstSlash is applied
-                        // to it below. A null FullPFolder already throws at the log line above and
-                        // ends up in the outer catch.
+                        // on it holds SQL text, not a folder. A null FullPFolder already throws at
+                        // the log line above and ends up in the outer catch.
                         if (FullPFolder != "")
                         {
                             // Without a trailing slash, both the bare folder and the folder with
@@ -268,8 +266,8 @@ namespace CalbeZo
                         {
                             // A separate connection is opened from _ConnString. From here on
                             // sqlCmd is bound to it, so queries 3 to 6 and 10 run on this
-                            // connection, not on sqlConn. The connection is never closed in this
-                            // method.
+                            // connection, not on sqlConn. The connection is disposed before the
+                            // result is built.
                             SqlConnection sqlCon = new SqlConnection(_ConnString);
                             sqlCmd = new SqlCommand(queryString, sqlCon);
                             // 0 means no timeout, so the query waits until the server answers.
@@ -287,7 +285,7 @@ namespace CalbeZo
                         try
                         {
                             // Fallback when the folder-constrained query finds nothing: retry with
-                            // an exact SubFolder equal to FirstSlash of the condition text, or
+                            // an exact SubFolder equal to FirstSlash of the original folder, or
                             // with the ID < t rule. With a long path ID the match is on LPathID
                             // instead of the file name.
                             if (!(sqlReader.HasRows))
@@ -295,7 +293,7 @@ namespace CalbeZo
                                 Manager.WriteLog("sqlReader1.HasRows(1) - " + sqlReader.HasRows.ToString());
                                 if (FullPFolder != "")
                                 {
-                                    SourceFolder = FirstSlash(FullPFolder);
+                                    SourceFolder = FirstSlash(cRestCopy.FullPFolder);
                                     if (LongPathID > 0)
                                     {
                                         queryString = "SELECT * FROM FullCatalog"
@@ -510,11 +508,11 @@ namespace CalbeZo
                                 {
                                     if (sqlReader1.HasRows)
                                     {
-                                        while (sqlReader1.Read())
+                                        while (!bHasPatches && sqlReader1.Read())
                                         {
                                             // Only the Patch row whose CatalogID equals the chosen
-                                            // base record's ID counts. As above, the last row read
-                                            // decides the result.
+                                            // base record's ID counts. As above, reading stops once
+                                            // bHasPatches is true.
                                             if (RcdID == Convert.ToInt32(sqlReader1["CatalogID"]))
                                             {
                                                 PatchPath = NGrestoreUI.AppendBS(getPatchRefPath()) + sqlReader1.GetString(sqlReader1.GetOrdinal("BasePatchName"));
@@ -911,6 +909,10 @@ namespace CalbeZo
                     }
                 }
 
+                if (sqlCmd.Connection != sqlConn)
+                {
+                    sqlCmd.Connection.Dispose();
+                }
                 // pS is passed twice, in the name and the full-name positions of the constructor.
                 // Type is always null here.
                 cRest = new cRestore(t, pS, Ext, SubFolder, SNID,
