@@ -115,9 +115,8 @@ namespace CalbeZo
                     {
                         while (drPatch1.Read())
                         {
-                            // Every row is visited and bBaseExists is overwritten each time, so
-                            // the result reflects only the last row read. A matching CatalogID
-                            // followed by a non-matching row ends as false.
+                            // Rows are read until one has a matching CatalogID, so bBaseExists
+                            // reflects that row, or false when no row matches.
                             if (iRcd == drPatch1.GetInt32(drPatch1.GetOrdinal("CatalogID")))
                             {
                                 BasePatchName = NGrestoreUI.AppendBS(getPatchRefPath()) + drPatch1.GetString(drPatch1.GetOrdinal("BasePatchName"));
@@ -125,6 +124,7 @@ namespace CalbeZo
                                     bBaseExists = true;
                                 else
                                     bBaseExists = false;
+                                break;
                             }
                             else
                                 bBaseExists = false;
@@ -244,9 +244,8 @@ namespace CalbeZo
 
                             // sName is taken from the catalog Filename before any LongPaths lookup
                             // replaces FileName, so query 5 searches on that value. If Filename
-                            // was null, FileName is still null at this point and Length throws,
-                            // which lands in the catch.
-                            if (FileName.Length > 255)
+                            // was null, sName is set from the LongPaths name once it is read.
+                            if (FileName != null && FileName.Length > 255)
                                 sName = FileName.Substring(0, 250);
                             else
                                 sName = FileName;
@@ -266,6 +265,8 @@ namespace CalbeZo
                                 if (drPatch3.Read())
                                     FileName = drPatch3.GetString(drPatch3.GetOrdinal("LongPath"));
                                 drPatch3.Close();
+                                if (FileName != null)
+                                    sName = FileName.Length > 255 ? FileName.Substring(0, 250) : FileName;
                             }
 
                             //FIND IF BASE EXISTS
@@ -287,6 +288,7 @@ namespace CalbeZo
                                             bBaseExists = true;
                                         else
                                             bBaseExists = false;
+                                        break;
                                     }
                                     else
                                         bBaseExists = false;
@@ -405,7 +407,7 @@ namespace CalbeZo
                         else
                             ownerSNID = drPatch2a.GetInt32(drPatch2a.GetOrdinal("Patch"));
 
-                        if (FileName.Length > 255)
+                        if (FileName != null && FileName.Length > 255)
                             sName = FileName.Substring(0, 250);
                         else
                             sName = FileName;
