@@ -117,10 +117,9 @@ namespace CalbeZo {
 						if (czReaderx.HasRows) {
 							// Loop through and show patch for this exact version
 							while (czReaderx.Read()) {
-								// Every row is visited, and each row overwrites bIsPatch. The
-								// result therefore comes from the last row returned, not from the
-								// row whose CatalogID matches. A matching row that is followed by
-								// a non-matching one ends up false.
+								// Rows are visited until the row whose CatalogID matches, and
+								// that row decides bIsPatch. Earlier non-matching rows set it
+								// false.
 								if (RCDid == czReaderx.GetInt32(czReaderx.GetOrdinal("CatalogID"))) {
 									PatchBaseName = NGrestoreUI.AppendBS(getPatchRefPath()) + czReaderx.GetString(czReaderx.GetOrdinal("BasePatchName"));
 									if (System.IO.File.Exists(PatchBaseName)) {
@@ -128,6 +127,7 @@ namespace CalbeZo {
 									} else {
 										bIsPatch = false;
 									}
+									break;
 								} else {
 									bIsPatch = false;
 								}
@@ -214,9 +214,7 @@ namespace CalbeZo {
 								ID_NotPatch = czReaderx.GetInt32(czReaderx.GetOrdinal("ID"));
 								// A null Filename means the name is held in LongPaths under
 								// LongpathID. In that case ExtPath stays null until query 4 fills
-								// it in. The length check further down would then throw inside
-								// this try, and the catch closes the reader and skips the patch
-								// lookup.
+								// it in, so the name for query 5 is taken only after that.
 								if (czReaderx.GetValue(czReaderx.GetOrdinal("Filename")) == System.DBNull.Value) {
 									PreviousLongPathID = czReaderx.GetInt32(czReaderx.GetOrdinal("LongpathID"));
 								} else {
@@ -259,21 +257,14 @@ namespace CalbeZo {
 								} else {
 									PrepSizeF = System.Convert.ToDouble(czReaderx["PrepSize"]);
 								}
-								// This uses the same 250-character cut as the Patch lookups, so
-								// the name used for query 5 matches the stored key.
-								if (ExtPath.Length > 255) {
-									tFileName = ExtPath.Substring(0, 250);
-								} else {
-									tFileName = ExtPath;
-								}
 								// The reader must be closed before the next ExecuteReader. The
 								// single command and connection allow only one open reader at a
 								// time.
 								czReaderx.Close();
 								
 								// The long path is resolved only after the catalog reader is
-								// closed. tFileName was already taken from the short ExtPath, so
-								// query 5 does not use the resolved long path.
+								// closed. tFileName is taken after it, so query 5 uses the
+								// resolved long path.
 								if (PreviousLongPathID > 0) {
 									tCmdx.CommandText = "SELECT * FROM LongPaths WHERE PathID = " + PreviousLongPathID;
 									Restore.UIControls.Manager.WriteLog("QUERY 4 - " + tCmdx.CommandText);
@@ -289,6 +280,14 @@ namespace CalbeZo {
 									} catch (System.Exception) {
 										czReaderx4.Close();
 									}
+								}
+								
+								// This uses the same 250-character cut as the Patch lookups, so
+								// the name used for query 5 matches the stored key.
+								if (ExtPath.Length > 255) {
+									tFileName = ExtPath.Substring(0, 250);
+								} else {
+									tFileName = ExtPath;
 								}
 								
 								// This patch
@@ -309,6 +308,7 @@ namespace CalbeZo {
 												} else {
 													bIsPatch = false;
 												}
+												break;
 											} else {
 												bIsPatch = false;
 											}
