@@ -144,7 +144,6 @@ namespace CalbeZo
                     if (cmdQuery.Connection.State != ConnectionState.Open)
                         cmdQuery.Connection.Open();
 
-                    cmdQuery.ExecuteNonQuery();
                     // One row per OrigName, carrying its newest DateStamp and highest ID. Later
                     // views join on that ID to fetch the rest of the row. This reads OrigName
                     // straight from FullCatalog, so the filters added below have to name
@@ -529,6 +528,12 @@ namespace CalbeZo
                             if (cmdQuery.Connection.State != ConnectionState.Open)
                                 cmdQuery.Connection.Open();
 
+                            cmdQuery.ExecuteNonQuery();
+
+                            if (intDBType == 0)
+                                cmdQuery.CommandText = "CREATE PROC qryGetLatestBySet AS SELECT FullCatalogBySet.OrigName AS OrigName, Max(FullCatalogBySet.DateStamp) AS DateStamp, Max(FullCatalogBySet.ID) AS ID FROM FullCatalogBySet GROUP BY FullCatalogBySet.OrigName";
+                            else if (intDBType == 1)
+                                cmdQuery.CommandText = "CREATE VIEW qryGetLatestBySet AS SELECT FullCatalogBySet.OrigName AS OrigName, Max(FullCatalogBySet.DateStamp) AS DateStamp, Max(FullCatalogBySet.ID) AS ID FROM FullCatalogBySet GROUP BY FullCatalogBySet.OrigName";
                             cmdQuery.ExecuteNonQuery();
 
                             // The per-set latest view reads from the narrowed FullCatalogBySet, so
