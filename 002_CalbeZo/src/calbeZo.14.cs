@@ -535,7 +535,7 @@ namespace CalbeZo
                         SqlCommand dbSqlCommand = new SqlCommand(sSQL, dbSqlConnection);
                         dbSqlCommand.CommandTimeout = 0;
                         dbSqlConnection.Open();
-                        RestoreQuery = dbSqlCommand.ExecuteReader();
+                        RestoreQuery = dbSqlCommand.ExecuteReader(CommandBehavior.CloseConnection);
                     }
                     catch (Exception e)
                     {
