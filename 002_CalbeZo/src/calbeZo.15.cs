@@ -58,7 +58,7 @@ namespace CalbeZo
                 NGrestoreUI.setTempPathParams(getRefPath(), "");
 
                 //Core query code.
-                queryString = "SELECT * From [Catalog] Where Restore = -1 Or [Filename] Not Like 'C:\\Temp\\p@%'";
+                queryString = "SELECT * From [Catalog] Where Restore = -1 And [Filename] Not Like 'C:\\Temp\\p@%'";
 
                 Manager.WriteLog("QUERY - " + queryString); 			
 			
@@ -290,13 +290,14 @@ namespace CalbeZo
                 }
                 else if (Manager.DBType == 1)
                 {                    
-                    SqlConnection sqlDB = new SqlConnection();
+                    SqlConnection sqlDB = new SqlConnection(_ConnString);
                     try
                     {
                         SqlDataReader sqlReader;
 
                         // The query text is fixed, with no user input, so it is passed as is.
                         SqlCommand command = new SqlCommand(queryString, sqlDB);
+                        sqlDB.Open();
 
                         sqlReader = command.ExecuteReader();
 
@@ -609,6 +610,7 @@ namespace CalbeZo
                         cmd = new OleDbCommand(queryString, myConn);
                         da.SelectCommand = cmd;
                         da.Fill(dsVMs);
+                        myConn.Close();
                     }
                     catch (Exception ex)
                     {
@@ -630,6 +632,7 @@ namespace CalbeZo
                         cmd = new SqlCommand(queryString, myConn);
                         da.SelectCommand = cmd;
                         da.Fill(dsVMs);
+                        myConn.Close();
                     }
                     catch (Exception ex)
                     {

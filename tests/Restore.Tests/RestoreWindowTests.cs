@@ -131,6 +131,20 @@ namespace Restore.Tests
         }
 
         [Fact]
+        public void A_silent_restore_queues_only_the_marked_files()
+        {
+            ResetManager();
+            using (var db = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setup.Mdb))
+            {
+                db.Open();
+                new System.Data.OleDb.OleDbCommand("UPDATE [Catalog] SET [Restore] = -1 WHERE [ID] = " + setup.Ids["pics/cat.jpg"], db).ExecuteNonQuery();
+            }
+            window = new calbeZo(true, "");
+            ui = Field<NGRestoreUI>(window, "NGrestoreUI");
+            Assert.Equal(new[] { setup.Ids["pics/cat.jpg"] }, ui.cRestoreList.Select(c => c.RcdID));
+        }
+
+        [Fact]
         public void A_click_on_a_mark_in_the_grid_marks_the_catalog_row_at_once()
         {
             Open();
