@@ -280,9 +280,9 @@ namespace CalbeZo
                                         }
                                     }
 
-                                    // bIsPatchExist is set to true here and never reset. Once one
-                                    // row finds its patch file, every later row is marked as
-                                    // having one.
+                                    // bIsPatchExist is set again for each row, from whether that
+                                    // row's patch file exists.
+                                    bIsPatchExist = false;
                                     if (sPatchPath != null && File.Exists(sPatchPath))
                                     {
                                         bIsPatchExist = true;
@@ -751,6 +751,7 @@ namespace CalbeZo
                             sPatchPath = null;
                         }
 
+                        bIsPatchExist = false;
                         if (sPatchPath != null && File.Exists(sPatchPath))
                         {
                             bIsPatchExist = true;
