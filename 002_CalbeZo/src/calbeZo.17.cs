@@ -201,7 +201,7 @@ namespace CalbeZo
 								// For "On Date" the bound is one day after dtFrom. For example,
 								// dtFrom 5 March 00:00 gives [DateStamp] <= 6 March 00:00.
 								dtTo = dtFrom.AddDays(1);
-								sContWhere = sViewName + "[DateStamp] <= #" + dtTo.ToString(enUS) + "# ";
+								sContWhere = sContWhere + " AND (" + sViewName + "[DateStamp] <= #" + dtTo.ToString(enUS) + "#) ";
 							}
 						}
 					}
@@ -309,10 +309,10 @@ namespace CalbeZo
 						{
 							int intRestored = 0;
 							// A full restore marks every Catalog row whose ID passes the same
-							// filters in FullCatalogLatest. This runs only on the first batch, so
+							// filters in the source view. This runs only on the first batch, so
 							// later batches depend on the [Restore] flag set here.
 							sUpdSQL = "UPDATE [CATALOG] SET [RESTORE] = -1 WHERE [ID] IN " ;
-							sUpdSQL = sUpdSQL + " (SELECT [ID] FROM FullCatalogLatest " + sWhere + ")";
+							sUpdSQL = sUpdSQL + " (SELECT [ID] FROM " + sSourceView + " " + sWhere + ")";
 							Manager.WriteLog("QUERY(Upd) - " + sUpdSQL);
 							if (oOleCom.Connection.State != System.Data.ConnectionState.Open)
 							{
