@@ -40,8 +40,8 @@ namespace CalbeZo
             {
                 try
                 {
-                    string StoreProcedure = "CREATE PROC spFullCatalog(@input nvarchar(1000), @TopValue Varchar(15)) AS " +
-                        "BEGIN DECLARE @sqlCommand varchar(1000) " +
+                    string StoreProcedure = "CREATE PROC spFullCatalog(@input nvarchar(max), @TopValue Varchar(15)) AS " +
+                        "BEGIN DECLARE @sqlCommand nvarchar(max) " +
                         " IF @TopValue > 0 SET @TopValue = 'TOP ' + @TopValue " +
                         " ELSE SET @TopValue = '' " +
                         " SET @sqlCommand = 'SET NOCOUNT ON SELECT ' + @TopValue + '" +
@@ -89,15 +89,17 @@ namespace CalbeZo
                             " WHERE [Restore]=1 " +
                             " AND [Status]=2"; //Restorable must be 2
                 Manager.WriteLog("QUERY 1 - " + sqlquery);
+                SqlConnection conn = null;
                 try
                 {
-                    SqlConnection conn = new SqlConnection(_ConnString);
+                    conn = new SqlConnection(_ConnString);
                     SqlCommand cmd = new SqlCommand(sqlquery, conn);
                     conn.Open();
-                    Dr = cmd.ExecuteReader();
+                    Dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 }
                 catch (Exception ex)
                 {
+                    if (conn != null) conn.Close();
                     Manager.WriteLog("Error in QUERY 1 - " + ex.Message.ToString());
                 }
             }
@@ -127,7 +129,7 @@ namespace CalbeZo
                 {
                     Manager.WriteLog("Most Recent Version - " + bLatestOnly);
                     string TablePrefix = "C";
-                    if (bLatestOnly == true)
+                    if (bLatestOnly == true || Manager.Start_RestoreAll)
                     {
                         sqlquery = "FullCatalogLatest";
                         if (Manager.ENH_Current_Batch == 0)
@@ -139,8 +141,8 @@ namespace CalbeZo
                                 sqlquery = "FullCatalogLatest";
                                 DeleteQuery(sqlquery);
 
-                                sqlquery = "CREATE PROC spFullCatalogLatest(@input nvarchar(1000), @TopValue Varchar(15)) AS " +
-                                    "BEGIN DECLARE @sqlCommand varchar(1000) " +
+                                sqlquery = "CREATE PROC spFullCatalogLatest(@input nvarchar(max), @TopValue Varchar(15)) AS " +
+                                    "BEGIN DECLARE @sqlCommand nvarchar(max) " +
                                     " IF @TopValue > 0 SET @TopValue = 'TOP ' + @TopValue " +
                                     " ELSE SET @TopValue = '' " +
                                     " SET @sqlCommand = 'SET NOCOUNT ON SELECT ' + @TopValue + '" +
@@ -417,6 +419,7 @@ namespace CalbeZo
                     }
 
                     #region "Fully Qualified StoreProcedure"
+                    SqlConnection readerConn = null;
                     try
                     {
                         if (((TablePrefix == "FC") || (Manager.Start_RestoreAll == true)) && !Manager.ENH_ResumeRestore)
@@ -430,13 +433,15 @@ namespace CalbeZo
                         Manager.WriteLog("QUERY 8 - " + sqlquery);
                         Manager.WriteLog("RQS : RestoreAll - " + Manager.RestoreAll + "; PlugIn - " + sPlugInCheck);
                         SqlConnection conn = new SqlConnection(_ConnString);
+                        readerConn = conn;
                         SqlCommand cmd = new SqlCommand(sqlquery, conn);
                         cmd.CommandTimeout = 0;
                         conn.Open();
-                        Dr = cmd.ExecuteReader();
+                        Dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                     }
                     catch (Exception ex)
                     {
+                        if (readerConn != null) readerConn.Close();
                         Manager.WriteLog("Error in QUERY 8 - " + ex.Message.ToString());
                     }
                     #endregion
