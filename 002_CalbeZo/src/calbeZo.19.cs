@@ -108,9 +108,8 @@ namespace CalbeZo
 							while (oleReader1.Read()) {
 								Restore.UIControls.Manager.WriteLog("step 1");
 
-								// Each matching row overwrites BaseExists, so only the last row
-								// read decides the result. A base that was found is reset to false
-								// if a later row has a different CatalogID.
+								// Only the row whose CatalogID is this record's ID decides the
+								// result, and reading stops at that row.
 								if (vRecordID == Convert.ToInt32(oleReader1["CatalogID"])) {
 									Restore.UIControls.Manager.WriteLog("step 2");
 									// The base copy's path is the patch reference folder plus
@@ -124,6 +123,7 @@ namespace CalbeZo
 									} else {
 										BaseExists = false;
 									}
+									break;
 								} else {
 									BaseExists = false;
 								}
@@ -146,7 +146,7 @@ namespace CalbeZo
 				}
 
 				if (vPType == 2) {
-					Restore.UIControls.Manager.WriteLog("FullPFolder - " + vFullPF.ToString());
+					Restore.UIControls.Manager.WriteLog("FullPFolder - " + vFullPF);
 					//*******************************************************************
 
 					try {
@@ -196,7 +196,7 @@ namespace CalbeZo
 								if (!string.IsNullOrEmpty(vFullPF)) {
 									//we have to retain the first check querying for subfolder and filename
 									//...as if it returns 0 rows, go for subfolder and no filename check...
-									string mFullPF = FirstSlash(vFullPF);
+									string mFullPF = FirstSlash(cRestCopy.FullPFolder);
 
 									if (vLPathID > 0)
 										odbcQuery = "SELECT * FROM FullCatalog WHERE LPathID = " + vLPathID + " AND SetNameID = " + vSetID + " AND SubFolder = '" + mFullPF.Replace("'", "''") + "' AND Patch = 1 ORDER BY DateStamp DESC";
@@ -374,7 +374,7 @@ namespace CalbeZo
 
 									while (oleReader2.Read()) {
 										// Only the patch row whose CatalogID is the base row's ID
-										// counts. As in PatchType 1, the last row read wins.
+										// counts, and reading stops at that row.
 										if (vCatalogID == Convert.ToInt32(oleReader2["CatalogID"])) {
 											vVersionLocation = NGrestoreUI.AppendBS(getPatchRefPath()) + oleReader2.GetString(oleReader2.GetOrdinal("BasePatchName"));
 
@@ -383,6 +383,7 @@ namespace CalbeZo
 											} else {
 												BaseExists = false;
 											}
+											break;
 										} else {
 											BaseExists = false;
 										}
@@ -572,12 +573,23 @@ namespace CalbeZo
 							vPrepSize = Convert.ToDouble(oleReader1["PrepSize"]);
 						}
 
+						long lngLongPath = lngPatch;
 						// The Patch column reuses lngPatch. The LPathID read just above only
 						// matters if Patch is null, which resets it to 0.
 						if (oleReader1.GetValue(oleReader1.GetOrdinal("Patch")) == DBNull.Value) {
 							lngPatch = 0;
 						} else {
 							lngPatch = oleReader1.GetInt32(oleReader1.GetOrdinal("Patch"));
+						}
+
+						if (vFilename == null && lngLongPath > 0) {
+							oleReader1.Close();
+							oleDb.CommandText = "SELECT * FROM LongPaths WHERE PathID = " + lngLongPath;
+							oleReader2 = oleDb.ExecuteReader();
+							if (oleReader2.Read()) {
+								vFilename = oleReader2.GetString(oleReader2.GetOrdinal("LongPath"));
+							}
+							oleReader2.Close();
 						}
 
 						// Names over 255 characters are cut to their first 250 characters for
@@ -591,6 +603,7 @@ namespace CalbeZo
 
 						oleReader1.Close();
 					}
+					oleReader1.Close();
 
 					// A Patch value of 1 marks the dependent base as itself a patch. Its base is
 					// looked up, but File.Exists is discarded, so BaseExists is not affected.
@@ -719,9 +732,13 @@ namespace CalbeZo
 			} catch (Exception exp) {
 				Restore.UIControls.Manager.WriteLog("Error in PopulateRestore(cRestore) - " + exp.Message);
 				// An empty record with HasFullInformation = 2 tells callers that population
-				// failed. The readers opened inside the try are not closed on this path.
+				// failed.
 				cRest = new Restore.UIControls.cRestore();
 				cRest.HasFullInformation = 2;
+			} finally {
+				if (oleReader1 != null && !oleReader1.IsClosed) oleReader1.Close();
+				if (oleReader2 != null && !oleReader2.IsClosed) oleReader2.Close();
+				oleDb.Dispose();
 			}
 
 			return cRest;
