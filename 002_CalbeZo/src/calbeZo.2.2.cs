@@ -74,11 +74,10 @@ namespace CalbeZo
             Manager.isVHDVolumeCompleted = false;
 
             // The culture is read from the local machine's client settings key. A missing key or a
-            // missing "Culture" value throws here, before the try blocks below, so the whole
-            // handler fails.
+            // missing "Culture" value leaves gCulture null.
             RegistryKey keyMachine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
             RegistryKey keyBkUP = keyMachine.OpenSubKey(REG_CLIENT_SETTINGS);
-            gCulture = keyBkUP.GetValue("Culture").ToString();
+            gCulture = (keyBkUP != null && keyBkUP.GetValue("Culture") != null) ? keyBkUP.GetValue("Culture").ToString() : null;
             // bLoadCustom is only set for cultures other than "English US", so for that culture it
             // keeps whatever value it had before. Later it decides between localised and built-in
             // status text.
@@ -396,9 +395,8 @@ namespace CalbeZo
                                 sPatchPath = Data_MDB.GetString(Data_MDB.GetOrdinal("FullPFolder"));
                             }
 
-                            // bPatchExist is never reset between rows. Once any row finds its
-                            // patch file on disk, every later row in this load is also marked as
-                            // having one. In the same way, PName keeps the previous row's value
+                            // bPatchExist is reset for each row and set only when that row's
+                            // patch file exists on disk. PName keeps the previous row's value
                             // when PatchName is non-null but the inner condition does not assign
                             // it.
                             if (Data_MDB.GetValue(Data_MDB.GetOrdinal("PatchName")) == System.DBNull.Value)
@@ -413,6 +411,7 @@ namespace CalbeZo
                                     PName = NGrestoreUI.AppendBS(getPatchRefPath()) + sPatch;
                                 }
                             }
+                            bPatchExist = false;
                             if (PName != null && File.Exists(PName))
                             {
                                 bPatchExist = true;
@@ -1045,8 +1044,8 @@ namespace CalbeZo
                                 sPatchPath = "";
                             }
 
-                            // The same carry-over as the Access branch applies: bPatchExist stays
-                            // true once set, and PName keeps the previous row's value when the
+                            // As in the Access branch, bPatchExist is reset for each row, and
+                            // PName keeps the previous row's value when the
                             // inner condition does not assign it.
                             if (!Data_SQL["PatchName"].Equals(DBNull.Value) && Convert.ToString(Data_SQL["PatchName"]) != "")
                             {
@@ -1060,6 +1059,7 @@ namespace CalbeZo
                             {
                                 PName = null;
                             }
+                            bPatchExist = false;
                             if (PName != null && File.Exists(PName))
                             {
                                 bPatchExist = true;
