@@ -64,6 +64,7 @@ namespace CalbeZo
                                 // copied to sDestPath.
                                 if (File.Exists(Manager.AppendBS(Manager.strVMBackupPath) + NGrestoreUI.FileNameOnly(dt.Rows[i].ItemArray[0].ToString())))
                                 {
+                                    File.Delete(Manager.AppendBS(sSourcePath) + NGrestoreUI.FileNameOnly(dt.Rows[i].ItemArray[0].ToString()));
                                     File.Move(Manager.AppendBS(Manager.strVMBackupPath) + NGrestoreUI.FileNameOnly(dt.Rows[i].ItemArray[0].ToString()), Manager.AppendBS(sSourcePath) + NGrestoreUI.FileNameOnly(dt.Rows[i].ItemArray[0].ToString()));
                                 }
 
@@ -154,10 +155,8 @@ namespace CalbeZo
 
                 RegistryKey registryKey2 = registryKey.OpenSubKey(REMOTE_BACKUP_SETTINGS);
 
-                // If the key or the "Culture" value is missing, this throws. The catch below then
-                // logs it and the rest of the load, including set_Defaults_To_Variables, is
-                // skipped.
-                gCulture = registryKey2.GetValue("Culture").ToString();
+                // If the key or the "Culture" value is missing, gCulture is null.
+                gCulture = (registryKey2 != null && registryKey2.GetValue("Culture") != null) ? registryKey2.GetValue("Culture").ToString() : null;
 
                 // For "English US" bLoadCustom keeps its current value, and no language file is
                 // looked up.
@@ -193,7 +192,7 @@ namespace CalbeZo
 
                 RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
-                RegistryKey key2 = key.OpenSubKey(REG_CLIENT_SETTINGS_64, true);
+                RegistryKey key2 = key.OpenSubKey(REG_CLIENT_SETTINGS_64);
 
                 // The 64-bit settings key is tried first, with the client key as the fallback. A
                 // missing DisAES256 value reads as "False".
@@ -203,7 +202,7 @@ namespace CalbeZo
                 }
                 else
                 {
-                    RegistryKey key3 = key.OpenSubKey(REG_CLIENT_SETTINGS, true);
+                    RegistryKey key3 = key.OpenSubKey(REG_CLIENT_SETTINGS);
 
                     Manager.DisAES256 = key3.GetValue("DisAES256", "False").ToString();
                 }
