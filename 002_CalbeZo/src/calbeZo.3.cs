@@ -101,13 +101,11 @@ namespace CalbeZo
                     // The tree query is built on this thread before Try_Binding_Tree starts, so
                     // the query exists before the tree binding reads it.
                     NGrestoreUI.BuildQuery_ForBindTree();
-                    if (!Manager.RUN_Via_SourceCode) { thMain = new Thread(() => NGrestoreUI.Try_Binding_Tree()); thMain.Start(); }
-                    else { NGrestoreUI.Try_Binding_Tree(); }
+                    // "Bind Folders" is set only once Try_Binding_Tree has finished, so the next
+                    // tick reaches Bind_Folders after the tree has been loaded.
+                    if (!Manager.RUN_Via_SourceCode) { thMain = new Thread(() => { NGrestoreUI.Try_Binding_Tree(); Manager.ENH_SubStatus = "Bind Folders"; }); thMain.Start(); }
+                    else { NGrestoreUI.Try_Binding_Tree(); Manager.ENH_SubStatus = "Bind Folders"; }
 
-                    // "Bind Folders" is set right after the tree thread starts, not when it
-                    // finishes. The next tick can therefore reach Bind_Folders while
-                    // Try_Binding_Tree is still running.
-                    Manager.ENH_SubStatus = "Bind Folders";
                     Application.DoEvents();
                 }
                 else if (Manager.ENH_SubStatus == "Bind Folders")
@@ -142,6 +140,7 @@ namespace CalbeZo
             if (Manager.ENH_Status == "Restore" || Manager.ENH_SubStatus == "RestoreAll")
             {
                 Manager.ENH_Status = "Progress";
+                if (Manager.ENH_SubStatus == "RestoreAll") { Manager.ENH_SubStatus = "RestoringAll"; }
                 // Start is used here, not Reset, so elapsed time carries on from any earlier load
                 // step instead of starting from zero.
                 NGrestoreUI.swElapsed.Start();
