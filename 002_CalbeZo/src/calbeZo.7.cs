@@ -203,7 +203,10 @@ namespace CalbeZo
                     // On failure the connection object is disposed. In restore-all mode the run
                     // continues through process_Million_Data without the transfer parameters from
                     // this read.
-                    oleDB.Dispose();
+                    if (oleDB != null)
+                    {
+                        oleDB.Dispose();
+                    }
                     cmdSql = null;
                     if (Restore.UIControls.Manager.IsRestoreAll)
                     {
@@ -252,7 +255,10 @@ namespace CalbeZo
                 catch (Exception ex)
                 {
                     Restore.UIControls.Manager.WriteLog("Error in RBrestoreUI_RestoreStarted(sql) - " + ex.Message.ToString());
-                    sqlConn.Dispose();
+                    if (sqlConn != null)
+                    {
+                        sqlConn.Dispose();
+                    }
                     cmdSql = null;
                     // The SQL Server branch checks ENH_RestoreAll, while the Access branch above
                     // checks IsRestoreAll.
@@ -413,7 +419,7 @@ namespace CalbeZo
                         // SQL login and password are embedded.
                         if (sDBUser != null && sDBUser != "")
                         {
-                            _ConnString = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";UserId=" + sDBUser + ";Password=" + sDBPass + ";MultipleActiveResultSets=true;Connection Timeout=0;";
+                            _ConnString = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";User ID=" + sDBUser + ";Password=" + sDBPass + ";MultipleActiveResultSets=true;Connection Timeout=0;";
                         }
                         else
                         {
@@ -441,7 +447,7 @@ namespace CalbeZo
                 {
                     if (sDBUser != null && sDBUser != "")
                     {
-                        _ConnString = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";UserId=" + sDBUser + ";Password=" + sDBPass + ";";
+                        _ConnString = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";User ID=" + sDBUser + ";Password=" + sDBPass + ";";
                     }
                     else
                     {
