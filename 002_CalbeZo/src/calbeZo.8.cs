@@ -205,9 +205,8 @@ namespace CalbeZo
                     {
                         while (PatchReader.Read())
                         {
-                            // A row counts only when its CatalogID is this entry's ID. Each row
-                            // overwrites pexist, so after the loop it holds the result of the last
-                            // row read, not of any matching row.
+                            // A row counts only when its CatalogID is this entry's ID. The first
+                            // matching row decides pexist and ends the loop.
                             if (lCatalogID == PatchReader.GetInt32(PatchReader.GetOrdinal("CatalogID")))
                             {
                                 patchRef = NGrestoreUI.AppendBS(getPatchRefPath()) + PatchReader.GetString(PatchReader.GetOrdinal("BasePatchName"));
@@ -219,6 +218,7 @@ namespace CalbeZo
                                 {
                                     pexist = false;
                                 }
+                                break;
                             }
                             else
                             {
@@ -362,12 +362,11 @@ namespace CalbeZo
                             if (PatchReader.GetValue(PatchReader.GetOrdinal("Filename")) == DBNull.Value)
                             {
                                 lLongIDa = PatchReader.GetInt32(PatchReader.GetOrdinal("LongpathID"));
-                                cmd1.Parameters.Clear();
-                                cmd1.CommandText = "SELECT * FROM LongPaths WHERE PathID = " + lLongIDa;
-                                Manager.WriteLog("QUERY 4 - " + cmd1.CommandText);
+                                var lcmd = new OleDbCommand("SELECT * FROM LongPaths WHERE PathID = " + lLongIDa, cmd1.Connection);
+                                Manager.WriteLog("QUERY 4 - " + lcmd.CommandText);
                                 if (cmd1.Connection.State != ConnectionState.Open)
                                     cmd1.Connection.Open();
-                                var lreader = cmd1.ExecuteReader();
+                                var lreader = lcmd.ExecuteReader();
                                 if (lreader.Read())
                                 {
                                     sOrifile = lreader.GetString(lreader.GetOrdinal("LongPath"));
@@ -449,6 +448,7 @@ namespace CalbeZo
                                 oCompSize = Convert.ToDouble(PatchReader["PrepSize"]);
                             }
 
+                            PatchReader.Close();
                             if (sOrifile.Length > 255)
                             {
                                 ofile = sOrifile.Substring(0, 250);
@@ -472,7 +472,7 @@ namespace CalbeZo
                                 {
                                     // The base's reference file is accepted only when the Patch
                                     // row belongs to the base record's catalog ID. As in the first
-                                    // loop, the last row read decides pexist.
+                                    // loop, the first matching row decides pexist.
                                     if (lOrigID == PatchReader2.GetInt32(PatchReader2.GetOrdinal("CatalogID")))
                                     {
                                         patchRef = NGrestoreUI.AppendBS(getPatchRefPath()) + PatchReader2.GetString(PatchReader2.GetOrdinal("BasePatchName"));
@@ -484,6 +484,7 @@ namespace CalbeZo
                                         {
                                             pexist = false;
                                         }
+                                        break;
                                     }
                                     else
                                     {
@@ -501,6 +502,7 @@ namespace CalbeZo
                     }
                     else  // No Patch was made that made file, Patch check
                     {
+                        PatchReader.Close();
 
                         // CHECK FOR PATCH REFRENCE FILE
                         if (sFileName.Length > 255)
