@@ -131,7 +131,7 @@ namespace CalbeZo
                 }
                 //::BRMS REVAMP - END
 
-                gCulture = RemoteBackKey.GetValue("Culture").ToString();
+                gCulture = (RemoteBackKey != null && RemoteBackKey.GetValue("Culture") != null) ? RemoteBackKey.GetValue("Culture").ToString() : null;
 
                 //::BRMS REVAMP - START
                 Restore.UIControls.Manager.DBServer = sDBServer;

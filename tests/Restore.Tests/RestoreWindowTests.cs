@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CalbeZo;
+using Microsoft.Win32;
 using Restore.UIControls;
 using Xunit;
 using static Restore.Tests.RestoreSetup;
@@ -131,14 +132,25 @@ namespace Restore.Tests
         }
 
         [Fact]
-        public void A_silent_restore_queues_only_the_marked_files()
+        public void The_window_opens_and_lists_a_set_when_the_settings_hold_no_Culture()
         {
-            ResetManager();
-            using (var db = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setup.Mdb))
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Settings", true))
             {
-                db.Open();
-                new System.Data.OleDb.OleDbCommand("UPDATE [Catalog] SET [Restore] = -1 WHERE [ID] = " + setup.Ids["pics/cat.jpg"], db).ExecuteNonQuery();
+                k.DeleteValue("Culture");
+                k.Flush();
             }
+            Open();
+            Search("Photos");
+            Assert.Equal(new[] { setup.Ids["pics/cat.jpg"] }, ui.cRestoreList.Select(c => c.RcdID));
+        }
+
+        [Fact]
+        public void A_silent_restore_queues_only_the_files_marked_in_the_window()
+        {
+            Open();
+            Search("Photos");
+            ClickFirstMark();
+            ResetManager();
             window = new calbeZo(true, "");
             ui = Field<NGRestoreUI>(window, "NGrestoreUI");
             Assert.Equal(new[] { setup.Ids["pics/cat.jpg"] }, ui.cRestoreList.Select(c => c.RcdID));
@@ -149,12 +161,17 @@ namespace Restore.Tests
         {
             Open();
             Search("Photos");
+            ClickFirstMark();
+            Assert.Equal(1, MarkedCount());
+        }
+
+        void ClickFirstMark()
+        {
             var grid = Field<DataGridView>(ui, "dgvFiles");
             System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(0, 0, false);
             var at = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
             foreach (string m in new[] { "OnMouseDown", "OnMouseUp", "OnMouseClick" })
                 typeof(DataGridView).GetMethod(m, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { at });
-            Assert.Equal(1, MarkedCount());
         }
 
         [Fact]
