@@ -467,8 +467,9 @@ namespace TelsaNia {
                 // the quote stays part of the value. For example, a\"b becomes a\\\"b.
                 o = null;
                 process = System.Diagnostics.Process.Start(start);
-                // Standard output is read to the end before WaitForExit. If the child fills the
-                // pipe buffer while the parent is waiting, neither side can move.
+                process.BeginErrorReadLine();
+                // Standard output is read to the end before WaitForExit. Standard error is drained
+                // in the background so a full error pipe cannot stall the child.
                 string strOutput = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
                 // The child's output is the only signal back. After trimming, only the exact text
