@@ -305,9 +305,7 @@ namespace rbHypervLibrary
                         bool bHasError = GetPowerShellOutPutError(sPowerShellSession, PSOutput, "RestoreHyperV_VM");
                         try
                         {
-                            // Success is judged by whether a machine with this name exists
-                            // afterwards, not by the error flag from the script.
-                            if(this.CheckVMExists(sVMName) == true)
+                            if(bHasError == false && this.CheckVMExists(sVMName) == true)
                             {
                                 bReturn = true;
                                 WriteLog("RestoreHyperV_VM() Result: 1");
@@ -477,7 +475,7 @@ namespace rbHypervLibrary
                         bool bHasError = GetPowerShellOutPutError(sPowerShellSession, PSOutput, "RestoreHyperV_VM");
                         try
                         {
-                            if (this.CheckVMExists(sVMName) == true)
+                            if (bHasError == false && this.CheckVMExists(sVMName) == true)
                             {
                                 bReturn = true;
                                 WriteLog("RestoreHyperV_VM() Result: 1");

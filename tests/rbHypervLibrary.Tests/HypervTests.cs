@@ -139,5 +139,15 @@ namespace rbHypervLibrary.Tests
             Assert.Equal("Error", lib.HV_Status);
             Assert.Contains("Cannot bind argument to parameter 'Path' because it is null.", lib.HV_Error);
         }
+
+        [Fact]
+        public void FailedRestoreFailsWhileTheOriginalMachineStillExists()
+        {
+            AddVm("VM1", "a.vhdx");
+            Directory.CreateDirectory(Path.Combine(root, "empty"));
+            rbHypervLibrary lib = new rbHypervLibrary();
+            Assert.False(lib.RestoreHyperV_VM("VM1", Path.Combine(root, "empty"), Path.Combine(root, "empty"), root, false, ""));
+            Assert.Equal("Error", lib.HV_Status);
+        }
     }
 }
