@@ -1625,7 +1625,7 @@ namespace DBConvert
             try
             {
                 log.WriteLog("Calling TransferData()...");
-                if (rbUseSQLAuthentication.Checked)
+                if (rbUseWindowsAuthentication.Checked)
                     sDestConn = sDestConn + ";TRUSTED_CONNECTION = TRUE";
 
                 if (sTableName == "LongPaths")
@@ -2146,7 +2146,7 @@ namespace DBConvert
                     string sQry = string.Empty;
                     sQry = "SET IDENTITY_INSERT dbo.LongPaths ON;" +
                             " INSERT INTO LongPaths (PathID, LongPath) " +
-                            " VALUES (" + Convert.ToInt32(dt.Rows[ii]["PathID"]) + ", '" + dt.Rows[ii]["LongPath"].ToString().Replace("'", "''") + "');" +
+                            " VALUES (" + Convert.ToInt32(dt.Rows[ii]["PathID"]) + ", N'" + dt.Rows[ii]["LongPath"].ToString().Replace("'", "''") + "');" +
                             " SET IDENTITY_INSERT dbo.LongPaths OFF; ";
                     try
                     {
@@ -2182,10 +2182,10 @@ namespace DBConvert
                     string sQry = string.Empty;
                     sQry = "SET IDENTITY_INSERT dbo.LongPaths256 ON;" +
                             " INSERT INTO LongPaths256 (LPathID, SourceFolder, SourceFile, DestFolder, DestFile, SetNameID, Extension) " +
-                            " VALUES (" + Convert.ToInt32(dt.Rows[ii]["LPathID"]) + ", '" +
-                                dt.Rows[ii]["SourceFolder"].ToString().Replace("'", "''") + "', '" +
-                                dt.Rows[ii]["SourceFile"].ToString().Replace("'", "''") + "', '" +
-                                dt.Rows[ii]["DestFolder"].ToString().Replace("'", "''") + "', '" +
+                            " VALUES (" + Convert.ToInt32(dt.Rows[ii]["LPathID"]) + ", N'" +
+                                dt.Rows[ii]["SourceFolder"].ToString().Replace("'", "''") + "', N'" +
+                                dt.Rows[ii]["SourceFile"].ToString().Replace("'", "''") + "', N'" +
+                                dt.Rows[ii]["DestFolder"].ToString().Replace("'", "''") + "', N'" +
                                 dt.Rows[ii]["DestFile"].ToString().Replace("'", "''") + "', " +
                                 Convert.ToInt32(dt.Rows[ii]["SetNameID"]) + ", '" +
                                 dt.Rows[ii]["Extension"].ToString().Replace("'", "''") + "');" +
