@@ -488,9 +488,9 @@ namespace VMBackup
 					while ((line != null)) {
 						line = file.ReadLine();
 						if (line != null && line.Contains("displayName = ")) {
-							// The message box is modal, so this call waits until the user closes
-							// it.
-							Interaction.MsgBox(line.Replace("displayName = ", ""), MsgBoxStyle.OkOnly);
+							// The value is written to the log, so this call does not wait for the
+							// user.
+							WriteLog("ReadvmxFile() => displayName : " + line.Replace("displayName = ", ""));
 							str = line.Replace("displayName = ", "");
 							str = str.Replace("\"", "");
 							break;
