@@ -36,8 +36,8 @@ namespace PrivaTor {
             string text;
             bool result;
             try {
-                // A non-empty user name adds uid and password to the connection string. Integrated
-                // security=SSPI is still set, and SqlClient uses Windows authentication whenever
+                // A non-empty user name adds uid and password to the connection string and leaves
+                // out integrated security, since SqlClient uses Windows authentication whenever
                 // it is set.
                 if (Operators.CompareString(strUserName, "", false) != 0) {
 
@@ -45,7 +45,7 @@ namespace PrivaTor {
                         + ";Data Source=" + strSerName
                         + ";uid=" + strUserName
                         + ";password=" + strPassword
-                        + ";integrated security=SSPI;persist security info=false;";
+                        + ";persist security info=false;";
                 }
                 else {
 
@@ -53,13 +53,13 @@ namespace PrivaTor {
                         + ";Data Source=" + strSerName
                         + @";integrated security=SSPI;persist security info=false;";
                 }
-                DB_SQL_Connection.ConnectionString = gSQLConnectionString;
                 // Reassigning ConnectionString on an open SqlConnection throws. Every caller opens
                 // and closes around a single statement, so an open connection here most likely
                 // comes from an earlier call that did not close.
                 if (DB_SQL_Connection.State == ConnectionState.Open) {
                     SQLDB_Close();
                 }
+                DB_SQL_Connection.ConnectionString = gSQLConnectionString;
                 DB_SQL_Connection.Open();
                 result = true;
             }
@@ -204,8 +204,8 @@ namespace PrivaTor {
 
         /// <summary>
         /// Returns "Error" on a SqlException. A real value of "Error" cannot be told apart from a
-        /// failure. An empty result makes ExecuteScalar return null, and the ToString call then
-        /// throws a NullReferenceException, which is not caught here.
+        /// failure. An empty result makes ExecuteScalar return null, which is returned as an
+        /// empty string.
         /// </summary>
         public string SQLDB_Execute_Query_Scalar(string DB_SP_Name, int DB_Total_Parameters, string DB_Error_String, SqlParameter[] DB_Param_Array) {
             var sqlcomm = new SqlCommand();
@@ -222,7 +222,7 @@ namespace PrivaTor {
                         sqlcomm.Parameters.Add(DB_Param_Array[num]);
                     }
                 }
-                text = sqlcomm.ExecuteScalar().ToString();
+                text = Convert.ToString(sqlcomm.ExecuteScalar());
                 DB_Error_String = "";
                 result = text;
             }
