@@ -418,14 +418,14 @@ namespace PrivaTor
 					if (strFileName.Length > intFileNameLength)
 					{
 						strFileName = strFileName.Substring(0, Convert.ToInt32(intFileNameLength));
-                        sname = strFileName.Replace(Extension, "");
+                        sname = string.IsNullOrEmpty(Extension) ? strFileName : strFileName.Replace(Extension, "");
                         intFleCNT = intFleCNT + 1;
 						strFName = sname + "(" + intFleCNT + ")" + Extension;
 						FileNameCreation(strFolderName, strFName, intFileNameLength);
 					}
 					else
 					{
-                        sname = strFileName.Replace(Extension, "");
+                        sname = string.IsNullOrEmpty(Extension) ? strFileName : strFileName.Replace(Extension, "");
                         intFleCNT = intFleCNT + 1;
 						strFName = sname + "(" + intFleCNT + ")" + Extension;
 						FileNameCreation(strFolderName, strFName, intFileNameLength);
