@@ -227,7 +227,11 @@ namespace System.Management.HyperV
         /// </summary>
         public DateTime? TimeOfLastStateChange
         {
-            get { return (DateTime?) this.ManagementServiceInstance.Properties["TimeOfLastStateChange"].Value; }
+            get
+            {
+                var value = this.ManagementServiceInstance.Properties["TimeOfLastStateChange"].Value;
+                return value == null ? (DateTime?) null : ManagementDateTimeConverter.ToDateTime(value.ToString());
+            }
         }
 
         /// <summary>
