@@ -58,9 +58,9 @@ namespace System.Management.HyperV.Model
             {
                 // Backslashes are doubled first, then quotes escaped, so the added escape
                 // backslashes are not doubled again; "a\b'c" becomes "a\\b\'c". A null name yields
-                // Parent = ''.
+                // SystemName = ''.
                 var name = this.Name == null ? null : this.Name.Replace("\\", "\\\\").Replace("'", "\\'");
-                var query = new ObjectQuery(string.Format("SELECT * FROM Msvm_VirtualSystemSettingData WHERE Parent = '{0}' ", name));
+                var query = new ObjectQuery(string.Format("SELECT * FROM Msvm_VirtualSystemSettingData WHERE SystemName = '{0}' AND SettingType = 5", name));
 
                 using (var searcher = new ManagementObjectSearcher(WmiInstance.Scope, query))
                 {
