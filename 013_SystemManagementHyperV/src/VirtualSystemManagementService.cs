@@ -171,7 +171,7 @@ namespace System.Management.HyperV
             {
                 param["ImportDirectory"] = importDirectory;
                 var result = InvokeMethod(methodName, param);
-                return new ImportSettingData(result.Job.RawJob.Properties["ImportSettingData"]);
+                return new ImportSettingData(result.OutParameters["ImportSettingData"]);
             }
         }
 
