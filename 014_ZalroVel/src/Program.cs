@@ -484,6 +484,7 @@ namespace ZalroVel
             // reported.
             int iRetry = 0;
             int iRetry1 = 0;
+            bool bRetryCmd = false;
 
         Retry:
             try
@@ -526,6 +527,7 @@ namespace ZalroVel
                                         // Retries the command on the same open connection without
                                         // reopening it. Only the state error goes back to Retry
                                         // for a new connection.
+                                        bRetryCmd = true;
                                         goto retry1;
                                     }
                                     else
@@ -565,6 +567,7 @@ namespace ZalroVel
                             {
                                 System.Threading.Thread.Sleep(MDB_DELAY);
                                 iRetry1 = iRetry1 + 1;
+                                bRetryCmd = true;
                                 goto retry1;
                             }
                             else
@@ -582,8 +585,11 @@ namespace ZalroVel
                     }
                     finally
                     {
-                        odb.Close();
-                        odb.Dispose();
+                        if (!bRetryCmd)
+                        {
+                            odb.Close();
+                            odb.Dispose();
+                        }
                     }
                 }
             }
@@ -837,6 +843,7 @@ namespace ZalroVel
             // catalog file of that name from DBTempPath.
             int iRetry = 0;
             int iRetry1 = 0;
+            bool bRetryCmd = false;
 
         Retry:
             try
@@ -887,6 +894,7 @@ namespace ZalroVel
                             {
                                 System.Threading.Thread.Sleep(MDB_DELAY);
                                 iRetry1 = iRetry1 + 1;
+                                bRetryCmd = true;
                                 goto retry1;
                             }
                             else
@@ -903,8 +911,11 @@ namespace ZalroVel
                     }
                     finally
                     {
-                        odb.Close();
-                        odb.Dispose();
+                        if (!bRetryCmd)
+                        {
+                            odb.Close();
+                            odb.Dispose();
+                        }
 
                     }
                 }
