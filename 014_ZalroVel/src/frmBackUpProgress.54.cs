@@ -124,7 +124,7 @@ namespace ZalroVel
                         {
                             // If SplitSize is null in every row, Sum gives DBNull. The conversion
                             // then throws, and the catch leaves the running total unchanged.
-                            intSplitSize = Convert.ToInt64(oDT_Split.Compute("Sum(SplitSize)", "Status='3'"));
+                            intSplitSize = Convert.ToInt64(oDT_Split.Compute("Sum(SplitSize)", ""));
                             intP_Full_DirecotyPath_Size += intSplitSize;
                         }//oDT_Split
                     }
@@ -305,8 +305,8 @@ namespace ZalroVel
                 //set all prepared counters
                 objPrepSet.FilesPrepared = iTrns_Pre + iAuditCompressed + iAuditNotCompressed;
                 objPrepSet.BA_BytesPrepared = iTrns_PreBytes + iAuditCompressedBytes + iAuditNotCompressedBytes;
-                objPrepSet.BA_SkippedBytes = iAuditNotModified;
-                objPrepSet.FilesNotPrepared = iAuditNotModifiedBytes;
+                objPrepSet.BA_SkippedBytes = iAuditNotModifiedBytes;
+                objPrepSet.FilesNotPrepared = iAuditNotModified;
 
                 //set all transferred counters
                 intTotalFilesTransferred = iTrns_NotPre + iAuditNotCompressed;
