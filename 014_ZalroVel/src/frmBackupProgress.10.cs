@@ -148,19 +148,19 @@ namespace ZalroVel
                                     {
                                         strConn = "Provider=SQLNCLI10;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;Trusted_Connection=yes;";
                                         if (!string.IsNullOrEmpty(BackupSet_Info.SQL_User) && !string.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
-                                            strConn = strConn + "User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
+                                            strConn = "Provider=SQLNCLI10;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
                                     }
                                     else if (strProvider == "3")
                                     {
                                         strConn = "Provider=SQLNCLI11;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;Trusted_Connection=yes;";
                                         if (!string.IsNullOrEmpty(BackupSet_Info.SQL_User) && !string.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
-                                            strConn = strConn + "User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
+                                            strConn = "Provider=SQLNCLI11;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
                                     }
                                     else
                                     {
                                         strConn = "Provider=SQLNCLI;Server=" + BackupSet_Info.SQL_Instance + ";Integrated security=SSPI;database=master;";
                                         if (!string.IsNullOrEmpty(BackupSet_Info.SQL_User) && !string.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
-                                            strConn = strConn + "User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
+                                            strConn = "Provider=SQLNCLI;Server=" + BackupSet_Info.SQL_Instance + ";database=master;User Id=" + BackupSet_Info.SQL_User + ";password=" + BackupSet_Info.SQL_Pass + ";";
                                     }
                                 }
                                 
