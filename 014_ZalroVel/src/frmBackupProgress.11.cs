@@ -375,7 +375,7 @@ namespace ZalroVel
 
                             if (BackupSetUp_INI_Info.IsSQLTempDatabase == true)
                             {
-                                if (Append_Catalog_BB_Plugins_SQLTDB(objBitBkup, iType) > 0)
+                                if (Append_Catalog_BB_Plugins_SQLTDB(objBitBkup, bIsFullBackup ? iType : (int)CatalogTypes.Delta) > 0)
                                 {
                                     Update_BTemp_Table();
                                 }
@@ -388,7 +388,7 @@ namespace ZalroVel
                             {
                                 if (Append_Catalog_BB_Plugins(objBitBkup) > 0)
                                 {
-                                    set_Patch_Entry(objBitBkup, iType);
+                                    set_Patch_Entry(objBitBkup, bIsFullBackup ? iType : (int)CatalogTypes.Delta);
                                 }
                                 else
                                 {
