@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using Delimon.Win32.IO;
@@ -40,10 +41,10 @@ namespace ZalroVel
         log.WriteLog("Calling Append_Catalog_BB_Plugins()...", LOG3, SESSION_LOG, "S");
 
         // The catalog table is rotated while iTrans_DB_Count is 0. After that it rotates when
-        // inserted plus failed files reach 100, 600, 1600, 6600 and 11600, then at each multiple
-        // of 11600 + iTrans_DB_Rec_Count. For example, with iTrans_DB_Rec_Count 8400 it rotates
-        // again at 20000, 40000 and so on. Failures count too, so rotation follows attempts, not
-        // only rows written.
+        // inserted plus failed files reach 100, 600, 1600, 6600 and 11600, then every
+        // iTrans_DB_Rec_Count files after 11600. For example, with iTrans_DB_Rec_Count 8400 it
+        // rotates again at 20000, 28400 and so on. Failures count too, so rotation follows
+        // attempts, not only rows written.
         if (this.iTrans_DB_Count == 0)
         {
           this.gen_Trans_DB();
@@ -72,7 +73,7 @@ namespace ZalroVel
         {
           this.gen_Trans_DB();
         }
-        else if (((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (100 + 500 + 1000 + 5000 + 5000 + iTrans_DB_Rec_Count)) == 0)
+        else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > (100 + 500 + 1000 + 5000 + 5000) && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - (100 + 500 + 1000 + 5000 + 5000)) % iTrans_DB_Rec_Count == 0)
         {
           this.gen_Trans_DB();
         }
@@ -222,6 +223,10 @@ namespace ZalroVel
                             cmd.Parameters.AddWithValue("@Split", 0);
                           }
 
+                        }
+                        else
+                        {
+                          cmd.Parameters.AddWithValue("@Split", 0);
                         }
                       }
                       else
@@ -421,11 +426,10 @@ namespace ZalroVel
         SQL_TempDB_ConnectionString();
 
         // A table is added on the first call and when inserted plus failed files reach 500, 1500
-        // and 6500. After that one is added at each multiple of 6500 +
-        // SQL_TempDB_MaxRecordsCountPerTable, with Update_BTemp_Table running before each new
-        // table. iScan_Rec_Per_Batch is set to the slice the new table holds: 500, 1000, 5000,
-        // then the per-table maximum. For example, with 50000 per table the later rotations fall
-        // at 56500 and 113000.
+        // and 6500. After that one is added every SQL_TempDB_MaxRecordsCountPerTable files past
+        // 6500, with Update_BTemp_Table running before each new table. iScan_Rec_Per_Batch is
+        // set to the slice the new table holds: 500, 1000, 5000, then the per-table maximum. For
+        // example, with 50000 per table the later rotations fall at 56500 and 106500.
         if (DBConn.SQL_TempDB_DBCounter == 0 && DBConn.SQL_TempDB_TableCounter == 0)
         {
           log.WriteLog("PD = > 1", LOG3, SESSION_LOG, "S");
@@ -453,7 +457,7 @@ namespace ZalroVel
           Add_SQL_TempDB_Table();
           iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
         }
-        else if (((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (500 + 1000 + 5000 + DBConn.SQL_TempDB_MaxRecordsCountPerTable)) == 0)
+        else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > (500 + 1000 + 5000) && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - (500 + 1000 + 5000)) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
         {
           log.WriteLog("PD = > 5", LOG3, SESSION_LOG, "S");
           Update_BTemp_Table();
@@ -505,13 +509,13 @@ namespace ZalroVel
 
                 }
 
-                // In this format "/" and "tt" follow the current culture, so the stored text
-                // changes with the machine's date separator and AM/PM designators.
-                cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                // The invariant culture fixes "/" and the AM/PM designator, so the stored text
+                // does not change with the machine's culture.
+                cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
 
                 cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
 
-                cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
 
                 cmd.Parameters.AddWithValue("@File", objSQLPlugin.FilePath.ToUpper());
 
@@ -564,7 +568,7 @@ namespace ZalroVel
                   { }
 
 
-                  cmd.Parameters.AddWithValue("@ModifiedDate", objSQLPlugin.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                  cmd.Parameters.AddWithValue("@ModifiedDate", objSQLPlugin.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                   cmd.Parameters.AddWithValue("@Plugin", "SQL Server");
                   cmd.Parameters.AddWithValue("@DependentFolder", objSQLPlugin.DepFolder);
                   // A null full-backup stamp becomes empty so @DependentSN never receives null.
@@ -619,6 +623,10 @@ namespace ZalroVel
                             cmd.Parameters.AddWithValue("@Split", 0);
                           }
 
+                        }
+                        else
+                        {
+                          cmd.Parameters.AddWithValue("@Split", 0);
                         }
                       }
                       else
