@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Diagnostics;
 using Microsoft.Win32;
@@ -72,7 +73,7 @@ namespace ZalroVel
                     iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
                 }
                 else if (
-                        ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable)) == 0
+                        DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0
                     )
                     {
                         log.WriteLog("PD = > 5", LOG3, SESSION_LOG, "S");
@@ -95,9 +96,9 @@ namespace ZalroVel
                             try
                             {
 
-                                // The pattern fixes the field order. The "/" and ":" separators
-                                // and the AM/PM designator still come from the current culture.
-                                sqlCmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                // The pattern fixes the field order, and the invariant culture
+                                // fixes the "/" and ":" separators and the AM/PM designator.
+                                sqlCmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                 sqlCmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                 sqlCmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 sqlCmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
@@ -157,7 +158,7 @@ namespace ZalroVel
                                     catch (Exception)
                                     { }
 
-                                    sqlCmd.Parameters.AddWithValue("@ModifiedDate", obj_BB_Prop.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    sqlCmd.Parameters.AddWithValue("@ModifiedDate", obj_BB_Prop.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     sqlCmd.Parameters.AddWithValue("@ProcessStage", "0");
                                     sqlCmd.Parameters.AddWithValue("@SubFolder", "/" + BackupSet_Info.Next_SubFolder);
                                     sqlCmd.Parameters.AddWithValue("@Patch", obj_BB_Prop.Patch);
@@ -208,6 +209,8 @@ namespace ZalroVel
                                                     else
                                                         sqlCmd.Parameters.AddWithValue("@Split", 0);
                                                 }
+                                                else
+                                                    sqlCmd.Parameters.AddWithValue("@Split", 0);
                                             }
                                             else
                                                 sqlCmd.Parameters.AddWithValue("@Split", 0);
@@ -509,7 +512,7 @@ namespace ZalroVel
                 // The catalog database rolls over on the same kind of schedule, counting failures
                 // too. A new database is generated on the first call, then at 100, 600, 1600, 6600
                 // and 11600 attempts. That gives databases of 100, 500, 1000, 5000 and 5000 rows.
-                // After that a new one starts at every multiple of 11600 plus iTrans_DB_Rec_Count.
+                // After that a new one starts every iTrans_DB_Rec_Count attempts past 11600.
                 if (iTrans_DB_Count == 0)
                     gen_Trans_DB();
                 else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 100)
@@ -523,7 +526,7 @@ namespace ZalroVel
                 else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 11600)
                     gen_Trans_DB();
                 else if (
-                        ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count)) == 0
+                        iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0
                     )
                 {
                     gen_Trans_DB();
@@ -579,7 +582,7 @@ TryAgain:
 
                                 objCmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString());
                                 objCmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                objCmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                objCmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 objCmd.Parameters.AddWithValue("@File", sFile.ToUpper());
                                 objCmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                 objCmd.Parameters.AddWithValue("@Filename", sFile);
@@ -654,6 +657,8 @@ TryAgain:
                                                     else
                                                         objCmd.Parameters.AddWithValue("@Split", 0);
                                                 }
+                                                else
+                                                    objCmd.Parameters.AddWithValue("@Split", 0);
                                             }
                                             else
                                                 objCmd.Parameters.AddWithValue("@Split", 0);
