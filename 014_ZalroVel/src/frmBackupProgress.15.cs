@@ -76,8 +76,10 @@ namespace ZalroVel
                             // database-state message, goes straight to the outermost handler and
                             // is only logged.
                             oleDbConnection.Open();
+                            bool bRetryPass = false;
                             while (true)
                             {
+                                bRetryPass = false;
                                 try
                                 {
                                     try
@@ -175,14 +177,14 @@ namespace ZalroVel
                                                     sFilepath = AppendBS(BackupSet_Info.Long_Path) + sFName;
                                                     if (this.BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                                     {
-                                                        // File is upper-cased before the replace, so every
-                                                        // "VHD" becomes "VHDX". Filename keeps its case and
-                                                        // only lowercase "vhd" is rewritten. For example,
+                                                        // File is upper-cased first, so a trailing ".VHD"
+                                                        // becomes ".VHDX". Filename keeps its case and only
+                                                        // a trailing lowercase ".vhd" is changed. For example,
                                                         // "D:\Img\disk.vhd" gives File "D:\IMG\DISK.VHDX"
-                                                        // and Filename "D:\Img\disk.vhdx". Replace acts on
-                                                        // every occurrence, folder names included.
-                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                                        oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                                        // and Filename "D:\Img\disk.vhdx". Folder names are
+                                                        // left as they are.
+                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                                        oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                                     }
                                                     else
                                                     {
@@ -195,8 +197,8 @@ namespace ZalroVel
                                                 {
                                                     if (this.BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                                     {
-                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                                        oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                                        oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                                     }
                                                     else
                                                     {
@@ -375,10 +377,11 @@ namespace ZalroVel
                                                         return;
                                                     }
                                                     int iResult = oleDbCommand.ExecuteNonQuery();
+                                                    iPhase = 7;
                                                     this.log.WriteLog("Append_Catalog_BMR_Split() Result: " + iResult.ToString(), frmBackupProgress.LOG3, frmBackupProgress.DEBUG_LOG, "S");
                                                     // A successful insert clears the first-failure
-                                                    // marker, so a later failure in this call starts
-                                                    // from the log-and-wait branch again.
+                                                    // marker, so a later failure in this call is only
+                                                    // logged and waited on (phase 7: no second row).
                                                     iRetry = 0;
                                                     // The logged path gets the same vhd-to-vhdx rewrite
                                                     // as the Filename column so the log matches the
@@ -391,7 +394,7 @@ namespace ZalroVel
                                                             this.log.WriteLog(string.Concat(new string[]
                                                             {
                                                                 "FILE SELECTED: ",
-                                                                sFilepath.Replace("vhd", "vhdx"),
+                                                                (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath),
                                                                 "  -  (Image.Size: ",
                                                                 lFileSize.ToString("N0"),
                                                                 " Bytes)"
@@ -402,7 +405,7 @@ namespace ZalroVel
                                                             this.log.WriteLog(string.Concat(new string[]
                                                             {
                                                                 "FILE SELECTED: ",
-                                                                sFilepath.Replace("vhd", "vhdx"),
+                                                                (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath),
                                                                 "  -  (Image.Size: ",
                                                                 lFileSize.ToString("N0"),
                                                                 " Bytes)"
@@ -453,8 +456,10 @@ namespace ZalroVel
                                                 }
                                                 catch (Exception ex2)
                                                 {
-                                                    // The first failure is only logged as a retry and
-                                                    // waited out for five seconds. The state and lock
+                                                    // The first failure is logged as a retry and waited out
+                                                    // for five seconds. Before the insert (phase 7) it is
+                                                    // retried once on the same connection; after it the row
+                                                    // stays and nothing is retried. The state and lock
                                                     // checks run only when iRetry is already set.
                                                     if (iRetry == 0)
                                                     {
@@ -467,6 +472,11 @@ namespace ZalroVel
                                                             ex2.Message.ToString()
                                                         }), frmBackupProgress.LOG3, frmBackupProgress.DEBUG_LOG, "S");
                                                         Thread.Sleep(5000);
+                                                        if (iPhase < 7)
+                                                        {
+                                                            bRetryPass = true;
+                                                            continue;
+                                                        }
                                                     }
                                                     else
                                                     {
@@ -498,6 +508,7 @@ namespace ZalroVel
                                                             {
                                                                 Thread.Sleep(frmBackupProgress.MDB_DELAY);
                                                                 iLockRetry++;
+                                                                bRetryPass = true;
                                                                 continue;
                                                             }
                                                             this.log.WriteLog("Excp(Append_Catalog_BMR_Split(DB)) - " + ex2.ToString(), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
@@ -530,6 +541,11 @@ namespace ZalroVel
                                                     iRetry++;
                                                     this.log.WriteLog("Retry File - " + sFilepath + " => " + ex5.Message.ToString(), frmBackupProgress.LOG3, frmBackupProgress.DEBUG_LOG, "S");
                                                     Thread.Sleep(5000);
+                                                    if (iPhase < 7)
+                                                    {
+                                                        bRetryPass = true;
+                                                        continue;
+                                                    }
                                                 }
                                                 else
                                                 {
@@ -550,6 +566,7 @@ namespace ZalroVel
                                                         {
                                                             Thread.Sleep(frmBackupProgress.MDB_DELAY);
                                                             iLockRetry++;
+                                                            bRetryPass = true;
                                                             continue;
                                                         }
                                                         this.log.WriteLog("Excp(Append_Catalog_BMR_Split(DB)) - " + ex5.ToString(), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
@@ -586,6 +603,7 @@ namespace ZalroVel
                                             {
                                                 Thread.Sleep(frmBackupProgress.MDB_DELAY);
                                                 iLockRetry++;
+                                                bRetryPass = true;
                                                 continue;
                                             }
                                             this.log.WriteLog("Excp(Append_Catalog_BMR_Split(DB)) - " + ex3.ToString(), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
@@ -600,10 +618,14 @@ namespace ZalroVel
                                 finally
                                 {
                                     // A finally runs on every exit from the try, whether by break,
-                                    // continue, return or exception, so the connection is closed
-                                    // each time. The using block then disposes it again.
-                                    oleDbConnection.Close();
-                                    oleDbConnection.Dispose();
+                                    // continue, return or exception. The connection is closed on
+                                    // each exit except a retry pass, which reuses it. The using
+                                    // block then disposes it again.
+                                    if (!bRetryPass)
+                                    {
+                                        oleDbConnection.Close();
+                                        oleDbConnection.Dispose();
+                                    }
                                 }
                             }
                         }
