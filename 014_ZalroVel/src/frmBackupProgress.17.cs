@@ -56,12 +56,14 @@ namespace ZalroVel
                 {
                     log.WriteLog("Calling(Append_Catalog_BMR) - opening TransDB connection", LOG3, SESSION_LOG);
                     MyOleCon.Open();
+                    int iLockAtTry = 0;
                     // Jumping back here creates a fresh OleDbCommand, so every parameter is added
                     // again from scratch. Parameters left over from the failed attempt are never
                     // reused.
                     RETRY2:
                     try
                     {
+                        iLockAtTry = iRetry_Lock;
                         using (OleDbCommand MyCmdInsert = new OleDbCommand(sCmd, MyOleCon))
                         {
                             try
@@ -178,13 +180,13 @@ namespace ZalroVel
 
                                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                     {
-                                        // @File is upper-cased before the replace, so "VHD"
-                                        // matches whatever case the path had. @Filename is
-                                        // replaced case-sensitively, so only lowercase "vhd"
-                                        // becomes "vhdx". Both calls replace every occurrence, not
-                                        // just the extension.
-                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                        MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                        // @File is upper-cased first, so ".VHD" matches whatever
+                                        // case the path had. @Filename is checked
+                                        // case-sensitively, so only lowercase ".vhd" becomes
+                                        // ".vhdx". Both change only a trailing extension, not
+                                        // folder names.
+                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                        MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                     }
                                     else
                                     {
@@ -198,8 +200,8 @@ namespace ZalroVel
                                 {
                                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                     {
-                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                        MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                        MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                     }
                                     else
                                     {
@@ -300,17 +302,17 @@ namespace ZalroVel
                                     log.WriteLog("AppCat - Phase - " + iFS + "; File - " + sFilepath, LOG3, DEBUG_LOG, "S");
                                     int iRetry2 = 0;
                                     // For VHDX, the stored file is renamed from its .vhd name to
-                                    // the .vhdx name, and @StoreName is set to match. Only
-                                    // lowercase "vhd" is replaced, in the whole path, not just the
-                                    // extension.
+                                    // the .vhdx name, and @StoreName is set to match. Only a
+                                    // trailing lowercase ".vhd" is changed, not the folders of the
+                                    // path.
                                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                     {
-                                        MyCmdInsert.Parameters.AddWithValue("@StoreName", sStoreName.Replace("vhd", "vhdx"));
+                                        MyCmdInsert.Parameters.AddWithValue("@StoreName", sStoreName.EndsWith(".vhd", StringComparison.Ordinal) ? sStoreName + "x" : sStoreName);
                                         string sVHDX = AppendBS(strBackupPath) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
                                         Retry2:
                                         try
                                         {
-                                            Delimon.Win32.IO.File.Move(sVHDX, sVHDX.Replace("vhd", "vhdx"));
+                                            Delimon.Win32.IO.File.Move(sVHDX, sVHDX.EndsWith(".vhd", StringComparison.Ordinal) ? sVHDX + "x" : sVHDX);
                                         }
                                         catch (Exception eMove)
                                         {
@@ -488,11 +490,11 @@ namespace ZalroVel
                                     {
                                         if (BMR_Prop.Image_Bkup_Type == "Dynamic")
                                         {
-                                            log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                            log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                         }
                                         else
                                         {
-                                            log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                            log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                         }
 
                                     }
@@ -563,15 +565,15 @@ namespace ZalroVel
                                         // nothing.
                                         if (RKey.LOG_LEVEL == 1)
                                         {
-                                            log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG1, BACKUP_LOG, "S");
+                                            log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG1, BACKUP_LOG, "S");
                                         }
                                         else if (RKey.LOG_LEVEL == 2)
                                         {
-                                            log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                            log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                         }
                                         else if (RKey.LOG_LEVEL == 3)
                                         {
-                                            log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG3, BACKUP_LOG, "S");
+                                            log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + sImageFilePath + "  -  (Image.Size: " + lPrepSize.ToString("N0") + " Bytes)", LOG3, BACKUP_LOG, "S");
                                         }
                                     }
                                     else
@@ -593,15 +595,16 @@ namespace ZalroVel
                                 catch (Exception er1)
                                 {
                                     // The first failure of a call is only logged at debug level,
-                                    // followed by a 5 second pause. Execution then falls through
-                                    // without retrying, and the file is not counted as an
-                                    // exception. iRetry stays at 1, so the next failure in this
-                                    // call takes the lock checks and the exception count instead.
+                                    // followed by a 5 second pause. Before the insert (iFS 7) it
+                                    // is retried once on a new connection; after it the row stays
+                                    // and nothing is retried. iRetry stays at 1, so the next failure
+                                    // in this call takes the lock checks and the exception count.
                                     if (iRetry == 0)
                                     {
                                         iRetry = iRetry + 1;
                                         log.WriteLog("Retry File - " + sFilepath + " => " + er1.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                         Thread.Sleep(5000);
+                                        if (iFS < 7) goto RETRY1;
                                     }
                                     else
                                     {
@@ -655,6 +658,7 @@ namespace ZalroVel
                                     iRetry = iRetry + 1;
                                     log.WriteLog("Retry File - " + sFilepath + " => " + iEx.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                     Thread.Sleep(5000);
+                                    if (iFS < 7) goto RETRY1;
                                 }
                                 else
                                 {
@@ -726,9 +730,13 @@ namespace ZalroVel
                     finally
                     {
                         // Close and Dispose here end the connection before any jump to RETRY1
-                        // opens a new one. A RETRY2 jump leaves the try, so this also runs then.
-                        MyOleCon.Close();
-                        MyOleCon.Dispose();
+                        // opens a new one. A RETRY2 jump raises iRetry_Lock first, so the
+                        // connection is kept open for the retried insert.
+                        if (iRetry_Lock == iLockAtTry)
+                        {
+                            MyOleCon.Close();
+                            MyOleCon.Dispose();
+                        }
                     }
                 }
             }
