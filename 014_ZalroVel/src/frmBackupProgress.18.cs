@@ -407,7 +407,7 @@ namespace ZalroVel
                     if (int.TryParse(sPercent.Substring(0, sPercent.LastIndexOf('.')), out itempPercent))
                     {
                         pgBarScanning.Minimum = 0;
-                        pgBarScanning.Maximum = itempPercent;
+                        pgBarScanning.Maximum = 100;
 
                         // Readings above 100 are shown as 100.
                         if (itempPercent >= 100)
