@@ -318,6 +318,10 @@ namespace ZalroVel
 									}
 								}
 							}
+							else
+							{
+								PauseTimeoutCounter.Reset();
+							}
 						}
 						else if ((BackupSetUp_INI_Info.Memorythreshold > 0) &&
 							(pboverallmemory.Value >= BackupSetUp_INI_Info.Memorythreshold))
@@ -550,6 +554,10 @@ namespace ZalroVel
 									PauseTimeoutCounter.Reset();
 								}
 							}
+						}
+						else
+						{
+							PauseTimeoutCounter.Reset();
 						}
 					}
 					else
