@@ -179,7 +179,7 @@ namespace ZalroVel
                 objBitBkup.VSSFileName = vssFile.VssOriginalFilename;
             }
 
-            var fi = new FileInfo(ODFile.Filepath);
+            var fi = new FileInfo(strOneDriveFile);
             try
             {
                 log.WriteLog("Calling process_BB_ODFile() - " + fi.FullName, LOG3, SESSION_LOG);
@@ -662,10 +662,11 @@ namespace ZalroVel
                                 }
                                 else
                                 {
-                                    // Without a patch file, no backup routine is called for this
-                                    // file in this pass.
+                                    // Without a patch file, a full copy is made instead.
                                     log.WriteLog("Patch file not exists - " + AppendBS(DRATEREL_TEMPPATH) +
                                                  objBitBkup.PatchName, LOG0, BACKUP_LOG);
+                                    objBitBkup.Last_BasePatchName = objBitBkup.BasePatchName;
+                                    Do_Full_Routine_BB_Delimon(fi, 2);
                                 }
                             }
                         }
