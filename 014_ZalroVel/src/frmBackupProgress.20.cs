@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Timers;
 using System.Threading;
 using System.IO;
@@ -53,6 +54,7 @@ namespace ZalroVel
                     " @Status, @PrepSize, @Plugin, @DrateRelModule, @Split, @CloudBackupLocation, @S3ID, @ODID, @GDID, @DBXID, " + 
                     " @IsScan, @IsPrep, @IsTrans)";
 
+            Retry_Insert:
                 using (System.Data.SqlClient.SqlConnection dbConn = new System.Data.SqlClient.SqlConnection(DBConn.SQL_TempDB_ConnString))
                 {
 
@@ -134,7 +136,7 @@ namespace ZalroVel
                                 log.WriteLog("AppCat - Phase - " + iPhase, LOG3, DEBUG_LOG, "S");
                                 // The timestamp is stored as local time in a "MM/dd/yyyy h:mm:ss
                                 // tt" string, not as a DateTime parameter.
-                                cmdBkup.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                cmdBkup.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                 cmdBkup.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                 cmdBkup.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 cmdBkup.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
@@ -143,13 +145,13 @@ namespace ZalroVel
                                 {
                                     sFilepath = (AppendBS(BackupSet_Info.Long_Path) + sFName);
 
-                                    // For VHDX images, @File changes the upper-case "VHD" and
-                                    // @Filename changes the lowercase "vhd", because @File is
+                                    // For VHDX images, @File changes a trailing upper-case ".VHD"
+                                    // and @Filename a trailing lowercase ".vhd", because @File is
                                     // stored upper-cased and @Filename in its original case.
                                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                     {
-                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                        cmdBkup.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                        cmdBkup.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                     }
                                     else 
                                     {
@@ -162,8 +164,8 @@ namespace ZalroVel
                                 {
 					        		if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
 					        		{
-					        		    cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                        cmdBkup.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+					        		    cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                        cmdBkup.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
 					        		}
 					        		else
                                     {
@@ -259,7 +261,7 @@ namespace ZalroVel
                                     cmdBkup.Parameters.AddWithValue("@OrigSize", lFileSize);
                                     cmdBkup.Parameters.AddWithValue("@EncryptMethod", Sch_Prop.EncryptMethod);
                                     cmdBkup.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
-                                    cmdBkup.Parameters.AddWithValue("@ModifiedDate", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    cmdBkup.Parameters.AddWithValue("@ModifiedDate", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     cmdBkup.Parameters.AddWithValue("@ProcessStage", "0");
                                     // SubFolder is stored with a leading "/", while the store path
                                     // above joins the same folder with a backslash.
@@ -296,7 +298,18 @@ namespace ZalroVel
                                     if (sBackupProgressStatus.ToUpper().Equals("CANCEL"))
                                         return;
 
-                                    int intseqno = cmdBkup.ExecuteNonQuery();
+                                    int intseqno;
+                                    try
+                                    {
+                                        intseqno = cmdBkup.ExecuteNonQuery();
+                                    }
+                                    catch (Exception exRetry)
+                                    {
+                                        retryCount = 1;
+                                        log.WriteLog("Retry File - " + sFilepath + " => " + exRetry.Message.ToString(), LOG3, DEBUG_LOG, "S");
+                                        System.Threading.Thread.Sleep(5000);
+                                        intseqno = cmdBkup.ExecuteNonQuery();
+                                    }
 
                                     log.WriteLog("Append_Catalog_BMR_Split_SQLTDB() Result: " + intseqno.ToString(), LOG3, DEBUG_LOG, "S");
 
@@ -307,9 +320,9 @@ namespace ZalroVel
                                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                     {
                                         if (BMR_Prop.Image_Bkup_Type == "Dynamic")
-                                            log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                            log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                         else
-                                            log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                            log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                     }
                                     else
                                     {
@@ -339,14 +352,17 @@ namespace ZalroVel
                                 }
                                 catch (Exception e)
                                 {
-                                    // Insert failures are logged and not rethrown. The first
-                                    // failure in a call only logs a retry note and waits 5 s.
+                                    // Insert failures are logged and not rethrown. A failed insert
+                                    // has already been retried once. A first failure in the early
+                                    // phases (before 6) logs a retry note, waits 5 s and retries
+                                    // on a new connection; one after the insert only waits.
                                     if (retryCount == 0)
                                     {
                                         retryCount = retryCount + 1;
 
                                         log.WriteLog("Retry File - " + sFilepath + " => " + e.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                         System.Threading.Thread.Sleep(5000);
+                                        if (iPhase < 6) goto Retry_Insert;
                                     }
                                     else
                                     { 
@@ -364,6 +380,7 @@ namespace ZalroVel
 
                                     log.WriteLog("Retry File - " + sFilepath + " => " + ex.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                         System.Threading.Thread.Sleep(5000);
+                                        if (iPhase < 6) goto Retry_Insert;
                                 }
                                 else
                                 {
