@@ -79,12 +79,11 @@ namespace ZalroVel
                     {
                         gen_Trans_DB();
                     }
-                    else if (((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count)) == 0)
+                    else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                     {
-                        // After 11600, a new batch starts whenever the processed count is a
-                        // multiple of 11600 + iTrans_DB_Rec_Count. For example, if
-                        // iTrans_DB_Rec_Count were 4400, new batches would start at 16000, 32000,
-                        // 48000 and so on. The tests use exact equality and run before the insert,
+                        // After 11600, a new batch starts every iTrans_DB_Rec_Count processed
+                        // files. For example, if iTrans_DB_Rec_Count were 4400, new batches would
+                        // start at 16000, 20400, 24800 and so on. The tests use exact equality and run before the insert,
                         // so a threshold only fires when a call arrives with the count exactly on
                         // it.
                         gen_Trans_DB();
@@ -146,7 +145,7 @@ namespace ZalroVel
                                 // call to the same position.
                                 insertCommand.Parameters.AddWithValue("@DateStamp", dtVMWareCreatedDate.ToString());
                                 insertCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                insertCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                insertCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 insertCommand.Parameters.AddWithValue("@File", sInstanceName);
                                 insertCommand.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
 
@@ -158,11 +157,11 @@ namespace ZalroVel
                                     // The file number passed is Files_Inserted + 1, the number
                                     // this row will have once it is inserted. The same value goes
                                     // to ScanEngine.FileCount below.
-                                    sVMWareStoreName = genStoreName.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "Exchange Server");
+                                    sVMWareStoreName = genStoreName.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
 
                                     //Modified on 27-Jul-2017 for Premission Issue to avoid conflict with SFext,sBit_Backuptype,sBit_Backuptype,SplgnType,FileCount Variable.
                                     ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
-                                    ScanEngine.sBit_Backuptype = "Exchange Server";
+                                    ScanEngine.sBit_Backuptype = "VMware";
                                     ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                     ScanEngine.SplgnType = 0;
                                     ScanEngine.FileCount = (Counter.Files_Inserted + 1);
@@ -674,6 +673,7 @@ namespace ZalroVel
                                     iMDB_Excp_GLE_Count=iMDB_Excp_GLE_Count+1;
                                     log.WriteLog("Retry File - " + sFilepath + " => " + e.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                     Thread.Sleep(5000);
+                                    goto Retry_Locked;
                                 }
                                 else
                                 {
