@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data.SqlClient;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
@@ -64,7 +65,7 @@ public partial class frmBackupProgress : Form
 					Add_SQL_TempDB_Table();
 					iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
 				}
-				else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable) == 0)
+				else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
 				{
 					log.WriteLog("PD = > 5", LOG3, SESSION_LOG, "S");
 					Update_BTemp_Table();
@@ -105,7 +106,7 @@ public partial class frmBackupProgress : Form
 								}
 								SQLCmd.Parameters.AddWithValue("@DateStamp", dtVMWareCreatedDate.ToString());
 								SQLCmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-								SQLCmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+								SQLCmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
 								SQLCmd.Parameters.AddWithValue("@File", sInstanceName);
 								SQLCmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
 								SQLCmd.Parameters.AddWithValue("@Filename", sVMWareFilePath);
@@ -115,9 +116,9 @@ public partial class frmBackupProgress : Form
 									// Files_Inserted + 1 is the number this row will have if the
 									// insert succeeds. The same inputs are copied onto the
 									// ScanEngine static fields below.
-									string StoreNew = GSObj.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "Exchange Server");
+									string StoreNew = GSObj.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
 									ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
-									ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server";
+									ScanLibrary.ScanEngine.sBit_Backuptype = "VMware";
 									ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
 									ScanLibrary.ScanEngine.SplgnType = 0;
 									ScanLibrary.ScanEngine.FileCount = Counter.Files_Inserted + 1;
@@ -126,11 +127,10 @@ public partial class frmBackupProgress : Form
 									SQLCmd.Parameters.AddWithValue("@OrigSize", lnlVMWareFileSize);
 									SQLCmd.Parameters.AddWithValue("@EncryptMethod", Sch_Prop.EncryptMethod);
 									SQLCmd.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
-									// In this custom format, "/" and "tt" take the current
-									// culture's date separator and AM/PM designator. The stored
-									// text therefore varies with the machine's culture. @DateStamp
+									// The invariant culture fixes "/" and "tt", so the stored
+									// text does not vary with the machine's culture. @DateStamp
 									// uses the culture's default ToString form.
-									SQLCmd.Parameters.AddWithValue("@ModifiedDate", dtVMWareModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+									SQLCmd.Parameters.AddWithValue("@ModifiedDate", dtVMWareModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
 									SQLCmd.Parameters.AddWithValue("@Plugin", "VMBackup");
 									SQLCmd.Parameters.AddWithValue("@DependentFolder", "Full");
 									SQLCmd.Parameters.AddWithValue("@DependentSN", "");
@@ -248,7 +248,8 @@ public partial class frmBackupProgress : Form
 		{
 			// iPhase records the last step reached, so the error logs show where a failure
 			// happened. iRetry is local and starts at 0, so within one call the first failure
-			// takes the wait-and-log branch.
+			// takes the wait branch, and before the insert (phase 7) one retry on a new
+			// connection. After the insert the row stays and nothing is retried.
 			int iPhase = 0;
 			int iRetry = 0;
 			try
@@ -262,6 +263,7 @@ public partial class frmBackupProgress : Form
 				}
 				bool bLongPath = false;
 				string DBQuery = "INSERT INTO " + DBConn.SQL_TempDB_TableName + DBConn.SQL_TempDB_TableCounter + "(DateStamp, SetNameID, Extension, Attributes, [File], [Filename], LPathID, StoreName, OrigSize, EncryptMethod, " + " BackupLocation, ModifiedDate, ProcessStage, SubFolder, Patch, FullPFolder, StoreMethod, DependentFolder, DependentSN, " + " [Status], PrepSize, Plugin, DrateRelModule, Split, CloudBackupLocation, S3ID, ODID, GDID, DBXID, " + " IsScan, IsPrep, IsTrans) " + " VALUES (@DateStamp, @SetNameID, @Extension, @Attributes, @File, @Filename, @LPathID, @StoreName, @OrigSize, @EncryptMethod, " + " @BackupLocation, @ModifiedDate, @ProcessStage, @SubFolder, @Patch, @FullPFolder, @StoreMethod, @DependentFolder, @DependentSN, " + " @Status, @PrepSize, @Plugin, @DrateRelModule, @Split, @CloudBackupLocation, @S3ID, @ODID, @GDID, @DBXID, " + " @IsScan, @IsPrep, @IsTrans)";
+			Retry_Insert:
 				using (SqlConnection SQLCon = new SqlConnection(DBConn.SQL_TempDB_ConnString))
 				{
 					SQLCon.Open();
@@ -378,7 +380,7 @@ public partial class frmBackupProgress : Form
 									SQLCmd.Parameters.AddWithValue("@OrigSize", lFileSize);
 									SQLCmd.Parameters.AddWithValue("@EncryptMethod", Sch_Prop.EncryptMethod);
 									SQLCmd.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
-									SQLCmd.Parameters.AddWithValue("@ModifiedDate", dtHypervModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+									SQLCmd.Parameters.AddWithValue("@ModifiedDate", dtHypervModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
 									SQLCmd.Parameters.AddWithValue("@ProcessStage", "4");
 									SQLCmd.Parameters.AddWithValue("@SubFolder", "/" + BackupSet_Info.Next_SubFolder);
 									SQLCmd.Parameters.AddWithValue("@Patch", 0);
@@ -453,6 +455,7 @@ public partial class frmBackupProgress : Form
 										return;
 									}
 									SQLCmd.ExecuteNonQuery();
+									iPhase = 7;
 									iRetry = 0;
 									Counter.Files_Inserted++;
 									Counter.Bytes_Inserted += lFileSize;
@@ -500,6 +503,7 @@ public partial class frmBackupProgress : Form
 										iRetry++;
 										log.WriteLog("Retry File - " + sFilepath + " => " + ex.Message.ToString(), LOG3, DEBUG_LOG, "S");
 										Thread.Sleep(5000);
+										if (iPhase < 7) goto Retry_Insert;
 									}
 									else
 									{
@@ -516,6 +520,7 @@ public partial class frmBackupProgress : Form
 									iRetry++;
 									log.WriteLog("Retry File - " + sFilepath + " => " + ex.Message.ToString(), LOG3, DEBUG_LOG, "S");
 									Thread.Sleep(5000);
+									if (iPhase < 7) goto Retry_Insert;
 								}
 								else
 								{
