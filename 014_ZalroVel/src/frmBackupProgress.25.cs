@@ -754,12 +754,17 @@ namespace ZalroVel
                                         }
                                         // Set for each catalogued file, so the caller sees true
                                         // only if at least one file was recorded. An exception
-                                        // ends the loop and the remaining files are skipped.
+                                        // ends the loop, the remaining files are skipped and the
+                                        // flag is cleared.
                                         bExchSuccessBackup = true;
                                     } // \\ Backup file found /////////////
                                 } // \\ for each exchange plugin backup file found /////////////
                             }
-                            catch { ; }
+                            catch (Exception ex)
+                            {
+                                bExchSuccessBackup = false;
+                                log.WriteLog("Excp(Process_ExchangeServer_Mailboxes() Catalog) - Ex : " + ex.Message.ToString(), LOG0, BACKUP_LOG, "S");
+                            }
 
                             #endregion
 
