@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ZalroVel
 {
@@ -54,7 +55,7 @@ namespace ZalroVel
                 {
                     gen_Trans_DB();
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count) == 0)
+                else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                 {
                     gen_Trans_DB();
                 }
@@ -93,7 +94,7 @@ namespace ZalroVel
                                     // above 0. With intScanSize 1000 and intIncCount starting at
                                     // 0, the count goes to 1 at 0 files; at 1000 files the folder
                                     // is incremented and the count goes to 2. This block runs
-                                    // before Next_SubFolder is read for @Extension and @SubFolder,
+                                    // before Next_SubFolder is read for @SubFolder,
                                     // so any change IncrementFolder makes applies to this record.
                                     if (intScanSize > 0 && Counter.Files_Inserted % intScanSize == 0)
                                     {
@@ -119,7 +120,7 @@ namespace ZalroVel
                                     // value into the wrong column.
                                     dbCommand.Parameters.AddWithValue("@DateStamp", dtCreatedDate.ToString());
                                     dbCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                    dbCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);    //extension field is populated with Next SubFolder name
+                                    dbCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     dbCommand.Parameters.AddWithValue("@File", sExchVssFilePath.ToUpper());
                                     
                                     dbCommand.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());     //Attributes is populated with password only valid for encryption
@@ -463,7 +464,7 @@ namespace ZalroVel
                     Add_SQL_TempDB_Table();
                     iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
                 }                
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable) == 0)
+                else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
                 {
                     log.WriteLog("PD = > 7", LOG3, SESSION_LOG, "S");
                     Update_BTemp_Table();
@@ -517,7 +518,7 @@ namespace ZalroVel
                                 // matching parameter.
                                 dbCommand.Parameters.AddWithValue("@DateStamp", dtCreatedDate.ToString());
                                 dbCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                dbCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);    //extension field is populated with Next SubFolder name
+                                dbCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 dbCommand.Parameters.AddWithValue("@File", sExchVssFilePath.ToUpper());
                                 
                                 dbCommand.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());     //Attributes is populated with password only valid for encryption
@@ -556,10 +557,10 @@ namespace ZalroVel
                                     catch (Exception ex) { }
 
                                     // Unlike the Access method, this uses a fixed pattern: month
-                                    // first, then a 12-hour time with AM/PM. In a custom format,
-                                    // '/' and ':' still take the current culture's separators and
-                                    // 'tt' its designator. @DateStamp still uses plain ToString().
-                                    dbCommand.Parameters.AddWithValue("@ModifiedDate", dtModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // first, then a 12-hour time with AM/PM, with the invariant
+                                    // culture's separators and designator. @DateStamp still uses
+                                    // plain ToString().
+                                    dbCommand.Parameters.AddWithValue("@ModifiedDate", dtModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     dbCommand.Parameters.AddWithValue("@Plugin", "Exchange Server-Database Level");
                                     dbCommand.Parameters.AddWithValue("@DependentFolder", sDepFolder);
 
