@@ -217,10 +217,10 @@ namespace ZalroVel
 
                 // A new transaction database is generated when none exists yet. It is generated
                 // again at running totals (inserted plus failed) of 100, 600, 1600, 6600 and
-                // 11600, gaps of 100, 500, 1000, 5000 and 5000. After that it comes at every
-                // multiple of 11600 + iTrans_DB_Rec_Count; with iTrans_DB_Rec_Count 5000 that is
-                // 16600, 33200 and so on. The test runs before this row is inserted, so the total
-                // counts earlier files only. A total of 0 also passes the last test.
+                // 11600, gaps of 100, 500, 1000, 5000 and 5000. After that it comes every
+                // iTrans_DB_Rec_Count files past 11600; with iTrans_DB_Rec_Count 5000 that is
+                // 16600, 21600 and so on. The test runs before this row is inserted, so the total
+                // counts earlier files only.
                 if (iTrans_DB_Count == 0)
                 {
                     gen_Trans_DB();          //it will overcome intscan size<100 for transaction database generation
@@ -245,7 +245,7 @@ namespace ZalroVel
                 {
                     gen_Trans_DB();
                 }
-                else if (((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count)) == 0)
+                else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                 {
                     // It will generate transaction database for with 100 records but
                     // but if the last file does not meet IF condition
@@ -304,7 +304,7 @@ namespace ZalroVel
                                 // value into the wrong column.
                                 cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString());
                                 cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 // @File holds the upper-cased path and @Filename holds the path as
                                 // given.
                                 cmd.Parameters.AddWithValue("@File", objSQLPlugin.FilePath.ToUpper());
@@ -613,7 +613,7 @@ namespace ZalroVel
                 {
                     gen_Trans_DB();
                 }
-                else if (((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count)) == 0)
+                else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                 {
                     // It will generate transaction database for with 100 records but
                     // but if the last file does not meet IF condition
@@ -730,6 +730,7 @@ namespace ZalroVel
                                     else
                                         cmd.Parameters.AddWithValue("@DrateRelModule", 0);
 
+                                    cmd.Parameters.AddWithValue("@Split", 0);
                                     cmd.Parameters.AddWithValue("@CloudBackupLocation", Sch_Prop.CloudBackupLocation);
                                     cmd.Parameters.AddWithValue("@S3ID", Sch_Prop.S3ID);
                                     cmd.Parameters.AddWithValue("@ODID", Sch_Prop.ODID);
