@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
@@ -77,7 +78,7 @@ namespace ZalroVel
                     Add_SQL_TempDB_Table();
                     iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable) == 0)
+                else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
                 {
                     log.WriteLog("PD = > 5", LOG3, SESSION_LOG, "S");
                     Update_BTemp_Table();
@@ -125,13 +126,12 @@ namespace ZalroVel
                                         intIncCount++;
                                     }
                                 }
-                                // Dates are stored as text in this fixed pattern. In a .NET custom
-                                // format, "/" and ":" take the current culture's separators and
-                                // "tt" takes its AM/PM designator, so anything reading these
-                                // values must parse them with the same culture.
-                                sqlComd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));                         // C1
+                                // Dates are stored as text in this fixed pattern. The invariant
+                                // culture fixes "/", ":" and the AM/PM designator "tt", so the
+                                // text does not depend on the machine's culture.
+                                sqlComd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));                         // C1
                                 sqlComd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);                                               // C2
-                                sqlComd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);                                          // C3
+                                sqlComd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);                                          // C3
                                 sqlComd.Parameters.AddWithValue("@File", objSQLPlugin.FilePath.ToUpper());                                              // C4
                                 sqlComd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());                                      // C5
                                 sqlComd.Parameters.AddWithValue("@Filename", objSQLPlugin.FilePath);                                                   // C6
@@ -186,7 +186,7 @@ namespace ZalroVel
                                     catch (Exception excp)
                                     {
                                     }
-                                    sqlComd.Parameters.AddWithValue("@ModifiedDate", objSQLPlugin.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));         // C12
+                                    sqlComd.Parameters.AddWithValue("@ModifiedDate", objSQLPlugin.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));         // C12
                                     if (IsMySQL)
                                     {
                                         sqlComd.Parameters.AddWithValue("@Plugin", "MySQL");                                 // C13
@@ -234,6 +234,10 @@ namespace ZalroVel
                                                         sqlComd.Parameters.AddWithValue("@Split", 1);
                                                     else
                                                         sqlComd.Parameters.AddWithValue("@Split", 0);
+                                                }
+                                                else
+                                                {
+                                                    sqlComd.Parameters.AddWithValue("@Split", 0);
                                                 }
                                             }else{
                                                 sqlComd.Parameters.AddWithValue("@Split", 0);
@@ -342,14 +346,14 @@ namespace ZalroVel
                     Add_SQL_TempDB_Table();
                     iScan_Rec_Per_Batch = 5000;
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 5500)
+                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 6500)
                 {
                     log.WriteLog("PD = > 4", LOG3, SESSION_LOG, "S");
                     Update_BTemp_Table();
                     Add_SQL_TempDB_Table();
                     iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable) == 0)
+                else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
                 {
                     log.WriteLog("PD = > 5", LOG3, SESSION_LOG, "S");
                     Update_BTemp_Table();
@@ -376,7 +380,7 @@ namespace ZalroVel
                         {
                             try
                             {
-                                sqlComd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));                         // C1
+                                sqlComd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));                         // C1
                                 sqlComd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);                                               // C2
                                 sqlComd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);                                            // C3
                                 sqlComd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());                                      // C5
@@ -443,7 +447,7 @@ namespace ZalroVel
                                     catch (Exception excp)
                                     {
                                     }
-                                    sqlComd.Parameters.AddWithValue("@ModifiedDate", obj_BB_Prop.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt")); // C12
+                                    sqlComd.Parameters.AddWithValue("@ModifiedDate", obj_BB_Prop.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture)); // C12
                                     sqlComd.Parameters.AddWithValue("@ProcessStage", "0");                                                 // C16
 
                                     sqlComd.Parameters.AddWithValue("@SubFolder", "/" + BackupSet_Info.Next_SubFolder);                    // C18
