@@ -459,6 +459,8 @@ namespace ZalroVel
                             else
                             {
                                 log.WriteLog("Patch file not exists - " + AppendBS(DRATEREL_TEMPPATH) + objBitBkup.PatchName, LOG0, BACKUP_LOG, "S");
+                                objBitBkup.Last_BasePatchName = objBitBkup.BasePatchName;
+                                Do_Full_Routine_BB_Delimon(fi, 2, 0);
                             }
                         }
                     }
