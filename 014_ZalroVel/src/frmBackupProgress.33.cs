@@ -183,7 +183,7 @@ namespace ZalroVel
                 objBitBkup.FileExt = f.Extension.ToString();
                 // This first reading can come before the copy has finished. The value set after
                 // the wait loop is the one used for quota and catalog.
-                objBitBkup.FileSize = (new Delimon.Win32.IO.FileInfo(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName)).Length;
+                objBitBkup.FileSize = File.Exists(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName) ? (new Delimon.Win32.IO.FileInfo(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName)).Length : 0;
                 objBitBkup.Patch = 1;
 
                 objBitBkup.PatchName = "";
@@ -250,7 +250,7 @@ namespace ZalroVel
                     Thread.Sleep(1000);
                 }
 
-                objBitBkup.FileSize = (new Delimon.Win32.IO.FileInfo(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName)).Length;
+                objBitBkup.FileSize = File.Exists(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName) ? (new Delimon.Win32.IO.FileInfo(AppendBS(DRATEREL_TEMPPATH) + objBitBkup.BasePatchName)).Length : 0;
                 // A zero-length base copy is logged but still goes on to cataloging.
                 if (objBitBkup.FileSize == 0)
                 {
