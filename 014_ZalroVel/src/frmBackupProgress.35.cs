@@ -46,12 +46,9 @@ namespace ZalroVel
                 //===============================
                 if (IsIncl && lstExcludedFolders.Any(x => sDir.ToLower().Contains(x.ToLower())))
                 {
-                    // Only a single file is rejected here; a folder path that matches still goes
-                    // on to the directory branch below.
-                    if (IsFile)
-                    {
-                        log.WriteLog("SKIPPED(Folder excluded) - " + sDir, LOG0, BACKUP_LOG, "S"); return;
-                    }
+                    // A single file or a folder path that matches is rejected here; a folder does
+                    // not go on to the directory branch below.
+                    log.WriteLog("SKIPPED(Folder excluded) - " + sDir, LOG0, BACKUP_LOG, "S"); return;
                 }
 
                 // File
