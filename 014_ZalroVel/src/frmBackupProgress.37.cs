@@ -2,6 +2,7 @@ using RBCommon;
 using RBSyncPurge;
 using VelreVel;
 using System;
+using System.Globalization;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
@@ -161,9 +162,8 @@ namespace ZalroVel
                                     log.WriteLog("AppCat - Phase - " + iPhase, LOG3, DEBUG_LOG, "S");
 
                                     // Dates are sent as text in "MM/dd/yyyy h:mm:ss tt" form, e.g.
-                                    // "03/06/2021 4:05:09 PM". The AM/PM part follows the current
-                                    // culture.
-                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // "03/06/2021 4:05:09 PM", the same under every culture.
+                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     cmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
@@ -249,7 +249,7 @@ namespace ZalroVel
                                         }
                                         catch (Exception) { }
 
-                                        cmd.Parameters.AddWithValue("@ModifiedDate", lstFinalList[count].ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        cmd.Parameters.AddWithValue("@ModifiedDate", lstFinalList[count].ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         // New rows start as scanned only: stage 0, IsScan 1,
                                         // IsPrep 0, IsTrans 0.
                                         cmd.Parameters.AddWithValue("@ProcessStage", "0");
@@ -281,6 +281,10 @@ namespace ZalroVel
                                                         {
                                                             cmd.Parameters.AddWithValue("@Split", 0);
                                                         }
+                                                    }
+                                                    else
+                                                    {
+                                                        cmd.Parameters.AddWithValue("@Split", 0);
                                                     }
                                                 }
                                                 else
@@ -444,7 +448,6 @@ namespace ZalroVel
                                                             string strError = sexcept1 + " or " + sexcept2;
                                                             Append_BackupAuditLog(strFile, strError, 956, Convert.ToDouble("0"));
                                                             Counter.Scan_ExcpCount++;
-                                                            Counter.Files_Inserted--;
                                                         }
                                                     }
 
