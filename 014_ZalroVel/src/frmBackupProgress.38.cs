@@ -4,6 +4,7 @@ using Microsoft.VisualBasic.FileIO;
 using ScanLibrary;
 using System.Windows.Forms;
 using System;
+using System.Globalization;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
@@ -56,7 +57,7 @@ namespace ZalroVel
 
                 log.WriteLog("ACM-QRY : " + sQuery, LOG3, SESSION_LOG);
                 SQL_TempDB_ConnectionString();
-                log.WriteLog("ACM-CONN : " + DBConn.SQL_TempDB_ConnString, LOG3, SESSION_LOG);
+                log.WriteLog("ACM-CONN : " + DBConn.SQL_TempDB_DBName + DBConn.SQL_TempDB_DBCounter, LOG3, SESSION_LOG);
                 using (SqlConnection sqlCon = new SqlConnection(DBConn.SQL_TempDB_ConnString))
                 {
                     sqlCon.Open();
@@ -134,7 +135,7 @@ namespace ZalroVel
 
                                     iPhase = 4;
                                     log.WriteLog("AppCat - Phase - " + iPhase, LOG3, DEBUG_LOG);
-                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     cmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
@@ -223,7 +224,7 @@ namespace ZalroVel
                                         }
                                         // Dates are written as text in a fixed US-style pattern
                                         // with an AM/PM marker.
-                                        cmd.Parameters.AddWithValue("@ModifiedDate", lstBatch[count].ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        cmd.Parameters.AddWithValue("@ModifiedDate", lstBatch[count].ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         cmd.Parameters.AddWithValue("@ProcessStage", "0");
                                         cmd.Parameters.AddWithValue("@SubFolder", "/" + BackupSet_Info.Next_SubFolder);
                                         cmd.Parameters.AddWithValue("@Patch", 0);
@@ -410,7 +411,6 @@ namespace ZalroVel
                                                             string sMessage = sValue + " or " + sValue1;
                                                             Append_BackupAuditLog(sMultiFilename, sMessage, 956, 0);
                                                             Counter.Scan_ExcpCount++;
-                                                            Counter.Files_Inserted--;
                                                         }
                                                     }
 
