@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Data.Sql;
 using System.Data.SqlClient;
@@ -255,6 +256,10 @@ namespace ZalroVel
                                                             {
                                                                 oSCommand.Parameters.AddWithValue("@Split", 0);
                                                             }
+                                                        }
+                                                        else
+                                                        {
+                                                            oSCommand.Parameters.AddWithValue("@Split", 0);
                                                         }
                                                     }
                                                     else
@@ -797,7 +802,7 @@ namespace ZalroVel
                                     // The SqlClient path formats the date explicitly as
                                     // month/day/year with a 12-hour clock and an AM/PM designator.
                                     // The OleDb path uses the current culture's default format.
-                                    msSCommand.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    msSCommand.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     msSCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     msSCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     msSCommand.Parameters.AddWithValue("@File", sFilename.ToUpper().ToString());
