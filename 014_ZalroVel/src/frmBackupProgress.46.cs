@@ -9,6 +9,7 @@ namespace ZalroVel
     using System.Data.Sql;
     using System.Data.SqlClient;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO;
     using System.Threading;
     using System.Windows.Forms;
@@ -90,8 +91,11 @@ namespace ZalroVel
                             {
                                 oCmd.Dispose();
                                 da.Dispose();
-                                con.Close();
-                                con.Dispose();
+                                if (!bLocked)
+                                {
+                                    con.Close();
+                                    con.Dispose();
+                                }
                             }
                         }
                     }
@@ -269,9 +273,8 @@ namespace ZalroVel
                                 try
                                 {
                                     // This gives month/day/year with a 12-hour clock and an AM/PM
-                                    // marker. The "/" separator and "tt" follow the current
-                                    // culture.
-                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // marker, the same under every culture.
+                                    cmd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     // File holds the path upper-cased, while Filename below keeps
@@ -301,7 +304,7 @@ namespace ZalroVel
                                         cmd.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
                                     }
                                     cmd.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
-                                    cmd.Parameters.AddWithValue("@ModifiedDate", fileIncl.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    cmd.Parameters.AddWithValue("@ModifiedDate", fileIncl.ModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     if (bMillion)
                                     {
                                         cmd.Parameters.AddWithValue("@ProcessStage", "4");
