@@ -242,7 +242,12 @@ namespace ZalroVel
 				// for the set.
 				this.sQuery = string.Concat(new object[] { "SELECT TOP ", this.intBatchCount.ToString(), " * FROM [Catalog] WHERE [SetNameID] = ", BackupSet_Info.SetNameID, " ORDER BY [ID]" });
 				dataTable = this.getDataforBatch_OLDB(this.sQuery, "Catalog", sConnString);
-				// A null or empty result is the end-of-set case, so leftover temporary database
+				if (dataTable == null)
+				{
+					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp - null, read failed", 0, 0, "");
+					return dataTable;
+				}
+				// An empty result is the end-of-set case, so leftover temporary database
 				// files are removed here.
 				if (dataTable == null || dataTable.Rows.Count <= 0)
 				{
@@ -333,7 +338,7 @@ namespace ZalroVel
 									// and Plugin are listed only when the row has a value for
 									// them. When they are empty they are left out and the insert
 									// does not set them.
-									str = "INSERT INTO [Catalog_Temp] ([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], ";
+									str = "INSERT INTO [Catalog_Temp] ([ID], [DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], ";
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["PatchName"].ToString()))
 									{
 										str = string.Concat(str, "[PatchName], ");
@@ -345,7 +350,7 @@ namespace ZalroVel
 									}
 									str = string.Concat(str, "[BackupLocation], [DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [PartialPurge], [ProcessStage], [DrateRelModule])");
 									string str1 = str;
-									str = string.Concat(str1, " Values (@DateStamp, @SetNameID, @Extension, @File, @Restore, @Status, @Attributes, @Filename, @StoreMethod, @StoreName, @LongPathID, @OrigSize, @PrepSize, @PrepResult, @TrfResult, @EncryptMethod, @SubFolder, @Patch, ");
+									str = string.Concat(str1, " Values (@ID, @DateStamp, @SetNameID, @Extension, @File, @Restore, @Status, @Attributes, @Filename, @StoreMethod, @StoreName, @LongPathID, @OrigSize, @PrepSize, @PrepResult, @TrfResult, @EncryptMethod, @SubFolder, @Patch, ");
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["PatchName"].ToString()))
 									{
 										str = string.Concat(str, "@PatchName, ");
@@ -370,12 +375,13 @@ namespace ZalroVel
 												// must therefore match the column list built above,
 												// including the optional PatchName and Plugin
 												// entries.
+												oleDbCommand.Parameters.AddWithValue("@ID", Convert.ToInt32(catalogRecordsforBatch.Rows[i]["ID"].ToString()));
 												oleDbCommand.Parameters.AddWithValue("@DateStamp", catalogRecordsforBatch.Rows[i]["DateStamp"].ToString());
 												// DBNull gives an empty string from ToString, and
 												// empty text is sent as 0. Otherwise Convert.ToInt32
 												// throws on text that is not a whole number or is
-												// above 2,147,483,647; an OrigSize of 3,221,225,472
-												// is one example. The catch below logs that error
+												// above 2,147,483,647; OrigSize and PrepSize are sent as a Double.
+												// The catch below logs that error
 												// and the row is skipped while the rest of the batch
 												// goes on.
 												if (catalogRecordsforBatch.Rows[i]["SetNameID"].ToString() != "")
@@ -418,7 +424,7 @@ namespace ZalroVel
 												}
 												if (catalogRecordsforBatch.Rows[i]["OrigSize"].ToString() != "")
 												{
-													oleDbCommand.Parameters.AddWithValue("@OrigSize", Convert.ToInt32(catalogRecordsforBatch.Rows[i]["OrigSize"].ToString()));
+													oleDbCommand.Parameters.AddWithValue("@OrigSize", Convert.ToDouble(catalogRecordsforBatch.Rows[i]["OrigSize"].ToString()));
 												}
 												else
 												{
@@ -426,7 +432,7 @@ namespace ZalroVel
 												}
 												if (catalogRecordsforBatch.Rows[i]["PrepSize"].ToString() != "")
 												{
-													oleDbCommand.Parameters.AddWithValue("@PrepSize", Convert.ToInt32(catalogRecordsforBatch.Rows[i]["PrepSize"].ToString()));
+													oleDbCommand.Parameters.AddWithValue("@PrepSize", Convert.ToDouble(catalogRecordsforBatch.Rows[i]["PrepSize"].ToString()));
 												}
 												else
 												{
