@@ -378,9 +378,9 @@ namespace ZalroVel
 
                 if (sURLList != null && sURLList.Length > 0)
                 {
-                    // The loop does not stop after a successful connect. bTransferFile is
-                    // overwritten on each pass, so the returned value reflects the last entry in
-                    // the list.
+                    // The loop stops at the first successful connect. bTransferFile is
+                    // overwritten on each pass, so the returned value reflects the last entry
+                    // tried.
                     foreach (string strURL in sURLList)
                     {
                         log.WriteLog("ConnectServerFTP() -- strURL : " + strURL.ToString(), LOG3, SESSION_LOG, "T");
@@ -428,6 +428,7 @@ namespace ZalroVel
                                 this.tmr_Progress.Enabled = true;
                                 this.bTransTmr = true;
                                 bTransferFile = true;
+                                break;
                             }
                             else
                             {
