@@ -234,7 +234,7 @@ namespace ZalroVel
                         ExchConfigFile.IniWriteValue("Session", "Completed", "False");
                         ExchConfigFile.IniWriteValue("Session", "SetID", BackupSet_Info.SetNameID.ToString());
                         ExchConfigFile.IniWriteValue("Session", "SetName", BackupSet_Info.BackupSetName.ToString());
-                        ExchConfigFile.IniWriteValue("Session", "Ext", BackupSet_Info.Next_Extension.Replace(@"/", @""));
+                        ExchConfigFile.IniWriteValue("Session", "Ext", (BackupSet_Info.Next_Extension ?? @"").Replace(@"/", @""));
                         ExchConfigFile.IniWriteValue("Session", "Status", "3");
                         ExchConfigFile.IniWriteValue("Session", "BackupType", BackupSet_Info.BackupType.ToString());
                         ExchConfigFile.IniWriteValue("Session", "Window", Sch_Prop.Window.ToString());
