@@ -123,7 +123,7 @@ namespace ZalroVel
                                         // and Convert.ToInt64 then throws. The surrounding catch
                                         // leaves splitSum at 0 in that case, and the split bytes
                                         // are added to the warning bytes.
-                                        splitSum = System.Convert.ToInt64(dtSplit.Compute("Sum(SplitSize)", "Status='3'"));
+                                        splitSum = System.Convert.ToInt64(dtSplit.Compute("Sum(SplitSize)", ""));
 
                                         lngWrnCntBytesTemp += splitSum;
                                     }
@@ -309,8 +309,8 @@ namespace ZalroVel
                         if (objPrepSet == null) { objPrepSet = new ScanEngine(); }
                         objPrepSet.FilesPrepared = lngTransferedFilesTemp + lngTransferedFilesCmD + lngPreparedFilesCmD;
                         objPrepSet.BA_BytesPrepared = lngTransferedBytesTemp + lngTransferedBytesCmD + lngPreparedBytesCmD;
-                        objPrepSet.BA_SkippedBytes = lngWrnCntFilesCmD;
-                        objPrepSet.FilesNotPrepared = lngWrnCntBytesCmD;
+                        objPrepSet.BA_SkippedBytes = lngWrnCntBytesCmD;
+                        objPrepSet.FilesNotPrepared = lngWrnCntFilesCmD;
 
                         intTotalFilesTransferred = lngWrnCntFilesTemp + lngPreparedFilesCmD;
                         lngTraTotOrigSize = lngWrnCntBytesTemp + lngPreparedBytesCmD;
@@ -474,13 +474,13 @@ namespace ZalroVel
 
                         // The name has the form "<SetID>_<folder>...", so the second
                         // underscore-separated piece is the folder. For a file named "12_0005.mdb"
-                        // this gives "0005.mdb", with the extension still attached.
+                        // this gives "0005", with the extension removed.
                         foreach (string s in System.Text.RegularExpressions.Regex.Split(strLastDBFile, "_"))
                         {
                             intCount += 1;
                             if (intCount == 2)
                             {
-                                strLastFolder = s;
+                                strLastFolder = System.IO.Path.GetFileNameWithoutExtension(s);
                             }
                         }
                     }
