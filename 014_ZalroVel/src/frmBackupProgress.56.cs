@@ -137,9 +137,10 @@ namespace ZalroVel
                             // SQL Server resolves the TO DISK path on the server's file system.
                             // The path is bound as a parameter instead of being concatenated into
                             // the statement.
-                            sQuery = "BACKUP DATABASE RBBACKUP TO DISK = @DiskPath";
+                            sQuery = "BACKUP DATABASE [" + DBConn.DB_Name_SQL.Replace("]", "]]") + "] TO DISK = @DiskPath";
                             using (SqlCommand objCmd = new SqlCommand(sQuery, objConn))
                             {
+                                objCmd.CommandTimeout = 0;
                                 objCmd.Parameters.AddWithValue("@DiskPath", sDBfile);
                                 try
                                 {
@@ -165,7 +166,7 @@ namespace ZalroVel
                     // running the command threw.
                     if (iStatus != 0)
                     {
-                        while (!File.Exists(sDBfile))
+                        if (!File.Exists(sDBfile))
                         {
                             log.WriteLog("DB=> SC 11 => Performing SQL DB Backup => " + sDBfile, LOG3, SESSION_LOG, "S");
                             Thread.Sleep(1000);
@@ -344,9 +345,8 @@ namespace ZalroVel
                 if (sProcess == "Escrow")
                 {
                     sNext = "";
-
                 }
-                else if(!string.IsNullOrEmpty(Sch_Prop.CloudBackupLocation))
+                if(!string.IsNullOrEmpty(Sch_Prop.CloudBackupLocation))
                 {
                     // CloudBackupLocation is read as positional "1" flags: positions 0 or 3 set
                     // AmazonS3, 1 GoogleDrive, 2 OneDrive, 4 Dropbox. A non-empty value shorter
@@ -363,6 +363,7 @@ namespace ZalroVel
 
 
                     Send_GCloud_Locations(sFile, sNext, sFile, sProcess);
+                    bRet = true;
                 }
             }
             catch (Exception ex)
