@@ -462,61 +462,66 @@ namespace ZalroVel
                         if(File.Exists(sINIPath))
                         {
                             log.WriteLog("Updating ini file - " + sINIPath, LOG0, SESSION_LOG, "SC");
-                            INIFile clsINI;
-                            clsINI = new INIFile(sINIPath);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "UserName", sFTPLogin);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "Password", sFTPPassword);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "AccountGroup", sAuthentication);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "BackupServer", sServerURL);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "Port Number", sFTPPort);
-                            // An empty or non-numeric EncryptMethod makes Convert.ToInt16 throw.
-                            // The outer catch then skips the rest, the INI is left on disk and the
-                            // executable never runs.
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "Encryption Method", get_EncryptMethod_Text(Convert.ToInt16(sEncryptMethod)));
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "txtEncryptPW", sEncryptPW);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "Encryption Key (HEX)", sHexKey);
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "Date & Time", System.DateTime.Now.ToString());
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "gbKeyEscrowEnabled", RKey.gCreateRecovery.ToString());
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "gSwitch", Switch(20, sHowHeard).ToString());
-                            clsINI.IniWriteValue("CreateRecoveryDSK", "iKeyGen", "110");
-                            string sEXEPath = AppendBS(DBConn.DB_Path) + exe_RECOVERY_DISK;
-                            if (File.Exists(sEXEPath))
+                            try
                             {
-                                try
+                                INIFile clsINI;
+                                clsINI = new INIFile(sINIPath);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "UserName", sFTPLogin);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "Password", sFTPPassword);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "AccountGroup", sAuthentication);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "BackupServer", sServerURL);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "Port Number", sFTPPort);
+                                // An empty or non-numeric EncryptMethod makes Convert.ToInt16 throw.
+                                // The rest is then skipped, the INI is still deleted and the
+                                // executable never runs.
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "Encryption Method", get_EncryptMethod_Text(Convert.ToInt16(sEncryptMethod)));
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "txtEncryptPW", sEncryptPW);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "Encryption Key (HEX)", sHexKey);
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "Date & Time", System.DateTime.Now.ToString());
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "gbKeyEscrowEnabled", RKey.gCreateRecovery.ToString());
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "gSwitch", Switch(20, sHowHeard).ToString());
+                                clsINI.IniWriteValue("CreateRecoveryDSK", "iKeyGen", "110");
+                                string sEXEPath = AppendBS(DBConn.DB_Path) + exe_RECOVERY_DISK;
+                                if (File.Exists(sEXEPath))
                                 {
-                                    // The executable's own path is passed as its argument.
-                                    string sArgument = sEXEPath ?? "";
-                                    log.WriteLog("Executing exe - " + sEXEPath, LOG0, SESSION_LOG, "SC");
-                                    Process objProcess = new System.Diagnostics.Process
+                                    try
                                     {
-                                        EnableRaisingEvents = false,
-                                        StartInfo =
+                                        // The executable's own path is passed as its argument.
+                                        string sArgument = sEXEPath ?? "";
+                                        log.WriteLog("Executing exe - " + sEXEPath, LOG0, SESSION_LOG, "SC");
+                                        Process objProcess = new System.Diagnostics.Process
                                         {
-                                            WindowStyle=ProcessWindowStyle.Hidden,
-                                            FileName=sEXEPath,
-                                            Arguments=sArgument
-                                        }
-                                    };
-                                    objProcess.Start();
-                                    // Blocks the calling thread, and on the UI thread the whole
-                                    // form, until the tool exits.
-                                    objProcess.WaitForExit();
-                                    objProcess.Close();
+                                            EnableRaisingEvents = false,
+                                            StartInfo =
+                                            {
+                                                WindowStyle=ProcessWindowStyle.Hidden,
+                                                FileName=sEXEPath,
+                                                Arguments=sArgument
+                                            }
+                                        };
+                                        objProcess.Start();
+                                        // Blocks the calling thread, and on the UI thread the whole
+                                        // form, until the tool exits.
+                                        objProcess.WaitForExit();
+                                        objProcess.Close();
+                                    }
+                                    catch (System.Exception ex)
+                                    {
+                                        log.WriteLog("Excp " + ex.Message.ToString(), LOG0, SESSION_LOG, "SC");
+                                    }
                                 }
-                                catch (System.Exception ex)
+                                else
                                 {
-                                    log.WriteLog("Excp " + ex.Message.ToString(), LOG0, SESSION_LOG, "SC");
+                                    log.WriteLog("File not exists - " + sEXEPath, LOG0, SESSION_LOG, "SC");
                                 }
                             }
-                            else
+                            finally
                             {
-                                log.WriteLog("File not exists - " + sEXEPath, LOG0, SESSION_LOG, "SC");
-                            }
-
-                            //delete ini file
-                            if (File.Exists(sINIPath))
-                            {
-                                File.Delete(sINIPath);
+                                //delete ini file
+                                if (File.Exists(sINIPath))
+                                {
+                                    File.Delete(sINIPath);
+                                }
                             }
                         }
                         else
@@ -1049,10 +1054,18 @@ namespace ZalroVel
                     velreVelPlugins.velreVelPlugin.Dropbox_ChunkSize = this.Dropbox_ChunkSize;
 
                     log.WriteLog("DB=> CALLING UploadFileToDropboxAsync()...", LOG3, SESSION_LOG, "S");
-                    // IsCompleted only reports whether the task had already finished when this
-                    // line ran; the upload is not awaited. A still-running upload is logged as
-                    // FAILED, and a faulted one that finished at once is logged as UPLOADED.
-                    if (objDropbox.UploadFileToDropboxAsync(sExt, sFile, sFile).IsCompleted)
+                    // The upload runs on a pool thread and is waited for here; only an upload
+                    // that reports success is logged as UPLOADED, and its error is logged.
+                    System.Threading.Tasks.Task<bool> tDropbox = System.Threading.Tasks.Task.Run(() => objDropbox.UploadFileToDropboxAsync(sExt, sFile, sFile));
+                    try
+                    {
+                        tDropbox.Wait();
+                    }
+                    catch (System.Exception exDropbox)
+                    {
+                        log.WriteLog("DB=> Excp(Dropbox) => " + exDropbox.GetBaseException().Message, LOG0, SESSION_LOG, "S");
+                    }
+                    if (tDropbox.Status == System.Threading.Tasks.TaskStatus.RanToCompletion && tDropbox.Result)
                     {
                         log.WriteLog("DB=> UPLOADED(Dropbox) " + sFile, LOG3, SESSION_LOG, "S");
                     }
