@@ -836,7 +836,14 @@ namespace ZalroVel
                         {
                             log.WriteLog(lSplitLogInfo + "Draterel failed.", LOG0, SESSION_LOG, "S");
                             rsColl.SplitStatus = 7;
+                            bRSplit_BB_InProgerss = false;
                         }
+                    }
+                    else
+                    {
+                        log.WriteLog(lSplitLogInfo + "No chunk data found.", LOG0, SESSION_LOG, "S");
+                        rsColl.SplitStatus = 7;
+                        bRSplit_BB_InProgerss = false;
                     }
                 }
                 else
