@@ -271,7 +271,6 @@ namespace ZalroVel
                     OleDbConnection cn = new OleDbConnection();
                     cn.ConnectionString = DBConn.ConnectionString;
                     cn.Open();
-                    L01:
                     OleDbCommand cmd = new OleDbCommand();
                     cmd = new OleDbCommand(sQuery, cn);
                     cmd.CommandTimeout = 0;
@@ -302,7 +301,7 @@ namespace ZalroVel
                             {
                                 Thread.Sleep(MDB_DELAY);
                                 MDB_ReturnCode3 = MDB_ReturnCode3 + 1;
-                                goto L01;
+                                goto L0;
                             }
                             else
                             {
@@ -395,8 +394,7 @@ namespace ZalroVel
 
         /// <summary>
         /// Fills lstRSplit_Data with the RSplit rows of one catalog entry. The list must already
-        /// exist. If it is null and rows come back, Clear throws, and the outer catch only logs the
-        /// error.
+        /// exist. If it is null, each row's Add throws and is only logged.
         /// </summary>
         private void get_RS_SplitData(long lngBBCatID)
         {
@@ -413,12 +411,14 @@ namespace ZalroVel
                 sqlQuery = @"SELECT * FROM [RSplit] WHERE BBCatID = " + lngBBCatID;
                 dtTemp = get_Data_MainDB(sqlQuery, "BBCatalog");
 
-                // The list is cleared only when rows come back. An empty result or a failed query
-                // leaves the earlier entry's splits in place, and the count logged below then
-                // reflects them.
-                if (dtTemp != null && dtTemp.Rows.Count > 0)
+                // The list is cleared before rows are added, so an empty result or a failed query
+                // leaves it empty.
+                if (lstRSplit_Data != null)
                 {
                     lstRSplit_Data.Clear();
+                }
+                if (dtTemp != null && dtTemp.Rows.Count > 0)
+                {
                     foreach (DataRow dr in dtTemp.Rows)
                     {
                         Int64 lngBBCID = 0;
