@@ -70,7 +70,7 @@ namespace ZalroVel
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "LFPathLength", "150");
 
-                if (!String.IsNullOrEmpty(sTemp)) { BackupSet_Info.Long_Path_Length = Convert.ToInt16(sTemp); }
+                if (!String.IsNullOrEmpty(sTemp)) { BackupSet_Info.Long_Path_Length = ToInt16Or(sTemp, 150); }
                 else { BackupSet_Info.Long_Path_Length = 150; }
 
                 if (!String.IsNullOrEmpty(BackupSet_Info.Temp_Folder)) { DRATEREL_TEMPPATH = AppendBS(BackupSet_Info.Temp_Folder) + "DrateRel"; }
@@ -145,7 +145,7 @@ namespace ZalroVel
                 }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "Priority", "0");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_Priority = Convert.ToInt16(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_Priority = ToInt16Or(sTemp, 0); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "NP_BackupLog", "");
                 // a resume writes on in this backup log (get_Schedule_Info); without NP_BackupLog it is the one set above
@@ -154,29 +154,28 @@ namespace ZalroVel
                 RKey.gSQLVersion = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "SQLServerVersion", "");
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "BitMaxMemoryUsage", "16");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MemoryLimit = Convert.ToInt16(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MemoryLimit = ToInt16Or(sTemp, 16); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "BitSpeedLevel", "4");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_SpeedLevel = Convert.ToInt16(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_SpeedLevel = ToInt16Or(sTemp, 4); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "OverrideInclude", "False");
                 if (sTemp.ToUpper() == "TRUE") { RKey.OVERRIDE_INCLUDE = true; }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "MDBFullPatch", "");
                 if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBFullPatch = Convert.ToString(sTemp); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "MDBPatchThreshold", "100");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBPatchThreshold = Convert.ToInt16(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBPatchThreshold = ToInt16Or(sTemp, 100); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "MDBLastPatchSize", "0");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBLastPatchSize = Convert.ToInt64(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBLastPatchSize = ToInt64Or(sTemp, 0); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "MDBBaseCompSize", "0");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBBaseCompSize = Convert.ToInt64(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_MDBBaseCompSize = ToInt64Or(sTemp, 0); }
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "EncryptionChange", "False");
-                // Convert.ToBoolean accepts only "True" or "False" with any casing. Any other text
-                // throws and ends the whole load through the outer catch.
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_EncryptionChange = Convert.ToBoolean(sTemp); }
+                // Only "True" or "False" with any casing is accepted. Any other text gives false.
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.Bit_EncryptionChange = ToBooleanOr(sTemp, false); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "SyncAlways", "False");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.gSyncAlways = Convert.ToBoolean(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.gSyncAlways = ToBooleanOr(sTemp, false); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "SkipSync", "False");
-                if (!string.IsNullOrEmpty(sTemp)) { RKey.SkipSync = Convert.ToBoolean(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { RKey.SkipSync = ToBooleanOr(sTemp, false); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "SetWindow", "False");
                 if (!string.IsNullOrEmpty(sTemp)) { strIsBackupWindow = Convert.ToString(sTemp); }
@@ -185,7 +184,7 @@ namespace ZalroVel
                 if (!string.IsNullOrEmpty(sTemp)) { strIsScheduleBackup = Convert.ToString(sTemp); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "Trace", "False");
-                if (!string.IsNullOrEmpty(sTemp)) { bTraceLog = Convert.ToBoolean(sTemp); }
+                if (!string.IsNullOrEmpty(sTemp)) { bTraceLog = ToBooleanOr(sTemp, false); }
                 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "DBType", "0");
                 if (sTemp == "1") { DBConn.DB_Type = 1; }
@@ -273,7 +272,7 @@ namespace ZalroVel
                 #region <------------- Log Roll Enable ------------- >
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "LogLevel", "0");
                 if (string.IsNullOrEmpty(sTemp)) { RKey.LOG_LEVEL = 0; }
-                else { RKey.LOG_LEVEL = Convert.ToInt16(sTemp); }
+                else { RKey.LOG_LEVEL = ToInt16Or(sTemp, 0); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "LogSize", "0");
                 if (!string.IsNullOrEmpty(sTemp))
@@ -302,11 +301,11 @@ namespace ZalroVel
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "QueueLimit", "");
                 if (string.IsNullOrEmpty(sTemp)) { RKey.QueueLimit = 1000; }
-                else { RKey.QueueLimit = Convert.ToInt16(sTemp); }
+                else { RKey.QueueLimit = ToInt16Or(sTemp, 1000); }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SETTINGS, "StoreNameChars", "");
                 if (string.IsNullOrEmpty(sTemp)) { RKey.StoreNameChars = 0; }
-                else { RKey.StoreNameChars = Convert.ToInt16(sTemp); }
+                else { RKey.StoreNameChars = ToInt16Or(sTemp, 0); }
                 // The value is copied into the compression library right away, so the library uses
                 // the same setting the client read.
                 rbCompress.xzip.Nstorenamechars = RKey.StoreNameChars;
@@ -508,23 +507,22 @@ namespace ZalroVel
                 RKey.SQL_DiffMaxCount = 0;
                 if (!string.IsNullOrEmpty(sTemp))
                 {
-                    // The three diff counters are parsed with Convert.ToInt16, so text that does
-                    // not parse stops the load before the ShrinkDB option is read.
-                    RKey.SQL_DiffMaxCount = Convert.ToInt16(sTemp);
+                    // The three diff counters keep 0 when the text does not parse.
+                    RKey.SQL_DiffMaxCount = ToInt16Or(sTemp, 0);
                 }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SQL_SERVER, "DiffCount", "");
                 RKey.SQL_DiffCount = 0;
                 if (!string.IsNullOrEmpty(sTemp))
                 {
-                    RKey.SQL_DiffCount = Convert.ToInt16(sTemp);
+                    RKey.SQL_DiffCount = ToInt16Or(sTemp, 0);
                 }
 
                 sTemp = GetRegKeyValue(RKey.QUADAVIO_SQL_SERVER, "DiffPerct", "");
                 RKey.SQL_DiffPerct = 0;
                 if (!string.IsNullOrEmpty(sTemp))
                 {
-                    RKey.SQL_DiffPerct = Convert.ToInt16(sTemp);
+                    RKey.SQL_DiffPerct = ToInt16Or(sTemp, 0);
                 }
 
                 #region <---------- SQL Backup ShrinkDB Property Equal to True or False ------------ >
@@ -538,6 +536,24 @@ namespace ZalroVel
             }
             catch (Exception)
             { }
+        }
+
+        private static short ToInt16Or(string sValue, short iDefault)
+        {
+            short iValue;
+            return Int16.TryParse(sValue, out iValue) ? iValue : iDefault;
+        }
+
+        private static long ToInt64Or(string sValue, long lDefault)
+        {
+            long lValue;
+            return Int64.TryParse(sValue, out lValue) ? lValue : lDefault;
+        }
+
+        private static bool ToBooleanOr(string sValue, bool bDefault)
+        {
+            bool bValue;
+            return Boolean.TryParse(sValue, out bValue) ? bValue : bDefault;
         }
         #endregion
     }
