@@ -484,7 +484,6 @@ namespace ZalroVel
                         {
                             con.Open();
                             string strQry = "";
-                        Entry:
                             try
                             {
 
@@ -501,7 +500,7 @@ namespace ZalroVel
                                         // Errors are told apart by their lowercased English
                                         // message text. "placed in a state by user" goes back to
                                         // Entry1, leaving the using block so a new connection is
-                                        // opened. "currently locked" goes back to Entry.
+                                        // opened. "currently locked" also goes back to Entry1.
                                         if (ex.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
                                         {
                                             if (rec_cnt < MDB_RETRY_COUNT)
@@ -521,7 +520,7 @@ namespace ZalroVel
                                             {
                                                 Thread.Sleep(MDB_DELAY);
                                                 rec_cnt1 = rec_cnt1 + 1;
-                                                goto Entry;
+                                                goto Entry1;
                                             }
                                             else
                                             {
@@ -563,7 +562,7 @@ namespace ZalroVel
                                     {
                                         Thread.Sleep(MDB_DELAY);
                                         rec_cnt1 = rec_cnt1 + 1;
-                                        goto Entry;
+                                        goto Entry1;
                                     }
                                     else
                                     {
@@ -620,7 +619,6 @@ namespace ZalroVel
                         {
                             cnn.Open();
                             string StrQr = "";
-                        Entry21:
                             try
                             {
 
@@ -655,7 +653,7 @@ namespace ZalroVel
                                             {
                                                 Thread.Sleep(MDB_DELAY);
                                                 count2 = count2 + 1;
-                                                goto Entry21;
+                                                goto Entry2;
                                             }
                                             else
                                             {
@@ -695,7 +693,7 @@ namespace ZalroVel
                                     {
                                         Thread.Sleep(MDB_DELAY);
                                         count2 = count2 + 1;
-                                        goto Entry21;
+                                        goto Entry2;
                                     }
                                     else
                                     {
