@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Management;
@@ -370,9 +371,9 @@ namespace ZalroVel
 
                     if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                     {
-                        // The replacement is case-sensitive and applies to every occurrence, so
+                        // Only a trailing, case-sensitive ".vhd" extension is changed, so
                         // "D:\img\disk.vhd" becomes "D:\img\disk.vhdx".
-                        s_Filename = sFilepath.Replace("vhd", "vhdx");
+                        s_Filename = sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath;
                     }
                 }
                 else if (sPluginName == "Hyperv" || sPluginName == "VMBackup")
@@ -578,7 +579,7 @@ namespace ZalroVel
                                     {
                                         // SqlClient binds by name. The date is sent as text, month
                                         // first, in 12-hour form with an AM/PM designator.
-                                        sCmd.Parameters.AddWithValue("@DateStamp", dtModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        sCmd.Parameters.AddWithValue("@DateStamp", dtModifiedDate.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         sCmd.Parameters.AddWithValue("@FileName", s_Filename);
                                         sCmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                         Delimon.Win32.IO.FileInfo info = new Delimon.Win32.IO.FileInfo(s_Filename);
