@@ -91,6 +91,7 @@ namespace ZalroVel
             string id = "";
             try
             {
+                sls.Clear();
                 var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT PercentProcessorTime,Name,workingset FROM Win32_PerfFormattedData_PerfProc_Process");
 
                 foreach (ManagementObject obj in searcher.Get())
@@ -135,8 +136,8 @@ namespace ZalroVel
                         }
                     }
                 }
-                // An exception before this line skips the Clear, so entries from a failed pass
-                // stay in sls.
+                // An exception before this line skips this Clear; the Clear at the start of the
+                // next pass removes the entries left by a failed pass.
                 sls.Clear();
             }
             catch (Exception ex)
@@ -626,10 +627,12 @@ namespace ZalroVel
             try
             {
                 //copying the subkey
-                CopyKey(parentKey, subKeyName, newSubKeyName);
-                //delete the subkey with the subtree
-                parentKey.DeleteSubKeyTree(subKeyName);
-                bRet = true;
+                if (CopyKey(parentKey, subKeyName, newSubKeyName))
+                {
+                    //delete the subkey with the subtree
+                    parentKey.DeleteSubKeyTree(subKeyName);
+                    bRet = true;
+                }
             }
             catch (Exception ex)
             {
@@ -637,6 +640,8 @@ namespace ZalroVel
             }
             return bRet;
         }
+
+        private bool recurseCopyFailed = false;
 
         public bool CopyKey(RegistryKey parentKey, string keyNameToCopy, string newKeyName)
         {
@@ -648,8 +653,9 @@ namespace ZalroVel
                 //Open the sourceKey we are copying from
                 RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy);
                 // The source is opened read-only; only the destination needs write access.
+                recurseCopyFailed = false;
                 RecurseCopyKey(sourceKey, destinationKey);
-                bRet = true;
+                bRet = !recurseCopyFailed;
             }
             catch (Exception ex)
             {
@@ -689,6 +695,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
+                recurseCopyFailed = true;
                 log.WriteLog("Excp(RecurseCopyKey()) - Ex: " + ex.Message.ToString(), LOG0, BACKUP_LOG, "S");
             }
         }
