@@ -112,7 +112,7 @@ namespace ZalroVel
                                 connString = "Provider=SQLNCLI10;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;Trusted_Connection=yes;";
                                 if (!String.IsNullOrEmpty(BackupSet_Info.SQL_User) && !String.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
                                 {
-                                    connString = connString + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
+                                    connString = "Provider=SQLNCLI10;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;" + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
                                 }
                             }
                             else
@@ -121,7 +121,7 @@ namespace ZalroVel
                                     connString = "Provider=SQLNCLI11;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;Trusted_Connection=yes;";
                                     if (!String.IsNullOrEmpty(BackupSet_Info.SQL_User) && !String.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
                                     {
-                                        connString = connString + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
+                                        connString = "Provider=SQLNCLI11;Server=" + BackupSet_Info.SQL_Instance + ";Database=master;" + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
                                     }
                                 }
                                 else
@@ -129,7 +129,7 @@ namespace ZalroVel
                                     connString = "Provider=SQLNCLI;Server=" + BackupSet_Info.SQL_Instance + ";Integrated security=SSPI;database=master;";
                                     if (!String.IsNullOrEmpty(BackupSet_Info.SQL_User) && !String.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
                                     {
-                                        connString = connString + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
+                                        connString = "Provider=SQLNCLI;Server=" + BackupSet_Info.SQL_Instance + ";database=master;" + "User Id=" + BackupSet_Info.SQL_User + ";" + "password=" + BackupSet_Info.SQL_Pass + ";";
                                     }
                                 }
 
@@ -221,7 +221,7 @@ namespace ZalroVel
                         masterconnString = "Data Source = " + BackupSet_Info.SQL_Instance + "; Initial Catalog = master; Integrated Security=SSPI;Connection Timeout=0;";
                         if (!string.IsNullOrEmpty(BackupSet_Info.SQL_User) && !string.IsNullOrEmpty(BackupSet_Info.SQL_Pass))
                         {
-                            masterconnString = "Data Source = " + BackupSet_Info.SQL_Instance + "; Initial Catalog = master; Integrated Security=SSPI; Connection Timeout=0; User ID = " + BackupSet_Info.SQL_User + "; Password = " + BackupSet_Info.SQL_Pass;
+                            masterconnString = "Data Source = " + BackupSet_Info.SQL_Instance + "; Initial Catalog = master; Connection Timeout=0; User ID = " + BackupSet_Info.SQL_User + "; Password = " + BackupSet_Info.SQL_Pass;
                         }
                         log.WriteLog("SQLConn : " + (string.IsNullOrEmpty(BackupSet_Info.SQL_Pass) ? masterconnString : masterconnString.Replace(BackupSet_Info.SQL_Pass, "****")), LOG0, SESSION_LOG, "S");
                         strRetStamp = objSQLPlugin.get_RecoveryMode(objSQLPlugin.FileName, masterconnString);
