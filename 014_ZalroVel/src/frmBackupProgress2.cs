@@ -139,12 +139,12 @@ namespace ZalroVel
                         {
                             conn.Open();
 
-                            // The database name in the statement is fixed, whatever DB_Name_SQL
-                            // holds.
-                            sQuery = "BACKUP DATABASE RBBACKUP TO DISK = @BackupFile";
+                            // The database name in the statement is the configured DB_Name_SQL.
+                            sQuery = "BACKUP DATABASE [" + DBConn.DB_Name_SQL.Replace("]", "]]") + "] TO DISK = @BackupFile";
 
                             using (SqlCommand cmd = new SqlCommand(sQuery, conn))
                             {
+                                cmd.CommandTimeout = 0;
                                 // The backup file is written by the SQL Server service itself, so
                                 // this path must be reachable and writable from the server's side.
                                 cmd.Parameters.AddWithValue("@BackupFile", strNetBackupFile);
@@ -174,8 +174,9 @@ namespace ZalroVel
                     // before a result was assigned.
                     if (DBStatus != 0)
                     {
-                        // Polls once a second until the backup file appears.
-                        while (!File.Exists(strNetBackupFile))
+                        // Waits one second if the backup file has not appeared (a server on
+                        // another machine writes it on its own disk).
+                        if (!File.Exists(strNetBackupFile))
                         {
                             log.WriteLog("DB=> SC 11 => Performing SQL DB Backup => " + strNetBackupFile, LOG3, SESSION_LOG, "S");
                             Thread.Sleep(1000);
