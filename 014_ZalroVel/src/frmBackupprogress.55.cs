@@ -277,7 +277,7 @@ namespace ZalroVel
                     {
                         if (string.IsNullOrEmpty(BackupSetUp_INI_Info.ST_SqlTempDatabaseName))
                         {
-                            log.WriteLog("ST_TempdbNameforTransfer() -- sTempDBName : " + BackupSetUp_INI_Info.ST_SqlTempDatabaseName.ToString(), LOG3, SESSION_LOG, "T");
+                            log.WriteLog("ST_TempdbNameforTransfer() -- sTempDBName : " + BackupSetUp_INI_Info.ST_SqlTempDatabaseName, LOG3, SESSION_LOG, "T");
                             // isTransCompleted is set before CallSyncProcess, so later calls that
                             // also find no rows start sync only once after preparation ends.
                             if (IsPrepCompleted == true)
@@ -335,7 +335,7 @@ namespace ZalroVel
                     {
                         if (string.IsNullOrEmpty(sTempDBName))
                         {
-                            log.WriteLog("ST_TempdbNameforTransfer() -- sTempDBName : " + sTempDBName.ToString(), LOG3, SESSION_LOG, "T");
+                            log.WriteLog("ST_TempdbNameforTransfer() -- sTempDBName : " + sTempDBName, LOG3, SESSION_LOG, "T");
                             if (IsPrepCompleted == true)
                             {
                                 ST_TransCompleted = true;
