@@ -375,11 +375,13 @@ namespace RBDelete
                                 {
 
                                     dataTransfer.iRetry = 0;
+                                    iRetryCount = 0;
 
                                     lock (dataTransfer.lngCatID.ToString())
                                     {
 
-                                        while (!ftp.Connected) // Reconnection loop...
+                                        int iConnectTries = 0;
+                                        while (!ftp.Connected && iConnectTries++ < 4) // Reconnection loop...
                                         {
                                             Manager.WriteLog("SD- Connecting to server..");
 
