@@ -232,7 +232,8 @@ namespace RBDeleteControl
                             }
                             if (!bLPathID)
                             {
-                                strOrigName = oledbReader.GetString(oledbReader.GetOrdinal("OrigName"));
+                                if (string.IsNullOrEmpty(strOrigName))
+                                    strOrigName = oledbReader.GetString(oledbReader.GetOrdinal("OrigName"));
 
                             }
                             else
@@ -307,6 +308,7 @@ namespace RBDeleteControl
                                     ppathFile = RBrestoreUI.AppendBS(getPatchRefPath()) + pFilename;
                                 }
                             }
+                            patchFileExists = false;
                             if (ppathFile != null && File.Exists(ppathFile))
                             {
                                 patchFileExists = true;
@@ -587,9 +589,9 @@ namespace RBDeleteControl
                             sMsg2 = " Files)";
                         }
                     }
-                    // SearchFinishedDelegate is called only after every row has been added. If an
-                    // exception is thrown during the loop, the catch below only logs it and closes
-                    // the connection, and this call is never reached.
+                    // SearchFinishedDelegate is called after every row has been added. If an
+                    // exception is thrown during the loop, the catch below logs it, calls
+                    // SearchFinishedDelegate and closes the connection.
                     RBrestoreUI.AddStatus(sMsg1 + " (" + counter + sMsg2);
                     RBrestoreUI.SearchFinishedDelegate();
                     Manager.WriteLog("Files identified : " + counter, 0);
@@ -600,6 +602,7 @@ namespace RBDeleteControl
                 catch (Exception ex)
                 {
                     Manager.WriteLog("ERROR in RBrestoreUI_SearchStarted() - " + ex.Message.ToString());
+                    RBrestoreUI.SearchFinishedDelegate();
                     oleDB.Close();
                 }
             }
@@ -654,7 +657,8 @@ namespace RBDeleteControl
                             }
                             if (!bLPathID)
                             {
-                                strOrigName = sqlReader.GetString(sqlReader.GetOrdinal("OrigName"));
+                                if (string.IsNullOrEmpty(strOrigName))
+                                    strOrigName = sqlReader.GetString(sqlReader.GetOrdinal("OrigName"));
 
                             }
                             else
@@ -732,7 +736,9 @@ namespace RBDeleteControl
                             else
                             {
                                 pFilename = sqlReader.GetString(sqlReader.GetOrdinal("PatchName"));
+                                ppathFile = RBrestoreUI.AppendBS(getPatchRefPath()) + pFilename;
                             }
+                            patchFileExists = false;
                             if (ppathFile != null && File.Exists(ppathFile))
                             {
                                 patchFileExists = true;
@@ -981,6 +987,7 @@ namespace RBDeleteControl
                 catch (Exception ex)
                 {
                     Manager.WriteLog("ERROR in RBrestoreUI_SearchStarted() - " + ex.Message.ToString());
+                    RBrestoreUI.SearchFinishedDelegate();
                     sqlConn.Close();
                 }
             }
