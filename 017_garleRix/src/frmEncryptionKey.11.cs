@@ -94,11 +94,14 @@ namespace garleRix
                                                     if (sTimeStamp.Length >= 2)
                                                     {
                                                         // A time-bearing stamp looks like "Mar 05 14:30"
-                                                        // with no year, so the current year is inserted
+                                                        // with no year, so the current year (the previous one
+                                                        // if that would lie ahead) is inserted
                                                         // before the time: "Mar 05 2024 14:30" style. A
                                                         // stamp without ":" is taken to already carry a year
                                                         // and is parsed as is.
                                                         sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + DateTime.Now.Year.ToString() + " " + sTimeStamp[2];
+                                                        if (Convert.ToDateTime(sConTime) > DateTime.Now.AddDays(1))
+                                                            sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + sTimeStamp[2];
                                                     }
                                                     else
                                                         sConTime = "Jan 01 1990 12:00";
@@ -143,9 +146,9 @@ namespace garleRix
                                 lstFiles = DoFTPListing(rbManager.AppendFS(sFTPDirectory, lstEntry.Name) + "backup!mdf*." + lstEntry.Name);
                                 // If the name-matched search finds nothing, the whole folder is
                                 // listed and non-catalog entries are filtered out by the Contains
-                                // check below. lstFiles.Count is read before the null check, so a
-                                // null listing throws and is caught by the outer handler.
-                                if (lstFiles.Count == 0) lstFiles = DoFTPListing(lstEntry.Name + "/*");
+                                // check below. A null listing also falls back to the folder
+                                // listing.
+                                if (lstFiles == null || lstFiles.Count == 0) lstFiles = DoFTPListing(lstEntry.Name + "/*");
                                 if (lstFiles != null)
                                 {
                                     foreach (ListEntry lstFile in lstFiles)
@@ -168,6 +171,8 @@ namespace garleRix
                                                     if (sTimeStamp.Length >= 2)
                                                     {
                                                         sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + DateTime.Now.Year.ToString() + " " + sTimeStamp[2];
+                                                        if (Convert.ToDateTime(sConTime) > DateTime.Now.AddDays(1))
+                                                            sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + sTimeStamp[2];
                                                     }
                                                     else
                                                         sConTime = "Jan 01 1990 12:00";
@@ -288,9 +293,9 @@ namespace garleRix
                 rbManager.WriteLog("lstEntries: " + lstEntries.Count, 0);
                 if (lstEntries != null && lstEntries.Count > 0)
                 {
-                    // lstFiles is set to the whole listing as soon as any entry is not a catalog
-                    // file; if every entry is a catalog file lstFiles stays null and nothing is
-                    // scanned.
+                    // lstFiles is set to the whole listing; catalog entries are picked out by
+                    // name below.
+                    lstFiles = lstEntries;
                     foreach (ListEntry file in lstEntries)
                     {
                         if (file.Name.Contains("backup!mdf") == false)
@@ -313,15 +318,14 @@ namespace garleRix
                             if (bsNewSambaDR)
                             {
                                 lstFiles = DoFTPListing_New(rbManager.AppendFS(sFTPDirectory, strLatestFold) + "backup!mdf*.*");
-                                // lstFiles.Count is read before any null check, so a null listing
-                                // throws and is caught by the outer handler.
-                                if (lstFiles.Count == 0)
+                                // A null listing also falls back to the plain folder listing.
+                                if (lstFiles == null || lstFiles.Count == 0)
                                     lstFiles = DoFTPListing_New(strLatestFold + "/*.*");
                             }
                             else
                             {
                                 lstFiles = DoFTPListing(rbManager.AppendFS(sFTPDirectory, strLatestFold) + "backup!mdf*." + strLatestFold);
-                                if (lstFiles.Count == 0)
+                                if (lstFiles == null || lstFiles.Count == 0)
                                     lstFiles = DoFTPListing(strLatestFold + "/*.*");
                             }
                         }
@@ -346,6 +350,8 @@ namespace garleRix
                                         if (sTimeStamp.Length >= 2)
                                         {
                                             sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + DateTime.Now.Year.ToString() + " " + sTimeStamp[2];
+                                            if (Convert.ToDateTime(sConTime) > DateTime.Now.AddDays(1))
+                                                sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + sTimeStamp[2];
                                         }
                                         else
                                             sConTime = "Jan 01 1990 12:00";
