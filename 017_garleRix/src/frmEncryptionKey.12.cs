@@ -293,8 +293,8 @@ namespace garleRix
                 // so each listing starts from a fresh session.
                 if (sListSpec == "*.*")
                 {
-                    // Only the "*.*" listing advances SambaRetryCNT; sub-folder listings read the
-                    // counter but never raise it.
+                    // The "*.*" listing advances SambaRetryCNT on every call; sub-folder listings
+                    // raise it only when they fail.
                     SambaRetryCNT++;
                     System.Windows.Forms.Application.DoEvents();
 
@@ -358,8 +358,10 @@ namespace garleRix
             catch (Exception)
             {
                 // While SambaRetryCNT is still within SambaRetry, waits three seconds and lists
-                // again. The method then returns the shared lstEntriesNew field.
-                if (SambaRetryCNT > SambaRetry) { } else { System.Threading.Thread.Sleep(3000); DoFTPListing_New(sListSpec); }
+                // again, returning that result; otherwise the method returns null.
+                lstEntriesNew = null;
+                if (sListSpec != "*.*") SambaRetryCNT++;
+                if (SambaRetryCNT > SambaRetry) { } else { System.Threading.Thread.Sleep(3000); return DoFTPListing_New(sListSpec); }
             }
             return lstEntriesNew;
         }
