@@ -682,25 +682,29 @@ namespace garleRix
                                         }
                                         else
                                         {
-                                            // With no recognised argument, RBRestore.exe is
-                                            // started before the configuration file below is
-                                            // written. It receives only the file path.
-                                            rbManager.WriteLog("Process.Start()20...", 0);
-                                            string appPaths = Application.StartupPath;
-                                            appPaths = appPaths.Substring(0, appPaths.LastIndexOf('\\'));
-                                            appPaths = rbManager.AppendBS(appPaths) + "RBRestore.exe";
-                                            try
+                                            // With no recognised argument and the "INS" installer
+                                            // trigger, RBRestore.exe is started before the
+                                            // configuration file below is written. It receives
+                                            // only the file path. Otherwise it is started later.
+                                            if (sInstallerTrigger.ToUpper() == "INS")
                                             {
-                                                System.Diagnostics.Process.Start(appPaths, Manager.iniConfigDBpath);
-                                            }
-                                            catch (Exception exc)
-                                            {
-                                                if (exc.Message.ToString() == "The system cannot find the file specified")
+                                                rbManager.WriteLog("Process.Start()20...", 0);
+                                                string appPaths = Application.StartupPath;
+                                                appPaths = appPaths.Substring(0, appPaths.LastIndexOf('\\'));
+                                                appPaths = rbManager.AppendBS(appPaths) + "RBRestore.exe";
+                                                try
                                                 {
                                                     System.Diagnostics.Process.Start(appPaths, Manager.iniConfigDBpath);
                                                 }
+                                                catch (Exception exc)
+                                                {
+                                                    if (exc.Message.ToString() == "The system cannot find the file specified")
+                                                    {
+                                                        System.Diagnostics.Process.Start(appPaths, Manager.iniConfigDBpath);
+                                                    }
+                                                }
+                                                rbManager.WriteLog("Process.End()21...", 0);
                                             }
-                                            rbManager.WriteLog("Process.End()21...", 0);
                                         }
                                     }
 
@@ -1032,7 +1036,7 @@ namespace garleRix
                                     {
                                         CloseApp();
                                     }
-                                    if (Manager.sCommArg == "Ser")
+                                    else if (Manager.sCommArg == "Ser")
                                     {
                                         CloseApp();
                                     }
@@ -1044,9 +1048,7 @@ namespace garleRix
                                     {
 
                                         // With no recognised launch argument the application
-                                        // restarts instead of closing. Disk also reaches this
-                                        // branch after CloseApp, because its check is not chained
-                                        // with the others.
+                                        // restarts instead of closing.
                                         Application.Restart();
                                     }
                                 }
