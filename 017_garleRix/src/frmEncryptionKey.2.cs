@@ -312,10 +312,11 @@ namespace garleRix
 
                 IniFile MyIni = new IniFile(sThisConfig);
                 string fileName = MyIni.IniReadValue("Login", "sFileName");
+                string keyFilePath = fileName;
                 fileName = fileName.Replace("recovery.dat", "");
-                if (File.Exists(fileName))
+                if (File.Exists(keyFilePath))
                 {
-                    txtWebKeyLocation.Text = fileName;
+                    txtWebKeyLocation.Text = keyFilePath;
                     rdBtnKeyFile.Checked = true;
                     ReadKeyFile(fileName);
                 }
