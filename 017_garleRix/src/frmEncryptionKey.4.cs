@@ -92,7 +92,7 @@ namespace garleRix
                 strPath = GetLatestFolder(txtRoot.Text, ref strLatestMDB);
 
                 rbManager.WriteLog("Calling DoDisaster()..." + strTempPath, 0);
-                rbManager.WriteLog("Retreving catalog file from " + Path.Combine(txtRoot.Text, strLatestMDB), 0);
+                rbManager.WriteLog("Retreving catalog file from " + Path.Combine(txtRoot.Text, strLatestMDB ?? string.Empty), 0);
                 rbManager.WriteLog("strTempPath - " + strTempPath, 0);
                 rbManager.WriteLog("strLatestFolder - " + strPath, 0);
                 rbManager.WriteLog("Step 1 - " + bCancelled.ToString(), 0);
@@ -407,12 +407,11 @@ namespace garleRix
                                         // The base entry is stored as "folder/file". For example,
                                         // "rev12/backup!mdb3.rev12" downloads file
                                         // backup!mdb3.rev12 from folder rev12.
-                                        arrFTPDir = strBasedonRev.Split('/');
-                                        if (arrFTPDir.Length != 0)
+                                        arrFTPDir = (strBasedonRev ?? string.Empty).Split('/');
+                                        if (arrFTPDir.Length > 1)
                                         {
                                             strFTPDir = arrFTPDir[0];
                                             strFTPFile = arrFTPDir[1];
-                                        }
                                         setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg85", "Downloading Base Catalog..."));
                                         rtn = DlFile(Path.Combine(frmMyServer.txtTempLocation.Text, Path.GetFileName(strFTPFile)), strFTPFile, strFTPDir);
                                         IncrementProgress(100);
@@ -425,6 +424,7 @@ namespace garleRix
                                         // strBasedonRev now points to the local copy of the base,
                                         // so the File.Exists check below looks in the temp folder.
                                         strBasedonRev = Path.Combine(frmMyServer.txtTempLocation.Text, Path.GetFileName(strFTPFile));
+                                        }
                                     }
                                 }
                                 // The bar is reset because the decrypt stage counts its own
@@ -630,9 +630,11 @@ namespace garleRix
             }
             catch (Exception eBug)
             {
-                // Exceptions here are only logged. No message is shown and the display is not
-                // restored, so the caller receives null without a prompt.
+                // Exceptions here are logged, shown to the user, and the display is restored, so
+                // the caller receives null after a prompt.
                 rbManager.WriteLog("Error in DoServerDisaster() - " + eBug.Message.ToString(), 0);
+                MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg1", "Error: ") + eBug.Message, getcultureText(rbManager.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                ShowDisplay(true);
             }
 
             return strReturn;
@@ -734,15 +736,17 @@ namespace garleRix
                                             try
                                             {
                                                 // A timestamp with a colon is in listing style, with
-                                                // a time but no year. The current year is put in
-                                                // before the time, so "Mar 14 09:15" becomes "Mar 14
-                                                // <current year> 09:15".
+                                                // a time but no year. The current year (the previous
+                                                // one if that would lie ahead) is put in before the
+                                                // time, so "Mar 14 09:15" becomes "Mar 14 <year> 09:15".
                                                 if (lstEnt.TimeStamp.IndexOf(":") > 0)
                                                 {
                                                     strArrayTime = lstEnt.TimeStamp.Split(' ');
                                                     if (strArrayTime.Length >= 2)
                                                     {
                                                         strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + DateTime.Now.Year.ToString() + " " + strArrayTime[2];
+                                                        if (Convert.ToDateTime(strDate) > DateTime.Now.AddDays(1))
+                                                            strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + strArrayTime[2];
                                                     }
                                                     else
                                                         strDate = "Jan 01 1990 12:00";
@@ -800,6 +804,8 @@ namespace garleRix
                                                     if (strArrayTime.Length >= 2)
                                                     {
                                                         strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + DateTime.Now.Year.ToString() + " " + strArrayTime[2];
+                                                        if (Convert.ToDateTime(strDate) > DateTime.Now.AddDays(1))
+                                                            strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + strArrayTime[2];
                                                     }
                                                     else
                                                         strDate = "Jan 01 1990 12:00";
