@@ -149,7 +149,7 @@ namespace garleRix
             {
                 if (Manager.DevLog.ToUpper()=="TRUE" || Manager.DevLog.ToUpper() == "SREST") rbManager.WriteLog("Error in DecompressFile() - " + ex.Message.ToString(), 3);
             }
-            return true;
+            return false;
         }
 
         private string File_Rename(string strSource, string strDest)
