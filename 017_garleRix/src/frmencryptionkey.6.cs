@@ -625,7 +625,7 @@ namespace garleRix
 															";Integrated Security=SSPI;";
 									else
 											strConnection = "Provider=SQLOLEDB;Data Source=" + Manager.DBServer + ";Initial Catalog=" + Manager.DBName +
-															";UserId=" + Manager.DBUser + ";Password=" + Manager.DBPass + ";";
+															";User ID=" + Manager.DBUser + ";Password=" + Manager.DBPass + ";";
 							}
 
 							try
