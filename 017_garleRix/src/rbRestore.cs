@@ -186,8 +186,8 @@ namespace garleRix
             return colValue;
         }
         /// <summary>
-        /// Builds an ALTER TABLE ... ADD COLUMN ... DEFAULT statement with Value spliced in as it
-        /// is given. An empty Value leaves "DEFAULT" with nothing after it.
+        /// Builds an ALTER TABLE ... ADD statement. When Value is not empty, DEFAULT is added with
+        /// Value spliced in as it is given; an empty Value adds no DEFAULT.
         /// </summary>
         private int AddFieldsWithDefault(string TableName, string FieldName, string MDBType, string SQLType, string Value)
         {
@@ -199,8 +199,8 @@ namespace garleRix
             {
                 // Both database types run this SQLType text, so the column type must be one the
                 // target engine accepts.
-                intQuery = "ALTER TABLE [" + TableName + "] ADD COLUMN [" + FieldName + "] " + SQLType + " DEFAULT " + Value;
-                mdbQuery = "ALTER TABLE [" + TableName + "] ADD COLUMN [" + FieldName + "] " + MDBType + " DEFAULT " + Value;
+                intQuery = "ALTER TABLE [" + TableName + "] ADD [" + FieldName + "] " + SQLType + (string.IsNullOrEmpty(Value) ? "" : " DEFAULT " + Value);
+                mdbQuery = "ALTER TABLE [" + TableName + "] ADD [" + FieldName + "] " + MDBType + (string.IsNullOrEmpty(Value) ? "" : " DEFAULT " + Value);
                 Manager.WriteLog("CALLING AddFieldsWithDefault() - " + intQuery);
                 if (Manager.DBType == 0)
                 {
@@ -2110,19 +2110,22 @@ namespace garleRix
             {
                 strSQL = "SELECT * FROM [FullCatalog]  WHERE [Restore]=1  AND [Status]=2";
                 Manager.WriteLog("QUERY 1 - " + strSQL);
+                SqlConnection myConnection = null;
                 try
                 {
                     // This connection is not disposed, because the returned reader still needs it
-                    // open.
-                    SqlConnection myConnection = new SqlConnection(_ConnString);
+                    // open. Closing the reader closes it.
+                    myConnection = new SqlConnection(_ConnString);
                     SqlCommand myCommand = new SqlCommand(strSQL, myConnection);
                     myConnection.Open();
                     myCommand.CommandTimeout = 0;
-                    SqlDataReader myReader = myCommand.ExecuteReader();
+                    SqlDataReader myReader = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
                     sdrReader = myReader;
                 }
                 catch (Exception ex)
                 {
+                    if (myConnection != null)
+                        myConnection.Close();
                     Manager.WriteLog("Error in QUERY 1 - " + ex.Message.ToString());
                 }
                 return sdrReader;
@@ -2391,21 +2394,21 @@ namespace garleRix
                             }
                             if (sBackupLocation != null)
                             {
-                                // intQueryMode stays 0, so the Mid(...) form is the one that gets
-                                // appended here.
+                                // intQueryMode stays 0, so the first Substring(...) form is the
+                                // one that gets appended here.
                                 if (intQueryMode == 0)
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        strSQL += "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        strSQL += "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        strSQL += "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                                 else if (intQueryMode == 1)
@@ -2791,13 +2794,13 @@ namespace garleRix
                     try
                     {
                         Manager.WriteLog("QUERY 8 - " + strSQL);
-                        // This connection is left open for the returned reader, and the caller
-                        // closes it.
+                        // This connection is left open for the returned reader, and closing
+                        // that reader closes it.
                         SqlConnection myConnection = new SqlConnection(_ConnString);
                         SqlCommand myCommand = new SqlCommand(strSQL, myConnection);
                         myCommand.CommandTimeout = 0;
                         myConnection.Open();
-                        sdrReader = myCommand.ExecuteReader();
+                        sdrReader = myCommand.ExecuteReader(CommandBehavior.CloseConnection);
                     }
                     catch (Exception ex)
                     {
