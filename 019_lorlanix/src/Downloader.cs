@@ -38,6 +38,7 @@ namespace lorlanix
                     // Cleared at the start of every attempt, so a StopDownload made before or
                     // between attempts does not carry over.
                     stop = false;
+                    bool readFailed = false;
                     FileInfo fileInfo = new FileInfo(filePath);
                     // Nothing left to fetch. This returns without raising Completed.
                     if (existingLength == lngFileSize)
@@ -118,10 +119,15 @@ namespace lorlanix
                                         // HttpRetryCount 3, four failures are retried and the
                                         // fifth is logged.
                                         if(lorlanix.HttpRetryCount < retryCounter)
+                                        {
                                             lorlanix.WriteLog("Excp(DownloadFileHTTP2()) Ex: " + ex.Message.ToString(), 0);
+                                            readFailed = true;
+                                        }
                                         else
                                         {
                                             retryCounter++;
+                                            fileInfo.Refresh();
+                                            existingLength = fileInfo.Exists ? fileInfo.Length : 0;
                                             continue;
                                         }
                                             
@@ -138,7 +144,7 @@ namespace lorlanix
                                 }
                             }
                         }
-                        if (!stop)
+                        if (!stop && !readFailed)
                             OnCompleted(EventArgs.Empty);
                     }
                     catch (Exception ex)

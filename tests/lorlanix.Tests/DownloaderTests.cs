@@ -17,7 +17,7 @@ public class DownloaderTests
         public readonly List<string> Ranges = new List<string>();
         public readonly string Url;
 
-        public FileServer(byte[] data, bool supportRange)
+        public FileServer(byte[] data, bool supportRange, int dropAfter = int.MaxValue)
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -44,8 +44,15 @@ public class DownloaderTests
                     ctx.Response.ContentLength64 = data.Length - from;
                     try
                     {
-                        ctx.Response.OutputStream.Write(data, from, data.Length - from);
-                        ctx.Response.Close();
+                        // a connection that stalls after dropAfter bytes of a body, then breaks
+                        ctx.Response.OutputStream.Write(data, from, Math.Min(dropAfter, data.Length - from));
+                        if (dropAfter < data.Length - from)
+                        {
+                            ctx.Response.OutputStream.Flush();
+                            Thread.Sleep(1000);
+                            ctx.Response.Abort();
+                        }
+                        else ctx.Response.Close();
                     }
                     catch
                     {
@@ -83,6 +90,30 @@ public class DownloaderTests
 
             Assert.Equal(new[] { "bytes=30000-" }, server.Ranges);
             Assert.True(resumed);
+            Assert.True(completed);
+            Assert.Equal(data, File.ReadAllBytes(path));
+        }
+        File.Delete(path);
+    }
+
+    [Fact]
+    public void ARetryAfterABrokenConnectionResumesWhereItBroke()
+    {
+        byte[] data = Data(100000);
+        string path = Path.GetTempFileName();
+        File.Delete(path);
+        using (var server = new FileServer(data, true, 30000))
+        {
+            var d = new Downloader();
+            bool completed = false;
+            d.Completed += (s, e) => completed = true;
+            // the stalled read times out, which is what a broken connection gives
+            int timeout = lorlanix.lorlanix.HttpReadWriteTimeout;
+            lorlanix.lorlanix.HttpReadWriteTimeout = 300;
+            try { d.DownloadFileHTTP2(server.Url, path, data.Length, 0); }
+            finally { lorlanix.lorlanix.HttpReadWriteTimeout = timeout; }
+
+            Assert.Equal(new[] { "bytes=0-", "bytes=30000-", "bytes=60000-", "bytes=90000-" }, server.Ranges);
             Assert.True(completed);
             Assert.Equal(data, File.ReadAllBytes(path));
         }
