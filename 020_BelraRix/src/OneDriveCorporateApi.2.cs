@@ -60,16 +60,16 @@ namespace BelraRix
                 sFileFolder = sFileFolder.Replace(@"/Personal/", "/");
 
                 // Form encoding adds a leading "=" for the empty key, which Substring(1) drops.
-                // Unescaping then turns "%20" back into spaces, but a "+" produced from a space is
-                // left as "+".
+                // Unescaping then turns "%20" back into spaces, and a "+" produced from a space is
+                // first set to "%20".
                 sFileFolder = Uri.UnescapeDataString(new System.Net.Http.FormUrlEncodedContent(new[]
-                    { new KeyValuePair<string, string>("", sFileFolder) }).ReadAsStringAsync().Result.Substring(1));
+                    { new KeyValuePair<string, string>("", sFileFolder) }).ReadAsStringAsync().Result.Substring(1).Replace("+", "%20"));
                 // Runs a second time because the encode and decode round trip can leave a new
                 // "/Personal/" segment, for example from percent-encoded slashes.
                 sFileFolder = sFileFolder.Replace(@"/Personal/", "/");
 
                 sFileName = Uri.UnescapeDataString(new System.Net.Http.FormUrlEncodedContent(new[]
-                    { new KeyValuePair<string, string>("", sFileName) }).ReadAsStringAsync().Result.Substring(1));
+                    { new KeyValuePair<string, string>("", sFileName) }).ReadAsStringAsync().Result.Substring(1).Replace("+", "%20"));
             }
             else
             {
@@ -155,8 +155,8 @@ namespace BelraRix
             long rangeLow;
             long rangeHigh;
 
-            // sRoot is the path without its last segment. It is used only to supply the extension
-            // for the duplicate search.
+            // sRoot is the path without its last segment. It is not used by the duplicate search
+            // below.
             string sRoot = sFilePath;
 
             int pos = sFilePath.LastIndexOf(@"/", StringComparison.Ordinal);
@@ -165,12 +165,12 @@ namespace BelraRix
 
             //  Check if file exists already
             //
-            var results = await graphClient.Me.Drive.Root.ItemWithPath(sFileFolder).Search("." + sRoot.GetExtension())
+            var results = await graphClient.Me.Drive.Root.ItemWithPath(sFileFolder).Search("." + sFileName.GetExtension())
                 .Request().GetAsync();
 
-            // The match compares item names with the whole sFilePath, so a path with folders in it
-            // will not equal a bare name. Only the first page of search results is checked.
-            if (results.CurrentPage.Any(x => x.Name == sFilePath))
+            // The match compares item names with the bare file name. Only the first page of search
+            // results is checked.
+            if (results.CurrentPage.Any(x => x.Name == sFileName))
             {
                 // The timestamp goes before the last dot. For example "a/b.txt" becomes
                 // "a/b_20240101120000.txt", and a name without a dot gets the suffix at the end.
