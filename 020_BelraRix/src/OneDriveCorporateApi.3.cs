@@ -73,6 +73,7 @@ namespace BelraRix
                 processStep = 2;
                 DriveItem driveItem = null;
                 Stream downLoadStream = null;
+                int timeoutRetryCount = 0;
 
             // Target of every token refresh below, so a refresh repeats the whole lookup,
             // including the shared-items search.
@@ -98,7 +99,7 @@ namespace BelraRix
                     {
                         // A timeout is treated like an expired session: refresh the token, wait,
                         // and start the lookup again.
-                        if (ex.Message.ToString().ToLower().Contains("The request timed out".ToLower()))
+                        if (ex.Message.ToString().ToLower().Contains("The request timed out".ToLower()) && timeoutRetryCount++ < 2)
                         {
                             WriteLog("P-" + processStep + " - Refreshing access token for The request timed out...", 0, 0, methodName);
                             GetAccessToken(this.AccessToken);
@@ -347,6 +348,7 @@ namespace BelraRix
                                                                     {
                                                                     }
                                                                     WriteLog("Current chunk: " + currentChunk + "(of)" + numOfChunks, 0, 0, methodName);
+                                                                    int chunkRetryCount = 0;
 
                                                                 // A retry jumps here with isRetry set, so the range
                                                                 // computed for this chunk is reused.
@@ -354,7 +356,7 @@ namespace BelraRix
                                                                     try
                                                                     {
                                                                         // adjust chunk size on last chunk
-                                                                        if (currentChunk == numOfChunks - 1)
+                                                                        if (currentChunk == numOfChunks - 1 && hasLastChunkRemainder > 0)
                                                                         {
                                                                             // Only the final chunk is shortened to the
                                                                             // remainder. All earlier chunks use the full chunk
@@ -410,7 +412,7 @@ namespace BelraRix
                                                                                         if (ONEDRIVE_WRITE_FILE_OVERRIDE == true)
                                                                                             fs.Write(buffer, 0, readStatus);
                                                                                         else
-                                                                                            fs.Write(buffer, 0, buffer.Length);
+                                                                                            fs.Write(buffer, 0, readStatus);
                                                                                     }
                                                                                     else
                                                                                     {
@@ -448,10 +450,11 @@ namespace BelraRix
                                                                     }
                                                                     catch (Exception exChunk)
                                                                     {
-                                                                        // Only these transient messages repeat the chunk.
+                                                                        // Only these transient messages repeat the chunk, at
+                                                                        // most twice.
                                                                         // Any other error marks failure and moves on to the
                                                                         // next chunk.
-                                                                        if (exChunk.Message.Contains("Error while copying content to a stream") || exChunk.Message.Contains("A task was canceled") || exChunk.Message.Contains("System.OutOfMemoryException"))
+                                                                        if ((exChunk.Message.Contains("Error while copying content to a stream") || exChunk.Message.Contains("A task was canceled") || exChunk.Message.Contains("System.OutOfMemoryException")) && chunkRetryCount++ < 2)
                                                                         {
                                                                             WriteLog("Excp(2.1) - " + processStep + " - " + exChunk.Message.ToString(), 0, 0, methodName);
 
@@ -480,6 +483,9 @@ namespace BelraRix
                                                         isErrorDownload = true;
                                                         WriteLog("Excp(5.1) - " + processStep + " - " + exChunks.Message.ToString(), 0, 0, methodName);
                                                     }
+
+                                                    isDownloaded = true;
+                                                    goto Verify_Download;
                                                 }
                                                 else
                                                 {
@@ -609,8 +615,6 @@ namespace BelraRix
                         }
                         else
                         {
-                            IDriveSharedWithMeCollectionPage sharedItems = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
-
                             // Errors that are not not-found get a token refresh and a full restart
                             // when the token has expired. Otherwise they are recorded as a
                             // failure.
@@ -626,6 +630,8 @@ namespace BelraRix
                             isErrorDownload = true;
                             ERROR_MESSAGE = ex.Message.ToString();
                             WriteLog("Excp(4.2) - " + processStep + " - " + ex.Message.ToString(), 0, 0, methodName);
+
+                            IDriveSharedWithMeCollectionPage sharedItems = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
                         }
                     }
                 }
@@ -701,6 +707,7 @@ namespace BelraRix
                                     {
                                     }
                                     WriteLog("Current chunk: " + currentChunk + "(of)" + numOfChunks, 0, 0, methodName);
+                                    int chunkRetryCount = 0;
 
                                 // Retry target. With isRetry set, the offsets from the failed
                                 // attempt are kept.
@@ -708,7 +715,7 @@ namespace BelraRix
                                     try
                                     {
                                         // adjust chunk size on last chunk
-                                        if (currentChunk == numOfChunks - 1)
+                                        if (currentChunk == numOfChunks - 1 && hasLastChunkRemainder > 0)
                                         {
                                             // Only the final chunk shrinks to the remainder.
                                             lastChunkSize = hasLastChunkRemainder;
@@ -756,7 +763,7 @@ namespace BelraRix
                                                         if (ONEDRIVE_WRITE_FILE_OVERRIDE == true)
                                                             fs.Write(buffer, 0, readStatus);
                                                         else
-                                                            fs.Write(buffer, 0, buffer.Length);
+                                                            fs.Write(buffer, 0, readStatus);
                                                     }
                                                     else
                                                     {
@@ -779,6 +786,7 @@ namespace BelraRix
 
                                                     isErrorDownload = true;
                                                     ERROR_MESSAGE = exRead.Message.ToString();
+                                                    readStatus = 0;
                                                 }
                                             } while (readStatus > 0);
                                         }
@@ -789,9 +797,9 @@ namespace BelraRix
                                     }
                                     catch (Exception exChunk)
                                     {
-                                        // Transient messages resend this chunk. Other errors are
+                                        // Transient messages resend this chunk, at most twice. Other errors are
                                         // recorded and the loop continues.
-                                        if (exChunk.Message.Contains("Error while copying content to a stream") || exChunk.Message.Contains("A task was canceled") || exChunk.Message.Contains("System.OutOfMemoryException"))
+                                        if ((exChunk.Message.Contains("Error while copying content to a stream") || exChunk.Message.Contains("A task was canceled") || exChunk.Message.Contains("System.OutOfMemoryException")) && chunkRetryCount++ < 2)
                                         {
                                             WriteLog("Excp(2.3) - " + processStep + " - " + exChunk.Message.ToString(), 0, 0, methodName);
 
@@ -833,6 +841,7 @@ namespace BelraRix
                     }
 
                     processStep = 12;
+                    int normalRetryCount = 0;
                     WriteLog("File downloading using normal routine. file name: " + sFilePath + ", file size: " + driveItem.Size.Value, 0, 0, methodName);
 
                 // Retry target for transient failures. Both the content request and the write are
@@ -883,7 +892,7 @@ namespace BelraRix
                         {
                             // Transient write failures repeat the whole request after a pause.
                             // Others are recorded as the failure.
-                            if (exWrite.Message.Contains("Error while copying content to a stream") || exWrite.Message.Contains("A task was canceled") || exWrite.Message.Contains("System.OutOfMemoryException"))
+                            if ((exWrite.Message.Contains("Error while copying content to a stream") || exWrite.Message.Contains("A task was canceled") || exWrite.Message.Contains("System.OutOfMemoryException")) && normalRetryCount++ < 2)
                             {
                                 WriteLog("Excp(1.4) - " + processStep + " - " + exWrite.Message.ToString(), 0, 0, methodName);
                                 Thread.Sleep(2000);
@@ -904,7 +913,7 @@ namespace BelraRix
                     {
                         // The same transient messages retry from the request. Other errors end the
                         // download as failed.
-                        if (exNormal.Message.Contains("Error while copying content to a stream") || exNormal.Message.Contains("A task was canceled") || exNormal.Message.Contains("System.OutOfMemoryException"))
+                        if ((exNormal.Message.Contains("Error while copying content to a stream") || exNormal.Message.Contains("A task was canceled") || exNormal.Message.Contains("System.OutOfMemoryException")) && normalRetryCount++ < 2)
                         {
                             WriteLog("Excp(3.4) - " + processStep + " - " + exNormal.Message.ToString(), 0, 0, methodName);
                             Thread.Sleep(2000);
