@@ -358,6 +358,7 @@ namespace BelraRix
                                                                     }
 
                                                                     WriteLog("Current chunk: " + chunkLoop + "(of)" + iTotalChunks, 0, 0, functionName);
+                                                                    int chunkAttempt = 0;
                                                                     while (true)
                                                                     {
                                                                         try
@@ -416,7 +417,7 @@ namespace BelraRix
                                                                                             if (ONEDRIVE_WRITE_FILE_OVERRIDE)
                                                                                                 outFile.Write(bChunkContent, 0, bytesRead);
                                                                                             else
-                                                                                                outFile.Write(bChunkContent, 0, bChunkContent.Length);
+                                                                                                outFile.Write(bChunkContent, 0, bytesRead);
                                                                                         }
                                                                                         else
                                                                                         {
@@ -467,11 +468,15 @@ namespace BelraRix
                                                                                 excepErrorChunk.Contains("System.OutOfMemoryException"))
                                                                             {
                                                                                 WriteLog("Excp(2) - " + currentStep + " - " + excepErrorChunk, 0, 0, functionName);
-                                                                                doneWithRetry = true;
                                                                                 // Transient failures re-enter the while loop with
                                                                                 // doneWithRetry set, so the same range is fetched
-                                                                                // again. There is no attempt limit on this path.
-                                                                                continue;
+                                                                                // again, up to two more times.
+                                                                                if (chunkAttempt < 2)
+                                                                                {
+                                                                                    chunkAttempt++;
+                                                                                    doneWithRetry = true;
+                                                                                    continue;
+                                                                                }
                                                                             }
 
                                                                             isError = true;
@@ -644,10 +649,6 @@ namespace BelraRix
                         }
                         else
                         {
-                            // This call runs before the token check, so if it throws, the outer
-                            // catch records the failure and there is no refresh.
-                            await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
-
                             if (excepErrorMessage9.ToLower().Contains("access token has expired"))
                             {
                                 WriteLog("P-" + currentStep + " - Refresh access token...", 0, 0, functionName);
@@ -657,6 +658,10 @@ namespace BelraRix
                             }
                             else
                             {
+                                // This call runs only after the token check, so if it throws, the
+                                // outer catch records the failure.
+                                await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
+
                                 isError = true;
                                 ERROR_MESSAGE = excepErrorMessage9;
                                 WriteLog("Excp(4) - " + currentStep + " - " + excepErrorMessage9, 0, 0, functionName);
@@ -740,6 +745,7 @@ namespace BelraRix
                                         }
 
                                         WriteLog("Current chunk: " + chunkLoop + "(of)" + iTotalChunks, 0, 0, functionName);
+                                        int chunkAttempt = 0;
                                         while (true)
                                         {
                                             try
@@ -790,7 +796,7 @@ namespace BelraRix
                                                                 if (ONEDRIVE_WRITE_FILE_OVERRIDE)
                                                                     outFile.Write(bChunkContent, 0, bytesRead);
                                                                 else
-                                                                    outFile.Write(bChunkContent, 0, bChunkContent.Length);
+                                                                    outFile.Write(bChunkContent, 0, bytesRead);
                                                             }
                                                             else
                                                             {
@@ -843,10 +849,14 @@ namespace BelraRix
                                                     excepErrorChunk.Contains("System.OutOfMemoryException"))
                                                 {
                                                     WriteLog("Excp(2) - " + currentStep + " - " + excepErrorChunk, 0, 0, functionName);
-                                                    doneWithRetry = true;
                                                     // The same range is retried after the pause in the
-                                                    // else branch above, with no attempt limit.
-                                                    continue;
+                                                    // else branch above, up to two more times.
+                                                    if (chunkAttempt < 2)
+                                                    {
+                                                        chunkAttempt++;
+                                                        doneWithRetry = true;
+                                                        continue;
+                                                    }
                                                 }
 
                                                 isError = true;
@@ -888,6 +898,7 @@ namespace BelraRix
                         }
                         currentStep = 12;
                         WriteLog("File downloading using normal routine. file name: " + sFilePath + ", file size: " + itemDrive.Size.Value, 0, 0, functionName);
+                        int fetchAttempt = 0;
                         while (true)
                         {
                             try
@@ -939,13 +950,13 @@ namespace BelraRix
                                 {
                                     var excepErrorSave = exSave.Message.ToString();
 
-                                    if (!(!excepErrorSave.Contains("Error while copying content to a stream") && !excepErrorSave.Contains("A task was canceled")) ||
-                                        excepErrorSave.Contains("System.OutOfMemoryException"))
+                                    if ((!(!excepErrorSave.Contains("Error while copying content to a stream") && !excepErrorSave.Contains("A task was canceled")) ||
+                                        excepErrorSave.Contains("System.OutOfMemoryException")) && fetchAttempt++ < 2)
                                     {
                                         WriteLog("Excp(1) - " + currentStep + " - " + excepErrorSave, 0, 0, functionName);
                                         Thread.Sleep(2000);
                                         // A transient save error fetches the content again from
-                                        // the start. This loop has no retry limit.
+                                        // the start, up to two more times with the fetches.
                                         continue;
                                     }
 
@@ -963,10 +974,14 @@ namespace BelraRix
                                     excepErrorMessage.Contains("System.OutOfMemoryException"))
                                 {
                                     WriteLog("Excp(3) - " + currentStep + " - " + excepErrorMessage, 0, 0, functionName);
-                                    Thread.Sleep(2000);
-                                    // Transient fetch errors repeat the request with no limit.
-                                    // Other errors end the loop with isError set.
-                                    continue;
+                                    // Transient fetch errors repeat the request up to two more times.
+                                    // Other errors, and repeated failures, end the loop with isError set.
+                                    if (fetchAttempt < 2)
+                                    {
+                                        fetchAttempt++;
+                                        Thread.Sleep(2000);
+                                        continue;
+                                    }
                                 }
 
                                 isError = true;
