@@ -39,12 +39,12 @@ namespace BelraRix
             #region Find SharedWithMe ITEM details
 
 
-            // Walks the SharedWithMe pages until a name matches. The name is compared with the
-            // whole "path/filename" string, case-sensitive, so the first match wins and running
+            // Walks the SharedWithMe pages until a name matches. The name is compared with
+            // sourceFilename, case-sensitive, so the first match wins and running
             // out of pages throws.
             while (true)
             {
-                driveItem = sharedWithMe.CurrentPage.FirstOrDefault(x => x.Name == sFilePath);
+                driveItem = sharedWithMe.CurrentPage.FirstOrDefault(x => x.Name == sourceFilename);
                 if (driveItem != null)
                 {
                     break;
@@ -272,9 +272,10 @@ namespace BelraRix
 
                 // By default, GET is the Http Method
                 var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get,
-                    string.IsNullOrWhiteSpace(item.WebUrl)
+                    item.RemoteItem == null
                         ? $"https://graph.microsoft.com/v1.0/sites/root/drives/{item.ParentReference.DriveId}/items/{item.Id}/content"
-                        : item.WebUrl);
+                        : $"https://graph.microsoft.com/v1.0/drives/{item.RemoteItem.ParentReference.DriveId}/items/{item.RemoteItem.Id}/content");
+                await this.GraphClient.AuthenticationProvider.AuthenticateRequestAsync(httpRequestMessage);
 
                 // Get response.
                 var response = await httpClient.SendAsync(httpRequestMessage);
