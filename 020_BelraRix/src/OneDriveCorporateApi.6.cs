@@ -309,8 +309,7 @@ namespace BelraRix
                                                     if (OneDriveDownloadChunckSize == 0) OneDriveDownloadChunckSize = 5;
                                                     int iChunkSize = OneDriveDownloadChunckSize * 1024 * 1024;
                                                     // The override chunk is 32,768,000 bytes (31.25
-                                                    // MiB). The write further down also changes under
-                                                    // this flag.
+                                                    // MiB).
                                                     if (ONEDRIVE_WRITE_FILE_OVERRIDE) iChunkSize = 32768000;
                                                     WriteLog("File downloading chunk size: " + iChunkSize, 0, 0, "DownloadItemAndSaveAs_Temp");
 
@@ -349,7 +348,7 @@ namespace BelraRix
                                                                         // The final chunk asks only for the remaining bytes,
                                                                         // so the range does not run past the end of the
                                                                         // file.
-                                                                        if (i == loops - 1)
+                                                                        if (i == loops - 1 && remainder > 0)
                                                                             lastChunk = remainder; // Last chunk is our remainder
 
                                                                         // On a retry, lStart and lEnd keep their values, so
@@ -393,11 +392,10 @@ namespace BelraRix
                                                                                     bytesRead = stmReceivedChunked.Read(buffer, 0, buffer.Length);
                                                                                     if (bytesRead > 0)
                                                                                     {
-                                                                                        // With the override, only the bytes actually read
-                                                                                        // are written. Otherwise the full buffer length is
-                                                                                        // written for each read.
+                                                                                        // With or without the override, only the bytes
+                                                                                        // actually read are written.
                                                                                         if (ONEDRIVE_WRITE_FILE_OVERRIDE) file.Write(buffer, 0, bytesRead);
-                                                                                        else file.Write(buffer, 0, buffer.Length);
+                                                                                        else file.Write(buffer, 0, bytesRead);
                                                                                     }
                                                                                     else
                                                                                     {
@@ -602,11 +600,8 @@ namespace BelraRix
                         }
                         else
                         {
-                            var itemSharedUser = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
-                            var itemSharedUserRetry = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
-
                             // The message checked is the one from the original lookup error, not
-                            // from these two listings.
+                            // from the two listings below.
                             if (sLogErrorMessage.ToLower().Contains("access token has expired"))
                             {
                                 WriteLog("P-" + iProcess + " - " + "Refresh access token...", 0, 0, "DownloadItemAndSaveAs_Temp");
@@ -614,6 +609,9 @@ namespace BelraRix
                                 System.Threading.Thread.Sleep(3000);
                                 goto reAuth;
                             }
+
+                            var itemSharedUser = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
+                            var itemSharedUserRetry = await graphClient.Users[ONEDRIVE_USER_ID].Drive.SharedWithMe().Request().GetAsync();
 
                             bWriteValidationLogError = true;
                             ERROR_MESSAGE = sLogErrorMessage.ToString();
@@ -697,7 +695,7 @@ namespace BelraRix
                                         {
                                             // The last iteration requests only the remaining
                                             // bytes.
-                                            if (i == loops - 1)
+                                            if (i == loops - 1 && remainder > 0)
                                                 lastChunk = remainder; // Last chunk is our remainder
 
                                             // A retry reuses the previous range, so a chunk that
@@ -737,7 +735,7 @@ namespace BelraRix
                                                         if (bytesRead > 0)
                                                         {
                                                             if (ONEDRIVE_WRITE_FILE_OVERRIDE) file.Write(buffer, 0, bytesRead);
-                                                            else file.Write(buffer, 0, buffer.Length);
+                                                            else file.Write(buffer, 0, bytesRead);
                                                         }
                                                         else
                                                         {
