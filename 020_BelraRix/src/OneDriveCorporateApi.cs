@@ -482,6 +482,7 @@ namespace BelraRix
                                                                         }
 
                                                                         WriteLog("Current chunk: " + currentChunk + "(of)" + chunkCount, 0, 0, sMethod);
+                                                                        int chunkRetryCount = 0;
 
                                                                     // A transient failure jumps back here with the same
                                                                     // range, so a chunk is requested again without
@@ -491,7 +492,7 @@ namespace BelraRix
                                                                         {
                                                                             // The last chunk shrinks to the remainder, so the
                                                                             // range and buffer size stop at the end of the file.
-                                                                            if (currentChunk == chunkCount - 1)
+                                                                            if (currentChunk == chunkCount - 1 && finalChunkSize > 0)
                                                                             {
                                                                                 chunkSize = finalChunkSize;
                                                                             }
@@ -524,6 +525,8 @@ namespace BelraRix
 
                                                                             var xHttpResponseMessage = await clientBlockDl.SendAsync(request);
 
+                                                                            xHttpResponseMessage.EnsureSuccessStatusCode();
+
                                                                             using (var ditemStream = await xHttpResponseMessage.Content.ReadAsStreamAsync())
                                                                             {
                                                                                 // The buffer is one chunk long, so a single Read can
@@ -542,12 +545,12 @@ namespace BelraRix
                                                                                         if (bytesRead > 0)
                                                                                         {
                                                                                             // With the override flag only the bytes received are
-                                                                                            // written. Otherwise the full buffer length is
+                                                                                            // written. Otherwise the same count of bytes is
                                                                                             // written for each read.
                                                                                             if (ONEDRIVE_WRITE_FILE_OVERRIDE)
                                                                                                 file.Write(buffer, 0, bytesRead);  
                                                                                             else
-                                                                                                file.Write(buffer, 0, buffer.Length);
+                                                                                                file.Write(buffer, 0, bytesRead);
                                                                                         }
                                                                                         else
                                                                                         {
@@ -592,10 +595,10 @@ namespace BelraRix
                                                                         }
                                                                         catch (Exception excp)
                                                                         {
-                                                                            // Same transient messages as the whole-file path,
-                                                                            // but there is no retry limit here: each retry
-                                                                            // re-requests the same range after 2 seconds.
-                                                                            if (excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException"))
+                                                                            // Same transient messages as the whole-file path:
+                                                                            // each retry re-requests the same range after 2
+                                                                            // seconds, at most twice.
+                                                                            if ((excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException")) && chunkRetryCount++ < 2)
                                                                             {
                                                                                 WriteLog($"Excp(2.1) - {nCURRENT_PROCESS} - {excp.Message.ToString()}", 0, 0, sMethod);
 
@@ -1025,13 +1028,14 @@ namespace BelraRix
                                         }
 
                                         WriteLog("Current chunk: " + currentChunk + "(of)" + chunkCount, 0, 0, sMethod);
+                                        int chunkRetryCount = 0;
 
                                     // Retry target for transient chunk failures. The From/To range
-                                    // is kept and there is no retry limit.
+                                    // is kept, for at most two retries.
                                     RetryChunk:
                                         try
                                         {
-                                            if (currentChunk == chunkCount - 1)
+                                            if (currentChunk == chunkCount - 1 && finalChunkSize > 0)
                                             {
                                                 chunkSize = finalChunkSize;
                                             }
@@ -1063,6 +1067,8 @@ namespace BelraRix
 
                                             var xHttpResponseMessage = await clientBlockDl.SendAsync(request);
 
+                                            xHttpResponseMessage.EnsureSuccessStatusCode();
+
                                             using (var ditemStream = await xHttpResponseMessage.Content.ReadAsStreamAsync())
                                             {
                                                 buffer = new byte[chunkSize];
@@ -1080,12 +1086,12 @@ namespace BelraRix
                                                         if (bytesRead > 0)
                                                         {
 
-                                                            // The override flag controls whether writes are
-                                                            // trimmed to the bytes actually read.
+                                                            // Writes are trimmed to the bytes actually read,
+                                                            // with or without the override flag.
                                                             if (ONEDRIVE_WRITE_FILE_OVERRIDE)
                                                                 file.Write(buffer, 0, bytesRead);
                                                             else
-                                                                file.Write(buffer, 0, buffer.Length);
+                                                                file.Write(buffer, 0, bytesRead);
 
 
                                                         }
@@ -1127,7 +1133,7 @@ namespace BelraRix
                                         }
                                         catch (Exception excp)
                                         {
-                                            if (excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException"))
+                                            if ((excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException")) && chunkRetryCount++ < 2)
                                             {
                                                 WriteLog($"Excp(2.3) - {nCURRENT_PROCESS} - {excp.Message.ToString()}", 0, 0, sMethod);
 
@@ -1175,10 +1181,11 @@ namespace BelraRix
                         // again by path instead of reusing the item found above.
                         nCURRENT_PROCESS = 12;
 
+                        int noChunkRetryCount = 0;
                         WriteLog($"File downloading using normal routine. file name: {sFilePath}, file size: {driveitem.Size.Value}", 0, 0, sMethod);
 
                     // Transient stream errors jump back here and refetch the content after 2
-                    // seconds. There is no retry limit.
+                    // seconds, at most twice.
                     RetryDownloadNoChunk:
                         try
                         {
@@ -1198,11 +1205,12 @@ namespace BelraRix
                                 }
                                 else
                                 {
-                                    // With no drive id, this branch only refreshes the item
-                                    // metadata and logs; it does not fetch any content.
+                                    // With no drive id, the item metadata and the content are
+                                    // fetched from the site's default drive.
                                     driveitem = await graphClient.Sites[SHAREPOINT_SITE_ID].Drive.Root.ItemWithPath("/" + sFilePath)
                                             .Request().GetAsync();
-                                    WriteLog("cannot download file, Sharepoint site driver id is empty", 0, 0, sMethod);
+                                    ditemNoChunkSize = await graphClient.Sites[SHAREPOINT_SITE_ID].Drive.Root.ItemWithPath("/" + sFilePath)
+                                            .Content.Request().GetAsync();
 
 
                                 }
@@ -1250,7 +1258,7 @@ namespace BelraRix
                             }
                             catch (Exception excp)
                             {
-                                if (excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException"))
+                                if ((excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException")) && noChunkRetryCount++ < 2)
                                 {
                                     WriteLog($"Excp(1.4) - {nCURRENT_PROCESS} - {excp.Message.ToString()}", 0, 0, sMethod);
 
@@ -1270,7 +1278,7 @@ namespace BelraRix
                         }
                         catch (Exception excp)
                         {
-                            if (excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException"))
+                            if ((excp.Message.Contains("Error while copying content to a stream") || excp.Message.Contains("A task was canceled") || excp.Message.Contains("System.OutOfMemoryException")) && noChunkRetryCount++ < 2)
                             {
                                 WriteLog($"Excp(3.4) - {nCURRENT_PROCESS} - {excp.Message.ToString()}", 0, 0, sMethod);
 
