@@ -100,7 +100,7 @@ namespace ExchangeBackup
 						sql += " WHERE \"DAV:ishidden\" = False";
 
 						delRs.Open(sql, (object)conn, ADODB.CursorTypeEnum.adOpenForwardOnly,
-							ADODB.LockTypeEnum.adLockUnspecified, 0);
+							ADODB.LockTypeEnum.adLockOptimistic, 0);
 
 						ADODB.Record parentRecord =new ADODB.RecordClass();
 						parentRecord.Open(_folderPath, conn, ADODB.ConnectModeEnum.adModeReadWrite,
