@@ -453,22 +453,24 @@ namespace RBSyncPurge
                                                                             // are local = 0, server = 1, Google Drive = 2,
                                                                             // OneDrive = 3 and Dropbox = 4. This is not the same
                                                                             // position-to-service mapping used when the
-                                                                            // credentials were loaded above. ToCharArray needs
-                                                                            // sCloudBackupLocation to hold at least five
-                                                                            // characters, or the indexing throws.
-                                                                            char[] result_1 = sCloudBackupLocation.ToCharArray();
-                                                                            if (flg_IsLocalTransfer)
-                                                                                result_1[0] = '0';
-                                                                            if (flg_IsServerTransfer)
-                                                                                result_1[1] = '0';
-                                                                            if (flg_IsGoogleDriveTransfer)
-                                                                                result_1[2] = '0';
-                                                                            if (flg_IsOneDriveTransfer)
-                                                                                result_1[3] = '0';
-                                                                            if (flg_IsDropboxTransfer)
-                                                                                result_1[4] = '0';
+                                                                            // credentials were loaded above. A version with no
+                                                                            // cloud location stored ("") keeps it as it is.
+                                                                            if (!string.IsNullOrEmpty(sCloudBackupLocation))
+                                                                            {
+                                                                                char[] result_1 = sCloudBackupLocation.ToCharArray();
+                                                                                if (flg_IsLocalTransfer)
+                                                                                    result_1[0] = '0';
+                                                                                if (flg_IsServerTransfer)
+                                                                                    result_1[1] = '0';
+                                                                                if (flg_IsGoogleDriveTransfer)
+                                                                                    result_1[2] = '0';
+                                                                                if (flg_IsOneDriveTransfer)
+                                                                                    result_1[3] = '0';
+                                                                                if (flg_IsDropboxTransfer)
+                                                                                    result_1[4] = '0';
 
-                                                                            NewCloudBackupLocation = new string(result_1);
+                                                                                NewCloudBackupLocation = new string(result_1);
+                                                                            }
                                                                             log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                                         }
                                                                     }
@@ -564,19 +566,22 @@ namespace RBSyncPurge
                                                                 purgeFile = false;
                                                                 log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                                 log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                char[] result_1 = sCloudBackupLocation.ToCharArray();
-                                                                if (flg_IsLocalTransfer)
-                                                                    result_1[0] = '0';
-                                                                if (flg_IsServerTransfer)
-                                                                    result_1[1] = '0';
-                                                                if (flg_IsGoogleDriveTransfer)
-                                                                    result_1[2] = '0';
-                                                                if (flg_IsOneDriveTransfer)
-                                                                    result_1[3] = '0';
-                                                                if (flg_IsDropboxTransfer)
-                                                                    result_1[4] = '0';
+                                                                if (!string.IsNullOrEmpty(sCloudBackupLocation))
+                                                                {
+                                                                    char[] result_1 = sCloudBackupLocation.ToCharArray();
+                                                                    if (flg_IsLocalTransfer)
+                                                                        result_1[0] = '0';
+                                                                    if (flg_IsServerTransfer)
+                                                                        result_1[1] = '0';
+                                                                    if (flg_IsGoogleDriveTransfer)
+                                                                        result_1[2] = '0';
+                                                                    if (flg_IsOneDriveTransfer)
+                                                                        result_1[3] = '0';
+                                                                    if (flg_IsDropboxTransfer)
+                                                                        result_1[4] = '0';
 
-                                                                NewCloudBackupLocation = new string(result_1);
+                                                                    NewCloudBackupLocation = new string(result_1);
+                                                                }
                                                                 log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                             }
                                                         }
@@ -682,19 +687,22 @@ namespace RBSyncPurge
 
                                                                         log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                                         log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                        char[] result_1 = sCloudBackupLocation.ToCharArray();
-                                                                        if (flg_IsLocalTransfer)
-                                                                            result_1[0] = '0';
-                                                                        if (flg_IsServerTransfer)
-                                                                            result_1[1] = '0';
-                                                                        if (flg_IsGoogleDriveTransfer)
-                                                                            result_1[2] = '0';
-                                                                        if (flg_IsOneDriveTransfer)
-                                                                            result_1[3] = '0';
-                                                                        if (flg_IsDropboxTransfer)
-                                                                            result_1[4] = '0';
+                                                                        if (!string.IsNullOrEmpty(sCloudBackupLocation))
+                                                                        {
+                                                                            char[] result_1 = sCloudBackupLocation.ToCharArray();
+                                                                            if (flg_IsLocalTransfer)
+                                                                                result_1[0] = '0';
+                                                                            if (flg_IsServerTransfer)
+                                                                                result_1[1] = '0';
+                                                                            if (flg_IsGoogleDriveTransfer)
+                                                                                result_1[2] = '0';
+                                                                            if (flg_IsOneDriveTransfer)
+                                                                                result_1[3] = '0';
+                                                                            if (flg_IsDropboxTransfer)
+                                                                                result_1[4] = '0';
 
-                                                                        NewCloudBackupLocation = new string(result_1);
+                                                                            NewCloudBackupLocation = new string(result_1);
+                                                                        }
                                                                         log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                                     }
 
@@ -769,19 +777,22 @@ namespace RBSyncPurge
 
                                                             log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                             log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                            char[] result_1 = sCloudBackupLocation.ToCharArray();
-                                                            if (flg_IsLocalTransfer)
-                                                                result_1[0] = '0';
-                                                            if (flg_IsServerTransfer)
-                                                                result_1[1] = '0';
-                                                            if (flg_IsGoogleDriveTransfer)
-                                                                result_1[2] = '0';
-                                                            if (flg_IsOneDriveTransfer)
-                                                                result_1[3] = '0';
-                                                            if (flg_IsDropboxTransfer)
-                                                                result_1[4] = '0';
+                                                            if (!string.IsNullOrEmpty(sCloudBackupLocation))
+                                                            {
+                                                                char[] result_1 = sCloudBackupLocation.ToCharArray();
+                                                                if (flg_IsLocalTransfer)
+                                                                    result_1[0] = '0';
+                                                                if (flg_IsServerTransfer)
+                                                                    result_1[1] = '0';
+                                                                if (flg_IsGoogleDriveTransfer)
+                                                                    result_1[2] = '0';
+                                                                if (flg_IsOneDriveTransfer)
+                                                                    result_1[3] = '0';
+                                                                if (flg_IsDropboxTransfer)
+                                                                    result_1[4] = '0';
 
-                                                            NewCloudBackupLocation = new string(result_1);
+                                                                NewCloudBackupLocation = new string(result_1);
+                                                            }
                                                             log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
                                                         }
 
