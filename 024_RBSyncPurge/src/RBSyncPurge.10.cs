@@ -406,7 +406,7 @@ END";
 AS
 BEGIN
       SET NOCOUNT ON;
-      SELECT C.[Filename], (L.[SourceFolder] + '\' + L.[SourceFile]) AS LPFilename FROM [Catalog] C LEFT JOIN Longpaths256 L ON C.LPathID = L.LPathID AND C.SetNameID = L.SetNameID WHERE (C.[Status] = 2) AND C.SetNameID = @SetNameID AND C.[FILENAME] NOT IN (SELECT SC.[FILENAME] FROM [CATALOG] SC WHERE (C.[Status] = 2) AND SC.SetNameID = @SetNameID AND SC.[EXTENSION] = @PurgeExt) AND (C.[PlugIn] <> 'Exchange Server') GROUP BY C.[FILENAME], (L.[SourceFolder] + '\' + L.[SourceFile])
+      SELECT C.[Filename], (L.[SourceFolder] + '\' + L.[SourceFile]) AS LPFilename FROM [Catalog] C LEFT JOIN Longpaths256 L ON C.LPathID = L.LPathID AND C.SetNameID = L.SetNameID WHERE (C.[Status] = 2) AND C.SetNameID = @SetNameID AND C.[FILENAME] NOT IN (SELECT SC.[FILENAME] FROM [CATALOG] SC WHERE (SC.[Status] = 2) AND SC.SetNameID = @SetNameID AND SC.[EXTENSION] = @PurgeExt) AND (C.[PlugIn] <> 'Exchange Server') GROUP BY C.[FILENAME], (L.[SourceFolder] + '\' + L.[SourceFile])
 END";
                     var iCount = RBSyncPurgeDAL.Insert_Update_Delete_Record(sQuery);
                 }
