@@ -564,20 +564,24 @@ namespace RBSyncPurge
 
                                                                     // Each cloud flag is cleared only where that store
                                                                     // reported the file. For example, "10101" with
-                                                                    // Google and Dropbox found becomes "00100". The
-                                                                    // string must have at least five characters.
-                                                                    char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                                    if (sIsFileFoundGoogleCCloudLocations)
-                                                                        chrFinalupdCloudBackupLocation[0] = '0';
-                                                                    if (sIsFileFoundOnedriveCloudLocations)
-                                                                        chrFinalupdCloudBackupLocation[1] = '0';
-                                                                    if (sIsFileFoundAWSCloudLocations)
-                                                                        chrFinalupdCloudBackupLocation[2] = '0';
-                                                                    if (sIsFileFoundDrobBoxCloudLocations)
-                                                                        chrFinalupdCloudBackupLocation[3] = '0';
-                                                                    if (sIsFileFoundFTPCloudLocations)
-                                                                        chrFinalupdCloudBackupLocation[4] = '0';
-                                                                    sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                    // Google and Dropbox found becomes "00100". A
+                                                                    // version with no cloud location stored ("")
+                                                                    // keeps it as it is.
+                                                                    if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                                    {
+                                                                        char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                                        if (sIsFileFoundGoogleCCloudLocations)
+                                                                            chrFinalupdCloudBackupLocation[0] = '0';
+                                                                        if (sIsFileFoundOnedriveCloudLocations)
+                                                                            chrFinalupdCloudBackupLocation[1] = '0';
+                                                                        if (sIsFileFoundAWSCloudLocations)
+                                                                            chrFinalupdCloudBackupLocation[2] = '0';
+                                                                        if (sIsFileFoundDrobBoxCloudLocations)
+                                                                            chrFinalupdCloudBackupLocation[3] = '0';
+                                                                        if (sIsFileFoundFTPCloudLocations)
+                                                                            chrFinalupdCloudBackupLocation[4] = '0';
+                                                                        sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                    }
                                                                     log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                 }
                                                             }
@@ -609,10 +613,10 @@ namespace RBSyncPurge
                                                 else
                                                 {
                                                     log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
+                                                    continue;
                                                 }
-                                                // The Split_Data row is removed even when the server
-                                                // delete failed. iCounter3 counts rows removed, not
-                                                // files deleted.
+                                                // The Split_Data row is removed only when the server
+                                                // delete succeeded. iCounter3 counts rows removed.
                                                 if (Remove_Split_Data_Entry(iCatalogID, sSplitStorename))
                                                     iCounter3++;
                                             }
@@ -650,18 +654,21 @@ namespace RBSyncPurge
                                                                 log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + sBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                 log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + cloudbackuplocation, LOG0, DEBUG_LOG, "SP");
 
-                                                                char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                                if (sIsFileFoundGoogleCCloudLocations)
-                                                                    chrFinalupdCloudBackupLocation[0] = '0';
-                                                                if (sIsFileFoundOnedriveCloudLocations)
-                                                                    chrFinalupdCloudBackupLocation[1] = '0';
-                                                                if (sIsFileFoundAWSCloudLocations)
-                                                                    chrFinalupdCloudBackupLocation[2] = '0';
-                                                                if (sIsFileFoundDrobBoxCloudLocations)
-                                                                    chrFinalupdCloudBackupLocation[3] = '0';
-                                                                if (sIsFileFoundFTPCloudLocations)
-                                                                    chrFinalupdCloudBackupLocation[4] = '0';
-                                                                sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                                {
+                                                                    char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                                    if (sIsFileFoundGoogleCCloudLocations)
+                                                                        chrFinalupdCloudBackupLocation[0] = '0';
+                                                                    if (sIsFileFoundOnedriveCloudLocations)
+                                                                        chrFinalupdCloudBackupLocation[1] = '0';
+                                                                    if (sIsFileFoundAWSCloudLocations)
+                                                                        chrFinalupdCloudBackupLocation[2] = '0';
+                                                                    if (sIsFileFoundDrobBoxCloudLocations)
+                                                                        chrFinalupdCloudBackupLocation[3] = '0';
+                                                                    if (sIsFileFoundFTPCloudLocations)
+                                                                        chrFinalupdCloudBackupLocation[4] = '0';
+                                                                    sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                }
                                                                 log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                             }
                                                             if (Remove_Split_Data_Entry(iCatalogID, sSplitStorename))
@@ -756,18 +763,21 @@ namespace RBSyncPurge
                                                             bPFileFound_onOther_Locations = false;
                                                             log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + sBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                             log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + cloudbackuplocation, LOG0, DEBUG_LOG, "SP");
-                                                            char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                            if (sIsFileFoundGoogleCCloudLocations)
-                                                                chrFinalupdCloudBackupLocation[0] = '0';
-                                                            if (sIsFileFoundOnedriveCloudLocations)
-                                                                chrFinalupdCloudBackupLocation[1] = '0';
-                                                            if (sIsFileFoundAWSCloudLocations)
-                                                                chrFinalupdCloudBackupLocation[2] = '0';
-                                                            if (sIsFileFoundDrobBoxCloudLocations)
-                                                                chrFinalupdCloudBackupLocation[3] = '0';
-                                                            if (sIsFileFoundFTPCloudLocations)
-                                                                chrFinalupdCloudBackupLocation[4] = '0';
-                                                            sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                            if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                            {
+                                                                char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                                if (sIsFileFoundGoogleCCloudLocations)
+                                                                    chrFinalupdCloudBackupLocation[0] = '0';
+                                                                if (sIsFileFoundOnedriveCloudLocations)
+                                                                    chrFinalupdCloudBackupLocation[1] = '0';
+                                                                if (sIsFileFoundAWSCloudLocations)
+                                                                    chrFinalupdCloudBackupLocation[2] = '0';
+                                                                if (sIsFileFoundDrobBoxCloudLocations)
+                                                                    chrFinalupdCloudBackupLocation[3] = '0';
+                                                                if (sIsFileFoundFTPCloudLocations)
+                                                                    chrFinalupdCloudBackupLocation[4] = '0';
+                                                                sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                            }
                                                             log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                         }
                                                     }
@@ -854,18 +864,21 @@ namespace RBSyncPurge
                                                         bPFileFound_onOther_Locations = false;
                                                         log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + sBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                         log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + cloudbackuplocation, LOG0, DEBUG_LOG, "SP");
-                                                        char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                        if (sIsFileFoundGoogleCCloudLocations)
-                                                            chrFinalupdCloudBackupLocation[0] = '0';
-                                                        if (sIsFileFoundOnedriveCloudLocations)
-                                                            chrFinalupdCloudBackupLocation[1] = '0';
-                                                        if (sIsFileFoundAWSCloudLocations)
-                                                            chrFinalupdCloudBackupLocation[2] = '0';
-                                                        if (sIsFileFoundDrobBoxCloudLocations)
-                                                            chrFinalupdCloudBackupLocation[3] = '0';
-                                                        if (sIsFileFoundFTPCloudLocations)
-                                                            chrFinalupdCloudBackupLocation[4] = '0';
-                                                        sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                        if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                        {
+                                                            char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                            if (sIsFileFoundGoogleCCloudLocations)
+                                                                chrFinalupdCloudBackupLocation[0] = '0';
+                                                            if (sIsFileFoundOnedriveCloudLocations)
+                                                                chrFinalupdCloudBackupLocation[1] = '0';
+                                                            if (sIsFileFoundAWSCloudLocations)
+                                                                chrFinalupdCloudBackupLocation[2] = '0';
+                                                            if (sIsFileFoundDrobBoxCloudLocations)
+                                                                chrFinalupdCloudBackupLocation[3] = '0';
+                                                            if (sIsFileFoundFTPCloudLocations)
+                                                                chrFinalupdCloudBackupLocation[4] = '0';
+                                                            sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                        }
                                                         log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                     }
                                                     if (string.IsNullOrEmpty(sCloudBackupLocationNew))
@@ -1005,18 +1018,21 @@ namespace RBSyncPurge
                                                                             log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + sBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                             log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + cloudbackuplocation, LOG0, DEBUG_LOG, "SP");
 
-                                                                            char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                                            if (sIsFileFoundGoogleCCloudLocations)
-                                                                                chrFinalupdCloudBackupLocation[0] = '0';
-                                                                            if (sIsFileFoundOnedriveCloudLocations)
-                                                                                chrFinalupdCloudBackupLocation[1] = '0';
-                                                                            if (sIsFileFoundAWSCloudLocations)
-                                                                                chrFinalupdCloudBackupLocation[2] = '0';
-                                                                            if (sIsFileFoundDrobBoxCloudLocations)
-                                                                                chrFinalupdCloudBackupLocation[3] = '0';
-                                                                            if (sIsFileFoundFTPCloudLocations)
-                                                                                chrFinalupdCloudBackupLocation[4] = '0';
-                                                                            sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                            if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                                            {
+                                                                                char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                                                if (sIsFileFoundGoogleCCloudLocations)
+                                                                                    chrFinalupdCloudBackupLocation[0] = '0';
+                                                                                if (sIsFileFoundOnedriveCloudLocations)
+                                                                                    chrFinalupdCloudBackupLocation[1] = '0';
+                                                                                if (sIsFileFoundAWSCloudLocations)
+                                                                                    chrFinalupdCloudBackupLocation[2] = '0';
+                                                                                if (sIsFileFoundDrobBoxCloudLocations)
+                                                                                    chrFinalupdCloudBackupLocation[3] = '0';
+                                                                                if (sIsFileFoundFTPCloudLocations)
+                                                                                    chrFinalupdCloudBackupLocation[4] = '0';
+                                                                                sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                            }
                                                                             log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                         }
                                                                     }
@@ -1046,6 +1062,7 @@ namespace RBSyncPurge
                                                         else
                                                         {
                                                             log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
+                                                            continue;
                                                         }
                                                         if (Remove_Split_Data_Entry(iCatalogID, sSplitStorename))
                                                             iCounter4++;
@@ -1078,18 +1095,21 @@ namespace RBSyncPurge
                                                                         log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + sBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                         log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + cloudbackuplocation, LOG0, DEBUG_LOG, "SP");
 
-                                                                        char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
-                                                                        if (sIsFileFoundGoogleCCloudLocations)
-                                                                            chrFinalupdCloudBackupLocation[0] = '0';
-                                                                        if (sIsFileFoundOnedriveCloudLocations)
-                                                                            chrFinalupdCloudBackupLocation[1] = '0';
-                                                                        if (sIsFileFoundAWSCloudLocations)
-                                                                            chrFinalupdCloudBackupLocation[2] = '0';
-                                                                        if (sIsFileFoundDrobBoxCloudLocations)
-                                                                            chrFinalupdCloudBackupLocation[3] = '0';
-                                                                        if (sIsFileFoundFTPCloudLocations)
-                                                                            chrFinalupdCloudBackupLocation[4] = '0';
-                                                                        sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                        if (!string.IsNullOrEmpty(cloudbackuplocation))
+                                                                        {
+                                                                            char[] chrFinalupdCloudBackupLocation = cloudbackuplocation.ToCharArray();
+                                                                            if (sIsFileFoundGoogleCCloudLocations)
+                                                                                chrFinalupdCloudBackupLocation[0] = '0';
+                                                                            if (sIsFileFoundOnedriveCloudLocations)
+                                                                                chrFinalupdCloudBackupLocation[1] = '0';
+                                                                            if (sIsFileFoundAWSCloudLocations)
+                                                                                chrFinalupdCloudBackupLocation[2] = '0';
+                                                                            if (sIsFileFoundDrobBoxCloudLocations)
+                                                                                chrFinalupdCloudBackupLocation[3] = '0';
+                                                                            if (sIsFileFoundFTPCloudLocations)
+                                                                                chrFinalupdCloudBackupLocation[4] = '0';
+                                                                            sCloudBackupLocationNew = new string(chrFinalupdCloudBackupLocation);
+                                                                        }
                                                                         log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sCloudBackupLocationNew, LOG0, DEBUG_LOG, "SP");
                                                                     }
                                                                     if (Remove_Split_Data_Entry(iCatalogID, sSplitStorename))

@@ -173,6 +173,29 @@ namespace RBSyncPurge.Tests
         }
 
         [Fact]
+        public void SplitPartTheServerFailsToRemoveStaysCatalogued()
+        {
+            // no KLV, keep 2 sets: the oldest version, split in two parts, is purged; in rename mode the second part's
+            // ##DELETE## name is already taken on the server, so that part stays there
+            File.WriteAllText(Path.Combine(client, "BackupSetUp.ini"), "[NGClient]\r\nRenameInSync=True\r\n");
+            Schedule("0, 0, 2, 'Only Server', 0, '1000', 0");
+            Versions(3);
+            string s1 = Path.Combine(storage, "alice", "S1");
+            File.Delete(Path.Combine(s1, "F1.rbz"));
+            Sql("UPDATE [Catalog] SET [Split] = True, [SplitCount] = 2 WHERE [Storename] = 'F1.rbz'");
+            foreach (string part in new[] { "F1.rbz.001", "F1.rbz.002" })
+            {
+                Sql("INSERT INTO [Split_Data]([CatID], [StoreName], [SplitSize]) SELECT [ID], '" + part + "', 2 FROM [Catalog] WHERE [Storename] = 'F1.rbz'");
+                File.WriteAllText(Path.Combine(s1, part), "da");
+            }
+            File.WriteAllText(Path.Combine(s1, "##DELETE##F1.rbz.002"), "old");
+            Assert.True(new RBSyncPurge().Start_Sync(1, "S3"));
+            Assert.True(File.Exists(Path.Combine(s1, "F1.rbz.002")));
+            Assert.Equal(new[] { "F1.rbz.002" }, Query("SELECT [StoreName] FROM [Split_Data]").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            Assert.Equal(new[] { "F1.rbz", "F2.rbz", "F3.rbz" }, CatalogFiles());
+        }
+
+        [Fact]
         public void StatusMessageReportsTheRun()
         {
             File.WriteAllText(Path.Combine(client, "BCComplete.ini"), "[BCComplete]\r\n");
