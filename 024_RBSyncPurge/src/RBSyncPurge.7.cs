@@ -40,7 +40,7 @@ namespace RBSyncPurge
                                " LEFT JOIN Longpaths256 L ON C.LPathID = L.LPathID AND C.SetNameID = L.SetNameID " +
                                " WHERE (C.[Status] = 2) AND C.SetNameID = " + BackupSet_Info.SetNameID + " AND C.[FILENAME] NOT IN " +
                                "(SELECT SC.[FILENAME] FROM [CATALOG] SC " +
-                               " WHERE (C.[Status] = 2) AND SC.SetNameID = " + BackupSet_Info.SetNameID + " AND SC.[EXTENSION] = '" + (BackupSet_Info.Extension ?? "").Replace("'", "''") + "') AND " +
+                               " WHERE (SC.[Status] = 2) AND SC.SetNameID = " + BackupSet_Info.SetNameID + " AND SC.[EXTENSION] = '" + (BackupSet_Info.Extension ?? "").Replace("'", "''") + "') AND " +
                                SKIP_ALL_PLUGIN_FILES +
                                " GROUP BY C.[FILENAME], (L.[SourceFolder] + '\\' + L.[SourceFile])";
                     else
@@ -49,7 +49,7 @@ namespace RBSyncPurge
                                " LEFT JOIN Longpaths256 L ON C.LPathID = L.LPathID AND C.SetNameID = L.SetNameID " +
                                " WHERE (C.[Status] = 2) AND C.SetNameID = " + BackupSet_Info.SetNameID + " AND C.[FILENAME] NOT IN " +
                                "(SELECT SC.[FILENAME] FROM [CATALOG] SC " +
-                               " WHERE (C.[Status] = 2) AND SC.SetNameID = " + BackupSet_Info.SetNameID + " AND SC.[EXTENSION] = '" + (BackupSet_Info.Extension ?? "").Replace("'", "''") + "') AND " +
+                               " WHERE (SC.[Status] = 2) AND SC.SetNameID = " + BackupSet_Info.SetNameID + " AND SC.[EXTENSION] = '" + (BackupSet_Info.Extension ?? "").Replace("'", "''") + "') AND " +
                                SKIP_ALL_PLUGIN_FILES +
                                " GROUP BY C.[FILENAME], (L.[SourceFolder] + '\\' + L.[SourceFile])";
 
@@ -237,13 +237,13 @@ namespace RBSyncPurge
 
                                     if (sBS_Filepath == sFilepath)
                                     {
-                                        if (sType == "1")
+                                        if (sStatus == "1")
                                         {
                                             log.WriteLog("File is unmarked(excluded) - " + sFilepath, LOG3, DEBUG_LOG, "SP");
                                             bUnmarked = true;
                                             break;
                                         }
-                                        else if (sType == "2")
+                                        else if (sStatus == "2")
                                         {
                                             log.WriteLog("File is marked(included) - " + sFilepath, LOG3, DEBUG_LOG, "SP");
                                             bUnmarked = false;
@@ -277,13 +277,13 @@ namespace RBSyncPurge
                                     if (sBS_Folder.Length <= sF_Folder.Length && sF_Folder.Contains(sBS_Folder))
                                     {
                                         log.WriteLog("Case - 1", LOG3, DEBUG_LOG, "SP");
-                                        if (sType == "1")
+                                        if (sStatus == "1")
                                         {
                                             log.WriteLog("Folder is unmarked(excluded) - " + sFilepath, LOG3, DEBUG_LOG, "SP");
                                             bUnmarked = true;
                                             break;
                                         }
-                                        else if (sType == "2")
+                                        else if (sStatus == "2")
                                         {
                                             log.WriteLog("Folder is marked(included) - " + sFilepath, LOG3, DEBUG_LOG, "SP");
                                             bUnmarked = false;
@@ -552,6 +552,7 @@ namespace RBSyncPurge
                                             }
                                             
                                             Remove_Split_Data_Entry(lngCatID, sStoreName);
+                                            split_count++;
                                         }
                                         else
                                             log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
@@ -559,10 +560,9 @@ namespace RBSyncPurge
                                     catch (Exception ex) {
                                         log.WriteLog("Excp(purge_All_Versions) 1- " + ex.Message, LOG0, DEBUG_LOG, "SP");
                                     }
-                                    // split_count increases for every row, whether or not the
-                                    // purge succeeded. The catalog step below therefore runs
-                                    // whenever the loop completes.
-                                    split_count++;
+                                    // split_count increases only for pieces purged from the
+                                    // server. The catalog step below therefore runs only when
+                                    // every piece was purged.
                                 }
 
                                 if (split_count == (objSD.Rows.Count))

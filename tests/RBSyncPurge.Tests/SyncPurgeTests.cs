@@ -148,7 +148,7 @@ namespace RBSyncPurge.Tests
         {
             // keep 10 sets and 2 versions, purge if deleted; the folder client\data is marked for backup
             Schedule("1, 0, 10, 'Only Server', 1, '1000', 2");
-            Sql("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data', '2', '1')");
+            Sql("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data', '2', '2')");
             string data = client + "\\data\\";
             Directory.CreateDirectory(Path.Combine(client, "data"));
             File.WriteAllText(Path.Combine(client, "data", "kept.txt"), "here");
