@@ -315,10 +315,10 @@ namespace RBSyncPurge
             string sValue = "";            
             try
             {
-                // ReadRegistry returns sDefault when the value is missing. So the Wow6432Node
-                // lookup only happens when sDefault is empty, or when the first read produced an
-                // empty value and the default was empty too.
-                sValue = ReadRegistry(Registry.LocalMachine, "SOFTWARE\\" + Path, Key, sDefault);
+                // The native view is read with an empty default, so the Wow6432Node lookup
+                // happens whenever the first read produced no value. ReadRegistry then returns
+                // sDefault if the value is missing there too.
+                sValue = ReadRegistry(Registry.LocalMachine, "SOFTWARE\\" + Path, Key, "");
                 if (sValue == "" || sValue == null)
                     sValue = ReadRegistry(Registry.LocalMachine, @"SOFTWARE\Wow6432Node\" + Path, Key, sDefault);
             }
@@ -527,16 +527,17 @@ namespace RBSyncPurge
                 object[] oParams;
                 //Compact into a temp DB
                 Object JRO = Activator.CreateInstance(Type.GetTypeFromProgID("JRO.JetEngine"));
-                // The compacted copy is written to a temporary file first. The original is then
-                // deleted, because File.Move throws when the destination already exists.
+                // The compacted copy is written to a temporary file first, and is then copied
+                // over the original.
+                if (File.Exists(@"C:\tempdb.mdb")) File.Delete(@"C:\tempdb.mdb");
                 oParams = new object[] { connectionString, "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\tempdb.mdb" + ";Jet OLEDB:Engine Type=5" };
                 // InvokeMember wraps COM errors in TargetInvocationException, which is why the
                 // catch below logs InnerException when there is one.
                 JRO.GetType().InvokeMember("CompactDatabase", System.Reflection.BindingFlags.InvokeMethod, null, JRO, oParams);
-                //Delete the old DB
-                File.Delete(mdwfilename);
-                //Move the new DB on to the old database path
-                File.Move(@"C:\tempdb.mdb", mdwfilename);
+                //Copy the new DB over the old database path
+                File.Copy(@"C:\tempdb.mdb", mdwfilename, true);
+                //Delete the temp DB
+                File.Delete(@"C:\tempdb.mdb");
                 // Release the object
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(JRO);
                 JRO = null;
