@@ -161,6 +161,7 @@ namespace RBSyncPurge
                 // The flag is a field, so it is cleared on every run. Otherwise a limit hit in an
                 // earlier call would still be reported.
                 MAX_Limit_Exceeded = false;
+                SyncPurge_Completed = false;
                 Load_Registry();
 
                 ini_Culture = new INIFile(AppendBS(DBConn.DB_Path) + AppendBS("Culture") + RKey.strCulture + ".ini");
@@ -206,6 +207,7 @@ namespace RBSyncPurge
                 if (BackupSetUp_INI_Info.PurgeMinutes > 0)
                 {
                     log.WriteLog("Purge Minutes: " + BackupSetUp_INI_Info.PurgeMinutes + " Minute(s).", LOG0, DEBUG_LOG, "SP");
+                    sw1.Reset();
                     sw1.Start();
                 }
                 if (RKey.MaxSyncTransactions > 0) log.WriteLog("Max Sync Transactions: " + RKey.MaxSyncTransactions + " Transaction(s).", LOG0, DEBUG_LOG, "SP");
@@ -315,7 +317,7 @@ namespace RBSyncPurge
 
                 // Set only when every step above returns without throwing out of this method. Most
                 // steps catch and log their own errors, so this can be true even when some purge
-                // work failed. It is never reset here, and the field itself is returned.
+                // work failed. It is cleared at the start of each run, and the field itself is returned.
                 SyncPurge_Completed = true;
             }
             catch (Exception ex)
