@@ -167,8 +167,8 @@ namespace RBSyncPurge
         /// <summary>
         /// This overload also purges online storage services and reports each location's outcome
         /// back through the ref flags. The caller's incoming flag values are kept unless a check
-        /// below sets them to true or overwrites them. sCloudLocation must have at least 5
-        /// characters, and each index 0..4 maps to one service.
+        /// below sets them to true or overwrites them. Each index 0..4 of sCloudLocation maps to
+        /// one service.
         /// </summary>
         private bool Purge_File_In_Other_Locations(string sBkupLoc, string sSubFolder, string sStorename, ref bool bLocal, ref bool bCloud, string sFilename, string sCloudLocation, ref bool bS3, ref bool bGDrive, ref bool bOneDrive, ref bool bWasabi, ref bool bDropbox)
         {
@@ -182,23 +182,25 @@ namespace RBSyncPurge
                 if (sBkupLoc.Substring(2, 1) == "0")
                     bCloud = true;
 
-                // These Substring calls run before the IsNullOrEmpty check further down. An empty
-                // or short sCloudLocation therefore throws here, and the else branch that sets
-                // every service flag to true is never reached for an empty string.
-                if (sCloudLocation.Substring(0, 1) == "0")
-                    bS3 = true;
+                // These Substring calls run before the IsNullOrEmpty check further down, so they
+                // are skipped when sCloudLocation is empty or shorter than 5 characters.
+                if (!string.IsNullOrEmpty(sCloudLocation) && sCloudLocation.Length >= 5)
+                {
+                    if (sCloudLocation.Substring(0, 1) == "0")
+                        bS3 = true;
 
-                if (sCloudLocation.Substring(1, 1) == "0")
-                    bGDrive = true;
+                    if (sCloudLocation.Substring(1, 1) == "0")
+                        bGDrive = true;
 
-                if (sCloudLocation.Substring(2, 1) == "0")
-                    bOneDrive = true;
+                    if (sCloudLocation.Substring(2, 1) == "0")
+                        bOneDrive = true;
 
-                if (sCloudLocation.Substring(3, 1) == "0")
-                    bWasabi = true;
+                    if (sCloudLocation.Substring(3, 1) == "0")
+                        bWasabi = true;
 
-                if (sCloudLocation.Substring(4, 1) == "0")
-                    bDropbox = true;
+                    if (sCloudLocation.Substring(4, 1) == "0")
+                        bDropbox = true;
+                }
 
                 log.WriteLog("calling Purge_File_In_Other_Locations()...", LOG0, DEBUG_LOG, "SP");
                 log.WriteLog("calling Purge_File_In_Other_Locations()... bCloud: " + bCloud.ToString(), LOG0, DEBUG_LOG, "SP");
