@@ -363,14 +363,13 @@ namespace VelreVel
                             }
                             #endregion
 
-                            // An open failure is swallowed here. It then shows up as an exception
-                            // from ExecuteNonQuery and takes the same catch path as any other
-                            // failure.
+                            // An open failure is passed on to the outer catch, which handles the
+                            // state retry, logs the cause and returns false.
                             try
                             {
                                 con.Open();
                             }
-                            catch { }
+                            catch { throw; }
                             int iDeadlockoccour = 0;
                             while (true)
                             {
