@@ -149,9 +149,23 @@ namespace VelreVel
                     resp = RBObj.SendCommandToServer(ftp, "USER " + strUser);
                     retMessage = RBObj.getFtpCode(resp);
 
+                    if (resp != null && resp.Code >= 400)
+                    {
+                        WriteLogFile("StartTransfer() --> " + strCurCmd + " rejected: " + retMessage, 0, 1, 0);
+                        RBObj.Session_Logout(ftp);
+                        return;
+                    }
+
                     strCurCmd = "PASS";
                     resp = RBObj.SendCommandToServer(ftp, "PASS " + strPass);
                     retMessage = RBObj.getFtpCode(resp);
+
+                    if (resp != null && resp.Code >= 400)
+                    {
+                        WriteLogFile("StartTransfer() --> " + strCurCmd + " rejected: " + retMessage, 0, 1, 0);
+                        RBObj.Session_Logout(ftp);
+                        return;
+                    }
 
                     strCurCmd = "ACCT";
                     resp = RBObj.SendCommandToServer(ftp, "ACCT " + RBObj.sAccount);
@@ -735,7 +749,7 @@ namespace VelreVel
 
                                         EnumerableRowCollection<DataRow> productRows = RBObj.objDTpatch.AsEnumerable().Where(r => r["ID"].ToString() == intFileID.ToString());
 
-                                        if (productRows != null)
+                                        if (productRows != null && productRows.Any())
                                         {
 
                                             //Create the filtered table as a DataTable
@@ -745,8 +759,8 @@ namespace VelreVel
                                             {
                                                 strBasePatchName_SQL = Convert.ToString(FilteredProducttable.Rows[0]["BasePatchName"] ?? "");
                                                 LastBaseName_SQL = Convert.ToString(FilteredProducttable.Rows[0]["LastBaseName"] ?? "");
-                                                PatchCount_SQL = Convert.ToInt32(FilteredProducttable.Rows[0]["PatchCount"] ?? "0");
-                                                PatchStatus_SQL = Convert.ToInt32(FilteredProducttable.Rows[0]["PatchStatus"] ?? "0");
+                                                PatchCount_SQL = FilteredProducttable.Rows[0]["PatchCount"] is DBNull ? 0 : Convert.ToInt32(FilteredProducttable.Rows[0]["PatchCount"]);
+                                                PatchStatus_SQL = FilteredProducttable.Rows[0]["PatchStatus"] is DBNull ? 0 : Convert.ToInt32(FilteredProducttable.Rows[0]["PatchStatus"]);
 
                                             }
 
@@ -883,7 +897,7 @@ namespace VelreVel
 
                                             EnumerableRowCollection<DataRow> productRows = RBObj.objDTpatch.AsEnumerable().Where(r => r["ID"].ToString() == intFileID.ToString());
 
-                                            if (productRows != null)
+                                            if (productRows != null && productRows.Any())
                                             {
 
                                                 //Create the filtered table as a DataTable
@@ -895,8 +909,8 @@ namespace VelreVel
 
                                                     strBasePatchName_SQL = Convert.ToString(FilteredProducttable.Rows[0]["BasePatchName"] ?? "");
                                                     LastBaseName_SQL = Convert.ToString(FilteredProducttable.Rows[0]["LastBaseName"] ?? "");
-                                                    PatchCount_SQL = Convert.ToInt32(FilteredProducttable.Rows[0]["PatchCount"] ?? "0");
-                                                    PatchStatus_SQL = Convert.ToInt32(FilteredProducttable.Rows[0]["PatchStatus"] ?? "0");
+                                                    PatchCount_SQL = FilteredProducttable.Rows[0]["PatchCount"] is DBNull ? 0 : Convert.ToInt32(FilteredProducttable.Rows[0]["PatchCount"]);
+                                                    PatchStatus_SQL = FilteredProducttable.Rows[0]["PatchStatus"] is DBNull ? 0 : Convert.ToInt32(FilteredProducttable.Rows[0]["PatchStatus"]);
 
                                                 }
 
