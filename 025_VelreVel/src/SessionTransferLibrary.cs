@@ -207,6 +207,7 @@ namespace VelreVel
                                     {
                                         if (iRetryCNT < 2)
                                         {
+                                            iRetryCNT = iRetryCNT + 1;
                                             DelaySeconds(2);
                                             WriteLogFile(sFileInfo + " Check  Append ", 0, 1);
                                             WriteLogFile(sFileInfo + " --> RETRY(CA)=> " + lngLocalFileSize + "; " + iRetryCNT, 0, 1);
