@@ -852,7 +852,8 @@ namespace rClient
 		/// <summary>
 		/// Types 1 and 4, and type 2 entries under DISKDRIVE or ADDED_PLUGINS, are accepted without
 		/// touching the disk. Other entries are true only when Delimon.Win32.IO.File.Exists finds
-		/// the path. Errors are logged and return false.
+		/// the path, or, for type 2, Delimon.Win32.IO.Directory.Exists finds it. Errors are logged
+		/// and return false.
 		/// </summary>
 		public static bool VerifyEntry(string sFilePath, string sFileName, string sFileExt, int intType)
 		{
@@ -900,7 +901,7 @@ namespace rClient
 						result = true;
 						return result;
 				}
-				if (Delimon.Win32.IO.File.Exists(text))
+				if (Delimon.Win32.IO.File.Exists(text) || (num == 2 && Delimon.Win32.IO.Directory.Exists(text)))
 				{
 					result = true;
 				}
@@ -1971,7 +1972,7 @@ namespace rClient
 											", Temp_Status=",
 											Global.lstCBUSetItem[num2].Status,
 											" WHERE Backupset.ID = ",
-											Global.lstCBUSetItem[num2].RcdID,
+											dataTable2.Rows[0]["ID"],
 											" And Backupset.FilePath = 'USER_TYPE' And Backupset.FileName = '",
 											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
 											"'"
@@ -1986,7 +1987,7 @@ namespace rClient
 											", Temp_Status=",
 											Global.lstCBUSetItem[num2].Status,
 											" WHERE Backupset.ID = '",
-											Global.lstCBUSetItem[num2].RcdID,
+											dataTable2.Rows[0]["ID"],
 											"' And Backupset.FilePath = 'USER_TYPE' And Backupset.FileName = N'",
 											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
 											"'"
