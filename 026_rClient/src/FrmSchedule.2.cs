@@ -169,6 +169,7 @@ namespace rClient
                                 if (strForadurationto.ToLower() == "indefinitely")
                                 {
                                     //default Duration without Ending Tag, forever running obviously...
+                                    T.Repetition.Duration = TimeSpan.Zero;
                                 }
                                 else if (!string.IsNullOrEmpty(strForadurationto) && Foradurationof > 0)
                                 {
@@ -194,6 +195,17 @@ namespace rClient
                                         T.Repetition.Duration = TimeSpan.FromMinutes((double)(Foradurationof * 24 * 60 + 1));
                                     }
                                 }
+                            }
+
+                            //Stop task if it runs longer than
+                            if (!string.IsNullOrEmpty(strStoptaskto) && Stoptaskifitrunslongerthan > 0)
+                            {
+                                if (strStoptaskto.ToLower() == "hours")
+                                    td.Settings.ExecutionTimeLimit = TimeSpan.FromHours((double)Stoptaskifitrunslongerthan);
+                                else if (strStoptaskto.ToLower() == "minutes")
+                                    td.Settings.ExecutionTimeLimit = TimeSpan.FromMinutes((double)Stoptaskifitrunslongerthan);
+                                else if (strStoptaskto.ToLower() == "days")
+                                    td.Settings.ExecutionTimeLimit = TimeSpan.FromDays((double)Stoptaskifitrunslongerthan);
                             }
 
                             // Registers under the stored Windows account with a password logon

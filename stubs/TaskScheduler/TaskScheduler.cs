@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Win32.TaskScheduler (Windows Task Scheduler through COM, which does not run here):
-// TaskService, the root TaskFolder, Task, TaskDefinition, triggers and ExecAction as 026_rClient calls them.
+// TaskService, the root TaskFolder, Task, TaskDefinition with its Settings, triggers and ExecAction as 026_rClient calls them.
 // Each registered task is an XML file <name>.xml in the folder the environment setting TASKSCHEDULER_FOLDER names
 // (default: <app folder>/Tasks).
 using System;
@@ -58,8 +58,15 @@ namespace Microsoft.Win32.TaskScheduler
     public class TriggerCollection : List<Trigger> { }
     public class ActionCollection : List<Action> { }
 
+    public class TaskSettings
+    {
+        [XmlIgnore] public TimeSpan ExecutionTimeLimit { get; set; } = TimeSpan.FromDays(3);
+        public long ExecutionTimeLimitTicks { get => ExecutionTimeLimit.Ticks; set => ExecutionTimeLimit = new TimeSpan(value); }
+    }
+
     public class TaskDefinition
     {
+        public TaskSettings Settings { get; set; } = new TaskSettings();
         public TriggerCollection Triggers { get; set; } = new TriggerCollection();
         public ActionCollection Actions { get; set; } = new ActionCollection();
         public bool Enabled { get; set; } = true;
