@@ -146,10 +146,8 @@ namespace PrineRel
                     sDBUser = "";
                     sDBPass = "";
                 }
-                // Culture is read outside any inner try. If the value is missing, the outer catch
-                // is taken. The Manager database settings, the redirect folder and the culture
-                // load below are then all skipped.
-                gCulture = rkSettings.GetValue("Culture").ToString();
+                // Culture is read outside any inner try. A missing value leaves gCulture null.
+                gCulture = rkSettings.GetValue("Culture") != null ? rkSettings.GetValue("Culture").ToString() : null;
 
                 // InitiateConnection reads these Manager values back rather than the fields. The
                 // restore window shares them, so they must be set before the form loads.
