@@ -256,7 +256,7 @@ namespace PrivaTor
 					// the SQL login into the connection string.
 					if (!(sDBUser == string.Empty | sDBUser == ""))
 					{
-						connstring = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";UserId=" + sDBUser + ";Password=" + sDBPass + ";";
+						connstring = "Provider=SQLOLEDB;Data Source=" + sDBServer + ";Initial Catalog=" + sDBDatabase + ";User ID=" + sDBUser + ";Password=" + sDBPass + ";";
 					}
 					else
 					{
@@ -418,7 +418,7 @@ namespace PrivaTor
                         if (FilesArray[h].Length > intFileNameLength)
                         {
                             Extension = System.IO.Path.GetExtension(FilesArray[h]);
-                            sname = FilesArray[h].Replace(Extension, "");
+                            sname = string.IsNullOrEmpty(Extension) ? FilesArray[h] : FilesArray[h].Replace(Extension, "");
                             sname = sname.Substring(0, Convert.ToInt32(intFileNameLength));
                             sname += Extension;
                         }
@@ -504,7 +504,7 @@ namespace PrivaTor
 					{
 						strFileName = strFileName.Substring(0, Convert.ToInt32(intFileNameLength));
 						// Replace removes every copy of the extension text, not only the last one.
-						sname = strFileName.Replace(Extension, "");
+						sname = string.IsNullOrEmpty(Extension) ? strFileName : strFileName.Replace(Extension, "");
                         intFleCNT = intFleCNT + 1;
 						strFName = sname + "(" + intFleCNT + ")" + Extension;
 						FileNameCreation(strFolderName, strFName, intFileNameLength);

@@ -56,6 +56,16 @@ namespace PrivaTor.Tests
         }
 
         [Fact]
+        public void GetLongFileName_copies_a_long_name_without_an_extension_under_a_short_name()
+        {
+            string src = Folder("src3", "a.txt", "VeryLongReport"), temp = Path.Combine(ClientDB, "temp3");
+            Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (3, 'x02', '" + Path.Combine(src, "a.txt") + "')");
+            var result = new Genral().GetLongFileName(src, "x02", 3, temp, 8);
+            Assert.Equal(Path.Combine(src, "VeryLongReport"), result[0]);
+            Assert.Equal("VeryLongReport", File.ReadAllText(Path.Combine(temp, "VeryLong")));
+        }
+
+        [Fact]
         public void GetLongFileName_copies_nothing_for_a_set_without_catalog_rows()
         {
             string src = Folder("src2", "b.txt"), temp = Path.Combine(ClientDB, "temp2");
