@@ -611,17 +611,13 @@ namespace VelreVel
             {
                 if (strUserName != "")
                 {
-                    gSQLConnectionString = "Initial Catalog=" + strDBName + ";Data Source=" + strSerName + ";uid=" + strUserName + ";password=" + strPassword + ";integrated security=SSPI;persist security info=false;";
+                    gSQLConnectionString = "Initial Catalog=" + strDBName + ";Data Source=" + strSerName + ";uid=" + strUserName + ";password=" + strPassword + ";persist security info=false;";
                 }
                 else
                 {
                     gSQLConnectionString = "Initial Catalog=" + strDBName + ";Data Source=" + strSerName + ";integrated security=SSPI;persist security info=false;";
                 }
 
-
-                // Because SQLDB_Close disposes DB_SQL_Connection, the connection string is
-                // assigned again on every open before Open is called.
-                DB_SQL_Connection.ConnectionString = gSQLConnectionString;
 
                 if (strNpLog == "True" || strNpLog == "Trans")
                 {
@@ -645,6 +641,9 @@ namespace VelreVel
                     }
                 }
 
+                // Because SQLDB_Close disposes DB_SQL_Connection, the connection string is
+                // assigned again on every open before Open is called.
+                DB_SQL_Connection.ConnectionString = gSQLConnectionString;
                 // Open Connection
                 DB_SQL_Connection.Open();
                 if (strNpLog == "True" || strNpLog == "Trans")
@@ -1188,7 +1187,7 @@ namespace VelreVel
                 // DB_SQL_Connection untouched; keep both builders in step.
                 if (strUserName != "")
                 {
-                    gSQLConnectionString = "Initial Catalog=" + strDBName + ";Data Source=" + strSerName + ";uid=" + strUserName + ";password=" + strPassword + ";integrated security=SSPI;persist security info=false;";
+                    gSQLConnectionString = "Initial Catalog=" + strDBName + ";Data Source=" + strSerName + ";uid=" + strUserName + ";password=" + strPassword + ";persist security info=false;";
                 }
                 else
                 {
