@@ -57,7 +57,7 @@ namespace VelreVel
                 {
                     // Stored in the shared field so the catch blocks below log the string that was
                     // actually used.
-                    gSQLConnectionString = "Initial Catalog=" + sDBName + ";Data Source=" + sServerName + ";uid=" + sUserName + ";password=" + sPassword + ";integrated security=SSPI;persist security info=false;";
+                    gSQLConnectionString = "Initial Catalog=" + sDBName + ";Data Source=" + sServerName + ";uid=" + sUserName + ";password=" + sPassword + ";persist security info=false;";
                 }
                 else
                 {
