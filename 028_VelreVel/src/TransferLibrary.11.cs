@@ -55,7 +55,7 @@ namespace VelreVel
 					strConnTran = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + AppendBS(MDBPath) + MDBName + "; Mode=16";
 				else {
 					if (SQLUserName != "")
-						strConnTran = "Initial Catalog=RBBACKUP;Data Source=" + SQLServerName + ";uid=" + SQLUserName + ";password=" + SQLPassword + ";integrated security=SSPI;persist security info=false;";
+						strConnTran = "Initial Catalog=RBBACKUP;Data Source=" + SQLServerName + ";uid=" + SQLUserName + ";password=" + SQLPassword + ";persist security info=false;";
 					else
 						strConnTran = "Initial Catalog=RBBACKUP;Data Source=" + SQLServerName + ";integrated security=SSPI;persist security info=false;";
 				}
@@ -631,8 +631,8 @@ namespace VelreVel
 													{
 														sReturnType = Convert.ToString(dtResult.Rows[0]["BasePatchName"] ?? "");
 														sReturnType2 = Convert.ToString(dtResult.Rows[0]["LastBaseName"] ?? "");
-														iReturnCnt = Convert.ToInt32(dtResult.Rows[0]["PatchCount"] ?? "0");
-														iReturnCntReset = Convert.ToInt32(dtResult.Rows[0]["PatchStatus"] ?? "0");
+														iReturnCnt = dtResult.Rows[0]["PatchCount"] is DBNull ? 0 : Convert.ToInt32(dtResult.Rows[0]["PatchCount"]);
+														iReturnCntReset = dtResult.Rows[0]["PatchStatus"] is DBNull ? 0 : Convert.ToInt32(dtResult.Rows[0]["PatchStatus"]);
 													}
 												}
 												// The "INS" marker in LastBaseName chooses whether a
@@ -702,8 +702,8 @@ namespace VelreVel
 													{
 														sReturnType = Convert.ToString(dtResult.Rows[0]["BasePatchName"] ?? "");
 														sReturnType2 = Convert.ToString(dtResult.Rows[0]["LastBaseName"] ?? "");
-														iReturnCnt = Convert.ToInt32(dtResult.Rows[0]["PatchCount"] ?? "0");
-														iReturnCntReset = Convert.ToInt32(dtResult.Rows[0]["PatchStatus"] ?? "0");
+														iReturnCnt = dtResult.Rows[0]["PatchCount"] is DBNull ? 0 : Convert.ToInt32(dtResult.Rows[0]["PatchCount"]);
+														iReturnCntReset = dtResult.Rows[0]["PatchStatus"] is DBNull ? 0 : Convert.ToInt32(dtResult.Rows[0]["PatchStatus"]);
 													}
 												}
 												if (sReturnType2.ToUpper() == "INS")
