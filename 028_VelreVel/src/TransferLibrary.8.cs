@@ -432,7 +432,7 @@ namespace VelreVel
                     sBatchConnString = "Provider=Microsoft.Jet.Oledb.4.0; Data Source=" + AppendBS(Batch_MDBPath) + Batch_MDBName + "; Mode=16";
                     if (SQLUserName != "")
                     {
-                        sTransConnString = "Initial Catalog=RBBACKUP;Data Source=" + SQLServerName + ";uid=" + SQLUserName + ";password=" + SQLPassword + ";integrated security=SSPI;persist security info=false;";
+                        sTransConnString = "Initial Catalog=RBBACKUP;Data Source=" + SQLServerName + ";uid=" + SQLUserName + ";password=" + SQLPassword + ";persist security info=false;";
                     }
                     else
                     {
