@@ -581,13 +581,15 @@ namespace RBSyncPurge
 																			// Each cloud slot that Purge_File_In_Other_Locations
 																			// reported as deleted is cleared. The result is
 																			// stored as the catalog's new cloud location.
-																			char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-																			if (isCloud0Purged) arrCloudLocation[0] = '0';
-																			if (isCloud1Purged) arrCloudLocation[1] = '0';
-																			if (isCloud2Purged) arrCloudLocation[2] = '0';
-																			if (isCloud3Purged) arrCloudLocation[3] = '0';
-																			if (isCloud4Purged) arrCloudLocation[4] = '0';
-																			sAutoPath = new string(arrCloudLocation);
+																			if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+																				char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+																				if (isCloud0Purged) arrCloudLocation[0] = '0';
+																				if (isCloud1Purged) arrCloudLocation[1] = '0';
+																				if (isCloud2Purged) arrCloudLocation[2] = '0';
+																				if (isCloud3Purged) arrCloudLocation[3] = '0';
+																				if (isCloud4Purged) arrCloudLocation[4] = '0';
+																				sAutoPath = new string(arrCloudLocation);
+																			}
 																			log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 																		}
 																	}
@@ -686,13 +688,15 @@ namespace RBSyncPurge
 															log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + newBackupLocation, LOG0, DEBUG_LOG, "SP");
 
 															log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-															char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-															if (isCloud0Purged) arrCloudLocation[0] = '0';
-															if (isCloud1Purged) arrCloudLocation[1] = '0';
-															if (isCloud2Purged) arrCloudLocation[2] = '0';
-															if (isCloud3Purged) arrCloudLocation[3] = '0';
-															if (isCloud4Purged) arrCloudLocation[4] = '0';
-															sAutoPath = new string(arrCloudLocation);
+															if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+																char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+																if (isCloud0Purged) arrCloudLocation[0] = '0';
+																if (isCloud1Purged) arrCloudLocation[1] = '0';
+																if (isCloud2Purged) arrCloudLocation[2] = '0';
+																if (isCloud3Purged) arrCloudLocation[3] = '0';
+																if (isCloud4Purged) arrCloudLocation[4] = '0';
+																sAutoPath = new string(arrCloudLocation);
+															}
 															log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 														}
 													}
@@ -784,13 +788,15 @@ namespace RBSyncPurge
 																		log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + newBackupLocation, LOG0, DEBUG_LOG, "SP");
 
 																		log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-																		char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-																		if (isCloud0Purged) arrCloudLocation[0] = '0';
-																		if (isCloud1Purged) arrCloudLocation[1] = '0';
-																		if (isCloud2Purged) arrCloudLocation[2] = '0';
-																		if (isCloud3Purged) arrCloudLocation[3] = '0';
-																		if (isCloud4Purged) arrCloudLocation[4] = '0';
-																		sAutoPath = new string(arrCloudLocation);
+																		if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+																			char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+																			if (isCloud0Purged) arrCloudLocation[0] = '0';
+																			if (isCloud1Purged) arrCloudLocation[1] = '0';
+																			if (isCloud2Purged) arrCloudLocation[2] = '0';
+																			if (isCloud3Purged) arrCloudLocation[3] = '0';
+																			if (isCloud4Purged) arrCloudLocation[4] = '0';
+																			sAutoPath = new string(arrCloudLocation);
+																		}
 																		log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 																	}
 																	if (Remove_Split_Data_Entry(lCatID, sSplitStoreName)) {
@@ -859,13 +865,15 @@ namespace RBSyncPurge
 														log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + newBackupLocation, LOG0, DEBUG_LOG, "SP");
 
 														log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-														char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-														if (isCloud0Purged) arrCloudLocation[0] = '0';
-														if (isCloud1Purged) arrCloudLocation[1] = '0';
-														if (isCloud2Purged) arrCloudLocation[2] = '0';
-														if (isCloud3Purged) arrCloudLocation[3] = '0';
-														if (isCloud4Purged) arrCloudLocation[4] = '0';
-														sAutoPath = new string(arrCloudLocation);
+														if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+															char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+															if (isCloud0Purged) arrCloudLocation[0] = '0';
+															if (isCloud1Purged) arrCloudLocation[1] = '0';
+															if (isCloud2Purged) arrCloudLocation[2] = '0';
+															if (isCloud3Purged) arrCloudLocation[3] = '0';
+															if (isCloud4Purged) arrCloudLocation[4] = '0';
+															sAutoPath = new string(arrCloudLocation);
+														}
 														log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 													}
 													if ((string.IsNullOrEmpty( sAutoPath) ))
@@ -976,13 +984,15 @@ namespace RBSyncPurge
 																				log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + newBackupLocation, LOG0, DEBUG_LOG, "SP");
 
 																				log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-																				char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-																				if (isCloud0Purged) arrCloudLocation[0] = '0';
-																				if (isCloud1Purged) arrCloudLocation[1] = '0';
-																				if (isCloud2Purged) arrCloudLocation[2] = '0';
-																				if (isCloud3Purged) arrCloudLocation[3] = '0';
-																				if (isCloud4Purged) arrCloudLocation[4] = '0';
-																				sAutoPath = new string(arrCloudLocation);
+																				if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+																					char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+																					if (isCloud0Purged) arrCloudLocation[0] = '0';
+																					if (isCloud1Purged) arrCloudLocation[1] = '0';
+																					if (isCloud2Purged) arrCloudLocation[2] = '0';
+																					if (isCloud3Purged) arrCloudLocation[3] = '0';
+																					if (isCloud4Purged) arrCloudLocation[4] = '0';
+																					sAutoPath = new string(arrCloudLocation);
+																				}
 																				log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 																			}
 																		}
@@ -1000,9 +1010,10 @@ namespace RBSyncPurge
 																}
 															} else {
 																log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
+																continue;
 															}
 
-															// The part row is removed whether or not the server
+															// The part row is removed only when the server
 															// deletion succeeded.
 															if (Remove_Split_Data_Entry(lCatID, sSplitStoreName)) ioCount++;
 														} else {
@@ -1027,13 +1038,15 @@ namespace RBSyncPurge
 																			log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + newBackupLocation, LOG0, DEBUG_LOG, "SP");
 
 																			log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + sCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-																			char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
-																			if (isCloud0Purged) arrCloudLocation[0] = '0';
-																			if (isCloud1Purged) arrCloudLocation[1] = '0';
-																			if (isCloud2Purged) arrCloudLocation[2] = '0';
-																			if (isCloud3Purged) arrCloudLocation[3] = '0';
-																			if (isCloud4Purged) arrCloudLocation[4] = '0';
-																			sAutoPath = new string(arrCloudLocation);
+																			if (!string.IsNullOrEmpty(sCloudBackupLocation)) {
+																				char[] arrCloudLocation = sCloudBackupLocation.ToCharArray();
+																				if (isCloud0Purged) arrCloudLocation[0] = '0';
+																				if (isCloud1Purged) arrCloudLocation[1] = '0';
+																				if (isCloud2Purged) arrCloudLocation[2] = '0';
+																				if (isCloud3Purged) arrCloudLocation[3] = '0';
+																				if (isCloud4Purged) arrCloudLocation[4] = '0';
+																				sAutoPath = new string(arrCloudLocation);
+																			}
 																			log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + sAutoPath, LOG0, DEBUG_LOG, "SP");
 																		}
 																		// When isLocCld is false or the location is empty,
