@@ -500,8 +500,8 @@ namespace RBSyncPurge
                                             }
                                             catch (Exception) { }
                                             // The route is chosen per version from BackupLocation.
-                                            // The server route removes the piece's row after the
-                                            // FTP attempt.
+                                            // The server route removes the piece's row after a
+                                            // successful FTP delete.
                                             if (IsFTPDelete)
                                             {
                                                 log.WriteLog("Server Backup : SF - " + sSubfolder + " : SN - " + splitfilename, LOG0, DEBUG_LOG, "SP");
@@ -550,20 +550,23 @@ namespace RBSyncPurge
                                                                     // following the ref flags set by
                                                                     // Purge_File_In_Other_Locations. For example,
                                                                     // "11000" with only Is_Delete_Cloud_AWS set becomes
-                                                                    // "01000". ToCharArray needs a non-null string, and
-                                                                    // the index writes need at least five characters.
-                                                                    char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                                    if (Is_Delete_Cloud_AWS)
-                                                                        backup_location_arr1[0] = '0';
-                                                                    if (Is_Delete_Cloud_GDrive)
-                                                                        backup_location_arr1[1] = '0';
-                                                                    if (Is_Delete_Cloud_OneDrive)
-                                                                        backup_location_arr1[2] = '0';
-                                                                    if (Is_Delete_Cloud_Dropbox)
-                                                                        backup_location_arr1[3] = '0';
-                                                                    if (Is_Delete_Cloud_FTP)
-                                                                        backup_location_arr1[4] = '0';
-                                                                    NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                    // "01000". A version with no cloud location stored
+                                                                    // ("") keeps it as it is.
+                                                                    if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                                    {
+                                                                        char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                                        if (Is_Delete_Cloud_AWS)
+                                                                            backup_location_arr1[0] = '0';
+                                                                        if (Is_Delete_Cloud_GDrive)
+                                                                            backup_location_arr1[1] = '0';
+                                                                        if (Is_Delete_Cloud_OneDrive)
+                                                                            backup_location_arr1[2] = '0';
+                                                                        if (Is_Delete_Cloud_Dropbox)
+                                                                            backup_location_arr1[3] = '0';
+                                                                        if (Is_Delete_Cloud_FTP)
+                                                                            backup_location_arr1[4] = '0';
+                                                                        NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                    }
                                                                     log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                 }
@@ -596,11 +599,11 @@ namespace RBSyncPurge
                                                 else
                                                 {
                                                     log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
+                                                    continue;
                                                 }
-                                                // The Split_Data row is removed after the FTP
-                                                // attempt whether or not Sync_FTP succeeded. Only a
-                                                // successful row removal counts toward the
-                                                // all-pieces test below.
+                                                // The Split_Data row is removed only when Sync_FTP
+                                                // succeeded. Only a successful row removal counts
+                                                // toward the all-pieces test below.
                                                 if (Remove_Split_Data_Entry(iCatID, splitfilename))
                                                     splitpurgecount++;
                                             }
@@ -631,18 +634,21 @@ namespace RBSyncPurge
                                                                 log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                 log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + CloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                                if (Is_Delete_Cloud_AWS)
-                                                                    backup_location_arr1[0] = '0';
-                                                                if (Is_Delete_Cloud_GDrive)
-                                                                    backup_location_arr1[1] = '0';
-                                                                if (Is_Delete_Cloud_OneDrive)
-                                                                    backup_location_arr1[2] = '0';
-                                                                if (Is_Delete_Cloud_Dropbox)
-                                                                    backup_location_arr1[3] = '0';
-                                                                if (Is_Delete_Cloud_FTP)
-                                                                    backup_location_arr1[4] = '0';
-                                                                NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                                {
+                                                                    char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                                    if (Is_Delete_Cloud_AWS)
+                                                                        backup_location_arr1[0] = '0';
+                                                                    if (Is_Delete_Cloud_GDrive)
+                                                                        backup_location_arr1[1] = '0';
+                                                                    if (Is_Delete_Cloud_OneDrive)
+                                                                        backup_location_arr1[2] = '0';
+                                                                    if (Is_Delete_Cloud_Dropbox)
+                                                                        backup_location_arr1[3] = '0';
+                                                                    if (Is_Delete_Cloud_FTP)
+                                                                        backup_location_arr1[4] = '0';
+                                                                    NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                }
                                                                 log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                             }
@@ -744,18 +750,21 @@ namespace RBSyncPurge
                                                                 log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                 log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + CloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                                if (Is_Delete_Cloud_AWS)
-                                                                    backup_location_arr1[0] = '0';
-                                                                if (Is_Delete_Cloud_GDrive)
-                                                                    backup_location_arr1[1] = '0';
-                                                                if (Is_Delete_Cloud_OneDrive)
-                                                                    backup_location_arr1[2] = '0';
-                                                                if (Is_Delete_Cloud_Dropbox)
-                                                                    backup_location_arr1[3] = '0';
-                                                                if (Is_Delete_Cloud_FTP)
-                                                                    backup_location_arr1[4] = '0';
-                                                                NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                                {
+                                                                    char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                                    if (Is_Delete_Cloud_AWS)
+                                                                        backup_location_arr1[0] = '0';
+                                                                    if (Is_Delete_Cloud_GDrive)
+                                                                        backup_location_arr1[1] = '0';
+                                                                    if (Is_Delete_Cloud_OneDrive)
+                                                                        backup_location_arr1[2] = '0';
+                                                                    if (Is_Delete_Cloud_Dropbox)
+                                                                        backup_location_arr1[3] = '0';
+                                                                    if (Is_Delete_Cloud_FTP)
+                                                                        backup_location_arr1[4] = '0';
+                                                                    NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                }
                                                                 log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                             }
@@ -840,18 +849,21 @@ namespace RBSyncPurge
                                                         log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                         log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + CloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                        char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                        if (Is_Delete_Cloud_AWS)
-                                                            backup_location_arr1[0] = '0';
-                                                        if (Is_Delete_Cloud_GDrive)
-                                                            backup_location_arr1[1] = '0';
-                                                        if (Is_Delete_Cloud_OneDrive)
-                                                            backup_location_arr1[2] = '0';
-                                                        if (Is_Delete_Cloud_Dropbox)
-                                                            backup_location_arr1[3] = '0';
-                                                        if (Is_Delete_Cloud_FTP)
-                                                            backup_location_arr1[4] = '0';
-                                                        NewCloudBackupLocation = new string(backup_location_arr1);
+                                                        if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                        {
+                                                            char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                            if (Is_Delete_Cloud_AWS)
+                                                                backup_location_arr1[0] = '0';
+                                                            if (Is_Delete_Cloud_GDrive)
+                                                                backup_location_arr1[1] = '0';
+                                                            if (Is_Delete_Cloud_OneDrive)
+                                                                backup_location_arr1[2] = '0';
+                                                            if (Is_Delete_Cloud_Dropbox)
+                                                                backup_location_arr1[3] = '0';
+                                                            if (Is_Delete_Cloud_FTP)
+                                                                backup_location_arr1[4] = '0';
+                                                            NewCloudBackupLocation = new string(backup_location_arr1);
+                                                        }
                                                         log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                     }
@@ -977,18 +989,21 @@ namespace RBSyncPurge
                                                                             log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                             log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + CloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                            char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                                            if (Is_Delete_Cloud_AWS)
-                                                                                backup_location_arr1[0] = '0';
-                                                                            if (Is_Delete_Cloud_GDrive)
-                                                                                backup_location_arr1[1] = '0';
-                                                                            if (Is_Delete_Cloud_OneDrive)
-                                                                                backup_location_arr1[2] = '0';
-                                                                            if (Is_Delete_Cloud_Dropbox)
-                                                                                backup_location_arr1[3] = '0';
-                                                                            if (Is_Delete_Cloud_FTP)
-                                                                                backup_location_arr1[4] = '0';
-                                                                            NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                            if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                                            {
+                                                                                char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                                                if (Is_Delete_Cloud_AWS)
+                                                                                    backup_location_arr1[0] = '0';
+                                                                                if (Is_Delete_Cloud_GDrive)
+                                                                                    backup_location_arr1[1] = '0';
+                                                                                if (Is_Delete_Cloud_OneDrive)
+                                                                                    backup_location_arr1[2] = '0';
+                                                                                if (Is_Delete_Cloud_Dropbox)
+                                                                                    backup_location_arr1[3] = '0';
+                                                                                if (Is_Delete_Cloud_FTP)
+                                                                                    backup_location_arr1[4] = '0';
+                                                                                NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                            }
                                                                             log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                         }
@@ -1016,6 +1031,7 @@ namespace RBSyncPurge
                                                         else
                                                         {
                                                             log.WriteLog("Unable to Purge file in Server", LOG3, DEBUG_LOG, "SP");
+                                                            continue;
                                                         }
                                                         if (Remove_Split_Data_Entry(iCatID, splitfilename))
                                                             splitpurgecount1++;
@@ -1047,18 +1063,21 @@ namespace RBSyncPurge
                                                                         log.WriteLog("Checking backup were run on multiple location: NewBackupLocation - " + NewBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                         log.WriteLog("Checking backup were run on multiple location: OldCloudBackupLocation - " + CloudBackupLocation, LOG0, DEBUG_LOG, "SP");
-                                                                        char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
-                                                                        if (Is_Delete_Cloud_AWS)
-                                                                            backup_location_arr1[0] = '0';
-                                                                        if (Is_Delete_Cloud_GDrive)
-                                                                            backup_location_arr1[1] = '0';
-                                                                        if (Is_Delete_Cloud_OneDrive)
-                                                                            backup_location_arr1[2] = '0';
-                                                                        if (Is_Delete_Cloud_Dropbox)
-                                                                            backup_location_arr1[3] = '0';
-                                                                        if (Is_Delete_Cloud_FTP)
-                                                                            backup_location_arr1[4] = '0';
-                                                                        NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                        if (!string.IsNullOrEmpty(CloudBackupLocation))
+                                                                        {
+                                                                            char[] backup_location_arr1 = CloudBackupLocation.ToCharArray();
+                                                                            if (Is_Delete_Cloud_AWS)
+                                                                                backup_location_arr1[0] = '0';
+                                                                            if (Is_Delete_Cloud_GDrive)
+                                                                                backup_location_arr1[1] = '0';
+                                                                            if (Is_Delete_Cloud_OneDrive)
+                                                                                backup_location_arr1[2] = '0';
+                                                                            if (Is_Delete_Cloud_Dropbox)
+                                                                                backup_location_arr1[3] = '0';
+                                                                            if (Is_Delete_Cloud_FTP)
+                                                                                backup_location_arr1[4] = '0';
+                                                                            NewCloudBackupLocation = new string(backup_location_arr1);
+                                                                        }
                                                                         log.WriteLog("Checking backup were run on multiple location: NewCloudBackupLocation - " + NewCloudBackupLocation, LOG0, DEBUG_LOG, "SP");
 
                                                                     }
