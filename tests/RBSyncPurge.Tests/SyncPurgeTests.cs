@@ -144,6 +144,17 @@ namespace RBSyncPurge.Tests
         }
 
         [Fact]
+        public void SetsRuleWithoutKeepLastKeepsTheNewestSets()
+        {
+            // no KLV, keep 2 sets: the two newest backups stay, the two oldest go
+            Schedule("0, 0, 2, 'Only Server', 0, '1000', 0");
+            Versions(4);
+            Assert.True(new RBSyncPurge().Start_Sync(1, "S4"));
+            Assert.Equal(new[] { "F3.rbz", "F4.rbz" }, ServerFiles());
+            Assert.Equal(new[] { "F3.rbz", "F4.rbz" }, CatalogFiles());
+        }
+
+        [Fact]
         public void PurgeIfDeletedRemovesVersionsOfFilesGoneFromDisk()
         {
             // keep 10 sets and 2 versions, purge if deleted; the folder client\data is marked for backup
