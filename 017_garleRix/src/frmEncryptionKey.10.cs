@@ -163,6 +163,8 @@ namespace garleRix
                                                             if (arrtime.Length >= 2)
                                                             {
                                                                 strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
+                                                                if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
+                                                                    strtime = arrtime[0] + " " + arrtime[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + arrtime[2];
                                                             }
                                                             else
                                                                 strtime = "Jan 01 1990 12:00";
@@ -232,6 +234,8 @@ namespace garleRix
                                                         if (arrtime.Length >= 2)
                                                         {
                                                             strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
+                                                            if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
+                                                                strtime = arrtime[0] + " " + arrtime[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + arrtime[2];
                                                         }
                                                         else
                                                             strtime = "Jan 01 1990 12:00";
@@ -432,6 +436,8 @@ namespace garleRix
                                             if (arrtime.Length >= 2)
                                             {
                                                 strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
+                                                if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
+                                                    strtime = arrtime[0] + " " + arrtime[1] + " " + (DateTime.Now.Year - 1).ToString() + " " + arrtime[2];
                                             }
                                             else
                                                 strtime = "Jan 01 1990 12:00";
@@ -949,7 +955,7 @@ namespace garleRix
             {
                 rbManager.WriteLog("DecompressFileDR()(18) => Error in DecompressFileDR() - " + ex.Message.ToString(), 0);
             }
-            return true;
+            return false;
 
         }
     }
