@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using System.Management;
 using System.IO;
 using System;
+using System.Globalization;
 using System.Drawing;
 using RBCommon;
 using ZalroVel;
@@ -26,7 +27,8 @@ namespace ZalroVel
         /// </summary>
         private void Append_Catalog_BMR_SQLTDB(string sFilepath, string sExt, long lFileSize, string sStoreName, string sPluginType = "", string sDependentFolder = "", string sDependentSN = "")
         {
-            // iStage only labels log lines and never steers control flow.
+            // iStage labels log lines. Below 7 the row is not yet inserted, so a first failure
+            // there is retried.
             Int32 iStage = 0;
             Int32 iExcpStage = 0;
             try
@@ -55,6 +57,7 @@ namespace ZalroVel
                     @" @Status, @PrepSize, @Plugin, @DrateRelModule, @Split, @CloudBackupLocation, @S3ID, @ODID, @GDID, @DBXID, " +
                     @" @IsScan, @IsPrep, @IsTrans)";
 
+            Retry_Insert:
                 using (System.Data.SqlClient.SqlConnection SQLCon = new System.Data.SqlClient.SqlConnection(DBConn.SQL_TempDB_ConnString))
                 {
                     SQLCon.Open();
@@ -166,9 +169,9 @@ namespace ZalroVel
 
                                     iStage = 4;
                                     log.WriteLog("AppCat - Phase - " + iStage, LOG3, DEBUG_LOG, "S");
-                                    // In a custom format string, "/" and "tt" follow the current
-                                    // culture, so the stored text depends on the machine locale.
-                                    SQLScnd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // The invariant culture fixes "/" and "tt", so the stored
+                                    // text does not depend on the machine locale.
+                                    SQLScnd.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     SQLScnd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     SQLScnd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     SQLScnd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
@@ -181,13 +184,12 @@ namespace ZalroVel
                                         sFilepath = AppendBS(BackupSet_Info.Long_Path) + strPatForSysFile;
                                         if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                         {
-                                            // String.Replace is ordinal and case-sensitive and
-                                            // changes every occurrence. @File is uppercased first
-                                            // so "VHD" matches, while @Filename changes only
-                                            // lowercase "vhd". A folder name containing the text
-                                            // is altered too.
-                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                            SQLScnd.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                            // Only a trailing extension is changed, ordinal and
+                                            // case-sensitive. @File is uppercased first so ".VHD"
+                                            // matches, while @Filename changes only lowercase
+                                            // ".vhd". Folder names are left as they are.
+                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                            SQLScnd.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                         }
                                         else
                                         {
@@ -200,8 +202,8 @@ namespace ZalroVel
                                     {
                                         if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                         {
-                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString().Replace("VHD", "VHDX"));
-                                            SQLScnd.Parameters.AddWithValue("@Filename", sFilepath.Replace("vhd", "vhdx"));
+                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().EndsWith(".VHD", StringComparison.Ordinal) ? sFilepath.ToUpper() + "X" : sFilepath.ToUpper());
+                                            SQLScnd.Parameters.AddWithValue("@Filename", sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath);
                                         }
                                         else
                                         {
@@ -283,7 +285,7 @@ namespace ZalroVel
 
                                         if (BMR_Prop.BMR_INIFType.ToUpper() == "VHDX")
                                         {
-                                            SQLScnd.Parameters.AddWithValue("@StoreName", sStoreName.Replace("vhd", "vhdx"));
+                                            SQLScnd.Parameters.AddWithValue("@StoreName", sStoreName.EndsWith(".vhd", StringComparison.Ordinal) ? sStoreName + "x" : sStoreName);
                                             string sBMRImageFNamePath = AppendBS(sDestDir) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
                                             // A failed move is tried three times in all, five
                                             // minutes apart, so the worst case is ten minutes of
@@ -294,7 +296,7 @@ namespace ZalroVel
                                             {
                                                 try
                                                 {
-                                                    Delimon.Win32.IO.File.Move(sBMRImageFNamePath, sBMRImageFNamePath.Replace("vhd", "vhdx"));
+                                                    Delimon.Win32.IO.File.Move(sBMRImageFNamePath, sBMRImageFNamePath.EndsWith(".vhd", StringComparison.Ordinal) ? sBMRImageFNamePath + "x" : sBMRImageFNamePath);
                                                     break;
                                                 }
                                                 catch (Exception excp)
@@ -325,7 +327,7 @@ namespace ZalroVel
                                         SQLScnd.Parameters.AddWithValue("@OrigSize", lFileSize);
                                         SQLScnd.Parameters.AddWithValue("@EncryptMethod", Sch_Prop.EncryptMethod);
                                         SQLScnd.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
-                                        SQLScnd.Parameters.AddWithValue("@ModifiedDate", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        SQLScnd.Parameters.AddWithValue("@ModifiedDate", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         SQLScnd.Parameters.AddWithValue("@ProcessStage", "4");
                                         // Stored with a leading "/", unlike the backslash-joined
                                         // disk paths built with AppendBS.
@@ -422,11 +424,11 @@ namespace ZalroVel
                                         {
                                             if (BMR_Prop.Image_Bkup_Type == "Dynamic")
                                             {
-                                                log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                                log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                             }
                                             else
                                             {
-                                                log.WriteLog("FILE SELECTED: " + sFilepath.Replace("vhd", "vhdx") + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                                log.WriteLog("FILE SELECTED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + "  -  (Image.Size: " + lFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                             }
                                         }
                                         else
@@ -495,15 +497,15 @@ namespace ZalroVel
                                             // Nothing is logged when LOG_LEVEL is outside 1 to 3.
                                             if (RKey.LOG_LEVEL == 1)
                                             {
-                                                log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG1, BACKUP_LOG, "S");
+                                                log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG1, BACKUP_LOG, "S");
                                             }
                                             else if (RKey.LOG_LEVEL == 2)
                                             {
-                                                log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
+                                                log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                             }
                                             else if (RKey.LOG_LEVEL == 3)
                                             {
-                                                log.WriteLog("COPIED: " + sFilepath.Replace("vhd", "vhdx") + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG3, BACKUP_LOG, "S");
+                                                log.WriteLog("COPIED: " + (sFilepath.EndsWith(".vhd", StringComparison.Ordinal) ? sFilepath + "x" : sFilepath) + " to " + szDestinationFolder + "  -  (Image.Size: " + lPreparedSize.ToString("N0") + " Bytes)", LOG3, BACKUP_LOG, "S");
                                             }
                                         }
                                         else
@@ -524,16 +526,16 @@ namespace ZalroVel
                                     }
                                     catch (Exception excp)
                                     {
-                                        // No retry follows the five-second pause, and execution
-                                        // carries on to the end of the method. If the failure
-                                        // comes after ExecuteNonQuery, the row stays in the table
-                                        // while the counter updates after the failing line are
-                                        // skipped.
+                                        // A first failure before the insert is retried once on a
+                                        // new connection after a five-second pause; a second one
+                                        // is logged and counted as an exception. After the insert
+                                        // (iStage 7) the row stays and nothing is retried.
                                         if (iExcpStage == 0)
                                         {
                                             iExcpStage = iExcpStage + 1;
                                             log.WriteLog("Retry File - " + sFilepath + " => " + excp.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                             Thread.Sleep(5000);
+                                            if (iStage < 7) goto Retry_Insert;
                                         }
                                         else
                                         {
@@ -551,6 +553,7 @@ namespace ZalroVel
                                         iExcpStage = iExcpStage + 1;
                                         log.WriteLog("Retry File - " + sFilepath + " => " + excp.Message.ToString(), LOG3, DEBUG_LOG, "S");
                                         Thread.Sleep(5000);
+                                        if (iStage < 7) goto Retry_Insert;
                                     }
                                     else
                                     {
