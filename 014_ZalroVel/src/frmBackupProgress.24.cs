@@ -479,10 +479,9 @@ namespace ZalroVel
                 log.WriteLog("Calling Append_Catalog_Hyperv_Plugin_TempDB()...", LOG3, SESSION_LOG, "S");
 
                 // The transaction database is regenerated when the combined total of inserted and
-                // failed files reaches 100, 600, 1600, 6600 or 11600. After that it happens at
-                // every multiple of 11600 + iTrans_DB_Rec_Count. For example, with
-                // iTrans_DB_Rec_Count = 5000 that is 16600, 33200 and so on. A total of 0 also
-                // satisfies the modulo test.
+                // failed files reaches 100, 600, 1600, 6600 or 11600. After that it happens
+                // every iTrans_DB_Rec_Count files past 11600. For example, with
+                // iTrans_DB_Rec_Count = 5000 that is 16600, 21600 and so on.
                 if (iTrans_DB_Count == 0)
                 {
                     gen_Trans_DB();
@@ -507,7 +506,7 @@ namespace ZalroVel
                 {
                     gen_Trans_DB();
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count) == 0)
+                else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                 {
                     gen_Trans_DB();
                 }
@@ -573,7 +572,7 @@ namespace ZalroVel
                                     // into the wrong column.
                                     cmd.Parameters.AddWithValue("@DateStamp", dtHypervCreatedDate.ToString());
                                     cmd.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                    cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                    cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     cmd.Parameters.AddWithValue("@File", sInstanceName);
                                     cmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                     cmd.Parameters.AddWithValue("@Filename", sHypervFilePath);
