@@ -78,7 +78,7 @@ namespace ZalroVel
                     {
                         gen_Trans_DB();
                     }
-                    else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count) == 0)
+                    else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                     {
                         gen_Trans_DB();
                     }
@@ -157,7 +157,7 @@ namespace ZalroVel
                                     // culture.
                                     _OleDbCom.Parameters.AddWithValue("@DateStamp", dtExchCreatedDate.ToString());
                                     _OleDbCom.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                    _OleDbCom.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                    _OleDbCom.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     _OleDbCom.Parameters.AddWithValue("@File", sExchFile);
                                     _OleDbCom.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                     _OleDbCom.Parameters.AddWithValue("@Filename", sExchFilePath);
@@ -448,8 +448,7 @@ namespace ZalroVel
                     Add_SQL_TempDB_Table();
                     iScan_Rec_Per_Batch = DBConn.SQL_TempDB_MaxRecordsCountPerTable;
                 }
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) %
-                                (6500 + DBConn.SQL_TempDB_MaxRecordsCountPerTable) == 0)
+                else if (DBConn.SQL_TempDB_MaxRecordsCountPerTable > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 6500 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 6500) % DBConn.SQL_TempDB_MaxRecordsCountPerTable == 0)
                 {
                     log.WriteLog("PD = > 7", LOG3, SESSION_LOG,"S");
                     Update_BTemp_Table();
@@ -510,7 +509,7 @@ namespace ZalroVel
                                 // here, unlike in the OleDb method.
                                 _SqlCom.Parameters.AddWithValue("@DateStamp", dtExchCreatedDate.ToString());
                                 _SqlCom.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                _SqlCom.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                _SqlCom.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                 _SqlCom.Parameters.AddWithValue("@File", sExchFile);
                                 _SqlCom.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                 _SqlCom.Parameters.AddWithValue("@Filename", sExchFilePath);
