@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Diagnostics;
 using System.Linq;
@@ -68,7 +69,7 @@ namespace ZalroVel
                                         // the wrong columns without any error.
                                         MyCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString());
                                         MyCommandFile.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                        MyCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                        MyCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                         MyCommandFile.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         MyCommandFile.Parameters.AddWithValue("@Attributes", "89D58DD912730220");
                                         MyCommandFile.Parameters.AddWithValue("@Filename", sFilepath);
@@ -265,7 +266,7 @@ namespace ZalroVel
                                     // name must still match a placeholder in the statement.
                                     myCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString());
                                     myCommandFile.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                    myCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                    myCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     myCommandFile.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                     myCommandFile.Parameters.AddWithValue("@Attributes", "89D58DD912730220");
                                     myCommandFile.Parameters.AddWithValue("@Filename", sFilepath);
@@ -355,13 +356,13 @@ namespace ZalroVel
                                     try
                                     {
                                         // OleDb binds by position here too, so this order must
-                                        // match the VALUES list. The custom pattern still takes
-                                        // its '/' separator and AM/PM text from the current
-                                        // culture. For 3 March 2021 14:05:09 under en-US it gives
+                                        // match the VALUES list. The pattern takes its '/'
+                                        // separator and AM/PM text from the invariant culture.
+                                        // For 3 March 2021 14:05:09 it gives
                                         // "03/03/2021 2:05:09 PM".
-                                        MyCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        MyCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         MyCommandFile.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                        MyCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                        MyCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                         MyCommandFile.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         MyCommandFile.Parameters.AddWithValue("@Attributes", "89D58DD912730220");
                                         MyCommandFile.Parameters.AddWithValue("@Filename", sFilepath);
@@ -374,7 +375,7 @@ namespace ZalroVel
                                             MyCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                             MyCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
                                             MyCommandFile.Parameters.AddWithValue("@BackupLocation", sBackupLocation);
-                                            MyCommandFile.Parameters.AddWithValue("@ModifiedDate", dtModified.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                            MyCommandFile.Parameters.AddWithValue("@ModifiedDate", dtModified.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                             MyCommandFile.Parameters.AddWithValue("@Plugin", sPluginType);
                                             MyCommandFile.Parameters.AddWithValue("@DependentFolder", sDependentFolder);
                                             MyCommandFile.Parameters.AddWithValue("@DependentSN", "test");
@@ -520,9 +521,9 @@ namespace ZalroVel
                             {
                                 try
                                 {
-                                    myCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    myCommandFile.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     myCommandFile.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                                    myCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                                    myCommandFile.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     myCommandFile.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                     myCommandFile.Parameters.AddWithValue("@Attributes", "89D58DD912730220");
                                     myCommandFile.Parameters.AddWithValue("@Filename", sFilepath);
@@ -535,7 +536,7 @@ namespace ZalroVel
                                         myCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                         myCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
                                         myCommandFile.Parameters.AddWithValue("@BackupLocation", sBackupLocation);
-                                        myCommandFile.Parameters.AddWithValue("@ModifiedDate", dtModified.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                        myCommandFile.Parameters.AddWithValue("@ModifiedDate", dtModified.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                         myCommandFile.Parameters.AddWithValue("@Plugin", sPluginType);
                                         myCommandFile.Parameters.AddWithValue("@DependentFolder", sDependentFolder);
                                         myCommandFile.Parameters.AddWithValue("@DependentSN", sDependentSN);
