@@ -213,8 +213,8 @@ namespace ZalroVel
 
                 // The transaction database is generated on the first call, then when the inserted
                 // count (including failed ones) reaches 100, 600, 1600, 6600 or 11600, and after
-                // that at every multiple of 11600 + iTrans_DB_Rec_Count. For example, with
-                // iTrans_DB_Rec_Count 400 that is 12000, 24000, and so on.
+                // that every iTrans_DB_Rec_Count files past 11600. For example, with
+                // iTrans_DB_Rec_Count 400 that is 12000, 12400, and so on.
                 if (iTrans_DB_Count == 0)//FIRST TIME: WHEN GENERATING THE TRANSDB NO NEED TO DELAY THE SCANNING PART)
                     gen_Trans_DB();
                 else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 100)//INSERTED RECORDS 100 INTO TRANSDB
@@ -227,7 +227,7 @@ namespace ZalroVel
                     gen_Trans_DB();
                 else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) == 11600)
                     gen_Trans_DB();
-                else if ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) % (11600 + iTrans_DB_Rec_Count) == 0)
+                else if (iTrans_DB_Rec_Count > 0 && (Counter.Files_Inserted + Counter.Files_Inserted_Excp) > 11600 && ((Counter.Files_Inserted + Counter.Files_Inserted_Excp) - 11600) % iTrans_DB_Rec_Count == 0)
                     gen_Trans_DB();
 
 
@@ -283,7 +283,7 @@ namespace ZalroVel
                             // list in sQry.
                             myCommand.Parameters.AddWithValue("@DateStamp", DateTime.Now.ToString());
                             myCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
-                            myCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_SubFolder);
+                            myCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                             // File holds the upper-cased path and Filename the path as given; the
                             // LIKE lookups in get_Plugin_Backup_Type match on Filename.
                             myCommand.Parameters.AddWithValue("@File", objSQLPlugin.FilePath.ToUpper());

@@ -96,6 +96,29 @@ namespace Zalrovel.Tests
             Assert.Contains("EXCP(ONEDRIVE DOWNLOAD FAILED) FILE: " + @"C:\Users\alice\OneDrive\Docs\Gone.xlsx", Logs());
         }
 
+        /// <summary>SQL Server dumps (Append_Catalog_SQL_Plugin): once the session passes its files per subfolder (intScanSize) the
+        /// subfolder moves on (IncrementFolder), but every catalog row keeps the session's extension, the key of its BackupAudit row.</summary>
+        [Fact]
+        public void SqlDumpsPastTheFolderSizeKeepTheSessionExtension()
+        {
+            StartSession("gen_Trans_DB");
+            Counter.Files_Inserted = 0;
+            Counter.Files_Inserted_Excp = 0;
+            SetField("intScanSize", 1);
+            string ext = BackupSet_Info.Next_Extension;
+            foreach (string db in new[] { "Sales", "Stock" })
+            {
+                string dump = Path.Combine(work, db + ".rbsql");
+                File.WriteAllText(dump, "dump of " + db);
+                Call("Append_Catalog_SQL_Plugin", new SQLPlugin { FilePath = dump, FileName = db + ".rbsql", FileExt = ".rbsql", FileSize = 12, ModifiedDate = DateTime.Now, DepFolder = "Full" });
+            }
+            Assert.NotEqual(ext, BackupSet_Info.Next_SubFolder);
+            DataTable dt = new DataTable();
+            using (OleDbConnection c = new OleDbConnection(DBConn.ConnString_TransDB))
+                new OleDbDataAdapter("SELECT [Extension] FROM [Catalog]", c).Fill(dt);
+            Assert.Equal(new[] { ext, ext }, dt.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+        }
+
         /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
         string Installed(string exe)
         {
