@@ -1,6 +1,7 @@
 using Delimon.Win32.IO;
 using Microsoft.VisualBasic;
 using System;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -730,12 +731,10 @@ namespace ZalroVel
                                     objcmd.Parameters.AddWithValue("@Status", 1);
                                     objcmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                     objcmd.Parameters.AddWithValue("@SubFolder", "/" + BackupSet_Info.Next_Extension);
-                                    // In a custom format, '/' is replaced by the culture's date
-                                    // separator and tt by its AM/PM designator. The text is
-                                    // month-first and 12-hour, but it still depends on the
-                                    // culture.
-                                    objcmd.Parameters.AddWithValue("@StartTimeStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
-                                    objcmd.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // The text is month-first and 12-hour, with '/' and AM/PM
+                                    // under every culture.
+                                    objcmd.Parameters.AddWithValue("@StartTimeStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+                                    objcmd.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     objcmd.ExecuteNonQuery();
 
                                     bSetAudit = true;
