@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
@@ -348,7 +349,7 @@ namespace ZalroVel
                                                         // empty or unparsable value throws here rather than
                                                         // defaulting, and the per-row catch skips that
                                                         // record.
-                                                        oCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dt.Rows[i]["DateStamp"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                                                        oCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dt.Rows[i]["DateStamp"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                                         if (dt.Rows[i]["SetNameID"].ToString() == "")
                                                             oCmd.Parameters.AddWithValue("@SetNameID", 0);
                                                         else
@@ -424,7 +425,7 @@ namespace ZalroVel
                         // ModifiedDate gets the same parse and reformat as DateStamp. An empty
                         // value throws, so the record is skipped instead of being written with a
                         // blank date.
-                        oCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dt.Rows[i]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                        oCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dt.Rows[i]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
 
                         if (dt.Rows[i]["PatchResult"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PatchResult", 0);
