@@ -628,7 +628,8 @@ namespace rClient
                     // If no item's text equals TmpNoOfVer, the value is appended and the search
                     // runs again so the new item gets selected. For example, with items "5" and
                     // "10" and a stored 7, the list gains "7" and selects it. The loop ends only
-                    // once the combo's text is non-empty.
+                    // once an item is selected.
+                    cmbThresholdSize.SelectedIndex = -1;
                     while (true)
                     {
                         for (int i = 0; i < cmbThresholdSize.Items.Count; i++)
@@ -639,7 +640,7 @@ namespace rClient
                             }
                         }
 
-                        if (cmbThresholdSize.Text == "")
+                        if (cmbThresholdSize.SelectedIndex == -1)
                         {
                             cmbThresholdSize.Items.Add(TmpNoOfVer);
                             continue;
@@ -1767,8 +1768,11 @@ namespace rClient
                     rbOnceOnly.Enabled = true;
                     rbNetReady.Enabled = true;
                     rbOndemand.Enabled = true;
-                    rbIncremental.Enabled = true;
-                    rbDifferential.Enabled = true;
+                    if (cmbBackupSet.Text.Trim().ToLower() != Global.BackupSetNameHyperV.Trim().ToLower())
+                    {
+                        rbIncremental.Enabled = true;
+                        rbDifferential.Enabled = true;
+                    }
                     rbDrateRel.Enabled = true;
                     rbFull.Enabled = true;
                     cmbCompressionLevel.Enabled = true;

@@ -308,6 +308,19 @@ public class ScheduleTests : IDisposable
         Assert.StartsWith("0", Convert.ToString(Rows("[CloudBackupLocation]", "Schedule").Rows[0][0]));
     }
 
+    // the schedule of a Hyper-V set offers neither incremental nor differential
+    [Fact]
+    public void Schedule_HyperVSet_OffersNoIncrementalOrDifferential()
+    {
+        frmNewBackupset n = new frmNewBackupset();
+        n.cmbType.SelectedIndex = 2;   // Hyper-V
+        Call(n, "btnOK_Click", null, EventArgs.Empty);
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Assert.Equal(2, Global.BACKUPSET_TYPE);
+        Assert.False(Get<RadioButton>(f, "rbIncremental").Enabled);
+        Assert.False(Get<RadioButton>(f, "rbDifferential").Enabled);
+    }
+
     [Fact]
     public void Schedule_MapDriveBox_SavesTheMappedDriveFolderAsTheCloudServicesPlace()
     {
