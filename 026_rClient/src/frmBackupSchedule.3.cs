@@ -474,8 +474,9 @@ namespace rClient
             }
             catch (Exception Ex)
             {
-                // Only the message is logged. The caller gets no sign that the save failed.
+                // The message is logged and shown to the user.
                 Logs.WriteLog("Excp(SaveSchedule()) - Ex : " + Ex.Message.ToString(), 0, 0);
+                MessageBox.Show(this, Ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally { }
         }

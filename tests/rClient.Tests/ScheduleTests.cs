@@ -353,6 +353,20 @@ public class ScheduleTests : IDisposable
         Assert.True(server.Checked);
     }
 
+    // a threshold the schedule row cannot hold (digits only, past its range): the save stops and says so
+    [Fact]
+    public void Schedule_SaveThatFails_IsReported()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
+        Get<TextBox>(f, "txtChunkThreshold").Text = "3000000000";
+        Get<TextBox>(f, "txtChkSize").Text = "250";
+        Global.IsDirty = true;
+        Assert.NotEmpty(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
+        Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
+    }
+
     [Fact]
     public void Schedule_KeepOnlineBoxClearedByItsMessage_TakesTheNextKey()
     {
