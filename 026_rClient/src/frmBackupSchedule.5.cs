@@ -74,8 +74,8 @@ namespace rClient
                             MessageBox.Show(message, objINI.IniReadValue("Schedule", "strMSG29", "Schedule"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             return;
                         }
-                        // A non-numeric value makes Convert.ToInt64 throw. The empty catch below
-                        // then skips the rest of the split checks, and Apply continues.
+                        // A non-numeric value makes Convert.ToInt64 throw. The catch below
+                        // then reports it and Apply stops.
                         if (Convert.ToInt64(txtChunkThreshold.Text.Trim()) <= 0)
                         {
                             string message = objINI.IniReadValue("Schedule", "strMSGValChunkThreshold2", "Threshold Size should be greater than zero!");
@@ -132,7 +132,9 @@ namespace rClient
                 }
                 catch (Exception ex)
                 {
-
+                    Logs.WriteLog("Excp(btnApply_Click) => " + ex.Message.ToString(), 0, 0);
+                    MessageBox.Show(ex.Message, objINI.IniReadValue("Schedule", "strMSG29", "Schedule"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                    return;
                 }
                 try
                 {

@@ -391,6 +391,23 @@ public class ScheduleTests : IDisposable
         Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
     }
 
+    // a chunk threshold the split checks cannot read (pasted with a thousands separator) stops Apply: no task, no schedule row
+    [Fact]
+    public void Schedule_SplitWithUnreadableThreshold_IsRefused()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
+        Get<TextBox>(f, "txtChunkThreshold").Text = "1,000";
+        Get<TextBox>(f, "txtChkSize").Text = "250";
+        Global.IsDirty = true;
+        Assert.NotEmpty(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
+
+        Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
+        using (TaskService ts = new TaskService())
+            Assert.Null(ts.GetTask("rb-Documents"));
+    }
+
     [Fact]
     public void Pause_FromScheduleDialog_DailyBreakAndExceptionDate_WritePauseScheduleRows()
     {
