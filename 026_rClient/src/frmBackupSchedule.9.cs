@@ -190,8 +190,7 @@ namespace rClient
 				else if (!(ecpSchedule.IsExpanded || ecpSettings.IsExpanded))
 					bUpdate = true;
 
-				// Only the positions are reset here. The schedule section's expanded state is left
-				// as it is.
+				// The positions are reset and the schedule section is reopened.
 				if (bUpdate)
 				{
 					ecpSettings.IsExpanded = false;
@@ -200,6 +199,10 @@ namespace rClient
 					ecpSettings.Location = new Point(12, 605 - iTotal_Height);
 					ecpPurgeRetention.Location = new Point(12, 646 - iTotal_Height);
 					ecpSchedule.Location = new Point(12, 349 - iTotal_Height);
+
+					ecpSchedule.IsExpanded = true;
+					ecpSchedule.ButtonSize = ExpandCollapsePanel.ExpandCollapseButton.ExpandButtonSize.None;
+					ecpSchedule.UseAnimation = true;
 				}
 
 				try
