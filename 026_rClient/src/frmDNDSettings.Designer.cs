@@ -100,7 +100,7 @@ public partial class frmPauseBackupSettings : System.Windows.Forms.Form
 			} else if (TYPE == 3) {
 				for (int i = 0; i < monthsofyear.Length; i++) {
 					chkmonths[i] = monthsofyear[i];
-					chkmonthstemp[i] = daysofweek[i];
+					chkmonthstemp[i] = monthsofyear[i];
 				}
 				rbMonthly.Checked = true;
 			} else if (TYPE == 4)
