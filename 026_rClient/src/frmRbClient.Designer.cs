@@ -617,6 +617,7 @@ namespace rClient
 
     private void mnuSetArchiveFlag_Click(object sender, EventArgs e)
     {
+      bool flag = false;
       string str1 = "";
       string str2 = "";
       string str3 = "";
@@ -631,6 +632,7 @@ namespace rClient
           {
             str2 = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"S\"";
             Common.RunExternalExe(str1, str2, "Normal");
+            flag = true;
           }
           else
             Logs.WriteLog("Cannot Run Archive Bit - File Not Found(53)", 0, 0);
@@ -648,12 +650,14 @@ namespace rClient
       {
         this.Kill(Common.AppendBS(Global.ClientDB), this.RBExeProcessINI, false);
         this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
-        MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        if (flag)
+          MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
       }
     }
 
     private void mnuResetArchive_Click(object sender, EventArgs e)
     {
+      bool flag = false;
       string str1 = "";
       string str2 = "";
       string str3 = "";
@@ -668,6 +672,7 @@ namespace rClient
           {
             str2 = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"R\"";
             Common.RunExternalExe(str1, str2, "Normal");
+            flag = true;
           }
           else
             Logs.WriteLog("Cannot Run Archive Bit - File Not Found(53)", 0, 0);
@@ -685,7 +690,8 @@ namespace rClient
       {
         this.Kill(Common.AppendBS(Global.ClientDB), this.RBExeProcessINI, false);
         this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
-        MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+        if (flag)
+          MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
       }
     }
 
