@@ -483,6 +483,8 @@ namespace rClient
                     // shown.
                     if (nResult == 1) { break; }
 
+                    sFolder = "";
+
                     using (FolderBrowserDialog fbDialog = new FolderBrowserDialog())
                     {
                         DialogResult result = fbDialog.ShowDialog();
@@ -491,8 +493,8 @@ namespace rClient
                             sFolder = fbDialog.SelectedPath;
                     }
 
-                    // With no saved path, cancelling the folder dialog ends the handler without
-                    // saving anything.
+                    // Cancelling the folder dialog ends the handler without saving anything, also
+                    // when the saved path was rejected.
                     if (String.IsNullOrEmpty(sFolder)) { return; }
 
                     // The path cannot be the cache, temp, client database or program folder. Each

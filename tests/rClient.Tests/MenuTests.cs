@@ -94,6 +94,25 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void CopyToDisk_SavedPathRejectedThenFolderDialogCancelled_RequestsNothing()
+    {
+        Global.C2DPath = Path.Combine(dir, "disk");
+        // No to the saved path, then Cancel in the folder dialog
+        Timer t = new Timer { Interval = 200 };
+        t.Tick += (s, e) =>
+        {
+            foreach (Form m in Application.OpenForms.Cast<Form>().ToList())
+                if (m.GetType().Name == "MessageBoxForm") m.DialogResult = DialogResult.No;
+                else if (m.GetType().Name == "DialogForm") m.DialogResult = DialogResult.Cancel;
+        };
+        t.Start();
+        try { f.GetType().GetMethod("mnuLocal_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { f, EventArgs.Empty }); }
+        finally { t.Stop(); }
+        Assert.False(File.Exists(Path.Combine(dir, "C2D.ini")));
+        Assert.Equal("", Request("C2D"));
+    }
+
+    [Fact]
     public void CancelLast_RemovesTheSetsTempFilesAndUnfinishedCatalogRows()
     {
         Directory.CreateDirectory(Path.Combine(dir, "TempDB"));
