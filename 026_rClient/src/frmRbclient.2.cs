@@ -88,9 +88,8 @@ namespace rClient
                         Global.StsadmPath = "C:\\Program Files\\Common Files\\Microsoft Shared\\Web Server Extensions\\60\\bin\\stsadm.exe";
                         functionReturnValue = true;
                     }
-                    // This tests the path, not functionReturnValue. A path left by a failed
-                    // registry probe therefore skips the remaining fallbacks.
-                    if (string.IsNullOrEmpty(Global.StsadmPath))
+                    // Each remaining fallback is tried only while nothing has been found.
+                    if (!functionReturnValue)
                     {
                         if (File.Exists("C:\\Program Files\\Common Files\\Microsoft Shared\\Web Server Extensions\\12\\bin\\stsadm.exe"))
                         {
@@ -98,7 +97,7 @@ namespace rClient
                             functionReturnValue = true;
                         }
                     }
-                    if (string.IsNullOrEmpty(Global.StsadmPath))
+                    if (!functionReturnValue)
                     {
                         // The plugin setting names the folder itself; stsadm.exe is appended with
                         // no BIN subfolder.
