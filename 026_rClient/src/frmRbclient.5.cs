@@ -771,8 +771,8 @@ namespace rClient
         }
 
         /// <summary>
-        /// Runs strQuery on MySQL when MySQLServer is set, otherwise on PostgreSQL, creating the
-        /// Global connection if needed. DataAdapter.Fill opens a closed connection and restores its
+        /// Runs strQuery on MySQL when MySQLServer is set and PSQLServer is not, otherwise on
+        /// PostgreSQL, creating the Global connection if needed. DataAdapter.Fill opens a closed connection and restores its
         /// state afterward. Returns the first result table, or null if the query fails or returns
         /// none; errors are only logged.
         /// </summary>
@@ -782,7 +782,7 @@ namespace rClient
 
             try
             {
-                if (Global.MySQLServer)
+                if (Global.MySQLServer && !Global.PSQLServer)
                 {
                     if (Global.MySQLConnection == null)
                         Global.MySQLConnection = new MySql.Data.MySqlClient.MySqlConnection(Global.MySQL_ConnectionString);
