@@ -67,13 +67,13 @@ namespace rClient
                                 }
                                 if (Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal) != "")
                                 {
-                                    mnuBackupLogs.DropDownItems[ix].Text = stempdt.ToString();
-                                    mnuBackupLogs.DropDownItems[ix].Visible = true;
-                                    mnuBackupLogs.DropDownItems[ix].Enabled = true;
+                                    mnuBackupLogs.DropDownItems[itestcount].Text = stempdt.ToString();
+                                    mnuBackupLogs.DropDownItems[itestcount].Visible = true;
+                                    mnuBackupLogs.DropDownItems[itestcount].Enabled = true;
                                     // Dir returns only the first matching file name, without its
                                     // folder, so the Tag holds a bare name that must be combined
                                     // with the log folder again before use.
-                                    mnuBackupLogs.DropDownItems[ix].Tag = Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal);
+                                    mnuBackupLogs.DropDownItems[itestcount].Tag = Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal);
                                     itestcount += 1;
                                 }
                                 // Stops after three logs are found, which matches the three
@@ -137,10 +137,10 @@ namespace rClient
                             }
                             if (Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal) != "")
                             {
-                                backupLogToolStripMenuItem.DropDownItems[ix].Text = stempdt.ToString();
-                                backupLogToolStripMenuItem.DropDownItems[ix].Visible = true;
-                                backupLogToolStripMenuItem.DropDownItems[ix].Enabled = true;
-                                backupLogToolStripMenuItem.DropDownItems[ix].Tag = Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal);
+                                backupLogToolStripMenuItem.DropDownItems[itestcount].Text = stempdt.ToString();
+                                backupLogToolStripMenuItem.DropDownItems[itestcount].Visible = true;
+                                backupLogToolStripMenuItem.DropDownItems[itestcount].Enabled = true;
+                                backupLogToolStripMenuItem.DropDownItems[itestcount].Tag = Microsoft.VisualBasic.FileSystem.Dir(sTest, Microsoft.VisualBasic.FileAttribute.Normal);
                                 itestcount++;
                             }
                             if (itestcount > 2)

@@ -257,6 +257,23 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void BackupLogMenu_ShowsALogFoundAfterThreeSessionsWithout()
+    {
+        Global.LOGFolder = Path.Combine(dir, "Logs") + "/";
+        Directory.CreateDirectory(Global.LOGFolder);
+        // four sessions of the set, the oldest the only one that left its log
+        foreach (string day in new[] { "01", "05", "09", "13" })
+            new DBModule().update_Data("INSERT INTO [BackupAudit]([SetNameID], [Extension], [DateStamp]) VALUES (1, '_B', '2026-01-" + day + " 10:00:00')");
+        File.WriteAllText(Path.Combine(Global.LOGFolder, "20260101_B1.log"), "x");
+        f.GetType().GetMethod("LoadBackupLogMenus", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(f, new object[] { 1L });
+        ToolStripMenuItem logs = (ToolStripMenuItem)f.GetType().GetField("mnuBackupLogs", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(f);
+        Assert.True(logs.Enabled);
+        Assert.Equal(new DateTime(2026, 1, 1, 10, 0, 0).ToString(), logs.DropDownItems[0].Text);
+        Assert.Equal("20260101_B1.log", logs.DropDownItems[0].Tag);
+        Assert.Equal("More Logs ...", logs.DropDownItems[3].Text);
+    }
+
+    [Fact]
     public void CreateEscrow_WritesTheRecoveryTextAndItsEncryptedEscrowFile()
     {
         // Settings KeyEscrow (the engine's flag too) is True unless set otherwise
