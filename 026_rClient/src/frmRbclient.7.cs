@@ -669,7 +669,7 @@ namespace rClient
 
                         for (int i = 0; i < objInstance.Length; i++)
                         {
-                            if (!string.IsNullOrEmpty(objInstance[i]))
+                            if (!string.IsNullOrWhiteSpace(objInstance[i]))
                             {
                                 // Each ini entry is "<name>@&#&@<path>". Part 0 is the display
                                 // name and part 1 is the VM file path. An entry without the
@@ -696,8 +696,8 @@ namespace rClient
                     {
                         for (int i = 0; i < vmInstance.Length; i++)
                         {
-                            tmpInstanceValue = vmInstanceName[i].ToString();
-                            tmpVMPathValue = vmInstance[i].ToString();
+                            tmpInstanceValue = vmInstanceName[i] ?? "";
+                            tmpVMPathValue = vmInstance[i] ?? "";
                             if (!string.IsNullOrEmpty(tmpInstanceValue))
                             {
                                 if (isPathAvailable)
