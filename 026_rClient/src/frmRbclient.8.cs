@@ -349,6 +349,7 @@ namespace rClient
 							//to avoid removal of rbtempdriveconfig.file in display grid,excluded virtual files alone.
 							if (Common.Left(item.Path.ToString(), 3) == "::{" && Common.Right(item.Path.ToString(), 1) == "}") {
 								item.Delete();
+								i--;
 							} else {
 								if ((nStatus == -1)) {
 									SetItemStatus(Node, item, -1);
