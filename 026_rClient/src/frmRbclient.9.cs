@@ -581,7 +581,7 @@ namespace rClient
             {
                 // These protected names return with a permissions message before any save or
                 // prompt.
-                if (cmbbackupset.SelectedText.Trim().ToLower() == "full image backup")
+                if (cmbbackupset.Text.Trim().ToLower() == "full image backup")
                 {
                     string strMsgFI = "";
                     strMsgFI = inifile.IniReadValue("MainForm", "strMSG5",
@@ -592,7 +592,7 @@ namespace rClient
                     return;
                 }
 
-                if (cmbbackupset.SelectedText == "vmware")
+                if (cmbbackupset.Text == "vmware")
                 {
                     string strMsgFI = "";
                     strMsgFI = inifile.IniReadValue("MainForm", "strMSG5",
@@ -602,7 +602,7 @@ namespace rClient
                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     return;
                 }
-                if (cmbbackupset.SelectedText == "hyper-v")
+                if (cmbbackupset.Text == "hyper-v")
                 {
                     string strMsgFI = "";
                     strMsgFI = inifile.IniReadValue("MainForm", "strMSG5",
