@@ -593,7 +593,7 @@ namespace rClient
                     nKeyChanges = nKeyChanges + 1;
                 }
 
-                else if (!((vField) == (Common.EncryptAndCheck(sValue))))
+                else if (!object.Equals(vField, Common.EncryptAndCheck(sValue)))
                 {
                     if (!RKey.IsValidHex(vField.ToString()))
                     {
@@ -726,12 +726,12 @@ namespace rClient
             try
             {                                
                 Logs.WriteLog("Close rClient.exe...", 0, (byte)0);
-                // GetProcessesByName takes the name without the .exe extension. Only the first
-                // matching process is stopped.
+                // GetProcessesByName takes the name without the .exe extension. Only the
+                // matching process that is this client itself is stopped.
                 Process[] rClientLst = Process.GetProcessesByName("rClient");
                 foreach (Process rClient in rClientLst)
                 {
-                    if (rClient.ProcessName == "rClient")
+                    if (rClient.ProcessName == "rClient" && rClient.Id == Process.GetCurrentProcess().Id)
                     {
                         rClient.Kill();
                         break;
