@@ -566,7 +566,7 @@ namespace rClient
                                             }
                                             else if (intOpt == 3)
                                             {
-                                                if (haFWeekday[intday])
+                                                if (haFWeekday[intday - 1])
                                                 {
                                                     blocked = true;
                                                 }
@@ -602,7 +602,7 @@ namespace rClient
                                                 {
                                                     for (int nweek = 0; nweek <= 5; nweek++)
                                                     {
-                                                        if (haFreq[nday] == haOpt[nday] && haFWeekday[nweek] && haWeekday[nweek])
+                                                        if (haFreq[nday] && haOpt[nday] && haFWeekday[nweek] && haWeekday[nweek])
                                                         {
                                                             blocked = true;
                                                             break;
@@ -738,6 +738,7 @@ namespace rClient
 
                             // Stops scanning once any clash is found. blocked is never reset
                             // between rows.
+                            retValue = blocked;
                             if (blocked) break;
                         }
                     }
