@@ -128,6 +128,8 @@ namespace rClient
 				}
 				catch (Exception exp)
 				{
+					MessageBox.Show(objINI.IniReadValue("Schedule", "strMSG5", "Incorrect value entered. Value should be Numeric and within the range."),objINI.IniReadValue("Schedule", "strMSG2", "Validation"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+					return;
 					
 				}
 				
@@ -392,13 +394,13 @@ namespace rClient
 							DialogResult msgboxresult = MessageBox.Show(objINI.IniReadValue("Schedule", "strMSG4", warning),objINI.IniReadValue("Schedule", "strMSG2", "Validation"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 							if (msgboxresult == System.Windows.Forms.DialogResult.Yes)
 							{
-								for (int intItemSupplyLoop=0; intItemSupplyLoop<cmbServer.Items.Count; intItemSupplyLoop++)
+								for (int intItemSupplyLoop=0; intItemSupplyLoop<cmbStartTime.Items.Count; intItemSupplyLoop++)
 								{
-									if (cmbServer.Items[intItemSupplyLoop].ToString()==Convert.ToDateTime(tmptime).ToString("HH:mm"))
+									if (cmbStartTime.Items[intItemSupplyLoop].ToString()==Convert.ToDateTime(tmptime).ToString("HH:mm"))
 									{
 										if (intItemSupplyLoop == 0)
 										{
-											cmbStartTime.SelectedIndex=cmbServer.Items.Count - 1;
+											cmbStartTime.SelectedIndex=cmbStartTime.Items.Count - 1;
 										}
 										else
 										{
