@@ -356,6 +356,10 @@ namespace rClient
                                                 return;
                                             }
                                         }
+                                        else
+                                        {
+                                            return;
+                                        }
                                     }
 
 

@@ -555,6 +555,18 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Preferences_BlowfishKeyLengthCancelled_KeepsTheKey()
+    {
+        frmpreferences f = Open<frmpreferences>();
+        Get<ComboBox>(f, "cmbencryptmethod").SelectedValue = "4";
+        Get<TextBox>(f, "txtEncryptAscii").Text = "key12345";
+        // Yes to the key generation, the key length prompt cancelled
+        Func<Form, bool> yes = d => d.GetType().Name == "MessageBoxForm" && (d.DialogResult = DialogResult.Yes) == DialogResult.Yes;
+        Answering(() => Call(f, "btnGenerateKey_Click", null, EventArgs.Empty), yes);
+        Assert.Equal("key12345", Get<TextBox>(f, "txtEncryptAscii").Text);
+    }
+
+    [Fact]
     public void Preferences_LockCode_PutsBoxesAtTheirPositions()
     {
         frmpreferences f = Open<frmpreferences>();
