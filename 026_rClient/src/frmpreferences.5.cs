@@ -21,8 +21,8 @@ namespace rClient
         static string strlocks = "00000000000";
         /// <summary>
         /// Writes the whole Preferences row in one UPDATE and counts changes to key-related
-        /// settings in NumChanges. Outside recovery, any counted change makes a type 2 escrow after
-        /// the data is reloaded. Returns true only once the UPDATE has reported at least one
+        /// settings in NumChanges. Outside recovery, a first key makes a type 1 escrow and any counted
+        /// change a type 2 escrow, after the data is reloaded. Returns true only once the UPDATE has reported at least one
         /// affected row. An exception is logged and the method returns whatever had been set by
         /// then.
         /// </summary>
@@ -60,13 +60,14 @@ namespace rClient
             string entryName = string.Empty;
             string sModemName = string.Empty;
             int NumChanges = 0; 
+            bool bFirstKey = false;
 
             try
 			{
 				// First and last name are joined and then split again at the first space. With no
 				// space, the whole text becomes the first name and the last name is empty.
 				// Strings.Mid is 1-based, so spacePos has to be a 1-based position.
-				FName = (rClient.Preferences.Firstname + rClient.Preferences.Lastname).Trim();
+				FName = (rClient.Preferences.Firstname + " " + rClient.Preferences.Lastname).Trim();
 				spacePos = Common.Instr(FName, " ", 1);
 
 				if (spacePos == 0)
@@ -268,19 +269,19 @@ namespace rClient
 					if(txtEncryptAscii.Text != Common.StripNulls(rClient.Preferences.EncryptPW))
 					{
 						NumChanges++;
-                        rClient.Preferences.EncryptPW = rClient.Common.EncryptAndCheck(txtEncryptAscii.Text);
 						if(bRecovery == false)
 						{
-                            // This branch makes a type 1 escrow and resets the counter. The type 2
-                            // escrow at the end then runs only if later checks count again.
+                            // A first key (none stored yet) gets a type 1 escrow at the end, once the
+                            // saved values are reloaded, and resets the counter. The type 2 escrow
+                            // at the end then runs only if later checks count again.
                             if (string.IsNullOrEmpty(rClient.Preferences.EncryptPW))
                             {
-                                CreateEscrow(txtEncryptAscii.Text, 1);
+                                bFirstKey = true;
 								Global.RequestKey = false;
 								NumChanges = 0;
-								ini_File = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
 							}
 						}
+                        rClient.Preferences.EncryptPW = rClient.Common.EncryptAndCheck(txtEncryptAscii.Text);
 					}
 				}
                 rClient.Preferences.EncryptPW = rClient.Common.EncryptAndCheck(txtEncryptAscii.Text);
@@ -350,6 +351,11 @@ namespace rClient
 
 				if(bRecovery == false)
 				{
+					if(bFirstKey)
+					{
+						CreateEscrow(txtEncryptAscii.Text, 1);
+						ini_File = new INIFile(Common.AppendBS(Global.ClientDB) + Common.AppendBS("Culture") + Global.strCulture + ".ini");
+					}
 					if(NumChanges > 0)
 					{
                         // The escrow takes the plain text from the box, not the encrypted stored
@@ -394,7 +400,7 @@ namespace rClient
 					nKeyChanges++;
                     // Encrypted value was Null or sValue was Empty
 				}
-				else if(vField == Common.EncryptAndCheck(sValue))
+				else if(object.Equals(vField, Common.EncryptAndCheck(sValue)))
 				{
 					// No Changes - Do Nothing
 				}

@@ -555,6 +555,36 @@ public class ScheduleTests : IDisposable
     }
 
     [Fact]
+    public void Preferences_Apply_KeepsTheFirstAndLastName()
+    {
+        new DBModule().update_Data("UPDATE [Preferences] SET [Firstname] = 'John', [Lastname] = 'Smith'");
+        DBModule.LoadPreferences();
+        frmpreferences f = Open<frmpreferences>();
+        foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
+            Get<TextBox>(f, v.Item1).Text = v.Item2;
+        Assert.Contains(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)), t => t.StartsWith("Preferences Saved"));
+        DataRow row = new DBModule().get_Data("SELECT [Firstname], [Lastname] FROM [Preferences]").Rows[0];
+        Assert.Equal(new[] { "John", "Smith" }, new[] { Convert.ToString(row[0]), Convert.ToString(row[1]) });
+    }
+
+    [Fact]
+    public void Preferences_FirstKey_OffersTheKeyFile_EscrowHoldsTheSavedKeyAndLogin()
+    {
+        new DBModule().update_Data("UPDATE [Preferences] SET [EncryptPW] = ''");
+        DBModule.LoadPreferences();
+        Open<frmRbclient>();   // the key file is the main window's (CreateEscrow)
+        frmpreferences f = Open<frmpreferences>();
+        foreach (var v in new[] { ("txtAccountGroup", "group1"), ("txtCommandPort", "21"), ("txtBandWidth", "0"), ("txtStoreNameChars", "20") })
+            Get<TextBox>(f, v.Item1).Text = v.Item2;
+        Get<TextBox>(f, "txtEncryptAscii").Text = "firstkey12345678";
+        List<string> texts = Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Assert.Contains(texts, t => t.Contains("Would you like to create an emergency Key File containing this key?"));
+        string recovery = File.ReadAllText(Path.Combine(dir, "Recover.clr"));
+        Assert.Contains("Encryption Key (ASCII):  firstkey12345678", recovery);
+        Assert.Contains("Username:  alice", recovery);
+    }
+
+    [Fact]
     public void Preferences_BlowfishKeyLengthCancelled_KeepsTheKey()
     {
         frmpreferences f = Open<frmpreferences>();
