@@ -225,9 +225,9 @@ namespace rClient
 
         [DllImport("rbcardes32.DLL", EntryPoint = "CARRENCRYPT")]
         private static extern int CARRENCRYPT(
-        [MarshalAs(UnmanagedType.I1)] int carrickHandle,
+        [MarshalAs(UnmanagedType.I4)] int carrickHandle,
         string inputBuffer, string outputBuffer,
-        [MarshalAs(UnmanagedType.I1)] int numberOfBlocks
+        [MarshalAs(UnmanagedType.I4)] int numberOfBlocks
         );
 
         #endregion
