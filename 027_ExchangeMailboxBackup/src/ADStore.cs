@@ -194,7 +194,7 @@ namespace Exchange.Mailbox.Backup
             {
                 string dn = result.Properties["distinguishedName"][0].ToString();
                 Uri uri=new Uri( root.Path);
-                string fromPath = root.Path.Replace(uri.PathAndQuery, "");
+                string fromPath = root.Path.Replace(Uri.UnescapeDataString(uri.PathAndQuery), "");
                 return new Uri(fromPath + "/" + dn);
             }
             return null;
