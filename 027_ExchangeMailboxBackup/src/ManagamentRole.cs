@@ -12,7 +12,7 @@ namespace Exchange.Mailbox.Backup
         {
             // The member name is read exactly as spelled here; a result without that member fails
             // at construction.
-            Indentity = (string)ob.Members["Indentity"].Value;
+            Indentity = (string)ob.Members["Identity"].Value;
         }
     }
 }
