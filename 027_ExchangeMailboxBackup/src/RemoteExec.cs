@@ -1068,6 +1068,7 @@ namespace Exchange.Mailbox.Backup
                     {
                         sb.Append(error.Exception.Message);
                     }
+                    m_ExchangePS.Streams.Error.Clear();
                     throw new System.Exception(sb.ToString());
                 }
                 return results;
@@ -1078,9 +1079,21 @@ namespace Exchange.Mailbox.Backup
                 throw;
             }
         }
-        private PSCommand ParseCommand(string commandLine)
+        // each segment of a pipeline is parsed on to the same command
+        private PSCommand ParseCommand(string commandLine, PSCommand command = null)
         {
-            PSCommand command = new PSCommand();
+            if (command == null)
+            {
+                command = new PSCommand();
+            }
+            if (commandLine.Contains("|"))
+            {
+                foreach (string segment in commandLine.Split('|'))
+                {
+                    ParseCommand(segment.Trim(), command);
+                }
+                return command;
+            }
 
 
             int index1 = commandLine.IndexOf(" ");
@@ -1100,6 +1113,10 @@ namespace Exchange.Mailbox.Backup
                 if (commandLine.Contains("Get-MailboxFolderStatistics"))
                 {
                     command.AddArgument(scommandLine.Trim().Replace("\"", ""));
+                }
+                else if (commandLine.StartsWith("Select-Object"))
+                {
+                    command.AddArgument(scommandLine.Replace(" ", "").Split(','));
                 }
                 else
                 {
@@ -1183,7 +1200,7 @@ namespace Exchange.Mailbox.Backup
                                 string strOrgsubarry = commandSplit[ValueCount].Replace("\"","'");
                                 string[] subarry1 = strOrgsubarry.Trim().Split(new char[] { ' ' });
 
-                                if (subarry1[0].ToString().ToLower() == "filepath" || subarry1[0].ToString().ToLower() == "includefolders")
+                                if (subarry1[0].ToString().ToLower() == "filepath" || subarry1[0].ToString().ToLower() == "includefolders" || subarry1[0].ToString().ToLower() == "excludefolders")
                                 {
                                     Count = ValueCount - 1;
                                     break;
@@ -1318,7 +1335,7 @@ namespace Exchange.Mailbox.Backup
             {
                 WaitForPs(m_PowershellPS);
                 m_PowershellPS.Commands.Clear();
-                m_PowershellPS.AddCommand(command);
+                m_PowershellPS.AddScript(command);
                 Collection<PSObject> results = m_PowershellPS.Invoke();
                 if (m_PowershellPS.Streams.Error.Count > 0)
                 {               

@@ -81,6 +81,16 @@ namespace ExchangeMailboxBackup.Tests
         }
 
         [Fact]
+        public void ExportAfterAFailedOneSucceeds()
+        {
+            RBExch2010.session s = Export("Nobody", Path.Combine(root, "temp", "Nobody"));
+            Assert.True(s.hasBackupErrors);
+            s.StartBackup("Alice", Path.Combine(root, "temp", "Alice"));
+            for (int i = 0; i < 10 && s.isBackupRunning() && !s.hasBackupErrors; i++) { }
+            Assert.True(s.isBackupSuccess());
+        }
+
+        [Fact]
         public void ImportRequestRestoresMailbox()
         {
             Assert.True(Export("Bob", Path.Combine(root, "temp", "Bob")).isBackupSuccess());
