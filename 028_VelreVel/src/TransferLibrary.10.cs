@@ -76,12 +76,11 @@ namespace VelreVel
                         {
                             try
                             {
-                                // The date is parsed with the current culture and sent as text. In
-                                // this custom pattern "/", ":" and "tt" take the current culture's
-                                // separators and AM/PM designator, and SQL Server must read the
-                                // result back as a date. An empty DateStamp throws and skips the
+                                // The date is parsed with the current culture and sent as a
+                                // DateTime value, so SQL Server does not parse any date text.
+                                // An empty DateStamp throws and skips the
                                 // insert.
-                                DBCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(objDTtransfer.Rows[count]["DateStamp"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                                DBCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(objDTtransfer.Rows[count]["DateStamp"].ToString()));
 
                                 // An empty cell, including DBNull (whose ToString is ""), is
                                 // stored as 0. Non-numeric text throws FormatException, which the
@@ -196,9 +195,9 @@ namespace VelreVel
                                 DBCmd.Parameters.AddWithValue("@BackupLocation", objDTtransfer.Rows[count]["BackupLocation"].ToString());
                                 DBCmd.Parameters.AddWithValue("@DependentFolder", objDTtransfer.Rows[count]["DependentFolder"].ToString());
                                 DBCmd.Parameters.AddWithValue("@DependentSN", objDTtransfer.Rows[count]["DependentSN"].ToString());
-                                // ModifiedDate follows the same culture-dependent text format as
+                                // ModifiedDate is sent as a DateTime value, like
                                 // DateStamp.
-                                DBCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(objDTtransfer.Rows[count]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                                DBCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(objDTtransfer.Rows[count]["ModifiedDate"].ToString()));
 
                                 if (objDTtransfer.Rows[count]["PatchResult"].ToString() == "")
                                 {
@@ -291,6 +290,7 @@ namespace VelreVel
                                 WriteLogFile("Excp(InsertPrimaryCatalogforServerTransfer_SQL()). Ex -- " + Ex.Message.ToString(), 0, 1);
                                 WriteLogFile("InsertPrimaryCatalogforServerTransfer_SQL() --> Trans. ConnectionString : " + ConnectionStringForLog(sTransConnectionString), 0, 1);
                                 WriteLogFile("InsertPrimaryCatalogforServerTransfer_SQL() --> Query : " + strQ, 0, 1);
+                                return false;
                             }
                         }
 
@@ -306,8 +306,8 @@ namespace VelreVel
                             WriteLogFile("Excp(InsertPrimaryCatalogforServerTransfer_SQL(con.Close)). Exx -- " + Ex.Message.ToString(), 0, 1);
                         }
 
-                        // True means the batch had rows and a command was attempted. A failed
-                        // insert is logged above but does not change this result.
+                        // True means the row was inserted; a failed insert is logged above and
+                        // returns false.
                         return true;
                     }
                     else
