@@ -101,10 +101,9 @@ namespace VelreVel
                     string stext = string.Empty;
                     string sExt = string.Empty;
                     stext = sExtension.Replace("/", "");
-                    // Slashes are stripped and the first three characters kept, so "/txt/" becomes
-                    // "txt". Fewer than three characters left, as with "a/", makes Substring
-                    // throw. The outer catch then logs it and returns false without writing a row.
-                    sExt = stext.Substring(0,3).ToString();
+                    // Slashes are stripped and at most the first three characters kept, so
+                    // "/txt/" becomes "txt" and "a/" becomes "a".
+                    sExt = stext.Substring(0, Math.Min(3, stext.Length)).ToString();
 
                     // Status is always written as 1 for a new audit row.
                     sSQL = @"INSERT INTO [BackupAuditLog] ([DateStamp], [SetNameID], [Extension], [File], [Filename], [Exception], [ExcepCode], [Status]) Values ('" +
@@ -171,12 +170,12 @@ namespace VelreVel
                     string stext = string.Empty;
                     string sExt = string.Empty;
                     stext = sExtension.Replace("/", "");
-                    sExt = stext.Substring(0,3).ToString();
+                    sExt = stext.Substring(0, Math.Min(3, stext.Length)).ToString();
 
                     // The N prefixes keep non-ASCII file names and messages intact in SQL Server
                     // nvarchar columns.
                     sSQL = @"INSERT INTO [BackupAuditLog] ([DateStamp], [SetNameID], [Extension], [File], [Filename], [Exception], [ExcepCode], [Status]) Values ('" +
-                          System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt") + "'," + SetID + ",'" + EscapeSql(sExt) + "',N'" + sFile.Replace("'", "''") + "',N'" +
+                          System.DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'," + SetID + ",'" + EscapeSql(sExt) + "',N'" + sFile.Replace("'", "''") + "',N'" +
                           sFileName.Replace("'", "''") + "',N'" + sErrorMessage.Replace("'", "''") + "'," + sErrorCode + ", 1)";
 					if (strNpLog == "True" || strNpLog == "Trans")
 					{
