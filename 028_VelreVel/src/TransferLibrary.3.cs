@@ -84,15 +84,15 @@ namespace VelreVel
                                 // values.
                                 WriteLogFile("InsertPrimaryCatalogforTransBatch_SQL() --> query : " + strCatalogQuery, 0, 1);
                             }
+                            bool bRowInserted = false;
                             using (SqlCommand command = new SqlCommand(strCatalogQuery, connection))
                             {
                                 try
                                 {
-                                    // The date is sent as text in a fixed month-first, 12-hour
-                                    // format with AM/PM, and the server converts it back. An empty
-                                    // or unparsable staged date throws here, so the row is logged
-                                    // and skipped.
-                                    command.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dtPrimaryCatalog.Rows[i]["DateStamp"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    // The date is sent as a DateTime value, so the server parses
+                                    // no date text. An empty or unparsable staged date throws
+                                    // here, so the row is logged and skipped.
+                                    command.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dtPrimaryCatalog.Rows[i]["DateStamp"].ToString()));
                                     // A DBNull column renders as "" through ToString, so null
                                     // numeric fields are stored as 0. Non-numeric text throws in
                                     // Convert and skips the row the same way.
@@ -198,7 +198,7 @@ namespace VelreVel
                                     command.Parameters.AddWithValue("@BackupLocation", dtPrimaryCatalog.Rows[i]["BackupLocation"].ToString());
                                     command.Parameters.AddWithValue("@DependentFolder", dtPrimaryCatalog.Rows[i]["DependentFolder"].ToString());
                                     command.Parameters.AddWithValue("@DependentSN", dtPrimaryCatalog.Rows[i]["DependentSN"].ToString());
-                                    command.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dtPrimaryCatalog.Rows[i]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
+                                    command.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dtPrimaryCatalog.Rows[i]["ModifiedDate"].ToString()));
                                     if (dtPrimaryCatalog.Rows[i]["PatchResult"].ToString() == "")
                                     {
                                         command.Parameters.AddWithValue("@PatchResult", 0);
@@ -249,6 +249,7 @@ namespace VelreVel
                                         command.CommandTimeout = intCommandTimeOut;
                                         command.ExecuteNonQuery();
                                     }
+                                    bRowInserted = true;
                                     // Disposal errors are only logged, so a row that was already
                                     // inserted still counts as moved.
                                     try
@@ -281,7 +282,7 @@ namespace VelreVel
                             }
 
                             //Delete Catalog_Temp
-                            if (!DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtPrimaryCatalog.Rows[i]["ID"].ToString())))
+                            if (bRowInserted && !DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtPrimaryCatalog.Rows[i]["ID"].ToString())))
                             {
                                 DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtPrimaryCatalog.Rows[i]["ID"].ToString()));
                             }
