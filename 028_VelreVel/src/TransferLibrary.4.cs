@@ -107,6 +107,7 @@ namespace VelreVel
                         string sMessage = "Failed to establish connection to the server, Error: " + sFTPError + "\n";
                         sMessage += "Would you like to try the connection again? \n";
 
+                        bDone = true;
                         if (bDone)
                         {
                             WriteLogFile("Failed to establish connection to the server, Error: " + sFTPError.ToString(), 0, 1);
@@ -361,7 +362,7 @@ namespace VelreVel
                                 ST_ServerQuotaError = "";
                             }
                             if (strNpLog == "True" || strNpLog == "Trans")
-                                WriteLogFile("ConnectToServer(). --> welcomMess : " + strWWW.ToString(), 0, 1);
+                                WriteLogFile("ConnectToServer(). --> welcomMess : " + strWWW, 0, 1);
 
                             if (strWWW != null)
                             {
@@ -449,7 +450,7 @@ namespace VelreVel
                                         }
                                     }
                                     if (strNpLog == "True" || strNpLog == "Trans")
-                                        WriteLogFile("ConnectToServer(). --> sEncryptedName : " + sEncryptedName.ToString(), 0, 1);
+                                        WriteLogFile("ConnectToServer(). --> sEncryptedName : ********", 0, 1);
 
                                     sEncryptedPass = LibObj.stringEncrypt(sFinalPassword, Convert.ToString(lngOrgEncrypKey));
 
@@ -458,7 +459,7 @@ namespace VelreVel
                                         WriteLogFile("ConnectToServer(). --> sEncryptedPass : ********", 0, 1);
                                         WriteLogFile("ConnectToServer(). --> itPosKey : 1", 0, 1);
                                     }
-                                    Login(strURL, intPort, sEncryptedName, sEncryptedPass, sAccount, ref bOKToRun);
+                                    bStatus = Login(strURL, intPort, sEncryptedName, sEncryptedPass, sAccount, ref bOKToRun);
                                 }
                                 else
                                 {
@@ -493,7 +494,7 @@ namespace VelreVel
                                             }
                                         }
                                         if (strNpLog == "True" || strNpLog == "Trans")
-                                            WriteLogFile("ConnectToServer(). --> sFinalLogin : " + sFinalLogin.ToString(), 0, 1);
+                                            WriteLogFile("ConnectToServer(). --> sFinalLogin : ********", 0, 1);
 
                                         sFinalPassword = LibObj.stringEncrypt(sFinalPassword, Convert.ToString(lngOrgEncrypKey));
 
@@ -502,13 +503,13 @@ namespace VelreVel
                                             WriteLogFile("ConnectToServer(). --> sFinalPassword : ********", 0, 1);
                                             WriteLogFile("ConnectToServer(). --> itPosKey : 2", 0, 1);
                                         }
-                                        Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
+                                        bStatus = Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
                                     }
                                     else if (itPosKey < 0)
                                     {
                                         if (strNpLog == "True" || strNpLog == "Trans")
                                             WriteLogFile("ConnectToServer(). --> itPosKey : 3", 0, 1);
-                                        Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
+                                        bStatus = Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
                                     }
                                 }
                             }
@@ -517,7 +518,7 @@ namespace VelreVel
                                 if (strNpLog == "True" || strNpLog == "Trans")
                                     WriteLogFile("ConnectToServer(). --> itPosKey : 4", 0, 1);
 
-                                Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
+                                bStatus = Login(strURL, intPort, sFinalLogin, sFinalPassword, sAccount, ref bOKToRun);
                             }
                         }
                         else
@@ -535,7 +536,7 @@ namespace VelreVel
                             if (strNpLog == "True" || strNpLog == "Trans")
                                 WriteLogFile("ConnectToServer(). --> itPosKey : 5", 0, 1);
 
-                            Login(strURL, intPort, sFinalLogin, sFinalPassword);
+                            bStatus = Login(strURL, intPort, sFinalLogin, sFinalPassword);
                         }
                     }
                     else
@@ -557,15 +558,19 @@ namespace VelreVel
                         if (strNpLog == "True" || strNpLog == "Trans")
                             WriteLogFile("ConnectToServer(). --> itPosKey : 6", 0, 1);
 
-                        Login(strURL, intPort, sFinalLogin, sFinalPassword);
+                        bStatus = Login(strURL, intPort, sFinalLogin, sFinalPassword);
                     }
 
                     sFTPDirectory = "/";
 
-                    if (sFTPDirectory != "")
+                    if (bStatus && sFTPDirectory != "")
                     {
                         bStatus = true;
                         intConnectAttempt = 0;
+                    }
+                    else
+                    {
+                        sFTPError = string.IsNullOrEmpty(TC_ServerQuotaError) ? "Login failed." : TC_ServerQuotaError;
                     }
                 }
 
@@ -996,7 +1001,7 @@ namespace VelreVel
                 {
                     if (sReply.StartsWith("\r"))
                     {
-                        rcode = sReply.Substring(3, 3);
+                        rcode = sReply.Substring(2, 3);
                     }
                     else
                     {

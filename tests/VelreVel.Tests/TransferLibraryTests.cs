@@ -101,6 +101,25 @@ namespace VelreVel.Tests
             Assert.Equal("334 Trial Expired.", t.ST_ServerQuotaError);
             Assert.Equal("334 Trial Expired.", t.TC_ServerQuotaError);
         }
+
+        [Fact]
+        public void RefusedLoginIsNotReportedAsConnected()
+        {
+            Assert.False(NewTransfer("wrong").ConnectFTP());
+            SetAccount("TrialExpired");
+            Assert.False(NewTransfer().ConnectFTP());
+        }
+
+        [Fact]
+        public void LoginTokenStaysOutOfTheLog()
+        {
+            Put("BackupSetUp.ini", "[NGClient]\r\nToken=tok4711\r\n");
+            TransferLibrary t = NewTransfer();
+            t.ST_WKey = true;
+            Assert.True(t.ConnectFTP());
+            Assert.DoesNotContain("tok4711", Log);
+            Assert.Contains("sEncryptedName : ********", Log);
+        }
    
         [Fact]
         public void UploadResumesAfterPartialRemoteFile()
