@@ -175,8 +175,8 @@ namespace VelreVel
             {
                 return false;
             }
-            // Stays true on every path except the catch block once the retry limit is reached.
-            // This includes a failed reconnect in the else branch below.
+            // Stays true unless the retry limit is reached in the catch block, a nested attempt
+            // fails, or the reconnect in the else branch below fails.
             bool bSuccessfulComplete = true;
             try
             {
@@ -276,6 +276,7 @@ namespace VelreVel
                     {
                         WriteLogFile("RetryTransferFiletoServer(). --> Re-try failed.", (int)eLoggingPriority.ltMEDIUM, 1);
                         WriteLogFile("RetryTransferFiletoServer(). File : " + sFile.ToString(), (int)eLoggingPriority.ltMEDIUM, 1);
+                        bSuccessfulComplete = false;
                     }
                 }
             }
@@ -290,10 +291,9 @@ namespace VelreVel
                 // decides whether another attempt is made from here.
                 if (mlngFileRetryCNT < FTPFileRetry)
                 {
-                    // The nested attempt runs before the counter is adjusted below. Its result is
-                    // not used, so this branch leaves bSuccessfulComplete true whatever the nested
-                    // attempt returns.
-                    RetryTransferFiletoServer(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename);
+                    // The nested attempt runs before the counter is adjusted below. Its result
+                    // becomes the result of this call.
+                    bSuccessfulComplete = RetryTransferFiletoServer(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename);
                     if (exp.Message.ToString().Contains("150 Opening Binary mode data connection"))
                     {
                         // For these known connection messages the count is lowered by one so the
@@ -385,7 +385,7 @@ namespace VelreVel
 
         /// <summary>
         /// Uploads the file again and compares the server size with lngTraPrepSize, repeating until
-        /// they match or an exception exhausts FTPFileRetry. The counters are the same fields that
+        /// they match or the retry count reaches FTPFileRetry. The counters are the same fields that
         /// RetryTransferFiletoServer uses.
         /// </summary>
         private bool RetryIntegrityFailedFiles(string sFile, string sSubFolder, string sDestFileName, int Throttle, int Timeout, string sOrgFilename, long lngTraPrepSize)
@@ -398,15 +398,11 @@ namespace VelreVel
                     return false;
                 }
                 // A positive intIntegrityMaxRetry replaces mlngFTPFileRetry for the rest of the
-                // run and keeps the current retry count. Zero or less resets the count, so the
-                // first attempt below logs as 1.
+                // run. The retry count goes on from the caller's value (StartTransfer sets it to 0
+                // for each file), so nested attempts count against the limit.
                 if (intIntegrityMaxRetry > 0)
                 {
                     mlngFTPFileRetry = intIntegrityMaxRetry;
-                }
-                else
-                {
-                    mlngFileRetryCNT = 0;
                 }
                 mlngFileRetryCNT = mlngFileRetryCNT + 1;
                 if (FTPFileRetryAfter > 0)
@@ -495,10 +491,10 @@ namespace VelreVel
                             }
                             catch (Exception e) { }
                         }
-                        // A size mismatch re-enters with the same arguments. Each entry sleeps
-                        // FTPFileRetryAfter seconds and adds one to mlngFileRetryCNT; the count is
-                        // compared with FTPFileRetry only in the catch block.
-                        RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
+                        // A size mismatch re-enters with the same arguments while the count is
+                        // below FTPFileRetry. Each entry sleeps FTPFileRetryAfter seconds and adds
+                        // one to mlngFileRetryCNT; the nested result becomes this call's result.
+                        bSuccessfulComplete = mlngFileRetryCNT < FTPFileRetry && RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
                     }
 
                     if (strNpLog == "True" || strNpLog == "Trans")
@@ -555,13 +551,14 @@ namespace VelreVel
                                 }
                                 catch (Exception e) { }
                             }
-                            RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
+                            bSuccessfulComplete = mlngFileRetryCNT < FTPFileRetry && RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
                         }
                     }
                     else
                     {
                         WriteLogFile("RetryIntegrityFailedFiles(). --> Re-try failed.", (int)eLoggingPriority.ltMEDIUM, 1);
                         WriteLogFile("RetryIntegrityFailedFiles(). File : " + sFile.ToString(), (int)eLoggingPriority.ltMEDIUM, 1);
+                        bSuccessfulComplete = false;
                     }
                 }
             }
@@ -572,10 +569,11 @@ namespace VelreVel
                     return false;
                 }
                 // This follows the same rule as RetryTransferFiletoServer: the nested attempt runs
-                // first, its result is not used, and connection messages then give back one count.
+                // first, its result becomes this call's result, and connection messages then give
+                // back one count.
                 if (mlngFileRetryCNT < FTPFileRetry)
                 {
-                    RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
+                    bSuccessfulComplete = RetryIntegrityFailedFiles(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename, lngTraPrepSize);
                     if (exp.Message.ToString().Contains("150 Opening Binary mode data connection"))
                     {
                         mlngFileRetryCNT = mlngFileRetryCNT - 1;
@@ -910,13 +908,14 @@ namespace VelreVel
                 {
                     WriteLogFile("Ftp is connected!", (int)eLoggingPriority.ltMEDIUM, 1);
                 }
-                // The result of VerifyServer is not used. On this path the method returns true.
-                VerifyServer(AppendFS(sFTPDirectory, sSubFolder) + sDestFileName, lngTraPrepSize);
+                // On this path the method returns whether the server size matches lngTraPrepSize.
+                bSuccessfulComplete = VerifyServer(AppendFS(sFTPDirectory, sSubFolder) + sDestFileName, lngTraPrepSize) == lngTraPrepSize;
 
             }
             catch (Exception exp)
             {
-                // Any exception is logged and returns true unless the backup was cancelled.
+                // Any exception is logged and returns false.
+                bSuccessfulComplete = false;
                 WriteLogFile("Excp(RetryIntegrityFailedFileswithOldClient). Ex : " + exp.Message.ToString(), (int)eLoggingPriority.ltMEDIUM, 1);
                 if (BackupProgressStatus == "Cancel")
                 {

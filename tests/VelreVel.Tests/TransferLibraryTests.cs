@@ -190,6 +190,8 @@ namespace VelreVel.Tests
         // Catalog_Temp; TransferProcess uploads them and moves their rows into the catalog. Rows 1..rows, files only
         // for the rows in prepared; during runs while the upload loop does.
         Action<TransferLibrary> during;
+        // runs once the batch and its files are in place, before the connection
+        Action<TransferLibrary> setup;
 
         TransferLibrary Batch(int rows, params int[] prepared)
         {
@@ -211,6 +213,7 @@ namespace VelreVel.Tests
             t.SR_TempDBLocation = dbFolder;
             t.SR_TempDBName = "Batch1.mdb";
             t.SR_TemPath = cache;
+            if (setup != null) setup(t);
             // 10 bytes a second while during runs: S2 takes two seconds
             if (during != null) t.Throttle = 10;
             Assert.True(t.ConnectFTP());
@@ -253,6 +256,44 @@ namespace VelreVel.Tests
             DataRow ex = Query(Path.Combine(client, "backup.mdb"), "SELECT [Filename], [Exception], [ExcepCode] FROM [BackupAuditLog]").Rows.Cast<DataRow>().Single();
             Assert.Equal(@"C:\data\f1.txt FILE NOT EXIST IN TEMP LOCATION. 404", ex[0] + " " + ex[1] + " " + ex[2]);
             Assert.Equal(1, t.FilesTransferred);
+        }
+
+        [Fact]
+        public void UploadThatKeepsFailingIsNotCatalogued()
+        {
+            // a folder where the store file should go: every upload of it fails
+            Directory.CreateDirectory(Path.Combine(storage, "alice", "set1", "S1.rbz"));
+            setup = t =>
+            {
+                t.FTPFileRetry = 2;
+                t.FTPFileRetryAfter = 0;
+                t.ST_VerifyFileinServer = false;
+            };
+            TransferLibrary tl = Batch(1, 1);
+            Assert.Equal(0, Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName] FROM [Catalog]").Rows.Count);
+            Assert.True(File.Exists(Path.Combine(work, "cache", "set1", "S1.rbz")));
+            Assert.Equal(0, tl.FilesTransferred);
+        }
+
+        [Fact]
+        public void IntegrityRetryOfASizeThatNeverMatchesEnds()
+        {
+            // the prepared file is 15 bytes, its row says 10: the server size never matches
+            setup = t =>
+            {
+                File.WriteAllText(Path.Combine(work, "cache", "set1", "S1.rbz"), new string('y', 15));
+                t.ST_OverrideNGTransfer = true;
+                t.bOverrideTransfer = true;
+                t.ST_IntegrityMaxRetry = 0;
+                t.FTPFileRetry = 2;
+                t.FTPFileRetryAfter = 0;
+            };
+            TransferLibrary tl = Batch(1, 1);
+            Assert.Equal(0, Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName] FROM [Catalog]").Rows.Count);
+            DataRow ex = Query(Path.Combine(client, "backup.mdb"), "SELECT [Exception], [ExcepCode] FROM [BackupAuditLog]").Rows.Cast<DataRow>().Single();
+            Assert.Equal("FILE NOT TRANSFERRED. Maximum retry count reached (2 out of 2) 604", ex[0] + " " + ex[1]);
+            Assert.False(File.Exists(Path.Combine(storage, "alice", "set1", "S1.rbz")));
+            Assert.Equal(0, tl.FilesTransferred);
         }
     }
 }
