@@ -177,11 +177,15 @@ namespace VelreVel
                             catch (Exception ex)
                             {
                                 // Only this exact message text makes it retry from MDBPath. Any
-                                // other start failure is swallowed, and polling still begins.
+                                // other start failure is rethrown, so polling does not begin.
                                 if (ex.Message.ToString() == "The system cannot find the file specified")
                                 {
                                     string sBasePath = AppendBS(MDBPath) + "velreVel.exe";
                                     System.Diagnostics.Process.Start(sBasePath, "");
+                                }
+                                else
+                                {
+                                    throw;
                                 }
                             }
                         }
@@ -190,10 +194,10 @@ namespace VelreVel
 
                         System.Threading.Thread.Sleep(2000);
 
-                        // The loop repeats only while IsTransferCompleted is "True" and
-                        // TransferStatus is "Error" or "Completed". Any other combination,
-                        // including empty values before the helper writes anything, ends it after
-                        // one pass and one 1 s sleep.
+                        // The loop repeats, with a 1 s sleep per pass, until IsTransferCompleted is
+                        // "True" and TransferStatus is "Error" or "Completed". Any other combination,
+                        // including empty values before the helper writes anything, keeps it
+                        // waiting.
                         do 
                         {
                             IsTraCom = INIFile.IniReadValue("Transfer", "IsTransferCompleted");
@@ -221,7 +225,7 @@ namespace VelreVel
                             WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraStat : " + sTraStat.ToString(), 0, 1);
                             WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraByte : " + sTraByte.ToString(), 0, 1);
                             WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraErrMsg : " + sTraErrMsg.ToString(), 0, 1);
-                        } while (IsTraCom == "True" && (sTraStat == "Error" || sTraStat == "Completed"));
+                        } while (!(IsTraCom == "True" && (sTraStat == "Error" || sTraStat == "Completed")));
 
                         WriteLogFile("Calling RetryIntegrityFailedFileswithOldClient(). Step 5", 0, 1);
                         WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> Do While End.", 0, 1);
@@ -229,8 +233,7 @@ namespace VelreVel
                         WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> IsTraCom : " + IsTraCom.ToString(), 0, 1);
 
                         // Only "Completed" and "Error" produce a result here. Any other status
-                        // skips both branches and reaches the code after the size check, so the
-                        // method ends with retryResult still true.
+                        // skips both branches and returns false, as the transfer is unconfirmed.
                         if (sTraStat == "Completed")
                         {
                             WriteLogFile("Calling RetryIntegrityFailedFileswithOldClient(). Step 6", 0, 1);
@@ -267,6 +270,8 @@ namespace VelreVel
                             
                             return false;
                         }
+
+                        return false;
                     }
                     else
                     {
@@ -365,6 +370,10 @@ namespace VelreVel
                                         string sBasePath = AppendBS(MDBPath) + "velreVel.exe";
                                         System.Diagnostics.Process.Start(sBasePath, "");
                                     }
+                                    else
+                                    {
+                                        throw;
+                                    }
                                 }
                             }
                             System.Threading.Thread.Sleep(2000);
@@ -396,7 +405,7 @@ namespace VelreVel
                                 WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraStat : " + sTraStat.ToString(), 0, 1);
                                 WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraByte : " + sTraByte.ToString(), 0, 1);
                                 WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> sTraErrMsg : " + sTraErrMsg.ToString(), 0, 1);
-                            } while (IsTraCom == "True" && (sTraStat == "Error" || sTraStat == "Completed"));
+                            } while (!(IsTraCom == "True" && (sTraStat == "Error" || sTraStat == "Completed")));
 
                             WriteLogFile("Calling RetryIntegrityFailedFileswithOldClient(). Step 5.", 0, 1);
                             WriteLogFile("RetryIntegrityFailedFileswithOldClient. " + "--> Do While End.", 0, 1);
@@ -436,6 +445,10 @@ namespace VelreVel
                                 WriteLogFile("RetryIntegrityFailedFileswithOldClient(). Err : " + sTraErrMsg.ToString(), 0, 1);
                                 retryResult = false;
                             }
+                            else
+                            {
+                                retryResult = false;
+                            }
                         }
                         else
                         {
@@ -446,6 +459,7 @@ namespace VelreVel
                     {
                         WriteLogFile("RetryIntegrityFailedFileswithOldClient(). " + "--> Re-try failed.", 0, 1);
                         WriteLogFile("RetryIntegrityFailedFileswithOldClient(). " + "File : " + sFile.ToString(), 0, 1);
+                        retryResult = false;
                     }
                 }
             }
@@ -461,7 +475,7 @@ namespace VelreVel
                 // counter changes below apply after that call has returned.
                 if (mlngFileRetryCNT < FTPFileRetry)
                 {
-                    RetryIntegrityFailedFileswithOldClient(sFile, sSubFolder, sDestFileName,
+                    retryResult = RetryIntegrityFailedFileswithOldClient(sFile, sSubFolder, sDestFileName,
                                                             Throttle, Timeout, sOrgFilename, lngTraPrepSize);
 
                     // Errors are matched by substring of the message. Data-connection and
@@ -668,7 +682,7 @@ namespace VelreVel
                     if  (ftpClnt.Connected) { DisConnectFTP(); }
                     
                     // If the session is still connected, the append runs on it. Otherwise one
-                    // reconnect is tried first. Either way the second Put uses append mode.
+                    // reconnect is tried first and the whole file is sent again with a plain Put.
                     if (ftpClnt.Connected) 
                     {
                         WriteLogFile("TransferFiletoServer(). " + "--> ftpClnt.Connected = True", 0, 1);
@@ -697,7 +711,7 @@ namespace VelreVel
                             
                             try
                             {
-                                ftpClnt.StoreType = Dart.PowerTCP.Ftp.StoreType.FtpAppend;
+                                ftpClnt.StoreType = Dart.PowerTCP.Ftp.StoreType.FtpPut;
                                 ftpClnt.Put(sFile, AppendBS(sSubFolder) + sDestFileName);
                                 return true;
                             }
@@ -832,6 +846,7 @@ namespace VelreVel
                     {
                         WriteLogFile("RetryTransferFiletoServer(). " + "--> Re-try failed.", 0, 1);
                         WriteLogFile("RetryTransferFiletoServer(). " + "File : " + sFile.ToString(), 0, 1);
+                        retryResult = false;
                     }
                 }
             }
@@ -839,7 +854,7 @@ namespace VelreVel
             {
                 if (mlngFileRetryCNT < FTPFileRetry)
                 {
-                    RetryTransferFiletoServer(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename);
+                    retryResult = RetryTransferFiletoServer(sFile, sSubFolder, sDestFileName, Throttle, Timeout, sOrgFilename);
                 }
                 else
                 {
