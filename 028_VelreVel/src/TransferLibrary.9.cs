@@ -282,9 +282,8 @@ namespace VelreVel
         /// <summary>
         /// Copies row number count of objDTtransfer into the main [Catalog] table. count must be a
         /// valid row index; an index outside the table throws and is caught at the outer handler,
-        /// returning false. The method also returns false when objDTtransfer is null or empty. Once
-        /// the connection is open it returns true, even if the insert itself failed and was only
-        /// logged.
+        /// returning false. The method also returns false when objDTtransfer is null or empty, or
+        /// when the insert itself fails; that failure is logged.
         /// </summary>
         private bool InsertPrimaryCatalogforServerTransfer_MDB(string sTransConnString, int count)
         {
@@ -523,10 +522,11 @@ namespace VelreVel
                                 WriteLogFile("Excp(InsertPrimaryCatalogforServerTransfer_MDB()). Ex -- " + exParse.Message.ToString());
                                 WriteLogFile("InsertPrimaryCatalogforServerTransfer_MDB() --> Trans. ConnString : " + sTransConnString);
                                 WriteLogFile("InsertPrimaryCatalogforServerTransfer_MDB() --> Query : " + sSQL);
+                                return false;
                             }
                         }
                         // Errors when closing the connection are logged and ignored, so the return
-                        // value reflects only whether there was a row to copy.
+                        // value reflects only whether the row was copied.
                         try
                         {
                             con.Close();
