@@ -176,8 +176,8 @@ namespace ScanLibrary
                                     if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
                                     {
                                         clsLog.WriteLog("After Update VSS[1] - : OriginalName = " + errItem.OriginalName.ToString(), 0, 2);
-                                        clsLog.WriteLog("After Update VSS[1] - : VssOriginalFilename = " + errItem.VssOriginalFilename.ToString(), 0, 2);
-                                        clsLog.WriteLog("After Update VSS[1] - : VssBackupFile = " + errItem.VssBackupFile.ToString(), 0, 2);
+                                        clsLog.WriteLog("After Update VSS[1] - : VssOriginalFilename = " + errItem.VssOriginalFilename, 0, 2);
+                                        clsLog.WriteLog("After Update VSS[1] - : VssBackupFile = " + errItem.VssBackupFile, 0, 2);
                                         clsLog.WriteLog("After Update VSS[1] - : VssBackupFileIndex = " + errItem.VssBackupFileIndex.ToString(), 0, 2);
                                         clsLog.WriteLog("After Update VSS[1] - : VssBackupFinished = " + errItem.VssBackupFinished.ToString(), 0, 2);
                                         clsLog.WriteLog("After Update VSS[1] - : EncryptedName = " + errItem.EncryptedName.ToString(), 0, 2);
@@ -299,8 +299,8 @@ namespace ScanLibrary
                                     if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
                                     {
                                         clsLog.WriteLog("After Update VSS[2] - : OriginalName = " + errItem.OriginalName.ToString(), 0, 2);
-                                        clsLog.WriteLog("After Update VSS[2] - : VssOriginalFilename = " + errItem.VssOriginalFilename.ToString(), 0, 2);
-                                        clsLog.WriteLog("After Update VSS[2] - : VssBackupFile = " + errItem.VssBackupFile.ToString(), 0, 2);
+                                        clsLog.WriteLog("After Update VSS[2] - : VssOriginalFilename = " + errItem.VssOriginalFilename, 0, 2);
+                                        clsLog.WriteLog("After Update VSS[2] - : VssBackupFile = " + errItem.VssBackupFile, 0, 2);
                                         clsLog.WriteLog("After Update VSS[2] - : VssBackupFileIndex = " + errItem.VssBackupFileIndex.ToString(), 0, 2);
                                         clsLog.WriteLog("After Update VSS[2] - : VssBackupFinished = " + errItem.VssBackupFinished.ToString(), 0, 2);
                                         clsLog.WriteLog("After Update VSS[2] - : EncryptedName = " + errItem.EncryptedName.ToString(), 0, 2);
@@ -703,6 +703,7 @@ namespace ScanLibrary
                 if (!bAppended)
                 {
                     clsLog.WriteLog("(AppendCatalog error)" + dbMod.LastError, 0, 2);
+                    return false;
                 }
                 else
                 {
