@@ -11,11 +11,18 @@ namespace ScanLibrary
     public partial class ScanEngine
     {
         #region MultiProcessor
+        private readonly object oMPListLock = new object();
+
         private void ParallelProcess()
         {
             try
             {
-                IntFileProcess++;
+                var iFileIndex = IntFileProcess;
+                lock (oMPListLock)
+                {
+                    IntFileProcess++;
+                    iFileIndex = IntFileProcess;
+                }
 
                 sMPStatus = "Running";
 
@@ -70,18 +77,21 @@ namespace ScanLibrary
                     if (!(this.sBackupProgressStatus == "Pause" || this.bIsPausePrepration))
                     {
                         ScanLibrary.cFile currItem = new ScanLibrary.cFile();
-                        currItem = (ScanLibrary.cFile)(arrCompItems[IntFileProcess]);
+                        currItem = (ScanLibrary.cFile)(arrCompItems[iFileIndex]);
                         System.Threading.Thread.Sleep(10);
 
-                        if (!slstMPProcessingFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                        lock (oMPListLock)
                         {
+                            if (!slstMPProcessingFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                            {
 
-                            slstMPProcessingFiles.Add(currItem.OriginalName.ToString());
-                        }
-                        else
-                        {
-                            // already processed
-                            return;
+                                slstMPProcessingFiles.Add(currItem.OriginalName.ToString());
+                            }
+                            else
+                            {
+                                // already processed
+                                return;
+                            }
                         }
                         if (currItem.CompressionCompleted && currItem.VssBackupRequired && currItem.VssBackupFinished)
                         {
@@ -132,9 +142,12 @@ namespace ScanLibrary
                             clsLog.WriteLog("[Debug-Prep] - ParallelProcess: currItem.OriginalSize --> " + currItem.OriginalSize.ToString(), 0, 2);
                         }
 
-                        if (!slstMPProcessedFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                        lock (oMPListLock)
                         {
-                            slstMPProcessedFiles.Add(currItem.OriginalName.ToString());
+                            if (!slstMPProcessedFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                            {
+                                slstMPProcessedFiles.Add(currItem.OriginalName.ToString());
+                            }
                         }
 
                         if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
@@ -161,7 +174,12 @@ namespace ScanLibrary
         {
             try
             {
-                IntFileProcess++;
+                var iFileIndex = IntFileProcess;
+                lock (oMPListLock)
+                {
+                    IntFileProcess++;
+                    iFileIndex = IntFileProcess;
+                }
 
                 sMPStatus = "Running";
 
@@ -215,17 +233,20 @@ namespace ScanLibrary
                     if (!(this.sBackupProgressStatus == "Pause" || this.bIsPausePrepration))
                     {
                         ScanLibrary.cFile currItem = new ScanLibrary.cFile();
-                        currItem = (ScanLibrary.cFile)(arrCompItems[IntFileProcess]);
+                        currItem = (ScanLibrary.cFile)(arrCompItems[iFileIndex]);
 
-                        if (!slstMPProcessingFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                        lock (oMPListLock)
                         {
+                            if (!slstMPProcessingFiles.Exists(element => element == currItem.OriginalName.ToString()))
+                            {
 
-                            slstMPProcessingFiles.Add(currItem.OriginalName.ToString());
-                        }
-                        else
-                        {
-                            // already processed
-                            return;
+                                slstMPProcessingFiles.Add(currItem.OriginalName.ToString());
+                            }
+                            else
+                            {
+                                // already processed
+                                return;
+                            }
                         }
 
                         if (currItem.CompressionCompleted && currItem.VssBackupRequired && currItem.VssBackupFinished)
@@ -488,7 +509,7 @@ namespace ScanLibrary
                         }
                         try
                         {
-                            if (File.Exists(destinationFileName))
+                            if (File.Exists(destinationFileName) && !string.Equals(destinationFileName, sEncryptedName, StringComparison.OrdinalIgnoreCase))
                             {
                                 File.Delete(destinationFileName);
                             }
