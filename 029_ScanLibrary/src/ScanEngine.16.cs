@@ -360,7 +360,7 @@ namespace ScanLibrary
                     clsLog.WriteLog("[DEBUG] CompressFile-New: czip.NPLog - " + strNpLog.ToString(), 0, 2);
                     clsLog.WriteLog("[DEBUG] CompressFile-New: czip.LogLevel - " + intLogLevel.ToString(), 0, 2);
                     clsLog.WriteLog("[DEBUG] CompressFile-New: czip.LogSize - " + clsLog.dblLogSize.ToString(), 0, 2);
-                    clsLog.WriteLog("[DEBUG] CompressFile-New: CompItem.PluginName - " + CompItem.PluginName.ToString(), 0, 2);
+                    clsLog.WriteLog("[DEBUG] CompressFile-New: CompItem.PluginName - " + CompItem.PluginName, 0, 2);
                     clsLog.WriteLog("[DEBUG] CompressFile-New: czip.IsPluginBackup - " + czip.IsPluginBackup.ToString(), 0, 2);
                 }
 
