@@ -423,9 +423,8 @@ namespace ScanLibrary
                             velreVelPlugin.rbAWSBucketName = rbAWSBucketName;
                             velreVelPlugin.FtpUsernName = FtpUsernName;
                             objTransferPlugin = new velreVelPlugin();
-                            // Any exception from the upload is swallowed, and bolAwsResult then
-                            // stays false. A failed upload only suppresses the success log lines;
-                            // the catalog is still updated further down.
+                            // A failed upload (an exception, or a false result) is passed on to
+                            // the outer handler, so the file is not catalogued as prepared.
                             bolAwsResult = false;
                             try
                             {
@@ -468,9 +467,14 @@ namespace ScanLibrary
                                         }
                                     }
                                 }
+                                else
+                                {
+                                    throw new IOException("Upload to S3 failed for " + CompItem.EncryptedName);
+                                }
                             }
                             catch (Exception ex)
                             {
+                                throw;
                             }
 
                             if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
@@ -758,7 +762,7 @@ namespace ScanLibrary
                         {
                             if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
                             {
-                                clsLog.WriteLog("[Debug-Prep] - CompItem.PluginName = " + CompItem.PluginName.ToString(), 0, 2);
+                                clsLog.WriteLog("[Debug-Prep] - CompItem.PluginName = " + CompItem.PluginName, 0, 2);
                                 clsLog.WriteLog("[Debug-Prep] - CompItem.OriginalName = " + CompItem.OriginalName.ToString(), 0, 2);
                             }
 
@@ -884,7 +888,7 @@ namespace ScanLibrary
 
                             // The insert is attempted once more if it fails. isDrateRel then
                             // means only that the row reached the primary catalog, and it controls
-                            // the archive-bit reset and the patch bookkeeping.
+                            // the archive-bit reset, the patch bookkeeping and the temp-row delete.
                             if (InsertPrimaryCatalogforTransBatch(objNewdt, 0))
                             {
                                 isDrateRel = true;
@@ -1053,21 +1057,25 @@ namespace ScanLibrary
                                 }
                             }
 
-                            // Without server mode sSql is replaced by this Delete, so the Update
-                            // built earlier is never run on this path. The row has just been
-                            // copied into the primary catalog and is removed from the temp table.
-                            // In server mode the Update is run instead.
-                            if (IsSQLTempDatabase)
+                            // Without server mode sSql is replaced by this Delete once the row has
+                            // reached the primary catalog, and the row is removed from the temp
+                            // table. If the insert failed, the Update built earlier runs instead
+                            // and the row stays in the temp table. In server mode the Update is
+                            // run instead.
+                            if (isDrateRel)
                             {
-                                sSql = "Delete from [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [SubFolder] = '" + sSubFolderforCompress.Replace("'", "''") + "' And [IsScan] = 1 And [StoreName] = N'" + _filenameonly.Replace("'", "''") + "'";
-                            }
-                            else if (IsOneLocation)
-                            {
-                                sSql = "Delete from [Catalog] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "'" + " And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + _filenameonly.Replace("'", "''") + "'";
-                            }
-                            else
-                            {
-                                sSql = "Delete from [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "'" + " And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + _filenameonly.Replace("'", "''") + "'";
+                                if (IsSQLTempDatabase)
+                                {
+                                    sSql = "Delete from [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [SubFolder] = '" + sSubFolderforCompress.Replace("'", "''") + "' And [IsScan] = 1 And [StoreName] = N'" + _filenameonly.Replace("'", "''") + "'";
+                                }
+                                else if (IsOneLocation)
+                                {
+                                    sSql = "Delete from [Catalog] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "'" + " And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + _filenameonly.Replace("'", "''") + "'";
+                                }
+                                else
+                                {
+                                    sSql = "Delete from [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "'" + " And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + _filenameonly.Replace("'", "''") + "'";
+                                }
                             }
                         }
 

@@ -3,6 +3,8 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Ionic.Zip;
 using Microsoft.Win32;
@@ -234,6 +236,54 @@ namespace ScanLibrary.Tests
             File.WriteAllText(b, "as it is");
             Prepare(dir2, 1, 1, true, new[] { b });
             Assert.Equal("as it is", File.ReadAllText(Path.Combine(dir2, "local", "x01", "store1.rbx")));
+        }
+
+        [Fact]
+        public void Copied_file_whose_S3_upload_fails_is_not_prepared()
+        {
+            string dir = Path.Combine(Work, "s3fail");
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string a = Path.Combine(dir, "src", "a.txt");
+            File.WriteAllText(a, "for the bucket");
+            // an S3 endpoint on loopback that refuses the key, as S3 answers an unknown access key
+            var s3 = new TcpListener(IPAddress.Loopback, 0);
+            s3.Start();
+            new Thread(() =>
+            {
+                byte[] body = System.Text.Encoding.ASCII.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><Error><Code>InvalidAccessKeyId</Code><Message>The AWS Access Key Id you provided does not exist in our records.</Message></Error>");
+                try
+                {
+                    while (true)
+                        using (TcpClient c = s3.AcceptTcpClient())
+                        using (NetworkStream n = c.GetStream())
+                        {
+                            var head = new System.Text.StringBuilder();
+                            for (int b; !head.ToString().EndsWith("\r\n\r\n") && (b = n.ReadByte()) >= 0; ) head.Append((char)b);
+                            byte[] reply = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 403 Forbidden\r\nContent-Type: application/xml\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                            n.Write(reply, 0, reply.Length);
+                            n.Write(body, 0, body.Length);
+                        }
+                }
+                catch (Exception) { }   // the listener stopped
+            }) { IsBackground = true }.Start();
+            ScanEngine engine;
+            try
+            {
+                engine = Prepare(dir, 1, 1, false, new[] { a }, (e, mdb) =>
+                {
+                    ScanEngine.IsS3Transfer = true;
+                    ScanEngine.rbAWSRegionEndpoint = "http://127.0.0.1:" + ((IPEndPoint)s3.LocalEndpoint).Port;
+                    ScanEngine.rbAWSAccessKey = "unknown";
+                    ScanEngine.rbAWSSecretKey = "secret";
+                    ScanEngine.rbAWSBucketName = "rb-bucket";
+                    ScanEngine.FtpUsernName = "user";
+                });
+            }
+            finally { ScanEngine.IsS3Transfer = false; s3.Stop(); }
+
+            Assert.Equal(0, engine.FilesPrepared);
+            Assert.Equal(1, engine.FilesNotPrepared);
+            Assert.Equal(0, Query(Path.Combine(dir, "app", "backup.mdb"), "SELECT * FROM [Catalog]").Rows.Count);
         }
 
         [Fact]
