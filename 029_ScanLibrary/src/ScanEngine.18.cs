@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 
@@ -201,9 +202,16 @@ namespace ScanLibrary
                 // runs again, up to MDB_RETRY_COUNT extra times, with MDB_DELAY between tries.
                 while (true)
                 {
-                    if (this.oleDB_Main.State != ConnectionState.Open)
+                    try
                     {
-                        this.Initiate_MainDB_Connection();
+                        if (this.oleDB_Main.State != ConnectionState.Open)
+                        {
+                            this.Initiate_MainDB_Connection();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        clsLog.WriteLog("[Debug Prep Mod] - WriteException-Error() - Initiate_MainDB_Connection " + ex.Message.ToString(), 0, 1);
                     }
                     try
                     {
@@ -241,7 +249,7 @@ namespace ScanLibrary
                         queryC = string.Concat( new object[]
 						{
 							"INSERT INTO [BackupAuditLog] ([DateStamp], [SetNameID], [Extension], [File], [Filename], [Exception], [ExcepCode]) Values ('",
-							DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"),
+							DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
 							"',",
 							iSetID,
 							",?,?,?,?,",
@@ -396,7 +404,7 @@ namespace ScanLibrary
                     queryC = string.Concat(new object[]
 						{
 							"INSERT INTO [BackupAuditLog] ([DateStamp], [SetNameID], [Extension], [File], [Filename], [Exception], [ExcepCode]) Values ('",
-							DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt"),
+							DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture),
 							"',",
 							iSetID,
 							",@Extension,@File,@Filename,@Exception,",

@@ -183,6 +183,24 @@ namespace ScanLibrary.Tests
         }
 
         [Fact]
+        public void Audit_row_carries_todays_date_under_a_day_first_culture()
+        {
+            string dir = Path.Combine(Work, "culture");
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string a = Path.Combine(dir, "src", "a.txt");
+            File.WriteAllText(a, "x");
+
+            // the encryption fails (see above), so the file gets an audit row; the machine writes dates day first
+            var before = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Prepare(dir, 3, 0, false, new[] { a }); }
+            finally { System.Globalization.CultureInfo.DefaultThreadCurrentCulture = before; }
+
+            var stamp = Query(Path.Combine(dir, "app", "backup.mdb"), "SELECT [DateStamp] FROM [BackupAuditLog]").Rows[0][0];
+            Assert.Equal(DateTime.Today, Assert.IsType<DateTime>(stamp).Date);
+        }
+
+        [Fact]
         public void Paused_preparation_waits_and_prepares_every_file_once_resumed()
         {
             string dir = Path.Combine(Work, "pause");
