@@ -434,6 +434,7 @@ namespace ScanLibrary
                                     // filling again.
                                     if (_OleDbConnection.State != ConnectionState.Open)
                                     {
+                                        _OleDbConnection.ConnectionString = sConnString;
                                         _OleDbConnection.Open();
                                     }
                                     using (var _tableAdapter = new OleDbDataAdapter(new OleDbCommand(sQuery, _OleDbConnection)))
