@@ -616,7 +616,7 @@ namespace ScanLibrary
                                         // When DateStamp is empty, the current local time is used.
                                         // The current time is converted to text and back, which
                                         // drops the fractional seconds.
-                                        oCommand.Parameters.AddWithValue("@_DateStamp", System.Convert.ToDateTime(System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt")));
+                                        oCommand.Parameters.AddWithValue("@_DateStamp", System.Convert.ToDateTime(System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture));
                                     }
                                     else {
                                         // A non-empty date is normalised to the "MM/dd/yyyy
@@ -798,7 +798,7 @@ namespace ScanLibrary
                                         oCommand.Parameters.AddWithValue("@_DependentSN", objDT.Rows[count]["DependentSN"].ToString());
                                     }
                                     if (string.IsNullOrEmpty(objDT.Rows[count]["ModifiedDate"].ToString())) {
-                                        oCommand.Parameters.AddWithValue("@_ModifiedDate", System.Convert.ToDateTime(System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt")));
+                                        oCommand.Parameters.AddWithValue("@_ModifiedDate", System.Convert.ToDateTime(System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture));
                                     }
                                     else {
                                         oCommand.Parameters.AddWithValue("@_ModifiedDate", System.Convert.ToDateTime(objDT.Rows[count]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt"));
