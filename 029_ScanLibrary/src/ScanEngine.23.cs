@@ -293,18 +293,12 @@ namespace ScanLibrary
                                         clsLog.WriteLog("UpdateToBBCatalog => retVal: " + retVal.ToString(), 0, 2);
                                     }
                                     // On the first pass, success means at least one row changed.
+                                    // On the guarded second pass, zero rows keeps the result of
+                                    // the first pass.
                                     if (retVal != 0)
                                         Result = true;
-                                    else
+                                    else if (!bRetry_SQLQuery)
                                         Result = false;
-
-                                    // On the guarded second pass, zero rows still counts as
-                                    // success. A row that has already left Status 3 is taken as
-                                    // done.
-                                    if (bRetry_SQLQuery && retVal == 0)
-                                    {
-                                        Result = true;
-                                    }
                                     cmd.Dispose();
                                 }
                             }
@@ -354,8 +348,8 @@ namespace ScanLibrary
                         }
 
                         // After the first pass on the catalog table, the method waits 2 s and runs
-                        // the Status 3 guarded statement as well. The result of that second pass
-                        // replaces Result.
+                        // the Status 3 guarded statement as well. That second pass sets Result
+                        // only when it changes a row; otherwise the first pass decides.
                         if (IsCatalogTable)
                         {
                             if (!bRetry_SQLQuery)
@@ -403,13 +397,9 @@ namespace ScanLibrary
                                     }
                                     if (retVal != 0)
                                         Result = true;
-                                    else
+                                    else if (!bRetry_SQLQuery)
                                         Result = false;
 
-                                    if (bRetry_SQLQuery && retVal == 0)
-                                    {
-                                        Result = true;
-                                    }
                                     cmd.Dispose();
                                 }
                             }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Ionic.Zip;
 using Microsoft.Win32;
@@ -388,6 +389,30 @@ namespace ScanLibrary.Tests
             engine.StoreNameChars = 0;
             Assert.Matches(@"^\d{12}\.[0-9A-F]{8}000000000010000000768PQDx02\.rbx$", engine.StoreNameCreate(@"D:\a.mdf", "x02", 7, 4, 2, "SQL Server", 2, 10));
             Assert.Matches(@"^x01\\[0-9A-F]{8}0000042reportdocx\.rbb$", engine.GenBaseFileName(@"C:\docs\report.docx", "x01", 42, false));
+        }
+
+        [Fact]
+        public void Block_backup_catalog_update_that_changes_no_row_is_not_taken_as_done()
+        {
+            string dir = Path.Combine(Work, "bbcat");
+            string mdb = ClientCatalog.Create(Path.Combine(dir, "app"));
+            string file = Path.Combine(dir, "big.dat");
+            File.WriteAllText(file, "chunks");
+            var engine = new ScanEngine { intDBType = 0, _ConnString_MainDB = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb };
+            var update = typeof(ScanEngine).GetMethod("UpdateToBBCatalog", BindingFlags.Instance | BindingFlags.NonPublic);
+            Func<bool> lastChunk = () => (bool)update.Invoke(engine, new object[] { 7L, 3, 3, file, "x01", true, false, false });
+
+            // no catalog row carries the block ID: the write failed, so the archive bit must stay
+            Assert.False(lastChunk());
+
+            AddScanned(mdb, file, "store1.rbx", 4);
+            using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
+            {
+                db.Open();
+                new OleDbCommand("UPDATE [Catalog] SET [BBCatID] = 7, [Status] = 3", db).ExecuteNonQuery();
+            }
+            Assert.True(lastChunk());
+            Assert.Equal("2", Query(mdb, "SELECT [Status] FROM [Catalog]").Rows[0][0].ToString());
         }
     }
 }
