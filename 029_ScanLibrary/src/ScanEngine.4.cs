@@ -739,6 +739,10 @@ namespace ScanLibrary
                                                         command.ExecuteNonQuery();
                                                         //Bugfix#32175: DEF-25321: To remove the entry of file from Transaction_DB that has already be processed
                                                         RemoveTransactionCatalogEntry(lngID, sSubfolder, sFilename, sConnString);
+                                                        if (dtCatTemp.Rows[i]["OrigSize"].ToString() != string.Empty)
+                                                        {
+                                                            Total_OrgSize = Total_OrgSize + Convert.ToInt64(dtCatTemp.Rows[i]["OrigSize"].ToString());
+                                                        }
                                                         command.Dispose();
                                                         // DoEvents lets the Windows Forms message loop run
                                                         // between rows, so the UI can respond and a cancel
