@@ -40,7 +40,7 @@ namespace ScanLibrary
 
                     DBConn.Open();
 
-                // The lock-conflict retry jumps back here and reuses the same connection object.
+                // The lock-conflict retry starts over at DB_Label with a new connection object.
                 // It is reopened only if it is no longer open.
                 Open_Label:
                     if (DBConn.State != ConnectionState.Open)
@@ -91,7 +91,7 @@ namespace ScanLibrary
                             {
                                 Thread.Sleep(MDB_DELAY);
                                 iRetry_CntforLockIssues = iRetry_CntforLockIssues + 1;
-                                goto Open_Label;
+                                goto DB_Label;
                             }
                             else
                             {
@@ -167,7 +167,7 @@ namespace ScanLibrary
 
             // The set ID is joined into the SQL as a number. SubFolder and StoreName use OleDb "?"
             // placeholders, which bind by position, not by name.
-            sSql = "Delete From [Catalog] Where SetNameID=" + lngSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And [StoreName]=?";
+            sSql = "Delete From [Catalog] Where SetNameID=" + lSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And [StoreName]=?";
 
             // These counters sit outside DB_Label so that repeated jumps keep counting toward
             // MDB_RETRY_COUNT.
@@ -236,15 +236,15 @@ namespace ScanLibrary
                             }
 
                             // A record lock is a shorter conflict, so the method retries at
-                            // Open_Label. Because the finally runs on the way out, the connection
-                            // has been closed by the time it gets there.
+                            // DB_Label with a new connection. Because the finally runs on the way
+                            // out, the old connection has been closed by the time it gets there.
                             if (exp.Message.ToString().ToLower().Contains("could not update; currently locked"))
                             {
                                 if (iRetry_CntforLockIssues < MDB_RETRY_COUNT)
                                 {
                                     System.Threading.Thread.Sleep(MDB_DELAY);
                                     iRetry_CntforLockIssues = iRetry_CntforLockIssues + 1;
-                                    goto Open_Label;
+                                    goto DB_Label;
                                 }
                                 else
                                 {
@@ -340,17 +340,17 @@ namespace ScanLibrary
                 // The SQL Server branch uses named @ parameters, so their order does not matter.
                 // Only rows with IsScan = 1 are removed, and the table name comes from
                 // SqlTempTableName.
-                sSql = "Delete From [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [SubFolder] = @SubFolder And [IsScan] = 1 And [Filename] = @Filename";
+                sSql = "Delete From [" + SqlTempTableName + "] Where [SetNameID] = " + lSetID + " And [SubFolder] = @SubFolder And [IsScan] = 1 And [Filename] = @Filename";
             }
             else if (IsOneLocation)
             {
                 // The OleDb text uses positional "?" marks. Filename is bound second, after
                 // SubFolder.
-                sSql = "Delete From [Catalog] Where SetNameID=" + lngSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And Filename=?";
+                sSql = "Delete From [Catalog] Where SetNameID=" + lSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And Filename=?";
             }
             else
             {
-                sSql = "Delete From [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And Filename=?";
+                sSql = "Delete From [Catalog_Temp] Where SetNameID=" + lSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And Filename=?";
             }
             try
             {
@@ -452,15 +452,16 @@ namespace ScanLibrary
                                     }
                                 }
 
-                                // This retries at Open_Label after MDB_DELAY. The finally has
-                                // already closed the connection on the way out of the try.
+                                // This retries from DB_Label on a new connection after MDB_DELAY.
+                                // The finally has already closed the old connection on the way
+                                // out of the try.
                                 if (exp.Message.ToString().ToLower().Contains("could not update; currently locked"))
                                 {
                                     if (iRetry_CntforLockIssues1 < MDB_RETRY_COUNT)
                                     {
                                         System.Threading.Thread.Sleep(MDB_DELAY);
                                         iRetry_CntforLockIssues1 = iRetry_CntforLockIssues1 + 1;
-                                        goto Open_Label;
+                                        goto DB_Label;
                                     }
                                     else
                                     {
