@@ -558,11 +558,13 @@ namespace ScanLibrary
                                         try
                                         {
                                             object objDraterel = sqlDBVssCatCmd.ExecuteScalar();
-                                            // When no Patch row matches, sBitPatchFile keeps its
-                                            // previous value rather than being cleared.
                                             if (objDraterel != null)
                                             {
                                                 sBitPatchFile = objDraterel.ToString();
+                                            }
+                                            else
+                                            {
+                                                sBitPatchFile = "";
                                             }
 
                                             if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
@@ -1187,7 +1189,7 @@ namespace ScanLibrary
 
                             // Same per-row steps as the SQL temp path. On this path the base patch
                             // name always comes from the Patch table on the temp connection, and
-                            // OrigSize is read with GetDouble without a null check.
+                            // a null OrigSize counts as 0.
                             sFullPFolder = vssDataReader.GetString(vssDataReader.GetOrdinal("FullPFolder"));
                             #region Plugin
                             try
@@ -1232,6 +1234,10 @@ namespace ScanLibrary
                                         if (objDraterel != null)
                                         {
                                             sBitPatchFile = objDraterel.ToString();
+                                        }
+                                        else
+                                        {
+                                            sBitPatchFile = "";
                                         }
 
                                         if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
@@ -1324,7 +1330,7 @@ namespace ScanLibrary
                             strExtension = vssDataReader.GetString(vssDataReader.GetOrdinal("SubFolder"));
                             Extension = strExtension;
                             sSubFolder = strExtension;
-                            vlOrgSize = vssDataReader.GetDouble(vssDataReader.GetOrdinal("OrigSize"));
+                            vlOrgSize = vssDataReader.IsDBNull(vssDataReader.GetOrdinal("OrigSize")) ? 0 : vssDataReader.GetDouble(vssDataReader.GetOrdinal("OrigSize"));
                             iEncryptMethod = vssDataReader.GetInt32(vssDataReader.GetOrdinal("EncryptMethod"));
                             sDestPath = vssDataReader.GetString(vssDataReader.GetOrdinal("BackupLocation"));
 

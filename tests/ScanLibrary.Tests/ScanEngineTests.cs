@@ -35,12 +35,12 @@ namespace ScanLibrary.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", before);
         }
 
-        static void AddScanned(string mdb, string file, string storeName, int encryptMethod, int split = 0, string fullPFolder = "Full", string patchName = "")
+        static void AddScanned(string mdb, string file, string storeName, int encryptMethod, int split = 0, string fullPFolder = "Full", string patchName = "", string table = "Catalog", bool noSize = false)
         {
             using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
             {
                 db.Open();
-                var cmd = new OleDbCommand("INSERT INTO [Catalog] ([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], " +
+                var cmd = new OleDbCommand("INSERT INTO [" + table + "] ([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], " +
                     "[StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], [PatchName], [FullPFolder], [Plugin], [BackupLocation], " +
                     "[DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [ProcessStage], [Split], [DrateRelModule], [BBCatID], [OneDriveDownloadFileID]) " +
                     "VALUES (?, 1, 'x01', ?, 0, 0, '32', ?, 0, ?, 0, ?, 0, 0, 0, ?, 'x01', 0, ?, ?, '', '', '', '', ?, 0, 0, '0', ?, 0, 0, '')", db);
@@ -48,7 +48,7 @@ namespace ScanLibrary.Tests
                 cmd.Parameters.AddWithValue("@f", file);
                 cmd.Parameters.AddWithValue("@n", file);
                 cmd.Parameters.AddWithValue("@s", storeName);
-                cmd.Parameters.AddWithValue("@o", (double)(File.Exists(file) ? new FileInfo(file).Length : 10));
+                cmd.Parameters.AddWithValue("@o", noSize ? (object)DBNull.Value : (double)(File.Exists(file) ? new FileInfo(file).Length : 10));
                 cmd.Parameters.AddWithValue("@e", encryptMethod);
                 cmd.Parameters.AddWithValue("@p", patchName);
                 cmd.Parameters.AddWithValue("@pf", fullPFolder);
@@ -413,6 +413,26 @@ namespace ScanLibrary.Tests
             }
             Assert.True(lastChunk());
             Assert.Equal("2", Query(mdb, "SELECT [Status] FROM [Catalog]").Rows[0][0].ToString());
+        }
+
+        [Fact]
+        public void Queued_row_without_an_original_size_does_not_stop_the_rows_after_it()
+        {
+            string dir = Path.Combine(Work, "nosize");
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string a = Path.Combine(dir, "src", "a.txt"), b = Path.Combine(dir, "src", "b.txt");
+            File.WriteAllText(a, "first");
+            File.WriteAllText(b, "second");
+
+            // two rows already queued in Catalog_Temp, the first one with a null OrigSize
+            var engine = Prepare(dir, 4, 0, false, new string[0], (e, mdb) =>
+            {
+                AddScanned(mdb, a, "store1.rbx", 0, table: "Catalog_Temp", noSize: true);
+                AddScanned(mdb, b, "store2.rbx", 0, table: "Catalog_Temp");
+            });
+
+            Assert.Equal(2, engine.FilesPrepared);
+            Assert.Equal(File.ReadAllBytes(b), Restore(Path.Combine(dir, "temp", "store2.rbx"), 2));
         }
     }
 }
