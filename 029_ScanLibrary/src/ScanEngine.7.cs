@@ -98,7 +98,7 @@ namespace ScanLibrary
                 }
 
                 // Check for VSS flag
-                bEnableVSS = Convert.ToBoolean(regKey.GetValue("EnableVSS", true));
+                bEnableVSS = regKey != null ? Convert.ToBoolean(regKey.GetValue("EnableVSS", true)) : true;
 
                 //Check for the exchange related changes
 
@@ -235,6 +235,7 @@ namespace ScanLibrary
             switch (FileExtensionOnly(filename))
             {
                 case "rbss":
+                case "rbsss":
                     plugin = "System State";
                     break;
                 case "rbad":
