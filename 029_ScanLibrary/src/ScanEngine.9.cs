@@ -50,7 +50,7 @@ namespace ScanLibrary
 
                     // The set ID is joined into the text while SubFolder and StoreName are bound
                     // as parameters. A null sub folder is sent as an empty string.
-                    sSql = @"Delete From [" + SqlTempTableName + @"] Where [SetNameID] = " + lngSetID + @" And [SubFolder] = @SubFolder And [IsScan] = 1 And [StoreName] = @StoreName";
+                    sSql = @"Delete From [" + SqlTempTableName + @"] Where [SetNameID] = " + lSetID + @" And [SubFolder] = @SubFolder And [IsScan] = 1 And [StoreName] = @StoreName";
                     mySQLCommand.Parameters.AddWithValue("@SubFolder", sSubFolder ?? "");
                     // Every ".zip" in the name is removed, wherever it appears, and the match is
                     // case-sensitive. "a.zip" becomes "a", but "a.ZIP" is left as it is.
@@ -128,11 +128,11 @@ namespace ScanLibrary
                         {
                             // Only rows in ProcessStage '0' or '1' are deleted. The table name
                             // depends on IsOneLocation.
-                            sSql = @"Delete From [Catalog] Where SetNameID=" + lngSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And StoreName=?";
+                            sSql = @"Delete From [Catalog] Where SetNameID=" + lSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And StoreName=?";
                         }
                         else
                         {
-                            sSql = @"Delete From [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And StoreName=?";
+                            sSql = @"Delete From [Catalog_Temp] Where SetNameID=" + lSetID + " And SubFolder=? And (ProcessStage='0' OR ProcessStage='1') And StoreName=?";
                         }
                         myOleDBCommand.Parameters.AddWithValue("@SubFolder", sSubFolder ?? "");
                         myOleDBCommand.Parameters.AddWithValue("@StoreName", sFileName.Replace(@".zip", @""));
