@@ -256,10 +256,9 @@ namespace ScanLibrary
 
                     DecrementVssFileProcessCount();
 
-                    // A null VssBackupFile throws here. That aborts the loop for the remaining
-                    // entries, and they are left unmarked.
-                    clsLog.WriteLog("[UpdateVssOpenFileList]: cFileItem.VssBackupFile = " + cFileItem.VssBackupFile.ToString(), 3, 2);
-                    clsLog.WriteLog("[UpdateVssOpenFileList]: cFileItem.VssOriginalFilename = " + cFileItem.VssOriginalFilename.ToString(), 3, 2);
+                    // A null VssBackupFile is logged as empty and treated as a missing copy.
+                    clsLog.WriteLog("[UpdateVssOpenFileList]: cFileItem.VssBackupFile = " + cFileItem.VssBackupFile, 3, 2);
+                    clsLog.WriteLog("[UpdateVssOpenFileList]: cFileItem.VssOriginalFilename = " + cFileItem.VssOriginalFilename, 3, 2);
 
                     if (System.IO.File.Exists(cFileItem.VssBackupFile))
                     {
@@ -287,7 +286,7 @@ namespace ScanLibrary
                     }
                     else
                     {
-                        clsLog.WriteLog("[UpdateVssOpenFileList]-[Failed]: cFileItem.VssBackupFile = " + cFileItem.VssBackupFile.ToString() + " [Failed]", 3, 2);
+                        clsLog.WriteLog("[UpdateVssOpenFileList]-[Failed]: cFileItem.VssBackupFile = " + cFileItem.VssBackupFile + " [Failed]", 3, 2);
                         IncrementVssFileCopyErrorCount();
                         cFileItem.BackupStatus = constants.LANRERO_PREPARED;
                         IncrementFilesNotPrepared();

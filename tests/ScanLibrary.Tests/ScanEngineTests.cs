@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.IO;
@@ -389,6 +390,26 @@ namespace ScanLibrary.Tests
             engine.StoreNameChars = 0;
             Assert.Matches(@"^\d{12}\.[0-9A-F]{8}000000000010000000768PQDx02\.rbx$", engine.StoreNameCreate(@"D:\a.mdf", "x02", 7, 4, 2, "SQL Server", 2, 10));
             Assert.Matches(@"^x01\\[0-9A-F]{8}0000042reportdocx\.rbb$", engine.GenBaseFileName(@"C:\docs\report.docx", "x01", 42, false));
+        }
+
+        [Fact]
+        public void Open_file_without_a_snapshot_copy_fails_and_the_next_entries_are_still_finished()
+        {
+            string copy = Path.Combine(Work, "vsscopy", "b.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.WriteAllText(copy, "copied");
+            var noCopy = new cFile { OriginalName = "a.txt" };   // the snapshot copy path was never set
+            var copied = new cFile { OriginalName = "b.txt", VssOriginalFilename = "b.txt", VssBackupFile = copy };
+            var set = new cPrepSet();
+
+            set.UpdateVssOpenFileList(new Dictionary<string, cFile> { { "a.txt", noCopy }, { "b.txt", copied } });
+
+            Assert.Equal(528, noCopy.ErrorNumber);
+            Assert.True(noCopy.PrepFinished);
+            Assert.True(copied.VssBackupFinished);
+            Assert.Equal(1, set.VssFileCopyErrorCount);
+            Assert.Equal(1, set.VssFileCopyDoneCount);
+            Assert.Equal(1, set.FilesNotPrepared);
         }
 
         [Fact]
