@@ -132,13 +132,13 @@ namespace ScanLibrary
 					}
 					else if (LogType == 5) 
 					{
-						//Scan log
-						StreamWriter oLogWriter = new StreamWriter(strScanLog, true, Encoding.UTF8);
+						//Vss log
+						StreamWriter oLogWriter = new StreamWriter(strVssLog, true, Encoding.UTF8);
 						oLogWriter.WriteLine(sSessionmsg);
 						oLogWriter.Close();
 						if (dblLogSize > 0) 
 						{
-							Split_Logfile(strScanLog);
+							Split_Logfile(strVssLog);
 						}
 					}
 					else if (LogType == 7) 
