@@ -649,8 +649,8 @@ namespace rClient
 					// Searches the list for the text "<rollFwd> %". If no item matches, the text
 					// is added and the search runs again. The added item always matches on the
 					// next pass, so the loop adds at most one item. For example, rollFwd 15
-					// selects or adds "15 %". The loop ends because selecting an item makes the
-					// combo's Text non-empty.
+					// selects or adds "15 %". The loop ends once an item is selected.
+					cmbThresholdSize.SelectedIndex = -1;
 					while (true)
 					{
 						for (int i = 0; i < cmbThresholdSize.Items.Count; i++)
@@ -661,7 +661,7 @@ namespace rClient
 							}
 						}
 
-						if (cmbThresholdSize.Text != "")
+						if (cmbThresholdSize.SelectedIndex != -1)
 							break;
 
 						cmbThresholdSize.Items.Add(rollFwd + " %");
@@ -1927,9 +1927,9 @@ namespace rClient
 
 					// BACKUP PERIOD DESIGN
 					rbNetReady.Enabled = true;
-					// Every period radio, weekday box and backup type radio is enabled here. The
-					// switch below then clears and disables the boxes that do not apply to the
-					// schedule.
+					// Every period radio, weekday box and backup type radio is enabled here, except
+					// incremental and differential for the Hyper-V set. The switch below then
+					// clears and disables the boxes that do not apply to the schedule.
 					rbDaily.Enabled = true;
 					rbWeekly.Enabled = true;
 					rbMonthly.Enabled = true;
@@ -1949,8 +1949,11 @@ namespace rClient
 					chkThursday.Enabled = true;
 					chkFriday.Enabled = true;
 					chkSaturday.Enabled = true;
-					rbIncremental.Enabled = true;
-					rbDifferential.Enabled = true;
+					if (cmbBackupSet.Text.Trim().ToLower() != Global.BackupSetNameHyperV.Trim().ToLower())
+					{
+						rbIncremental.Enabled = true;
+						rbDifferential.Enabled = true;
+					}
 					rbDrateRel.Enabled = true;
 					rbFull.Enabled = true;
 
