@@ -668,10 +668,10 @@ namespace rClient
                         // For DB type 1, break, creation and update times use "MM/dd/yyyy HH:mm",
                         // so seconds are dropped: 14:05:30 is written as 14:05. In a .NET custom
                         // format, "/" is the current culture's date separator, so the output has
-                        // slashes only where the culture uses them. RescheduleDate here uses the
-                        // default ToString().
+                        // slashes only where the culture uses them. RescheduleDate here is written
+                        // as a date only ("MM/dd/yyyy"), as in the INSERT below.
                         strQuerry = "UPDATE [PauseSchedule] SET [SetnameID] = '" + setnameid + "'," +
-                                                                 "[RescheduleDate] ='" + RescheduleDate + "'," +
+                                                                 "[RescheduleDate] ='" + RescheduleDate.ToString("MM/dd/yyyy") + "'," +
                                                                  "[Frequency] ='" + iFrequency + "'," +
                                                                  "[Periods] ='" + safeBackupperiod + "'," +
                                                                  "[Days] ='" + safeWeekdays + "'," +
