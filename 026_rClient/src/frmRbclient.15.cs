@@ -494,7 +494,7 @@ namespace rClient
         }
 
         /// <summary>
-        /// Kills the first process whose name is exactly rClient; unlike the check in
+        /// Kills this client's own process when it is named exactly rClient; unlike the check in
         /// Start_RBClient, this match is case-sensitive. Unless an exception is thrown, control
         /// does not come back to the caller, because Environment.Exit(0) ends the process with exit
         /// code 0.
@@ -511,7 +511,7 @@ namespace rClient
 
                 foreach (System.Diagnostics.Process currentProcess in lsProcesses)
                 {
-                    if (currentProcess.ProcessName == "rClient")
+                    if (currentProcess.ProcessName == "rClient" && currentProcess.Id == System.Diagnostics.Process.GetCurrentProcess().Id)
                     {
                         currentProcess.Kill();
                         break; //Exit the loop, as we've successfully terminated the process
