@@ -571,6 +571,7 @@ namespace VelreVel
                             if (strNpLog == "True" || strNpLog == "Trans")
                             { WriteLogFile("InsertPrimaryCatalogforTransBatch_MDB() --> query : " + query, 0, 1); }
 
+                            bool bRowInserted = false;
                             using (OleDbCommand command = new OleDbCommand(query, sourceConnection2))
                             {
                                 try
@@ -731,6 +732,7 @@ namespace VelreVel
                                     // The affected row count is not checked; only an exception
                                     // marks the insert as failed.
                                     command.ExecuteNonQuery();
+                                    bRowInserted = true;
 
                                     try
                                     {
@@ -743,8 +745,8 @@ namespace VelreVel
                                 }
                                 catch (Exception ex)
                                 {
-                                    // The failure is logged and the loop goes on to the temp
-                                    // delete and the next row.
+                                    // The failure is logged and the loop goes on to the next
+                                    // row; the temp row stays.
                                     WriteLogFile("Excp(InsertPrimaryCatalogforTransBatch_MDB()). Ex -- " + ex.Message.ToString(), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_MDB() --> Trans ConnString : " + MaskConnStringPassword(sTransConnString), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_MDB() --> Batch ConnString : " + MaskConnStringPassword(sBatchConnString), 0, 1);
@@ -763,10 +765,9 @@ namespace VelreVel
                                 WriteLogFile("Excp(InsertPrimaryCatalogforTransBatch_MDB(con.Close)). Exx -- " + exx.Message.ToString(), 0, 1);
                             }
 
-                            // The temp row is deleted whether or not its insert succeeded, since
-                            // insert errors are caught above. A failed delete is retried once, and
-                            // the second result is not checked.
-                            bool Res = DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtCatTemp.Rows[arrCatCnt]["ID"].ToString()));
+                            // The temp row is deleted only when its insert succeeded. A failed
+                            // delete is retried once, and the second result is not checked.
+                            bool Res = !bRowInserted || DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtCatTemp.Rows[arrCatCnt]["ID"].ToString()));
                             if (Res == false)
                             {
                                 bool Res1 =DeleteCatalogTempforTranspBatch_MDB(sBatchConnString, Convert.ToInt32(dtCatTemp.Rows[arrCatCnt]["ID"].ToString()));
