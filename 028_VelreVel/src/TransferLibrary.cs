@@ -528,9 +528,9 @@ namespace VelreVel
                 if (intx >= 0)
                 {
                     //collect yyyymmdd part from xxxx.ntr                    
-                    sFileBackness = sIn.Substring(intx - 8, 2) + sIn.Substring(intx - 6, 2) +  sIn.Substring(intx - 12, 4);
+                    sFileBackness = sIn.Substring(intx - 12, 4) + "-" + sIn.Substring(intx - 8, 2) + "-" + sIn.Substring(intx - 6, 2);
                     //collect HHMM part from xxxx.ntr                                        
-                    sTime = sIn.Substring(intx - 4, 2) + sIn.Substring(intx - 2, 2);
+                    sTime = sIn.Substring(intx - 4, 2) + ":" + sIn.Substring(intx - 2, 2);
                     try
                     {
                         functionReturnValue = Convert.ToDateTime(sFileBackness + " " + sTime);
