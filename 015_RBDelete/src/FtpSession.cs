@@ -85,7 +85,7 @@ namespace RBDelete
                 {
                     if (sReply.StartsWith("\r"))
                     {
-                        strFtpCode = sReply.Substring(3, 3);
+                        strFtpCode = sReply.Substring(2, 3);
                     }
                     else
                     {
