@@ -222,7 +222,7 @@ namespace garleRix
 
         /// <summary>
         /// Returns the three-digit reply code, or null for a null reply. A reply that begins with a
-        /// carriage return has its code read from characters 3 to 5. A reply too short for
+        /// carriage return and line feed has its code read from characters 2 to 4. A reply too short for
         /// Substring throws, is logged and yields null, which then fails every code comparison in
         /// Login.
         /// </summary>
@@ -235,7 +235,7 @@ namespace garleRix
                 {
                     if (sReply.StartsWith("\r"))
                     {
-                        sRetVal = sReply.Substring(3, 3);
+                        sRetVal = sReply.Substring(2, 3);
                     }
                     else
                     {
