@@ -89,9 +89,12 @@ namespace ScanLibrary
             // those must be done elsewhere.
             if (Multiprocessor)
             {
-                if (!slstMPProcessedFiles.Exists(element => element == storename.ToString()))
+                lock (oMPListLock)
                 {
-                    slstMPProcessedFiles.Add(storename.ToString());
+                    if (!slstMPProcessedFiles.Exists(element => element == storename.ToString()))
+                    {
+                        slstMPProcessedFiles.Add(storename.ToString());
+                    }
                 }
                 return;
             }
@@ -279,7 +282,8 @@ namespace ScanLibrary
                         }
                         // A server transfer leaves the row in the working catalog at ProcessStage
                         // '2'. A local run sets ProcessStage '4' and TrfResult 0, but for a local
-                        // run that statement is replaced by the delete below.
+                        // run that statement is replaced by the delete below once the row has
+                        // reached the primary catalog.
                         if (bIsServerTrans)
                         {
                             if ((strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True"))
@@ -457,14 +461,13 @@ namespace ScanLibrary
                                 }
                             }
                             // Always true inside this else block. Here the row is edited in
-                            // memory, inserted into the primary catalog, and then strSql is
-                            // replaced by a delete of the working row. The update built above is
-                            // therefore never run on this path.
+                            // memory and inserted into the primary catalog; once it is there,
+                            // strSql is replaced by a delete of the working row. If the insert
+                            // fails, the update built above runs and the row stays.
                             if (!bIsServerTrans)
                             {
-                                // Changes made to the DataTable row are the only record of this
-                                // file's result on this path, because the update statement is
-                                // discarded.
+                                // Changes made to the DataTable row carry this file's result into
+                                // the primary catalog.
                                 if (objNewdt != null && objNewdt.Rows.Count > 0)
                                 {
                                     try
@@ -610,7 +613,7 @@ namespace ScanLibrary
                                     sPluginName = "";
                                 }
                                 // If both insert attempts fail, the archive bit and the patch data
-                                // are left unchanged, but the working row is still deleted below.
+                                // are left unchanged, and the working row is kept.
                                 if (bIns)
                                 {
                                     // The archive bit is cleared only for plain files: no plugin
@@ -737,19 +740,22 @@ namespace ScanLibrary
                                 // The working row is deleted after it has been copied to the
                                 // primary catalog. The filter is the same as in the select above,
                                 // so exactly the same rows are affected.
-                                if (IsSQLTempDatabase == true)
+                                if (bIns)
                                 {
-                                    strSql = "Delete from  [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [SubFolder] = '" + sSubFolderforCompress.Replace("'", "''") + "' And [IsScan] = 1 And [StoreName] = N'" + sStoreName.Replace("'", "''") + "'";
-                                }
-                                else
-                                {
-                                    if (IsOneLocation == true)
+                                    if (IsSQLTempDatabase == true)
                                     {
-                                        strSql = "Delete from [Catalog] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "' And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + sStoreName.Replace("'", "''") + "'";
+                                        strSql = "Delete from  [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [SubFolder] = '" + sSubFolderforCompress.Replace("'", "''") + "' And [IsScan] = 1 And [StoreName] = N'" + sStoreName.Replace("'", "''") + "'";
                                     }
                                     else
                                     {
-                                        strSql = "Delete from [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "' And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + sStoreName.Replace("'", "''") + "'";
+                                        if (IsOneLocation == true)
+                                        {
+                                            strSql = "Delete from [Catalog] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "' And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + sStoreName.Replace("'", "''") + "'";
+                                        }
+                                        else
+                                        {
+                                            strSql = "Delete from [Catalog_Temp] Where SetNameID=" + lngSetID + " And SubFolder='" + sSubFolderforCompress.Replace("'", "''") + "' And (ProcessStage='0' OR ProcessStage='1') And StoreName='" + sStoreName.Replace("'", "''") + "'";
+                                        }
                                     }
                                 }
                             }
