@@ -306,6 +306,29 @@ namespace ScanLibrary.Tests
             Assert.Equal(0, Query(Path.Combine(dir, "app", "backup.mdb"), "SELECT * FROM [Catalog]").Rows.Count);
         }
 
+        [Theory]
+        [InlineData(1, 1)]   // copied as is
+        [InlineData(4, 0)]   // compressed and encrypted
+        public void File_whose_catalog_insert_fails_stays_in_the_temp_catalog(int encryptMethod, int catalogMethod)
+        {
+            string dir = Path.Combine(Work, "noinsert" + encryptMethod);
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string a = Path.Combine(dir, "src", "a.txt");
+            File.WriteAllText(a, "kept");
+
+            // the main catalog has no Catalog table: the row cannot reach it
+            Prepare(dir, encryptMethod, catalogMethod, true, new[] { a }, (e, mdb) =>
+            {
+                using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(dir, "app", "backup.mdb")))
+                {
+                    db.Open();
+                    new OleDbCommand("DROP TABLE [Catalog]", db).ExecuteNonQuery();
+                }
+            });
+
+            Assert.Equal(new[] { "store1.rbx" }, Query(Path.Combine(dir, "app", "Trans", "Trans.mdb"), "SELECT [StoreName] FROM [Catalog_Temp]").Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToArray());
+        }
+
         [Fact]
         public void Google_Drive_transfer_uploads_the_store_and_records_its_file_id()
         {
