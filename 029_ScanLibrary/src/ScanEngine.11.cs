@@ -308,8 +308,8 @@ namespace ScanLibrary
                                         cFile errItem = p.Value;
                                         if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True") {
                                             clsLog.WriteLog("After Update VSS - : OriginalName = " + errItem.OriginalName.ToString(), 0, 2);
-                                            clsLog.WriteLog("After Update VSS - : VssOriginalFilename = " + errItem.VssOriginalFilename.ToString(), 0, 2);
-                                            clsLog.WriteLog("After Update VSS - : VssBackupFile = " + errItem.VssBackupFile.ToString(), 0, 2);
+                                            clsLog.WriteLog("After Update VSS - : VssOriginalFilename = " + errItem.VssOriginalFilename, 0, 2);
+                                            clsLog.WriteLog("After Update VSS - : VssBackupFile = " + errItem.VssBackupFile, 0, 2);
                                             clsLog.WriteLog("After Update VSS - : VssBackupFileIndex = " + errItem.VssBackupFileIndex.ToString(), 0, 2);
                                             clsLog.WriteLog("After Update VSS - : VssBackupFinished = " + errItem.VssBackupFinished.ToString(), 0, 2);
                                             clsLog.WriteLog("After Update VSS - : EncryptedName = " + errItem.EncryptedName.ToString(), 0, 2);
@@ -419,8 +419,8 @@ namespace ScanLibrary
                                         cFile errItem = w.Value;
                                         if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True") {
                                             clsLog.WriteLog("After Update VSS - : OriginalName = " + errItem.OriginalName.ToString(), 0, 2);
-                                            clsLog.WriteLog("After Update VSS - : VssOriginalFilename = " + errItem.VssOriginalFilename.ToString(), 0, 2);
-                                            clsLog.WriteLog("After Update VSS - : VssBackupFile = " + errItem.VssBackupFile.ToString(), 0, 2);
+                                            clsLog.WriteLog("After Update VSS - : VssOriginalFilename = " + errItem.VssOriginalFilename, 0, 2);
+                                            clsLog.WriteLog("After Update VSS - : VssBackupFile = " + errItem.VssBackupFile, 0, 2);
                                             clsLog.WriteLog("After Update VSS - : VssBackupFileIndex = " + errItem.VssBackupFileIndex.ToString(), 0, 2);
                                             clsLog.WriteLog("After Update VSS - : VssBackupFinished = " + errItem.VssBackupFinished.ToString(), 0, 2);
                                             clsLog.WriteLog("After Update VSS - : EncryptedName = " + errItem.EncryptedName.ToString(), 0, 2);
