@@ -497,7 +497,7 @@ namespace ScanLibrary
                 {
                     if (sqlDB.State != ConnectionState.Open) { Initiate_TempDB_Connection(); }
                     Sqlcmd = new SqlCommand();
-                    sQry = "Delete From [" + SqlTempTableName + "] Where [SetNameID] = " + lngSetID + " And [IsScan] = 1 And (StoreName=@FileName OR Filename=@FileName)";
+                    sQry = "Delete From [" + SqlTempTableName + "] Where [SetNameID] = " + lSetID + " And [IsScan] = 1 And (StoreName=@FileName OR Filename=@FileName)";
                     if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
                     {
                         clsLog.WriteLog("[Debug-Prep] RemoveCatalogEntry_NOFILES - Delete Query = " + sQry.ToString(), 0, 2);
@@ -559,11 +559,11 @@ namespace ScanLibrary
 
                                 if (IsOneLocation)
                                 {
-                                    sQry = "Delete From [Catalog] Where SetNameID=" + lngSetID + " And (ProcessStage='0' OR ProcessStage='1') And (StoreName=? OR Filename=?)";
+                                    sQry = "Delete From [Catalog] Where SetNameID=" + lSetID + " And (ProcessStage='0' OR ProcessStage='1') And (StoreName=? OR Filename=?)";
                                 }
                                 else
                                 {
-                                    sQry = "Delete From [Catalog_Temp] Where SetNameID=" + lngSetID + " And (ProcessStage='0' OR ProcessStage='1') And (StoreName=? OR Filename=?)";
+                                    sQry = "Delete From [Catalog_Temp] Where SetNameID=" + lSetID + " And (ProcessStage='0' OR ProcessStage='1') And (StoreName=? OR Filename=?)";
                                 }
                                 if (strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True")
                                 {
