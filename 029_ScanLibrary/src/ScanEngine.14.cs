@@ -17,12 +17,7 @@ namespace ScanLibrary
         {
             try
             {
-                var iFileIndex = IntFileProcess;
-                lock (oMPListLock)
-                {
-                    IntFileProcess++;
-                    iFileIndex = IntFileProcess;
-                }
+                int iFileIndex = Interlocked.Increment(ref IntFileProcess);
 
                 sMPStatus = "Running";
 
@@ -174,12 +169,7 @@ namespace ScanLibrary
         {
             try
             {
-                var iFileIndex = IntFileProcess;
-                lock (oMPListLock)
-                {
-                    IntFileProcess++;
-                    iFileIndex = IntFileProcess;
-                }
+                int iFileIndex = Interlocked.Increment(ref IntFileProcess);
 
                 sMPStatus = "Running";
 
