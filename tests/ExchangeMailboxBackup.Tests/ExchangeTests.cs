@@ -40,6 +40,11 @@ namespace ExchangeMailboxBackup.Tests
             Assert.True(s.Connect("tmp", User, Password));
             Assert.True(s.OverrideTempShare() || s.CheckTempShare());
             Assert.True(s.isShareExist(@"\\" + s.ExchServerName + @"\ExchTemp"));
+            return Export(s, mailbox, folder);
+        }
+
+        private static RBExch2010.session Export(RBExch2010.session s, string mailbox, string folder)
+        {
             s.StartBackup(mailbox, folder);
             for (int i = 0; i < 10 && s.isBackupRunning() && !s.hasBackupErrors; i++) { }
             return s;
@@ -85,9 +90,7 @@ namespace ExchangeMailboxBackup.Tests
         {
             RBExch2010.session s = Export("Nobody", Path.Combine(root, "temp", "Nobody"));
             Assert.True(s.hasBackupErrors);
-            s.StartBackup("Alice", Path.Combine(root, "temp", "Alice"));
-            for (int i = 0; i < 10 && s.isBackupRunning() && !s.hasBackupErrors; i++) { }
-            Assert.True(s.isBackupSuccess());
+            Assert.True(Export(s, "Alice", Path.Combine(root, "temp", "Alice")).isBackupSuccess());
         }
 
         [Fact]

@@ -357,14 +357,20 @@ public class ScheduleTests : IDisposable
     [Fact]
     public void Schedule_SaveThatFails_IsReported()
     {
+        Assert.NotEmpty(ApplySplitSchedule("3000000000"));
+        Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
+    }
+
+    // a server schedule split at the given chunk threshold, applied: the messages it showed
+    List<string> ApplySplitSchedule(string threshold)
+    {
         frmBackupSchedule f = Open<frmBackupSchedule>();
         Get<CheckBox>(f, "chkServer").Checked = true;
         Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
-        Get<TextBox>(f, "txtChunkThreshold").Text = "3000000000";
+        Get<TextBox>(f, "txtChunkThreshold").Text = threshold;
         Get<TextBox>(f, "txtChkSize").Text = "250";
         Global.IsDirty = true;
-        Assert.NotEmpty(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
-        Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
+        return Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
     }
 
     [Fact]
@@ -395,13 +401,7 @@ public class ScheduleTests : IDisposable
     [Fact]
     public void Schedule_SplitWithUnreadableThreshold_IsRefused()
     {
-        frmBackupSchedule f = Open<frmBackupSchedule>();
-        Get<CheckBox>(f, "chkServer").Checked = true;
-        Answering(() => Get<CheckBox>(f, "cbSplit").Checked = true);
-        Get<TextBox>(f, "txtChunkThreshold").Text = "1,000";
-        Get<TextBox>(f, "txtChkSize").Text = "250";
-        Global.IsDirty = true;
-        Assert.NotEmpty(Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
+        Assert.NotEmpty(ApplySplitSchedule("1,000"));
 
         Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
         using (TaskService ts = new TaskService())
