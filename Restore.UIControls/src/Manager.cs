@@ -233,8 +233,8 @@ namespace Restore.UIControls
             }
         }
 
-        /// <summary>Called first in garleRix's frmEncryptionKey(); the first commit shows no body, result or key for it
-        /// (see the report on issue 21): it does nothing here but log.</summary>
+        /// <summary>Called first in garleRix's frmEncryptionKey(); the first commit shows no body, result or key for it:
+        /// it does nothing here but log.</summary>
         public static void RunRegister()
         {
             WriteLog("RunRegister()");
