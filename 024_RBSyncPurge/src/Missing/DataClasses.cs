@@ -85,7 +85,7 @@ namespace RBSyncPurge
     public class gDrive_Info
     {
         public int CloudID { get; set; }
-        /// <summary>The CloudID under the name RBSyncPurge.5.cs reads it.</summary>
+        /// <summary>The CloudID under the name RBSyncPurge.ExamineFileNonKLVBB.cs reads it.</summary>
         public int ID { get { return CloudID; } }
         public int CloudType { get; set; }
         public int SetID { get; set; }
