@@ -56,7 +56,7 @@ namespace VelreVel
         public string sSession_Port = "";
         public bool isExistingFTPConn = false;
 
-        // Backing fields of the properties of TransferLibrary.5/.8 and 025.
+        // Backing fields of the properties of TransferLibrary.FtpSession, .BatchAndProperties and 025's .SessionTransfer.
         string sWelcomeMessage = "", sServerURL = "", sPort = "", sProductName = "", sLOGFolder = "", sServerStatus = "";
         string sServerQuotaError = "", sTCServerQuotaError = "", sAttemptWindow = "", sTransferProgress = "";
         string strBatchStatus = "", strTransferStatus = "", strTransferError = "", strServerTransferStatus = "", strOriTransferStatus = "";

@@ -241,7 +241,7 @@ namespace VelreVel
             }
         }
 
-#if REPEAT_OF_12 // repeat of MaskConnString in TransferLibrary.12.cs (the fuller DbConnectionStringBuilder copy): that copy builds
+#if REPEAT_OF_CATALOGPATCHES // repeat of MaskConnString in TransferLibrary.CatalogPatches.cs (the fuller DbConnectionStringBuilder copy): that copy builds
         /// <summary>
         /// Replaces the value of any password= or pwd= key, whatever its case, with ***** before
         /// the connection string goes to the log. The value runs up to the next ';'. A null or

@@ -344,7 +344,7 @@ namespace VelreVel
         }
 
 
-#if REPEAT_OF_028 // repeats of 028 TransferLibrary.5.cs Send_SessionInfoFile/_Old (PowerTCP API of ftpClnt): that copy builds
+#if REPEAT_OF_028 // repeats of 028 TransferLibrary.FtpSession.cs Send_SessionInfoFile/_Old (PowerTCP API of ftpClnt): that copy builds
         private bool Send_SessionInfoFile(string strSourceFile, string strFileName)
         {
             CallGC();
