@@ -987,6 +987,6 @@ namespace RBSyncPurge
 
 
 
-        //End of Class - CalreNor
+        //End of Class - RBSyncPurge
     }
 }
