@@ -509,8 +509,7 @@ namespace RBSyncPurge
         protected string ReadCustomINIValues(string path, string section, string Key)
         {
             INIFile oIniFile = new INIFile(path);
-            string strKeyValue = oIniFile.IniReadValue(section, Key);
-            return strKeyValue;
+            return oIniFile.IniReadValue(section, Key);
         }//ReadCustomINIValue
 
         /// <summary>

@@ -273,9 +273,7 @@ namespace VelreVel
             if (LastIndex2 > LastIndex)
                 LastIndex = LastIndex2;
 
-            string Filename = Path.Substring(LastIndex + 1);
-
-            return Filename;
+            return Path.Substring(LastIndex + 1);
         }
 
         /// <summary>
@@ -290,9 +288,7 @@ namespace VelreVel
             if (LastIndex2 > LastIndex)
                 LastIndex = LastIndex2;
 
-            string Path = Filename.Substring(0, LastIndex + 1);
-
-            return Path;
+            return Filename.Substring(0, LastIndex + 1);
         }
 
         /// <summary>
