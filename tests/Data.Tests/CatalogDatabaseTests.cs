@@ -116,7 +116,7 @@ namespace Data.Tests
                 new SqlCommand("ALTER TABLE [Catalog] ADD EncCheck int", c).ExecuteNonQuery();
 
                 // 024 Add_Procudures: DROP (fails on a first install), then CREATE
-                var procs = SqlOf("024_RBSyncPurge/src/RBSyncPurge.10.cs", "sQuery", "CREATE PROCEDURE");
+                var procs = SqlOf("024_RBSyncPurge/src/RBSyncPurge.ProcedureSetup.cs", "sQuery", "CREATE PROCEDURE");
                 Assert.True(procs.Length >= 10);
                 Assert.Throws<SqlException>(() => new SqlCommand("DROP PROCEDURE [dbo].[Delete_Catalog_Records]", c).ExecuteNonQuery());
                 foreach (var p in procs) new SqlCommand(p, c).ExecuteNonQuery();

@@ -1,5 +1,5 @@
 // Stand-in for Dart PowerTCP FTP for .NET, the newer API (namespace Dart.Ftp; not served by NuGet), with the
-// members that 015 FtpSession and 025 SessionTransferLibrary use. The FTP work is done by FtpEngine.
+// members that 015 FtpSession and 025 TransferLibrary.SessionTransfer use. The FTP work is done by FtpEngine.
 using System;
 using System.IO;
 
