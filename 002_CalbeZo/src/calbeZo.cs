@@ -64,7 +64,7 @@ namespace CalbeZo
         public static extern int GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, string lpReturnString, int nSize, string lpFilename);
         [System.Runtime.InteropServices.DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileStringW", ExactSpelling = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode, SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
         public static extern int WritePrivateProfileString(string lpAppName, string lpKeyName, string lpString, string lpFilename);
-        // REMOTE_BACKUP_SETTINGS: declared in calbeZo.24.cs (the copy that builds)
+        // REMOTE_BACKUP_SETTINGS: declared in CatalogForm.cs (the copy that builds)
         /// <summary>
         /// Initializes a new instance of the calbeZo class.
         /// </summary>

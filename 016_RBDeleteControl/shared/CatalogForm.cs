@@ -27,10 +27,10 @@ namespace CalbeZo
         protected System.Data.SqlClient.SqlConnection sqlConn;
         protected string _sPatchRefPath;//To get the Selected Patch file from DB (Patchfile Table)
         protected string _ConnString;
-        // moved from 002_CalbeZo/src/calbeZo.24.cs lines 819
+        // moved from 002_CalbeZo/src/calbeZo.CatalogColumnsAndWindow.cs lines 819
         protected static string REMOTE_BACKUP_SETTINGS = "Software\\Wow6432Node\\Quantum Tech, Inc.\\Remote Backup\\Settings";
 
-        // moved from 002_CalbeZo/src/calbeZo.22.cs:24-1004
+        // moved from 002_CalbeZo/src/calbeZo.RestoreQueryRegion.cs:24-1004
         /// <summary>
         /// Builds a chain of saved queries in the catalog database and returns a reader over the
         /// files that match the chosen set, date range, backup location and file mask. The saved
@@ -1013,7 +1013,7 @@ namespace CalbeZo
             return rstQuery;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.23.cs:11-898
+        // moved from 002_CalbeZo/src/calbeZo.RestoreControlRegion.cs:11-898
         protected SqlClient.SqlDataReader RestoreQuery_SQL(long lngSetID, bool bLatestOnly, string sMask, System.DateTime dtFrom, System.DateTime dtTo,
                                                          bool bAllSets, bool bAllDate, string sDateSearch, string sBackupLocation)
         {
@@ -1903,7 +1903,7 @@ namespace CalbeZo
             return rsData;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.7.cs:751-830
+        // moved from 002_CalbeZo/src/calbeZo.RestoreStartAndCatalog.cs:751-830
         protected string getRefPath() 
         {
             Restore.UIControls.Manager.WriteLog("CALLING getRefPath()...");
@@ -1985,7 +1985,7 @@ namespace CalbeZo
             return strRef;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.5.cs:496-504
+        // moved from 002_CalbeZo/src/calbeZo.MoveRestoredFiles.cs:496-504
         protected string getPatchRefPath()
         {
             // Computed once and then reused from _sPatchRefPath.
@@ -1996,7 +1996,7 @@ namespace CalbeZo
             return _sPatchRefPath;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.7.cs:518-586
+        // moved from 002_CalbeZo/src/calbeZo.RestoreStartAndCatalog.cs:518-586
         protected int getBackupSetID(String stevvaNexSet) {
          
             Restore.UIControls.Manager.WriteLog("CALLING getBackupSetID()...");
@@ -2067,7 +2067,7 @@ namespace CalbeZo
 	        return iID;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:199-236
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:199-236
         protected void add_FileIndex()
         {
             DataTable sDataTable = new DataTable();
@@ -2107,7 +2107,7 @@ namespace CalbeZo
             }
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:116-198
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:116-198
         protected void update_FileIndex()
         {
             DataTable sDataTable = new DataTable();
@@ -2192,7 +2192,7 @@ namespace CalbeZo
             }
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.24.cs:46-124
+        // moved from 002_CalbeZo/src/calbeZo.CatalogColumnsAndWindow.cs:46-124
         protected void Update_FileIndex_MDB()
         {
             try
@@ -2273,7 +2273,7 @@ namespace CalbeZo
             }
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.24.cs:25-45
+        // moved from 002_CalbeZo/src/calbeZo.CatalogColumnsAndWindow.cs:25-45
         protected void Update_FileIndex_BackEnd()
         {
             string query = "";
@@ -2296,7 +2296,7 @@ namespace CalbeZo
             return;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.24.cs:125-144
+        // moved from 002_CalbeZo/src/calbeZo.CatalogColumnsAndWindow.cs:125-144
         protected void FileIndex_Reset()
         {
             string query = "";
@@ -2318,7 +2318,7 @@ namespace CalbeZo
             return;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.4.cs:828-847
+        // moved from 002_CalbeZo/src/calbeZo.LoadAndResume.cs:828-847
         /// <summary>
         /// Uses a 1024-character buffer, so longer values are cut short. The text is read up to the
         /// first null character.
@@ -2340,7 +2340,7 @@ namespace CalbeZo
             }
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.4.cs:849-880
+        // moved from 002_CalbeZo/src/calbeZo.LoadAndResume.cs:849-880
         /// <summary>
         /// Returns the path of Culture\&lt;lang&gt;.ini under ClientDB, or null when the file does
         /// not exist, or an empty string on error.
@@ -2374,7 +2374,7 @@ namespace CalbeZo
             return sLangFolderPath;
         }        
 
-        // moved from 002_CalbeZo/src/calbeZo.4.cs:784-802
+        // moved from 002_CalbeZo/src/calbeZo.LoadAndResume.cs:784-802
         /// <summary>
         /// A non-empty string without a leading "/" gets one added in front. A string with a
         /// leading "/" loses its last two characters. An empty string is returned unchanged, and
@@ -2395,7 +2395,7 @@ namespace CalbeZo
             return strRetValue;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.7.cs:463-515
+        // moved from 002_CalbeZo/src/calbeZo.RestoreStartAndCatalog.cs:463-515
         protected void DeleteQuery(string sQuery)
         {
             try
@@ -2450,7 +2450,7 @@ namespace CalbeZo
 
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.7.cs:589-667
+        // moved from 002_CalbeZo/src/calbeZo.RestoreStartAndCatalog.cs:589-667
         protected string getBRefPath() 
         {
             Restore.UIControls.Manager.WriteLog("CALLING getBRefPath()...");
@@ -2531,7 +2531,7 @@ namespace CalbeZo
             return strRef;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:237-269
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:237-269
         protected string CheckColumnExists(DataTable dTable, string colName)
         {
             // The method returns "Exists" when the column is present and null otherwise. Callers
@@ -2566,7 +2566,7 @@ namespace CalbeZo
             return colNames;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:270-333
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:270-333
         /// <summary>
         /// Both a type name for Access and one for SQL Server are passed in. The column is added
         /// without a default value, so UpdateFieldsWithDefault fills the existing rows afterward.
@@ -2632,7 +2632,7 @@ namespace CalbeZo
             return rowsAffected;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:334-386
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:334-386
         protected int UpdateFieldsWithDefault(string TableName, string FieldName, string Value)
         {
             int rowsAffected = 0;
@@ -2687,7 +2687,7 @@ namespace CalbeZo
             return rowsAffected;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:387-455
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:387-455
         /// <summary>
         /// Every query is written to the log before it runs, which helps match a logged error to
         /// its statement.
@@ -2758,7 +2758,7 @@ namespace CalbeZo
                 return null;
         }
 
-        // moved from 002_CalbeZo/src/calbeZo.21.cs:456-516
+        // moved from 002_CalbeZo/src/calbeZo.BackupSetNameWhileResume.cs:456-516
         /// <summary>
         /// Each write opens a new connection, so calling this in a loop costs one connection per
         /// row.

@@ -14,7 +14,7 @@ namespace CalbeZo
 {
 	public partial class calbeZo : CatalogForm
 	{
-		// NGrestoreUI and oleDB: declared in calbeZo.cs (the copy that builds)
+		// NGrestoreUI and oleDB: declared in CatalogForm.cs (the copy that builds)
 
 		/// <summary>
 		/// Populate the restore object with information from the

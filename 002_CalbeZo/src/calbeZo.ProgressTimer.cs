@@ -18,7 +18,7 @@ namespace CalbeZo
         /// Last status pair seen by the timer, kept only so a change in Manager.ENH_Status or
         /// ENH_SubStatus is logged once rather than on every tick.
         /// </summary>
-        // sStatusMain, sStatusSub: declared once, static, in calbeZo.24.cs (the copy that builds)
+        // sStatusMain, sStatusSub: declared once, static, in calbeZo.CatalogColumnsAndWindow.cs (the copy that builds)
 
         #endregion
         #endregion
