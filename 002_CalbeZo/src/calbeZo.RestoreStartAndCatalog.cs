@@ -734,7 +734,7 @@ namespace CalbeZo
         {
             Restore.UIControls.Manager.WriteLog("CALLING getBackupsets()...");
 
-            ArrayList arevvaNexSets = new ArrayList();
+            ArrayList arrBackupSets = new ArrayList();
             string sQuery = "Select [NAME] FROM SetNames ORDER BY [NAME]";
 
             Restore.UIControls.Manager.WriteLog("QUERY - " + sQuery);
@@ -753,7 +753,7 @@ namespace CalbeZo
                         
                             while (odr.Read()) 
                             { 
-                                arevvaNexSets.Add(odr.GetValue(0)); 
+                                arrBackupSets.Add(odr.GetValue(0)); 
                             }
                             odr.Close(); 
                             oleCon.Close(); 
@@ -781,7 +781,7 @@ namespace CalbeZo
                         
                             while (odr.Read()) 
                             { 
-                                arevvaNexSets.Add(odr.GetValue(0)); 
+                                arrBackupSets.Add(odr.GetValue(0)); 
                             }
 
                             odr.Close(); 
@@ -801,7 +801,7 @@ namespace CalbeZo
             {
                 Restore.UIControls.Manager.WriteLog("Error in getBackupsets() - " + ex.Message.ToString());					
             }
-            return arevvaNexSets;
+            return arrBackupSets;
         }
 
         #endregion

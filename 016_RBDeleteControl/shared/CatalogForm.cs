@@ -1997,7 +1997,7 @@ namespace CalbeZo
         }
 
         // moved from 002_CalbeZo/src/calbeZo.RestoreStartAndCatalog.cs:518-586
-        protected int getBackupSetID(String stevvaNexSet) {
+        protected int getBackupSetID(String sSetName) {
          
             Restore.UIControls.Manager.WriteLog("CALLING getBackupSetID()...");
             int iID = 0;
@@ -2018,7 +2018,7 @@ namespace CalbeZo
                             OleDbCommand cmd = new OleDbCommand(sQuery, oleCon); 
                             // A null name is sent as an empty string. OleDb matches parameters by
                             // position, not by name, which works here because there is only one.
-                            cmd.Parameters.AddWithValue("@Name", stevvaNexSet ?? "");
+                            cmd.Parameters.AddWithValue("@Name", sSetName ?? "");
                             
                             oleCon.Open(); 
                             OleDbDataReader odr = cmd.ExecuteReader(); 
@@ -2043,7 +2043,7 @@ namespace CalbeZo
                         using (SqlConnection oleCon = new SqlConnection(_ConnString))
                         {
                             SqlCommand cmd = new SqlCommand(sQuery, oleCon);
-                            cmd.Parameters.AddWithValue("@Name", stevvaNexSet ?? "");
+                            cmd.Parameters.AddWithValue("@Name", sSetName ?? "");
                             oleCon.Open();
 
                             SqlDataReader odr = cmd.ExecuteReader();
