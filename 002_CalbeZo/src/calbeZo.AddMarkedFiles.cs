@@ -257,8 +257,8 @@ namespace CalbeZo
 
                                 // strFilename is passed in two positions. FullPFolder, PatchName
                                 // and bPatchExists are set after construction, below.
-                                nwItem = new cRestore((long)itemID, strFilename, strExtension, strSubFolder, (long)lngSetName, DateStamp, strAttributes, strFilename,
-                                                intStoreMethod, strStoreName, intEncryptMethod, PlugIn, OrigFilename, OrigSize, PrepSize, lngPatch, "", false, "", (long)lngPathID, strBackupLocation);
+                                nwItem = new cRestore(itemID, strFilename, strExtension, strSubFolder, lngSetName, DateStamp, strAttributes, strFilename,
+                                                intStoreMethod, strStoreName, intEncryptMethod, PlugIn, OrigFilename, OrigSize, PrepSize, lngPatch, "", false, "", lngPathID, strBackupLocation);
                                 nwItem.bPathID = _Path;
                                 
                                 nwItem.FullPFolder = strFullP;
@@ -456,8 +456,8 @@ namespace CalbeZo
                                     bPatch = false;
                                 }
 
-                                nwItem = new cRestore((long)itemID, strFilename, strExtension, strSubFolder, (long)lngSetName, DateStamp, strAttributes, strFilename,
-                                                intStoreMethod, strStoreName, intEncryptMethod, PlugIn, OrigFilename, OrigSize, PrepSize, lngPatch, "", false, "", (long)lngPathID, strBackupLocation);
+                                nwItem = new cRestore(itemID, strFilename, strExtension, strSubFolder, lngSetName, DateStamp, strAttributes, strFilename,
+                                                intStoreMethod, strStoreName, intEncryptMethod, PlugIn, OrigFilename, OrigSize, PrepSize, lngPatch, "", false, "", lngPathID, strBackupLocation);
                                 nwItem.bPathID = _Path;
                                 
                                 nwItem.FullPFolder = strFullP;

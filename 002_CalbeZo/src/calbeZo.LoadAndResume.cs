@@ -797,8 +797,7 @@ namespace CalbeZo
                 sCPath = NGrestoreUI.AppendBS(sSelectedPath) + @"cinfo.ini";
                 FileInfo file = new FileInfo(sCPath);
 
-                String sResult = GetIniFileString(file.FullName, "Culture Info", strField, "");
-                return sResult;
+                return GetIniFileString(file.FullName, "Culture Info", strField, "");
             }
             catch (Exception err)
             {

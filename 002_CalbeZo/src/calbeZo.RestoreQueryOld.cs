@@ -65,7 +65,7 @@ namespace CalbeZo
                 }
                 catch (System.Exception ex)
                 {
-                    System.Windows.Forms.MessageBox.Show("Error in Restore File Selection , Error:" + (string)ex.Message + " in RestoreQuery(Mask:-1)");
+                    System.Windows.Forms.MessageBox.Show("Error in Restore File Selection , Error:" + ex.Message + " in RestoreQuery(Mask:-1)");
                 }
             }
             else
