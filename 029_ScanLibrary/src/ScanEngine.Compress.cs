@@ -1,5 +1,5 @@
 // ScanEngine's own members missing from the first commit: the compression dispatcher that StartPreparation calls
-// (ScanEngine.6.cs) and the multiprocessor zip-exception record that ZipFileException calls (ScanEngine.8.cs).
+// (ScanEngine.StartPreparation.cs) and the multiprocessor zip-exception record that ZipFileException calls (ScanEngine.ZipEvents.cs).
 using System;
 using System.Collections;
 

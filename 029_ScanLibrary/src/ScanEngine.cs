@@ -36,7 +36,7 @@ using System.Collections.Concurrent;
 
 namespace ScanLibrary
 {
-    // [ComSourceInterfaces(typeof(IScanEngine))] stands once, on ScanEngine.12.cs
+    // [ComSourceInterfaces(typeof(IScanEngine))] stands once, on ScanEngine.Vss32AndCatalog.cs
     
 
     public partial class ScanEngine

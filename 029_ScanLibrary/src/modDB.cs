@@ -1,5 +1,5 @@
 // DBModule.modDB, the older COM catalog module that ScanEngine's script API (InitializeDB, AppendCatalog, CloseDB;
-// ScanEngine.12.cs) drives. It is missing from the first commit and nothing in the repo says where it kept its
+// ScanEngine.Vss32AndCatalog.cs) drives. It is missing from the first commit and nothing in the repo says where it kept its
 // catalog or its global filters, so it is not written: the module reports itself not open, and an append fails
 // with LastError saying so. No part of the repo calls that API.
 using System;
