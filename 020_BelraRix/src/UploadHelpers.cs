@@ -7,7 +7,7 @@ using Microsoft.Graph;
 
 namespace BelraRix
 {
-    // The helpers CorporateSharePointFilesShareUploadLargeFile (OneDriveCorporateApi.2.cs) reports through.
+    // The helpers CorporateSharePointFilesShareUploadLargeFile (OneDriveCorporateApi.UploadLargeFile.cs) reports through.
     internal static class Logging
     {
         public static List<string> Summary = new List<string>();
