@@ -52,79 +52,79 @@ namespace GetDirectorySize
         {
             try
             {
-                long num = 0L;
-                long num2 = 0L;
+                long totalSize = 0L;
+                long excludedSize = 0L;
                 Scripting.FileSystemObject fileSystemObject = (Scripting.FileSystemObject)Microsoft.VisualBasic.Interaction.CreateObject("Scripting.FileSystemObject");
                 try
                 {
                     Scripting.Folder folder = fileSystemObject.GetFolder(TempDirectory);
-                    num = (long)folder.Size;
+                    totalSize = (long)folder.Size;
                 }
                 catch (Exception ex)
                 {
-                    num = 0L;
+                    totalSize = 0L;
                 }
-                string s = "";
+                string parentPath = "";
                 try
                 {
                     // Empty entries are dropped, so a leading or doubled separator does not add an
                     // empty segment; the parent is rebuilt from every segment except the last,
                     // each followed by a separator.
-                    string[] array = BitDirectory.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] segments = BitDirectory.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
                     // A single-segment BitDirectory has no parent, so the comparison below only
                     // matches if TempDirectory is empty.
-                    if(array.Length == 1)
+                    if(segments.Length == 1)
                     {
-                        s = string.Empty;
+                        parentPath = string.Empty;
                     }
                     else
                     {
                         // A rooted path keeps its root, which the split drops as an empty entry.
-                        if (BitDirectory.StartsWith(Path.DirectorySeparatorChar.ToString())) s = Path.DirectorySeparatorChar.ToString();
-                        for (int i = 0; i < array.Length - 1; i++)
+                        if (BitDirectory.StartsWith(Path.DirectorySeparatorChar.ToString())) parentPath = Path.DirectorySeparatorChar.ToString();
+                        for (int i = 0; i < segments.Length - 1; i++)
                         {
-                            s = s + array[i] + Path.DirectorySeparatorChar;
+                            parentPath = parentPath + segments[i] + Path.DirectorySeparatorChar;
                         }
                     }
                 }
                 catch (Exception)
                 {
-                    num = 0L;
-                    s = BitDirectory;
+                    totalSize = 0L;
+                    parentPath = BitDirectory;
                 }
                 // The excluded folder is subtracted only when its parent path, rebuilt from
                 // BitDirectory, matches TempDirectory case-insensitively, ignoring a trailing
                 // separator; so "C:\Temp\Bit" under "C:\Temp" is subtracted, while a deeper or
                 // unrelated path is not.
-                if (AppendBS(s.ToLower()) != AppendBS(TempDirectory.ToLower()))
+                if (AppendBS(parentPath.ToLower()) != AppendBS(TempDirectory.ToLower()))
                 {
-                    num2 = 0L;
+                    excludedSize = 0L;
                 }
                 else
                 {
                     try
                     {
                         Scripting.Folder folder2 = fileSystemObject.GetFolder(BitDirectory);
-                        num2 = (long)folder2.Size;
+                        excludedSize = (long)folder2.Size;
                     }
                     catch (Exception)
                     {
-                        num2 = 0L;
+                        excludedSize = 0L;
                     }
                 }
                 // A zero total means the folder was empty or unreadable; that wins over any
                 // subtraction.
-                if (num == 0L)
+                if (totalSize == 0L)
                 {
                     this.DirSize = 0L;
                 }
-                else if (num2 > num)
+                else if (excludedSize > totalSize)
                 {
                     this.DirSize = 0L;
                 }
                 else
                 {
-                    this.DirSize = num - num2;
+                    this.DirSize = totalSize - excludedSize;
                 }
                 // Only set on the normal path; if the outer catch runs, the status stays "Running"
                 // while DirSize is zero.
