@@ -415,7 +415,7 @@ namespace BelraRix
 
                                                         // A zero setting means the default of 5, giving 5 ×
                                                         // 1024 × 1024 = 5242880 bytes per chunk.
-                                                        if (OneDriveDownloadChunckSize == 0) OneDriveDownloadChunckSize = (int)5;
+                                                        if (OneDriveDownloadChunckSize == 0) OneDriveDownloadChunckSize = 5;
 
                                                         int nChunkSize = (int)(OneDriveDownloadChunckSize * 1024) * 1024;
 
@@ -977,7 +977,7 @@ namespace BelraRix
 
 
 
-                        if (OneDriveDownloadChunckSize == 0) OneDriveDownloadChunckSize = (int)5;
+                        if (OneDriveDownloadChunckSize == 0) OneDriveDownloadChunckSize = 5;
 
                         int nChunkSize = (int)(OneDriveDownloadChunckSize * 1024) * 1024;
 
