@@ -100,8 +100,7 @@ namespace System.Management.HyperV
             }
             // With zero matches First() throws InvalidOperationException rather than a
             // HyperVException.
-            var targetSnapshot = snapshots.First();
-            return targetSnapshot;
+            return snapshots.First();
         }
 
         public void DestroyVirtualSystem(string vmName)

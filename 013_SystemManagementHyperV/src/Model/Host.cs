@@ -47,8 +47,7 @@ namespace System.Management.HyperV.Model
             get
             {
                 // Read from the WMI system property naming the server the object came from.
-                var server = this.__SERVER;
-                return server;
+                return this.__SERVER;
             }
         }
 
