@@ -65,8 +65,7 @@ namespace ScanLibrary
         /// </summary>
         public int WriteSection(string section, string value)
         {
-            int n = new INIFile(path).WriteSection(section, value);
-            return n;
+            return new INIFile(path).WriteSection(section, value);
         }
 
 
