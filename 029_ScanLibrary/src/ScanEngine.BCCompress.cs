@@ -428,12 +428,12 @@ namespace ScanLibrary
                         // chunks there will be. Once more files exist than that estimate, the
                         // timer stops.
                         Int64 chunkSize = Convert.ToInt64(ChunkSize) * 1024 * 1024;
-                        var longestLine = fi.Select(@file => new
+                        var largestFileLength = fi.Select(@file => new
                         {
                             file,
                             len = GetFileLength(@file)
                         }).Select(a => a.len).Max();
-                        string sCount = GetSplitCounts((double)longestLine, chunkSize);
+                        string sCount = GetSplitCounts(largestFileLength, chunkSize);
                         if (fi.Length > Convert.ToInt64(sCount))
                         {
                             Split_timer.Stop();
