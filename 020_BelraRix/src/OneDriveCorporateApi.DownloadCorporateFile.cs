@@ -168,11 +168,11 @@ namespace BelraRix
             if (site != null && list != null)
             {
                 const double fragInMb = 1.5;
-                var flagSize = 1024 * 1024 * fragInMb;
+                var fragSize = 1024 * 1024 * fragInMb;
                 // Fragment count uses 1.5 MB pieces; for example, a 4 MB item gives 4 / 1.5 + 1 ≈
                 // 3.67, so i runs 0..3. No range is requested, though, so the full content is read
                 // on the first pass.
-                for (int i = 0; i < driveItem.Size / flagSize + 1; i++)
+                for (int i = 0; i < driveItem.Size / fragSize + 1; i++)
                 {
                     var temporaryDownloadFilename = this.SafePath(filename + ".download");
                     Stream fs;
@@ -240,10 +240,10 @@ namespace BelraRix
             long from = 0;
 
             const double fragInMb = 10;
-            var flagSize = 1024 * 1024 * fragInMb;
+            var fragSize = 1024 * 1024 * fragInMb;
             long sourceFilesize = 0;
             // sourceFilesize is fixed at 0, so the loop body runs exactly once.
-            for (int i = 0; i < sourceFilesize / flagSize + 1; i++)
+            for (int i = 0; i < sourceFilesize / fragSize + 1; i++)
             {
                 var temporaryDownloadFilename = this.SafePath(filename + ".download");
                 FileStream fs;
@@ -267,7 +267,7 @@ namespace BelraRix
                 {
                     // The range end is inclusive; for example, from = 0 with 10 MB pieces covers
                     // bytes 0 to 10485759.
-                    httpClient.DefaultRequestHeaders.Range = new RangeHeaderValue(from, from + (int)flagSize - 1);
+                    httpClient.DefaultRequestHeaders.Range = new RangeHeaderValue(from, from + (int)fragSize - 1);
                 }
 
                 // By default, GET is the Http Method
