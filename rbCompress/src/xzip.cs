@@ -1,5 +1,5 @@
 // The product's own compressor/encryptor rbCompress.xzip (missing from the first commit), written from its callers in
-// 029 (ScanEngine.16.cs CompressFiles_New and the ScanEngine callbacks) and 014 (the static status fields).
+// 029 (ScanEngine.CompressFiles.cs CompressFiles_New and the ScanEngine callbacks) and 014 (the static status fields).
 // A store file is a zip (deflate, the caller's level; the entry keeps the source path without its root unless
 // PreservePath is off; the archive comment is Comment). EncryptMethod 9 puts WinZip AES-256 on the zip with
 // CompPassword; 0/2 DES, 3 Triple-DES, 4 Blowfish, 5/6/7 AES-128/192/256 encrypt the whole zip with the hex key

@@ -1,6 +1,6 @@
 // Stand-in for RemoteExchClient.VssClient, the 64-bit VSS client of 014 and 029. Windows VSS does not exist here:
 // a volume "snapshot" of open files copies each file as it is into the target folder, named as 029 looks for it
-// (its 1-based place in the list, then its file name: ScanEngine.8.cs VssBackupFile); a writer backup copies the
+// (its 1-based place in the list, then its file name: ScanEngine.ZipEvents.cs VssBackupFile); a writer backup copies the
 // writer's files (stubs/Vss/Writers.cs).
 using System;
 using System.IO;
