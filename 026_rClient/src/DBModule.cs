@@ -252,7 +252,7 @@ namespace rClient
                 Preferences.FTPPort = s("FTPPort");
                 Preferences.EncryptMethod = i("EncryptMethod");
                 Preferences.ENC_CHECK = i("EncCheck");
-                // the Preferences dialog saves the lock code as [HowHeard] (frmpreferences.5.cs SavePreferences)
+                // the Preferences dialog saves the lock code as [HowHeard] (frmpreferences.SavePreferences.cs)
                 Preferences.LockFeature = s("HowHeard");
                 Preferences.TempPath = s("TempPath");
                 Preferences.PatchRefPath = s("PatchRefPath");

@@ -11,7 +11,7 @@ using Microsoft.Win32.TaskScheduler;
 
 namespace rClient
 {
-    /// <summary>Global.BACKUPSET_TYPE values (frmBackupSchedule.2.cs: 3 image, 2 Hyper-V, 1 VMware).</summary>
+    /// <summary>Global.BACKUPSET_TYPE values (frmBackupSchedule.SetAllControls.cs: 3 image, 2 Hyper-V, 1 VMware).</summary>
     public enum BACKUPSET_BACKUP_TYPE { files = 0, vmware = 1, hyperv = 2, bmr = 3 }
 
     /// <summary>The image-backup set name the schedule pieces read as BMR.BackupSetNameBMR: Global's.</summary>

@@ -1,4 +1,4 @@
-// The control fields of frmRbclient that its InitializeComponent (frmRbclient.2.Designer.cs) creates and no piece declares.
+// The control fields of frmRbclient that its InitializeComponent (frmRbclient.InitializeComponent.cs) creates and no piece declares.
 namespace rClient
 {
     public partial class frmRbclient

@@ -104,7 +104,7 @@ namespace rClient
                 t.c.Text = ini_File.IniReadValue("Preferences", t.c.Name, t.s);
         }
 
-        /// <summary>The key file (Escrow) as the main window writes it (frmRbclient.16.cs).</summary>
+        /// <summary>The key file (Escrow) as the main window writes it (frmRbclient.EscrowAndCloud.cs).</summary>
         private bool CreateEscrow(string sEncryptPW, int iKeyGen = 0)
         {
             frmRbclient main = Application.OpenForms.OfType<frmRbclient>().FirstOrDefault();

@@ -127,7 +127,7 @@ namespace rClient
 
         /// <summary>
         /// The main window reloads the set after a dialog that set one of these flags, as its Activated handler
-        /// does (frmRbclient.11.cs), unless that handler already did (Mono without a window manager activates no owner).
+        /// does (frmRbclient.SetAndLogMenus.cs), unless that handler already did (Mono without a window manager activates no owner).
         /// </summary>
         internal static void ReloadMainWindow()
         {

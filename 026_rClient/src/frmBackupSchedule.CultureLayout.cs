@@ -77,7 +77,7 @@ namespace rClient
             }
         }
 
-#if false // repeat: Dispose builds from frmBackupSchedule.10.cs
+#if false // repeat: Dispose builds from frmBackupSchedule.Culture.cs
         #region "Dispose"
         protected override void Dispose(bool disposing)
         {
