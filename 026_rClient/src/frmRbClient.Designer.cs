@@ -32,7 +32,7 @@ namespace rClient
           this.mnuIncludePermission.Visible = true;
         if (e.Item.FileSize == -1L)
           this.mnuProperties.Visible = true;
-        if (Conversions.ToBoolean(Operators.ConditionalCompareObjectEqual((object) e.Item.OverlayIconIndex, (object) Global.lngFlistSmallInclPermissions, false)))
+        if (Conversions.ToBoolean(Operators.ConditionalCompareObjectEqual(e.Item.OverlayIconIndex, Global.lngFlistSmallInclPermissions, false)))
         {
           this.mnuInclude.Visible = false;
           this.mnuIncludePermission.Visible = false;
@@ -41,7 +41,7 @@ namespace rClient
         else
         {
           this.mnuInclude.Visible = true;
-          if ((!object.Equals((object) e.Item.DisplayName, (object) "SQL Server") || !object.Equals((object) e.Item.DisplayName, (object) Global.MySQL_DisplayName) || !object.Equals((object) e.Item.DisplayName, (object) Global.PSQL_DisplayName) || !object.Equals((object) e.Item.DisplayName, (object) "Exchange Server") || !object.Equals((object) e.Item.DisplayName, (object) "SharePoint") || !object.Equals((object) e.Item.DisplayName, (object) "MailBoxes")) && (e.Item.GetAttributes(ItemAttributes.Folder) & ItemAttributes.Folder) != 0)
+          if ((!object.Equals(e.Item.DisplayName, "SQL Server") || !object.Equals(e.Item.DisplayName, Global.MySQL_DisplayName) || !object.Equals(e.Item.DisplayName, Global.PSQL_DisplayName) || !object.Equals(e.Item.DisplayName, "Exchange Server") || !object.Equals(e.Item.DisplayName, "SharePoint") || !object.Equals(e.Item.DisplayName, "MailBoxes")) && (e.Item.GetAttributes(ItemAttributes.Folder) & ItemAttributes.Folder) != 0)
           {
             this.mnuIncludePermission.Visible = true;
             this.mnuProperties.Visible = true;
@@ -54,7 +54,7 @@ namespace rClient
         if (e.Item.IsCustom())
         {
           this.ToolStripbtnIncludePermission.Enabled = false;
-          if (object.Equals((object) e.Item.DisplayName, (object) "No Objects Found") || object.Equals((object) e.Item.DisplayName, (object) "Error in Opening Object"))
+          if (object.Equals(e.Item.DisplayName, "No Objects Found") || object.Equals(e.Item.DisplayName, "Error in Opening Object"))
             return;
           this.mnuselectsep2.Visible = false;
           this.mnuSelectAS.Visible = false;
@@ -68,7 +68,7 @@ namespace rClient
           this.mnuInclude.Visible = true;
           this.mnuExclude.Visible = true;
           this.mnuClear.Visible = true;
-          if (object.Equals((object) e.Item.DisplayName, (object) "SharePoint"))
+          if (object.Equals(e.Item.DisplayName, "SharePoint"))
           {
             this.mnuInclude.Visible = true;
             this.mnuAddSite.Visible = true;
@@ -119,16 +119,16 @@ namespace rClient
               if (Operators.CompareString(restoreDBType, "", false) != 0)
               {
                 this.mnuASUser.Text = "Edit User Type";
-                this.mnuASUser.Tag = (object) e.Item.Path;
+                this.mnuASUser.Tag = e.Item.Path;
                 this.mnuASUserDel.Visible = true;
-                this.mnuASUserDel.Tag = (object) restoreDBType;
+                this.mnuASUserDel.Tag = restoreDBType;
               }
               else
               {
                 this.mnuASUser.Text = "Add User Type";
-                this.mnuASUser.Tag = (object) e.Item.Path;
+                this.mnuASUser.Tag = e.Item.Path;
                 this.mnuASUserDel.Visible = false;
-                this.mnuASUserDel.Tag = (object) "";
+                this.mnuASUserDel.Tag = "";
               }
             }
           }
@@ -304,10 +304,10 @@ namespace rClient
       {
         if (this.folderView1.SelectedNode.IsCustom() || Operators.CompareString(Strings.LCase(Global.StartupSetName), Strings.LCase(Global.BackupSetNameHyperV), false) == 0 || Operators.CompareString(Strings.LCase(Global.StartupSetName), Strings.LCase(Global.BackupSetNameVMWare), false) == 0)
         {
-          if (Operators.ConditionalCompareObjectEqual((object) e.ColumnName, (object) "Size", false) || Operators.ConditionalCompareObjectEqual((object) e.ColumnName, (object) "Attributes", false) || (Operators.ConditionalCompareObjectEqual((object) e.ColumnName, (object) "Type", false) || Operators.ConditionalCompareObjectEqual((object) e.ColumnName, (object) "Date Modified", false)))
+          if (Operators.ConditionalCompareObjectEqual(e.ColumnName, "Size", false) || Operators.ConditionalCompareObjectEqual(e.ColumnName, "Attributes", false) || (Operators.ConditionalCompareObjectEqual(e.ColumnName, "Type", false) || Operators.ConditionalCompareObjectEqual(e.ColumnName, "Date Modified", false)))
             e.Cancel = true;
         }
-        else if (Operators.ConditionalCompareObjectEqual((object) e.ColumnName, (object) "Attributes", false))
+        else if (Operators.ConditionalCompareObjectEqual(e.ColumnName, "Attributes", false))
           e.Cancel = false;
       }
       catch (Exception ex)

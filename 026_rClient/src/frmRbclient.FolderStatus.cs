@@ -1060,7 +1060,7 @@ namespace rClient
                 // The exclude list is read from the registry again on every expansion.
                 ExchangeServer.ExchExcludeList = rKey.GetRegKeyValue(Global.REMOTE_BACKUP_EXCHANGE_SERVER, "ExcludeItems", "");
 
-                iIndex = GetPluginIconIndex(((object) fExisTree.UserData).ToString(), false, "");
+                iIndex = GetPluginIconIndex(fExisTree.UserData.ToString(), false, "");
                 iExisNodeID = fExisTree.ID;
                 // clear existing child nodes
                 try
@@ -1078,7 +1078,7 @@ namespace rClient
                 {
                 }
 
-                strExchObj = ((object)fExisTree.UserData).ToString();
+                strExchObj = fExisTree.UserData.ToString();
 
                 ShowStatusBarMessage(inifile.IniReadValue("MainForm", "tlstrpStatusMessage8", "Expanding") +
                                      Common.Chr(cCaption) + strExchObj + "/" + strExchPath + "...");
