@@ -15,7 +15,7 @@ namespace rClient
       string restoreDBType = "";
       try
       {
-        if (Common.Switch(2, false) && !Global.LockOverride)
+        if (Common.Switch(ClientLockDownArea.cChangeGlobalFilter, false) && !Global.LockOverride)
           return;
         this.mnuInclude.Visible = true;
         this.mnuClear.Visible = true;
@@ -334,7 +334,7 @@ namespace rClient
           if (this.filevw.FirstSelectedItem.FileSize == -1L)
           {
             this.ToolStripbtnIncludePermission.Enabled = true;
-            if (Common.Switch(2, false) && !Global.LockOverride)
+            if (Common.Switch(ClientLockDownArea.cChangeGlobalFilter, false) && !Global.LockOverride)
             {
               this.ToolStripbtnIncludePermission.Enabled = false;
               this.mnuIncludePermission.Visible = false;
