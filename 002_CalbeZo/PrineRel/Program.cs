@@ -1,4 +1,4 @@
-// PrineRel.exe has no entry point in the first commit. rbClient (frmRbclient.12.cs, SwitchRestore 2) starts it with
+// PrineRel.exe has no entry point in the first commit. rbClient (frmRbclient.RunAndRestoreMenus.cs, SwitchRestore 2) starts it with
 // "RA" for the Restore All wizard (NGRestore) and "SR" for the selective restore window (calbeZo).
 using System;
 using System.Windows.Forms;
