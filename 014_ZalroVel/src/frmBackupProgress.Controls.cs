@@ -1,4 +1,4 @@
-// The control fields that InitializeComponent (frmBackupProgress.3.Designer.cs) creates; the first commit lost their declarations.
+// The control fields that InitializeComponent (frmBackupProgress.InitializeComponent.cs) creates; the first commit lost their declarations.
 namespace ZalroVel
 {
     public partial class frmBackupProgress
