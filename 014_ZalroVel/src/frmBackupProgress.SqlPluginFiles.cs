@@ -259,7 +259,7 @@ namespace ZalroVel
                 {
                     // Type 3 always takes a full without consulting the backup history. The stamp
                     // is still empty at this point.
-                    if (BackupSet_Info.BackupType == 3)
+                    if (BackupSet_Info.BackupType == BackupType.SD_Full)
                     {
                         objSQLPlugin.DepFolder = "Full";
                         objSQLPlugin.PluginBkupType = "Full";

@@ -250,7 +250,7 @@ namespace ZalroVel
                         {
                             // BackupType 3 skips the history lookup entirely, so FullBackupStamp
                             // is still "" and FirstFull stays false here.
-                            if (BackupSet_Info.BackupType == 3)
+                            if (BackupSet_Info.BackupType == BackupType.SD_Full)
                             {
                                 sqlPlugin.DepFolder = "Full";
                                 sqlPlugin.PluginBkupType = "Full";
