@@ -686,7 +686,7 @@ namespace ZalroVel
                             // Only "true", in any letter case, enables fast scan. The false
                             // default is set before the file check, so it also applies when the
                             // file is missing.
-                            if ((!string.IsNullOrEmpty(sTemp)) && (sTemp.ToLower().ToString() == "true"))
+                            if ((!string.IsNullOrEmpty(sTemp)) && (sTemp.ToLower() == "true"))
                             {
                                 BackupSetUp_INI_Info.FastScan = true;
                             }
@@ -760,7 +760,7 @@ namespace ZalroVel
                             sTemp = cINI.IniReadValue("NGClient", "OverrideNGTransfer");
                             // Only "true", in any letter case, turns this on. Nothing here ever
                             // turns it off.
-                            if ((!string.IsNullOrEmpty(sTemp)) && (sTemp.ToLower().ToString() == "true"))
+                            if ((!string.IsNullOrEmpty(sTemp)) && (sTemp.ToLower() == "true"))
                             {
                                 DBConn.OverrideNGTransfer = true;
                             }
@@ -797,7 +797,7 @@ namespace ZalroVel
                                 // Only "true" sets verbose logging, and an empty key sets it to
                                 // "false". Any other non-empty text leaves the previous value as
                                 // it was.
-                                if (sTemp.ToLower().ToString() == "true")
+                                if (sTemp.ToLower() == "true")
                                 {
                                     BMR_Prop.Image_VerboseLog = "true";
                                 }

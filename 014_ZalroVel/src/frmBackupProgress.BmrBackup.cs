@@ -169,10 +169,10 @@ namespace ZalroVel
                     GenerateStoreName gsname = new GenerateStoreName();
                     // The file number passed here, Files_Inserted + 1, is also written to
                     // ScanEngine below, so the store name and the scan state agree.
-                    storeNameBMR = gsname.StoreNameCreate_BMR(AppendBS(destPath) + sMachineNameDrive, BackupSet_Info.Next_Extension.ToUpper().ToString(),
+                    storeNameBMR = gsname.StoreNameCreate_BMR(AppendBS(destPath) + sMachineNameDrive, BackupSet_Info.Next_Extension.ToUpper(),
                         Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "BMR", i64_BMRDriveSize);
 
-                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                     ScanLibrary.ScanEngine.sBit_Backuptype = "BMR";
                     ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                     ScanLibrary.ScanEngine.SplgnType = 0;

@@ -190,7 +190,7 @@ namespace ZalroVel
                                     }
                                     else
                                     {
-                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath);
                                     }
 
@@ -205,7 +205,7 @@ namespace ZalroVel
                                     }
                                     else
                                     {
-                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                        MyCmdInsert.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         MyCmdInsert.Parameters.AddWithValue("@Filename", sFilepath.ToString());
                                     }
                                     MyCmdInsert.Parameters.AddWithValue("@LPathID", 0);
@@ -223,7 +223,7 @@ namespace ZalroVel
                                     // reports through TotalNumberOfBytes and
                                     // TotalNumberOfFreeBytes. The selected size passed in by the
                                     // caller is always replaced by the total bytes.
-                                    GetFreeSpaceThresholdKernal(sFilepath.ToUpper().ToString().Replace(".VHD",""));
+                                    GetFreeSpaceThresholdKernal(sFilepath.ToUpper().Replace(".VHD",""));
                                     lFileSize = (Int64)TotalNumberOfBytes;
 
                                     log.WriteLog("(Append_Catalog_BMR) - Phase - " + iFS + " :: " + sFilepath + " => Selected Size: " + lFileSize.ToString(), LOG0, SESSION_LOG, "S");
@@ -285,7 +285,7 @@ namespace ZalroVel
                                     // the used space. For example, a 500 GB volume with 120 GB
                                     // free records OrigSize 500 GB and PrepSize 380 GB for
                                     // Dynamic, or 500 GB for both otherwise.
-                                    GetFreeSpaceThresholdKernal(sFilepath.ToUpper().ToString().Replace(".VHD", ""));
+                                    GetFreeSpaceThresholdKernal(sFilepath.ToUpper().Replace(".VHD", ""));
                                     lFileSize = (Int64)TotalNumberOfBytes;
                                     lPrepSize = lFileSize;
                                     if (BMR_Prop.Image_Bkup_Type == "Dynamic")

@@ -193,7 +193,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                             SQLScnd.Parameters.AddWithValue("@Filename", sFilepath);
                                         }
                                         SQLScnd.Parameters.AddWithValue("@LPathID", iPatForSysFile);
@@ -207,7 +207,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                            SQLScnd.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                             SQLScnd.Parameters.AddWithValue("@Filename", sFilepath.ToString());
                                         }
                                         SQLScnd.Parameters.AddWithValue("@LPathID", 0);
@@ -228,7 +228,7 @@ namespace ZalroVel
                                             // the call. For example, C:\IMG\DISK1.vhd becomes
                                             // C:\IMG\DISK1. Sizes are then read from
                                             // TotalNumberOfBytes right after the call.
-                                            GetFreeSpaceThresholdKernal(sFilepath.ToUpper().ToString().Replace(".VHD", ""));
+                                            GetFreeSpaceThresholdKernal(sFilepath.ToUpper().Replace(".VHD", ""));
                                             lFileSize = (long)TotalNumberOfBytes;
                                             log.WriteLog("(Append_Catalog_BMR_SQLTDB) - Phase - " + iStage + " :: " + sFilepath + " => Selected Size: " + lFileSize.ToString(), LOG0, SESSION_LOG, "S");
                                             string sAppendCat_BMR_Filepath = AppendBS(sDestDir) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
@@ -239,7 +239,7 @@ namespace ZalroVel
                                             // attempt would fall through to the volume-based
                                             // fallback.
                                             Delimon.Win32.IO.FileInfo nFileInfo = new Delimon.Win32.IO.FileInfo(sAppendCat_BMR_Filepath);
-                                            lPreparedSize = (long)nFileInfo.Length;
+                                            lPreparedSize = nFileInfo.Length;
                                             log.WriteLog("(Append_Catalog_BMR_SQLTDB) - Phase - " + iStage + " :: " + sFilepath + " => Prepared Size: " + lPreparedSize.ToString(), LOG0, SESSION_LOG, "S");
                                             break;
                                         }
@@ -256,7 +256,7 @@ namespace ZalroVel
                                             }
                                             else
                                             {
-                                                GetFreeSpaceThresholdKernal(sFilepath.ToUpper().ToString().Replace(".VHD", ""));
+                                                GetFreeSpaceThresholdKernal(sFilepath.ToUpper().Replace(".VHD", ""));
                                                 lFileSize = (long)TotalNumberOfBytes;
                                                 lPreparedSize = lFileSize;
                                                 if (BMR_Prop.Image_Bkup_Type == "Dynamic")

@@ -188,7 +188,7 @@ namespace ZalroVel
                                                     }
                                                     else
                                                     {
-                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                                         oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath);
                                                     }
                                                     oleDbCommand.Parameters.AddWithValue("@LPathID", iLPathID);
@@ -202,7 +202,7 @@ namespace ZalroVel
                                                     }
                                                     else
                                                     {
-                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                                        oleDbCommand.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                                         oleDbCommand.Parameters.AddWithValue("@Filename", sFilepath.ToString());
                                                     }
                                                     oleDbCommand.Parameters.AddWithValue("@LPathID", 0);
@@ -222,7 +222,7 @@ namespace ZalroVel
                                                         // "disk1.vhd" becomes "DISK1". The result arrives
                                                         // through TotalNumberOfBytes and
                                                         // TotalNumberOfFreeBytes rather than a return value.
-                                                        this.GetFreeSpaceThresholdKernal(sFilename.ToUpper().ToString().Replace(".VHD", ""));
+                                                        this.GetFreeSpaceThresholdKernal(sFilename.ToUpper().Replace(".VHD", ""));
                                                         lFileSize = (long)this.TotalNumberOfBytes;
                                                         this.log.WriteLog(string.Concat(new string[]
                                                         {
@@ -279,7 +279,7 @@ namespace ZalroVel
                                                         // from the volume. An exception thrown by this call
                                                         // is not caught by the size loop and reaches the
                                                         // per-command handler instead.
-                                                        this.GetFreeSpaceThresholdKernal(sFilename.ToUpper().ToString().Replace(".VHD", ""));
+                                                        this.GetFreeSpaceThresholdKernal(sFilename.ToUpper().Replace(".VHD", ""));
                                                         lFileSize = (long)this.TotalNumberOfBytes;
                                                         lPrepSize = lFileSize;
                                                         // Dynamic images count only used space. For example,

@@ -155,7 +155,7 @@ namespace ZalroVel
                                     }
                                     else 
                                     {
-                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         cmdBkup.Parameters.AddWithValue("@Filename", sFilepath); 
                                     }
                                     cmdBkup.Parameters.AddWithValue("@LPathID", lngLPathID);
@@ -169,7 +169,7 @@ namespace ZalroVel
 					        		}
 					        		else
                                     {
-                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());
+                                        cmdBkup.Parameters.AddWithValue("@File", sFilepath.ToUpper());
                                         cmdBkup.Parameters.AddWithValue("@Filename", sFilepath.ToString());
                                     }
                                     cmdBkup.Parameters.AddWithValue("@LPathID", 0);
@@ -190,7 +190,7 @@ namespace ZalroVel
 										// The volume key is the upper-cased file name with ".VHD"
 										// removed. TotalNumberOfBytes is read right after this
 										// call, so the call must come first.
-										GetFreeSpaceThresholdKernal(sFilename.ToUpper().ToString().Replace(".VHD", ""));
+										GetFreeSpaceThresholdKernal(sFilename.ToUpper().Replace(".VHD", ""));
 
 										// The caller's lFileSize is overwritten here, so OrigSize
 										// and Bytes_Inserted always hold the TotalNumberOfBytes
@@ -224,7 +224,7 @@ namespace ZalroVel
 				        				}
 				        				else
 				        				{
-				        					GetFreeSpaceThresholdKernal(sFilename.ToUpper().ToString().Replace(".VHD", ""));
+				        					GetFreeSpaceThresholdKernal(sFilename.ToUpper().Replace(".VHD", ""));
 
                                             lFileSize = (long)this.TotalNumberOfBytes;
 

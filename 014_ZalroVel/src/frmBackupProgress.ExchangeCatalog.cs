@@ -168,13 +168,13 @@ namespace ZalroVel
                                         // The sequence number Files_Inserted + 1 is the position
                                         // this row will have once the insert succeeds. The same
                                         // value goes into ScanEngine.FileCount below.
-                                        string sStoreName = Convert.ToString(_GenerateStoreName.StoreNameCreate(sExchFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1,
+                                        string sStoreName = Convert.ToString(_GenerateStoreName.StoreNameCreate(sExchFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1,
                                                                                         BackupSet_Info.BackupType, 0, "Exchange Server"));
 
                                         // These ScanEngine fields are static, so they hold the
                                         // values of whichever row was prepared last by either
                                         // catalog method.
-                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server";
                                         ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                         ScanLibrary.ScanEngine.SplgnType = 0;// isMandatory
@@ -517,10 +517,10 @@ namespace ZalroVel
                                 try
                                 {
                                     rbsBMR.GenerateStoreName _GenerateStoreName = new rbsBMR.GenerateStoreName();
-                                    string sStoreName = Convert.ToString(_GenerateStoreName.StoreNameCreate(sExchFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1,
+                                    string sStoreName = Convert.ToString(_GenerateStoreName.StoreNameCreate(sExchFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1,
                                                                                     BackupSet_Info.BackupType, 0, "Exchange Server"));
 
-                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server";
                                     ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                     ScanLibrary.ScanEngine.SplgnType = 0;// isMandatory

@@ -132,9 +132,9 @@ namespace ZalroVel
                                         // Files_Inserted + 1 is the 1-based number of the record
                                         // about to be written. The ScanEngine statics below get
                                         // the same values.
-                                        var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
+                                        var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
 
-                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server-Database Level";
                                         ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                         ScanLibrary.ScanEngine.SplgnType = 0; //For Differential/Incremental only;
@@ -251,7 +251,7 @@ namespace ZalroVel
                                         // Bytes_Inserted adds the lngFileSize passed in, not the
                                         // length read for the split check.
                                         Counter.Files_Inserted = Counter.Files_Inserted + 1;
-                                        Counter.Bytes_Inserted = Counter.Bytes_Inserted + ((long)lngFileSize);
+                                        Counter.Bytes_Inserted = Counter.Bytes_Inserted + lngFileSize;
 
                                         log.WriteLog("FILE SELECTED: " + sExchVssFilePath + "  -  (Orig.Size: " + lngFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                     }
@@ -527,9 +527,9 @@ namespace ZalroVel
                                 try
                                 {
                                     var obj = new GenerateStoreName();
-                                    var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
+                                    var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
 
-                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server-Database Level";
                                     ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                     ScanLibrary.ScanEngine.SplgnType = 0; //For Differential/Incremental only;
@@ -639,7 +639,7 @@ namespace ZalroVel
 
                                     dbCommand.ExecuteNonQuery();
                                     Counter.Files_Inserted = Counter.Files_Inserted + 1;
-                                    Counter.Bytes_Inserted = Counter.Bytes_Inserted + ((long)lngFileSize);
+                                    Counter.Bytes_Inserted = Counter.Bytes_Inserted + lngFileSize;
 
                                     log.WriteLog("FILE SELECTED: " + sExchVssFilePath + "  -  (Orig.Size: " + lngFileSize.ToString("N0") + " Bytes)", LOG2, BACKUP_LOG, "S");
                                 }

@@ -82,7 +82,7 @@ namespace ZalroVel
                                             // before this one. A failed or retried insert reuses
                                             // the same count. A failure here is classified like an
                                             // insert failure.
-                                            GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper().ToString(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
+                                            GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
                                             MyCommandFile.Parameters.AddWithValue("@StoreName", GenStoreName);
                                             MyCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                             MyCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
@@ -274,7 +274,7 @@ namespace ZalroVel
                                     try
                                     {
                                         GenerateStoreName setStore = new GenerateStoreName();
-                                        GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper().ToString(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
+                                        GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
                                         myCommandFile.Parameters.AddWithValue("@StoreName", GenStoreName);
                                         myCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                         myCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
@@ -370,7 +370,7 @@ namespace ZalroVel
                                         {
 
                                             GenerateStoreName setStore = new GenerateStoreName();
-                                            GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper().ToString(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
+                                            GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
                                             MyCommandFile.Parameters.AddWithValue("@StoreName", GenStoreName);
                                             MyCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                             MyCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);
@@ -531,7 +531,7 @@ namespace ZalroVel
                                     try
                                     {
                                         GenerateStoreName setStore = new GenerateStoreName();
-                                        GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper().ToString(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
+                                        GenStoreName = setStore.StoreNameCreate(sFilepath, sExt.ToUpper(), Counter.Files_Inserted, BackupSet_Info.BackupType, 0, sPluginType);
                                         myCommandFile.Parameters.AddWithValue("@StoreName", GenStoreName);
                                         myCommandFile.Parameters.AddWithValue("@OrigSize", lFileSize);
                                         myCommandFile.Parameters.AddWithValue("@EncryptMethod", iEncryptionMethod);

@@ -580,9 +580,9 @@ namespace ZalroVel
                                     try
                                     {
                                         GenerateStoreName objFileIDStinfo = new GenerateStoreName();
-                                        string sFileIDStoreAppend = objFileIDStinfo.StoreNameCreate(sHypervFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, (int)Global_Library.PlugIn_Type.Exchange_Server, "Exchange Server");
+                                        string sFileIDStoreAppend = objFileIDStinfo.StoreNameCreate(sHypervFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, (int)Global_Library.PlugIn_Type.Exchange_Server, "Exchange Server");
 
-                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server";
                                         ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                         ScanLibrary.ScanEngine.SplgnType = (int)Global_Library.PlugIn_Type.Exchange_Server;

@@ -109,7 +109,7 @@ namespace ZalroVel
                     // Both "true" and "scan" turn NPLog on, with case and surrounding spaces
                     // ignored. Any other value leaves NPLog as it was, because nothing here sets
                     // it to false.
-                    if (sTemp.ToLower().ToString().Trim() == "true" || sTemp.ToLower().ToString().Trim() == "scan") { RKey.NPLog = true; }
+                    if (sTemp.ToLower().Trim() == "true" || sTemp.ToLower().Trim() == "scan") { RKey.NPLog = true; }
                 }
                 // The same key is read a second time so the raw text, such as "scan", is kept for
                 // callers that need more than the flag.

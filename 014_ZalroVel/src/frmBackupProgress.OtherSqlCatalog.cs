@@ -318,9 +318,9 @@ namespace ZalroVel
                                     // inserted, because the counter is raised only after
                                     // ExecuteNonQuery succeeds. The same values are then copied
                                     // into the ScanEngine static fields.
-                                    var rt = objStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(),
+                                    var rt = objStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper(),
                                                                                                     Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "MySQL Server");
-                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     if (IsMySQL)
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "MySQL";
                                     else
@@ -651,14 +651,14 @@ namespace ZalroVel
                                 if (obj_BB_Prop.LPathID > 0)
                                 {
                                     s = obj_BB_Prop.LPFileName;
-                                    cmd.Parameters.AddWithValue("@File", s.ToUpper().ToString());
+                                    cmd.Parameters.AddWithValue("@File", s.ToUpper());
                                     cmd.Parameters.AddWithValue("@Filename", s);
                                     cmd.Parameters.AddWithValue("@LPathID", obj_BB_Prop.LPathID);
                                 }
                                 else
                                 {
                                     s = obj_BB_Prop.FileName.ToString();
-                                    cmd.Parameters.AddWithValue("@File", s.ToUpper().ToString());
+                                    cmd.Parameters.AddWithValue("@File", s.ToUpper());
                                     cmd.Parameters.AddWithValue("@Filename", s.ToString());
                                     cmd.Parameters.AddWithValue("@LPathID", 0);
                                 }
@@ -666,7 +666,7 @@ namespace ZalroVel
                                 try
                                 {
                                     GenerateStoreName objStoreName = new GenerateStoreName();
-                                    var rt = objStoreName.StoreNameCreate(s, BackupSet_Info.Next_Extension.ToUpper().ToString(),
+                                    var rt = objStoreName.StoreNameCreate(s, BackupSet_Info.Next_Extension.ToUpper(),
                                                                             Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File");
 
                                     cmd.Parameters.AddWithValue("@StoreName", rt);

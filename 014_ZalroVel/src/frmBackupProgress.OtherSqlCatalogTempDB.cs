@@ -144,9 +144,9 @@ namespace ZalroVel
                                     // fields below get the same extension, type and ordinal. They
                                     // are shared across the process, so the last call's values
                                     // remain.
-                                    string sStoreName = objStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "MySQL Server");
+                                    string sStoreName = objStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "MySQL Server");
 
-                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                    ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     if (IsMySQL)
                                     {
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "MySQL";
@@ -391,14 +391,14 @@ namespace ZalroVel
                                 if (obj_BB_Prop.LPathID > 0)
                                 {
                                     sFilepath = obj_BB_Prop.LPFileName;
-                                    sqlComd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());                                          // C4
+                                    sqlComd.Parameters.AddWithValue("@File", sFilepath.ToUpper());                                          // C4
                                     sqlComd.Parameters.AddWithValue("@Filename", sFilepath);                                                           // C6
                                     sqlComd.Parameters.AddWithValue("@LPathID", obj_BB_Prop.LPathID);                          // C8
                                 }
                                 else
                                 {
                                     sFilepath = obj_BB_Prop.FileName.ToString();
-                                    sqlComd.Parameters.AddWithValue("@File", sFilepath.ToUpper().ToString());                                          // C4
+                                    sqlComd.Parameters.AddWithValue("@File", sFilepath.ToUpper());                                          // C4
                                     sqlComd.Parameters.AddWithValue("@Filename", sFilepath.ToString());                                                // C6
                                     sqlComd.Parameters.AddWithValue("@LPathID", 0);                                                                    // C8
                                 }
@@ -409,7 +409,7 @@ namespace ZalroVel
 
                                     // Files_Inserted + 1 is the ordinal of this row, as in the
                                     // dump path.
-                                    string sStoreName = objStoreName.StoreNameCreate(sFilepath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File");
+                                    string sStoreName = objStoreName.StoreNameCreate(sFilepath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File");
 
                                     sqlComd.Parameters.AddWithValue("@StoreName", sStoreName);                                                         // C7
                                     sqlComd.Parameters.AddWithValue("@OrigSize", obj_BB_Prop.FileSize);                                         // C9

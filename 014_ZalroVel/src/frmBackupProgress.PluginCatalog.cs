@@ -109,14 +109,14 @@ namespace ZalroVel
                 if (obj_BB_Prop.LPathID > 0)
                 {
                   sFilePath = obj_BB_Prop.LPFileName;
-                  cmd.Parameters.AddWithValue("@File", sFilePath.ToUpper().ToString());
+                  cmd.Parameters.AddWithValue("@File", sFilePath.ToUpper());
                   cmd.Parameters.AddWithValue("@Filename", sFilePath);
                   cmd.Parameters.AddWithValue("@LPathID", obj_BB_Prop.LPathID);
                 }
                 else
                 {
                   sFilePath = obj_BB_Prop.FileName.ToString();
-                  cmd.Parameters.AddWithValue("@File", sFilePath.ToUpper().ToString());
+                  cmd.Parameters.AddWithValue("@File", sFilePath.ToUpper());
                   cmd.Parameters.AddWithValue("@Filename", sFilePath.ToString());
                   cmd.Parameters.AddWithValue("@LPathID", 0);
                 }
@@ -127,7 +127,7 @@ namespace ZalroVel
                   // Files_Inserted + 1 is the number this file takes once its row is written. A
                   // failed insert does not advance Files_Inserted, so the next file is given the
                   // same number.
-                  string sStoreName = generateStoreName.StoreNameCreate(sFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File"); //BITS_TRANSFER_STARTED
+                  string sStoreName = generateStoreName.StoreNameCreate(sFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File"); //BITS_TRANSFER_STARTED
 
                   cmd.Parameters.AddWithValue("@StoreName", sStoreName);
 
@@ -526,11 +526,11 @@ namespace ZalroVel
                 try
                 {
                   GenerateStoreName generateStoreName = new GenerateStoreName();
-                  string sStoreName = generateStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "SQL Server"); //BITS_TRANSFER_STARTED
+                  string sStoreName = generateStoreName.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "SQL Server"); //BITS_TRANSFER_STARTED
 
                   // ScanEngine gets the same inputs used for the store name before the insert
                   // runs, so it holds them even when the insert fails.
-                  ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                  ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                   ScanEngine.sBit_Backuptype = "SQL Server"; //BITS_TRANSFER_STARTED
 
                   ScanEngine.SBackup_Type = BackupSet_Info.BackupType;

@@ -110,14 +110,14 @@ namespace ZalroVel
                                 if (obj_BB_Prop.LPathID > 0)
                                 {
                                     sFile = obj_BB_Prop.LPFileName;
-                                    sqlCmd.Parameters.AddWithValue("@File", sFile.ToUpper().ToString());
+                                    sqlCmd.Parameters.AddWithValue("@File", sFile.ToUpper());
                                     sqlCmd.Parameters.AddWithValue("@Filename", sFile);
                                     sqlCmd.Parameters.AddWithValue("@LPathID", obj_BB_Prop.LPathID);
                                 }
                                 else
                                 {
                                     sFile = obj_BB_Prop.FileName.ToString();
-                                    sqlCmd.Parameters.AddWithValue("@File", sFile.ToUpper().ToString());
+                                    sqlCmd.Parameters.AddWithValue("@File", sFile.ToUpper());
                                     sqlCmd.Parameters.AddWithValue("@Filename", sFile.ToString());
                                     sqlCmd.Parameters.AddWithValue("@LPathID", 0);
                                 }
@@ -129,7 +129,7 @@ namespace ZalroVel
                                     // ordinal this row takes if the insert succeeds. For example,
                                     // after 42 inserts it is 43. A failed insert does not advance
                                     // it, so the next file is given the same number.
-                                    string sStoreName = oSN.StoreNameCreate(sFile, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "File");
+                                    string sStoreName = oSN.StoreNameCreate(sFile, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "File");
                                     sqlCmd.Parameters.AddWithValue("@StoreName", sStoreName);
                                     sqlCmd.Parameters.AddWithValue("@OrigSize", obj_BB_Prop.FileSize);
                                     sqlCmd.Parameters.AddWithValue("@EncryptMethod", Sch_Prop.EncryptMethod);
@@ -592,7 +592,7 @@ TryAgain:
                                     GenerateStoreName oSN = new GenerateStoreName();
                                     // The same ordinal rule as the batch-table path applies here,
                                     // with "System State" as the kind.
-                                    string sStoreName = oSN.StoreNameCreate(sFile, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "System State");
+                                    string sStoreName = oSN.StoreNameCreate(sFile, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "System State");
                                     objCmd.Parameters.AddWithValue("@StoreName", sStoreName);
                                     objCmd.Parameters.AddWithValue("@LongPathID", 0);
 

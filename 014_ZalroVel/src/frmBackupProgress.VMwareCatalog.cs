@@ -157,10 +157,10 @@ namespace ZalroVel
                                     // The file number passed is Files_Inserted + 1, the number
                                     // this row will have once it is inserted. The same value goes
                                     // to ScanEngine.FileCount below.
-                                    sVMWareStoreName = genStoreName.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
+                                    sVMWareStoreName = genStoreName.StoreNameCreate(sVMWareFilePath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
 
                                     //Modified on 27-Jul-2017 for Premission Issue to avoid conflict with SFext,sBit_Backuptype,sBit_Backuptype,SplgnType,FileCount Variable.
-                                    ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                    ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     ScanEngine.sBit_Backuptype = "VMware";
                                     ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                     ScanEngine.SplgnType = 0;
@@ -466,14 +466,14 @@ namespace ZalroVel
                                 try
                                 {
                                     GenerateStoreName genStoreName = new GenerateStoreName();
-                                    sStoreNameVMWare = genStoreName.StoreNameCreate(sFilepath, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
+                                    sStoreNameVMWare = genStoreName.StoreNameCreate(sFilepath, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "VMware");
                                 }
                                 catch {
                                     //If excpetion don't write to log, as log file already locked.
                                 }
 
                                 //Modified on 27-Jul-2017 for Premission Issue to avoid conflict with SFext,sBit_Backuptype,sBit_Backuptype,SplgnType,FileCount Variable.
-                                ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                 ScanEngine.sBit_Backuptype = "VMware";
                                 ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                 ScanEngine.SplgnType = 0;

@@ -296,8 +296,8 @@ namespace ZalroVel
                                 // The store name uses Files_Inserted + 1, the 1-based number of
                                 // this row. The ScanEngine statics below are set to the same
                                 // values used to build it.
-                                string sStorename = objGSN.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "SQL Server");
-                                ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                string sStorename = objGSN.StoreNameCreate(objSQLPlugin.FilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "SQL Server");
+                                ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                 ScanLibrary.ScanEngine.sBit_Backuptype = "SQL Server";
                                 ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                 ScanLibrary.ScanEngine.SplgnType = 0;
