@@ -716,13 +716,13 @@ namespace ZalroVel
             {
                 // The step numbers trace the path in the log: 2 after ADBackup succeeds, 3 after
                 // zipping succeeds, 4 on a zip error, and 5 when ADBackup returns false.
-                log.WriteLog("AD" + " - step 1", 0, 0, "");
+                log.WriteLog("AD" + " - step 1", LOG0, SESSION_LOG, "");
 
                 String adFolder = AppendBS(BackupSet_Info.Temp_Folder) + "RBackup\\Active Directory";
 
                 if (ADBackup(machinename, sFilepath))
                 {
-                    log.WriteLog("AD" + " - step 2", 0, 0, "");
+                    log.WriteLog("AD" + " - step 2", LOG0, SESSION_LOG, "");
                     XceedZipLib.xcdError zipResult;
                     var zip = new XceedZipLib.XceedZip();
                     // ProcessSubfolders with FilesToProcess "*" takes every file under BasePath,
@@ -738,7 +738,7 @@ namespace ZalroVel
                     // and ends the method without cataloging.
                     if (zipResult == XceedZipLib.xcdError.xcdNoError)
                     {
-                        log.WriteLog("AD" + " - step 3", 0, 0, "");
+                        log.WriteLog("AD" + " - step 3", LOG0, SESSION_LOG, "");
                         if (System.IO.File.Exists(sFilepath))
                             System.IO.File.Delete(sFilepath);
 
@@ -753,14 +753,14 @@ namespace ZalroVel
                     }
                     else
                     {
-                        log.WriteLog("AD" + " - step 4", 0, 0, "");
-                        log.WriteLog(@"Error in creating zip files - Active Directory Backup. " + zip.GetErrorDescription(XceedZipLib.xcdValueType.xvtError, Convert.ToInt32(zipResult)).ToString(), 0, 0, "");
+                        log.WriteLog("AD" + " - step 4", LOG0, SESSION_LOG, "");
+                        log.WriteLog(@"Error in creating zip files - Active Directory Backup. " + zip.GetErrorDescription(XceedZipLib.xcdValueType.xvtError, Convert.ToInt32(zipResult)).ToString(), LOG0, SESSION_LOG, "");
                         return;
                     }
                 }
                 else
                 {
-                    log.WriteLog("AD" + " - step 5", 0, 0, "");                 
+                    log.WriteLog("AD" + " - step 5", LOG0, SESSION_LOG, "");                 
                 }
             }
             catch (Exception ex)

@@ -190,7 +190,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Excp(getEXEPath_OtherSQL) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(getEXEPath_OtherSQL) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 

@@ -305,7 +305,7 @@ namespace ZalroVel
             catch (Exception ex)
             {
                 /* Write the session log */
-                log.WriteLog("Error(BackupProgressToolTip() - " + ex.Message, 0, 0, "");
+                log.WriteLog("Error(BackupProgressToolTip() - " + ex.Message, LOG0, SESSION_LOG, "");
             }
         }//End BackupProgressToolTip()
         #endregion
@@ -458,7 +458,7 @@ namespace ZalroVel
                     sScan_DBError = ex.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Error(getBackupAuditDetails) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error(getBackupAuditDetails) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
             objDataTable = null;            
             return true;
@@ -570,7 +570,7 @@ namespace ZalroVel
                     sScan_DBError = ex.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Error(getpreferencesDetails) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error(getpreferencesDetails) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }//End catch
             objDataTable = null;
         }

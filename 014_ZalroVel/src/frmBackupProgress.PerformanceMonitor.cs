@@ -50,8 +50,8 @@ namespace ZalroVel
 
 					if (resume == true)
 					{
-						log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 0, "");
-						log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 1, "");
+						log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, SESSION_LOG, "");
+						log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, BACKUP_LOG, "");
 
 						if (File.Exists(AppendBS(gsClientPath) + "Resource-post-" +
 							BackupSet_Info.BackupSetName.ToString() + ".bat"))
@@ -622,8 +622,8 @@ namespace ZalroVel
 									ResumeTimeoutCounter1.Reset();
 									resume = false;
 									PauseBackup("Resume");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 0, "");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 1, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, SESSION_LOG, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, BACKUP_LOG, "");
 									Size = new Size(650, 625);
 									pnlMain.Size = new Size(642, 618);
 									pnlresourcemonitor.Size = new Size(639, 168);
@@ -721,8 +721,8 @@ namespace ZalroVel
 									ResumeTimeoutCounter2.Reset();
 									resume = false;
 									PauseBackup("Resume");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 0, "");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 1, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, SESSION_LOG, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, BACKUP_LOG, "");
 									Size = new Size(650, 625);
 									pnlMain.Size = new Size(642, 618);
 									pnlresourcemonitor.Size = new Size(639, 168);
@@ -820,8 +820,8 @@ namespace ZalroVel
 									ResumeTimeoutCounter3.Reset();
 									resume = false;
 									PauseBackup("Resume");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 0, "");
-									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", 0, 1, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, SESSION_LOG, "");
+									log.WriteLog("Backup Resumed -System Resource Under Threshold Limit.", LOG0, BACKUP_LOG, "");
 									Size = new Size(650, 625);
 									pnlMain.Size = new Size(642, 618);
 									pnlresourcemonitor.Size = new Size(639, 168);

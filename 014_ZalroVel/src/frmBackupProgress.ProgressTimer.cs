@@ -35,7 +35,7 @@ namespace ZalroVel
                             // as long as NSync_Progress stays "Started".
                             string Status = objRBSyncPurge.Status_Message;
                             UpdateToolStripStatus(Status);
-                            log.WriteLog("SP:: Status : " + Status, 0, 0, "");
+                            log.WriteLog("SP:: Status : " + Status, LOG0, SESSION_LOG, "");
                             // Refresh forces an immediate repaint so the sync message appears
                             // before the rest of the tick's work.
                             Refresh();
@@ -852,7 +852,7 @@ namespace ZalroVel
                             if (Counter.Files_Inserted > 0)
                                 isTransCompleted = true;
 
-                            log.WriteLog("tmr_Progress Disabled...", 0, 0, "");
+                            log.WriteLog("tmr_Progress Disabled...", LOG0, SESSION_LOG, "");
                             // Code after this line still runs once in the current tick, so
                             // AppendFileSizetoIni below gets one last call.
                             tmr_Progress.Enabled = false;
@@ -1118,7 +1118,7 @@ namespace ZalroVel
                         // tick while NSync_Progress is "Started".
                         string Status = objRBSyncPurge.Status_Message;
                         UpdateToolStripStatus(Status);
-                        log.WriteLog("SP:: Status : " + Status, 0, 0, "");
+                        log.WriteLog("SP:: Status : " + Status, LOG0, SESSION_LOG, "");
                         Refresh();
                     }
                     lblFileSelected.Text = ToFormattedThousands(Counter.Files_Inserted.ToString());
@@ -1807,7 +1807,7 @@ namespace ZalroVel
                         if (Counter.Files_Inserted > 0)
                             isTransCompleted = true;
 
-                        log.WriteLog("tmr_Progress Disabled...", 0, 0, "");
+                        log.WriteLog("tmr_Progress Disabled...", LOG0, SESSION_LOG, "");
                         tmr_Progress.Enabled = false;
                     }
 

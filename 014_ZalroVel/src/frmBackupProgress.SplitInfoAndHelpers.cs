@@ -234,7 +234,7 @@ namespace ZalroVel
                 FileInfo fi;
                 fi = new FileInfo(mdwfilename);
                 // A missing file throws here and is only logged.
-                log.WriteLog("Compacting Access DB... (Actual Size - " + fi.Length.ToString() + " Bytes).", 0, 0, "");
+                log.WriteLog("Compacting Access DB... (Actual Size - " + fi.Length.ToString() + " Bytes).", LOG0, SESSION_LOG, "");
 
                 object[] Parameters;
                 object objJetEngine = Activator.CreateInstance(Type.GetTypeFromProgID("JRO.JetEngine"));
@@ -251,15 +251,15 @@ namespace ZalroVel
                 System.Runtime.InteropServices.Marshal.ReleaseComObject(objJetEngine);
                 objJetEngine = null;
 
-                log.WriteLog("Compacting DB completed.", 0, 0, "");
+                log.WriteLog("Compacting DB completed.", LOG0, SESSION_LOG, "");
                 FileInfo fi1 = new FileInfo(mdwfilename);
-                log.WriteLog("Compacting Access DB... (Size after Compact - " + fi1.Length.ToString() + " Bytes).", 0, 0, "");
+                log.WriteLog("Compacting Access DB... (Size after Compact - " + fi1.Length.ToString() + " Bytes).", LOG0, SESSION_LOG, "");
             }
             catch (Exception ex)
             {
                 // InvokeMember wraps COM errors in TargetInvocationException, so the inner message
                 // carries the real cause.
-                log.WriteLog("Error(CompactAccessDB) - " + (ex.InnerException ?? ex).Message.ToString(), 0, 0, "");
+                log.WriteLog("Error(CompactAccessDB) - " + (ex.InnerException ?? ex).Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
     }

@@ -59,7 +59,7 @@ namespace ZalroVel
             DataTable DT_Data = new DataTable();
             try
             {
-                log.WriteLog(@"calling get_ErrorHandling_Info()..." + BackupSet_Info.SetNameID, 0, 0, "");
+                log.WriteLog(@"calling get_ErrorHandling_Info()..." + BackupSet_Info.SetNameID, LOG0, SESSION_LOG, "");
                 // SetNameID is a number taken from BackupSet_Info, so it is concatenated straight
                 // into the SQL text, not passed as a parameter.
                 DT_Data = RBScanningDAL.get_Data("SELECT * FROM ErrorHandling WHERE SetNameID = " + BackupSet_Info.SetNameID, "ErrorHandling");
@@ -94,7 +94,7 @@ namespace ZalroVel
                             lstErrorHandling_Info.Add(new ErrorHandling_Info(ID, DateStamp, SetNameID, ErrorMsg, ErrorCode, Status));
                         }
                     }
-                    log.WriteLog(@"calling get_ErrorHandling_Info()..." + BackupSet_Info.SetNameID, 0, 0, "");
+                    log.WriteLog(@"calling get_ErrorHandling_Info()..." + BackupSet_Info.SetNameID, LOG0, SESSION_LOG, "");
                 }
 
 
