@@ -15,7 +15,6 @@ using System.ServiceProcess;
 using RemoteExchClient;
 using EventLog = System.Diagnostics.EventLog;
 using Timer = System.Timers.Timer;
-using EventLog2 = System.Diagnostics.EventLog;
 using LongPathFile = Delimon.Win32.IO.File;
 using LongPathFileInfo = Delimon.Win32.IO.FileInfo;
 using LongPathDirectory = Delimon.Win32.IO.Directory;

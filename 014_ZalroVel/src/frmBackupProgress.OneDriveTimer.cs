@@ -15,8 +15,6 @@ using BelraRix;
 
 namespace ZalroVel
 {
-    using TimerName = System.Timers;
-
     public partial class frmBackupProgress : Form
     {
         #region OneDrive
