@@ -16,7 +16,7 @@ namespace garleRix
     /// </summary>
     public partial class frmEncryptionKey : System.Windows.Forms.Form
     {
-#if false // repeats of fields declared (with their initial values) in frmEncryptionKey.cs, ProgressMax in frmencryptionkey.6.cs: those build
+#if false // repeats of fields declared (with their initial values) in frmEncryptionKey.cs, ProgressMax in frmEncryptionKey.ProgressAndPatch.cs: those build
         #region Windows Form Designer generated code
         private System.Windows.Forms.TextBox txtTemp;
         private System.Windows.Forms.TextBox txtEncryptionKey;
