@@ -5,7 +5,7 @@ namespace TelsaNia {
     /// Drops repeated entries from an address list, keeping the first of each in order.
     /// </summary>
     internal static class RemoveDuplicates {
-        public static string[] a(string[] items) {
+        public static string[] Distinct(string[] items) {
             return items.Distinct().ToArray();
         }
     }

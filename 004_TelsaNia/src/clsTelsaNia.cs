@@ -273,8 +273,8 @@ namespace TelsaNia {
             // count as distinct addresses.
             string[] CCUnique = sCC.ToLower().Split(':');
             string[] BCCSplit = sBCC.ToLower().Split(':');
-            CCUnique = RemoveDuplicates.a(CCUnique);
-            BCCSplit = RemoveDuplicates.a(BCCSplit);
+            CCUnique = RemoveDuplicates.Distinct(CCUnique);
+            BCCSplit = RemoveDuplicates.Distinct(BCCSplit);
             List<string> BCCList = new List<string>();
             // An address that is already in CC is dropped from BCC, compared case-insensitively
             // under the current culture, so nobody is added twice.
@@ -535,8 +535,8 @@ namespace TelsaNia {
             string[] Attachments = sAttachments.Split(':');
             string[] CCUnique = sCC.ToLower().Split(':');
             string[] BCCSplit = sBCC.ToLower().Split(':');
-            CCUnique = RemoveDuplicates.a(CCUnique);
-            BCCSplit = RemoveDuplicates.a(BCCSplit);
+            CCUnique = RemoveDuplicates.Distinct(CCUnique);
+            BCCSplit = RemoveDuplicates.Distinct(BCCSplit);
             List<string> BCCList = new List<string>();
             foreach (string bcc in BCCSplit) {
                 if (CCUnique.Contains(bcc, StringComparer.CurrentCultureIgnoreCase)) {
