@@ -60,7 +60,7 @@ namespace garleRix
                 // Index 0 means "try every method" in the decryption step. Any override is applied
                 // later, from iOverrideEncMethod.
                 this.frmMyServer.cmbMethod.SelectedIndex = 0;
-                almeLia.WriteLog("Calling DoDisaster_Access()...", 0);
+                rbManager.WriteLog("Calling DoDisaster_Access()...", 0);
                 this.ftpClient = new Ftp();
                 this.strFTPURL = FTPUrl;
                 this.strFTPPort = Port;
@@ -69,16 +69,16 @@ namespace garleRix
                 this.sAccount = AccGroup;
                 if (Manager.sCommArg == "DR")
                 {
-                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg104", "Contacting Server ..."));
+                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg104", "Contacting Server ..."));
                 }
                 else
                 {
-                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg104", "Contacting Server ..."));
+                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg104", "Contacting Server ..."));
                 }
                 if (Manager.bsDRLog)
                 {
-                    almeLia.WriteLog("DoDisaster_Access() => FTPTimeout : " + FTPTimeout.ToString(), 0);
-                    almeLia.WriteLog("DoDisaster_Access() => bForcePassie : " + bForcePassie.ToString(), 0);
+                    rbManager.WriteLog("DoDisaster_Access() => FTPTimeout : " + FTPTimeout.ToString(), 0);
+                    rbManager.WriteLog("DoDisaster_Access() => bForcePassie : " + bForcePassie.ToString(), 0);
                 }
                 // Login is tried up to five times in total. The retries are separated by 3000 ms
                 // pauses. DoEvents runs around each pause so the window keeps painting during the
@@ -117,7 +117,7 @@ namespace garleRix
                 this.IncrementProgress(10);
                 if (Manager.bsDRLog)
                 {
-                    almeLia.WriteLog("Login - " + bFlagServerConnection.ToString(), 0);
+                    rbManager.WriteLog("Login - " + bFlagServerConnection.ToString(), 0);
                 }
                 if (bFlagServerConnection)
                 {
@@ -126,24 +126,24 @@ namespace garleRix
                         // With no override root, the latest folder read from the INI becomes the
                         // override. The search loop below then treats it like a user-supplied
                         // root.
-                        if ((almeLia.strOverrideRoot == null) || (almeLia.strOverrideRoot == ""))
+                        if ((rbManager.strOverrideRoot == null) || (rbManager.strOverrideRoot == ""))
                         {
                             str = this.GetServerLatestFolderfromINI(ref sFileName, str);
-                            almeLia.strOverrideRoot = str;
+                            rbManager.strOverrideRoot = str;
                         }
                         // This loop runs at most twice. If the override root yields nothing, the
                         // override is cleared and the default search is tried once. num3 stops a
                         // third pass.
                         while (true)
                         {
-                            if ((almeLia.strOverrideRoot == null) || (almeLia.strOverrideRoot == ""))
+                            if ((rbManager.strOverrideRoot == null) || (rbManager.strOverrideRoot == ""))
                             {
                                 Application.DoEvents();
                                 str = this.GetServerLatestFolderForAccess(ref sFileName);
                                 // The lookup gives null when the server holds no catalog.
                                 if (string.IsNullOrEmpty(str?.Trim()))
                                 {
-                                    almeLia.WriteLog("strLatestFolder(1) - " + str, 0);
+                                    rbManager.WriteLog("strLatestFolder(1) - " + str, 0);
                                     // NO_CATALOG_FOUND is set by the lookup methods. When it is
                                     // set, the search is repeated with an empty file name and an
                                     // empty folder.
@@ -158,10 +158,10 @@ namespace garleRix
                             else
                             {
                                 Application.DoEvents();
-                                str = almeLia.strOverrideRoot;
+                                str = rbManager.strOverrideRoot;
                                 // The override root is passed as both folder and file name. The
                                 // lookup then overwrites sFileName through ref.
-                                sFileName = almeLia.strOverrideRoot;
+                                sFileName = rbManager.strOverrideRoot;
                                 str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
                                 if (NO_CATALOG_FOUND)
                                 {
@@ -178,7 +178,7 @@ namespace garleRix
                             {
                                 break;
                             }
-                            almeLia.strOverrideRoot = "";
+                            rbManager.strOverrideRoot = "";
                             num3++;
                         }
                         this.IncrementProgress(20);
@@ -186,23 +186,23 @@ namespace garleRix
                         // folder still goes on to the download.
                         if (str != null)
                         {
-                            almeLia.WriteLog("strLatestMDB - " + sFileName, 0);
-                            almeLia.WriteLog("Calling DoDisaster_Access()..." + sSearchFile, 0);
-                            almeLia.WriteLog("strTempPath - " + sSearchFile, 0);
-                            almeLia.WriteLog("strLatestFolder - " + str, 0);
-                            almeLia.WriteLog("Step 1 - " + this.bCancelled.ToString(), 0);
-                            almeLia.WriteLog("Downloading Latest Catalog", 0);
+                            rbManager.WriteLog("strLatestMDB - " + sFileName, 0);
+                            rbManager.WriteLog("Calling DoDisaster_Access()..." + sSearchFile, 0);
+                            rbManager.WriteLog("strTempPath - " + sSearchFile, 0);
+                            rbManager.WriteLog("strLatestFolder - " + str, 0);
+                            rbManager.WriteLog("Step 1 - " + this.bCancelled.ToString(), 0);
+                            rbManager.WriteLog("Downloading Latest Catalog", 0);
                             // The catalog is saved under its own file name inside the temp folder.
                             // Any server-side directory part of sFileName is dropped.
                             bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName)), sFileName, str);
-                            almeLia.WriteLog("Downloading Latest Catalog - rtn - " + bFlagServerConnection.ToString(), 0);
+                            rbManager.WriteLog("Downloading Latest Catalog - rtn - " + bFlagServerConnection.ToString(), 0);
                             if (Manager.sCommArg == "DR")
                             {
-                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
+                                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
                             }
                             else
                             {
-                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
+                                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg105", "Decompress/Decrypt Catalog"));
                             }
                             if (bFlagServerConnection)
                             {
@@ -210,7 +210,7 @@ namespace garleRix
                                 // From here on, sFileName holds the local path of the downloaded
                                 // catalog, not the server path.
                                 sFileName = Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName));
-                                almeLia.WriteLog("Step 3 - Latest MDB : " + sFileName, 0);
+                                rbManager.WriteLog("Step 3 - Latest MDB : " + sFileName, 0);
                                 if (this.isPatch(sFileName))
                                 {
                                     // flag5 marks a patch catalog. The branch after decompression
@@ -218,25 +218,25 @@ namespace garleRix
                                     flag5 = true;
                                     if (Manager.sCommArg == "DR")
                                     {
-                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
+                                        this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
                                     }
                                     else
                                     {
-                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
+                                        this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
                                     }
-                                    almeLia.WriteLog("Downloading Session File...", 0);
+                                    rbManager.WriteLog("Downloading Session File...", 0);
                                     // The session info file has a fixed name and sits in the same
                                     // server folder as the patch. It records where the base
                                     // catalog lives.
                                     bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"), "%session$info.ini", str);
-                                    almeLia.WriteLog("Downloading Session Info - rtn - " + bFlagServerConnection.ToString(), 0);
+                                    rbManager.WriteLog("Downloading Session Info - rtn - " + bFlagServerConnection.ToString(), 0);
                                     if (bFlagServerConnection)
                                     {
-                                        almeLia.WriteLog("Calling ReadBaseInfo()...", 0);
+                                        rbManager.WriteLog("Calling ReadBaseInfo()...", 0);
                                         sMdbFile = this.ReadBaseInfo(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"));
                                         if (Manager.bsDRLog)
                                         {
-                                            almeLia.WriteLog("strBaseMDB : " + sMdbFile.ToString(), 0);
+                                            rbManager.WriteLog("strBaseMDB : " + sMdbFile.ToString(), 0);
                                         }
                                         // The session file is deleted as soon as it has been read,
                                         // so a stale copy cannot be picked up on the next run.
@@ -252,7 +252,7 @@ namespace garleRix
                                             str12 = strArray[0];
                                             str13 = strArray[1];
                                         }
-                                        almeLia.WriteLog("Downloading Base Catalog...", 0);
+                                        rbManager.WriteLog("Downloading Base Catalog...", 0);
                                         // flag7 records whether the base download succeeded. The
                                         // later File.Exists check on sMdbFile is what actually
                                         // gates use of the base catalog.
@@ -270,7 +270,7 @@ namespace garleRix
                                 this.IncrementProgress(40);
                                 if (Manager.bsDRLog)
                                 {
-                                    almeLia.WriteLog("Step 4 - Decrypted File" + sBackupMDB, 0);
+                                    rbManager.WriteLog("Step 4 - Decrypted File" + sBackupMDB, 0);
                                 }
                                 // The combo box was set to 0 earlier in this method, so
                                 // selectedIndex is 0 unless iOverrideEncMethod is greater than 0.
@@ -280,14 +280,14 @@ namespace garleRix
                                     // Convert.ToInt16 throws if the override does not fit in a
                                     // short. The empty catch then keeps the combo value, which is
                                     // 0.
-                                    if (almeLia.iOverrideEncMethod > 0)
-                                        selectedIndex = Convert.ToInt16(almeLia.iOverrideEncMethod);
+                                    if (rbManager.iOverrideEncMethod > 0)
+                                        selectedIndex = Convert.ToInt16(rbManager.iOverrideEncMethod);
                                 }
                                 catch
                                 {
                                 }
-                                almeLia.WriteLog("Decrypting Catalog...", 0);
-                                almeLia.WriteLog("Step 5 - " + selectedIndex.ToString(), 0);
+                                rbManager.WriteLog("Decrypting Catalog...", 0);
+                                rbManager.WriteLog("Step 5 - " + selectedIndex.ToString(), 0);
                                 // With index 0, each method is tried in turn until one decrypts.
                                 // The combo positions map to method codes as follows: position 1
                                 // maps to code 0, and position j of 2 or more maps to code j. On
@@ -305,10 +305,10 @@ namespace garleRix
                                         {
                                             iIndex = j;
                                         }
-                                        flag9 = almeLia.DecryptFile(sFileName, sBackupMDB, sEncrypKey, iIndex, chkTextKey, true, strOrgKey);
+                                        flag9 = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, iIndex, chkTextKey, true, strOrgKey);
                                         if (flag9)
                                         {
-                                            almeLia.WriteLog("Decryption successful", 0);
+                                            rbManager.WriteLog("Decryption successful", 0);
                                             this.frmMyServer.cmbMethod.SelectedIndex = j;
                                             cmbMethodIndex = iIndex;
                                             break;
@@ -331,15 +331,15 @@ namespace garleRix
                                 }
                                 if (!flag8)
                                 {
-                                    flag9 = almeLia.DecryptFile(sFileName, sBackupMDB, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                    flag9 = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
                                     // This line is logged whatever the result. flag9 is what
                                     // decides success.
-                                    almeLia.WriteLog("Decryption successful.", 0);
+                                    rbManager.WriteLog("Decryption successful.", 0);
                                 }
                                 this.IncrementProgress(50);
                                 if (Manager.bsDRLog)
                                 {
-                                    almeLia.WriteLog("Step 6 - Decryption : " + flag9.ToString(), 0);
+                                    rbManager.WriteLog("Step 6 - Decryption : " + flag9.ToString(), 0);
                                 }
                                 if (flag9)
                                 {
@@ -352,10 +352,10 @@ namespace garleRix
                                     // writes a fresh file.
                                     if (File.Exists(strDecryptedFile))
                                         File.Delete(strDecryptedFile);
-                                    almeLia.WriteLog("Decompressing Catalog...", 0);
+                                    rbManager.WriteLog("Decompressing Catalog...", 0);
                                     if (Manager.bsDRLog)
                                     {
-                                        almeLia.WriteLog("Patch : strDecryptedFile : " + sBackupMDB.ToString(), 0);
+                                        rbManager.WriteLog("Patch : strDecryptedFile : " + sBackupMDB.ToString(), 0);
                                     }
                                     // The last argument is false for the patch or single catalog
                                     // and true for the base catalog below. DecompressFileDR is
@@ -373,8 +373,8 @@ namespace garleRix
                                             strDecryptedFile = this.File_Rename(this.strDecompFile, Path.Combine(sSearchFile, "backup-patch.mdb"));
                                             if (Manager.bsDRLog)
                                             {
-                                                almeLia.WriteLog("Patch : strDecompressedFile : " + strDecryptedFile.ToString(), 0);
-                                                almeLia.WriteLog("Patch : strDecompFile : " + this.strDecompFile.ToString(), 0);
+                                                rbManager.WriteLog("Patch : strDecompressedFile : " + strDecryptedFile.ToString(), 0);
+                                                rbManager.WriteLog("Patch : strDecompFile : " + this.strDecompFile.ToString(), 0);
                                             }
                                             // sMdbFile is null only when the session file download
                                             // failed. In that case the last unzip output is used
@@ -387,37 +387,37 @@ namespace garleRix
                                             {
                                                 if (Manager.sCommArg == "DR")
                                                 {
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
                                                 }
                                                 else
                                                 {
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg107", "Patch Catalog: ") + strDecryptedFile);
                                                 }
                                             }
                                             if (File.Exists(sMdbFile))
                                             {
                                                 if (Manager.sCommArg == "DR")
                                                 {
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
                                                 }
                                                 else
                                                 {
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
                                                 }
-                                                almeLia.WriteLog("Decrypting Base Catalog...", 0);
+                                                rbManager.WriteLog("Decrypting Base Catalog...", 0);
                                                 str10 = Path.Combine(sSearchFile, "dec2backup.mdb");
                                                 // The base catalog is decrypted with the method that
                                                 // worked for the patch, so both must share the same
                                                 // key and method.
-                                                flag11 = almeLia.DecryptFile(sMdbFile, str10, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                                flag11 = rbManager.DecryptFile(sMdbFile, str10, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
                                                 if (flag11)
                                                 {
                                                     if (File.Exists(sMdbFile))
                                                         File.Delete(sMdbFile);
-                                                    almeLia.WriteLog("Decrypting base file successful.", 0);
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg97", "Decrypting base file successful."));
+                                                    rbManager.WriteLog("Decrypting base file successful.", 0);
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg97", "Decrypting base file successful."));
                                                     str7 = Path.Combine(sSearchFile, "backup.mdb");
-                                                    almeLia.WriteLog("Decompressing Base Catalog...", 0);
+                                                    rbManager.WriteLog("Decompressing Base Catalog...", 0);
                                                     // backup.mdb is cleared again, because the base
                                                     // decompression writes to the same name the patch
                                                     // used before its rename.
@@ -434,19 +434,19 @@ namespace garleRix
                                                         string str15 = Path.Combine(sSearchFile, "backup.mdb");
                                                         if (File.Exists(str15))
                                                             File.Delete(str15);
-                                                        almeLia.WriteLog("Applying DrateRel...", 0);
+                                                        rbManager.WriteLog("Applying DrateRel...", 0);
                                                         if (Manager.sCommArg == "DR")
                                                         {
-                                                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(almeLia.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
                                                         }
                                                         else
                                                         {
-                                                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
                                                         }
                                                         if (Manager.bsDRLog)
                                                         {
-                                                            almeLia.WriteLog("strBaseDecompressedFile : " + str7.ToString(), 0);
-                                                            almeLia.WriteLog("strDecompressedFile : " + strDecryptedFile.ToString(), 0);
+                                                            rbManager.WriteLog("strBaseDecompressedFile : " + str7.ToString(), 0);
+                                                            rbManager.WriteLog("strDecompressedFile : " + strDecryptedFile.ToString(), 0);
                                                         }
                                                         // Merges the base and patch catalogs into
                                                         // backup.mdb. That path becomes the return value on
@@ -456,11 +456,11 @@ namespace garleRix
                                                         {
                                                             if (Manager.sCommArg == "DR")
                                                             {
-                                                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg110", "RECOVERY COMPLETED SUCCESSFULLY"));
+                                                                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg110", "RECOVERY COMPLETED SUCCESSFULLY"));
                                                             }
                                                             else
                                                             {
-                                                                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg111", "COMPLETED SUCCESSFULLY"));
+                                                                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg111", "COMPLETED SUCCESSFULLY"));
                                                             }
                                                             this.IncrementProgress(90);
                                                             str2 = str15;
@@ -469,34 +469,34 @@ namespace garleRix
                                                         {
                                                             str2 = "Error";
                                                             this.ShowDisplay(true);
-                                                            almeLia.WriteLog("Error in integrating catalog file, delete files in your temp path and try again", 0);
-                                                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg31", "Error in integrating catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg32", "DrateRel"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                            rbManager.WriteLog("Error in integrating catalog file, delete files in your temp path and try again", 0);
+                                                            MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg31", "Error in integrating catalog file, delete files in your temp path and try again"), getcultureText(rbManager.langfile, "DR", "sMsg32", "DrateRel"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                                         }
                                                     }
                                                     else
                                                     {
                                                         str2 = "Error";
                                                         this.ShowDisplay(true);
-                                                        almeLia.WriteLog("Error in decompressing base catalog file, delete files in your temp path and try again", 0);
-                                                        this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg101", "Error in decompressing base catalog file, delete files in your temp path and try again."));
-                                                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg33", "Error in decompressing base catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                        rbManager.WriteLog("Error in decompressing base catalog file, delete files in your temp path and try again", 0);
+                                                        this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg101", "Error in decompressing base catalog file, delete files in your temp path and try again."));
+                                                        MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg33", "Error in decompressing base catalog file, delete files in your temp path and try again"), getcultureText(rbManager.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                                     }
                                                 }
                                                 else
                                                 {
                                                     str2 = "Error";
                                                     this.ShowDisplay(true);
-                                                    almeLia.WriteLog("Error in decrypting base catalog file, Please enter the correct Encryption Key and Method", 0);
-                                                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg102", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method."));
-                                                    MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg35", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method"), getcultureText(almeLia.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                    rbManager.WriteLog("Error in decrypting base catalog file, Please enter the correct Encryption Key and Method", 0);
+                                                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg102", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method."));
+                                                    MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg35", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method"), getcultureText(rbManager.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                                 }
                                             }
                                             else
                                             {
                                                 // In this path str2 stays null and is turned into
                                                 // "Error" at the end of the method.
-                                                almeLia.WriteLog("Base catalog file doesn't exists", 0);
-                                                MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg37", "Base Catalog File not found"), getcultureText(almeLia.langfile, "DR", "sMsg38", "File Not Found"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                                rbManager.WriteLog("Base catalog file doesn't exists", 0);
+                                                MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg37", "Base Catalog File not found"), getcultureText(rbManager.langfile, "DR", "sMsg38", "File Not Found"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                                 this.ShowDisplay(true);
                                             }
                                         }
@@ -511,16 +511,16 @@ namespace garleRix
                                     else
                                     {
                                         str2 = "Error";
-                                        almeLia.WriteLog("Error in decompressing catalog file, delete files in your temp path and try again", 0);
-                                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg39", "Error in decompressing catalog file, delete files in your temp path and try again"), getcultureText(almeLia.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                        rbManager.WriteLog("Error in decompressing catalog file, delete files in your temp path and try again", 0);
+                                        MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg39", "Error in decompressing catalog file, delete files in your temp path and try again"), getcultureText(rbManager.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                         this.ShowDisplay(true);
                                     }
                                 }
                                 else
                                 {
                                     str2 = "Error";
-                                    almeLia.WriteLog("Error in decrypting catalog file, Please enter the correct Encryption Key and Method", 0);
-                                    MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg40", "Error in decrypting catalog file, Please enter the correct Encryption Key and Method"), getcultureText(almeLia.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                    rbManager.WriteLog("Error in decrypting catalog file, Please enter the correct Encryption Key and Method", 0);
+                                    MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg40", "Error in decrypting catalog file, Please enter the correct Encryption Key and Method"), getcultureText(rbManager.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                     this.ShowDisplay(true);
                                 }
                             }
@@ -529,23 +529,23 @@ namespace garleRix
                         {
                             str2 = "Error";
                             this.ShowDisplay(true);
-                            almeLia.WriteLog("Unable to get latest folder", 0);
-                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg65", "Unable to get latest folder."), getcultureText(almeLia.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg103", "Unable to get latest folder."));
+                            rbManager.WriteLog("Unable to get latest folder", 0);
+                            MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg65", "Unable to get latest folder."), getcultureText(rbManager.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg103", "Unable to get latest folder."));
                         }
                     }
                     else
                     {
                         str2 = "Error";
                         this.ShowDisplay(true);
-                        almeLia.WriteLog("The server is not authrorized to run the Restore Agent, Please contact your provider.", 0);
+                        rbManager.WriteLog("The server is not authrorized to run the Restore Agent, Please contact your provider.", 0);
                         // sLoginError, when set during login, replaces the generic not-authorized
                         // text.
                         if (string.IsNullOrEmpty(this.sLoginError))
-                            MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg41", "The server is not authrorized to run the Restore Agent, Please contact your provider."), getcultureText(almeLia.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg41", "The server is not authrorized to run the Restore Agent, Please contact your provider."), getcultureText(rbManager.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         else
-                            MessageBox.Show(this.sLoginError, getcultureText(almeLia.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                        almeLia.WriteLog("Logging out...", 0);
+                            MessageBox.Show(this.sLoginError, getcultureText(rbManager.langfile, "DR", "sMsg42", "Not Authorized"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        rbManager.WriteLog("Logging out...", 0);
                         this.Logout();
                     }
                 }
@@ -556,11 +556,11 @@ namespace garleRix
                     // port settings.
                     if (this.bWebRestoreInitialStage)
                     {
-                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg43", "Connection to Server could not be Established, Please try a different key file."), getcultureText(almeLia.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg43", "Connection to Server could not be Established, Please try a different key file."), getcultureText(rbManager.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
                     else
                     {
-                        MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg45", "Connection to Server could not be Established, Please check the Server Address and Port by clicking on the Advanced button."), getcultureText(almeLia.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg45", "Connection to Server could not be Established, Please check the Server Address and Port by clicking on the Advanced button."), getcultureText(rbManager.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
                     str2 = "Error";
                     this.ShowDisplay(true);
@@ -569,8 +569,8 @@ namespace garleRix
             catch (Exception exception)
             {
                 str2 = "Error";
-                almeLia.WriteLog("Error in DoDisaster_Access() - " + exception.Message.ToString(), 0);
-                MessageBox.Show(getcultureText(almeLia.langfile, "DR", "sMsg1", "Error: ") + exception.Message, getcultureText(almeLia.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                rbManager.WriteLog("Error in DoDisaster_Access() - " + exception.Message.ToString(), 0);
+                MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg1", "Error: ") + exception.Message, getcultureText(rbManager.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.ShowDisplay(true);
             }
             // Progress is always finished, and a null result is normalized to "Error". Callers
@@ -602,13 +602,13 @@ namespace garleRix
                     this.ftpClient.Passive = true;
                 if (Manager.bsDRLog)
                 {
-                    almeLia.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
+                    rbManager.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
                 }
                 // This fixed value replaces any timeout configured elsewhere. The gFTPTimeout
                 // value logged above is not applied.
                 this.ftpClient.Timeout = 300;
-                almeLia.WriteLog("Connecting to server...", 0);
-                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg117", "Connecting to server..."));
+                rbManager.WriteLog("Connecting to server...", 0);
+                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg117", "Connecting to server..."));
                 string item2 = this.CurrentServer(false);
                 Application.DoEvents();
                 int num = 0;
@@ -617,8 +617,8 @@ namespace garleRix
                     num++;
                     if (Manager.bsDRLog)
                     {
-                        almeLia.WriteLog("DoLogin_DR() => while", 0);
-                        almeLia.WriteLog("DoLogin_DR() => inti : " + num.ToString(), 0);
+                        rbManager.WriteLog("DoLogin_DR() => while", 0);
+                        rbManager.WriteLog("DoLogin_DR() => inti : " + num.ToString(), 0);
                     }
                     if ((item2 != null) && (item2 != ""))
                     {
@@ -647,8 +647,8 @@ namespace garleRix
                     }
                     if (Manager.bsDRLog)
                     {
-                        almeLia.WriteLog("Connecting to server..." + str, 0);
-                        almeLia.WriteLog("Connecting to Server, Address: " + str + " ,Port: " + str2, 0);
+                        rbManager.WriteLog("Connecting to server..." + str, 0);
+                        rbManager.WriteLog("Connecting to Server, Address: " + str + " ,Port: " + str2, 0);
                     }
                     Application.DoEvents();
                     // Convert.ToInt32 throws on an empty or non-numeric port. The catch then ends
@@ -656,7 +656,7 @@ namespace garleRix
                     flag = this.ConnectToServer(str, Convert.ToInt32(str2), ref bOKToRun);
                     if (Manager.bsDRLog)
                     {
-                        almeLia.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                        rbManager.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
                     }
                     if (!flag)
                     {
@@ -669,9 +669,9 @@ namespace garleRix
                         if (this.sFTPError.Substring(0, 3) == "530")
                         {
                             if (bPrompt)
-                                almeLia.WriteLog("Connection Failed", 0);
+                                rbManager.WriteLog("Connection Failed", 0);
                             else
-                                almeLia.WriteLog(this.sFTPError, 0);
+                                rbManager.WriteLog(this.sFTPError, 0);
                             break;
                         }
                         if (item != null)
@@ -685,10 +685,10 @@ namespace garleRix
                             text2 = text2 + "Select Cancel to stop connecting to the server";
                             if (bPrompt)
                             {
-                                almeLia.WriteLog("Connection Failed", 0);
+                                rbManager.WriteLog("Connection Failed", 0);
                                 break;
                             }
-                            almeLia.WriteLog(this.sFTPError, 0);
+                            rbManager.WriteLog(this.sFTPError, 0);
                             item2 = item;
                             continue;
                         }
@@ -696,28 +696,28 @@ namespace garleRix
                         text = text + "Would you like to try the connection again? \n";
                         if (!bPrompt)
                         {
-                            almeLia.WriteLog(this.sFTPError, 0);
+                            rbManager.WriteLog(this.sFTPError, 0);
                             // Without a prompt and with no further server, the same server is
                             // retried with no limit.
                             continue;
                         }
-                        almeLia.WriteLog("Connection Failed", 0);
+                        rbManager.WriteLog("Connection Failed", 0);
                     }
                     break;
                 }
             }
             catch (Exception exception)
             {
-                almeLia.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
+                rbManager.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
             }
             if (flag)
             {
-                almeLia.WriteLog("Connected to server", 0);
-                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg118", "Connected to server"));
+                rbManager.WriteLog("Connected to server", 0);
+                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg118", "Connected to server"));
                 return flag;
             }
-            almeLia.WriteLog("Failed to connect to server", 0);
-            this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg119", "Failed to connect to server"));
+            rbManager.WriteLog("Failed to connect to server", 0);
+            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg119", "Failed to connect to server"));
             return flag;
         }
 
@@ -744,10 +744,10 @@ namespace garleRix
                     }
                     if (Manager.bsDRLog)
                     {
-                        almeLia.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
+                        rbManager.WriteLog("DoLogin_DR(). gFTPTimeout --> " + this.gFTPTimeout.ToString(), 0);
                     }
-                    almeLia.WriteLog("Connecting to server...", 0);
-                    this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg117", "Connecting to server..."));
+                    rbManager.WriteLog("Connecting to server...", 0);
+                    this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg117", "Connecting to server..."));
                     string str = this.CurrentServer(false);
                     string str2 = null;
                     string str3 = null;
@@ -755,7 +755,7 @@ namespace garleRix
                     {
                         if (Manager.bsDRLog)
                         {
-                            almeLia.WriteLog("ConnectHSFTP() --> While Begin()", 0);
+                            rbManager.WriteLog("ConnectHSFTP() --> While Begin()", 0);
                         }
                         if ((str != null) && (str != ""))
                         {
@@ -783,8 +783,8 @@ namespace garleRix
                         }
                         if (Manager.bsDRLog)
                         {
-                            almeLia.WriteLog("Connecting to server..." + str2, 0);
-                            almeLia.WriteLog("Connecting to Server, Address: " + str2 + " ,Port: " + str3, 0);
+                            rbManager.WriteLog("Connecting to server..." + str2, 0);
+                            rbManager.WriteLog("Connecting to Server, Address: " + str2 + " ,Port: " + str3, 0);
                         }
                         bool flag2 = true;
                         int num = 0;
@@ -808,7 +808,7 @@ namespace garleRix
                         flag = this.ConnectToServer(str2, Convert.ToInt32(str3), ref bOKToRun);
                         if (Manager.bsDRLog)
                         {
-                            almeLia.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                            rbManager.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
                         }
                         if (!flag)
                         {
@@ -818,9 +818,9 @@ namespace garleRix
                             if (this.sFTPError.Substring(0, 3) == "530")
                             {
                                 if (bPrompt)
-                                    almeLia.WriteLog("Connection Failed", 0);
+                                    rbManager.WriteLog("Connection Failed", 0);
                                 else
-                                    almeLia.WriteLog(this.sFTPError, 0);
+                                    rbManager.WriteLog(this.sFTPError, 0);
                                 break;
                             }
                             if (str4 != null)
@@ -834,10 +834,10 @@ namespace garleRix
                                 // the next server. DoDisaster_Access always passes true.
                                 if (bPrompt)
                                 {
-                                    almeLia.WriteLog("Connection Failed", 0);
+                                    rbManager.WriteLog("Connection Failed", 0);
                                     break;
                                 }
-                                almeLia.WriteLog(this.sFTPError, 0);
+                                rbManager.WriteLog(this.sFTPError, 0);
                                 str = str4;
                                 continue;
                             }
@@ -847,10 +847,10 @@ namespace garleRix
                             // server with no limit, pausing 3 seconds each time.
                             if (!bPrompt)
                             {
-                                almeLia.WriteLog(this.sFTPError, 0);
+                                rbManager.WriteLog(this.sFTPError, 0);
                                 continue;
                             }
-                            almeLia.WriteLog("Connection Failed", 0);
+                            rbManager.WriteLog("Connection Failed", 0);
                         }
                         break;
                     }
@@ -858,17 +858,17 @@ namespace garleRix
             }
             catch (Exception exception)
             {
-                almeLia.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
+                rbManager.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
             }
             if (flag)
             {
-                almeLia.WriteLog("Connected to server", 0);
-                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg118", "Connected to server"));
+                rbManager.WriteLog("Connected to server", 0);
+                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg118", "Connected to server"));
             }
             else
             {
-                almeLia.WriteLog("Failed to connect to server", 0);
-                this.setDisplayText(getcultureText(almeLia.langfile, "DR", "sMsg119", "Failed to connect to server"));
+                rbManager.WriteLog("Failed to connect to server", 0);
+                this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg119", "Failed to connect to server"));
             }
             return flag;
         }

@@ -1,5 +1,5 @@
 // The wizard's own static manager, missing from the first commit: its log (<LogFolderPath>\Disaster.log), culture
-// file and override settings. frmEncryptionKey.DisasterAccessAndLogin.cs calls the same class almeLia (alias in the csproj). The key, zip and
+// file and override settings. The key, zip and
 // decrypt helpers are the restore library's (Restore.UIControls.Manager).
 using System;
 using System.IO;
