@@ -729,7 +729,7 @@ namespace garleRix
                         {
                             OleDbCommand myCommand = new OleDbCommand(sQuery, myConnection);
                             myConnection.Open();
-                            dat = (int)myCommand.ExecuteNonQuery();
+                            dat = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -748,7 +748,7 @@ namespace garleRix
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
-                            dat = (int)myCommand.ExecuteNonQuery();
+                            dat = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -795,7 +795,7 @@ namespace garleRix
                         {
                             OleDbCommand myCommand = new OleDbCommand(intQuery, myConnection);
                             myConnection.Open();
-                            rVal = (int)myCommand.ExecuteNonQuery();
+                            rVal = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -814,7 +814,7 @@ namespace garleRix
                             SqlCommand myCommand = new SqlCommand(intQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
-                            rVal = (int)myCommand.ExecuteNonQuery();
+                            rVal = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -862,7 +862,7 @@ namespace garleRix
                         {
                             OleDbCommand myCommand = new OleDbCommand(intQuery, myConnection);
                             myConnection.Open();
-                            rVal = (int)myCommand.ExecuteNonQuery();
+                            rVal = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -883,7 +883,7 @@ namespace garleRix
                             SqlCommand myCommand = new SqlCommand(intQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
-                            rVal = (int)myCommand.ExecuteNonQuery();
+                            rVal = myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }

@@ -78,7 +78,7 @@ namespace lorlanix
                                 default:
                                     // The body starts at byte zero, so the file is recreated
                                     // instead of appended to.
-                                    existingLength = (long)0;
+                                    existingLength = 0;
                                     supportsContentRange = false;
                                     break;
                             }
@@ -89,7 +89,7 @@ namespace lorlanix
                                 {
                                     byte[] array = new byte[4096];
                                     int contentReadSize = 0;
-                                    long readtotalsize = (long)contentReadSize + existingLength;
+                                    long readtotalsize = contentReadSize + existingLength;
                                     System.Diagnostics.Stopwatch speedWatcher = System.Diagnostics.Stopwatch.StartNew();
                                     try
                                     {
