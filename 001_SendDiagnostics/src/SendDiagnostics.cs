@@ -823,8 +823,7 @@ namespace SendDiagnostics
         public object WriteINI(ref string mizainz, ref string Place, ref string Toput, ref string AppName)
         {
             var reg = Conversions.ToShort(WritePrivateProfileString(ref mizainz, ref Place, ref Toput, ref AppName));
-            object result = default;
-            return result;
+            return null;
         }
 
         public bool ShellWait(ref string cCommandLine)

@@ -383,8 +383,7 @@ namespace TelsaNia {
                 sResult = "success";
                 WriteLog("Result: " + sResult);
                 WriteLog("Email sent to: " + ToAddress + ", from: " + FromAddress + "");
-                string result = "Email sent to: " + ToAddress + ", from: " + FromAddress + "";
-                return result;
+                return "Email sent to: " + ToAddress + ", from: " + FromAddress + "";
             } catch (SmtpException ex) {
                 ProjectData.SetProjectError(ex);
                 SmtpException ex2 = ex;
@@ -641,8 +640,7 @@ namespace TelsaNia {
                 sResult = "success";
                 WriteLog("Result: " + sResult);
                 WriteLog("Email sent to: " + ToAddress + ", from: " + FromAddress + "");
-                string result = "Email sent to: " + ToAddress + ", from: " + FromAddress + "";
-                return result;
+                return "Email sent to: " + ToAddress + ", from: " + FromAddress + "";
             } catch (SmtpException ex) {
                 ProjectData.SetProjectError(ex);
                 SmtpException ex2 = ex;
