@@ -820,9 +820,9 @@ namespace SendDiagnostics
             return false;
         }
 
-        public object WriteINI(ref string mizainz, ref string Place, ref string Toput, ref string AppName)
+        public object WriteINI(ref string Section, ref string Place, ref string Toput, ref string AppName)
         {
-            var reg = Conversions.ToShort(WritePrivateProfileString(ref mizainz, ref Place, ref Toput, ref AppName));
+            var reg = Conversions.ToShort(WritePrivateProfileString(ref Section, ref Place, ref Toput, ref AppName));
             return null;
         }
 
