@@ -431,9 +431,9 @@ namespace garleRix
                         // Only "1" selects DBType 1; any other value, empty included, falls back
                         // to 0.
                         if (sDBType == "1")
-                            Manager.DBType = 1;
+                            Manager.DBType = (int)Manager.rbDBType.SQLServer;
                         else
-                            Manager.DBType = 0;
+                            Manager.DBType = (int)Manager.rbDBType.MSAccess;
                         // The saved settings are applied only when the recorded database can still
                         // be reached. Otherwise a pending Restart flag is cleared so a stale
                         // session is not resumed on every launch.

@@ -612,7 +612,7 @@ namespace garleRix
 					string strConnection = "";
 					try
 					{
-							if (Manager.DBType == 0)
+							if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
 							{
 									// Access
 									strConnection = "Provider=Microsoft.Jet.OLEDB.4.0;User ID=Admin;Data Source=" + Manager.DBPath;

@@ -95,7 +95,7 @@ namespace garleRix
                 // no ']' in it.
                 queryString = "Select Top 1 * From [" + TableName + "]";
                 Manager.WriteLog("CALLING GetDetails()...");
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -115,7 +115,7 @@ namespace garleRix
                         Manager.WriteLog("Excp(GetDetails) - " + Ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -202,7 +202,7 @@ namespace garleRix
                 intQuery = "ALTER TABLE [" + TableName + "] ADD [" + FieldName + "] " + SQLType + (string.IsNullOrEmpty(Value) ? "" : " DEFAULT " + Value);
                 mdbQuery = "ALTER TABLE [" + TableName + "] ADD [" + FieldName + "] " + MDBType + (string.IsNullOrEmpty(Value) ? "" : " DEFAULT " + Value);
                 Manager.WriteLog("CALLING AddFieldsWithDefault() - " + intQuery);
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -220,7 +220,7 @@ namespace garleRix
                         Manager.WriteLog("Excp(AddFieldsWithDefault) - " + Ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -264,7 +264,7 @@ namespace garleRix
                 try
                 {
                     Manager.WriteLog("DBType - " + Manager.DBType.ToString());
-                    if (Manager.DBType == 0)
+                    if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                     {
                         // For Jet, only the path is taken here. The Jet string is built further
                         // down, and only while _ConnString is still null.
@@ -311,7 +311,7 @@ namespace garleRix
                 // The password is masked before logging. When it is empty, the string is logged as
                 // it is, since there is nothing to hide.
                 Manager.WriteLog("InitiateConnection() _ConnString - " + (string.IsNullOrEmpty(sDBPass) ? _ConnString.ToString() : _ConnString.Replace(sDBPass, "****")));
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     // These connections stay open and belong to this instance. RestoreQuery runs
                     // its Jet commands and returns its reader on oleDB.
@@ -319,7 +319,7 @@ namespace garleRix
                     oleDB.Open();
                     Manager.WriteLog("oleDB opened.");
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     sqlConn = new SqlConnection(_ConnString);
                     sqlConn.Open();
@@ -601,7 +601,7 @@ namespace garleRix
             try
             {
                 Manager.WriteLog("QUERY - " + sQuery);
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -619,7 +619,7 @@ namespace garleRix
                         Manager.WriteLog("Error in Update_Data() - " + ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -658,7 +658,7 @@ namespace garleRix
             try
             {
                 Manager.WriteLog("QUERY - " + sQuery);
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -679,7 +679,7 @@ namespace garleRix
                         Manager.WriteLog("Error in get_Data() - " + ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -721,7 +721,7 @@ namespace garleRix
             try
             {
                 Manager.WriteLog("QUERY - " + sQuery);
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -739,7 +739,7 @@ namespace garleRix
                         Manager.WriteLog("Error in set_Data() - " + ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -787,7 +787,7 @@ namespace garleRix
                 // themselves, for example "[Delete]".
                 intQuery = "ALTER TABLE [" + TableName + "] ADD " + FieldName + " " + SQLType;
                 mdbQuery = "ALTER TABLE [" + TableName + "] ADD " + FieldName + " " + MDBType;
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -805,7 +805,7 @@ namespace garleRix
                         Manager.WriteLog("Excp(AddFieldsWithDefault) - " + Ex.Message.ToString());
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -854,7 +854,7 @@ namespace garleRix
                 // Value is wrapped in single quotes and is not escaped, so it must not contain a
                 // quote.
                 intQuery = "UPDATE [" + TableName + "] SET [" + FieldName + "] = '" + Value + "'";
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -874,7 +874,7 @@ namespace garleRix
                     finally
                     { }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -915,7 +915,7 @@ namespace garleRix
                 if (string.IsNullOrEmpty(_ConnString))
                     InitiateConnection();
 
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -1010,7 +1010,7 @@ namespace garleRix
                     catch (Exception ex)
                     { }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     try
                     {
@@ -1123,7 +1123,7 @@ namespace garleRix
                 // sQuery is taken as an object name and is spliced in without brackets.
                 sQuery = "DROP VIEW " + sQuery;
                 Manager.WriteLog("QUERY - " + sQuery);
-                if (Manager.DBType == 0)
+                if (Manager.DBType == (int)Manager.rbDBType.MSAccess)
                 {
                     try
                     {
@@ -1141,7 +1141,7 @@ namespace garleRix
                     {
                     }
                 }
-                else if (Manager.DBType == 1)
+                else if (Manager.DBType == (int)Manager.rbDBType.SQLServer)
                 {
                     SqlCommand objCommand = new SqlCommand();
                     try
