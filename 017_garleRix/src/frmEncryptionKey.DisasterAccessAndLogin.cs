@@ -28,28 +28,28 @@ namespace garleRix
         /// </summary>
         public string DoDisaster_Access(string sTemPath, string sRootFolder, string sEncrypKey, bool chkTextKey, int cmbMethodIndex, string FTPTimeout, bool bForcePassie, string FTPUrl, string Port, string Username, string Password, string AccGroup, string strOrgKey)
         {
-            bool flag9 = false;
-            bool flag11;
-            string str = null;
-            string str2 = null;
+            bool bDecryptionSuccess = false;
+            bool bBaseDecrypted;
+            string strLatestFolder = null;
+            string strReturn = null;
             string sFileName = null;
             string sSearchFile = "";
             string sMdbFile = null;
-            bool flag5 = false;
-            string str7 = null;
+            bool bPatch = false;
+            string strBaseDecompData = null;
             int iIndex = 0;
             string strDecryptedFile = null;
-            string str10 = null;
+            string strBaseDecryptedFile = null;
             string sBackupMDB = null;
-            string str12 = null;
-            string str13 = null;
-            bool flag7 = false;
-            bool flag8 = false;
+            string strBaseFolder = null;
+            string strBaseFile = null;
+            bool bBaseDownloaded = false;
+            bool bAutoDetect = false;
             bool bOKToRun = false;
             // This second form instance is created but never used below.
             frmEncryptionKey key = new frmEncryptionKey();
             this.ProgressMax = 100;
-            int num3 = 0;
+            int iFolderRetry = 0;
             this.frmMyServer.txtTempLocation.Text = sTemPath;
             sSearchFile = this.frmMyServer.txtTempLocation.Text;
             try
@@ -128,73 +128,73 @@ namespace garleRix
                         // root.
                         if ((rbManager.strOverrideRoot == null) || (rbManager.strOverrideRoot == ""))
                         {
-                            str = this.GetServerLatestFolderfromINI(ref sFileName, str);
-                            rbManager.strOverrideRoot = str;
+                            strLatestFolder = this.GetServerLatestFolderfromINI(ref sFileName, strLatestFolder);
+                            rbManager.strOverrideRoot = strLatestFolder;
                         }
                         // This loop runs at most twice. If the override root yields nothing, the
-                        // override is cleared and the default search is tried once. num3 stops a
+                        // override is cleared and the default search is tried once. iFolderRetry stops a
                         // third pass.
                         while (true)
                         {
                             if ((rbManager.strOverrideRoot == null) || (rbManager.strOverrideRoot == ""))
                             {
                                 Application.DoEvents();
-                                str = this.GetServerLatestFolderForAccess(ref sFileName);
+                                strLatestFolder = this.GetServerLatestFolderForAccess(ref sFileName);
                                 // The lookup gives null when the server holds no catalog.
-                                if (string.IsNullOrEmpty(str?.Trim()))
+                                if (string.IsNullOrEmpty(strLatestFolder?.Trim()))
                                 {
-                                    rbManager.WriteLog("strLatestFolder(1) - " + str, 0);
+                                    rbManager.WriteLog("strLatestFolder(1) - " + strLatestFolder, 0);
                                     // NO_CATALOG_FOUND is set by the lookup methods. When it is
                                     // set, the search is repeated with an empty file name and an
                                     // empty folder.
                                     if (NO_CATALOG_FOUND)
                                     {
                                         sFileName = "";
-                                        str = "";
-                                        str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                        strLatestFolder = "";
+                                        strLatestFolder = this.GetServerLatestFolderForAccessNew(ref sFileName, strLatestFolder);
                                     }
                                 }
                             }
                             else
                             {
                                 Application.DoEvents();
-                                str = rbManager.strOverrideRoot;
+                                strLatestFolder = rbManager.strOverrideRoot;
                                 // The override root is passed as both folder and file name. The
                                 // lookup then overwrites sFileName through ref.
                                 sFileName = rbManager.strOverrideRoot;
-                                str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                strLatestFolder = this.GetServerLatestFolderForAccessNew(ref sFileName, strLatestFolder);
                                 if (NO_CATALOG_FOUND)
                                 {
                                     sFileName = "";
-                                    str = "";
-                                    str = this.GetServerLatestFolderForAccessNew(ref sFileName, str);
+                                    strLatestFolder = "";
+                                    strLatestFolder = this.GetServerLatestFolderForAccessNew(ref sFileName, strLatestFolder);
                                 }
                             }
-                            if (!string.IsNullOrEmpty(str))
+                            if (!string.IsNullOrEmpty(strLatestFolder))
                             {
                                 break;
                             }
-                            if (num3 != 0)
+                            if (iFolderRetry != 0)
                             {
                                 break;
                             }
                             rbManager.strOverrideRoot = "";
-                            num3++;
+                            iFolderRetry++;
                         }
                         this.IncrementProgress(20);
                         // Only null is checked here, not empty. After both loop passes, an empty
                         // folder still goes on to the download.
-                        if (str != null)
+                        if (strLatestFolder != null)
                         {
                             rbManager.WriteLog("strLatestMDB - " + sFileName, 0);
                             rbManager.WriteLog("Calling DoDisaster_Access()..." + sSearchFile, 0);
                             rbManager.WriteLog("strTempPath - " + sSearchFile, 0);
-                            rbManager.WriteLog("strLatestFolder - " + str, 0);
+                            rbManager.WriteLog("strLatestFolder - " + strLatestFolder, 0);
                             rbManager.WriteLog("Step 1 - " + this.bCancelled.ToString(), 0);
                             rbManager.WriteLog("Downloading Latest Catalog", 0);
                             // The catalog is saved under its own file name inside the temp folder.
                             // Any server-side directory part of sFileName is dropped.
-                            bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName)), sFileName, str);
+                            bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(sFileName)), sFileName, strLatestFolder);
                             rbManager.WriteLog("Downloading Latest Catalog - rtn - " + bFlagServerConnection.ToString(), 0);
                             if (Manager.sCommArg == "DR")
                             {
@@ -213,9 +213,9 @@ namespace garleRix
                                 rbManager.WriteLog("Step 3 - Latest MDB : " + sFileName, 0);
                                 if (this.isPatch(sFileName))
                                 {
-                                    // flag5 marks a patch catalog. The branch after decompression
+                                    // bPatch marks a patch catalog. The branch after decompression
                                     // uses it to fetch and merge the base catalog.
-                                    flag5 = true;
+                                    bPatch = true;
                                     if (Manager.sCommArg == "DR")
                                     {
                                         this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg106", "Retrieving Patch Catalog Information..."));
@@ -228,7 +228,7 @@ namespace garleRix
                                     // The session info file has a fixed name and sits in the same
                                     // server folder as the patch. It records where the base
                                     // catalog lives.
-                                    bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"), "%session$info.ini", str);
+                                    bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"), "%session$info.ini", strLatestFolder);
                                     rbManager.WriteLog("Downloading Session Info - rtn - " + bFlagServerConnection.ToString(), 0);
                                     if (bFlagServerConnection)
                                     {
@@ -243,27 +243,27 @@ namespace garleRix
                                         if (File.Exists(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini")))
                                             File.Delete(Path.Combine(this.frmMyServer.txtTempLocation.Text, "%session$info.ini"));
                                         // ReadBaseInfo is expected to return "folder/file", for
-                                        // example "F1/base.mdb", giving str12 = "F1" and str13 =
+                                        // example "F1/base.mdb", giving strBaseFolder = "F1" and strBaseFile =
                                         // "base.mdb". With no slash, Split yields one element and
                                         // strArray[1] throws.
                                         string[] strArray = sMdbFile.Split('/');
                                         if (strArray.Length > 0)
                                         {
-                                            str12 = strArray[0];
-                                            str13 = strArray[1];
+                                            strBaseFolder = strArray[0];
+                                            strBaseFile = strArray[1];
                                         }
                                         rbManager.WriteLog("Downloading Base Catalog...", 0);
-                                        // flag7 records whether the base download succeeded. The
+                                        // bBaseDownloaded records whether the base download succeeded. The
                                         // later File.Exists check on sMdbFile is what actually
                                         // gates use of the base catalog.
-                                        bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(str13)), str13, str12);
+                                        bFlagServerConnection = this.DlFile(Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(strBaseFile)), strBaseFile, strBaseFolder);
                                         if (bFlagServerConnection)
                                         {
-                                            flag7 = true;
+                                            bBaseDownloaded = true;
                                         }
                                         // sMdbFile is set to the expected local path even if the
                                         // download failed. File.Exists below then decides.
-                                        sMdbFile = Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(str13));
+                                        sMdbFile = Path.Combine(this.frmMyServer.txtTempLocation.Text, Path.GetFileName(strBaseFile));
                                     }
                                 }
                                 sBackupMDB = Path.Combine(sSearchFile, "dec1backup.mdb");
@@ -305,8 +305,8 @@ namespace garleRix
                                         {
                                             iIndex = j;
                                         }
-                                        flag9 = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, iIndex, chkTextKey, true, strOrgKey);
-                                        if (flag9)
+                                        bDecryptionSuccess = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, iIndex, chkTextKey, true, strOrgKey);
+                                        if (bDecryptionSuccess)
                                         {
                                             rbManager.WriteLog("Decryption successful", 0);
                                             this.frmMyServer.cmbMethod.SelectedIndex = j;
@@ -314,10 +314,10 @@ namespace garleRix
                                             break;
                                         }
                                     }
-                                    // flag8 skips the single-method decrypt below, even when no
-                                    // method in the loop succeeded. In that case flag9 stays false
+                                    // bAutoDetect skips the single-method decrypt below, even when no
+                                    // method in the loop succeeded. In that case bDecryptionSuccess stays false
                                     // and the error branch handles it.
-                                    flag8 = true;
+                                    bAutoDetect = true;
                                 }
                                 else if (selectedIndex == 1)
                                 {
@@ -329,19 +329,19 @@ namespace garleRix
                                 {
                                     cmbMethodIndex = selectedIndex;
                                 }
-                                if (!flag8)
+                                if (!bAutoDetect)
                                 {
-                                    flag9 = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
-                                    // This line is logged whatever the result. flag9 is what
+                                    bDecryptionSuccess = rbManager.DecryptFile(sFileName, sBackupMDB, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                    // This line is logged whatever the result. bDecryptionSuccess is what
                                     // decides success.
                                     rbManager.WriteLog("Decryption successful.", 0);
                                 }
                                 this.IncrementProgress(50);
                                 if (Manager.bsDRLog)
                                 {
-                                    rbManager.WriteLog("Step 6 - Decryption : " + flag9.ToString(), 0);
+                                    rbManager.WriteLog("Step 6 - Decryption : " + bDecryptionSuccess.ToString(), 0);
                                 }
-                                if (flag9)
+                                if (bDecryptionSuccess)
                                 {
                                     // The encrypted download is removed once it has decrypted. On
                                     // failure it stays in the temp folder.
@@ -365,7 +365,7 @@ namespace garleRix
                                     this.IncrementProgress(60);
                                     if (bFlagServerConnection)
                                     {
-                                        if (flag5)
+                                        if (bPatch)
                                         {
                                             // The patch output is renamed to backup-patch.mdb.
                                             // This frees backup.mdb, which the base decompression
@@ -405,53 +405,53 @@ namespace garleRix
                                                     this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg108", "Retrieving Base Catalog Information..."));
                                                 }
                                                 rbManager.WriteLog("Decrypting Base Catalog...", 0);
-                                                str10 = Path.Combine(sSearchFile, "dec2backup.mdb");
+                                                strBaseDecryptedFile = Path.Combine(sSearchFile, "dec2backup.mdb");
                                                 // The base catalog is decrypted with the method that
                                                 // worked for the patch, so both must share the same
                                                 // key and method.
-                                                flag11 = rbManager.DecryptFile(sMdbFile, str10, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
-                                                if (flag11)
+                                                bBaseDecrypted = rbManager.DecryptFile(sMdbFile, strBaseDecryptedFile, sEncrypKey, cmbMethodIndex, chkTextKey, false, strOrgKey);
+                                                if (bBaseDecrypted)
                                                 {
                                                     if (File.Exists(sMdbFile))
                                                         File.Delete(sMdbFile);
                                                     rbManager.WriteLog("Decrypting base file successful.", 0);
                                                     this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg97", "Decrypting base file successful."));
-                                                    str7 = Path.Combine(sSearchFile, "backup.mdb");
+                                                    strBaseDecompData = Path.Combine(sSearchFile, "backup.mdb");
                                                     rbManager.WriteLog("Decompressing Base Catalog...", 0);
                                                     // backup.mdb is cleared again, because the base
                                                     // decompression writes to the same name the patch
                                                     // used before its rename.
-                                                    if (File.Exists(str7))
-                                                        File.Delete(str7);
-                                                    bFlagServerConnection = this.DecompressFileDR(str10, str7, sEncrypKey, chkTextKey, true);
+                                                    if (File.Exists(strBaseDecompData))
+                                                        File.Delete(strBaseDecompData);
+                                                    bFlagServerConnection = this.DecompressFileDR(strBaseDecryptedFile, strBaseDecompData, sEncrypKey, chkTextKey, true);
                                                     this.IncrementProgress(70);
                                                     if (bFlagServerConnection)
                                                     {
                                                         // The base output is renamed to backup-base.mdb,
                                                         // which leaves backup.mdb free as the merge target
-                                                        // str15.
-                                                        str7 = this.File_Rename(str7, Path.Combine(sSearchFile, "backup-base.mdb"));
-                                                        string str15 = Path.Combine(sSearchFile, "backup.mdb");
-                                                        if (File.Exists(str15))
-                                                            File.Delete(str15);
+                                                        // strMergedFile.
+                                                        strBaseDecompData = this.File_Rename(strBaseDecompData, Path.Combine(sSearchFile, "backup-base.mdb"));
+                                                        string strMergedFile = Path.Combine(sSearchFile, "backup.mdb");
+                                                        if (File.Exists(strMergedFile))
+                                                            File.Delete(strMergedFile);
                                                         rbManager.WriteLog("Applying DrateRel...", 0);
                                                         if (Manager.sCommArg == "DR")
                                                         {
-                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg121", "RECOVER") + ": " + getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + strBaseDecompData);
                                                         }
                                                         else
                                                         {
-                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + str7);
+                                                            this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg109", "Base Catalog: ") + strBaseDecompData);
                                                         }
                                                         if (Manager.bsDRLog)
                                                         {
-                                                            rbManager.WriteLog("strBaseDecompressedFile : " + str7.ToString(), 0);
+                                                            rbManager.WriteLog("strBaseDecompressedFile : " + strBaseDecompData.ToString(), 0);
                                                             rbManager.WriteLog("strDecompressedFile : " + strDecryptedFile.ToString(), 0);
                                                         }
                                                         // Merges the base and patch catalogs into
                                                         // backup.mdb. That path becomes the return value on
                                                         // success.
-                                                        bFlagServerConnection = this.ApplyDraterel(str7, strDecryptedFile, str15);
+                                                        bFlagServerConnection = this.ApplyDraterel(strBaseDecompData, strDecryptedFile, strMergedFile);
                                                         if (bFlagServerConnection)
                                                         {
                                                             if (Manager.sCommArg == "DR")
@@ -463,11 +463,11 @@ namespace garleRix
                                                                 this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg111", "COMPLETED SUCCESSFULLY"));
                                                             }
                                                             this.IncrementProgress(90);
-                                                            str2 = str15;
+                                                            strReturn = strMergedFile;
                                                         }
                                                         else
                                                         {
-                                                            str2 = "Error";
+                                                            strReturn = "Error";
                                                             this.ShowDisplay(true);
                                                             rbManager.WriteLog("Error in integrating catalog file, delete files in your temp path and try again", 0);
                                                             MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg31", "Error in integrating catalog file, delete files in your temp path and try again"), getcultureText(rbManager.langfile, "DR", "sMsg32", "DrateRel"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -475,7 +475,7 @@ namespace garleRix
                                                     }
                                                     else
                                                     {
-                                                        str2 = "Error";
+                                                        strReturn = "Error";
                                                         this.ShowDisplay(true);
                                                         rbManager.WriteLog("Error in decompressing base catalog file, delete files in your temp path and try again", 0);
                                                         this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg101", "Error in decompressing base catalog file, delete files in your temp path and try again."));
@@ -484,7 +484,7 @@ namespace garleRix
                                                 }
                                                 else
                                                 {
-                                                    str2 = "Error";
+                                                    strReturn = "Error";
                                                     this.ShowDisplay(true);
                                                     rbManager.WriteLog("Error in decrypting base catalog file, Please enter the correct Encryption Key and Method", 0);
                                                     this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg102", "Error in decrypting base catalog file, Please enter the correct Encryption Key and Method."));
@@ -493,7 +493,7 @@ namespace garleRix
                                             }
                                             else
                                             {
-                                                // In this path str2 stays null and is turned into
+                                                // In this path strReturn stays null and is turned into
                                                 // "Error" at the end of the method.
                                                 rbManager.WriteLog("Base catalog file doesn't exists", 0);
                                                 MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg37", "Base Catalog File not found"), getcultureText(rbManager.langfile, "DR", "sMsg38", "File Not Found"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -505,12 +505,12 @@ namespace garleRix
                                             this.IncrementProgress(90);
                                             // A non-patch catalog needs no merge. The decompressed
                                             // backup.mdb is returned as is.
-                                            str2 = strDecryptedFile;
+                                            strReturn = strDecryptedFile;
                                         }
                                     }
                                     else
                                     {
-                                        str2 = "Error";
+                                        strReturn = "Error";
                                         rbManager.WriteLog("Error in decompressing catalog file, delete files in your temp path and try again", 0);
                                         MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg39", "Error in decompressing catalog file, delete files in your temp path and try again"), getcultureText(rbManager.langfile, "DR", "sMsg34", "Decompression"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                         this.ShowDisplay(true);
@@ -518,7 +518,7 @@ namespace garleRix
                                 }
                                 else
                                 {
-                                    str2 = "Error";
+                                    strReturn = "Error";
                                     rbManager.WriteLog("Error in decrypting catalog file, Please enter the correct Encryption Key and Method", 0);
                                     MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg40", "Error in decrypting catalog file, Please enter the correct Encryption Key and Method"), getcultureText(rbManager.langfile, "DR", "sMsg36", "Decryption"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                     this.ShowDisplay(true);
@@ -527,7 +527,7 @@ namespace garleRix
                         }
                         else
                         {
-                            str2 = "Error";
+                            strReturn = "Error";
                             this.ShowDisplay(true);
                             rbManager.WriteLog("Unable to get latest folder", 0);
                             MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg65", "Unable to get latest folder."), getcultureText(rbManager.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -536,7 +536,7 @@ namespace garleRix
                     }
                     else
                     {
-                        str2 = "Error";
+                        strReturn = "Error";
                         this.ShowDisplay(true);
                         rbManager.WriteLog("The server is not authrorized to run the Restore Agent, Please contact your provider.", 0);
                         // sLoginError, when set during login, replaces the generic not-authorized
@@ -562,13 +562,13 @@ namespace garleRix
                     {
                         MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg45", "Connection to Server could not be Established, Please check the Server Address and Port by clicking on the Advanced button."), getcultureText(rbManager.langfile, "DR", "sMsg44", "No Connection"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
-                    str2 = "Error";
+                    strReturn = "Error";
                     this.ShowDisplay(true);
                 }
             }
             catch (Exception exception)
             {
-                str2 = "Error";
+                strReturn = "Error";
                 rbManager.WriteLog("Error in DoDisaster_Access() - " + exception.Message.ToString(), 0);
                 MessageBox.Show(getcultureText(rbManager.langfile, "DR", "sMsg1", "Error: ") + exception.Message, getcultureText(rbManager.langfile, "DR", "sMsg1", "Error").Trim().Replace(":", ""), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 this.ShowDisplay(true);
@@ -576,11 +576,11 @@ namespace garleRix
             // Progress is always finished, and a null result is normalized to "Error". Callers
             // only need to compare against "Error".
             this.IncrementProgress(100);
-            if (str2 == null)
+            if (strReturn == null)
             {
-                str2 = "Error";
+                strReturn = "Error";
             }
-            return str2;
+            return strReturn;
         }
 
         /// <summary>
