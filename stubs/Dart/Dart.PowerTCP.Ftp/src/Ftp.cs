@@ -22,7 +22,7 @@ namespace Dart.PowerTCP.Ftp
     {
     }
 
-    // Folder is 028's name and file/directory 017's (frmEncryptionKey.4.cs) for the same values.
+    // Folder is 028's name and file/directory 017's (frmEncryptionKey.DoDisaster.cs) for the same values.
     public enum EntryType { File, Directory, Folder = Directory, file = File, directory = Directory }
 
     public class ListEntry
