@@ -31,7 +31,7 @@ namespace ZalroVel
                 // retries is 0 until the current file fails. It becomes 1 on the first failure and
                 // returns to 0 after a success or a handled failure.
                 int retries = 0;
-                string sFně = "";
+                string sCurrentFile = "";
                 log.WriteLog("Calling(Append_Catalog)", LOG3, SESSION_LOG, "S");
 
                 if (strNpLog == "DB" || strNpLog == "DB-Scan")
@@ -171,9 +171,9 @@ namespace ZalroVel
                                             oSCommand.Parameters.AddWithValue("@LPathID", 0);
                                         }
 
-                                        // sFně lives outside the loops so the catch can log and
+                                        // sCurrentFile lives outside the loops so the catch can log and
                                         // audit the path being inserted.
-                                        sFně = sData;
+                                        sCurrentFile = sData;
 
                                         try
                                         {
@@ -469,14 +469,14 @@ namespace ZalroVel
                                                         string sExMsg = "Could not find file";
                                                         string sExMsgT = @"The path is not of a legal form";
 
-                                                        if (!string.IsNullOrEmpty(sFně))
+                                                        if (!string.IsNullOrEmpty(sCurrentFile))
                                                         {
-                                                            log.WriteLog("Excp(Append_Catalog(N)) - " + sFně + " => " + ex.Message.ToString(), LOG0, BACKUP_LOG, "S");
+                                                            log.WriteLog("Excp(Append_Catalog(N)) - " + sCurrentFile + " => " + ex.Message.ToString(), LOG0, BACKUP_LOG, "S");
                                                         }
 
                                                         if (ex.Message.ToString().Contains(sExMsg) || ex.Message.ToString().Contains(sExMsgT))
                                                         {
-                                                            if (!string.IsNullOrEmpty(sFně))
+                                                            if (!string.IsNullOrEmpty(sCurrentFile))
                                                             {
                                                                 string ExMsg = sExMsg + " or " + sExMsgT;
 
@@ -484,7 +484,7 @@ namespace ZalroVel
                                                                 // while this one stays open. Code 956 marks these
                                                                 // rows. dFSize is 0, so Bytes_Inserted needs no
                                                                 // undo, only the file count.
-                                                                Append_BackupAuditLog(sFně, ExMsg, 956, 0);
+                                                                Append_BackupAuditLog(sCurrentFile, ExMsg, 956, 0);
                                                                 Counter.Scan_ExcpCount += 1;
                                                                 Counter.Files_Inserted -= 1; // Misintepreted as success by Append_BackupAuditLog
                                                             }

@@ -293,14 +293,14 @@ namespace ZalroVel
             //  %session$info.ini log
             if (System.IO.File.Exists(AppendBS(gsClientPath) + "%session$info.ini"))
             {
-                INIFile otest = new INIFile(AppendBS(gsClientPath) + "%session$info.ini");
-                otest.IniWriteValue("Session", "SetName", BackupSet_Info.BackupSetName.ToString());
-                otest.IniWriteValue("Session", "Ext", BackupSet_Info.Next_Extension.Replace("/", "").ToString());
-                otest.IniWriteValue("Session", "BackupType", BackupSet_Info.BackupType.ToString());
+                INIFile sessionInfoIni = new INIFile(AppendBS(gsClientPath) + "%session$info.ini");
+                sessionInfoIni.IniWriteValue("Session", "SetName", BackupSet_Info.BackupSetName.ToString());
+                sessionInfoIni.IniWriteValue("Session", "Ext", BackupSet_Info.Next_Extension.Replace("/", "").ToString());
+                sessionInfoIni.IniWriteValue("Session", "BackupType", BackupSet_Info.BackupType.ToString());
 
-                otest.IniWriteValue("Session", "Window", Sch_Prop.Window.ToString());
-                otest.IniWriteValue("Session", "BLocation", Sch_Prop.BackupLocation.ToString());
-                otest.IniWriteValue("Session", "CloudBackupLocation", Sch_Prop.CloudBackupLocation.ToString());
+                sessionInfoIni.IniWriteValue("Session", "Window", Sch_Prop.Window.ToString());
+                sessionInfoIni.IniWriteValue("Session", "BLocation", Sch_Prop.BackupLocation.ToString());
+                sessionInfoIni.IniWriteValue("Session", "CloudBackupLocation", Sch_Prop.CloudBackupLocation.ToString());
                 log.WriteLog("%session$info.ini created successfully.", LOG2, BACKUP_LOG, "S");
             }
 

@@ -449,14 +449,14 @@ namespace ZalroVel
                                     // counters. Skipped maps to ExcpCount and SkippedBytes to
                                     // BytesNotPrepared, and no compressed counts are written. Any
                                     // failure is logged and the upload still goes ahead.
-                                    DataTable resdf = new DataTable();
+                                    DataTable dtAudit = new DataTable();
                                     try
                                     {
-                                        resdf = RBScanningDAL.get_Data("SELECT * FROM [BackupAudit] WHERE [Extension]='" + EscapeSqlLiteral(strCurExt) + "'", "BackupAudit");
+                                        dtAudit = RBScanningDAL.get_Data("SELECT * FROM [BackupAudit] WHERE [Extension]='" + EscapeSqlLiteral(strCurExt) + "'", "BackupAudit");
 
-                                        if (resdf != null)
+                                        if (dtAudit != null)
                                         {
-                                            if (resdf.Rows.Count > 0)
+                                            if (dtAudit.Rows.Count > 0)
                                             {
                                                 var strFS = "";
                                                 var StrBS = "";
@@ -469,17 +469,17 @@ namespace ZalroVel
                                                 var StrBNP = "";
                                                 var StrExcp = "";
                                                 var StrWarn = "";
-                                                strFS = resdf.Rows[0]["Selected"].ToString();
-                                                StrBS = resdf.Rows[0]["SelectedBytes"].ToString();
-                                                StrFP = resdf.Rows[0]["Prepared"].ToString();
-                                                StrBP = resdf.Rows[0]["PreparedBytes"].ToString();
-                                                StrFT = resdf.Rows[0]["Transferred"].ToString();
-                                                StrBT = resdf.Rows[0]["TransferredBytes"].ToString();
-                                                StrFNT = resdf.Rows[0]["NotStored"].ToString();
-                                                StrBNT = resdf.Rows[0]["NotStoredBytes"].ToString();
-                                                StrExcp = resdf.Rows[0]["Skipped"].ToString();
-                                                StrBNP = resdf.Rows[0]["SkippedBytes"].ToString();
-                                                StrWarn = resdf.Rows[0]["Warnings"].ToString();
+                                                strFS = dtAudit.Rows[0]["Selected"].ToString();
+                                                StrBS = dtAudit.Rows[0]["SelectedBytes"].ToString();
+                                                StrFP = dtAudit.Rows[0]["Prepared"].ToString();
+                                                StrBP = dtAudit.Rows[0]["PreparedBytes"].ToString();
+                                                StrFT = dtAudit.Rows[0]["Transferred"].ToString();
+                                                StrBT = dtAudit.Rows[0]["TransferredBytes"].ToString();
+                                                StrFNT = dtAudit.Rows[0]["NotStored"].ToString();
+                                                StrBNT = dtAudit.Rows[0]["NotStoredBytes"].ToString();
+                                                StrExcp = dtAudit.Rows[0]["Skipped"].ToString();
+                                                StrBNP = dtAudit.Rows[0]["SkippedBytes"].ToString();
+                                                StrWarn = dtAudit.Rows[0]["Warnings"].ToString();
                                                 tempFile.IniWriteValue("Session", "FilesSelected", strFS);
                                                 tempFile.IniWriteValue("Session", "BytesSelected", StrBS);
                                                 tempFile.IniWriteValue("Session", "FilesTransferred", StrFT);
@@ -495,7 +495,7 @@ namespace ZalroVel
                                         }
                                         try
                                         {
-                                            resdf.Dispose();
+                                            dtAudit.Dispose();
                                         }
                                         catch (Exception)
                                         {

@@ -96,10 +96,10 @@ namespace ZalroVel
 
                 foreach (ManagementObject obj in searcher.Get())
                 {
-                    int a = Convert.ToInt32(obj["PercentProcessorTime"]) / Environment.ProcessorCount;
+                    int cpuPercent = Convert.ToInt32(obj["PercentProcessorTime"]) / Environment.ProcessorCount;
                     string mem = SizeSuffix(Convert.ToInt64(obj["workingset"]));
                     id = obj["Name"].ToString() + "*" + mem;
-                    sls.Add(id, a);
+                    sls.Add(id, cpuPercent);
                 }
 
                 foreach (KeyValuePair<string, int> kvp in sls.OrderByDescending(key => key.Value))
