@@ -446,7 +446,7 @@ namespace ZalroVel
                                                         if (!string.IsNullOrEmpty(strFile))
                                                         {
                                                             string strError = sexcept1 + " or " + sexcept2;
-                                                            Append_BackupAuditLog(strFile, strError, 956, Convert.ToDouble("0"));
+                                                            Append_BackupAuditLog(strFile, strError, 956, 0);
                                                             Counter.Scan_ExcpCount++;
                                                         }
                                                     }

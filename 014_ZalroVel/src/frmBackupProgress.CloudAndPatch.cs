@@ -241,7 +241,7 @@ namespace ZalroVel
 
                         log.WriteLog("DB=> SC 17 => Encrypting Catalog => " + gen_Name_Server, LOG3, SESSION_LOG,"S");
 
-                        sEncryptedFilepath = objTransfer.BCEncrypt(gen_Name_Server, Preferences.TempPath, Preferences.EncryptPW, (int)Preferences.EncryptMethod);
+                        sEncryptedFilepath = objTransfer.BCEncrypt(gen_Name_Server, Preferences.TempPath, Preferences.EncryptPW, Preferences.EncryptMethod);
 
                         if (!string.IsNullOrEmpty(sEncryptedFilepath))
                         {

@@ -820,7 +820,7 @@ namespace ZalroVel
                 }
                 catch (System.Exception)
                 {
-                    objTransfer.Throttle = Convert.ToInt32("8388608");
+                    objTransfer.Throttle = 8388608;
                 }
 
                 objTransfer.bUsePassive = this.UsePassive;

@@ -94,7 +94,7 @@ namespace ZalroVel
                 }
                 catch (Exception e)
                 {
-                    this.objTransfer.Throttle = Convert.ToInt32("8388608");
+                    this.objTransfer.Throttle = 8388608;
                 }
                 this.objTransfer.bUsePassive = this.UsePassive;
                 frmBackupProgress.sConnString_AccessDB = DBConn.ConnectionString; 
@@ -280,7 +280,7 @@ namespace ZalroVel
                     }
                     catch (Exception e)
                     {
-                        this.objTransfer.Throttle = Convert.ToInt32("8388608");
+                        this.objTransfer.Throttle = 8388608;
                     }
                     this.objTransfer.bUsePassive = this.UsePassive;
 

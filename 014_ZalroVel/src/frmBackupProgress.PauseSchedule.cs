@@ -834,7 +834,7 @@ namespace ZalroVel
                 // a month that starts on a Wednesday: the 8th moves to Saturday the 11th, 10 days
                 // / 7 truncates to 1, giving week 2. The 1st moves to the 4th, and 3 / 7 gives
                 // week 1.
-                iweekofmonth = (int)Math.Truncate((double)date.Subtract(beginningOfMonth).TotalDays / 7d) + 1;
+                iweekofmonth = (int)Math.Truncate(date.Subtract(beginningOfMonth).TotalDays / 7d) + 1;
             }
             catch (Exception ex)
             {

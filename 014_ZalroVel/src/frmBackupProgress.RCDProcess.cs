@@ -132,7 +132,7 @@ namespace ZalroVel
                     }
                     catch (Exception)
                     {
-                        objTransfer.Throttle = Convert.ToInt32("8388608");
+                        objTransfer.Throttle = 8388608;
                     }
 
                     objTransfer.bUsePassive = UsePassive;
@@ -211,13 +211,13 @@ namespace ZalroVel
                     }
 
                     objTransfer.IsSPInsert = BackupSetUp_INI_Info.OverrideSPInsert;
-                    objTransfer.ST_LogSize = (long)RKey.LOG_SIZE;
+                    objTransfer.ST_LogSize = RKey.LOG_SIZE;
                     objTransfer.ST_ProductName = RKey.ProductName.ToString().Trim();
                     objTransfer.ST_OverrideNGTransfer = DBConn.OverrideNGTransfer;
                     objTransfer.ST_OverrideNGTransfer = DBConn.OverrideNGTransfer;
                     objTransfer.IsSPInsert = BackupSetUp_INI_Info.OverrideSPInsert;
                     objTransfer.strNpLog = strNpLog;
-                    objTransfer.ST_LogSize = (long)RKey.LOG_SIZE;
+                    objTransfer.ST_LogSize = RKey.LOG_SIZE;
 
                     // The session file is written only if it does not exist, so a file left by an
                     // earlier call or by the run a resume goes on with is reused unchanged, including
