@@ -60,7 +60,7 @@ namespace ZalroVel
             }
             catch (Exception exp)
             {
-                log.WriteLog("Error in Update_BackupAudit_Ini(). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in Update_BackupAudit_Ini(). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -102,7 +102,7 @@ namespace ZalroVel
             }
             catch (Exception exp)
             {
-                log.WriteLog("Error in AppendFileSizetoIni(). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in AppendFileSizetoIni(). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -189,7 +189,7 @@ namespace ZalroVel
                                     sScan_DBError = exp.Message.ToString();
                                     WriteBackupErrorinSessioninfo(sScan_DBError);
                                 }
-                                log.WriteLog("Error in Scan_Update_BackupAudit_MDB(). Err. : " + exp.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Error in Scan_Update_BackupAudit_MDB(). Err. : " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             command.Dispose();
                         }
@@ -232,7 +232,7 @@ namespace ZalroVel
                             sScan_DBError = ex.Message.ToString();
                             WriteBackupErrorinSessioninfo(sScan_DBError);
                         }
-                        log.WriteLog("Excp(Scan_Update_BackupAudit_MDB(command)). Err. : " + ex.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(Scan_Update_BackupAudit_MDB(command)). Err. : " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -267,7 +267,7 @@ namespace ZalroVel
                     sScan_DBError = exp.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Error in Scan_Update_BackupAudit_MDB(). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in Scan_Update_BackupAudit_MDB(). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -300,7 +300,7 @@ namespace ZalroVel
                             }
                             catch (Exception exp)
                             {
-                                log.WriteLog("Error in Scan_Update_BackupAudit_SQL(). Err. : " + exp.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Error in Scan_Update_BackupAudit_SQL(). Err. : " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             command.Dispose();
                         }
@@ -308,7 +308,7 @@ namespace ZalroVel
                     }
                     catch (Exception ex)
                     {
-                        log.WriteLog("Excp(Scan_Update_BackupAudit_SQL(command)). Ex. : " + ex.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(Scan_Update_BackupAudit_SQL(command)). Ex. : " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -320,7 +320,7 @@ namespace ZalroVel
             }
             catch (Exception exp)
             {
-                log.WriteLog("Error in Scan_Update_BackupAudit_SQL(). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in Scan_Update_BackupAudit_SQL(). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -403,7 +403,7 @@ namespace ZalroVel
                                         WriteBackupErrorinSessioninfo(sScan_DBError);
                                     }
                                     log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
-                                    log.WriteLog("Excp(Update_RunOnce_CTD(ExecuteNonQuery)). Err --- " + exp.Message.ToString(), 0, 0, "");
+                                    log.WriteLog("Excp(Update_RunOnce_CTD(ExecuteNonQuery)). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
                                 }
                                 objCmd.Dispose();
                             }
@@ -444,7 +444,7 @@ namespace ZalroVel
                                 WriteBackupErrorinSessioninfo(sScan_DBError);
                             }
                             log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
-                            log.WriteLog("Excp(Update_RunOnce_CTD(command)). Err --- " + ex.Message.ToString(), 0, 0, "");
+                            log.WriteLog("Excp(Update_RunOnce_CTD(command)). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                         }
                         finally
                         {
@@ -478,7 +478,7 @@ namespace ZalroVel
                                 }
                                 catch (Exception exp)
                                 {
-                                    log.WriteLog("Error in Update_RunOnce_CTD(). Err. : " + exp.Message.ToString(), 0, 0, "");
+                                    log.WriteLog("Error in Update_RunOnce_CTD(). Err. : " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
                                     log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
                                 }
                                 objCmd.Dispose();
@@ -488,7 +488,7 @@ namespace ZalroVel
                         catch (Exception ex)
                         {
                             log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
-                            log.WriteLog("Excp(Update_RunOnce_CTD(command)). Ex. : " + ex.Message.ToString(), 0, 0, "");
+                            log.WriteLog("Excp(Update_RunOnce_CTD(command)). Ex. : " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                         }
                         finally
                         {
@@ -500,7 +500,7 @@ namespace ZalroVel
                 catch (Exception exSql)
                 {
                     log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
-                    log.WriteLog("Error in Update_RunOnce_CTD(). Err --- " + exSql.Message.ToString(), 0, 0, "");
+                    log.WriteLog("Error in Update_RunOnce_CTD(). Err --- " + exSql.Message.ToString(), LOG0, SESSION_LOG, "");
                 }
             }
             catch (Exception exp)
@@ -513,7 +513,7 @@ namespace ZalroVel
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
                 log.WriteLog("Update_RunOnce_CTD() query: " + sQry, LOG0, SESSION_LOG, "");
-                log.WriteLog("Excp(Update_RunOnce_CTD()). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Update_RunOnce_CTD()). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -545,7 +545,7 @@ namespace ZalroVel
             }
             catch (Exception exp)
             {
-                log.WriteLog("Error in ResumeLast(). Err --- " + exp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in ResumeLast(). Err --- " + exp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 

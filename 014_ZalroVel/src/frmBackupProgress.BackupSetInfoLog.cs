@@ -376,34 +376,34 @@ namespace ZalroVel
                 {
                     if (lstExcludedFiles.Count > 0)
                     {
-                        log.WriteLog("", 0, 0);
-                        log.WriteLog("Excluded File(s)...", 0, 0);
-                        log.WriteLog("-------------------", 0, 0);
+                        log.WriteLog("", LOG0, SESSION_LOG);
+                        log.WriteLog("Excluded File(s)...", LOG0, SESSION_LOG);
+                        log.WriteLog("-------------------", LOG0, SESSION_LOG);
                         foreach (Excluded_Files e in lstExcludedFiles)
                         {
-                            log.WriteLog(e.Filepath.ToString(), 0, 0);
+                            log.WriteLog(e.Filepath.ToString(), LOG0, SESSION_LOG);
                         }
                     }
 
                     if (lstFileExclusions.Count > 0)
                     {
-                        log.WriteLog("", 0, 0);
-                        log.WriteLog("Auto-Select Exclusion(s)...", 0, 0);
-                        log.WriteLog("---------------------------", 0, 0);
+                        log.WriteLog("", LOG0, SESSION_LOG);
+                        log.WriteLog("Auto-Select Exclusion(s)...", LOG0, SESSION_LOG);
+                        log.WriteLog("---------------------------", LOG0, SESSION_LOG);
                         foreach (string e in lstFileExclusions)
                         {
-                            log.WriteLog(e.ToString(), 0, 0);
+                            log.WriteLog(e.ToString(), LOG0, SESSION_LOG);
                         }
                     }
 
                     if (lstWILDCARD_VIRTUAL.Count > 0)
                     {
-                        log.WriteLog("", 0, 0);
-                        log.WriteLog("WILDCARD Virtual Folder(s)...", 0, 0);
-                        log.WriteLog("-----------------------------", 0, 0);
+                        log.WriteLog("", LOG0, SESSION_LOG);
+                        log.WriteLog("WILDCARD Virtual Folder(s)...", LOG0, SESSION_LOG);
+                        log.WriteLog("-----------------------------", LOG0, SESSION_LOG);
                         foreach (string e in lstWILDCARD_VIRTUAL)
                         {
-                            log.WriteLog(e.ToString(), 0, 0);
+                            log.WriteLog(e.ToString(), LOG0, SESSION_LOG);
                         }
                     }
                 }
@@ -612,11 +612,11 @@ namespace ZalroVel
                                 // Parsing uses the current culture. A text that does not parse is
                                 // caught below and forces a first-time run.
                                 BackupSet_Info.FastPickDate = Convert.ToDateTime(sModifiedDate);
-                                log.WriteLog("FastPict Date - " + BackupSet_Info.FastPickDate.ToString(), 0, 0, "");
+                                log.WriteLog("FastPict Date - " + BackupSet_Info.FastPickDate.ToString(), LOG0, SESSION_LOG, "");
                             }
                             else
                             {
-                                log.WriteLog("Unable to get FastPick date.", 0, 0, "");
+                                log.WriteLog("Unable to get FastPick date.", LOG0, SESSION_LOG, "");
                                 BackupSet_Info.Incremental_FirstTime = true;
                             }
                         }
@@ -645,7 +645,7 @@ namespace ZalroVel
                 }
                 if (BackupSet_Info.Incremental_FirstTime == true)
                 {
-                    log.WriteLog("Incremental/Differential FirstTime - True", 0, 0, "");
+                    log.WriteLog("Incremental/Differential FirstTime - True", LOG0, SESSION_LOG, "");
                 }
 
                 try
@@ -672,7 +672,7 @@ namespace ZalroVel
         {
             try
             {
-                log.WriteLog("Process Other types...", 0, 0, "");
+                log.WriteLog("Process Other types...", LOG0, SESSION_LOG, "");
                 DataTable dt = new DataTable();
                 string sUserFileExt = "", sUserFileExt_NS = "", sTemp = "", sTemp_NS = "", sFolder = "", sFile = "", sWild_Virtual = "";
                 dt = RBScanningDAL.get_Data("SELECT ID, FilePath, FileName, FileExt, Type, Status FROM BackupSet WHERE SetNameID = " + BackupSet_Info.SetNameID + " AND (FilePath = 'USER_TYPE' Or FilePath = 'HKEY_CLASSES_ROOT' Or FilePath = 'WILDCARDS')  ORDER BY FilePath, FileName, Type", "Others");
@@ -691,7 +691,7 @@ namespace ZalroVel
                                 {
                                     if (BackupSet_Info.AutoSelect)
                                     {
-                                        log.WriteLog("AutoSelect : Enabled.", 0, 0, "");
+                                        log.WriteLog("AutoSelect : Enabled.", LOG0, SESSION_LOG, "");
                                         // Status "2" puts the extension in the inclusions list,
                                         // and any other status puts it in the exclusions list.
                                         // Extensions are joined with spaces and split again later,
@@ -716,7 +716,7 @@ namespace ZalroVel
                                     }
                                     else
                                     {
-                                        log.WriteLog("AutoSelect is disabled.", 0, 0, "");
+                                        log.WriteLog("AutoSelect is disabled.", LOG0, SESSION_LOG, "");
                                     }
                                 }
                                 else if (Convert.ToString(dt.Rows[i]["FilePath"]) == "WILDCARDS")
@@ -790,7 +790,7 @@ namespace ZalroVel
                     lstWILDCARD_VIRTUAL = sWild_Virtual.Split('*').ToList<string>();
                 }
 
-                log.WriteLog("Prepared Other types list.", 0, 0, "");
+                log.WriteLog("Prepared Other types list.", LOG0, SESSION_LOG, "");
 
                 try
                 {

@@ -84,8 +84,8 @@ namespace ZalroVel
 									this.sScan_DBError = exception.Message.ToString();
 									this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 								}
-								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(adapter)). Err --- ", exception.Message.ToString()), 0, 0, "");
-								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(adapter)). sQuery --- ", sQuery.ToString()), 0, 0, "");
+								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(adapter)). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
+								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(adapter)). sQuery --- ", sQuery.ToString()), LOG0, SESSION_LOG, "");
 							}
 							// This also runs after a failed Fill. A non-retried error still closes
 							// the connection and returns whatever table the DataSet holds, which
@@ -174,7 +174,7 @@ namespace ZalroVel
 									this.sScan_DBError = exception2.Message.ToString();
 									this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 								}
-								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(dsData)). Err --- ", exception2.Message.ToString()), 0, 0, "");
+								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(dsData)). Err --- ", exception2.Message.ToString()), LOG0, SESSION_LOG, "");
 								item = null;
 								break;
 							}
@@ -221,7 +221,7 @@ namespace ZalroVel
 						this.sScan_DBError = exception1.Message.ToString();
 						this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 					}
-					this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB()). Err --- ", exception1.Message.ToString()), 0, 0, "");
+					this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB()). Err --- ", exception1.Message.ToString()), LOG0, SESSION_LOG, "");
 					return item;
 				}
 			}
@@ -244,25 +244,25 @@ namespace ZalroVel
 				dataTable = this.getDataforBatch_OLDB(this.sQuery, "Catalog", sConnString);
 				if (dataTable == null)
 				{
-					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp - null, read failed", 0, 0, "");
+					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp - null, read failed", LOG0, SESSION_LOG, "");
 					return dataTable;
 				}
 				// An empty result is the end-of-set case, so leftover temporary database
 				// files are removed here.
 				if (dataTable == null || dataTable.Rows.Count <= 0)
 				{
-					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp.Rows.Count - 0", 0, 0, "");
+					this.log.WriteLog("GetCatalogRecordsforBatch () --> dtCatTemp.Rows.Count - 0", LOG0, SESSION_LOG, "");
 					if (string.IsNullOrEmpty(DBConn.Active_TransDB_Name))
 					{
-						this.log.WriteLog("GetCatalogRecordsforBatch () --> DBConn.Active_TransDB_Name - Empty", 0, 0, "");
+						this.log.WriteLog("GetCatalogRecordsforBatch () --> DBConn.Active_TransDB_Name - Empty", LOG0, SESSION_LOG, "");
 					}
 					else if (string.IsNullOrEmpty(this.sTempDBName))
 					{
-						this.log.WriteLog("GetCatalogRecordsforBatch () --> sTempDBName - Empty", 0, 0, "");
+						this.log.WriteLog("GetCatalogRecordsforBatch () --> sTempDBName - Empty", LOG0, SESSION_LOG, "");
 					}
 					else
 					{
-						this.log.WriteLog(string.Concat("GetCatalogRecordsforBatch () --> sTempDBName - ", this.sTempDBName), 0, 0, "");
+						this.log.WriteLog(string.Concat("GetCatalogRecordsforBatch () --> sTempDBName - ", this.sTempDBName), LOG0, SESSION_LOG, "");
 						// When the temp database is the active transaction database, it is deleted
 						// only once IsScanCompleted is set. A different temp database is deleted
 						// at once.
@@ -285,14 +285,14 @@ namespace ZalroVel
 				}
 				else
 				{
-					this.log.WriteLog(string.Concat("GetCatalogRecordsforBatch () --> dtCatTemp.Rows.Count - ", dataTable.Rows.Count.ToString()), 0, 0, "");
+					this.log.WriteLog(string.Concat("GetCatalogRecordsforBatch () --> dtCatTemp.Rows.Count - ", dataTable.Rows.Count.ToString()), LOG0, SESSION_LOG, "");
 				}
 				return dataTable;
 			}
 			catch (Exception exception)
 			{
 				// A failed File.Delete lands here, and the empty or null table is still returned.
-				this.log.WriteLog(string.Concat("Excp(GetCatalogRecordsforBatch()). Err --- ", exception.Message.ToString()), 0, 0, "");
+				this.log.WriteLog(string.Concat("Excp(GetCatalogRecordsforBatch()). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 				return dataTable;
 			}
 		}
@@ -331,7 +331,7 @@ namespace ZalroVel
 						{
 							try
 							{
-								this.log.WriteLog("Calling InsertCatalogforPerpBatch_MDB() --> Insertion in progress.", 0, 0, "");
+								this.log.WriteLog("Calling InsertCatalogforPerpBatch_MDB() --> Insertion in progress.", LOG0, SESSION_LOG, "");
 								for (int i = 0; i < catalogRecordsforBatch.Rows.Count; i++)
 								{
 									// The column list is rebuilt for every row because PatchName
@@ -551,7 +551,7 @@ namespace ZalroVel
 													this.sScan_DBError = exception.Message.ToString();
 													this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 												}
-												this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), 0, 0, "");
+												this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 											}
 											// This is reached after a successful insert and after
 											// a logged failure alike. Breaking here moves on to
@@ -589,7 +589,7 @@ namespace ZalroVel
 									this.sScan_DBError = exception1.Message.ToString();
 									this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 								}
-								this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(command)). Err --- ", exception1.Message.ToString()), 0, 0, "");
+								this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(command)). Err --- ", exception1.Message.ToString()), LOG0, SESSION_LOG, "");
 							}
 						}
 						finally
@@ -601,7 +601,7 @@ namespace ZalroVel
 						{
 							continue;
 						}
-						this.log.WriteLog("InsertCatalogforPerpBatch_MDB() --> Insertion completed.", 0, 0, "");
+						this.log.WriteLog("InsertCatalogforPerpBatch_MDB() --> Insertion completed.", LOG0, SESSION_LOG, "");
 						try
 						{
 							catalogRecordsforBatch.Dispose();
@@ -634,7 +634,7 @@ namespace ZalroVel
 				catch (Exception exception3)
 				{
 					// Any other failure returns false, the same value as an empty batch.
-					this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB()). Err --- ", exception3.Message.ToString()), 0, 0, "");
+					this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB()). Err --- ", exception3.Message.ToString()), LOG0, SESSION_LOG, "");
 					flag = false;
 					break;
 				}
@@ -706,7 +706,7 @@ namespace ZalroVel
 										this.sScan_DBError = exception.Message.ToString();
 										this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 									}
-									this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords()). Err --- ", exception.Message.ToString()), 0, 0, "");
+									this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords()). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 									return false;
 								}
 							}
@@ -741,7 +741,7 @@ namespace ZalroVel
 						this.sScan_DBError = exception1.Message.ToString();
 						this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 					}
-					this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords()). Err --- ", exception1.Message.ToString()), 0, 0, "");
+					this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords()). Err --- ", exception1.Message.ToString()), LOG0, SESSION_LOG, "");
 					return false;
 				}
 			}
@@ -784,7 +784,7 @@ namespace ZalroVel
 										this.sScan_DBError = exception.Message.ToString();
 										this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 									}
-									this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), 0, 0, "");
+									this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 								}
 								oleDbCommand.Dispose();
 							}
@@ -797,7 +797,7 @@ namespace ZalroVel
 								this.sScan_DBError = exception2.Message.ToString();
 								this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 							}
-							this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB(command)). Err --- ", exception2.Message.ToString()), 0, 0, "");
+							this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB(command)). Err --- ", exception2.Message.ToString()), LOG0, SESSION_LOG, "");
 						}
 					}
 					finally
@@ -806,7 +806,7 @@ namespace ZalroVel
 						oleDbConnection.Dispose();
 					}
 				}
-				this.log.WriteLog("ClearCatalogforPerpBatch_MDB() --> Deletion completed.", 0, 0, "");
+				this.log.WriteLog("ClearCatalogforPerpBatch_MDB() --> Deletion completed.", LOG0, SESSION_LOG, "");
 				return true;
 			}
 			catch (Exception exception4)
@@ -817,7 +817,7 @@ namespace ZalroVel
 					this.sScan_DBError = exception5.Message.ToString();
 					this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 				}
-				this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB()). Err --- ", exception5.Message.ToString()), 0, 0, "");
+				this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB()). Err --- ", exception5.Message.ToString()), LOG0, SESSION_LOG, "");
 				flag = false;
 			}
 			return flag;
@@ -838,17 +838,17 @@ namespace ZalroVel
 				dataTable = this.getDataforBatch_OLDB(this.sQuery, "Catalog_Temp", sConnString);
 				if (dataTable != null && dataTable.Rows.Count > 0)
 				{
-					this.log.WriteLog(string.Concat("GetCatalogTempRecordsforBatch () --> dtCatTemp.Rows.Count - ", dataTable.Rows.Count.ToString()), 0, 0, "");
+					this.log.WriteLog(string.Concat("GetCatalogTempRecordsforBatch () --> dtCatTemp.Rows.Count - ", dataTable.Rows.Count.ToString()), LOG0, SESSION_LOG, "");
 				}
 				else
 				{
-					this.log.WriteLog("GetCatalogTempRecordsforBatch () --> dtCatTemp.Rows.Count - 0", 0, 0, "");
+					this.log.WriteLog("GetCatalogTempRecordsforBatch () --> dtCatTemp.Rows.Count - 0", LOG0, SESSION_LOG, "");
 				}
 				return dataTable;
 			}
 			catch (Exception exception)
 			{
-				this.log.WriteLog(string.Concat("Error in GetCatalogTempRecordsforBatch(). Err --- ", exception.Message.ToString()), 0, 0, "");
+				this.log.WriteLog(string.Concat("Error in GetCatalogTempRecordsforBatch(). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 				return dataTable;
 			}
 		}
@@ -886,7 +886,7 @@ namespace ZalroVel
 										this.sScan_DBError = exception.Message.ToString();
 										this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 									}
-									this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), 0, 0, "");
+									this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB(ExecuteNonQuery)). Err --- ", exception.Message.ToString()), LOG0, SESSION_LOG, "");
 								}
 								oleDbCommand.Dispose();
 							}
@@ -899,7 +899,7 @@ namespace ZalroVel
 								this.sScan_DBError = exception2.Message.ToString();
 								this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 							}
-							this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB(command)). Err --- ", exception2.Message.ToString()), 0, 0, "");
+							this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB(command)). Err --- ", exception2.Message.ToString()), LOG0, SESSION_LOG, "");
 						}
 					}
 					finally
@@ -918,7 +918,7 @@ namespace ZalroVel
 					this.sScan_DBError = exception5.Message.ToString();
 					this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 				}
-				this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB()). Err --- ", exception5.Message.ToString()), 0, 0, "");
+				this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB()). Err --- ", exception5.Message.ToString()), LOG0, SESSION_LOG, "");
 				flag = false;
 			}
 			return flag;

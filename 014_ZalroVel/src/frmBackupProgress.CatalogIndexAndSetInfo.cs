@@ -141,7 +141,7 @@ namespace ZalroVel
                     {   RBScanningDAL.UpdateFieldsWithDefault("Catalog", "ProcessStage", "4");
                     }
                     catch (Exception ex) { log.WriteLog("Error(add_ProcessStage) - " + ex.Message.ToString(), LOG3, SESSION_LOG, "S"); }
-                    log.WriteLog("Column ProcessStage added successfully to Catalog table.", 0, 0, "");
+                    log.WriteLog("Column ProcessStage added successfully to Catalog table.", LOG0, SESSION_LOG, "");
                 }
 
                 try { dt.Dispose(); }

@@ -735,7 +735,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Excp(Do_Full_Backup) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Do_Full_Backup) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
         /// <summary>
@@ -835,7 +835,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Excp(Do_Patch_Backup) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Do_Patch_Backup) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
 
             return bRet;

@@ -386,7 +386,7 @@ namespace ZalroVel
                     {
                         if(objTransfer==null)
                         {
-                            log.WriteLog("objTransfer : null", 0, 0, "");
+                            log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                             objTransfer = new VelreVel.TransferLibrary();
                         }
                         string sTemp = ""; string sServerURL = ""; string sFTPPort = ""; string sFTPLogin = ""; string sFTPPassword = ""; string sAuthentication = ""; string sHowHeard = ""; string sEncryptMethod = ""; string sEncryptPW = ""; string sHexKey = "";
@@ -625,11 +625,11 @@ namespace ZalroVel
             }
             catch (System.Exception ex)
             {
-                log.WriteLog("Excp(Mid()) - Ex : " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Mid()) - Ex : " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 // param is not null here, because a null param never reaches Strings.Mid.
-                log.WriteLog("Mid() => param : " + param.ToString(), 0, 0, "");
-                log.WriteLog("Mid() => startIndex : " + startIndex.ToString(), 0, 0, "");
-                log.WriteLog("Mid() => length : " + length.ToString(), 0, 0, "");
+                log.WriteLog("Mid() => param : " + param.ToString(), LOG0, SESSION_LOG, "");
+                log.WriteLog("Mid() => startIndex : " + startIndex.ToString(), LOG0, SESSION_LOG, "");
+                log.WriteLog("Mid() => length : " + length.ToString(), LOG0, SESSION_LOG, "");
             }
             return rCode;
         }
@@ -685,7 +685,7 @@ namespace ZalroVel
 
                 if (objTransfer == null)
                 {
-                    log.WriteLog("objTransfer : null", 0, 0, "");
+                    log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                     objTransfer = new VelreVel.TransferLibrary();
                 }
 
@@ -892,7 +892,7 @@ namespace ZalroVel
             catch (System.Exception ex)
             {
                 log.WriteLog("DB=> Excp(ServerTransfer_For_SendDB) => " + ex.Message.ToString(), LOG3, SESSION_LOG, "S");
-                log.WriteLog("Excp(ServerTransfer()). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(ServerTransfer()). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
         #endregion

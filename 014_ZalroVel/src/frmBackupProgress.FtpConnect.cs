@@ -35,7 +35,7 @@ namespace ZalroVel
                 // this form sets up the same instance.
                 if (null == this.objTransfer)
                 {
-                    log.WriteLog("objTransfer : null", 0, 0, "");
+                    log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                     this.objTransfer = new VelreVel.TransferLibrary();
                 }
                 // Slashes are stripped from the subfolder name, so "/ext/" becomes "ext". A null
@@ -184,7 +184,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Error in ConnectFTPforBatch(). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in ConnectFTPforBatch(). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 this.tmr_Progress.Enabled = true;
             }
         }
@@ -212,7 +212,7 @@ namespace ZalroVel
                 }
                 if (null == this.objTransfer)
                 {
-                    log.WriteLog("objTransfer : null", 0, 0, "");
+                    log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                     this.objTransfer = new VelreVel.TransferLibrary();
                 }
                 if (null != BackupSet_Info.Next_Extension)
@@ -464,7 +464,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Excp(ConnectServerFTP()). Ex --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(ConnectServerFTP()). Ex --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 this.tmr_Progress.Enabled = true;
                 this.bTransTmr = true;
                 return false;
@@ -485,7 +485,7 @@ namespace ZalroVel
                 {
                     if (null == this.objTransfer)
                     {
-                        log.WriteLog("objTransfer : null", 0, 0, "");
+                        log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                         this.objTransfer = new VelreVel.TransferLibrary();
                     }
                     if (this.objFTPDetails == null)
@@ -531,12 +531,12 @@ namespace ZalroVel
                 }
                 else
                 {
-                    log.WriteLog("%session$info.ini is not exist in application directory.", 0, 0, "");
+                    log.WriteLog("%session$info.ini is not exist in application directory.", LOG0, SESSION_LOG, "");
                 }
             }
             catch (Exception e)
             {
-                log.WriteLog("Error in RCDProcess_LoadEvent(). Err --- " + e.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in RCDProcess_LoadEvent(). Err --- " + e.Message.ToString(), LOG0, SESSION_LOG, "");
                 this.tmr_Progress.Enabled = true;
             }
         }

@@ -336,7 +336,7 @@ namespace ZalroVel
                                         Interlocked.Increment(ref Counter.Files_Inserted);
                                         Counter.Bytes_Inserted = Counter.Bytes_Inserted + fileIncl.FileSize;
                                     }
-                                    log.WriteLog("Inserted File(" + Counter.Files_Inserted.ToString() + ") - " + fileIncl.Filepath, 0, 0, "");
+                                    log.WriteLog("Inserted File(" + Counter.Files_Inserted.ToString() + ") - " + fileIncl.Filepath, LOG0, SESSION_LOG, "");
                                 }
                                 catch (Exception ex)
                                 {
@@ -421,7 +421,7 @@ namespace ZalroVel
                         }
                         intTotalFilesTransferred++;
                         lngTraTotOrigSize += inclFile.FileSize;
-                        log.WriteLog("NoEnc_NoComp - FilePath : " + inclFile.Filepath.ToString(),0,0,"");
+                        log.WriteLog("NoEnc_NoComp - FilePath : " + inclFile.Filepath.ToString(), LOG0, SESSION_LOG,"");
                         this.ResetArchieveBit(inclFile.Filepath.ToString());
                     }
                     catch (Exception ex)
@@ -429,7 +429,7 @@ namespace ZalroVel
                         // A failed file has its process stage set back to "0" in the catalog. This
                         // goes through SQL Server when DB_Type is 1 and through OLE DB otherwise.
                         string sQuery = "";
-                        log.WriteLog("Error(NoEnc_NoComp) - " + ex.Message.ToString(),0,0,"");
+                        log.WriteLog("Error(NoEnc_NoComp) - " + ex.Message.ToString(), LOG0, SESSION_LOG,"");
                         if (DBConn.DB_Type == 1)
                         {
                             this.UpdateProcessStage_SQL(sQuery.ToString(), inclFile.Filepath.ToString(), BackupSet_Info.Next_Extension.ToString(), "0");

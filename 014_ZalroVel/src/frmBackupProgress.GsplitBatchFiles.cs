@@ -237,7 +237,7 @@ namespace ZalroVel
             }
             catch (Exception Ex)
             {
-                log.WriteLog("Excp(Create_GsplitWithVSS_BatchFile()) - " + Ex.Message.ToString(),0,0,"");
+                log.WriteLog("Excp(Create_GsplitWithVSS_BatchFile()) - " + Ex.Message.ToString(), LOG0, SESSION_LOG,"");
             }
         }
 
@@ -348,7 +348,7 @@ namespace ZalroVel
             }
             catch (Exception Ex)
             {
-                log.WriteLog("Excp(Create_GsplitPortable_BatchFile()) - " + Ex.Message.ToString(),0,0,"");
+                log.WriteLog("Excp(Create_GsplitPortable_BatchFile()) - " + Ex.Message.ToString(), LOG0, SESSION_LOG,"");
             }
         }
 
@@ -837,7 +837,7 @@ namespace ZalroVel
             {
                 // Catches anything the inner handlers let through and logs it with zero level and
                 // log values.
-                log.WriteLog("Excp(Clear_RSplit_DB_Folder()) - " + ex.Message.ToString(),0,0,"");
+                log.WriteLog("Excp(Clear_RSplit_DB_Folder()) - " + ex.Message.ToString(), LOG0, SESSION_LOG,"");
             }
         }
 

@@ -420,7 +420,7 @@ namespace ZalroVel
 
             try
             {
-                log.WriteLog("Calling(Process_Excluded_Files)...", 0, 0, "");
+                log.WriteLog("Calling(Process_Excluded_Files)...", LOG0, SESSION_LOG, "");
 
                 for (int iLoop = 0; iLoop < dtSource.Rows.Count; iLoop++)
                 {
@@ -448,7 +448,7 @@ namespace ZalroVel
                         {
                             sData = AppendBS(Convert.ToString(dtSource.Rows[iLoop]["FilePath"])) + Convert.ToString(dtSource.Rows[iLoop]["FileName"]);
 
-                            log.WriteLog("Calling(EnumFiles_Exclude) - " + sData, 0, 0, "");
+                            log.WriteLog("Calling(EnumFiles_Exclude) - " + sData, LOG0, SESSION_LOG, "");
                             // EnumFiles_Exclude's result replaces lstExcludedFiles on every row,
                             // so plugin entries added above survive only if that method appends to
                             // the same list.

@@ -812,7 +812,7 @@ namespace ZalroVel
             }
             catch (Exception excp)
             {
-                log.WriteLog("Excp(get_Drives_Info) - " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(get_Drives_Info) - " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 

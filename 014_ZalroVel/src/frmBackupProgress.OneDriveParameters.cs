@@ -66,7 +66,7 @@ namespace ZalroVel
                 // A failed query, cast or decryption is logged and swallowed. Settings assigned
                 // before the failure keep their new values, while later ones keep their old
                 // values.
-                log.WriteLog("Excp(LoadOneDriveParamaters()) Ex: " + Ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(LoadOneDriveParamaters()) Ex: " + Ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
     }

@@ -549,7 +549,7 @@ namespace ZalroVel
                                     sScan_DBError = ex.Message.ToString();
                                     WriteBackupErrorinSessioninfo(sScan_DBError);
                                 }
-                                log.WriteLog("Error in UpdateProcessStage_OLDB(ExecuteNonQuery). Err. : " + ex.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Error in UpdateProcessStage_OLDB(ExecuteNonQuery). Err. : " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             myOleDbCommand.Dispose();
                         }
@@ -583,7 +583,7 @@ namespace ZalroVel
                             sScan_DBError = excp.Message.ToString();
                             WriteBackupErrorinSessioninfo(sScan_DBError);
                         }
-                        log.WriteLog("Excp(UpdateProcessStage_OLDB(command)). Err. : " + excp.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(UpdateProcessStage_OLDB(command)). Err. : " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -610,7 +610,7 @@ namespace ZalroVel
                     sScan_DBError = excp.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Excp(UpdateProcessStage_OLDB()). Err. : " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(UpdateProcessStage_OLDB()). Err. : " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -641,14 +641,14 @@ namespace ZalroVel
                             }
                             catch (Exception ex)
                             {
-                                log.WriteLog("Excp(UpdateProcessStage_SQL(ExecuteNonQuery)). Err -- " + ex.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Excp(UpdateProcessStage_SQL(ExecuteNonQuery)). Err -- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             myOdbcCommand.Dispose();
                         }
                     }
                     catch (Exception excp)
                     {
-                        log.WriteLog("Excp(UpdateProcessStage_SQL(command)). Err -- " + excp.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(UpdateProcessStage_SQL(command)). Err -- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -659,7 +659,7 @@ namespace ZalroVel
             }
             catch (Exception excp)
             {
-                log.WriteLog("Excp(UpdateProcessStage_SQL()). Err -- " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(UpdateProcessStage_SQL()). Err -- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -890,7 +890,7 @@ namespace ZalroVel
             }
             catch (Exception excp)
             {
-                log.WriteLog("Excp(LoadTransferDetails()). Err --- " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(LoadTransferDetails()). Err --- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
     }

@@ -208,7 +208,7 @@ namespace ZalroVel
                                                             sScan_DBError = Ept2.Message.ToString();
                                                             WriteBackupErrorinSessioninfo(sScan_DBError);
                                                         }
-                                                       log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB(ExecuteNonQuery)). Err --- " + Ept2.Message.ToString(), 0, 0, "");
+                                                       log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB(ExecuteNonQuery)). Err --- " + Ept2.Message.ToString(), LOG0, SESSION_LOG, "");
                                                     }
                                                     oCmd.Dispose();
                                                 }
@@ -224,7 +224,7 @@ namespace ZalroVel
                                                 sScan_DBError = ex.Message.ToString();
                                                 WriteBackupErrorinSessioninfo(sScan_DBError);
                                             }
-                                            log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB(command)). Err --- " + ex.Message.ToString(), 0, 0, "");
+                                            log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB(command)). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                                         }
                                         finally
                                         {
@@ -273,7 +273,7 @@ namespace ZalroVel
                     sScan_DBError = ex.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB()). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_MDB()). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 return false;
             }
         }
@@ -455,7 +455,7 @@ namespace ZalroVel
                                                         }
                                                         // Same per-row rule as the Access path: this record
                                                         // is logged and skipped, and the loop continues.
-                                                        log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL(ExecuteNonQuery)) - " + Esql2.Message.ToString(), 0, 0, "");
+                                                        log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL(ExecuteNonQuery)) - " + Esql2.Message.ToString(), LOG0, SESSION_LOG, "");
                                                     }
 
                                                     oCmd.Dispose();
@@ -469,7 +469,7 @@ namespace ZalroVel
                                                 sScan_DBError = sqlEx3.Message.ToString();
                                                 WriteBackupErrorinSessioninfo(sScan_DBError);
                                             }
-                                            log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL(command)). Err --- " + sqlEx3.Message.ToString(), 0, 0, "");
+                                            log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL(command)). Err --- " + sqlEx3.Message.ToString(), LOG0, SESSION_LOG, "");
                                         }
                                         finally
                                         {
@@ -507,7 +507,7 @@ namespace ZalroVel
                     sScan_DBError = ex.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL()). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(InsertPrimaryCatalogforTransBatch_SQL()). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 return false;
             }
         }
@@ -565,7 +565,7 @@ namespace ZalroVel
                                 // TransferLibrary here.
                                 if (objTransfer == null)
                                 {
-                                    log.WriteLog("objTransfer : null", 0, 0, "");
+                                    log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                                     objTransfer = new VelreVel.TransferLibrary();
                                 }
 
@@ -750,7 +750,7 @@ namespace ZalroVel
                                 {
                                     if (objTransfer == null)
                                     {
-                                        log.WriteLog("objTransfer : null", 0, 0, "");
+                                        log.WriteLog("objTransfer : null", LOG0, SESSION_LOG, "");
                                         objTransfer = new VelreVel.TransferLibrary();
                                     }
 
@@ -908,7 +908,7 @@ namespace ZalroVel
                 // Any failure is only logged, including a counter that does not convert to a
                 // number or a failed registry or status update, and completion is not marked on
                 // this call.
-                log.WriteLog("Error in CallSyncProcess(). Err --- " + Ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in CallSyncProcess(). Err --- " + Ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 

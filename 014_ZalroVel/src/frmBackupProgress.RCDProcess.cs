@@ -437,7 +437,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            log.WriteLog("Excp(RCDProcess(BackupProgress.ini)). Err --- counter values are not numeric", 0, 0, "");
+                                            log.WriteLog("Excp(RCDProcess(BackupProgress.ini)). Err --- counter values are not numeric", LOG0, SESSION_LOG, "");
                                         }
 
                                     }
@@ -503,7 +503,7 @@ namespace ZalroVel
                                     }
                                     catch (Exception ex)
                                     {
-                                        log.WriteLog("Excp(RCDProcess(iniNew)). ex --- " + ex.Message.ToString(), 0, 0, "");
+                                        log.WriteLog("Excp(RCDProcess(iniNew)). ex --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                                     }
                                 }
 
@@ -524,7 +524,7 @@ namespace ZalroVel
                                     }
                                     catch (Exception ex)
                                     {
-                                        log.WriteLog("Excp(RCDProcess(SendSessionInfo)). exxx --- " + ex.Message.ToString(), 0, 0, "");
+                                        log.WriteLog("Excp(RCDProcess(SendSessionInfo)). exxx --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                                     }
                                     isFailedBackup = false;
                                 }
@@ -588,12 +588,12 @@ namespace ZalroVel
                 }
                 catch (Exception ex)
                 {
-                    log.WriteLog("Excp(RCDProcess()). Err1 --- " + ex.Message.ToString(), 0, 0, "");
+                    log.WriteLog("Excp(RCDProcess()). Err1 --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 }
             }
             catch (Exception ex)
             {
-                log.WriteLog("Excp(RCDProcess()). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(RCDProcess()). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
                 tmr_Progress.Enabled = true;
             }
         }
@@ -756,7 +756,7 @@ namespace ZalroVel
                                     sScan_DBError = excp.Message.ToString();
                                     WriteBackupErrorinSessioninfo(sScan_DBError);
                                 }
-                                log.WriteLog("Excp(Update_BackupAudit_MDB(ExecuteNonQuery)). Err --- " + excp.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Excp(Update_BackupAudit_MDB(ExecuteNonQuery)). Err --- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             Const.Dispose();
                         }
@@ -802,7 +802,7 @@ namespace ZalroVel
                             WriteBackupErrorinSessioninfo(sScan_DBError);
                         }
 
-                        log.WriteLog("Excp(Update_BackupAudit_MDB(command)). Err --- " + excp.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(Update_BackupAudit_MDB(command)). Err --- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -825,7 +825,7 @@ namespace ZalroVel
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
 
-                log.WriteLog("Excp(Update_BackupAudit_MDB()). Err --- " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Update_BackupAudit_MDB()). Err --- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -919,7 +919,7 @@ namespace ZalroVel
                                     WriteBackupErrorinSessioninfo(sScan_DBError);
                                 }
 
-                                log.WriteLog("Excp(Update_BackupAudit_SQL(ExecuteNonQuery)). Err. : " + excp.Message.ToString(), 0, 0, "");
+                                log.WriteLog("Excp(Update_BackupAudit_SQL(ExecuteNonQuery)). Err. : " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                             }
                             Const.Dispose();
                         }
@@ -934,7 +934,7 @@ namespace ZalroVel
                             WriteBackupErrorinSessioninfo(sScan_DBError);
                         }
 
-                        log.WriteLog("Excp(Update_BackupAudit_SQL(command)). Err. : " + excp.Message.ToString(), 0, 0, "");
+                        log.WriteLog("Excp(Update_BackupAudit_SQL(command)). Err. : " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
                     }
                     finally
                     {
@@ -952,7 +952,7 @@ namespace ZalroVel
                     sScan_DBError = excp.Message.ToString();
                     WriteBackupErrorinSessioninfo(sScan_DBError);
                 }
-                log.WriteLog("Excp(Update_BackupAudit_SQL()). Err --- " + excp.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(Update_BackupAudit_SQL()). Err --- " + excp.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 

@@ -438,7 +438,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Error in get_Next_SubFolder_For_ResumeLast_SQLTemp(). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in get_Next_SubFolder_For_ResumeLast_SQLTemp(). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -508,7 +508,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Error(get_Next_SubFolder_For_ResumeLast) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error(get_Next_SubFolder_For_ResumeLast) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
     }

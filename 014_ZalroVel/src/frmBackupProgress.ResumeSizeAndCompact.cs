@@ -456,7 +456,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Error(ResumeLast_ScannedFileSize.) - " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error(ResumeLast_ScannedFileSize.) - " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -531,7 +531,7 @@ namespace ZalroVel
             }
             catch (Exception ex)
             {
-                log.WriteLog("Error in CompactTheDatabase_MDB(). Err --- " + ex.Message.ToString(), 0, 0, "");
+                log.WriteLog("Error in CompactTheDatabase_MDB(). Err --- " + ex.Message.ToString(), LOG0, SESSION_LOG, "");
             }
         }
 
@@ -573,7 +573,7 @@ namespace ZalroVel
             // check if the server name is supplied
             if (svrName.ToString() == "")
             {
-                log.WriteLog("Must Provide Servername", 0, 0, "");
+                log.WriteLog("Must Provide Servername", LOG0, SESSION_LOG, "");
                 errFlag = true;
             }
 
@@ -581,7 +581,7 @@ namespace ZalroVel
             //check if the database is supplied
             if (dbName.ToString() == "")
             {
-                log.WriteLog("Must Provide Database", 0, 0, "");
+                log.WriteLog("Must Provide Database", LOG0, SESSION_LOG, "");
                 errFlag = true;
             }
 

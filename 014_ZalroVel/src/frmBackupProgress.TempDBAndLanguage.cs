@@ -75,7 +75,7 @@ namespace ZalroVel
             catch (Exception e)
             {
                 returnVal = false;
-                log.WriteLog("Excp(CheckDatabaseExists) - " + e.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(CheckDatabaseExists) - " + e.Message.ToString(), LOG0, SESSION_LOG, "");
             }
             // Cleanup runs after both success and failure; its own errors are ignored.
             try
@@ -105,7 +105,7 @@ namespace ZalroVel
             }
             catch (Exception e)
             {
-                log.WriteLog("Excp(MakeDatabaseOnline) - " + e.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(MakeDatabaseOnline) - " + e.Message.ToString(), LOG0, SESSION_LOG, "");
             }
             try
             {
@@ -141,7 +141,7 @@ namespace ZalroVel
             catch (Exception e)
             {
                 returnVal = false;
-                log.WriteLog("Excp(DropDatabase) - " + e.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(DropDatabase) - " + e.Message.ToString(), LOG0, SESSION_LOG, "");
             }
             try
             {
@@ -190,7 +190,7 @@ namespace ZalroVel
             catch (Exception e)
             {
                 returnVal = false;
-                log.WriteLog("Excp(DropDatabase) - " + e.Message.ToString(), 0, 0, "");
+                log.WriteLog("Excp(DropDatabase) - " + e.Message.ToString(), LOG0, SESSION_LOG, "");
             }
             return returnVal;
         }
