@@ -147,7 +147,7 @@ namespace ZalroVel
                                             }
                                             else
                                             {
-                                                oSCommand.Parameters.AddWithValue("@File", sData.ToUpper().ToString());
+                                                oSCommand.Parameters.AddWithValue("@File", sData.ToUpper());
                                                 oSCommand.Parameters.AddWithValue("@Filename", sData.ToString());
                                             }
 
@@ -164,7 +164,7 @@ namespace ZalroVel
                                             }
                                             else
                                             {
-                                                oSCommand.Parameters.AddWithValue("@File", sData.ToUpper().ToString());
+                                                oSCommand.Parameters.AddWithValue("@File", sData.ToUpper());
                                                 oSCommand.Parameters.AddWithValue("@Filename", sData.ToString());
                                             }
 
@@ -186,9 +186,9 @@ namespace ZalroVel
                                             // so the next file reuses the number; after 41 inserts
                                             // this file is numbered 42. The statics below copy the
                                             // same arguments into the scan engine.
-                                            string StoreDataDet = lclStore.StoreNameCreate(sData, BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File"); //Bit_BackupType = "File"
+                                            string StoreDataDet = lclStore.StoreNameCreate(sData, BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File"); //Bit_BackupType = "File"
 
-                                            ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                            ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                             ScanLibrary.ScanEngine.sBit_Backuptype = "File";
                                             ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                             ScanLibrary.ScanEngine.SplgnType = 0;
@@ -681,7 +681,7 @@ namespace ZalroVel
                                         oSCommand.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString());
                                         oSCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                         oSCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
-                                        oSCommand.Parameters.AddWithValue("@File", sFilename.ToUpper().ToString());
+                                        oSCommand.Parameters.AddWithValue("@File", sFilename.ToUpper());
                                         oSCommand.Parameters.AddWithValue("@Filename", sFilename.ToString());
                                         oSCommand.Parameters.AddWithValue("@Exception", sException);
                                         oSCommand.Parameters.AddWithValue("@ExcepCode", iExcepCode);
@@ -805,7 +805,7 @@ namespace ZalroVel
                                     msSCommand.Parameters.AddWithValue("@DateStamp", System.DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     msSCommand.Parameters.AddWithValue("@SetNameID", BackupSet_Info.SetNameID);
                                     msSCommand.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
-                                    msSCommand.Parameters.AddWithValue("@File", sFilename.ToUpper().ToString());
+                                    msSCommand.Parameters.AddWithValue("@File", sFilename.ToUpper());
                                     msSCommand.Parameters.AddWithValue("@Filename", sFilename.ToString());
                                     msSCommand.Parameters.AddWithValue("@Exception", sException);
                                     msSCommand.Parameters.AddWithValue("@ExcepCode", iExcepCode);

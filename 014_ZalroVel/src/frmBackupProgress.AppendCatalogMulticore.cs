@@ -184,7 +184,7 @@ namespace ZalroVel
                                             // @Filename keeps the original case. OneDrive files
                                             // keep the path as is and put the destination path in
                                             // @Filename.
-                                            cmd.Parameters.AddWithValue("@File", filepaths.ToUpper().ToString());
+                                            cmd.Parameters.AddWithValue("@File", filepaths.ToUpper());
                                             cmd.Parameters.AddWithValue("@Filename", filepaths.ToString());
                                         }
                                         cmd.Parameters.AddWithValue("@LPathID", LongPathID);
@@ -199,7 +199,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            cmd.Parameters.AddWithValue("@File", filepaths.ToUpper().ToString());
+                                            cmd.Parameters.AddWithValue("@File", filepaths.ToUpper());
                                             cmd.Parameters.AddWithValue("@Filename", filepaths.ToString());
                                         }
                                         cmd.Parameters.AddWithValue("@LPathID", 0);
@@ -216,11 +216,11 @@ namespace ZalroVel
                                         // its insert succeeds. With 41 rows in, the store name is
                                         // built for file 42. The same number goes to
                                         // ScanEngine.FileCount.
-                                        string strStoreName = generateStoreName.StoreNameCreate(filepaths, BackupSet_Info.Next_Extension.ToUpper().ToString(),
+                                        string strStoreName = generateStoreName.StoreNameCreate(filepaths, BackupSet_Info.Next_Extension.ToUpper(),
                                                         Counter.Files_Inserted + 1, BackupSet_Info.BackupType, 0, "File");
 
                                         // 06-03-2021 : For Validating Syncfiles with Storename
-                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                        ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "File";
                                         ScanLibrary.ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                         ScanLibrary.ScanEngine.SplgnType = 0;

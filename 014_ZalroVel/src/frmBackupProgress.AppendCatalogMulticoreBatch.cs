@@ -156,7 +156,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            cmd.Parameters.AddWithValue("@File", sFilename.ToUpper().ToString());
+                                            cmd.Parameters.AddWithValue("@File", sFilename.ToUpper());
                                             cmd.Parameters.AddWithValue("@Filename", sFilename.ToString());
                                         }
                                         cmd.Parameters.AddWithValue("@LPathID", iLongPathID);
@@ -171,7 +171,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            cmd.Parameters.AddWithValue("@File", sFilename.ToUpper().ToString());
+                                            cmd.Parameters.AddWithValue("@File", sFilename.ToUpper());
                                             cmd.Parameters.AddWithValue("@Filename", sFilename.ToString());
                                         }
                                         cmd.Parameters.AddWithValue("@LPathID", 0);
@@ -185,8 +185,8 @@ namespace ZalroVel
                                         // The store name uses the number this file will have once
                                         // inserted (Files_Inserted + 1). The ScanEngine fields
                                         // below are set to the same values.
-                                        string sStoreName = genStoreName.StoreNameCreate(sFilename, BackupSet_Info.Next_Extension.ToUpper().ToString(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "File");
-                                        ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper().ToString();
+                                        string sStoreName = genStoreName.StoreNameCreate(sFilename, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "File");
+                                        ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanEngine.sBit_Backuptype = "File";
                                         ScanEngine.SBackup_Type = BackupSet_Info.BackupType;
                                         ScanEngine.SplgnType = 0;

@@ -153,11 +153,11 @@ namespace ZalroVel
 
                             // Exact full-path match against earlier exclusion passes, ignoring
                             // case. It takes priority over extension rules.
-                            if (lstExcludedFiles.Any(x => x.Filepath.ToLower().ToString() == diFile.FullName.ToLower().ToString()))
+                            if (lstExcludedFiles.Any(x => x.Filepath.ToLower() == diFile.FullName.ToLower()))
                             {
                                 log.WriteLog("SKIPPED(File excluded) - " + diFile.FullName.ToString(), LOG2, BACKUP_LOG, "S");
                             }
-                            else if (lstFileExclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                            else if (lstFileExclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                             {
                                 log.WriteLog("SKIPPED(File Exclusion) - " + diFile.FullName.ToString(), LOG0, SESSION_LOG, "S");
                             }
@@ -167,7 +167,7 @@ namespace ZalroVel
                                 // taken.
                                 if (!SkipASInclusions)
                                 {
-                                    if (lstFileInclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                                    if (lstFileInclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                                     {
                                         // Offline files are filtered and counted but not passed on
                                         // to Process_Data here.
@@ -209,7 +209,7 @@ namespace ZalroVel
                                 }
                                 else
                                 {
-                                    if (!lstFileInclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                                    if (!lstFileInclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                                     {
                                         if (bIsOnline)
                                         {
@@ -438,11 +438,11 @@ namespace ZalroVel
                                     // From here on the rules match the single-file branch above:
                                     // full-path exclusion, then extension exclusion, then the
                                     // AutoSelect allow-list or deny-list.
-                                    if (lstExcludedFiles.Any(x => x.Filepath.ToLower().ToString() == diFile.FullName.ToLower().ToString()))
+                                    if (lstExcludedFiles.Any(x => x.Filepath.ToLower() == diFile.FullName.ToLower()))
                                     {
                                         log.WriteLog("SKIPPED(File excluded) - " + diFile.FullName.ToString(), LOG2, BACKUP_LOG, "S");
                                     }
-                                    else if (lstFileExclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                                    else if (lstFileExclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                                     {
                                         log.WriteLog("SKIPPED(File Exclusion) - " + diFile.FullName.ToString(), LOG0, SESSION_LOG, "S");
                                     }
@@ -450,7 +450,7 @@ namespace ZalroVel
                                     {
                                         if (!SkipASInclusions)
                                         {
-                                            if (lstFileInclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                                            if (lstFileInclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                                             {
                                                 if (bIsOnline)
                                                 {
@@ -481,7 +481,7 @@ namespace ZalroVel
                                         }
                                         else
                                         {
-                                            if (!lstFileInclusions.Any(x => x.ToLower().ToString() == diFile.Extension.ToLower().ToString()))
+                                            if (!lstFileInclusions.Any(x => x.ToLower() == diFile.Extension.ToLower()))
                                             {
                                                 if (bIsOnline)
                                                 {

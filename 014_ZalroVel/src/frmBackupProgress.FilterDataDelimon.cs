@@ -72,7 +72,7 @@ namespace ZalroVel
                 // Matches the extension exactly, including its leading dot, ignoring case. Unlike
                 // the other skips, this one goes to the session log and does not raise
                 // Files_Skipped.
-                if (lstFileExclusions.Any(x => x.ToLower().ToString() == sExt.ToLower().ToString()))
+                if (lstFileExclusions.Any(x => x.ToLower() == sExt.ToLower()))
                 {
                     log.WriteLog("SKIPPED(File Exclusion) - " + sFilePath.ToString(), LOG0, SESSION_LOG, "S");
                     return;
@@ -85,7 +85,7 @@ namespace ZalroVel
                     return;
                 }
 
-                if (sExt.ToLower().ToString() == ".lnk")
+                if (sExt.ToLower() == ".lnk")
                 {
                     log.WriteLog("SKIPPED(Shortcut(lnk) - " + sFilePath, LOG2, BACKUP_LOG, "S");
                     Counter.Files_Skipped++;

@@ -279,7 +279,7 @@ namespace ZalroVel
                                     cmd.Parameters.AddWithValue("@Extension", BackupSet_Info.Next_Extension);
                                     // File holds the path upper-cased, while Filename below keeps
                                     // its original case.
-                                    cmd.Parameters.AddWithValue("@File", fileIncl.Filepath.ToUpper().ToString());
+                                    cmd.Parameters.AddWithValue("@File", fileIncl.Filepath.ToUpper());
                                     cmd.Parameters.AddWithValue("@Attributes", Preferences.EncryptPW.ToString());
                                     cmd.Parameters.AddWithValue("@Filename", fileIncl.Filepath);
                                     try
@@ -383,7 +383,7 @@ namespace ZalroVel
                         Counter.Files_Scanned = 1;
                     }
                     // An exception here ends the loop, so the files after it get no number.
-                    gen.StoreNameCreate(inclFile.Filepath.ToString(), BackupSet_Info.Next_Extension.ToUpper().ToString(), Counter.Files_Scanned, 3, 0, "Files");
+                    gen.StoreNameCreate(inclFile.Filepath.ToString(), BackupSet_Info.Next_Extension.ToUpper(), Counter.Files_Scanned, 3, 0, "Files");
                     Counter.Files_Scanned++;
                 }
             }
