@@ -5,7 +5,7 @@ using VelreVel;
 namespace RBSyncPurge
 {
     // Missing from the first commit: RBSyncPurge's side of the backup server, a thin class over VelreVel.TransferLibrary.
-    // It logs in as 014 does (frmBackupProgress.51.cs): the FTP settings from the catalog's Preferences, decrypted.
+    // It logs in as 014 does (frmBackupProgress.RCDProcess.cs): the FTP settings from the catalog's Preferences, decrypted.
     public class FTPClient
     {
         TransferLibrary objTransfer;

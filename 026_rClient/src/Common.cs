@@ -265,7 +265,7 @@ namespace rClient
             Global.LocalMirror = Global.LocalMirrorPath != "";
             Global.CloudServicesPath = r.GetRegKeyValue(p, "CSPath", "");
             Global.CloudServices = r.GetRegKeyValue(p, "CS", "True").ToLower() == "true";   // as the engine reads it
-            // the Preferences dialog's Advanced and stealth settings, under the names the engine reads (frmBackupProgress.6/.47)
+            // the Preferences dialog's Advanced and stealth settings, under the names the engine reads (frmBackupProgress.LoadRegistry.cs and .PrepTimer.cs)
             Func<string, bool> b = n => r.GetRegKeyValue(p, n, "False").ToLower() == "true";
             Global.SkipHidden = b("SkipHidden");
             Global.SkipReadOnly = b("SkipReadOnly");

@@ -162,7 +162,7 @@ namespace Data.Tests
             {
                 new SqlCommand("CREATE TABLE [dbo].[SetNames]([ID] [int] IDENTITY(1,1) NOT NULL, [Name] nvarchar(255) NULL, PRIMARY KEY (ID)) ON [PRIMARY]", c).ExecuteNonQuery();
                 new SqlCommand("INSERT INTO [SetNames] ([Name]) VALUES (N'Documents'); INSERT INTO [SetNames] ([Name]) VALUES (N'Mail')", c).ExecuteNonQuery();
-                // 014 frmBackupProgress.56: the path is bound as a parameter
+                // 014 frmBackupProgress.CloudAndPatch.cs: the path is bound as a parameter
                 var backup = new SqlCommand("BACKUP DATABASE RBBACKUP_BR TO DISK = @DiskPath", c);
                 backup.Parameters.AddWithValue("@DiskPath", bak.Replace('/', '\\'));
                 backup.ExecuteNonQuery();

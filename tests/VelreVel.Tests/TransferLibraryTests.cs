@@ -11,7 +11,7 @@ using Xunit;
 
 namespace VelreVel.Tests
 {
-    // TransferLibrary as 014 drives it (frmBackupProgress.51.cs RCDProcess), against the backup server stand-in on a
+    // TransferLibrary as 014 drives it (frmBackupProgress.RCDProcess.cs), against the backup server stand-in on a
     // free loopback port.
     public class TransferLibraryTests : IDisposable
     {
