@@ -59,12 +59,12 @@ namespace rClient
 		/// </summary>
 		public static bool BUItemLoad(int lngID, string sFilePath, string sFileName, string sFileExt, int intType, int intStatus)
 		{
-			bool flag = false;
+			bool bLoaded = false;
 			bool result;
 			try
 			{
 				CBUSetItem cBUSetItem = null;
-				string text = null;
+				string sKey = null;
 				// Type 4 items are stored under "DISKDRIVE", with the name rebuilt by
 				// GetStrFromBufferA. These are the "DISKDRIVE\..." keys that ParentStatus looks
 				// for.
@@ -76,17 +76,17 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						text = sFilePath + "\\" + sFileName;
+						sKey = sFilePath + "\\" + sFileName;
 						break;
 					case 2:
-						text = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 						break;
 					default:
-						text = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 						break;
 				}
 				cBUSetItem = new CBUSetItem();
-				cBUSetItem.key = text;
+				cBUSetItem.key = sKey;
 				cBUSetItem.RcdID = lngID;
 				cBUSetItem.Filepath = sFilePath;
 				cBUSetItem.Filename = sFileName;
@@ -95,14 +95,14 @@ namespace rClient
 				cBUSetItem.Permanent = true;
 				cBUSetItem.Status = intStatus;
 				cBUSetItem.DBStatus = intStatus;
-				Global.lstCBUSetItem.Add(new CBUSetItem(text, lngID, sFilePath, sFileName, sFileExt, intType, true, intStatus, intStatus));
+				Global.lstCBUSetItem.Add(new CBUSetItem(sKey, lngID, sFilePath, sFileName, sFileExt, intType, true, intStatus, intStatus));
 				cBUSetItem = null;
-				flag = true;
-				result = flag;
+				bLoaded = true;
+				result = bLoaded;
 			}
 			catch
 			{
-				result = flag;
+				result = bLoaded;
 			}
 			return result;
 		}
@@ -115,52 +115,52 @@ namespace rClient
 		/// </summary>
 		public static int ParentStatus(string sFilePath, string sFileName, string sFileExt, int intType)
 		{
-			int num = 0;
+			int intStatus = 0;
 			try
 			{
-				string text2 = "";
+				string sKey = "";
 				if (intType == 4)
 				{
 					if (Operators.CompareString(sFileName, "My Computer", false) == 0 || Operators.CompareString(sFileName, "Documents", false) == 0 || Operators.CompareString(sFileName, "My Documents", false) == 0)
 					{
-						text2 = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 					}
 				}
 				switch (intType)
 				{
 					case 1:
-						text2 = sFilePath + "\\" + sFileName;
+						sKey = sFilePath + "\\" + sFileName;
 						break;
 					case 2:
 						if (!string.IsNullOrEmpty(sFilePath))
 						{
-							text2 = Common.AppendBS(sFilePath) + sFileName;
+							sKey = Common.AppendBS(sFilePath) + sFileName;
 						}
 						else
 						{
-							text2 = sFileName;
+							sKey = sFileName;
 						}
 						break;
 					case 3:
-						text2 = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 						break;
 					case 4:
-						text2 = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 						break;
 				}
 				if (Operators.CompareString(sFileName, "My Computer", false) == 0)
 				{
-					return num;
+					return intStatus;
 				}
-				bool flag = false;
-				string searchKey = CBUSet.ParentOf(text2, ref flag);
+				bool bTop = false;
+				string searchKey = CBUSet.ParentOf(sKey, ref bTop);
 				// A drive root such as "C:\" is stored as "DISKDRIVE\C:\", so the bare root is
 				// rewritten before the lookup.
-				if (Operators.CompareString(searchKey, Common.Left(text2, 3), false) == 0)
+				if (Operators.CompareString(searchKey, Common.Left(sKey, 3), false) == 0)
 				{
 					searchKey = "DISKDRIVE\\" + searchKey;
 				}
-				// The walk ends only when ParentOf sets flag. For example, "C:\A\B" looks up
+				// The walk ends only when ParentOf sets bTop. For example, "C:\A\B" looks up
 				// "C:\A", then "DISKDRIVE\C:\", then "DISKDRIVE\C:", then "DISKDRIVE", and stops.
 				do
 				{
@@ -169,32 +169,32 @@ namespace rClient
 						int index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == searchKey.ToLower());
 						if (Global.lstCBUSetItem[index].Status == 2)
 						{
-							num = 2;
+							intStatus = 2;
 						}
 						else if (Global.lstCBUSetItem[index].Status == 5)
 						{
-							num = 5;
+							intStatus = 5;
 						}
 						else if (Global.lstCBUSetItem[index].Status != 0)
 						{
-							num = 1;
-							flag = true;
+							intStatus = 1;
+							bTop = true;
 							break;
 						}
 					}
-					searchKey = CBUSet.ParentOf(searchKey, ref flag);
+					searchKey = CBUSet.ParentOf(searchKey, ref bTop);
 					// Each drive root reached further up gets the same prefix.
-					if (!flag && searchKey.Length == 3 && Common.Instr(searchKey, ":", 1) > 0)
+					if (!bTop && searchKey.Length == 3 && Common.Instr(searchKey, ":", 1) > 0)
 					{
 						searchKey = "DISKDRIVE\\" + searchKey;
 					}
 				}
-				while (!flag);
+				while (!bTop);
 			}
 			catch (Exception)
 			{
 			}
-			return num;
+			return intStatus;
 		}
 		
 		/// <summary>
@@ -205,12 +205,12 @@ namespace rClient
 		/// </summary>
 		public static int CurrentStatus(string sFilePath, string sFileName, string sFileExt, int intType, int bsParentStatus = 0)
 		{
-			int num = 0;
+			int intStatus = 0;
 			try
 			{
-				string text = "";
-				string left = sFileExt;
-				int num2 = 0;
+				string sKey = "";
+				string sGivenExt = sFileExt;
+				int intKeyType = 0;
 				// Dropping a trailing backslash makes "C:\Data\" and "C:\Data" build the same key.
 				if (Strings.Right(sFilePath, 1) == "\\")
 				{
@@ -219,61 +219,61 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						text = sFilePath + "\\" + sFileName;
-						num2 = 1;
+						sKey = sFilePath + "\\" + sFileName;
+						intKeyType = 1;
 						break;
 					case 2:
 						if (!string.IsNullOrEmpty(sFilePath))
 						{
-							text = Common.AppendBS(sFilePath) + sFileName;
+							sKey = Common.AppendBS(sFilePath) + sFileName;
 						}
 						else
 						{
-							text = sFileName;
+							sKey = sFileName;
 						}
-						num2 = 2;
+						intKeyType = 2;
 						break;
 					case 3:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 3;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 3;
 						break;
 					case 4:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 				}
-				if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()) && Global.lstCBUSetItem.Count > 0)
+				if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()) && Global.lstCBUSetItem.Count > 0)
 				{
-					int index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
+					int index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
 					if (AutoSelect)
 					{
 						if (Global.lstCBUSetItem[index].Status == 0)
 						{
-							num = bsParentStatus;
+							intStatus = bsParentStatus;
 						}
 						else if (bsParentStatus == 1)
 						{
-							num = 1;
+							intStatus = 1;
 						}
 						else
 						{
-							num = Global.lstCBUSetItem[index].Status;
+							intStatus = Global.lstCBUSetItem[index].Status;
 						}
 					}
 					else if (Global.lstCBUSetItem[index].Status == 0 && bsParentStatus != 0)
 					{
-						num = bsParentStatus;
+						intStatus = bsParentStatus;
 					}
 					else if (bsParentStatus == 1)
 					{
-						num = 1;
+						intStatus = 1;
 					}
 					else
 					{
-						num = Global.lstCBUSetItem[index].Status;
+						intStatus = Global.lstCBUSetItem[index].Status;
 						if (Global.lstCBUSetItem[index].Status == 0)
 						{
-							num = bsParentStatus;
+							intStatus = bsParentStatus;
 						}
 					}
 				}
@@ -282,129 +282,129 @@ namespace rClient
 				}
 				else if (AutoSelect)
 				{
-					num = bsParentStatus;
+					intStatus = bsParentStatus;
 				}
 				else
 				{
-					num = bsParentStatus;
+					intStatus = bsParentStatus;
 				}
 				// A type 3 item under AutoSelect can also take its status from the user types or
 				// from its HKEY_CLASSES_ROOT file-type entry, but only when it has an extension.
 				// With OverrideAS "true" this happens only when the parent status is 2. A user
 				// type match returns at once; the file-type entry is used only when no user type
 				// matched.
-				if (num2 == 3 && AutoSelect)
+				if (intKeyType == 3 && AutoSelect)
 				{
 					if (bsParentStatus == 1)
 					{
-						num = bsParentStatus;
+						intStatus = bsParentStatus;
 					}
-					else if (num == 1)
+					else if (intStatus == 1)
 					{
 						// A type 3 item already at 1 returns here, before any type lookup.
-						return num;
+						return intStatus;
 					}
 					else if (Strings.StrComp(Global.OverrideAS.ToString(), "true", Constants.vbTextCompare) == 0)
 					{
 						if (bsParentStatus == 2)
 						{
-							string[] array = null;
+							string[] arrExts = null;
 							// A USER_TYPE entry holds a space-separated extension list. Each part,
 							// and sFileExt, gains a leading dot when missing, and they compare
 							// case-insensitively, so "doc TXT" matches ".txt". The first user type
 							// in list order wins.
-							if (Operators.CompareString(left, "", false) != 0 && Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
+							if (Operators.CompareString(sGivenExt, "", false) != 0 && Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 							{
-								for (int num3 = 0; num3 < Global.lstCBUSetItem.Count; num3++)
+								for (int intItem = 0; intItem < Global.lstCBUSetItem.Count; intItem++)
 								{
-									if (Operators.CompareString(Global.lstCBUSetItem[num3].Filepath, "USER_TYPE", false) == 0)
+									if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 									{
-										array = null;
-										if (!string.IsNullOrEmpty(Global.lstCBUSetItem[num3].FileExt.ToString()))
+										arrExts = null;
+										if (!string.IsNullOrEmpty(Global.lstCBUSetItem[intItem].FileExt.ToString()))
 										{
-											array = Global.lstCBUSetItem[num3].FileExt.Split(new char[]
+											arrExts = Global.lstCBUSetItem[intItem].FileExt.Split(new char[]
 											{
 												' '
 											});
 										}
-										if (array != null && array.Length != 0)
+										if (arrExts != null && arrExts.Length != 0)
 										{
-											for (int num5 = 0; num5 < array.Length; num5++)
+											for (int intExt = 0; intExt < arrExts.Length; intExt++)
 											{
-												if (!string.IsNullOrEmpty(array[num5]))
+												if (!string.IsNullOrEmpty(arrExts[intExt]))
 												{
-													if (Operators.CompareString(Common.Left(array[num5].ToString(), 1), ".", false) != 0)
+													if (Operators.CompareString(Common.Left(arrExts[intExt].ToString(), 1), ".", false) != 0)
 													{
-														array[num5] = "." + array[num5];
+														arrExts[intExt] = "." + arrExts[intExt];
 													}
 													if (Operators.CompareString(Common.Left(sFileExt.ToString(), 1), ".", false) != 0)
 													{
 														sFileExt = "." + sFileExt;
 													}
-													if (Strings.LCase(array[num5]) == Strings.LCase(sFileExt))
+													if (Strings.LCase(arrExts[intExt]) == Strings.LCase(sFileExt))
 													{
-														num = Global.lstCBUSetItem[num3].Status;
-														return num;
+														intStatus = Global.lstCBUSetItem[intItem].Status;
+														return intStatus;
 													}
 												}
 											}
 										}
 									}
 								}
-								text = "HKEY_CLASSES_ROOT\\" + Common.FileTypeName(sFileName);
-								if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+								sKey = "HKEY_CLASSES_ROOT\\" + Common.FileTypeName(sFileName);
+								if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 								{
-									int index2 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
-									num = Global.lstCBUSetItem[index2].Status;
+									int index2 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
+									intStatus = Global.lstCBUSetItem[index2].Status;
 								}
 							}
 						}
 					}
-					else if (Operators.CompareString(left, "", false) != 0)
+					else if (Operators.CompareString(sGivenExt, "", false) != 0)
 					{
 						if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 						{
-							for (int num7 = 0; num7 < Global.lstCBUSetItem.Count; num7++)
+							for (int intItem = 0; intItem < Global.lstCBUSetItem.Count; intItem++)
 							{
-								if (Operators.CompareString(Global.lstCBUSetItem[num7].Filepath, "USER_TYPE", false) == 0)
+								if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 								{
-									string[] array = null;
-									if (!string.IsNullOrEmpty(Global.lstCBUSetItem[num7].FileExt.ToString()))
+									string[] arrExts = null;
+									if (!string.IsNullOrEmpty(Global.lstCBUSetItem[intItem].FileExt.ToString()))
 									{
-										array = Global.lstCBUSetItem[num7].FileExt.Split(new char[]
+										arrExts = Global.lstCBUSetItem[intItem].FileExt.Split(new char[]
 										{
 											' '
 										});
 									}
-									if (array != null && array.Length != 0)
+									if (arrExts != null && arrExts.Length != 0)
 									{
-										for (int num8 = 0; num8 < array.Length; num8++)
+										for (int intExt = 0; intExt < arrExts.Length; intExt++)
 										{
-											if (!string.IsNullOrEmpty(array[num8]))
+											if (!string.IsNullOrEmpty(arrExts[intExt]))
 											{
-												if (Operators.CompareString(Common.Left(array[num8].ToString(), 1), ".", false) != 0)
+												if (Operators.CompareString(Common.Left(arrExts[intExt].ToString(), 1), ".", false) != 0)
 												{
-													array[num8] = "." + array[num8];
+													arrExts[intExt] = "." + arrExts[intExt];
 												}
 												if (Operators.CompareString(Common.Left(sFileExt.ToString(), 1), ".", false) != 0)
 												{
 													sFileExt = "." + sFileExt;
 												}
-												if (Strings.LCase(array[num8]) == Strings.LCase(sFileExt))
+												if (Strings.LCase(arrExts[intExt]) == Strings.LCase(sFileExt))
 												{
-													num = Global.lstCBUSetItem[num7].Status;
-													return num;
+													intStatus = Global.lstCBUSetItem[intItem].Status;
+													return intStatus;
 												}
 											}
 										}
 									}
 								}
 							}
-							text = "HKEY_CLASSES_ROOT\\" + Common.FileTypeName(sFileName);
-							if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+							sKey = "HKEY_CLASSES_ROOT\\" + Common.FileTypeName(sFileName);
+							if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 							{
-								int index3 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
-								num = Global.lstCBUSetItem[index3].Status;
+								int index3 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
+								intStatus = Global.lstCBUSetItem[index3].Status;
 							}
 						}
 					}
@@ -416,15 +416,15 @@ namespace rClient
 			finally
 			{
 				// This runs on every exit from the try block. In C#, however, a return inside try
-				// has already captured num before finally runs. So forcing a "p@" name to 2 only
+				// has already captured intStatus before finally runs. So forcing a "p@" name to 2 only
 				// affects the final return below; a "p@" name that leaves through one of the early
 				// returns keeps the value found for it.
 				if (Strings.Mid(sFileName, 1, 2) == "p@")
 				{
-					num = 2;
+					intStatus = 2;
 				}
 			}
-			return num;
+			return intStatus;
 		}
 		
 		/// <summary>
@@ -443,16 +443,16 @@ namespace rClient
 			//				eg, ParentOf(HKLM\Software\Microsoft\Windows) =
 			//				"HKLM\Software\Microsoft" and
 			//				ParentOf(HKLM\Software) = "HKLM"
-			string text = "";
+			string sParent = "";
 			try
 			{
-				int num = sIn.Length;
+				int intPos = sIn.Length;
 				// Positions are 1-based, as Strings.Mid requires.
-				while (num >= 1)
+				while (intPos >= 1)
 				{
-					if (Operators.CompareString(Strings.Mid(sIn, num, 1), "\\", false) == 0)
+					if (Operators.CompareString(Strings.Mid(sIn, intPos, 1), "\\", false) == 0)
 					{
-						if (num == 3)
+						if (intPos == 3)
 						{
 							if (sIn.Length == 3)
 							{
@@ -460,19 +460,19 @@ namespace rClient
 							}
 							else
 							{
-								text = Common.Left(sIn, num);
+								sParent = Common.Left(sIn, intPos);
 							}
 						}
 						else
 						{
-							text = Common.Left(sIn, num - 1);
+							sParent = Common.Left(sIn, intPos - 1);
 						}
 
 						break;
 					}
-					num--;
+					intPos--;
 				}
-				if (num <= 2)
+				if (intPos <= 2)
 				{
 					bTop = true;
 				}
@@ -480,7 +480,7 @@ namespace rClient
 			catch (Exception)
 			{
 			}
-			return text;
+			return sParent;
 		}
 		
 		/// <summary>
@@ -489,11 +489,11 @@ namespace rClient
 		/// </summary>
 		public static int HardStatus(string sFilePath, string sFileName, string sFileExt, int intType)
 		{
-			int num = -1;
+			int intStatus = -1;
 			try
 			{
-				string text = "";
-				int num2 = 0;
+				string sKey = "";
+				int intKeyType = 0;
 				int index = 0;
 				// Type 4 items other than "My Computer" and plug-ins are looked up under the
 				// DISKDRIVE form that BUItemLoad stores drives under.
@@ -501,12 +501,11 @@ namespace rClient
 				{
 					if (Operators.CompareString(sFileName, "My Computer", false) == 0)
 					{
-						text = Common.AppendBS(sFilePath) + sFileName;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
 					}
 					else
 					{
-						string left = sFilePath;
-						if (Operators.CompareString(left, "ADDED_PLUGINS", false) != 0)
+						if (Operators.CompareString(sFilePath, "ADDED_PLUGINS", false) != 0)
 						{
 							sFilePath = "DISKDRIVE";
 							sFileName = Common.GetStrFromBufferA(Common.Mid(sFileName, sFileName.Length - 2, 2) + "\\");
@@ -516,39 +515,39 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						text = sFilePath + "\\" + sFileName;
-						num2 = 1;
+						sKey = sFilePath + "\\" + sFileName;
+						intKeyType = 1;
 						break;
 					case 2:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 					case 3:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 3;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 3;
 						break;
 					case 4:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 				}
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+					if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 					{
-						index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
-						num = Global.lstCBUSetItem[index].Status;
+						index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
+						intStatus = Global.lstCBUSetItem[index].Status;
 					}
 					else
 					{
-						num = -1;
+						intStatus = -1;
 					}
 				}
 			}
 			catch (Exception)
 			{
 			}
-			return num;
+			return intStatus;
 		}
 		
 		/// <summary>
@@ -558,13 +557,13 @@ namespace rClient
 		/// </summary>
 		public static int ChangeStatus(string sFilePath, string sFileName, string sFileExt, int intType, int bsNewStatus, int bsParentStatus, bool bTopLevel = false)
 		{
-			int num = 0;
+			int intStatus = 0;
 			try
 			{
-				string text = "";
-				int num2 = 0;
-				bool flag = false;
-				bool flag2 = false;
+				string sKey = "";
+				int intKeyType = 0;
+				bool bLoaded = false;
+				bool bFound = false;
 				if (Strings.Right(sFilePath, 1) == "\\")
 				{
 					sFilePath = Strings.Left(sFilePath, sFilePath.Length - 1);
@@ -572,60 +571,60 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 1;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 1;
 						break;
 					case 2:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 					case 3:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 3;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 3;
 						break;
 					case 4:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 				}
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+					if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 					{
-						flag2 = true;
+						bFound = true;
 					}
 				}
 				if (bTopLevel)
 				{
-					if (!flag2)
+					if (!bFound)
 					{
 						if (bsNewStatus != 0)
 						{
-							// Type 4 reaches BUItemLoad as type 2 through num2, so the new entry
+							// Type 4 reaches BUItemLoad as type 2 through intKeyType, so the new entry
 							// keeps the given path and name rather than the DISKDRIVE form.
-							flag = BUItemLoad(0, sFilePath, sFileName, sFileExt, num2, bsNewStatus);
-							if (flag)
+							bLoaded = BUItemLoad(0, sFilePath, sFileName, sFileExt, intKeyType, bsNewStatus);
+							if (bLoaded)
 							{
 								if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 								{
-									if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+									if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 									{
-										int index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
-										num = Global.lstCBUSetItem[index].Status;
+										int index = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
+										intStatus = Global.lstCBUSetItem[index].Status;
 									}
 								}
 							}
 						}
 					}
-					else if (flag2)
+					else if (bFound)
 					{
 						if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 						{
-							if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == text.ToLower()))
+							if (Global.lstCBUSetItem.Exists((CBUSetItem e) => e.key.ToLower() == sKey.ToLower()))
 							{
-								int index2 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == text.ToLower());
+								int index2 = Global.lstCBUSetItem.FindIndex((CBUSetItem e) => e.key.ToLower() == sKey.ToLower());
 								Global.lstCBUSetItem[index2].Status = bsNewStatus;
-								num = bsNewStatus;
+								intStatus = bsNewStatus;
 							}
 						}
 					}
@@ -634,7 +633,7 @@ namespace rClient
 			catch (Exception)
 			{
 			}
-			return num;
+			return intStatus;
 		}
 		
 		/// <summary>
@@ -646,40 +645,40 @@ namespace rClient
 			string result = "";
 			try
 			{
-				string[] array = null;
+				string[] arrExts = null;
 				if (Operators.CompareString(sFileExt, "", false) != 0)
 				{
 					if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 					{
-						for (int num = 0; num < Global.lstCBUSetItem.Count; num++)
+						for (int intItem = 0; intItem < Global.lstCBUSetItem.Count; intItem++)
 						{
-							if (Operators.CompareString(Global.lstCBUSetItem[num].Filepath, "USER_TYPE", false) == 0)
+							if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 							{
-								array = null;
-								if (!string.IsNullOrEmpty(Global.lstCBUSetItem[num].FileExt.ToString()))
+								arrExts = null;
+								if (!string.IsNullOrEmpty(Global.lstCBUSetItem[intItem].FileExt.ToString()))
 								{
-									array = Global.lstCBUSetItem[num].FileExt.Split(new char[]
+									arrExts = Global.lstCBUSetItem[intItem].FileExt.Split(new char[]
 									{
 										' '
 									});
 								}
-								if (array != null && array.Length != 0)
+								if (arrExts != null && arrExts.Length != 0)
 								{
-									for (int num3 = 0; num3 < array.Length; num3++)
+									for (int intExt = 0; intExt < arrExts.Length; intExt++)
 									{
-										if (!string.IsNullOrEmpty(array[num3]))
+										if (!string.IsNullOrEmpty(arrExts[intExt]))
 										{
-											if (Operators.CompareString(Common.Left(array[num3].ToString(), 1), ".", false) != 0)
+											if (Operators.CompareString(Common.Left(arrExts[intExt].ToString(), 1), ".", false) != 0)
 											{
-												array[num3] = "." + array[num3];
+												arrExts[intExt] = "." + arrExts[intExt];
 											}
 											if (Operators.CompareString(Common.Left(sFileExt.ToString(), 1), ".", false) != 0)
 											{
 												sFileExt = "." + sFileExt;
 											}
-											if (Strings.LCase(array[num3]) == Strings.LCase(sFileExt))
+											if (Strings.LCase(arrExts[intExt]) == Strings.LCase(sFileExt))
 											{
-												result = Global.lstCBUSetItem[num].Filename;
+												result = Global.lstCBUSetItem[intItem].Filename;
 												return result;
 											}
 										}
@@ -709,23 +708,22 @@ namespace rClient
 		/// </summary>
 		public static int ChildrenMarked(string sFilePath, string sFileName, string sFileExt, int intType)
 		{
-			int num = 0;
+			int lngCount = 0;
 			try
 			{
-				string a = "";
-				string a2 = "";
-				string b = "";
-				int num2 = 0;
+				string sEntryKey = "";
+				string sItemKey = "";
+				string sEntryPath = "";
+				int intKeyType = 0;
 				if (intType == 4)
 				{
 					if (Operators.CompareString(sFileName, "My Computer", false) == 0)
 					{
-						a = Common.AppendBS(sFilePath) + sFileName;
+						sEntryKey = Common.AppendBS(sFilePath) + sFileName;
 					}
 					else
 					{
-						string left = sFilePath;
-						if (Operators.CompareString(left, "ADDED_PLUGINS", false) != 0)
+						if (Operators.CompareString(sFilePath, "ADDED_PLUGINS", false) != 0)
 						{
 							sFilePath = "DISKDRIVE";
 							sFileName = Common.GetStrFromBufferA(Common.Mid(sFileName, sFileName.Length - 2, 2) + "\\");
@@ -735,79 +733,78 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						a = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 1;
+						sEntryKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 1;
 						break;
 					case 2:
 						if (!string.IsNullOrEmpty(sFilePath))
 						{
-							a = Common.AppendBS(sFilePath) + sFileName;
+							sEntryKey = Common.AppendBS(sFilePath) + sFileName;
 						}
 						else
 						{
-							a = sFileName;
+							sEntryKey = sFileName;
 						}
-						num2 = 2;
+						intKeyType = 2;
 						break;
 					case 3:
-						a = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 3;
+						sEntryKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 3;
 						break;
 					case 4:
-						a = Common.AppendBS(sFilePath) + sFileName;
-						num2 = 2;
+						sEntryKey = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 				}
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					int num3 = 0;
+					int intItem = 0;
 					while (true)
 					{
-						int num4 = num3;
-						if (num4 >= Global.lstCBUSetItem.Count)
+						if (intItem >= Global.lstCBUSetItem.Count)
 						{
 							break;
 						}
-						if (Operators.CompareString(Global.lstCBUSetItem[num3].Filepath, "HKEY_CLASSES_ROOT", false) != 0)
+						if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "HKEY_CLASSES_ROOT", false) != 0)
 						{
-							b = Global.lstCBUSetItem[num3].Filepath;
-							a = Global.lstCBUSetItem[num3].key;
+							sEntryPath = Global.lstCBUSetItem[intItem].Filepath;
+							sEntryKey = Global.lstCBUSetItem[intItem].key;
 							// For a drive item, only the rebuilt drive name is compared, without
 							// the DISKDRIVE prefix.
 							if (Operators.CompareString(sFilePath, "DISKDRIVE", false) == 0)
 							{
-								a2 = sFileName;
+								sItemKey = sFileName;
 							}
 							else
 							{
-								a2 = Common.AppendBS(sFilePath) + sFileName;
+								sItemKey = Common.AppendBS(sFilePath) + sFileName;
 							}
-							if (a.Length >= a2.Length)
+							if (sEntryKey.Length >= sItemKey.Length)
 							{
-								if (Operators.CompareString(Common.UpOneLevel(a), Common.UpOneLevel(a2), false) == 0)
+								if (Operators.CompareString(Common.UpOneLevel(sEntryKey), Common.UpOneLevel(sItemKey), false) == 0)
 								{
 									// This exact match is case-sensitive.
-									if (Operators.CompareString(a, a2, false) == 0)
+									if (Operators.CompareString(sEntryKey, sItemKey, false) == 0)
 									{
-										if (Global.lstCBUSetItem[num3].Status != 0)
+										if (Global.lstCBUSetItem[intItem].Status != 0)
 										{
-											num++;
+											lngCount++;
 										}
 									}
 								}
-								else if (Operators.CompareString(Strings.Left(a, a2.Length).ToUpper(), a2.ToUpper(), false) == 0)
+								else if (Operators.CompareString(Strings.Left(sEntryKey, sItemKey.Length).ToUpper(), sItemKey.ToUpper(), false) == 0)
 								{
-									if (CBUSet.CheckFolderRecursive(a, a2))
+									if (CBUSet.CheckFolderRecursive(sEntryKey, sItemKey))
 									{
-										if (Global.lstCBUSetItem[num3].Status != 0)
+										if (Global.lstCBUSetItem[intItem].Status != 0)
 										{
-											num++;
+											lngCount++;
 										}
 									}
 								}
 							}
 						}
-						num3++;
+						intItem++;
 					}
 				}
 			}
@@ -815,7 +812,7 @@ namespace rClient
 			{
 				Logs.WriteLog("Excp(ChildrenMarked()) - Ex : " + ex.Message.ToString());
 			}
-			return num;
+			return lngCount;
 		}
 		
 		/// <summary>
@@ -826,21 +823,21 @@ namespace rClient
 		public static bool CheckFolderRecursive(string sKey, string sComp)
 		{
 			bool result = false;
-            string text = sKey;
+            string sLevel = sKey;
 			try
 			{
-				string text2;
+				string sThisLevel;
 				do
 				{
-					text2 = text;
-					if (Operators.CompareString(Common.AppendBS(text).ToLower(), Common.AppendBS(sComp).ToLower(), false) == 0)
+					sThisLevel = sLevel;
+					if (Operators.CompareString(Common.AppendBS(sLevel).ToLower(), Common.AppendBS(sComp).ToLower(), false) == 0)
 					{
 						result = true;
 						break;
 					}
-					text = Common.ReturnUpLevel(text2);
+					sLevel = Common.ReturnUpLevel(sThisLevel);
 				}
-				while (Operators.CompareString(text, "", false) != 0);
+				while (Operators.CompareString(sLevel, "", false) != 0);
 			}
 			catch (Exception ex)
 			{
@@ -860,16 +857,15 @@ namespace rClient
 			bool result = false;
 			try
 			{
-				string text = null;
-				int num = 0;
+				string sFullPath = null;
+				int intKeyType = 0;
 				if (Strings.Right(sFilePath, 1) == "\\")
 				{
 					sFilePath = Strings.Left(sFilePath, sFilePath.Length - 1);
 				}
 				if (intType == 4)
 				{
-					string left = sFilePath;
-					if (Operators.CompareString(left, "ADDED_PLUGINS", false) != 0)
+					if (Operators.CompareString(sFilePath, "ADDED_PLUGINS", false) != 0)
 					{
 						sFilePath = "DISKDRIVE";
 						sFileName = Common.GetStrFromBufferA(Common.Mid(sFileName, sFileName.Length - 2, 2) + "\\");
@@ -878,8 +874,8 @@ namespace rClient
 				switch (intType)
 				{
 					case 1:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num = 1;
+						sFullPath = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 1;
 						result = true;
 						return result;
 					case 2:
@@ -888,20 +884,20 @@ namespace rClient
 							result = true;
 							return result;
 						}
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num = 2;
+						sFullPath = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						break;
 					case 3:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num = 3;
+						sFullPath = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 3;
 						break;
 					case 4:
-						text = Common.AppendBS(sFilePath) + sFileName;
-						num = 2;
+						sFullPath = Common.AppendBS(sFilePath) + sFileName;
+						intKeyType = 2;
 						result = true;
 						return result;
 				}
-				if (Delimon.Win32.IO.File.Exists(text) || (num == 2 && Delimon.Win32.IO.Directory.Exists(text)))
+				if (Delimon.Win32.IO.File.Exists(sFullPath) || (intKeyType == 2 && Delimon.Win32.IO.Directory.Exists(sFullPath)))
 				{
 					result = true;
 				}
@@ -928,13 +924,13 @@ namespace rClient
 		/// </summary>
 		public static void SetScheduleItems(int lngSetId)
 		{
-			string text = "";
+			string sSQL = "";
 			try
 			{
 				DBModule dBModule = new DBModule();
 				DataTable dataTable = new DataTable();
-				text = "SELECT Schedule.* From Schedule WHERE (((Schedule.SetNameID) = " + lngSetId + "));";
-				dataTable = dBModule.get_Data(text);
+				sSQL = "SELECT Schedule.* From Schedule WHERE (((Schedule.SetNameID) = " + lngSetId + "));";
+				dataTable = dBModule.get_Data(sSQL);
 				if (dataTable != null && dataTable.Rows.Count > 0)
 				{
 					// A missing or non-numeric CntCTD leaves Global.cntc2d as it was.
@@ -1053,17 +1049,17 @@ namespace rClient
 					{
 						mRunAllowed = true;
 					}
-					string text2 = "";
+					string sBackupLocation = "";
 					try
 					{
-						text2 = dataTable.Rows[0]["BackupLocation"].ToString();
+						sBackupLocation = dataTable.Rows[0]["BackupLocation"].ToString();
 					}
 					catch
 					{
 					}
 					// An empty or missing BackupLocation means server transfer only, and the
 					// encryption and compression settings below are then not read.
-					if (string.IsNullOrEmpty(text2))
+					if (string.IsNullOrEmpty(sBackupLocation))
 					{
 						Global.bServerTransfer = true;
 					}
@@ -1072,72 +1068,72 @@ namespace rClient
 						// When both the first and fourth flags are set, the fourth is cleared
 						// before matching. So "1001" becomes "1000" and "1111" becomes "1110", and
 						// copy-to-disk is never set together with server transfer.
-						if (Operators.CompareString(text2, "", false) != 0 && Strings.Left(text2, 1) == "1" && Strings.Mid(text2, 4, 1) == "1")
+						if (Operators.CompareString(sBackupLocation, "", false) != 0 && Strings.Left(sBackupLocation, 1) == "1" && Strings.Mid(sBackupLocation, 4, 1) == "1")
 						{
-							text2 = Strings.Left(text2, 3) + "0";
+							sBackupLocation = Strings.Left(sBackupLocation, 3) + "0";
 						}
 						// Each of the four characters drives one flag: first bServerTransfer,
 						// second bLocalTransfer, third bCloudService, fourth bCopy2Disk. Flags are
 						// only ever set true here, never cleared, so values left by an earlier
 						// call persist. A string not in this table sets nothing.
-						if (Operators.CompareString(text2, "0000", false) == 0)
+						if (Operators.CompareString(sBackupLocation, "0000", false) == 0)
 						{
 							Global.bServerTransfer = true;
 						}
-						else if (Operators.CompareString(text2, "", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "", false) == 0)
 						{
 							Global.bServerTransfer = true;
 						}
-						else if (Operators.CompareString(text2, "1000", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "1000", false) == 0)
 						{
 							Global.bServerTransfer = true;
 						}
-						else if (Operators.CompareString(text2, "1100", false) == 0)
-						{
-							Global.bServerTransfer = true;
-							Global.bLocalTransfer = true;
-						}
-						else if (Operators.CompareString(text2, "1110", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "1100", false) == 0)
 						{
 							Global.bServerTransfer = true;
 							Global.bLocalTransfer = true;
-							Global.bCloudService = true;
 						}
-						else if (Operators.CompareString(text2, "1010", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "1110", false) == 0)
 						{
 							Global.bServerTransfer = true;
-							Global.bCloudService = true;
-						}
-						else if (Operators.CompareString(text2, "0100", false) == 0)
-						{
-							Global.bLocalTransfer = true;
-						}
-						else if (Operators.CompareString(text2, "0010", false) == 0)
-						{
-							Global.bCloudService = true;
-						}
-						else if (Operators.CompareString(text2, "0110", false) == 0)
-						{
 							Global.bLocalTransfer = true;
 							Global.bCloudService = true;
 						}
-						else if (Operators.CompareString(text2, "0111", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "1010", false) == 0)
+						{
+							Global.bServerTransfer = true;
+							Global.bCloudService = true;
+						}
+						else if (Operators.CompareString(sBackupLocation, "0100", false) == 0)
+						{
+							Global.bLocalTransfer = true;
+						}
+						else if (Operators.CompareString(sBackupLocation, "0010", false) == 0)
+						{
+							Global.bCloudService = true;
+						}
+						else if (Operators.CompareString(sBackupLocation, "0110", false) == 0)
 						{
 							Global.bLocalTransfer = true;
 							Global.bCloudService = true;
-							Global.bCopy2Disk = true;
 						}
-						else if (Operators.CompareString(text2, "0101", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "0111", false) == 0)
 						{
 							Global.bLocalTransfer = true;
-							Global.bCopy2Disk = true;
-						}
-						else if (Operators.CompareString(text2, "0011", false) == 0)
-						{
 							Global.bCloudService = true;
 							Global.bCopy2Disk = true;
 						}
-						else if (Operators.CompareString(text2, "0001", false) == 0)
+						else if (Operators.CompareString(sBackupLocation, "0101", false) == 0)
+						{
+							Global.bLocalTransfer = true;
+							Global.bCopy2Disk = true;
+						}
+						else if (Operators.CompareString(sBackupLocation, "0011", false) == 0)
+						{
+							Global.bCloudService = true;
+							Global.bCopy2Disk = true;
+						}
+						else if (Operators.CompareString(sBackupLocation, "0001", false) == 0)
 						{
 							Global.bCopy2Disk = true;
 						}
@@ -2168,20 +2164,19 @@ namespace rClient
 			{
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					int num = 0;
+					int intItem = 0;
 					while (true)
 					{
-						int num2 = num;
-						if (num2 >= Global.lstCBUSetItem.Count)
+						if (intItem >= Global.lstCBUSetItem.Count)
 						{
 							break;
 						}
-						if (Operators.CompareString(Global.lstCBUSetItem[num].Filepath, "USER_TYPE", false) == 0)
+						if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 						{
 							result = true;
 							break;
 						}
-						num++;
+						intItem++;
 					}
 				}
 			}
@@ -2203,23 +2198,22 @@ namespace rClient
 			{
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					int num = 0;
+					int intItem = 0;
 					while (true)
 					{
-						int num2 = num;
-						if (num2 >= Global.lstCBUSetItem.Count)
+						if (intItem >= Global.lstCBUSetItem.Count)
 						{
 							break;
 						}
-						if (Operators.CompareString(Global.lstCBUSetItem[num].Filepath, "USER_TYPE", false) == 0)
+						if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 						{
-							if (Strings.StrComp(Global.lstCBUSetItem[num].Filename, sUserTypeName, Constants.vbTextCompare) == 0)
+							if (Strings.StrComp(Global.lstCBUSetItem[intItem].Filename, sUserTypeName, Constants.vbTextCompare) == 0)
 							{
-								result = Global.lstCBUSetItem[num].FileExt;
+								result = Global.lstCBUSetItem[intItem].FileExt;
 								break;
 							}
 						}
-						num++;
+						intItem++;
 					}
 				}
 			}
@@ -2238,7 +2232,7 @@ namespace rClient
 		public static bool BUBranchClear(int lngID, string sFilePath)
 		{
 			bool result = false;
-			string text = "";
+			string sItemPath = "";
 			try
 			{
 				if (Global.lstCBUSetItem != null)
@@ -2259,15 +2253,15 @@ namespace rClient
 										// A DISKDRIVE entry compares only the word "DISKDRIVE", so
 										// it is cleared only when sFilePath is a prefix of that
 										// word.
-										text = Global.lstCBUSetItem[i].Filepath;
+										sItemPath = Global.lstCBUSetItem[i].Filepath;
 									}
 									else
 									{
-										text = Common.AppendBS(Global.lstCBUSetItem[i].Filepath) + Global.lstCBUSetItem[i].Filename;
+										sItemPath = Common.AppendBS(Global.lstCBUSetItem[i].Filepath) + Global.lstCBUSetItem[i].Filename;
 									}
 									// Matching is a plain case-insensitive prefix test, so
 									// "C:\Data" also clears "C:\Data2".
-									if (Strings.Left(text, sFilePath.Length).ToLower() == sFilePath.ToLower())
+									if (Strings.Left(sItemPath, sFilePath.Length).ToLower() == sFilePath.ToLower())
 									{
 										CBUSet.DeleteBackupSetRecord(Global.lstCBUSetItem[i].RcdID);
 										Global.lstCBUSetItem[i].RcdID = 0;
@@ -2315,20 +2309,20 @@ namespace rClient
 		/// </summary>
 		public static int SetBackupStatus(int ID, string sFilePath, string sFileName, string sFileExt, int intType, int intStatus)
 		{
-			int num = 0;
+			int intHeldStatus = 0;
 			try
 			{
 				if (Strings.Right(sFilePath, 1) == "\\")
 				{
 					sFilePath = Strings.Left(sFilePath, sFilePath.Length - 1);
 				}
-				num = CBUSet.ChangeStatus(sFilePath, sFileName, sFileExt, intType, intStatus, intStatus, true);
+				intHeldStatus = CBUSet.ChangeStatus(sFilePath, sFileName, sFileExt, intType, intStatus, intStatus, true);
 			}
 			catch (Exception ex)
 			{
 				Logs.WriteLog("Excp(SetBackupStatus()) - Ex : " + ex.Message.ToString());
 			}
-			return num;
+			return intHeldStatus;
 		}
 		
 		/// <summary>
@@ -2342,24 +2336,23 @@ namespace rClient
 			{
 				if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
 				{
-					int num = 0;
+					int intItem = 0;
 					while (true)
 					{
-						int num2 = num;
-						if (num2 >= Global.lstCBUSetItem.Count)
+						if (intItem >= Global.lstCBUSetItem.Count)
 						{
 							break;
 						}
-						if (Operators.CompareString(Global.lstCBUSetItem[num].Filepath, "USER_TYPE", false) == 0)
+						if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 						{
-							if (Strings.StrComp(Global.lstCBUSetItem[num].Filename, sTypename, Constants.vbTextCompare) == 0)
+							if (Strings.StrComp(Global.lstCBUSetItem[intItem].Filename, sTypename, Constants.vbTextCompare) == 0)
 							{
-								CBUSet.DeleteBackupSetRecord(Global.lstCBUSetItem[num].RcdID);
-								Global.lstCBUSetItem.Remove(Global.lstCBUSetItem[num]);
+								CBUSet.DeleteBackupSetRecord(Global.lstCBUSetItem[intItem].RcdID);
+								Global.lstCBUSetItem.Remove(Global.lstCBUSetItem[intItem]);
 								break;
 							}
 						}
-						num++;
+						intItem++;
 					}
 				}
 			}
@@ -2404,7 +2397,7 @@ namespace rClient
 			int result = 0;
 			try
 			{
-				string[] array = null;
+				string[] arrExts = null;
 				if (Operators.CompareString(sFileExt, "", false) != 0)
 				{
 					if (Global.lstCBUSetItem != null && Global.lstCBUSetItem.Count > 0)
@@ -2413,29 +2406,29 @@ namespace rClient
 						{
 							if (Operators.CompareString(Global.lstCBUSetItem[i].Filepath, "USER_TYPE", false) == 0)
 							{
-								array = null;
+								arrExts = null;
 								if (!string.IsNullOrEmpty(Global.lstCBUSetItem[i].FileExt.ToString()))
 								{
-									array = Global.lstCBUSetItem[i].FileExt.Split(new char[]
+									arrExts = Global.lstCBUSetItem[i].FileExt.Split(new char[]
 									{
 										' '
 									});
 								}
-								if (array != null && array.Length != 0)
+								if (arrExts != null && arrExts.Length != 0)
 								{
-									for (int j = 0; j < array.Length; j++)
+									for (int j = 0; j < arrExts.Length; j++)
 									{
-										if (!string.IsNullOrEmpty(array[j]))
+										if (!string.IsNullOrEmpty(arrExts[j]))
 										{
-											if (Operators.CompareString(Common.Left(array[j].ToString(), 1), ".", false) != 0)
+											if (Operators.CompareString(Common.Left(arrExts[j].ToString(), 1), ".", false) != 0)
 											{
-												array[j] = "." + array[j];
+												arrExts[j] = "." + arrExts[j];
 											}
 											if (Operators.CompareString(Common.Left(sFileExt.ToString(), 1), ".", false) != 0)
 											{
 												sFileExt = "." + sFileExt;
 											}
-											if (Strings.LCase(array[j]) == Strings.LCase(sFileExt))
+											if (Strings.LCase(arrExts[j]) == Strings.LCase(sFileExt))
 											{
 												result = Global.lstCBUSetItem[i].RcdID;
 												return result;
