@@ -192,7 +192,7 @@ namespace rClient
 
     private void filevw_AfterItemAdd(object sender, FileViewEventArgs e)
     {
-      bool flag = false;
+      bool bDeleted = false;
       string Src = "";
       try
       {
@@ -268,14 +268,14 @@ namespace rClient
           if (Operators.CompareString(Common.Left(e.Item.Path, 3), "::{", false) == 0 && Operators.CompareString(Common.Right(e.Item.Path, 1), "}", false) == 0 || Operators.CompareString(Common.Left(e.Item.Path, 2), "\\", false) == 0 || Operators.CompareString(Common.Left(e.Item.Path, 7), "http://", false) == 0 || Operators.CompareString(Common.Left(e.Item.Path, 6), "ftp://", false) == 0)
           {
             e.Item.Delete();
-            flag = true;
+            bDeleted = true;
           }
           else if (Global.StartupSetID != 0)
           {
             if (this.folderView1.SelectedNode != null)
               this.SetItemStatus(this.folderView1.SelectedNode, e.Item, -1);
           }
-          if (!flag && Common.Switch(25, false) && Common.Instr(Common.Left(e.Item.Path, 3), ":\\", 1) > 0 && Operators.CompareString(Common.DriveTypes(Common.Left(e.Item.Path, 1)), "Remote Drive", false) == 0)
+          if (!bDeleted && Common.Switch(25, false) && Common.Instr(Common.Left(e.Item.Path, 3), ":\\", 1) > 0 && Operators.CompareString(Common.DriveTypes(Common.Left(e.Item.Path, 1)), "Remote Drive", false) == 0)
             e.Item.Delete();
           if (this.folderView1.SelectedNode == null || this.folderView1.SelectedNode.DisplayName.ToLower().Equals("computer") || this.folderView1.SelectedNode.DisplayName.ToLower().Equals("my computer") || this.folderView1.SelectedNode.DisplayName.ToLower().Equals("this pc"))
             this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
@@ -345,33 +345,33 @@ namespace rClient
         }
         if (Operators.CompareString(this.cmbbackupset.Text.ToLower().Trim(), Global.BackupSetNameVMWare.ToLower().Trim(), false) == 0)
         {
-          int num1 = 1;
-          while (num1 <= this.filevw.ItemCount)
+          int intItem = 1;
+          while (intItem <= this.filevw.ItemCount)
           {
-            int num2 = 0;
-            while (num2 < this.dTree.Nodes.Count)
+            int intNode = 0;
+            while (intNode < this.dTree.Nodes.Count)
             {
-              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[num2].ImageKey), Strings.LCase(this.filevw.GetListItem(num1).Text), false) == 0)
-                this.dTree.Nodes[num2].Checked = this.filevw.GetListItem(num1).Checked;
-              checked { ++num2; }
+              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[intNode].ImageKey), Strings.LCase(this.filevw.GetListItem(intItem).Text), false) == 0)
+                this.dTree.Nodes[intNode].Checked = this.filevw.GetListItem(intItem).Checked;
+              checked { ++intNode; }
             }
-            checked { ++num1; }
+            checked { ++intItem; }
           }
           this.SaveBackupSet_VMWare();
         }
         else if (Operators.CompareString(this.cmbbackupset.Text.ToLower().Trim(), Global.BackupSetNameHyperV.ToLower().Trim(), false) == 0)
         {
-          int num1 = 1;
-          while (num1 <= this.filevw.ItemCount)
+          int intItem = 1;
+          while (intItem <= this.filevw.ItemCount)
           {
-            int num2 = 0;
-            while (num2 < this.dTree.Nodes.Count)
+            int intNode = 0;
+            while (intNode < this.dTree.Nodes.Count)
             {
-              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[num2].ImageKey), Strings.LCase(this.filevw.GetListItem(num1).Text), false) == 0)
-                this.dTree.Nodes[num2].Checked = this.filevw.GetListItem(num1).Checked;
-              checked { ++num2; }
+              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[intNode].ImageKey), Strings.LCase(this.filevw.GetListItem(intItem).Text), false) == 0)
+                this.dTree.Nodes[intNode].Checked = this.filevw.GetListItem(intItem).Checked;
+              checked { ++intNode; }
             }
-            checked { ++num1; }
+            checked { ++intItem; }
           }
           this.SaveBackupSet_HyperV();
         }
@@ -379,18 +379,18 @@ namespace rClient
         {
           if (Operators.CompareString(this.cmbbackupset.Text.ToLower().Trim(), Global.BackupSetNameBMR.ToLower().Trim(), false) != 0)
             return;
-          int num1 = 1;
-          while (num1 <= this.filevw.ItemCount)
+          int intItem = 1;
+          while (intItem <= this.filevw.ItemCount)
           {
-            int num2 = 0;
-            while (num2 < this.dTree.Nodes.Count)
+            int intNode = 0;
+            while (intNode < this.dTree.Nodes.Count)
             {
-              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[num2].ImageKey), Strings.LCase(this.filevw.GetListItem(num1).Text), false) == 0)
-                this.dTree.Nodes[num2].Checked = this.filevw.GetListItem(num1).Checked;
-              checked { ++num2; }
+              if (Operators.CompareString(Strings.LCase(this.dTree.Nodes[intNode].ImageKey), Strings.LCase(this.filevw.GetListItem(intItem).Text), false) == 0)
+                this.dTree.Nodes[intNode].Checked = this.filevw.GetListItem(intItem).Checked;
+              checked { ++intNode; }
             }
             this.SaveBackupSet_BMR();
-            checked { ++num1; }
+            checked { ++intItem; }
           }
         }
       }
@@ -617,22 +617,22 @@ namespace rClient
 
     private void mnuSetArchiveFlag_Click(object sender, EventArgs e)
     {
-      bool flag = false;
-      string str1 = "";
-      string str2 = "";
-      string str3 = "";
+      bool bStarted = false;
+      string strExePath = "";
+      string strArgs = "";
+      string strMsg = "";
       try
       {
-        str3 = this.inifile.IniReadValue("MainForm", "strMSG59", "You have asked to Set the Archive Flag on all") + Conversions.ToString(Common.Chr(cCaption)) + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG60", "Files in the Folder and subfolders") + ": " + Environment.NewLine + Environment.NewLine + this.folderView1.SelectedNode.Path.ToString() + Environment.NewLine + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG61", "Are you sure you wish to do this") + "?";
-        DialogResult dialogResult = MessageBox.Show(str3, this.inifile.IniReadValue("MainForm", "strMSG62", "Set Archive Flag"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+        strMsg = this.inifile.IniReadValue("MainForm", "strMSG59", "You have asked to Set the Archive Flag on all") + Conversions.ToString(Common.Chr(cCaption)) + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG60", "Files in the Folder and subfolders") + ": " + Environment.NewLine + Environment.NewLine + this.folderView1.SelectedNode.Path.ToString() + Environment.NewLine + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG61", "Are you sure you wish to do this") + "?";
+        DialogResult dialogResult = MessageBox.Show(strMsg, this.inifile.IniReadValue("MainForm", "strMSG62", "Set Archive Flag"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
         if (dialogResult == DialogResult.Yes)
         {
-          str1 = Common.AppendBS(Global.ClientDB) + "ArchiveReset.exe";
-          if (System.IO.File.Exists(str1))
+          strExePath = Common.AppendBS(Global.ClientDB) + "ArchiveReset.exe";
+          if (System.IO.File.Exists(strExePath))
           {
-            str2 = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"S\"";
-            Common.RunExternalExe(str1, str2, "Normal");
-            flag = true;
+            strArgs = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"S\"";
+            Common.RunExternalExe(strExePath, strArgs, "Normal");
+            bStarted = true;
           }
           else
             Logs.WriteLog("Cannot Run Archive Bit - File Not Found(53)", 0, 0);
@@ -650,29 +650,29 @@ namespace rClient
       {
         this.Kill(Common.AppendBS(Global.ClientDB), this.RBExeProcessINI, false);
         this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
-        if (flag)
+        if (bStarted)
           MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
       }
     }
 
     private void mnuResetArchive_Click(object sender, EventArgs e)
     {
-      bool flag = false;
-      string str1 = "";
-      string str2 = "";
-      string str3 = "";
+      bool bStarted = false;
+      string strExePath = "";
+      string strArgs = "";
+      string strMsg = "";
       try
       {
-        str3 = this.inifile.IniReadValue("MainForm", "strMSG63", "You have asked to Reset the Archive Flag on all") + Conversions.ToString(Common.Chr(cCaption)) + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG60", "Files in the Folder and subfolders") + ": " + Environment.NewLine + Environment.NewLine + this.folderView1.SelectedNode.Path.ToString() + Environment.NewLine + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG61", "Are you sure you wish to do this") + "?";
-        DialogResult dialogResult = MessageBox.Show(str3, this.inifile.IniReadValue("MainForm", "strMSG64", "Reset Archive Flag"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+        strMsg = this.inifile.IniReadValue("MainForm", "strMSG63", "You have asked to Reset the Archive Flag on all") + Conversions.ToString(Common.Chr(cCaption)) + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG60", "Files in the Folder and subfolders") + ": " + Environment.NewLine + Environment.NewLine + this.folderView1.SelectedNode.Path.ToString() + Environment.NewLine + Environment.NewLine + this.inifile.IniReadValue("MainForm", "strMSG61", "Are you sure you wish to do this") + "?";
+        DialogResult dialogResult = MessageBox.Show(strMsg, this.inifile.IniReadValue("MainForm", "strMSG64", "Reset Archive Flag"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
         if (dialogResult == DialogResult.Yes)
         {
-          str1 = Common.AppendBS(Global.ClientDB) + "ArchiveReset.exe";
-          if (System.IO.File.Exists(str1))
+          strExePath = Common.AppendBS(Global.ClientDB) + "ArchiveReset.exe";
+          if (System.IO.File.Exists(strExePath))
           {
-            str2 = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"R\"";
-            Common.RunExternalExe(str1, str2, "Normal");
-            flag = true;
+            strArgs = "\"" + this.folderView1.SelectedNode.Path.ToString() + "\" \"R\"";
+            Common.RunExternalExe(strExePath, strArgs, "Normal");
+            bStarted = true;
           }
           else
             Logs.WriteLog("Cannot Run Archive Bit - File Not Found(53)", 0, 0);
@@ -690,7 +690,7 @@ namespace rClient
       {
         this.Kill(Common.AppendBS(Global.ClientDB), this.RBExeProcessINI, false);
         this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
-        if (flag)
+        if (bStarted)
           MessageBox.Show(this.inifile.IniReadValue("MainForm", "strMSG28", "Change completed successfully."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
       }
     }
@@ -752,8 +752,8 @@ namespace rClient
           {
             this.filevw.CurrentFolder = this.GetPluginTempPath(this.folderView1.SelectedNode.DisplayName);
             this.LoadNullFolders(this.folderView1.SelectedNode);
-            int num2 = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
-            this.LoadSQLDatabases(this.folderView1.SelectedNode, num2);
+            int lngNodeIndex = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
+            this.LoadSQLDatabases(this.folderView1.SelectedNode, lngNodeIndex);
             this.SetFileListStatus(this.folderView1.SelectedNode, -1, false);
           }
         }
@@ -767,8 +767,8 @@ namespace rClient
           {
             this.filevw.CurrentFolder = this.GetPluginTempPath(this.folderView1.SelectedNode.DisplayName);
             this.LoadNullFolders(this.folderView1.SelectedNode);
-            int num2 = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
-            this.LoadDatabases(this.folderView1.SelectedNode, num2);
+            int lngNodeIndex = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
+            this.LoadDatabases(this.folderView1.SelectedNode, lngNodeIndex);
             this.SetFileListStatus(this.folderView1.SelectedNode, -1, false);
           }
         }
@@ -782,8 +782,8 @@ namespace rClient
           {
             this.filevw.CurrentFolder = this.GetPluginTempPath(this.folderView1.SelectedNode.DisplayName);
             this.LoadNullFolders(this.folderView1.SelectedNode);
-            int num2 = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
-            this.LoadDatabases(this.folderView1.SelectedNode, num2);
+            int lngNodeIndex = this.GetPluginIconIndex(this.folderView1.SelectedNode.DisplayName, false, "");
+            this.LoadDatabases(this.folderView1.SelectedNode, lngNodeIndex);
             this.SetFileListStatus(this.folderView1.SelectedNode, -1, false);
           }
         }
