@@ -14,8 +14,8 @@ namespace rClient
 		/// </summary>
 		private void chkC2D_Click(object sender, EventArgs e)
 		{
-			string text4, text = "";
-			string text2 = "";
+			string strPathMsg, strTempFolder = "";
+			string strCacheFolder = "";
 			String OkAction;
 			try
 			{
@@ -25,11 +25,11 @@ namespace rClient
 					OkAction = "0";
 					if (cmbBackupSet.Text.ToLower() == BMR.BackupSetNameBMR.ToLower())
 					{
-						text4 = objINI.IniReadValue("Schedule", "strMSG36", "The path you have chosen for the Full Image backup is:") + Common.Chr(32);
+						strPathMsg = objINI.IniReadValue("Schedule", "strMSG36", "The path you have chosen for the Full Image backup is:") + Common.Chr(32);
 					}
 					else
 					{
-						text4 = objINI.IniReadValue("Schedule", "strMSG37", "The path you have chosen for the Copy-to-Disk backup is:") + Common.Chr(32);
+						strPathMsg = objINI.IniReadValue("Schedule", "strMSG37", "The path you have chosen for the Copy-to-Disk backup is:") + Common.Chr(32);
 					}
 					// While the form is loading, no dialog is shown; only the server option is
 					// locked out.
@@ -48,7 +48,7 @@ namespace rClient
 					if (sfolder != "")
 					{
 						MsgBoxCheck msgBoxCheck = new MsgBoxCheck();
-						DialogResult result = msgBoxCheck.Show(DialogResult.OK, objINI.IniReadValue("Schedule", "strMSG47", "Run Once"), text4 + sfolder + Common.Chr(32) + "." + Common.Chr(32) + objINI.IniReadValue("Schedule", "strMSG38", "Click Yes to Confirm, No to change") + "." + Common.Chr(32) + objINI.IniReadValue("Schedule", "strMSG46", "Copy to Disk"), objINI.IniReadValue("Schedule", "strMSG46", "Copy to Disk"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
+						DialogResult result = msgBoxCheck.Show(DialogResult.OK, objINI.IniReadValue("Schedule", "strMSG47", "Run Once"), strPathMsg + sfolder + Common.Chr(32) + "." + Common.Chr(32) + objINI.IniReadValue("Schedule", "strMSG38", "Click Yes to Confirm, No to change") + "." + Common.Chr(32) + objINI.IniReadValue("Schedule", "strMSG46", "Copy to Disk"), objINI.IniReadValue("Schedule", "strMSG46", "Copy to Disk"), MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
 						// The result is compared as lowercase text. DialogResult.Yes gives "yes"
 						// and DialogResult.No gives "no".
 						if (result.ToString().ToLower() == "yes")
@@ -64,14 +64,14 @@ namespace rClient
 						{
 							chkC2D.Checked = false;
 							OkAction = "2";
-							Copy2DiskRetry(ref OkAction, sfolder, text, text2);
+							Copy2DiskRetry(ref OkAction, sfolder, strTempFolder, strCacheFolder);
 						}
 					}
 					else
 					{
 						sfolder = "C:\\LocalBackup";
 					}
-					Copy2DiskRetry(ref OkAction, sfolder, text, text2);
+					Copy2DiskRetry(ref OkAction, sfolder, strTempFolder, strCacheFolder);
 					if (OkAction == "1")
 					{
 						Global.bCopy2Disk = true;
@@ -101,15 +101,15 @@ namespace rClient
 
 		private void rbIncremental_Click(object sender, EventArgs e)
 		{
-			string text = "";
+			string strMsg = "";
 			try
 			{
 				// Leaving a DrateRel set (type 4) offers to delete its reference files. No is the
 				// default button, so pressing Enter keeps them.
 				if (GetSetType(mCurrSetID) == 4)
 				{
-					text = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
-					DialogResult dialogResult = MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+					strMsg = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
+					DialogResult dialogResult = MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 					if (dialogResult == DialogResult.Yes)
 					{
 						ClearBitReference(mCurrSetID);
@@ -130,13 +130,13 @@ namespace rClient
 		/// </summary>
 		private void rbDifferential_Click(object sender, EventArgs e)
 		{
-			string text = "";
+			string strMsg = "";
 			try
 			{
 				if (GetSetType(mCurrSetID) == 4)
 				{
-					text = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
-					DialogResult dialogResult = MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+					strMsg = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
+					DialogResult dialogResult = MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 					if (dialogResult == DialogResult.Yes)
 					{
 						ClearBitReference(mCurrSetID);
@@ -157,13 +157,13 @@ namespace rClient
 		/// </summary>
 		private void rbFull_Click(object sender, EventArgs e)
 		{
-			string text = "";
+			string strMsg = "";
 			try
 			{
 				if (GetSetType(mCurrSetID) == 4)
 				{
-					text = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
-					DialogResult dialogResult = MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+					strMsg = objINI.IniReadValue("Schedule", "strMSG22", "Do you want to delete the DrateRel files stored in the DrateRel Reference Location?.") + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG23", "Selecting 'Yes' would delete all DrateRel Reference files stored in the DrateRel Reference Location for this Backup Set.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG24", "Selecting 'No' will not delete the DrateRel Reference Files.") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG25", "If you intend to change Backup Type of this Backup Set to DrateRel again in the future, select 'No'.");
+					DialogResult dialogResult = MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG26", "Delete DrateRel Reference Files"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 					if (dialogResult == DialogResult.Yes)
 					{
 						ClearBitReference(mCurrSetID);
@@ -197,14 +197,14 @@ namespace rClient
 					Global.IsDirty = true;
 					EditForm();
 				}
-				string text = "";
-				text = objINI.IniReadValue("Schedule", "strMSG9") + Environment.NewLine + Environment.NewLine + "(" + objINI.IniReadValue("Schedule", "strMSG11") + ")";
+				string strMsg = "";
+				strMsg = objINI.IniReadValue("Schedule", "strMSG9") + Environment.NewLine + Environment.NewLine + "(" + objINI.IniReadValue("Schedule", "strMSG11") + ")";
 				// Click is raised after the box has toggled, so Checked holds the new state.
 				// Logoff and Shutdown are exclusive: confirming one unchecks the other, and
 				// declining unchecks the box just ticked. No is the default button.
 				if (cbLogoff.Checked)
 				{
-					DialogResult dialogResult = MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG10", "Backup and Logoff"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+					DialogResult dialogResult = MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG10", "Backup and Logoff"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 					if (dialogResult == DialogResult.Yes)
 					{
 						if (cbShutdown.Checked)
@@ -308,12 +308,12 @@ namespace rClient
 				Global.IsDirty = true;
 				EditForm();
 			}
-			string text = "";
-			text = objINI.IniReadValue("Schedule", "strMSG6", "Enable automatic 'Shutdown' after backup is complete?") + Environment.NewLine + Environment.NewLine + "(" + objINI.IniReadValue("Schedule", "strMSG7", "Note: This setting only applies for Scheduled Backups.") + ")";
+			string strMsg = "";
+			strMsg = objINI.IniReadValue("Schedule", "strMSG6", "Enable automatic 'Shutdown' after backup is complete?") + Environment.NewLine + Environment.NewLine + "(" + objINI.IniReadValue("Schedule", "strMSG7", "Note: This setting only applies for Scheduled Backups.") + ")";
 			// Same exclusive rule as for Logoff.
 			if (cbShutdown.Checked)
 			{
-				DialogResult dialogResult = MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG8", "Backup and Shutdown"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
+				DialogResult dialogResult = MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG8", "Backup and Shutdown"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
 				if (dialogResult == DialogResult.Yes)
 				{
 					if (cbLogoff.Checked)
@@ -585,10 +585,10 @@ namespace rClient
 					// branch.
 					if (cmbFileSelection.SelectedIndex == 2 && !(mcurFileSelection == 2))
 					{
-						string text = "";
-						text = objINI.IniReadValue("Schedule", "strMSG30", "Fast Pick Selection Mode:") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG31", "It is recommended to use this mode ONLY if you have large number of files for backup (greater than 50,000) ") + Common.Chr(32) + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG32", "and/or in cases where Archive Bit Selection Mode cannot be used.");
-						text = text + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG33", "Refer to Help File for more information about this selection mode.");
-						MessageBox.Show(text, objINI.IniReadValue("Schedule", "strMSG34", "File Selection Mode"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+						string strMsg = "";
+						strMsg = objINI.IniReadValue("Schedule", "strMSG30", "Fast Pick Selection Mode:") + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG31", "It is recommended to use this mode ONLY if you have large number of files for backup (greater than 50,000) ") + Common.Chr(32) + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG32", "and/or in cases where Archive Bit Selection Mode cannot be used.");
+						strMsg = strMsg + Environment.NewLine + Environment.NewLine + objINI.IniReadValue("Schedule", "strMSG33", "Refer to Help File for more information about this selection mode.");
+						MessageBox.Show(strMsg, objINI.IniReadValue("Schedule", "strMSG34", "File Selection Mode"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					}
 					else
 					{
@@ -610,20 +610,19 @@ namespace rClient
 					Global.IsDirty = true;
 					EditForm();
 				}
-				bool flag = false;
+				bool bSplitExempt = false;
 				// DrateRel on a full-image, Hyper-V or VMware set, or with Global.ReverseSplit,
 				// exempts the set from the rule below.
 				if ((Global.StartupSetName.ToLower() == Global.BackupSetNameBMR.ToLower() || Global.StartupSetName.ToLower() == Global.BackupSetNameHyperV.ToLower() || Global.StartupSetName.ToLower() == Global.BackupSetNameVMWare.ToLower() || Global.ReverseSplit) && rbDrateRel.Checked)
 				{
-					flag = true;
+					bSplitExempt = true;
 				}
 				// No Compression (index 0) cannot be combined with chunking, so chunking is turned
 				// off with a notice. The check is skipped while Global.SetControllsCount is 1, the
 				// value set when a backup set is selected.
-				if (Global.SetControllsCount != 1 && !flag && cbSplit.Checked && cmbCompressionLevel.SelectedIndex == 0)
+				if (Global.SetControllsCount != 1 && !bSplitExempt && cbSplit.Checked && cmbCompressionLevel.SelectedIndex == 0)
 				{
-					string text = objINI.IniReadValue("Schedule", "SplitNoCompression", "No Compression requires file chunking disabled.");
-					MessageBox.Show(text, Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					MessageBox.Show(objINI.IniReadValue("Schedule", "SplitNoCompression", "No Compression requires file chunking disabled."), Global.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					cbSplit.Checked = false;
 				}
 			}
@@ -681,27 +680,27 @@ namespace rClient
 					Global.IsDirty = true;
 					EditForm();
 				}
-				bool flag = false;
-				// flag is true when any of mapped drive, Amazon S3, Dropbox, Google Drive or
+				bool bOtherTarget = false;
+				// bOtherTarget is true when any of mapped drive, Amazon S3, Dropbox, Google Drive or
 				// Wasabi is chosen.
 				if (chkMapDrive.Checked || chkAmazonS3.Checked || chkDropbox.Checked || chkGoogleDrive.Checked || chkWasabi.Checked)
 				{
-					flag = true;
+					bOtherTarget = true;
 				}
 				// Purge rule: server alone forces index 0; no server but another destination
 				// forces index 1; no destination at all forces index 0. Only server plus another
 				// destination leaves the choice to the user.
-				if (chkServer.Checked && !chkLocal.Checked && !flag)
+				if (chkServer.Checked && !chkLocal.Checked && !bOtherTarget)
 				{
 					cmbpurge.SelectedIndex = 0;
 					cmbpurge.Enabled = false;
 				}
-				else if (!chkServer.Checked && (chkLocal.Checked || flag))
+				else if (!chkServer.Checked && (chkLocal.Checked || bOtherTarget))
 				{
 					cmbpurge.SelectedIndex = 1;
 					cmbpurge.Enabled = false;
 				}
-				else if (!chkServer.Checked && !chkLocal.Checked && !flag)
+				else if (!chkServer.Checked && !chkLocal.Checked && !bOtherTarget)
 				{
 					cmbpurge.SelectedIndex = 0;
 					cmbpurge.Enabled = false;
@@ -744,23 +743,23 @@ namespace rClient
 					Global.IsDirty = true;
 					EditForm();
 				}
-				bool flag = false;
+				bool bOtherTarget = false;
 				if (chkMapDrive.Checked || chkAmazonS3.Checked || chkDropbox.Checked || chkGoogleDrive.Checked || chkWasabi.Checked)
 				{
-					flag = true;
+					bOtherTarget = true;
 				}
 				// Same purge rule as in chkServer_CheckedChanged.
-				if (chkServer.Checked && !chkLocal.Checked && !flag)
+				if (chkServer.Checked && !chkLocal.Checked && !bOtherTarget)
 				{
 					cmbpurge.SelectedIndex = 0;
 					cmbpurge.Enabled = false;
 				}
-				else if (!chkServer.Checked && (chkLocal.Checked || flag))
+				else if (!chkServer.Checked && (chkLocal.Checked || bOtherTarget))
 				{
 					cmbpurge.SelectedIndex = 1;
 					cmbpurge.Enabled = false;
 				}
-				else if (!chkServer.Checked && !chkLocal.Checked && !flag)
+				else if (!chkServer.Checked && !chkLocal.Checked && !bOtherTarget)
 				{
 					cmbpurge.SelectedIndex = 0;
 					cmbpurge.Enabled = false;

@@ -13,28 +13,28 @@ namespace rClient {
     {
         public bool TaskCreation(string strTaskName, int intTaskStatus, bool bSilent)
         {
-            bool flag = false;
-            int num = 0;
-            string str = null;
+            bool bResult = false;
+            int intCreated = 0;
+            string strStatus = null;
             int taskStatus = 0;
-            bool flag2 = false;
+            bool bSuccess = false;
             string locationID = "QuadaVio.TaskScheduler.TaskCreation";
             try
             {
-                flag2 = false;
+                bSuccess = false;
                 // Preset to 1, the value treated as failure below.
                 taskStatus = 1;
                 Logs.WriteLog("TaskCreation() => TaskName: " + strTaskName + ": TS-" + Conversions.ToString(intTaskStatus), 0, 0);
                 if ((intTaskStatus == 0) || (intTaskStatus == 1))
                 {
-                    num = createTask(strTaskName);
+                    intCreated = createTask(strTaskName);
                     Logs.WriteLog("TaskCreation() => TS-" + Conversions.ToString(intTaskStatus), 0, 0);
-                    if (num == 1)
+                    if (intCreated == 1)
                     {
                         // After a successful create, a status of 1 counts as failure and the
                         // method returns false. Any other status counts as success.
-                        str = Common.GetTaskStatus(strTaskName, ref taskStatus);
-                        Logs.WriteLog("TaskCreation() => Status-" + str, 0, 0);
+                        strStatus = Common.GetTaskStatus(strTaskName, ref taskStatus);
+                        Logs.WriteLog("TaskCreation() => Status-" + strStatus, 0, 0);
                         if (taskStatus == 1)
                         {
                             if (bSilent)
@@ -48,24 +48,24 @@ namespace rClient {
                         }
                         else
                         {
-                            flag2 = true;
+                            bSuccess = true;
                         }
                     }
                     else
                     {
                         // A createTask result other than 1 is still reported as success.
-                        flag2 = true;
+                        bSuccess = true;
                     }
                 }
                 else
                 {
                     // Statuses other than 0 or 1 need no task, so the call succeeds without
                     // creating one.
-                    flag2 = true;
+                    bSuccess = true;
                 }
                 // Stays false if an exception is thrown, so false means either the failure status
                 // or an exception.
-                flag = flag2;
+                bResult = bSuccess;
             }
             catch (Exception exception1)
             {
@@ -75,18 +75,18 @@ namespace rClient {
                 Logs.WriteLog("TaskCreation() => intTaskStatus : " + intTaskStatus.ToString(), 0, 0);
                 Logs.WriteLog("TaskCreation() => bSilent : " + bSilent.ToString(), 0, 0);
             }
-            return flag;
+            return bResult;
         }
         public int UpdateForceFull(int lngSetId, string strForceFull)
         {
-            int num = 0;
+            int intResult = 0;
             try
             {
-                string str2 = "";
+                string strSQL = "";
                 // The flag is stored as text. The return value is update_Data's result, or 0 if an
                 // exception was thrown.
-                str2 = "Update [Schedule] Set [Forcefull] = '" + EscapeSqlText(strForceFull) + "' WHERE [SetNameid] = " + Conversions.ToString(lngSetId);
-                num = this.objDB.update_Data(str2);
+                strSQL = "Update [Schedule] Set [Forcefull] = '" + EscapeSqlText(strForceFull) + "' WHERE [SetNameid] = " + Conversions.ToString(lngSetId);
+                intResult = this.objDB.update_Data(strSQL);
             }
             catch (Exception exception1)
             {
@@ -99,7 +99,7 @@ namespace rClient {
             {
                 
             }
-            return num;
+            return intResult;
         }
 
 
@@ -107,29 +107,29 @@ namespace rClient {
         {
             try
             {
-                string str2 = "";
+                string strSQL = "";
                 string extension = "";
-                bool flag = false;
+                bool bFirstDone = false;
                 DataTable tbl = new DataTable();
-                int num3 = 0;
+                int intResult = 0;
                 // Rows are ordered by DateStamp, so row 0 is the oldest backup of the set and its
                 // Extension is the one the second pass keeps.
-                str2 = "SELECT BackupAudit.Extension, BackupAudit.SetNameID, BackupAudit.DateStamp, BackupAudit.Status, BackupAudit.Permanent From BackupAudit Where (((BackupAudit.SetNameID) = " + Conversions.ToString(lngSetId) + ")) ORDER BY BackupAudit.DateStamp;";
-                tbl = this.objDB.get_Data(str2);
+                strSQL = "SELECT BackupAudit.Extension, BackupAudit.SetNameID, BackupAudit.DateStamp, BackupAudit.Status, BackupAudit.Permanent From BackupAudit Where (((BackupAudit.SetNameID) = " + Conversions.ToString(lngSetId) + ")) ORDER BY BackupAudit.DateStamp;";
+                tbl = this.objDB.get_Data(strSQL);
                 if ((tbl != null) && (tbl.Rows.Count > 0))
                 {
-                    int num = tbl.Rows.Count - 1;
-                    for (int i = 0; i <= num; i++)
+                    int intLastRow = tbl.Rows.Count - 1;
+                    for (int i = 0; i <= intLastRow; i++)
                     {
                         // Reached on the second row only. Every row of the set whose Extension
                         // differs from the oldest row's is reset to '0', then the loop ends. With
                         // one row the set-wide update above is the final state.
-                        if (flag)
+                        if (bFirstDone)
                         {
-                            str2 = "Update BackupAudit Set Permanent = '0' ";
-                            str2 = str2 + "Where SetNameID = " + Conversions.ToString(lngSetId);
-                            str2 = str2 + " AND Extension <> '" + EscapeSqlText(extension) + "'";
-                            num3 = this.objDB.update_Data(str2);
+                            strSQL = "Update BackupAudit Set Permanent = '0' ";
+                            strSQL = strSQL + "Where SetNameID = " + Conversions.ToString(lngSetId);
+                            strSQL = strSQL + " AND Extension <> '" + EscapeSqlText(extension) + "'";
+                            intResult = this.objDB.update_Data(strSQL);
                             extension = "";
                             break;
                         }
@@ -138,16 +138,16 @@ namespace rClient {
                         // leaves '1' only on rows sharing the oldest row's extension.
                         if (Conversions.ToString(bSetPermanent) == "True")
                         {
-                            str2 = "Update BackupAudit Set Permanent = '1' ";
+                            strSQL = "Update BackupAudit Set Permanent = '1' ";
                         }
                         else
                         {
-                            str2 = "Update BackupAudit Set Permanent  = '0' ";
+                            strSQL = "Update BackupAudit Set Permanent  = '0' ";
                         }
-                        str2 = str2 + "Where SetNameID = " + Conversions.ToString(lngSetId);
-                        num3 = this.objDB.update_Data(str2);
+                        strSQL = strSQL + "Where SetNameID = " + Conversions.ToString(lngSetId);
+                        intResult = this.objDB.update_Data(strSQL);
                         extension = tbl.Rows[i]["Extension"].ToString();
-                        flag = true;
+                        bFirstDone = true;
                     }
                 }
             }
@@ -168,27 +168,27 @@ namespace rClient {
 
         public void SaveScheduleCtls_BMR(long buSetID, string setImageType, string setPartitioning, string setImageMode)
         {
-            int num = 0;
+            int intResult = 0;
             try
             {
                 {
-                    string str2 = "";
+                    string strSQL = "";
                     DataTable tbl = new DataTable();
-                    str2 = "Select * From Schedule Where SetNameID = " + Conversions.ToString(buSetID);
-                    tbl = this.objDB.get_Data(str2);
+                    strSQL = "Select * From Schedule Where SetNameID = " + Conversions.ToString(buSetID);
+                    tbl = this.objDB.get_Data(strSQL);
                     // Upsert: the existing Schedule row is updated, otherwise a row holding only
                     // these four columns is inserted.
                     if ((tbl != null) && (tbl.Rows.Count > 0))
                     {
-                        str2 = "Update Schedule Set ImageType = '" + EscapeSqlText(setImageType) + "', Partitioning = '" + EscapeSqlText(setPartitioning) + "', ImageMode = '" + EscapeSqlText(setImageMode) + "'";
-                        str2 = str2 + " Where SetNameID = " + Conversions.ToString(buSetID);
-                        num = this.objDB.update_Data(str2);
+                        strSQL = "Update Schedule Set ImageType = '" + EscapeSqlText(setImageType) + "', Partitioning = '" + EscapeSqlText(setPartitioning) + "', ImageMode = '" + EscapeSqlText(setImageMode) + "'";
+                        strSQL = strSQL + " Where SetNameID = " + Conversions.ToString(buSetID);
+                        intResult = this.objDB.update_Data(strSQL);
                     }
                     else
                     {
-                        str2 = "Insert Into Schedule(SetNameID, ImageType, Partitioning, ImageMode) ";
-                        str2 = (((str2 + "Values(" + Conversions.ToString(buSetID) + ", '" + EscapeSqlText(setImageType) + "', '" + EscapeSqlText(setPartitioning) + "', '" + EscapeSqlText(setImageMode) + "')")));
-                        num = this.objDB.update_Data(str2);
+                        strSQL = "Insert Into Schedule(SetNameID, ImageType, Partitioning, ImageMode) ";
+                        strSQL = (((strSQL + "Values(" + Conversions.ToString(buSetID) + ", '" + EscapeSqlText(setImageType) + "', '" + EscapeSqlText(setPartitioning) + "', '" + EscapeSqlText(setImageMode) + "')")));
+                        intResult = this.objDB.update_Data(strSQL);
                     }
                 }
             }
@@ -218,7 +218,7 @@ namespace rClient {
         {
             try
             {
-                bool flag = false;
+                bool bOtherTarget = false;
                 // bCldActivated is true while the checkboxes are being reset, so a call made
                 // during that time skips the reset and only recomputes the purge option.
                 if (!bCldActivated)
@@ -312,25 +312,25 @@ namespace rClient {
                     {
                     }
                 }
-                flag = false;
-                // flag is true when any cloud target or the mapped drive is chosen.
+                bOtherTarget = false;
+                // bOtherTarget is true when any cloud target or the mapped drive is chosen.
                 if (chkMapDrive.Checked | (chkAmazonS3.Checked | (chkDropbox.Checked | (chkGoogleDrive.Checked | chkWasabi.Checked))))
                 {
-                    flag = true;
+                    bOtherTarget = true;
                 }
 
                 // Server alone: purge is forced to index 0 and locked.
-                if ((((chkServer.Checked == true) & (chkLocal.Checked == false)) & (flag == false)))
+                if ((((chkServer.Checked == true) & (chkLocal.Checked == false)) & (bOtherTarget == false)))
                 {
                     cmbpurge.SelectedIndex = 0;
                     cmbpurge.Enabled = false;
                 }
-                else if (((chkServer.Checked == false) & ((chkLocal.Checked == true) | flag)))
+                else if (((chkServer.Checked == false) & ((chkLocal.Checked == true) | bOtherTarget)))
                 {
                     cmbpurge.SelectedIndex = 1;
                     cmbpurge.Enabled = false;
                 }
-                else if ((((chkServer.Checked == false) & (chkLocal.Checked == false)) & (flag == false)))
+                else if ((((chkServer.Checked == false) & (chkLocal.Checked == false)) & (bOtherTarget == false)))
                 {
                     cmbpurge.SelectedIndex = 0;
                     cmbpurge.Enabled = false;
