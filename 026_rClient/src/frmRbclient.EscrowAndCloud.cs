@@ -309,16 +309,11 @@ namespace rClient
                 sStatus2 += "DUNUser=" + Preferences.UserLogIn.Trim() + Environment.NewLine;
                 sStatus2 += "DUNpw=" + Preferences.UserPassword.Trim() + Environment.NewLine;
                 sStatus2 += "Encryptpw=" + sRecover2 + Environment.NewLine;
-                string text3 = (!Preferences.Advanced) ? (sStatus2 + "CkAdvanced=F" + Environment.NewLine) : (sStatus2 + "CkAdvanced=T" + Environment.NewLine);
-                sStatus2 = text3;
-                string text4 = (!Preferences.AutoRun) ? (sStatus2 + "Autorun=F" + Environment.NewLine) : (sStatus2 + "Autorun=T" + Environment.NewLine);
-                sStatus2 = text4;
-                string text5 = (!Preferences.AutoFilter) ? (sStatus2 + "AutoFilter=F" + Environment.NewLine) : (sStatus2 + "AutoFilter=T" + Environment.NewLine);
-                sStatus2 = text5;
-                string text6 = (!Preferences.UsePrefix) ? (sStatus2 + "UsePrefix=F" + Environment.NewLine) : (sStatus2 + "UsePrefix=T" + Environment.NewLine);
-                sStatus2 = text6;
-                string text7 = (!Preferences.UseAreacode) ? (sStatus2 + "UseAreaCode=F" + Environment.NewLine) : (sStatus2 + "UseAreaCode=T" + Environment.NewLine);
-                sStatus2 = text7;
+                sStatus2 = (!Preferences.Advanced) ? (sStatus2 + "CkAdvanced=F" + Environment.NewLine) : (sStatus2 + "CkAdvanced=T" + Environment.NewLine);
+                sStatus2 = (!Preferences.AutoRun) ? (sStatus2 + "Autorun=F" + Environment.NewLine) : (sStatus2 + "Autorun=T" + Environment.NewLine);
+                sStatus2 = (!Preferences.AutoFilter) ? (sStatus2 + "AutoFilter=F" + Environment.NewLine) : (sStatus2 + "AutoFilter=T" + Environment.NewLine);
+                sStatus2 = (!Preferences.UsePrefix) ? (sStatus2 + "UsePrefix=F" + Environment.NewLine) : (sStatus2 + "UsePrefix=T" + Environment.NewLine);
+                sStatus2 = (!Preferences.UseAreacode) ? (sStatus2 + "UseAreaCode=F" + Environment.NewLine) : (sStatus2 + "UseAreaCode=T" + Environment.NewLine);
                 if (string.IsNullOrEmpty(Preferences.Prefix.Trim()))
                 {
                     sStatus2 += "TxtPrefix=N/A" + Environment.NewLine;
@@ -351,12 +346,10 @@ namespace rClient
                 sStatus2 = sStatus2 + "OverRidePW=" + Preferences.OverridePW.Trim() + Environment.NewLine;
                 sStatus2 = sStatus2 + "Auth=" + Preferences.Authentication.Trim() + Environment.NewLine;
                 sStatus2 = sStatus2 + "ClientDBPath=" + Global.ClientDB + Environment.NewLine;
-                string text8 = (!Global.AlwaysSave) ? (sStatus2 + "SaveCat=F" + Environment.NewLine) : (sStatus2 + "SaveCat=T" + Environment.NewLine);
-                sStatus2 = text8;
+                sStatus2 = (!Global.AlwaysSave) ? (sStatus2 + "SaveCat=F" + Environment.NewLine) : (sStatus2 + "SaveCat=T" + Environment.NewLine);
                 sStatus2 = sStatus2 + "RestoreFolder=" + Global.RestoreFolder + Environment.NewLine;
                 sStatus2 = sStatus2 + "RestoreMethod=" + Global.RestoreMethod + Environment.NewLine;
-                string text9 = (!Global.RestoreStruct) ? (sStatus2 + "RestoreStruct=F" + Environment.NewLine) : (sStatus2 + "RestoreStruct=T" + Environment.NewLine);
-                sStatus2 = text9;
+                sStatus2 = (!Global.RestoreStruct) ? (sStatus2 + "RestoreStruct=F" + Environment.NewLine) : (sStatus2 + "RestoreStruct=T" + Environment.NewLine);
                 sStatus2 = sStatus2 + "MultiPhones=" + Global.MultiPhones + Environment.NewLine;
                 sStatus2 = sStatus2 + "DUNIPAddr=" + Global.DUNIpAddress + Environment.NewLine;
                 sStatus2 = sStatus2 + "DUNIPPrefix=" + Global.DUNIpPrefix + Environment.NewLine;
@@ -414,8 +407,8 @@ namespace rClient
                 aes_cator = new aes256encryptdecrypt();
                 do
                 {
-                    bool num = aes_cator.FileEncrypt(sFileName, sFolderPath2, sKey);
-                    if (num)
+                    bool bEncrypted = aes_cator.FileEncrypt(sFileName, sFolderPath2, sKey);
+                    if (bEncrypted)
                     {
                         ErrorCode = 0;
                     }
@@ -427,8 +420,8 @@ namespace rClient
                     switch (iEncryptionMethod)
                     {
                         case 0:
-                            num = aes_cator.FileEncrypt(sSource2, strRecoveryFile, ENCRYPT_PW_PLAINTEXT);
-                            if (num)
+                            bEncrypted = aes_cator.FileEncrypt(sSource2, strRecoveryFile, ENCRYPT_PW_PLAINTEXT);
+                            if (bEncrypted)
                             {
                                 ErrorCode = 0;
                             }
@@ -538,8 +531,7 @@ namespace rClient
                 if (System.IO.Directory.Exists(sFolderPath))
                 {
                     string[] files = System.IO.Directory.GetFiles(sFolderPath);
-                    string[] array = files;
-                    foreach (string sPath in array)
+                    foreach (string sPath in files)
                     {
                         string[] sFileContent = System.IO.File.ReadAllLines(sPath); //Read file's line
                         sJsonFile = System.IO.Path.GetFileName(sPath);

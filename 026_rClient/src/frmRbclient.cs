@@ -306,21 +306,21 @@ namespace rClient
         /// </summary>
         private bool LoadSQLInstances()
         {
-            bool flag = false;
+            bool bFound = false;
             string messageText = this.Name + "LoadSQLInstances()";
 
             try
             {
                 string[] instances = sqlinstances.GetInstances();
                 
-                flag = (instances != null && instances.Length != 0) ? true : false;
+                bFound = (instances != null && instances.Length != 0) ? true : false;
             }
             catch (Exception ex)
             {
                 Logs.WriteLog("Excp(LoadSQLInstances()) - Ex : " + ex.Message.ToString(), 0);
             }
 
-            return flag;
+            return bFound;
         }
 
         /// <summary>

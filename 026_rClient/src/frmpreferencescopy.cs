@@ -594,14 +594,14 @@ namespace rClient
 
         /// <summary>
         /// Runs ValidateEntries first, then requires the password to match its confirmation. Only
-        /// the mismatch path sets flag, so the finally block reloads preferences from the database
+        /// the mismatch path sets bKeepEntries, so the finally block reloads preferences from the database
         /// after every other exit. That includes failed validation, a successful save and a caught
         /// exception. On a mismatch the typed values stay on screen for correction.
         /// </summary>
         private void btnApply_Click(System.Object sender, System.EventArgs e)
         {
             string encryptName = string.Empty;
-            bool flag = false;
+            bool bKeepEntries = false;
             int maxLength = 0;
 
             try
@@ -769,9 +769,9 @@ namespace rClient
                         txtConfirmPassword.Focus();
                     }
 
-                    // Setting flag here stops the finally block from reloading preferences. The
+                    // Setting bKeepEntries here stops the finally block from reloading preferences. The
                     // return still runs finally, so the user's unsaved entries are kept.
-                    flag = true;
+                    bKeepEntries = true;
                     return;
                 }
             }
@@ -781,7 +781,7 @@ namespace rClient
             }
             finally
             {
-                if (!flag)
+                if (!bKeepEntries)
                 {
                     DBModule.LoadPreferences();
                 }
