@@ -67,10 +67,9 @@ namespace rClient {
                 // or an exception.
                 bResult = bSuccess;
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                Exception exception = exception1;
-                Logs.WriteLog("Excp(TaskCreation()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("Excp(TaskCreation()) - Ex : " + ex.Message.ToString(), 0, 0);
                 Logs.WriteLog("TaskCreation() => strTaskName : " + strTaskName.ToString(), 0, 0);
                 Logs.WriteLog("TaskCreation() => intTaskStatus : " + intTaskStatus.ToString(), 0, 0);
                 Logs.WriteLog("TaskCreation() => bSilent : " + bSilent.ToString(), 0, 0);
@@ -88,10 +87,9 @@ namespace rClient {
                 strSQL = "Update [Schedule] Set [Forcefull] = '" + EscapeSqlText(strForceFull) + "' WHERE [SetNameid] = " + Conversions.ToString(lngSetId);
                 intResult = this.objDB.update_Data(strSQL);
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                Exception exception = exception1;
-                Logs.WriteLog("Excp(UpdateForceFull()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("Excp(UpdateForceFull()) - Ex : " + ex.Message.ToString(), 0, 0);
                 Logs.WriteLog("UpdateForceFull() => lngSetId : " + lngSetId.ToString(), 0, 0);
                 Logs.WriteLog("UpdateForceFull() => strForceFull : " + strForceFull.ToString(), 0, 0);
             }
@@ -151,10 +149,9 @@ namespace rClient {
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                Exception exception = exception1;
-                Logs.WriteLog("Excp(DesignatePermanentBackupSet()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("Excp(DesignatePermanentBackupSet()) - Ex : " + ex.Message.ToString(), 0, 0);
                 Logs.WriteLog("DesignatePermanentBackupSet() => lngSetId : " + lngSetId.ToString(), 0, 0);
                 Logs.WriteLog("DesignatePermanentBackupSet() => bSetPermanent : " + bSetPermanent.ToString(), 0, 0);
             }
@@ -192,10 +189,9 @@ namespace rClient {
                     }
                 }
             }
-            catch (Exception exception1)
+            catch (Exception ex)
             {
-                Exception exception = exception1;
-                Logs.WriteLog("Excp(SaveScheduleCtls_BMR()) - Ex : " + exception.Message.ToString(), 0, 0);
+                Logs.WriteLog("Excp(SaveScheduleCtls_BMR()) - Ex : " + ex.Message.ToString(), 0, 0);
                 Logs.WriteLog("SaveScheduleCtls_BMR() => buSetID : " + buSetID.ToString(), 0, 0);
                 Logs.WriteLog("SaveScheduleCtls_BMR() => setImageType : " + setImageType.ToString(), 0, 0);
                 Logs.WriteLog("SaveScheduleCtls_BMR() => setPartitioning : " + setPartitioning.ToString(), 0, 0);

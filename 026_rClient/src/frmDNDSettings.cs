@@ -564,10 +564,10 @@ namespace rClient
                         }
 
                         deleteQuery = "DELETE From [PauseSchedule] Where [ID] IN (" + DeleteIds + ")";
-                        int s = dbOps.update_Data(deleteQuery);
+                        int intDeleted = dbOps.update_Data(deleteQuery);
                         // The exception list is reloaded only when the affected row count equals
                         // the number of selected IDs.
-                        if (s > 0 && s == rowids.Count)
+                        if (intDeleted > 0 && intDeleted == rowids.Count)
                             deleteQuery = "SELECT [ID],[RescheduleDate] as [Date],[Break1Pause] as [Pause1],[Break1Resume ] as [Resume1],[Break2Pause] as [Pause2],[Break2Resume] as [Resume2],[Status] as [Enable],[Break1],[Break2] From [PauseSchedule] Where [Frequency]=0  AND [SetnameID] = " + Global.SchedulestartupsetID + "";
                         System.Data.DataTable dt_DataFetch = new System.Data.DataTable();
                         dt_DataFetch = dbOps.get_Data(deleteQuery);

@@ -180,8 +180,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_ItemRightClick(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_ItemRightClick(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -287,8 +286,7 @@ namespace rClient
       catch (Exception ex1)
       {
         ProjectData.SetProjectError(ex1);
-        Exception ex2 = ex1;
-        Logs.WriteLog("Excp in filevw_AfterItemAdd(): " + ex2.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_AfterItemAdd(): " + ex1.Message.ToString(), 0, 0);
         this.ShowStatusBarMessage(this.inifile.IniReadValue("MainForm", "tlstrpStatusMessage7", "Ready"));
         ProjectData.ClearProjectError();
       }
@@ -313,8 +311,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_BeforeColumnAdd(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_BeforeColumnAdd(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -397,8 +394,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -435,8 +431,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_DoubleClick(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_DoubleClick(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -454,8 +449,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_Initialize(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_Initialize(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -473,8 +467,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_PopupContextMenu(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_PopupContextMenu(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -491,8 +484,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_CustomContextMenuItemSelect(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_CustomContextMenuItemSelect(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -510,8 +502,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in filevw_GotFocus(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in filevw_GotFocus(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -529,8 +520,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuInclude_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuInclude_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -548,8 +538,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuExclude_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuExclude_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -567,8 +556,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuClear_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuClear_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -586,8 +574,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuIncludePermission_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuIncludePermission_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -605,8 +592,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuProperties_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuProperties_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -642,8 +628,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuSetArchiveFlag_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuSetArchiveFlag_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -682,8 +667,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuResetArchive_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuResetArchive_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -707,8 +691,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuSetModDateTime_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuSetModDateTime_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -727,8 +710,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnuClearAll_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnuClearAll_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
@@ -806,8 +788,7 @@ namespace rClient
       catch (Exception ex)
       {
         ProjectData.SetProjectError(ex);
-        Exception ex1 = ex;
-        Logs.WriteLog("Excp in mnusqledit_Click(): " + ex1.Message.ToString(), 0, 0);
+        Logs.WriteLog("Excp in mnusqledit_Click(): " + ex.Message.ToString(), 0, 0);
         ProjectData.ClearProjectError();
       }
       finally
