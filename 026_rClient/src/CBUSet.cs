@@ -1205,11 +1205,11 @@ namespace rClient
 			DBModule dBModule = new DBModule();
 			try
 			{
-				string text = "";
+				string sSQL = "";
 				DataTable dataTable = new DataTable();
 				DataTable dataTable2 = new DataTable();
-				int num = 0;
-				string text2 = "";
+				int intRows = 0;
+				string sLevel = "";
 				if (Global.lstCBUSetItem != null)
 				{
 					for (int i = Global.lstCBUSetItem.Count - 1; i >= 0; i--)
@@ -1218,13 +1218,13 @@ namespace rClient
 						{
 							if (Global.intDBType == 0)
 							{
-								text = "SELECT * FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID;
+								sSQL = "SELECT * FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID;
 							}
 							else
 							{
-								text = "SELECT * FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "'";
+								sSQL = "SELECT * FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "'";
 							}
-							dataTable = dBModule.get_Data(text);
+							dataTable = dBModule.get_Data(sSQL);
 							if (dataTable != null && dataTable.Rows.Count > 0)
 							{
 								if (Global.lstCBUSetItem[i].Status == 0)
@@ -1233,7 +1233,7 @@ namespace rClient
 									{
 										if (Global.intDBType == 0)
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"UPDATE BackupSet SET [Status] =",
 												Global.lstCBUSetItem[i].Status,
@@ -1243,7 +1243,7 @@ namespace rClient
 										}
 										else
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"UPDATE BackupSet SET [Status] =",
 												Global.lstCBUSetItem[i].Status,
@@ -1252,19 +1252,19 @@ namespace rClient
 												"'"
 											});
 										}
-										num = dBModule.update_Data(text);
+										intRows = dBModule.update_Data(sSQL);
 									}
 									else
 									{
 										if (Global.intDBType == 0)
 										{
-											text = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath <> 'USER_TYPE'";
+											sSQL = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath <> 'USER_TYPE'";
 										}
 										else
 										{
-											text = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath <> 'USER_TYPE'";
+											sSQL = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath <> 'USER_TYPE'";
 										}
-										num = dBModule.update_Data(text);
+										intRows = dBModule.update_Data(sSQL);
 									}
 								}
 								else
@@ -1273,7 +1273,7 @@ namespace rClient
 									{
 										if (Global.intDBType == 0)
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 												lngID,
@@ -1286,7 +1286,7 @@ namespace rClient
 										}
 										else
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 												lngID,
@@ -1297,43 +1297,42 @@ namespace rClient
 												"'));"
 											});
 										}
-										dataTable2 = dBModule.get_Data(text);
+										dataTable2 = dBModule.get_Data(sSQL);
 										if (dataTable2 != null && dataTable2.Rows.Count > 0)
 										{
-											int num2 = 0;
+											int intRow = 0;
 											while (true)
 											{
-												int num3 = num2;
-												if (num3 >= dataTable2.Rows.Count)
+												if (intRow >= dataTable2.Rows.Count)
 												{
 													break;
 												}
-												text2 = Global.lstCBUSetItem[i].Filename;
+												sLevel = Global.lstCBUSetItem[i].Filename;
 												do
 												{
-													if (Operators.CompareString(text2, dataTable2.Rows[num2]["FileName"].ToString(), false) == 0)
+													if (Operators.CompareString(sLevel, dataTable2.Rows[intRow]["FileName"].ToString(), false) == 0)
 													{
 														if (!Global.Exch2010)
 														{
 															if (Global.intDBType == 0)
 															{
-																text = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
+																sSQL = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
 															}
 															else
 															{
-																text = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
+																sSQL = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
 															}
-															num = dBModule.update_Data(text);
+															intRows = dBModule.update_Data(sSQL);
 														}
 													}
-													text2 = Common.GetParents(1, text2);
-													if (text2.Length < Global.ExchTempFolder.Length)
+													sLevel = Common.GetParents(1, sLevel);
+													if (sLevel.Length < Global.ExchTempFolder.Length)
 													{
 														break;
 													}
 												}
-												while (Operators.CompareString(text2, Global.ExchTempFolder, false) != 0);
-												num2++;
+												while (Operators.CompareString(sLevel, Global.ExchTempFolder, false) != 0);
+												intRow++;
 											}
 										}
 									}
@@ -1343,7 +1342,7 @@ namespace rClient
 										{
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													Global.lstCBUSetItem[i].Status,
@@ -1353,7 +1352,7 @@ namespace rClient
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													Global.lstCBUSetItem[i].Status,
@@ -1362,7 +1361,7 @@ namespace rClient
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
 									if (Operators.CompareString(Global.lstCBUSetItem[i].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[i].FileExt, ".vhd", false) != 0)
@@ -1371,7 +1370,7 @@ namespace rClient
 										{
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													Global.lstCBUSetItem[i].Status,
@@ -1381,7 +1380,7 @@ namespace rClient
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													Global.lstCBUSetItem[i].Status,
@@ -1390,60 +1389,60 @@ namespace rClient
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
 									if (Operators.CompareString(Global.lstCBUSetItem[i].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[i].FileExt, ".vhd", false) != 0)
 									{
-										string a = "";
+										string sFlatPath = "";
 										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[i].Status.ToString(), false) != 0)
 										{
 											int status = Global.lstCBUSetItem[i].Status;
-											string text3;
+											string sNTFSFileName;
 											if (status == 5)
 											{
 												if (Operators.CompareString(dataTable.Rows[0]["FileName"].ToString(), "", false) != 0)
 												{
-													a = Common.AppendBS(dataTable.Rows[0]["FilePath"].ToString()) + dataTable.Rows[0]["FileName"].ToString();
+													sFlatPath = Common.AppendBS(dataTable.Rows[0]["FilePath"].ToString()) + dataTable.Rows[0]["FileName"].ToString();
 												}
 												else
 												{
-													a = dataTable.Rows[0]["FilePath"].ToString();
+													sFlatPath = dataTable.Rows[0]["FilePath"].ToString();
 												}
-												a = a.Replace("\\", "_");
-												a = a.Replace(":", "@");
-												text3 = "p@" + a + ".txt";
+												sFlatPath = sFlatPath.Replace("\\", "_");
+												sFlatPath = sFlatPath.Replace(":", "@");
+												sNTFSFileName = "p@" + sFlatPath + ".txt";
 											}
 											else
 											{
-												text3 = "";
+												sNTFSFileName = "";
 											}
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													status,
 													", NTFSFileName = '",
-													Common.ReplaceSingleQuote(text3),
+													Common.ReplaceSingleQuote(sNTFSFileName),
 													"' WHERE ID = ",
 													Global.lstCBUSetItem[i].RcdID
 												});
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													status,
 													", NTFSFileName = N'",
-													Common.ReplaceSingleQuote(text3),
+													Common.ReplaceSingleQuote(sNTFSFileName),
 													"' WHERE ID = '",
 													Global.lstCBUSetItem[i].RcdID,
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
 								}
@@ -1455,18 +1454,18 @@ namespace rClient
 							{
 								if (Global.intDBType == 0)
 								{
-									text = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = '" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filename) + "'));";
+									sSQL = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = '" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filename) + "'));";
 								}
 								else
 								{
-									text = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = N'" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filename) + "'));";
+									sSQL = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = N'" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filename) + "'));";
 								}
-								dataTable2 = dBModule.get_Data(text);
+								dataTable2 = dBModule.get_Data(sSQL);
 								if (dataTable2 != null && dataTable2.Rows.Count > 0)
 								{
 									if (Global.intDBType == 0)
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"UPDATE BackupSet SET [Status] = ",
 											Global.lstCBUSetItem[i].Status,
@@ -1481,7 +1480,7 @@ namespace rClient
 									}
 									else
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"UPDATE BackupSet SET [Status] = ",
 											Global.lstCBUSetItem[i].Status,
@@ -1494,14 +1493,14 @@ namespace rClient
 											"'"
 										});
 									}
-									num = dBModule.update_Data(text);
+									intRows = dBModule.update_Data(sSQL);
 								}
 							}
 							else
 							{
 								if (Operators.CompareString(Global.lstCBUSetItem[i].Filepath, "ADDED_PLUGINS", false) == 0 && Operators.CompareString(Global.lstCBUSetItem[i].FileExt, ".rbexag", false) == 0)
 								{
-									text = string.Concat(new object[]
+									sSQL = string.Concat(new object[]
 									{
 										"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 										lngID,
@@ -1509,102 +1508,101 @@ namespace rClient
 										Global.lstCBUSetItem[i].FileExt,
 										"'));"
 									});
-									dataTable2 = dBModule.get_Data(text);
+									dataTable2 = dBModule.get_Data(sSQL);
 									if (dataTable2 != null && dataTable2.Rows.Count > 0)
 									{
-										int num4 = 0;
+										int intRow = 0;
 										while (true)
 										{
-											int num3 = num4;
-											if (num3 >= dataTable2.Rows.Count)
+											if (intRow >= dataTable2.Rows.Count)
 											{
 												break;
 											}
-											text2 = Global.lstCBUSetItem[i].Filename;
+											sLevel = Global.lstCBUSetItem[i].Filename;
 											do
 											{
-												if (Operators.CompareString(text2, dataTable2.Rows[num4]["FileName"].ToString(), false) == 0)
+												if (Operators.CompareString(sLevel, dataTable2.Rows[intRow]["FileName"].ToString(), false) == 0)
 												{
 													if (!Global.Exch2010)
 													{
 														if (Global.intDBType == 0)
 														{
-															text = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
+															sSQL = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[i].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
 														}
 														else
 														{
-															text = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
+															sSQL = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[i].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
 														}
-														num = dBModule.update_Data(text);
+														intRows = dBModule.update_Data(sSQL);
 													}
 												}
-												text2 = Common.GetParents(1, text2);
-												if (text2.Length < Global.ExchTempFolder.Length)
+												sLevel = Common.GetParents(1, sLevel);
+												if (sLevel.Length < Global.ExchTempFolder.Length)
 												{
 													break;
 												}
 											}
-											while (Operators.CompareString(text2, Global.ExchTempFolder, false) != 0);
-											num4++;
+											while (Operators.CompareString(sLevel, Global.ExchTempFolder, false) != 0);
+											intRow++;
 										}
 									}
 								}
-								string text4 = "";
-								string text5 = "";
-								string text6 = "";
-								string text7 = "";
+								string sFileName = "";
+								string sFileExt = "";
+								string sNTFSFileName = "";
+								string sFlatPath = "";
 								if (Global.lstCBUSetItem[i].BackupType == 1 || Global.lstCBUSetItem[i].BackupType == 2)
 								{
-									text4 = Global.lstCBUSetItem[i].Filename;
+									sFileName = Global.lstCBUSetItem[i].Filename;
 								}
 								else
 								{
-									text4 = Common.FileNameOnly(Global.lstCBUSetItem[i].Filename);
+									sFileName = Common.FileNameOnly(Global.lstCBUSetItem[i].Filename);
 								}
 								if (Global.lstCBUSetItem[i].FileExt.Length > 255)
 								{
-									text5 = Global.lstCBUSetItem[i].FileExt.Substring(0, 239) + "{truncated}";
+									sFileExt = Global.lstCBUSetItem[i].FileExt.Substring(0, 239) + "{truncated}";
 								}
 								else
 								{
-									text5 = Global.lstCBUSetItem[i].FileExt;
+									sFileExt = Global.lstCBUSetItem[i].FileExt;
 								}
 								if (Global.lstCBUSetItem[i].Status == 5)
 								{
-									if (Operators.CompareString(text4, "", false) != 0)
+									if (Operators.CompareString(sFileName, "", false) != 0)
 									{
-										text7 = Common.AppendBS(Global.lstCBUSetItem[i].Filepath) + text4;
+										sFlatPath = Common.AppendBS(Global.lstCBUSetItem[i].Filepath) + sFileName;
 									}
 									else
 									{
-										text7 = Global.lstCBUSetItem[i].Filepath;
+										sFlatPath = Global.lstCBUSetItem[i].Filepath;
 									}
-									text7 = text7.Replace("\\", "_");
-									text7 = text7.Replace(":", "@");
-									text6 = "p@" + text7 + ".txt";
+									sFlatPath = sFlatPath.Replace("\\", "_");
+									sFlatPath = sFlatPath.Replace(":", "@");
+									sNTFSFileName = "p@" + sFlatPath + ".txt";
 								}
 								else
 								{
-									text6 = "";
+									sNTFSFileName = "";
 								}
 								if (Global.intDBType == 0)
 								{
-									text = string.Concat(new object[]
+									sSQL = string.Concat(new object[]
 									{
 										"Insert Into [BackupSet] ([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status], [NTFSFileName], [Permanent], [Temp_Status]) Values (",
 										lngID,
 										", '",
 										Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filepath),
 										"', '",
-										Common.ReplaceSingleQuote(text4),
+										Common.ReplaceSingleQuote(sFileName),
 										"', '",
-										Common.ReplaceSingleQuote(text5),
+										Common.ReplaceSingleQuote(sFileExt),
 										"', ",
 										Global.lstCBUSetItem[i].BackupType,
 										", ",
 										Global.lstCBUSetItem[i].Status,
 										", '",
-										Common.ReplaceSingleQuote(text6),
+										Common.ReplaceSingleQuote(sNTFSFileName),
 										"', 'Y', ",
 										Global.lstCBUSetItem[i].Status,
 										")"
@@ -1612,32 +1610,32 @@ namespace rClient
 								}
 								else
 								{
-									text = string.Concat(new object[]
+									sSQL = string.Concat(new object[]
 									{
 										"Insert Into [BackupSet] ([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status], [NTFSFileName], [Permanent], [Temp_Status]) Values (",
 										lngID,
 										", N'",
 										Common.ReplaceSingleQuote(Global.lstCBUSetItem[i].Filepath),
 										"', N'",
-										Common.ReplaceSingleQuote(text4),
+										Common.ReplaceSingleQuote(sFileName),
 										"', '",
-										Common.ReplaceSingleQuote(text5),
+										Common.ReplaceSingleQuote(sFileExt),
 										"', ",
 										Global.lstCBUSetItem[i].BackupType,
 										", ",
 										Global.lstCBUSetItem[i].Status,
 										", N'",
-										Common.ReplaceSingleQuote(text6),
+										Common.ReplaceSingleQuote(sNTFSFileName),
 										"', 'Y', ",
 										Global.lstCBUSetItem[i].Status,
 										")"
 									});
 								}
-								num = dBModule.update_Data(text);
+								intRows = dBModule.update_Data(sSQL);
 								int rcdID = 0;
 								string scalarValue = "";
-								text = "Select max(ID) As [mxid] FROM [BackupSet]";
-								scalarValue = dBModule.get_Scalar(text);
+								sSQL = "Select max(ID) As [mxid] FROM [BackupSet]";
+								scalarValue = dBModule.get_Scalar(sSQL);
 								try
 								{
 									rcdID = Convert.ToInt32(scalarValue);
@@ -1668,11 +1666,11 @@ namespace rClient
 			DBModule dBModule = new DBModule();
 			try
 			{
-				string text = "";
+				string sSQL = "";
 				DataTable dataTable = new DataTable();
 				DataTable dataTable2 = new DataTable();
-				int num = 0;
-				string text2 = "";
+				int intRows = 0;
+				string sLevel = "";
 				if (Global.LOG_LEVEL >= 2)
 				{
 					CBUSet.ListEntries();
@@ -1682,69 +1680,69 @@ namespace rClient
 					// The list is walked backwards because the .rbexag branch below may remove the
 					// current entry. Counting down leaves the indices still to be visited
 					// unchanged.
-					for (int num2 = Global.lstCBUSetItem.Count - 1; num2 >= 0; num2--)
+					for (int intItem = Global.lstCBUSetItem.Count - 1; intItem >= 0; intItem--)
 					{
 						bool bSkip = false;
-						if (Global.lstCBUSetItem[num2].RcdID != 0)
+						if (Global.lstCBUSetItem[intItem].RcdID != 0)
 						{
 							// intDBType 0 takes numeric IDs and plain literals; the other types
 							// quote the ID and use N'' Unicode literals.
 							if (Global.intDBType == 0)
 							{
-								text = "SELECT * FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[num2].RcdID;
+								sSQL = "SELECT * FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[intItem].RcdID;
 							}
 							else
 							{
-								text = "SELECT * FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[num2].RcdID + "'";
+								sSQL = "SELECT * FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[intItem].RcdID + "'";
 							}
-							dataTable = dBModule.get_Data(text);
+							dataTable = dBModule.get_Data(sSQL);
 							if (dataTable != null && dataTable.Rows.Count > 0)
 							{
 								// Status 0 keeps a USER_TYPE row and only zeroes its status, so
 								// the type definition survives; any other row is deleted.
-								if (Global.lstCBUSetItem[num2].Status == 0)
+								if (Global.lstCBUSetItem[intItem].Status == 0)
 								{
 									if (Operators.CompareString(dataTable.Rows[0]["FilePath"].ToString(), "USER_TYPE", false) == 0)
 									{
 										if (Global.intDBType == 0)
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"UPDATE BackupSet SET [Status] =",
-												Global.lstCBUSetItem[num2].Status,
+												Global.lstCBUSetItem[intItem].Status,
 												" WHERE ID = ",
-												Global.lstCBUSetItem[num2].RcdID
+												Global.lstCBUSetItem[intItem].RcdID
 											});
 										}
 										else
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"UPDATE BackupSet SET [Status] =",
-												Global.lstCBUSetItem[num2].Status,
+												Global.lstCBUSetItem[intItem].Status,
 												" WHERE ID = '",
-												Global.lstCBUSetItem[num2].RcdID,
+												Global.lstCBUSetItem[intItem].RcdID,
 												"'"
 											});
 										}
-										num = dBModule.update_Data(text);
+										intRows = dBModule.update_Data(sSQL);
 									}
 									else
 									{
 										if (Global.intDBType == 0)
 										{
-											text = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[num2].RcdID + " AND FilePath <> 'USER_TYPE'";
+											sSQL = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[intItem].RcdID + " AND FilePath <> 'USER_TYPE'";
 										}
 										else
 										{
-											text = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[num2].RcdID + "' AND FilePath <> 'USER_TYPE'";
+											sSQL = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[intItem].RcdID + "' AND FilePath <> 'USER_TYPE'";
 										}
-										num = dBModule.update_Data(text);
+										intRows = dBModule.update_Data(sSQL);
 										// RcdID goes back to 0 only when the delete hit a row, so
 										// selecting the item again later inserts a fresh row.
-										if (num != 0)
+										if (intRows != 0)
 										{
-											Global.lstCBUSetItem[num2].RcdID = 0;
+											Global.lstCBUSetItem[intItem].RcdID = 0;
 										}
 									}
 								}
@@ -1756,66 +1754,66 @@ namespace rClient
 									// redundant. It is then deleted and dropped from the list,
 									// unless Global.Exch2010 is set. Either way, bSkip stops every
 									// further write for the entry.
-									if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "ADDED_PLUGINS", false) == 0 && Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbexag", false) == 0)
+									if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "ADDED_PLUGINS", false) == 0 && Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbexag", false) == 0)
 									{
 										if (Global.intDBType == 0)
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 												lngID,
 												") AND ((Backupset.FileExt) = '",
-												Global.lstCBUSetItem[num2].FileExt,
+												Global.lstCBUSetItem[intItem].FileExt,
 												"') AND ((Backupset.FileName) <> '",
-												Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
+												Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename),
 												"'));"
 											});
 										}
 										else
 										{
-											text = string.Concat(new object[]
+											sSQL = string.Concat(new object[]
 											{
 												"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 												lngID,
 												") AND ((Backupset.FileExt) = '",
-												Global.lstCBUSetItem[num2].FileExt,
+												Global.lstCBUSetItem[intItem].FileExt,
 												"') AND ((Backupset.FileName) <> N'",
-												Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
+												Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename),
 												"'));"
 											});
 										}
-										dataTable2 = dBModule.get_Data(text);
+										dataTable2 = dBModule.get_Data(sSQL);
 										if (dataTable2 != null && dataTable2.Rows.Count > 0)
 										{
 											for (int i = 0; i < dataTable2.Rows.Count && !bSkip; i++)
 											{
-												text2 = Global.lstCBUSetItem[num2].Filename;
+												sLevel = Global.lstCBUSetItem[intItem].Filename;
 												// The walk goes up with UpOneLevel. It stops on
 												// reaching Global.ExchTempFolder, which is itself
 												// never compared, or once the path is shorter than
 												// that folder.
-												while (text2 != Global.ExchTempFolder)
+												while (sLevel != Global.ExchTempFolder)
 												{
-													if (Operators.CompareString(text2, dataTable2.Rows[i]["FileName"].ToString(), false) == 0)
+													if (Operators.CompareString(sLevel, dataTable2.Rows[i]["FileName"].ToString(), false) == 0)
 													{
 														if (!Global.Exch2010)
 														{
 															if (Global.intDBType == 0)
 															{
-																text = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[num2].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
+																sSQL = "DELETE FROM BackupSet WHERE ID = " + Global.lstCBUSetItem[intItem].RcdID + " AND FilePath = 'ADDED_PLUGINS'";
 															}
 															else
 															{
-																text = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[num2].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
+																sSQL = "DELETE FROM BackupSet WHERE ID = '" + Global.lstCBUSetItem[intItem].RcdID + "' AND FilePath = 'ADDED_PLUGINS'";
 															}
-															num = dBModule.update_Data(text);
-															Global.lstCBUSetItem.Remove(Global.lstCBUSetItem[num2]);
+															intRows = dBModule.update_Data(sSQL);
+															Global.lstCBUSetItem.Remove(Global.lstCBUSetItem[intItem]);
 														}
 														bSkip = true;
 														break;
 													}
-													text2 = Common.UpOneLevel(text2);
-													if (text2.Length < Global.ExchTempFolder.Length)
+													sLevel = Common.UpOneLevel(sLevel);
+													if (sLevel.Length < Global.ExchTempFolder.Length)
 													{
 														break;
 													}
@@ -1828,168 +1826,168 @@ namespace rClient
 										continue;
 									}
 									// These plug-in extensions only ever get their status updated.
-									if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "ADDED_PLUGINS", false) == 0 && (Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbsql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".pgsql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".mysql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbss", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbad", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbexvss", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbadvss", false) == 0))
+									if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "ADDED_PLUGINS", false) == 0 && (Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbsql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".pgsql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".mysql", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbss", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbad", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbexvss", false) == 0 || Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbadvss", false) == 0))
 									{
-										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[num2].Status.ToString(), false) != 0)
+										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[intItem].Status.ToString(), false) != 0)
 										{
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
-													Global.lstCBUSetItem[num2].Status,
+													Global.lstCBUSetItem[intItem].Status,
 													" WHERE ID = ",
-													Global.lstCBUSetItem[num2].RcdID
+													Global.lstCBUSetItem[intItem].RcdID
 												});
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
-													Global.lstCBUSetItem[num2].Status,
+													Global.lstCBUSetItem[intItem].Status,
 													" WHERE ID = '",
-													Global.lstCBUSetItem[num2].RcdID,
+													Global.lstCBUSetItem[intItem].RcdID,
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
 									// Other plug-ins and .vhd entries are not written here at all.
-									if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".vhd", false) != 0)
+									if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".vhd", false) != 0)
 									{
-										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[num2].Status.ToString(), false) != 0)
+										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[intItem].Status.ToString(), false) != 0)
 										{
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
-													Global.lstCBUSetItem[num2].Status,
+													Global.lstCBUSetItem[intItem].Status,
 													" WHERE ID = ",
-													Global.lstCBUSetItem[num2].RcdID
+													Global.lstCBUSetItem[intItem].RcdID
 												});
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
-													Global.lstCBUSetItem[num2].Status,
+													Global.lstCBUSetItem[intItem].Status,
 													" WHERE ID = '",
-													Global.lstCBUSetItem[num2].RcdID,
+													Global.lstCBUSetItem[intItem].RcdID,
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
-									if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".vhd", false) != 0)
+									if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "ADDED_PLUGINS", false) != 0 && Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".vhd", false) != 0)
 									{
-										string text3 = "";
-										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[num2].Status.ToString(), false) != 0)
+										string sFlatPath = "";
+										if (Operators.CompareString(dataTable.Rows[0]["Status"].ToString(), Global.lstCBUSetItem[intItem].Status.ToString(), false) != 0)
 										{
-											int status = Global.lstCBUSetItem[num2].Status;
-											string text4;
+											int status = Global.lstCBUSetItem[intItem].Status;
+											string sNTFSFileName;
 											if (status == 5)
 											{
 												if (Operators.CompareString(dataTable.Rows[0]["FileName"].ToString(), "", false) != 0)
 												{
-													text3 = Common.AppendBS(dataTable.Rows[0]["FilePath"].ToString()) + dataTable.Rows[0]["FileName"].ToString();
+													sFlatPath = Common.AppendBS(dataTable.Rows[0]["FilePath"].ToString()) + dataTable.Rows[0]["FileName"].ToString();
 												}
 												else
 												{
-													text3 = dataTable.Rows[0]["FilePath"].ToString();
+													sFlatPath = dataTable.Rows[0]["FilePath"].ToString();
 												}
-												text3 = text3.Replace("\\", "_");
-												text3 = text3.Replace(":", "@");
-												text4 = "p@" + text3 + ".txt";
+												sFlatPath = sFlatPath.Replace("\\", "_");
+												sFlatPath = sFlatPath.Replace(":", "@");
+												sNTFSFileName = "p@" + sFlatPath + ".txt";
 											}
 											else
 											{
-												text4 = "";
+												sNTFSFileName = "";
 											}
 											if (Global.intDBType == 0)
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													status,
 													", NTFSFileName = '",
-													Common.ReplaceSingleQuote(text4),
+													Common.ReplaceSingleQuote(sNTFSFileName),
 													"' WHERE ID = ",
-													Global.lstCBUSetItem[num2].RcdID
+													Global.lstCBUSetItem[intItem].RcdID
 												});
 											}
 											else
 											{
-												text = string.Concat(new object[]
+												sSQL = string.Concat(new object[]
 												{
 													"UPDATE BackupSet SET [Status] = ",
 													status,
 													", NTFSFileName = N'",
-													Common.ReplaceSingleQuote(text4),
+													Common.ReplaceSingleQuote(sNTFSFileName),
 													"' WHERE ID = '",
-													Global.lstCBUSetItem[num2].RcdID,
+													Global.lstCBUSetItem[intItem].RcdID,
 													"'"
 												});
 											}
-											num = dBModule.update_Data(text);
+											intRows = dBModule.update_Data(sSQL);
 										}
 									}
 								}
 							}
 						}
-						else if (Global.lstCBUSetItem[num2].Status != 0)
+						else if (Global.lstCBUSetItem[intItem].Status != 0)
 						{
 							// A USER_TYPE entry is never inserted here. A row is only updated, and
 							// only when one with that type name exists; Status and Temp_Status
 							// both take the new value.
-							if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "USER_TYPE", false) == 0)
+							if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "USER_TYPE", false) == 0)
 							{
 								if (Global.intDBType == 0)
 								{
-									text = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = '" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename) + "'));";
+									sSQL = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = '" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename) + "'));";
 								}
 								else
 								{
-									text = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = N'" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename) + "'));";
+									sSQL = "SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'USER_TYPE') AND ((Backupset.FileName) = N'" + Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename) + "'));";
 								}
-								dataTable2 = dBModule.get_Data(text);
+								dataTable2 = dBModule.get_Data(sSQL);
 								if (dataTable2 != null && dataTable2.Rows.Count > 0)
 								{
 									if (Global.intDBType == 0)
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"UPDATE BackupSet SET [Status] = ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											", Temp_Status=",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											" WHERE Backupset.ID = ",
 											dataTable2.Rows[0]["ID"],
 											" And Backupset.FilePath = 'USER_TYPE' And Backupset.FileName = '",
-											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
+											Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename),
 											"'"
 										});
 									}
 									else
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"UPDATE BackupSet SET [Status] = ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											", Temp_Status=",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											" WHERE Backupset.ID = '",
 											dataTable2.Rows[0]["ID"],
 											"' And Backupset.FilePath = 'USER_TYPE' And Backupset.FileName = N'",
-											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filename),
+											Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filename),
 											"'"
 										});
 									}
-									num = dBModule.update_Data(text);
+									intRows = dBModule.update_Data(sSQL);
 								}
 							}
 							else
@@ -1997,31 +1995,31 @@ namespace rClient
 								// A new .rbexag item is skipped when a stored row of the set with
 								// the same extension holds its Filename, or any ancestor level
 								// above Global.ExchTempFolder.
-								if (Operators.CompareString(Global.lstCBUSetItem[num2].Filepath, "ADDED_PLUGINS", false) == 0 && Operators.CompareString(Global.lstCBUSetItem[num2].FileExt, ".rbexag", false) == 0)
+								if (Operators.CompareString(Global.lstCBUSetItem[intItem].Filepath, "ADDED_PLUGINS", false) == 0 && Operators.CompareString(Global.lstCBUSetItem[intItem].FileExt, ".rbexag", false) == 0)
 								{
-									text = string.Concat(new object[]
+									sSQL = string.Concat(new object[]
 									{
 										"SELECT Backupset.ID, Backupset.SetNameID, Backupset.FileName, Backupset.FileExt, Backupset.Status, Backupset.Temp_Status From Backupset WHERE (((Backupset.FilePath) = 'ADDED_PLUGINS') AND ((Backupset.SetNameID) = ",
 										lngID,
 										") AND ((Backupset.FileExt) = '",
-										Global.lstCBUSetItem[num2].FileExt,
+										Global.lstCBUSetItem[intItem].FileExt,
 										"'));"
 									});
-									dataTable2 = dBModule.get_Data(text);
+									dataTable2 = dBModule.get_Data(sSQL);
 									if (dataTable2 != null && dataTable2.Rows.Count > 0)
 									{
 										for (int j = 0; j < dataTable2.Rows.Count && !bSkip; j++)
 										{
-											text2 = Global.lstCBUSetItem[num2].Filename;
-											while (text2 != Global.ExchTempFolder)
+											sLevel = Global.lstCBUSetItem[intItem].Filename;
+											while (sLevel != Global.ExchTempFolder)
 											{
-												if (Operators.CompareString(text2, dataTable2.Rows[j]["FileName"].ToString(), false) == 0)
+												if (Operators.CompareString(sLevel, dataTable2.Rows[j]["FileName"].ToString(), false) == 0)
 												{
 													bSkip = true;
 													break;
 												}
-												text2 = Common.UpOneLevel(text2);
-												if (text2.Length < Global.ExchTempFolder.Length)
+												sLevel = Common.UpOneLevel(sLevel);
+												if (sLevel.Length < Global.ExchTempFolder.Length)
 												{
 													break;
 												}
@@ -2033,106 +2031,106 @@ namespace rClient
 								{
 									continue;
 								}
-								string text5 = "";
-								string text6 = "";
-								string text7 = "";
-								string text8 = "";
+								string sFileName = "";
+								string sFileExt = "";
+								string sNTFSFileName = "";
+								string sFlatPath = "";
 								// Types 1 and 2 store Filename as it is; other types store what
 								// Common.FileNameOnly returns.
-								if (Global.lstCBUSetItem[num2].BackupType == 1 || Global.lstCBUSetItem[num2].BackupType == 2)
+								if (Global.lstCBUSetItem[intItem].BackupType == 1 || Global.lstCBUSetItem[intItem].BackupType == 2)
 								{
-									text5 = Global.lstCBUSetItem[num2].Filename;
+									sFileName = Global.lstCBUSetItem[intItem].Filename;
 								}
 								else
 								{
-									text5 = Common.FileNameOnly(Global.lstCBUSetItem[num2].Filename);
+									sFileName = Common.FileNameOnly(Global.lstCBUSetItem[intItem].Filename);
 								}
 								// An extension list over 255 characters is cut to 239 and marked.
 								// The result is 250 characters: 239 plus the 11 of "{truncated}".
-								if (Global.lstCBUSetItem[num2].FileExt.Length > 255)
+								if (Global.lstCBUSetItem[intItem].FileExt.Length > 255)
 								{
-									text6 = Global.lstCBUSetItem[num2].FileExt.Substring(0, 239) + "{truncated}";
+									sFileExt = Global.lstCBUSetItem[intItem].FileExt.Substring(0, 239) + "{truncated}";
 								}
 								else
 								{
-									text6 = Global.lstCBUSetItem[num2].FileExt;
+									sFileExt = Global.lstCBUSetItem[intItem].FileExt;
 								}
-								if (Global.lstCBUSetItem[num2].Status == 5)
+								if (Global.lstCBUSetItem[intItem].Status == 5)
 								{
-									if (Operators.CompareString(text5, "", false) != 0)
+									if (Operators.CompareString(sFileName, "", false) != 0)
 									{
-										text8 = Common.AppendBS(Global.lstCBUSetItem[num2].Filepath) + text5;
+										sFlatPath = Common.AppendBS(Global.lstCBUSetItem[intItem].Filepath) + sFileName;
 									}
 									else
 									{
-										text8 = Global.lstCBUSetItem[num2].Filepath;
+										sFlatPath = Global.lstCBUSetItem[intItem].Filepath;
 									}
-									text8 = text8.Replace("\\", "_");
-									text8 = text8.Replace(":", "@");
-									text7 = "p@" + text8 + ".txt";
+									sFlatPath = sFlatPath.Replace("\\", "_");
+									sFlatPath = sFlatPath.Replace(":", "@");
+									sNTFSFileName = "p@" + sFlatPath + ".txt";
 								}
 								else
 								{
-									text7 = "";
+									sNTFSFileName = "";
 								}
 								// With Global.EInclude set, nothing is inserted and RcdID stays 0.
 								if (!Global.EInclude)
 								{
 									if (Global.intDBType == 0)
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"Insert Into [BackupSet] ([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status], [NTFSFileName], [Permanent], [Temp_Status]) Values (",
 											lngID,
 											", '",
-											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filepath),
+											Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filepath),
 											"', '",
-											Common.ReplaceSingleQuote(text5),
+											Common.ReplaceSingleQuote(sFileName),
 											"', '",
-											Common.ReplaceSingleQuote(text6),
+											Common.ReplaceSingleQuote(sFileExt),
 											"', ",
-											Global.lstCBUSetItem[num2].BackupType,
+											Global.lstCBUSetItem[intItem].BackupType,
 											", ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											", '",
-											Common.ReplaceSingleQuote(text7),
+											Common.ReplaceSingleQuote(sNTFSFileName),
 											"', 'Y', ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											")"
 										});
 									}
 									else
 									{
-										text = string.Concat(new object[]
+										sSQL = string.Concat(new object[]
 										{
 											"Insert Into [BackupSet] ([SetNameID], [FilePath], [FileName], [FileExt], [Type], [Status], [NTFSFileName], [Permanent], [Temp_Status]) Values (",
 											lngID,
 											", N'",
-											Common.ReplaceSingleQuote(Global.lstCBUSetItem[num2].Filepath),
+											Common.ReplaceSingleQuote(Global.lstCBUSetItem[intItem].Filepath),
 											"', N'",
-											Common.ReplaceSingleQuote(text5),
+											Common.ReplaceSingleQuote(sFileName),
 											"', '",
-											Common.ReplaceSingleQuote(text6),
+											Common.ReplaceSingleQuote(sFileExt),
 											"', ",
-											Global.lstCBUSetItem[num2].BackupType,
+											Global.lstCBUSetItem[intItem].BackupType,
 											", ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											", N'",
-											Common.ReplaceSingleQuote(text7),
+											Common.ReplaceSingleQuote(sNTFSFileName),
 											"', 'Y', ",
-											Global.lstCBUSetItem[num2].Status,
+											Global.lstCBUSetItem[intItem].Status,
 											")"
 										});
 									}
-									num = dBModule.update_Data(text);
+									intRows = dBModule.update_Data(sSQL);
 									int rcdID = 0;
 									string scalarValue = "";
 									// RcdID is taken as the highest ID in the whole table. It
 									// matches this row only if no other insert ran in between. If
 									// the value cannot be parsed, RcdID stays 0 and the next save
 									// inserts the entry again.
-									text = "Select max(ID) As [mxid] FROM [BackupSet]";
-									scalarValue = dBModule.get_Scalar(text);
+									sSQL = "Select max(ID) As [mxid] FROM [BackupSet]";
+									scalarValue = dBModule.get_Scalar(sSQL);
 									try
 									{
 										rcdID = Convert.ToInt32(scalarValue);
@@ -2140,7 +2138,7 @@ namespace rClient
 									catch
 									{
 									}
-									Global.lstCBUSetItem[num2].RcdID = rcdID;
+									Global.lstCBUSetItem[intItem].RcdID = rcdID;
 								}
 							}
 						}
