@@ -17,10 +17,10 @@ namespace ZalroVel
 		{
 			DataSet dataSet = new DataSet();
 			DataTable item = null;
-			int num = 0;
-			int num1 = 0;
-			// Two retry counters span the whole call. num counts "placed in a state by user"
-			// errors, which drop and reopen the connection. num1 counts "currently locked" errors,
+			int iStateRetry = 0;
+			int iLockRetry = 0;
+			// Two retry counters span the whole call. iStateRetry counts "placed in a state by user"
+			// errors, which drop and reopen the connection. iLockRetry counts "currently locked" errors,
 			// which retry on the same open connection. Each is capped by MDB_RETRY_COUNT, so one
 			// call sleeps at most 2 × MDB_RETRY_COUNT times. With a count of 3 and a delay of 500
 			// ms, that is 6 × 500 = 3000 ms before giving up.
@@ -48,14 +48,14 @@ namespace ZalroVel
 								{
 									// Once retries are used up, the error goes to the backup log
 									// and is then handled like any other failure below.
-									if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+									if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(DB)) - ", exception.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 									}
 									else
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num++;
+										iStateRetry++;
 										// Setting bReconnect and leaving the inner loop lets the
 										// using block dispose this connection before the outer
 										// loop opens a fresh one.
@@ -65,10 +65,10 @@ namespace ZalroVel
 								}
 								if (exception.Message.ToString().ToLower().Contains("could not update; currently locked"))
 								{
-									if (num1 < frmBackupProgress.MDB_RETRY_COUNT)
+									if (iLockRetry < frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num1++;
+										iLockRetry++;
 										continue;
 									}
 									else
@@ -101,24 +101,24 @@ namespace ZalroVel
 							{
 								if (exception3.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 								{
-									if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+									if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(DB)) - ", exception3.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 									}
 									else
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num++;
+										iStateRetry++;
 										bReconnect = true;
 										break;
 									}
 								}
 								if (exception3.Message.ToString().ToLower().Contains("could not update; currently locked"))
 								{
-									if (num1 < frmBackupProgress.MDB_RETRY_COUNT)
+									if (iLockRetry < frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num1++;
+										iLockRetry++;
 										continue;
 									}
 									else
@@ -144,24 +144,24 @@ namespace ZalroVel
 							{
 								if (exception2.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 								{
-									if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+									if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(DB)) - ", exception2.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 									}
 									else
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num++;
+										iStateRetry++;
 										bReconnect = true;
 										break;
 									}
 								}
 								if (exception2.Message.ToString().ToLower().Contains("could not update; currently locked"))
 								{
-									if (num1 < frmBackupProgress.MDB_RETRY_COUNT)
+									if (iLockRetry < frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num1++;
+										iLockRetry++;
 										continue;
 									}
 									else
@@ -192,14 +192,14 @@ namespace ZalroVel
 					{
 						if (exception4.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 						{
-							if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+							if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 							{
 								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(DB)) - ", exception4.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 							}
 							else
 							{
 								Thread.Sleep(frmBackupProgress.MDB_DELAY);
-								num++;
+								iStateRetry++;
 								continue;
 							}
 						}
@@ -305,9 +305,9 @@ namespace ZalroVel
 		/// </summary>
 		private bool InsertCatalogforPerpBatch_MDB(string sConnString)
 		{
-			bool flag;
-			int num = 0;
-			int num1 = 0;
+			bool bRet;
+			int iStateRetry = 0;
+			int iLockRetry = 0;
 			while (true)
 			{
 				bool bReconnect = false;
@@ -320,10 +320,10 @@ namespace ZalroVel
 						// The batch is read inside the retry loop, so a reconnect reads it again
 						// and restarts the inserts at the first row.
 						catalogRecordsforBatch = this.GetCatalogRecordsforBatch(sConnString);
-						string str = "";
+						string sInsertQuery = "";
 						if (catalogRecordsforBatch == null || catalogRecordsforBatch.Rows.Count <= 0)
 						{
-							flag = false;
+							bRet = false;
 							break;
 						}
 						oleDbConnection.Open();
@@ -338,35 +338,34 @@ namespace ZalroVel
 									// and Plugin are listed only when the row has a value for
 									// them. When they are empty they are left out and the insert
 									// does not set them.
-									str = "INSERT INTO [Catalog_Temp] ([ID], [DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], ";
+									sInsertQuery = "INSERT INTO [Catalog_Temp] ([ID], [DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [PrepResult], [TrfResult], [EncryptMethod], [SubFolder], [Patch], ";
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["PatchName"].ToString()))
 									{
-										str = string.Concat(str, "[PatchName], ");
+										sInsertQuery = string.Concat(sInsertQuery, "[PatchName], ");
 									}
-									str = string.Concat(str, "[FullPFolder], ");
+									sInsertQuery = string.Concat(sInsertQuery, "[FullPFolder], ");
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["Plugin"].ToString()))
 									{
-										str = string.Concat(str, "[Plugin], ");
+										sInsertQuery = string.Concat(sInsertQuery, "[Plugin], ");
 									}
-									str = string.Concat(str, "[BackupLocation], [DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [PartialPurge], [ProcessStage], [DrateRelModule])");
-									string str1 = str;
-									str = string.Concat(str1, " Values (@ID, @DateStamp, @SetNameID, @Extension, @File, @Restore, @Status, @Attributes, @Filename, @StoreMethod, @StoreName, @LongPathID, @OrigSize, @PrepSize, @PrepResult, @TrfResult, @EncryptMethod, @SubFolder, @Patch, ");
+									sInsertQuery = string.Concat(sInsertQuery, "[BackupLocation], [DependentFolder], [DependentSN], [ModifiedDate], [PatchResult], [LPathID], [PartialPurge], [ProcessStage], [DrateRelModule])");
+									sInsertQuery = string.Concat(sInsertQuery, " Values (@ID, @DateStamp, @SetNameID, @Extension, @File, @Restore, @Status, @Attributes, @Filename, @StoreMethod, @StoreName, @LongPathID, @OrigSize, @PrepSize, @PrepResult, @TrfResult, @EncryptMethod, @SubFolder, @Patch, ");
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["PatchName"].ToString()))
 									{
-										str = string.Concat(str, "@PatchName, ");
+										sInsertQuery = string.Concat(sInsertQuery, "@PatchName, ");
 									}
-									str = string.Concat(str, "@FullPFolder, ");
+									sInsertQuery = string.Concat(sInsertQuery, "@FullPFolder, ");
 									if (!string.IsNullOrEmpty(catalogRecordsforBatch.Rows[i]["Plugin"].ToString()))
 									{
-										str = string.Concat(str, "@Plugin, ");
+										sInsertQuery = string.Concat(sInsertQuery, "@Plugin, ");
 									}
-									str = string.Concat(str, "@BackupLocation, @DependentFolder, @DependentSN, @ModifiedDate, @PatchResult, @LPathID, @PartialPurge, @ProcessStage, @DrateRelModule)");
+									sInsertQuery = string.Concat(sInsertQuery, "@BackupLocation, @DependentFolder, @DependentSN, @ModifiedDate, @PatchResult, @LPathID, @PartialPurge, @ProcessStage, @DrateRelModule)");
 									// A new command is built on each pass so a lock retry starts
 									// with an empty parameter list. Reusing one command would add
 									// every parameter a second time.
 									while (true)
 									{
-										using (OleDbCommand oleDbCommand = new OleDbCommand(str, oleDbConnection))
+										using (OleDbCommand oleDbCommand = new OleDbCommand(sInsertQuery, oleDbConnection))
 										{
 											try
 											{
@@ -516,14 +515,14 @@ namespace ZalroVel
 											{
 												if (exception.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 												{
-													if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+													if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 													{
 														this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(DB)) - ", exception.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 													}
 													else
 													{
 														Thread.Sleep(frmBackupProgress.MDB_DELAY);
-														num++;
+														iStateRetry++;
 														// This ends the row loop. The finally below closes
 														// the connection, and the whole batch restarts on a
 														// new connection.
@@ -533,11 +532,11 @@ namespace ZalroVel
 												}
 												if (exception.Message.ToString().ToLower().Contains("could not update; currently locked"))
 												{
-													if (num1 < frmBackupProgress.MDB_RETRY_COUNT)
+													if (iLockRetry < frmBackupProgress.MDB_RETRY_COUNT)
 													{
 														Thread.Sleep(frmBackupProgress.MDB_DELAY);
-														num1++;
-														// num1 is shared by all rows of the batch, so lock
+														iLockRetry++;
+														// iLockRetry is shared by all rows of the batch, so lock
 														// retries are capped per call, not per row.
 														continue;
 													}
@@ -570,14 +569,14 @@ namespace ZalroVel
 							{
 								if (exception1.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 								{
-									if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+									if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 									{
 										this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(DB)) - ", exception1.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 									}
 									else
 									{
 										Thread.Sleep(frmBackupProgress.MDB_DELAY);
-										num++;
+										iStateRetry++;
 										// This continue skips the "Insertion completed" log and
 										// restarts the outer loop, so the batch is read and
 										// inserted again.
@@ -610,14 +609,14 @@ namespace ZalroVel
 						{
 							if (exception2.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 							{
-								if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+								if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 								{
 									this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB(DB)) - ", exception2.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 								}
 								else
 								{
 									Thread.Sleep(frmBackupProgress.MDB_DELAY);
-									num++;
+									iStateRetry++;
 									continue;
 								}
 							}
@@ -627,7 +626,7 @@ namespace ZalroVel
 								this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 							}
 						}
-						flag = true;
+						bRet = true;
 						break;
 					}
 				}
@@ -635,11 +634,11 @@ namespace ZalroVel
 				{
 					// Any other failure returns false, the same value as an empty batch.
 					this.log.WriteLog(string.Concat("Excp(InsertCatalogforPerpBatch_MDB()). Err --- ", exception3.Message.ToString()), LOG0, SESSION_LOG, "");
-					flag = false;
+					bRet = false;
 					break;
 				}
 			}
-			return flag;
+			return bRet;
 		}
 
 		/// <summary>
@@ -648,8 +647,8 @@ namespace ZalroVel
 		/// </summary>
 		private bool DeleteDublicateRecords(string sConnString, string sQuery)
 		{
-			int num = 0;
-			int num1 = 0;
+			int iStateRetry = 0;
+			int iLockRetry = 0;
 			while (true)
 			{
 				bool bReconnect = false;
@@ -667,31 +666,31 @@ namespace ZalroVel
 							{
 								try
 								{
-									int num2 = oleDbCommand.ExecuteNonQuery();
-									this.log.WriteLog(string.Concat("DeleteDublicateRecords()... Deleted Count: ", num2), frmBackupProgress.LOG2, frmBackupProgress.SESSION_LOG, "");
+									int iRecAffected = oleDbCommand.ExecuteNonQuery();
+									this.log.WriteLog(string.Concat("DeleteDublicateRecords()... Deleted Count: ", iRecAffected), frmBackupProgress.LOG2, frmBackupProgress.SESSION_LOG, "");
 								}
 								catch (Exception exception)
 								{
 									if (exception.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 									{
-										if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+										if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 										{
 											this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords(DB)) - ", exception.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 										}
 										else
 										{
 											Thread.Sleep(frmBackupProgress.MDB_DELAY);
-											num++;
+											iStateRetry++;
 											bReconnect = true;
 											break;
 										}
 									}
 									if (exception.Message.ToString().ToLower().Contains("could not update; currently locked"))
 									{
-										if (num1 < frmBackupProgress.MDB_RETRY_COUNT)
+										if (iLockRetry < frmBackupProgress.MDB_RETRY_COUNT)
 										{
 											Thread.Sleep(frmBackupProgress.MDB_DELAY);
-											num1++;
+											iLockRetry++;
 											// This re-runs the same statement on the still-open
 											// connection.
 											continue;
@@ -723,16 +722,16 @@ namespace ZalroVel
 				{
 					if (exception1.Message.ToString().ToLower().Contains("the database has been placed in a state by user"))
 					{
-						if (num >= frmBackupProgress.MDB_RETRY_COUNT)
+						if (iStateRetry >= frmBackupProgress.MDB_RETRY_COUNT)
 						{
 							this.log.WriteLog(string.Concat("Excp(DeleteDublicateRecords(DB)) - ", exception1.ToString()), frmBackupProgress.LOG0, frmBackupProgress.BACKUP_LOG, "S");
 						}
 						else
 						{
 							Thread.Sleep(frmBackupProgress.MDB_DELAY);
-							num++;
+							iStateRetry++;
 							// An Open that fails with "placed in a state by user" is retried with
-							// a new connection, counted against num.
+							// a new connection, counted against iStateRetry.
 							continue;
 						}
 					}
@@ -755,22 +754,22 @@ namespace ZalroVel
 		/// </summary>
 		private bool ClearCatalogforPerpBatch_MDB(string sConnString)
 		{
-			bool flag;
+			bool bRet;
 			try
 			{
 				this.log.WriteLog("Calling ClearCatalogforPerpBatch_MDB()...", frmBackupProgress.LOG3, frmBackupProgress.SESSION_LOG, "");
 				using (OleDbConnection oleDbConnection = new OleDbConnection(sConnString))
 				{
-					string str = "";
+					string sDeleteQuery = "";
 					// The subquery is not limited to one SetNameID; every ID in Catalog_Temp
 					// counts.
-					str = "Delete from [Catalog] Where [ID] in (Select [ID] from [Catalog_Temp])";
+					sDeleteQuery = "Delete from [Catalog] Where [ID] in (Select [ID] from [Catalog_Temp])";
 					oleDbConnection.Open();
 					try
 					{
 						try
 						{
-							using (OleDbCommand oleDbCommand = new OleDbCommand(str, oleDbConnection))
+							using (OleDbCommand oleDbCommand = new OleDbCommand(sDeleteQuery, oleDbConnection))
 							{
 								try
 								{
@@ -818,9 +817,9 @@ namespace ZalroVel
 					this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 				}
 				this.log.WriteLog(string.Concat("Excp(ClearCatalogforPerpBatch_MDB()). Err --- ", exception5.Message.ToString()), LOG0, SESSION_LOG, "");
-				flag = false;
+				bRet = false;
 			}
-			return flag;
+			return bRet;
 		}
 
 		/// <summary>
@@ -860,19 +859,19 @@ namespace ZalroVel
 		/// </summary>
 		private bool ClearCatalogTempforTranspBatch_MDB(string sConnString)
 		{
-			bool flag;
+			bool bRet;
 			try
 			{
 				using (OleDbConnection oleDbConnection = new OleDbConnection(sConnString))
 				{
-					string str = "";
-					str = "Delete from [Catalog_Temp]";
+					string sDeleteQuery = "";
+					sDeleteQuery = "Delete from [Catalog_Temp]";
 					oleDbConnection.Open();
 					try
 					{
 						try
 						{
-							using (OleDbCommand oleDbCommand = new OleDbCommand(str, oleDbConnection))
+							using (OleDbCommand oleDbCommand = new OleDbCommand(sDeleteQuery, oleDbConnection))
 							{
 								try
 								{
@@ -919,9 +918,9 @@ namespace ZalroVel
 					this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 				}
 				this.log.WriteLog(string.Concat("Excp(ClearCatalogTempforTranspBatch_MDB()). Err --- ", exception5.Message.ToString()), LOG0, SESSION_LOG, "");
-				flag = false;
+				bRet = false;
 			}
-			return flag;
+			return bRet;
 		}
 	}
 }
