@@ -121,41 +121,41 @@ namespace CalbeZo
                     string sPat = Manager.objds256.Rows[i].ItemArray[1].ToString();
                     // Rebuilds the original folder under the chosen location without its drive, so
                     // "E:\Restore" plus "C:\Docs\A" gives "E:\Restore\Docs\A".
-                    string Str1 =
+                    string destinationFolder =
                         Manager.AppendBS(sDpathNew) + GetFolderNamewithoutRootName(sPat);
-                    string str2 = Manager.AppendBS(sDpathTemps) + Manager.objds256.Rows[i].ItemArray[4].ToString();
-                    string destinationPath = Manager.AppendBS(Str1) + Manager.objds256.Rows[i].ItemArray[2].ToString();
+                    string tempFilePath = Manager.AppendBS(sDpathTemps) + Manager.objds256.Rows[i].ItemArray[4].ToString();
+                    string destinationPath = Manager.AppendBS(destinationFolder) + Manager.objds256.Rows[i].ItemArray[2].ToString();
 
                     Manager.WriteLog("sPat : " + sPat);
-                    Manager.WriteLog("str1 : " + Str1);
-                    Manager.WriteLog("str2 : " + str2);
+                    Manager.WriteLog("str1 : " + destinationFolder);
+                    Manager.WriteLog("str2 : " + tempFilePath);
                     Manager.WriteLog("sDpathTemps : " + sDpathTemps);
                     Manager.WriteLog("sDpathNew : " + sDpathNew);
                     Manager.WriteLog("destinationPath : " + destinationPath);
 
                     // Columns used: 1 is the original folder, 2 the file name, 4 the temp file
                     // name.
-                    if (LongPathFile.Exists(str2) && destinationPath != "")
+                    if (LongPathFile.Exists(tempFilePath) && destinationPath != "")
                     {
-                        if (LongPathDirectory.Exists(Str1))
+                        if (LongPathDirectory.Exists(destinationFolder))
                         {
                             // Copy with overwrite followed by delete acts as a move that replaces
                             // an existing target.
-                            LongPathFile.Copy(str2, destinationPath, true);
+                            LongPathFile.Copy(tempFilePath, destinationPath, true);
                             Manager.WriteLog("File copied(1).");
-                            LongPathFile.Delete(str2);
-                            Manager.WriteLog("File deleted(1) - " + str2);
+                            LongPathFile.Delete(tempFilePath);
+                            Manager.WriteLog("File deleted(1) - " + tempFilePath);
                         }
                         else
                         {
                             // If the folder cannot be created, the file stays in the temp folder
                             // and is removed by the cleanup below.
-                            if (CreateNewDir(Str1))
+                            if (CreateNewDir(destinationFolder))
                             {
-                                LongPathFile.Copy(str2, destinationPath, true);
+                                LongPathFile.Copy(tempFilePath, destinationPath, true);
                                 Manager.WriteLog("File copied(2).");
-                                LongPathFile.Delete(str2);
-                                Manager.WriteLog("File deleted(2) - " + str2);
+                                LongPathFile.Delete(tempFilePath);
+                                Manager.WriteLog("File deleted(2) - " + tempFilePath);
                             }
                         }
 
@@ -258,34 +258,34 @@ namespace CalbeZo
                 if (Manager.objds256 != null && Manager.objds256.Rows.Count > 0)
                 {
                     Manager.WriteLog("STEP 2");
-                    string str1 = "";
+                    string destinationPath = "";
                     string folderPath = "";
                     string path = "";
                     for (int i = 0; i < Manager.objds256.Rows.Count; i++)
                     {
                         // Folder and file name are joined without a separator, so column 1 is
                         // expected to end with one.
-                        str1 = Manager.objds256.Rows[i].ItemArray[1].ToString() +
+                        destinationPath = Manager.objds256.Rows[i].ItemArray[1].ToString() +
                             Manager.objds256.Rows[i].ItemArray[2].ToString();
 
                         folderPath = Manager.objds256.Rows[i].ItemArray[1].ToString();
                         path =
                             Manager.AppendBS(Manager.objds256.Rows[i].ItemArray[3].ToString()) +
                             Manager.objds256.Rows[i].ItemArray[4].ToString();
-                        if (LongPathFile.Exists(path) && str1 != "")
+                        if (LongPathFile.Exists(path) && destinationPath != "")
                         {
 
                             if (LongPathDirectory.Exists(folderPath))
                             {
                                 // Only the branch that creates the folder deletes the temp file
                                 // after copying; this branch leaves it in place.
-                                LongPathFile.Copy(path, str1, true);
+                                LongPathFile.Copy(path, destinationPath, true);
                             }
                             else
                             {
                                 if (CreateNewDir(folderPath))
                                 {
-                                    LongPathFile.Copy(path, str1, true);
+                                    LongPathFile.Copy(path, destinationPath, true);
                                     LongPathFile.Delete(path);
                                 }
                                 //In case of exception in case of CreateNewDir(folderPath) save files in "LongFileName_Restore" directory.

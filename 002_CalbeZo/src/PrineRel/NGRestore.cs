@@ -1467,14 +1467,14 @@ namespace PrineRel
         {
             // A null path gives the default text. An exception gives an empty string rather than
             // the default, and is logged.
-            IniFile obj = null;
+            IniFile objCultureFile = null;
             string strVal = string.Empty;
             try
             {
-                obj = new IniFile(sCulturelocation);
-                if (obj.path != null)
+                objCultureFile = new IniFile(sCulturelocation);
+                if (objCultureFile.path != null)
                 {
-                    strVal = obj.IniReadValue(sSection, sKey, sdefaultValue);
+                    strVal = objCultureFile.IniReadValue(sSection, sKey, sdefaultValue);
                 }
                 else
                     strVal = sdefaultValue;
@@ -1482,10 +1482,10 @@ namespace PrineRel
             }
             catch (Exception ex)
             {
-                obj = null;
+                objCultureFile = null;
                 Manager.WriteLog("Exception[getcultureText()] : " + ex.Message, 0);
             }
-            obj = null;
+            objCultureFile = null;
             return strVal;
         }
 
