@@ -61,7 +61,7 @@ namespace RBSyncPurge
                 if (lstFiles != null) {
                     log.WriteLog("COUNT     : " + lstFiles.Count, LOG3, DEBUG_LOG, "SP");
                     if (lstFiles.Count > 0) {
-                        foreach (Files_List obj in lstFiles) {
+                        foreach (Files_List flLst in lstFiles) {
 
                             // Cancel only ends this loop and leaves MAX_Limit_Exceeded unchanged.
                             // Other loops must test BackupProgressStatus themselves.
@@ -97,10 +97,10 @@ namespace RBSyncPurge
                                 bool bIsEligible = false;
                                 // The long path is preferred whenever the join found one, because
                                 // the plain Filename may not be a usable full path.
-                                if (!string.IsNullOrEmpty(obj.LPFilename))
-                                    sFileName = obj.LPFilename; //long path name
+                                if (!string.IsNullOrEmpty(flLst.LPFilename))
+                                    sFileName = flLst.LPFilename; //long path name
                                 else
-                                    sFileName = obj.Filename; //filename
+                                    sFileName = flLst.Filename; //filename
 
                                 log.WriteLog("PIfD-NAME :" + sFileName, LOG3, DEBUG_LOG, "SP");
                                 // A deleted file is eligible without consulting the backup set, so
@@ -761,7 +761,7 @@ namespace RBSyncPurge
         /// </summary>
         private bool DeleteFileFromDropbox(string filename, string subfolder, string originalfilename)
         {
-            bool flag = false;
+            bool bDeleted = false;
             
             try
             {
@@ -786,7 +786,7 @@ namespace RBSyncPurge
                 velreVelPlugins.velreVelPlugin objLib = new velreVelPlugins.velreVelPlugin();
                 
                 try {
-                    flag = objLib.DeleteFileFromDropbox(filename, subfolder, originalfilename);
+                    bDeleted = objLib.DeleteFileFromDropbox(filename, subfolder, originalfilename);
                 }
                 catch (Exception ex) {
                     log.WriteLog("Excp(DeleteFileFromAWSS) - " + ex.Message.ToString(), LOG0, DEBUG_LOG, "SP");                    
@@ -796,7 +796,7 @@ namespace RBSyncPurge
                 log.WriteLog("Excp(DeleteFileFromDropbox) - " + ex.Message.ToString(), LOG0, DEBUG_LOG, "SP");
             }
             
-            return flag;
+            return bDeleted;
         }
 
         /// <summary>
@@ -805,7 +805,7 @@ namespace RBSyncPurge
         /// </summary>
         private bool DeleteFileFromAWSS3(string filename, string subfolder, string originalfilename)
         {
-            bool flag = false;
+            bool bDeleted = false;
 
             velreVelPlugins.velreVelPlugin.ClientVersion = RKey.SVERSION;
             velreVelPlugins.velreVelPlugin.DebugLog = LogWriter.DEBUG_LOG_PATH;
@@ -824,13 +824,13 @@ namespace RBSyncPurge
 
             velreVelPlugins.velreVelPlugin objLib = new velreVelPlugins.velreVelPlugin();
             try {
-                flag = objLib.DeleteFileFromAwsS3(filename, subfolder, originalfilename);
+                bDeleted = objLib.DeleteFileFromAwsS3(filename, subfolder, originalfilename);
             }
             catch (Exception ex) {
                 log.WriteLog("Excp(DeleteFileFromAWSS) - " + ex.Message.ToString(), LOG0, DEBUG_LOG, "SP");
             }
 
-            return flag;
+            return bDeleted;
         }
                 
         /// <summary>
@@ -839,7 +839,7 @@ namespace RBSyncPurge
         /// </summary>
         private bool DeleteFileFromGoogleDrive(String FileID, String FilePath, string FileName, string originalFilename)
         {
-            bool flag = false;
+            bool bDeleted = false;
 
             velreVelPlugins.velreVelPlugin.ClientVersion = RKey.SVERSION;
             velreVelPlugins.velreVelPlugin.DebugLog = LogWriter.DEBUG_LOG_PATH;
@@ -856,14 +856,14 @@ namespace RBSyncPurge
 
             try
             {
-                flag = objLib.DeleteFileFromGoogleDrive(FileID, FilePath, FileName, originalFilename);
+                bDeleted = objLib.DeleteFileFromGoogleDrive(FileID, FilePath, FileName, originalFilename);
             }
             catch (Exception ex)
             {
                 log.WriteLog("Excp(DeleteFileFromGoogleDrive) - " + ex.Message.ToString(), LOG0, DEBUG_LOG, "SP");
             }
             
-            return flag;
+            return bDeleted;
         }
 
         #endregion methods
