@@ -34,10 +34,10 @@ namespace RBSyncPurge
                 {
                     // Selects Patch rows of this set whose CatalogID has no Catalog row in the
                     // same set. For set 7, both SetNameID filters read 7.
-                    string s = "SELECT [BasePatchName], [CatalogID] FROM [Patch] WHERE [SetNameID] = "
+                    string sSQL = "SELECT [BasePatchName], [CatalogID] FROM [Patch] WHERE [SetNameID] = "
                              + iSetID + " AND [CatalogID] NOT IN (SELECT [ID] FROM [Catalog] WHERE [SetNameID] = "
                              + iSetID + ")";
-                    dtPatch = RBSyncPurgeDAL.get_Data(s, "dtPatchInfo");
+                    dtPatch = RBSyncPurgeDAL.get_Data(sSQL, "dtPatchInfo");
                 }
 
                 if (dtPatch != null)
@@ -82,7 +82,7 @@ namespace RBSyncPurge
         private bool Delete_Patch_Orphan_Records(long lngCatID)
         {
             int iAffected = 0;
-            string s = "";
+            string sSQL = "";
             try
             {
                 if (lngCatID > 0)
@@ -93,9 +93,9 @@ namespace RBSyncPurge
                     }
                     else
                     {
-                        s = " DELETE FROM [Patch] WHERE [CatalogID] = " + lngCatID;
-                        log.WriteLog("QUERY     : " + s, LOG3, DEBUG_LOG, "SP");
-                        iAffected = RBSyncPurgeDAL.delete_Entry(s);
+                        sSQL = " DELETE FROM [Patch] WHERE [CatalogID] = " + lngCatID;
+                        log.WriteLog("QUERY     : " + sSQL, LOG3, DEBUG_LOG, "SP");
+                        iAffected = RBSyncPurgeDAL.delete_Entry(sSQL);
                     }
                 }
             }
@@ -363,7 +363,7 @@ namespace RBSyncPurge
         {
             try
             {
-                string s = "SELECT CloudID, CloudType, SetID, AccessKey, SecretKey, BucketName, [Status], [Region], [RootFolder], [VersionNo], [Dropbox_RedirectUri], [Dropbox_RefreshToken], [Dropbox_AccessToken] FROM CloudDrive WHERE [SetID] = " + iSetNameID;
+                string sSQL = "SELECT CloudID, CloudType, SetID, AccessKey, SecretKey, BucketName, [Status], [Region], [RootFolder], [VersionNo], [Dropbox_RedirectUri], [Dropbox_RefreshToken], [Dropbox_AccessToken] FROM CloudDrive WHERE [SetID] = " + iSetNameID;
 
                 // Credentials are cached per set. If any entry for this SetID is already in
                 // gDriveList, the query is skipped entirely and no entries are refreshed.
@@ -372,7 +372,7 @@ namespace RBSyncPurge
                     if (gDriveList.Count(item => item.SetID == iSetNameID) > 0) return;
                 }
 
-                DataTable dt = RBSyncPurgeDAL.get_Data(s, "CloudDrive");
+                DataTable dt = RBSyncPurgeDAL.get_Data(sSQL, "CloudDrive");
 
                 if (dt != null)
                 {
@@ -435,7 +435,7 @@ namespace RBSyncPurge
             // schedule row is found. With no row, they keep whatever values they already held.
             Is_OnlyServer = true;
             DataTable dt_Schedule_Info = new DataTable();
-            string s = "";
+            string sValue = "";
             int i = 0;
 
             try
@@ -467,15 +467,15 @@ namespace RBSyncPurge
 
                         // Only the first schedule row is read. An empty SetName keeps the previous
                         // name.
-                        s = Convert.ToString(dt_Schedule_Info.Rows[0]["SetName"] == DBNull.Value ? "" : Convert.ToString(dt_Schedule_Info.Rows[0]["SetName"]));
-                        if (!string.IsNullOrEmpty(s)) SetName = s;
+                        sValue = Convert.ToString(dt_Schedule_Info.Rows[0]["SetName"] == DBNull.Value ? "" : Convert.ToString(dt_Schedule_Info.Rows[0]["SetName"]));
+                        if (!string.IsNullOrEmpty(sValue)) SetName = sValue;
 
                         try
                         {
                             // A NULL PType becomes 0. A value that fails to convert is ignored,
                             // leaving PType unchanged.
-                            s = Convert.ToString(dt_Schedule_Info.Rows[0]["PType"] == DBNull.Value ? "0" : Convert.ToString(dt_Schedule_Info.Rows[0]["PType"]));
-                            if (!string.IsNullOrEmpty(s)) PType = Convert.ToInt32(s);
+                            sValue = Convert.ToString(dt_Schedule_Info.Rows[0]["PType"] == DBNull.Value ? "0" : Convert.ToString(dt_Schedule_Info.Rows[0]["PType"]));
+                            if (!string.IsNullOrEmpty(sValue)) PType = Convert.ToInt32(sValue);
                         }
                         catch (Exception) { }
 
@@ -511,11 +511,11 @@ namespace RBSyncPurge
                         // A NULL Purge value counts as "Only Server". The comparison ignores case.
                         // Any other non-empty text means all locations, and an empty string leaves
                         // the defaults in place.
-                        s = Convert.ToString(dt_Schedule_Info.Rows[0]["Purge"] == DBNull.Value ? "Only Server" : Convert.ToString(dt_Schedule_Info.Rows[0]["Purge"]));
+                        sValue = Convert.ToString(dt_Schedule_Info.Rows[0]["Purge"] == DBNull.Value ? "Only Server" : Convert.ToString(dt_Schedule_Info.Rows[0]["Purge"]));
 
-                        if (!string.IsNullOrEmpty(s))
+                        if (!string.IsNullOrEmpty(sValue))
                         {
-                            if (s.ToLower() == "Only Server".ToLower())
+                            if (sValue.ToLower() == "Only Server".ToLower())
                             {
                                 Is_OnlyServer = true;
                                 Purge_Location = 1;
@@ -585,7 +585,7 @@ namespace RBSyncPurge
         private void Update_Catalog_Plugin()
         {
             int i = 0;
-            string s = "";
+            string sSQL = "";
 
             try
             {
@@ -600,14 +600,14 @@ namespace RBSyncPurge
                 {
                     // Both database types send the same UPDATE text. NULL Plugin values in this
                     // set become empty strings before the audit records are examined.
-                    if (DBConn.DB_Type == 0) s = " UPDATE [CATALOG] SET [Plugin] = '' WHERE [Plugin] IS NULL AND [SetNameID] = " + BackupSet_Info.SetNameID;
-                    else s = " UPDATE [CATALOG] SET [Plugin] = '' WHERE [Plugin] IS NULL AND [SetNameID] = " + BackupSet_Info.SetNameID;
+                    if (DBConn.DB_Type == 0) sSQL = " UPDATE [CATALOG] SET [Plugin] = '' WHERE [Plugin] IS NULL AND [SetNameID] = " + BackupSet_Info.SetNameID;
+                    else sSQL = " UPDATE [CATALOG] SET [Plugin] = '' WHERE [Plugin] IS NULL AND [SetNameID] = " + BackupSet_Info.SetNameID;
                     
-                    log.WriteLog("QUERY     : " + s, LOG3, DEBUG_LOG, "SP");
+                    log.WriteLog("QUERY     : " + sSQL, LOG3, DEBUG_LOG, "SP");
 
                     // delete_Entry also runs this UPDATE, and its result is logged as the number
                     // of rows affected.
-                    i = RBSyncPurgeDAL.delete_Entry(s);
+                    i = RBSyncPurgeDAL.delete_Entry(sSQL);
 
                     if (i > 0)
                     {
@@ -630,21 +630,21 @@ namespace RBSyncPurge
             {
                 log.WriteLog("calling get_BackupAudit_Info()...", LOG3, DEBUG_LOG, "SP");
 
-                string s = "";
-                if (DBConn.DB_Type == 0) s = " SELECT [DateStamp], [Extension], [SubFolder], [Status], [Transferred], " +
+                string sSQL = "";
+                if (DBConn.DB_Type == 0) sSQL = " SELECT [DateStamp], [Extension], [SubFolder], [Status], [Transferred], " +
                                 " [Skipped], [Permanent], [StartTimeStamp] " +
                                 " FROM [BackupAudit] " +
                                 " WHERE SetNameID = " + BackupSet_Info.SetNameID + " ORDER BY [DateStamp] DESC";
-                else s = " SELECT [DateStamp], [Extension], [SubFolder], [Status], [Transferred], " +
+                else sSQL = " SELECT [DateStamp], [Extension], [SubFolder], [Status], [Transferred], " +
                                 " [Skipped], [Permanent], [StartTimeStamp] " +
                                 " FROM [BackupAudit] " +
                                 " WHERE SetNameID = " + BackupSet_Info.SetNameID + " ORDER BY [DateStamp] DESC";
 
-                log.WriteLog("QUERY     : " + s, LOG3, DEBUG_LOG, "SP");
+                log.WriteLog("QUERY     : " + sSQL, LOG3, DEBUG_LOG, "SP");
 
                 // Rows come newest first, and examine_BackupSet reads this field rather than a
                 // parameter.
-                dtBackupAuditInfo = RBSyncPurgeDAL.get_Data(s, "dtBackupAuditInfo");
+                dtBackupAuditInfo = RBSyncPurgeDAL.get_Data(sSQL, "dtBackupAuditInfo");
 
                 if (dtBackupAuditInfo != null)
                 {
