@@ -128,11 +128,11 @@ namespace ZalroVel
 
                                     try
                                     {
-                                        var obj = new GenerateStoreName();
+                                        var objGenerateStoreName = new GenerateStoreName();
                                         // Files_Inserted + 1 is the 1-based number of the record
                                         // about to be written. The ScanEngine statics below get
                                         // the same values.
-                                        var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
+                                        var Storename = objGenerateStoreName.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
 
                                         ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                         ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server-Database Level";
@@ -526,8 +526,8 @@ namespace ZalroVel
 
                                 try
                                 {
-                                    var obj = new GenerateStoreName();
-                                    var Storename = obj.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
+                                    var objGenerateStoreName = new GenerateStoreName();
+                                    var Storename = objGenerateStoreName.StoreNameCreate(sExchVssFilePath, BackupSet_Info.Next_Extension.ToUpper(), (Counter.Files_Inserted + 1), BackupSet_Info.BackupType, 0, "Exchange Server-Database Level");
 
                                     ScanLibrary.ScanEngine.SFext = BackupSet_Info.Next_Extension.ToUpper();
                                     ScanLibrary.ScanEngine.sBit_Backuptype = "Exchange Server-Database Level";

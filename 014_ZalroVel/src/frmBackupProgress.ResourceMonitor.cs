@@ -94,11 +94,11 @@ namespace ZalroVel
                 sls.Clear();
                 var searcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT PercentProcessorTime,Name,workingset FROM Win32_PerfFormattedData_PerfProc_Process");
 
-                foreach (ManagementObject obj in searcher.Get())
+                foreach (ManagementObject process in searcher.Get())
                 {
-                    int cpuPercent = Convert.ToInt32(obj["PercentProcessorTime"]) / Environment.ProcessorCount;
-                    string mem = SizeSuffix(Convert.ToInt64(obj["workingset"]));
-                    id = obj["Name"].ToString() + "*" + mem;
+                    int cpuPercent = Convert.ToInt32(process["PercentProcessorTime"]) / Environment.ProcessorCount;
+                    string mem = SizeSuffix(Convert.ToInt64(process["workingset"]));
+                    id = process["Name"].ToString() + "*" + mem;
                     sls.Add(id, cpuPercent);
                 }
 
@@ -261,18 +261,18 @@ namespace ZalroVel
         /// </summary>
         private string Currentprocesscpupercent(float val)
         {
-            string str = "";
+            string sCpuPercent = "";
             double cpuvalue = 0;
             try
             {
                 cpuvalue = (int)val / Environment.ProcessorCount;
-                str = cpuvalue.ToString();
+                sCpuPercent = cpuvalue.ToString();
             }
             catch (Exception ex)
             {
                 log.WriteLog("Error(Currentprocesscpupercent) - " + ex.Message, LOG0, SESSION_LOG, "S");
             }
-            return str;
+            return sCpuPercent;
         }
 
         private void lblprocessname_Click(object sender, EventArgs e)
