@@ -1177,17 +1177,17 @@ namespace VelreVel
                             // This inner loop only waits: thirty one-second sleeps, about 30
                             // seconds, before every connect attempt, the first one included. Even
                             // a reachable server is tried only after the pause.
-                            bool flag = true;
+                            bool bWaiting = true;
                             int sec = 0;
-                            while (flag)
+                            while (bWaiting)
                             {
                                 Thread.Sleep(1000);
                                 sec++;
                                 if (sec >= 30)
                                 {
-                                    flag = false;
+                                    bWaiting = false;
                                 }
-                                if (flag == false)
+                                if (bWaiting == false)
                                 {
                                     break;
                                 }
