@@ -589,7 +589,7 @@ namespace ScanLibrary
         private string getLongPathName(double lngPathId)
         {
             string result = string.Empty;
-            string text = string.Empty;
+            string strSourceFile = string.Empty;
 
             if (this.intDBType == 0)
             {
@@ -678,7 +678,7 @@ namespace ScanLibrary
                             while (oleDB_Reader.Read())
                             {
                                 result = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFolder"));
-                                text = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFile"));
+                                strSourceFile = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFile"));
                             }
                         }
                         oleDB_Reader.Close();
@@ -749,7 +749,7 @@ namespace ScanLibrary
                             while (oleDB_Reader.Read())
                             {
                                 result = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFolder"));
-                                text = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFile"));
+                                strSourceFile = oleDB_Reader.GetString(oleDB_Reader.GetOrdinal("SourceFile"));
                             }
                         }
                         oleDB_Reader.Close();
@@ -777,7 +777,7 @@ namespace ScanLibrary
             }
             // This uses "\\" as the separator no matter which branch ran. An intDBType other than
             // 0 or 1 also returns "\".
-            return result + "\\" + text;
+            return result + "\\" + strSourceFile;
         }
 
         /// <summary>
