@@ -506,18 +506,18 @@ namespace RBDeleteControl
                 }
                 // origName is passed twice to the constructor, once as the name and once in a
                 // later position.
-                cRestore obj = new cRestore(catalogID, origName, extension, subFolder, setNameID, dateStamp, attributes, origName, storeMethod, backupFile, encryptMethod, pluginName, fileName, origSize, prepSize, patchType, checksum, hasChecksum, baseFile, backupLocation, backupID);
+                cRestore restoreItem = new cRestore(catalogID, origName, extension, subFolder, setNameID, dateStamp, attributes, origName, storeMethod, backupFile, encryptMethod, pluginName, fileName, origSize, prepSize, patchType, checksum, hasChecksum, baseFile, backupLocation, backupID);
                 // Base details are attached only for Patch = 2. For Patch = 1 only the base-exists
                 // flag is carried, and for any other value bBaseExists is left at its default.
                 if (patchType == 2)
                 {
-                    obj.AddBaseInfo(baseCatalogID, baseName, baseExtension, baseSubFolder, baseSetNameID, baseDateStamp, baseAttributes, baseName, baseStoreMethod, baseBackupFile, baseEncryptMethod, baseOrigSize, basePrepSize, bBaseExists);
+                    restoreItem.AddBaseInfo(baseCatalogID, baseName, baseExtension, baseSubFolder, baseSetNameID, baseDateStamp, baseAttributes, baseName, baseStoreMethod, baseBackupFile, baseEncryptMethod, baseOrigSize, basePrepSize, bBaseExists);
                 }
                 else if (patchType == 1)
                 {
-                    obj.bBaseExists = bBaseExists;
+                    restoreItem.bBaseExists = bBaseExists;
                 }
-                return obj;
+                return restoreItem;
             }
             catch (Exception ex)
             {
