@@ -298,12 +298,12 @@ namespace RBDeleteControl
                                 // more than one open reader.
                                 sqlCommand.CommandText = "SELECT * FROM LongPaths WHERE PathID = " + pathID;
                                 Manager.WriteLog("Query(4) - " + sqlCommand.CommandText);
-                                SqlDataReader sqlDataReader2 = sqlCommand.ExecuteReader();
-                                if (sqlDataReader2.Read())
+                                SqlDataReader longPathReader = sqlCommand.ExecuteReader();
+                                if (longPathReader.Read())
                                 {
-                                    baseName = sqlDataReader2.GetString(sqlDataReader2.GetOrdinal("LongPath"));
+                                    baseName = longPathReader.GetString(longPathReader.GetOrdinal("LongPath"));
                                 }
-                                sqlDataReader2.Close();
+                                longPathReader.Close();
                             }
                             else
                             {
@@ -381,17 +381,17 @@ namespace RBDeleteControl
                             sqlCommand.Parameters.Clear();
                             sqlCommand.Parameters.AddWithValue("@FileName", patchFileName);
                             Manager.WriteLog("Query(5) - " + sqlCommand.CommandText);
-                            SqlDataReader sqlDataReader3 = sqlCommand.ExecuteReader();
-                            if (sqlDataReader3.HasRows)
+                            SqlDataReader basePatchReader = sqlCommand.ExecuteReader();
+                            if (basePatchReader.HasRows)
                             {
-                                while (sqlDataReader3.Read())
+                                while (basePatchReader.Read())
                                 {
-                                    if (baseCatalogID != sqlDataReader3.GetInt32(sqlDataReader3.GetOrdinal("CatalogID")))
+                                    if (baseCatalogID != basePatchReader.GetInt32(basePatchReader.GetOrdinal("CatalogID")))
                                     {
                                         bBaseExists = false;
                                         continue;
                                     }
-                                    baseFile = RBrestoreUI.AppendBS(getPatchRefPath()) + sqlDataReader3.GetString(sqlDataReader3.GetOrdinal("BasePatchName"));
+                                    baseFile = RBrestoreUI.AppendBS(getPatchRefPath()) + basePatchReader.GetString(basePatchReader.GetOrdinal("BasePatchName"));
                                     if (File.Exists(baseFile))
                                     {
                                         bBaseExists = true;
@@ -406,7 +406,7 @@ namespace RBDeleteControl
                             {
                                 bBaseExists = false;
                             }
-                            sqlDataReader3.Close();
+                            basePatchReader.Close();
                         }
                     }
                     else
@@ -427,12 +427,12 @@ namespace RBDeleteControl
                         sqlCommand.Parameters.Clear();
                         sqlCommand.Parameters.AddWithValue("@FileName", patchFileName);
                         Manager.WriteLog("Query(6) - " + sqlCommand.CommandText);
-                        SqlDataReader sqlDataReader4 = sqlCommand.ExecuteReader();
-                        if (sqlDataReader4.HasRows)
+                        SqlDataReader patchReader = sqlCommand.ExecuteReader();
+                        if (patchReader.HasRows)
                         {
-                            if (sqlDataReader4.Read())
+                            if (patchReader.Read())
                             {
-                                baseFile = RBrestoreUI.AppendBS(getPatchRefPath()) + sqlDataReader4.GetString(sqlDataReader4.GetOrdinal("BasePatchName"));
+                                baseFile = RBrestoreUI.AppendBS(getPatchRefPath()) + patchReader.GetString(patchReader.GetOrdinal("BasePatchName"));
                                 if (File.Exists(baseFile))
                                 {
                                     bBaseExists = true;
@@ -451,7 +451,7 @@ namespace RBDeleteControl
                         {
                             bBaseExists = false;
                         }
-                        sqlDataReader4.Close();
+                        patchReader.Close();
                     }
                     sqlDataReader.Close();
                 }
@@ -484,25 +484,25 @@ namespace RBDeleteControl
                     sqlCommand.CommandText = patchQuery;
                     sqlCommand.Parameters.Clear();
                     Manager.WriteLog("Query(7) - " + sqlCommand.CommandText);
-                    SqlDataReader sqlDataReader5 = sqlCommand.ExecuteReader();
+                    SqlDataReader setNameReader = sqlCommand.ExecuteReader();
                     // The SQL instance and the decrypted credentials are read here, but their
                     // values are not kept.
-                    if (sqlDataReader5.HasRows && sqlDataReader5.Read())
+                    if (setNameReader.HasRows && setNameReader.Read())
                     {
-                        if (sqlDataReader5.GetValue(sqlDataReader5.GetOrdinal("SQLInstance")) != DBNull.Value)
+                        if (setNameReader.GetValue(setNameReader.GetOrdinal("SQLInstance")) != DBNull.Value)
                         {
-                            sqlDataReader5.GetString(sqlDataReader5.GetOrdinal("SQLInstance"));
+                            setNameReader.GetString(setNameReader.GetOrdinal("SQLInstance"));
                         }
-                        if (sqlDataReader5.GetValue(sqlDataReader5.GetOrdinal("SQLUser")) != DBNull.Value)
+                        if (setNameReader.GetValue(setNameReader.GetOrdinal("SQLUser")) != DBNull.Value)
                         {
-                            RBrestoreUI.DecryptString(sqlDataReader5.GetString(sqlDataReader5.GetOrdinal("SQLUser")));
+                            RBrestoreUI.DecryptString(setNameReader.GetString(setNameReader.GetOrdinal("SQLUser")));
                         }
-                        if (sqlDataReader5.GetValue(sqlDataReader5.GetOrdinal("SQLUser")) != DBNull.Value)
+                        if (setNameReader.GetValue(setNameReader.GetOrdinal("SQLUser")) != DBNull.Value)
                         {
-                            RBrestoreUI.DecryptString(sqlDataReader5.GetString(sqlDataReader5.GetOrdinal("SQLPass")));
+                            RBrestoreUI.DecryptString(setNameReader.GetString(setNameReader.GetOrdinal("SQLPass")));
                         }
                     }
-                    sqlDataReader5.Close();
+                    setNameReader.Close();
                 }
                 // origName is passed twice to the constructor, once as the name and once in a
                 // later position.
