@@ -49,7 +49,7 @@ namespace VelreVel
             {
                 DataSet dsData = new DataSet();
 
-                SqlConnection sqlConnection1 = new SqlConnection();
+                SqlConnection sqlConnection = new SqlConnection();
 
                 // An empty user name leaves uid and password out of the connection string
                 // entirely.
@@ -71,26 +71,26 @@ namespace VelreVel
 
                 try
                 {
-                    sqlConnection1.ConnectionString = gSQLConnectionString;
+                    sqlConnection.ConnectionString = gSQLConnectionString;
 
-                    sqlConnection1.Open();
+                    sqlConnection.Open();
                     
-                    SqlCommand sqlCommand1 = new SqlCommand(sSQL, sqlConnection1);
-                    sqlCommand1.CommandTimeout = intCommandTimeOut;
+                    SqlCommand sqlCommand = new SqlCommand(sSQL, sqlConnection);
+                    sqlCommand.CommandTimeout = intCommandTimeOut;
 
-                    SqlDataAdapter sqlAdapter = new SqlDataAdapter(sqlCommand1);
+                    SqlDataAdapter sqlAdapter = new SqlDataAdapter(sqlCommand);
                     // Fill adds a table named srcTableName. It is the only table in the set, so it
                     // becomes Tables[0] below.
                     sqlAdapter.Fill(dsData, srcTableName);
                     
-                    sqlCommand1.Dispose();
+                    sqlCommand.Dispose();
 
                     // Cleanup failures are logged but do not discard the data already filled.
                     try
                     {
                         sqlAdapter.Dispose();
-                        sqlConnection1.Close();
-                        sqlConnection1.Dispose();
+                        sqlConnection.Close();
+                        sqlConnection.Dispose();
                     }
                     catch (Exception exx)
                     {

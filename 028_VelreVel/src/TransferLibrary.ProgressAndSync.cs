@@ -131,29 +131,29 @@ namespace VelreVel
 
                 fs.Position = fs.Length;
 
-                String str = System.Text.Encoding.UTF8.GetString(e.Segment.Buffer, e.Segment.Offset, e.Segment.Count);
+                String sTraceText = System.Text.Encoding.UTF8.GetString(e.Segment.Buffer, e.Segment.Offset, e.Segment.Count);
 
                 int Offset;
 
-                if (!String.IsNullOrEmpty(str))
+                if (!String.IsNullOrEmpty(sTraceText))
                 {
                     Offset = e.Segment.Offset;
                     int Count = e.Segment.Count;
 
                     // sBuffer is shared between both trace handlers, so the duplicate check
                     // compares against the last segment seen by either one.
-                    if (sBuffer != str)
+                    if (sBuffer != sTraceText)
                     {
                         if (e.Segment.Sent)
                             fs.Write(sent, 0, sent.Length);
                         else
                             fs.Write(recv, 0, recv.Length);
 
-                        sBuffer = str;
-                        str = "\r\n" + log_timestamp + str;
-                        // The count written is str.Length, so the trailing "\r\n" added inside
+                        sBuffer = sTraceText;
+                        sTraceText = "\r\n" + log_timestamp + sTraceText;
+                        // The count written is sTraceText.Length, so the trailing "\r\n" added inside
                         // GetBytes is not written.
-                        fs.Write(System.Text.Encoding.ASCII.GetBytes(str + "\r\n"), 0, str.Length);
+                        fs.Write(System.Text.Encoding.ASCII.GetBytes(sTraceText + "\r\n"), 0, sTraceText.Length);
                     }
                 }
 
@@ -181,27 +181,27 @@ namespace VelreVel
 
                 fs.Position = fs.Length;
 
-                String str = System.Text.Encoding.UTF8.GetString(e.Segment.Buffer, e.Segment.Offset, e.Segment.Count);
+                String sTraceText = System.Text.Encoding.UTF8.GetString(e.Segment.Buffer, e.Segment.Offset, e.Segment.Count);
 
                 int Offset;
 
-                if (!String.IsNullOrEmpty(str))
+                if (!String.IsNullOrEmpty(sTraceText))
                 {
                     Offset = e.Segment.Offset;
                     int Count = e.Segment.Count;
 
-                    if (sBuffer != str)
+                    if (sBuffer != sTraceText)
                     {
                         if (e.Segment.Sent)
                             fs.Write(sent, 0, sent.Length);
                         else
                             fs.Write(recv, 0, recv.Length);
 
-                        sBuffer = str;
-                        // The length passed is the character count of str, not the byte count.
+                        sBuffer = sTraceText;
+                        // The length passed is the character count of sTraceText, not the byte count.
                         // ASCII encoding yields one byte per char, so they match, but non-ASCII
                         // characters are written as '?'.
-                        fs.Write(System.Text.Encoding.ASCII.GetBytes(str), 0, str.Length);
+                        fs.Write(System.Text.Encoding.ASCII.GetBytes(sTraceText), 0, sTraceText.Length);
                     }
                 }
 
