@@ -132,19 +132,19 @@ namespace ZalroVel
                             // used.
                             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services");
                             string[] keys = rk.GetSubKeyNames();
-                            foreach (string str in keys)
+                            foreach (string sServiceKey in keys)
                             {
                                 // The first service key whose name starts with "postgresql", in
                                 // any case, wins. Keys are taken in the order GetSubKeyNames
                                 // returns them, so with several versions installed only one is
                                 // used. If none match, sTemp stays empty and the default below
                                 // applies.
-                                if (str.ToLower().StartsWith("postgresql"))
+                                if (sServiceKey.ToLower().StartsWith("postgresql"))
                                 {
                                     // GetValue returns null when ImagePath is missing, and
                                     // ToString on it throws, so the catch below sets the default
                                     // path. The else branch runs only for an empty value.
-                                    sTemp = rk.OpenSubKey(str).GetValue("ImagePath").ToString();
+                                    sTemp = rk.OpenSubKey(sServiceKey).GetValue("ImagePath").ToString();
 
                                     if (!string.IsNullOrEmpty(sTemp))
                                     {
