@@ -457,8 +457,7 @@ namespace CalbeZo
                 //CHECK FOR PLUGS
                 if (PlugIn == "Active Directory")
                 {
-                    string hardDrive = System.Environment.MachineName;
-                    if (NGrestoreUI.hasActDir(hardDrive))
+                    if (NGrestoreUI.hasActDir(System.Environment.MachineName))
                     {
 
                     }

@@ -647,8 +647,7 @@ namespace CalbeZo
 				// the record.
 				if (vPlug == "Active Directory") {
 
-					string hostOfDomain = System.Environment.MachineName;
-					if (NGrestoreUI.hasActDir(hostOfDomain)) {
+					if (NGrestoreUI.hasActDir(System.Environment.MachineName)) {
 						//just checking to see if the domain can be reached...
 					}
 

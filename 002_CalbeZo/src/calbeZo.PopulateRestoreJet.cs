@@ -556,8 +556,7 @@ namespace CalbeZo
                 // must handle both.
                 if (sPluginType == "Active Directory")
                 {
-                    string ch = Environment.MachineName;
-                    if (NGrestoreUI.hasActDir(ch))
+                    if (NGrestoreUI.hasActDir(Environment.MachineName))
                     {
                         // With a custom language loaded, the text comes from the language file,
                         // and the English string is the fallback.

@@ -690,8 +690,7 @@ namespace CalbeZo
 				// is stored on the result.
 				if (sPlugIn == "Active Directory")
 				{
-					string pDc = System.Environment.MachineName;
-					if (NGrestoreUI.hasActDir(pDc))
+					if (NGrestoreUI.hasActDir(System.Environment.MachineName))
 					{
 					}
 				}
