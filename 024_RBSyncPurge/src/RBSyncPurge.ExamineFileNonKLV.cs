@@ -704,8 +704,7 @@ namespace RBSyncPurge
 
                                                 // Each purged subfolder is recorded once in
                                                 // Purged_Extns.
-                                                var aa = Purged_Extns.Exists(element => element == sSubfolder.ToString());
-                                                if (!aa)
+                                                if (!Purged_Extns.Exists(element => element == sSubfolder.ToString()))
                                                     Purged_Extns.Add(sSubfolder);
 
                                                 // The purge counters for split files go up only
@@ -817,8 +816,7 @@ namespace RBSyncPurge
                                                 else
                                                     log.WriteLog("Catalog entry updated successfully", LOG3, DEBUG_LOG, "SP");
 
-                                                var aa = Purged_Extns.Exists(element => element == sSubfolder.ToString());
-                                                if (!aa)
+                                                if (!Purged_Extns.Exists(element => element == sSubfolder.ToString()))
                                                     Purged_Extns.Add(sSubfolder);
                                             }
                                             else
@@ -893,8 +891,7 @@ namespace RBSyncPurge
                                                         else
                                                             log.WriteLog("Catalog entry updated successfully", LOG3, DEBUG_LOG, "SP");
 
-                                                        var aa = Purged_Extns.Exists(element => element == sSubfolder.ToString());
-                                                        if (!aa)
+                                                        if (!Purged_Extns.Exists(element => element == sSubfolder.ToString()))
                                                             Purged_Extns.Add(sSubfolder);
                                                     }
                                                     else
@@ -1141,8 +1138,7 @@ namespace RBSyncPurge
                                                         else
                                                             log.WriteLog("Catalog entry updated successfully", LOG3, DEBUG_LOG, "SP");
 
-                                                        var aa = Purged_Extns.Exists(element => element == sSubfolder.ToString());
-                                                        if (!aa)
+                                                        if (!Purged_Extns.Exists(element => element == sSubfolder.ToString()))
                                                             Purged_Extns.Add(sSubfolder);
 
                                                         Counter.Files_Purged += 1;
