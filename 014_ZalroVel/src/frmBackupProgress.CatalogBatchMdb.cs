@@ -16,7 +16,7 @@ namespace ZalroVel
 		private DataTable getDataforBatch_OLDB(string sQuery, string tblName, string sConnString)
 		{
 			DataSet dataSet = new DataSet();
-			DataTable item = null;
+			DataTable dt = null;
 			int iStateRetry = 0;
 			int iLockRetry = 0;
 			// Two retry counters span the whole call. iStateRetry counts "placed in a state by user"
@@ -136,7 +136,7 @@ namespace ZalroVel
 							{
 								if (dataSet != null && dataSet.Tables != null && dataSet.Tables.Count > 0)
 								{
-									item = dataSet.Tables[0];
+									dt = dataSet.Tables[0];
 								}
 								break;
 							}
@@ -175,7 +175,7 @@ namespace ZalroVel
 									this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 								}
 								this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB(dsData)). Err --- ", exception2.Message.ToString()), LOG0, SESSION_LOG, "");
-								item = null;
+								dt = null;
 								break;
 							}
 						}
@@ -209,12 +209,12 @@ namespace ZalroVel
 							this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 						}
 					}
-					return item;
+					return dt;
 				}
 				catch (Exception exception1)
 				{
 					// Errors outside the per-step catches, such as a failed Open, are not retried.
-					// They are logged, and item is returned, which is null unless a table was
+					// They are logged, and dt is returned, which is null unless a table was
 					// already taken.
 					if (exception1.Message.ToString().ToLower().Contains("system resource exceeded") || exception1.Message.ToString().ToLower().Contains("unspecified error") || exception1.Message.ToString().ToLower().Contains("could not update; currently locked"))
 					{
@@ -222,7 +222,7 @@ namespace ZalroVel
 						this.WriteBackupErrorinSessioninfo(this.sScan_DBError);
 					}
 					this.log.WriteLog(string.Concat("Excp(getDataforBatch_OLDB()). Err --- ", exception1.Message.ToString()), LOG0, SESSION_LOG, "");
-					return item;
+					return dt;
 				}
 			}
 		}
