@@ -29,10 +29,8 @@ namespace TelsaNia {
             MailMessage objMailMsg = new MailMessage();
             try {
                 SmtpClient smtp = new SmtpClient();
-                bool flag = !(Attachments == null);
-                if (flag) {
-                    bool flag2 = Attachments.Count > 0;
-                    if (flag2) {
+                if (!(Attachments == null)) {
+                    if (Attachments.Count > 0) {
                         foreach (string attachmentFilePath in Attachments) {
                             objMailMsg.Attachments.Add(new Attachment(attachmentFilePath));
                         }
@@ -43,19 +41,15 @@ namespace TelsaNia {
                 objMailMsg.To.Add(ToAddress);
                 objMailMsg.Subject = Subject;
                 objMailMsg.Body = Body;
-                bool flag3 = !(CC == null);
-                if (flag3) {
-                    bool flag4 = CC.Count > 0;
-                    if (flag4) {
+                if (!(CC == null)) {
+                    if (CC.Count > 0) {
                         foreach (string ccMail in CC) {
                             objMailMsg.CC.Add(ccMail);
                         }
                     }
                 }
-                bool flag5 = !(BCC == null);
-                if (flag5) {
-                    bool flag6 = BCC.Count > 0;
-                    if (flag6) {
+                if (!(BCC == null)) {
+                    if (BCC.Count > 0) {
                         foreach (string bccMail in BCC) {
                             objMailMsg.Bcc.Add(bccMail);
                         }
@@ -64,8 +58,7 @@ namespace TelsaNia {
                 smtp.Host = SMTPServer;
                 // With no port given, SmtpClient keeps its default port. Non-numeric text makes
                 // the conversion throw, which ends up in the general Exception catch.
-                bool flag7 = !string.IsNullOrEmpty(SMTPPort);
-                if (flag7)
+                if (!string.IsNullOrEmpty(SMTPPort))
                     smtp.Port = Conversions.ToInteger(SMTPPort);
                 smtp.Credentials = new NetworkCredential(SMTPUserName, SMTPPassword);
                 smtp.EnableSsl = SMTPEnableSSL;
@@ -170,17 +163,14 @@ namespace TelsaNia {
             MailMessage objMailMsg = new MailMessage();
             try {
                 SmtpClient smtp = new SmtpClient();
-                bool flag = !(Attachments == null);
-                if (flag) {
-                    bool flag2 = Enumerable.Count<string>(Attachments) > 0;
-                    if (flag2) {
+                if (!(Attachments == null)) {
+                    if (Enumerable.Count<string>(Attachments) > 0) {
                         string[] array = Attachments;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string attachmentFilePath = array[i];
                             // Missing attachment files are skipped silently rather than failing
                             // the whole send.
-                            bool flag3 = File.Exists(attachmentFilePath);
-                            if (flag3)
+                            if (File.Exists(attachmentFilePath))
                                 objMailMsg.Attachments.Add(new Attachment(attachmentFilePath));
                         }
                     }
@@ -189,36 +179,29 @@ namespace TelsaNia {
                 objMailMsg.To.Add(ToAddress);
                 objMailMsg.Subject = Subject;
                 objMailMsg.Body = Body;
-                bool flag4 = !(CC == null);
-                if (flag4) {
-                    bool flag5 = Enumerable.Count<string>(CC) > 0;
-                    if (flag5) {
+                if (!(CC == null)) {
+                    if (Enumerable.Count<string>(CC) > 0) {
                         string[] array = CC;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string ccMail = array[i];
                             // Copies addressed to the sender are skipped, ignoring case.
-                            bool flag6 = !(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(FromAddress), false) == 0);
-                            if (flag6)
+                            if (!(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(FromAddress), false) == 0))
                                 objMailMsg.CC.Add(ccMail);
                         }
                     }
                 }
-                bool flag7 = !(BCC == null);
-                if (flag7) {
-                    bool flag8 = Enumerable.Count<string>(BCC) > 0;
-                    if (flag8) {
+                if (!(BCC == null)) {
+                    if (Enumerable.Count<string>(BCC) > 0) {
                         string[] array = BCC;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string bccMail = array[i];
-                            bool flag9 = !(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(FromAddress), false) == 0);
-                            if (flag9)
+                            if (!(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(FromAddress), false) == 0))
                                 objMailMsg.Bcc.Add(bccMail);
                         }
                     }
                 }
                 smtp.Host = SMTPServer;
-                bool flag10 = !string.IsNullOrEmpty(SMTPPort);
-                if (flag10)
+                if (!string.IsNullOrEmpty(SMTPPort))
                     smtp.Port = Conversions.ToInteger(SMTPPort);
                 smtp.Credentials = new NetworkCredential(SMTPUserName, SMTPPassword);
                 smtp.EnableSsl = SMTPEnableSSL;
@@ -286,19 +269,15 @@ namespace TelsaNia {
             }
             try {
                 SmtpClient smtp = new SmtpClient();
-                bool flag = !(Attachments == null);
-                if (flag) {
-                    bool flag2 = Enumerable.Count<string>(Attachments) > 0;
-                    if (flag2) {
+                if (!(Attachments == null)) {
+                    if (Enumerable.Count<string>(Attachments) > 0) {
                         string[] array = Attachments;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string attachmentFilePath = array[i];
                             // Empty entries come from the colon split and are skipped before the
                             // file check.
-                            bool flag3 = !string.IsNullOrEmpty(attachmentFilePath);
-                            if (flag3) {
-                                bool flag4 = File.Exists(attachmentFilePath);
-                                if (flag4) {
+                            if (!string.IsNullOrEmpty(attachmentFilePath)) {
+                                if (File.Exists(attachmentFilePath)) {
                                     WriteLog("Attachment FilePath: " + attachmentFilePath);
                                     objMailMsg.Attachments.Add(new Attachment(attachmentFilePath));
                                 }
@@ -306,19 +285,15 @@ namespace TelsaNia {
                         }
                     }
                 }
-                bool flag5 = !(CCUnique == null);
-                if (flag5) {
-                    bool flag6 = Enumerable.Count<string>(CCUnique) > 0;
-                    if (flag6) {
+                if (!(CCUnique == null)) {
+                    if (Enumerable.Count<string>(CCUnique) > 0) {
                         string[] array = CCUnique;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string ccMail = array[i];
-                            bool flag7 = !string.IsNullOrEmpty(ccMail);
-                            if (flag7) {
+                            if (!string.IsNullOrEmpty(ccMail)) {
                                 // This method drops CC entries equal to the To address. The async
                                 // variant compares against the From address instead.
-                                bool flag8 = !(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(ToAddress), false) == 0);
-                                if (flag8) {
+                                if (!(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(ToAddress), false) == 0)) {
                                     WriteLog("CC Address: " + ccMail);
                                     objMailMsg.CC.Add(ccMail);
                                 }
@@ -326,15 +301,11 @@ namespace TelsaNia {
                         }
                     }
                 }
-                bool flag9 = !(BCCList == null);
-                if (flag9) {
-                    bool flag10 = BCCList.Count > 0;
-                    if (flag10) {
+                if (!(BCCList == null)) {
+                    if (BCCList.Count > 0) {
                         foreach (string bccMail in BCCList) {
-                            bool flag11 = !string.IsNullOrEmpty(bccMail);
-                            if (flag11) {
-                                bool flag12 = !(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(ToAddress), false) == 0);
-                                if (flag12) {
+                            if (!string.IsNullOrEmpty(bccMail)) {
+                                if (!(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(ToAddress), false) == 0)) {
                                     WriteLog("BCC Address: " + bccMail);
                                     objMailMsg.Bcc.Add(bccMail);
                                 }
@@ -355,8 +326,7 @@ namespace TelsaNia {
                 objMailMsg.Body = Body;
                 WriteLog("SMTPServer Address: " + SMTPServer);
                 smtp.Host = SMTPServer;
-                bool flag13 = !string.IsNullOrEmpty(SMTPPort);
-                if (flag13) {
+                if (!string.IsNullOrEmpty(SMTPPort)) {
                     WriteLog("SMTPPort: " + SMTPPort);
                     smtp.Port = Conversions.ToInteger(SMTPPort);
                 }
@@ -366,10 +336,8 @@ namespace TelsaNia {
                 // SMTPTimeOut is in seconds, with a narrower band than the async path. Anything
                 // non-numeric or outside 120 to 1000 becomes 120. For example, "45" gives 120000
                 // ms and "900" gives 900000 ms.
-                bool flag14 = Versioned.IsNumeric(SMTPTimeOut);
-                if (flag14) {
-                    bool flag15 = Conversions.ToInteger(SMTPTimeOut) < 120 | Conversions.ToInteger(SMTPTimeOut) > 1000;
-                    if (flag15)
+                if (Versioned.IsNumeric(SMTPTimeOut)) {
+                    if (Conversions.ToInteger(SMTPTimeOut) < 120 | Conversions.ToInteger(SMTPTimeOut) > 1000)
                         SMTPTimeOut = "120";
                 } else {
                     SMTPTimeOut = "120";
@@ -477,8 +445,7 @@ namespace TelsaNia {
                 sResult = strOutput.Trim();
 
                 string result;
-                bool flag13 = Operators.CompareString(sResult, "success", false) == 0;
-                if (flag13) {
+                if (Operators.CompareString(sResult, "success", false) == 0) {
                     result = "Email sent to: " + ToAddress + ", from: " + FromAddress + "";
                 } else {
                     result = "Email sending failed to: " + ToAddress + ", from: " + FromAddress + "";
@@ -545,17 +512,13 @@ namespace TelsaNia {
             }
             try {
                 SmtpClient smtp = new SmtpClient();
-                bool flag = !(Attachments == null);
-                if (flag) {
-                    bool flag2 = Enumerable.Count<string>(Attachments) > 0;
-                    if (flag2) {
+                if (!(Attachments == null)) {
+                    if (Enumerable.Count<string>(Attachments) > 0) {
                         string[] array = Attachments;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string attachmentFilePath = array[i];
-                            bool flag3 = !string.IsNullOrEmpty(attachmentFilePath);
-                            if (flag3) {
-                                bool flag4 = File.Exists(attachmentFilePath);
-                                if (flag4) {
+                            if (!string.IsNullOrEmpty(attachmentFilePath)) {
+                                if (File.Exists(attachmentFilePath)) {
                                     WriteLog("Attachment FilePath: " + attachmentFilePath);
                                     objMailMsg.Attachments.Add(new Attachment(attachmentFilePath));
                                 }
@@ -563,19 +526,15 @@ namespace TelsaNia {
                         }
                     }
                 }
-                bool flag5 = !(CCUnique == null);
-                if (flag5) {
-                    bool flag6 = Enumerable.Count<string>(CCUnique) > 0;
-                    if (flag6) {
+                if (!(CCUnique == null)) {
+                    if (Enumerable.Count<string>(CCUnique) > 0) {
                         string[] array = CCUnique;
                         for (int i = 0; i < array.Length; i = checked(i + 1)) {
                             string ccMail = array[i];
-                            bool flag7 = !string.IsNullOrEmpty(ccMail);
-                            if (flag7) {
+                            if (!string.IsNullOrEmpty(ccMail)) {
                                 // CC and BCC entries that equal the sender, ignoring case, are
                                 // skipped so the sender does not receive its own copy.
-                                bool flag8 = !(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(FromAddress), false) == 0);
-                                if (flag8) {
+                                if (!(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(FromAddress), false) == 0)) {
                                     WriteLog("CC Address: " + ccMail);
                                     objMailMsg.CC.Add(ccMail);
                                 }
@@ -583,15 +542,11 @@ namespace TelsaNia {
                         }
                     }
                 }
-                bool flag9 = !(BCCList == null);
-                if (flag9) {
-                    bool flag10 = BCCList.Count > 0;
-                    if (flag10) {
+                if (!(BCCList == null)) {
+                    if (BCCList.Count > 0) {
                         foreach (string bccMail in BCCList) {
-                            bool flag11 = !string.IsNullOrEmpty(bccMail);
-                            if (flag11) {
-                                bool flag12 = !(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(FromAddress), false) == 0);
-                                if (flag12) {
+                            if (!string.IsNullOrEmpty(bccMail)) {
+                                if (!(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(FromAddress), false) == 0)) {
                                     WriteLog("BCC Address: " + bccMail);
                                     objMailMsg.Bcc.Add(bccMail);
                                 }
@@ -610,8 +565,7 @@ namespace TelsaNia {
                 objMailMsg.Body = Body;
                 WriteLog("SMTPServer Address: " + SMTPServer);
                 smtp.Host = SMTPServer;
-                bool flag13 = !string.IsNullOrEmpty(SMTPPort);
-                if (flag13) {
+                if (!string.IsNullOrEmpty(SMTPPort)) {
                     WriteLog("SMTPPort: " + SMTPPort);
                     smtp.Port = Conversions.ToInteger(SMTPPort);
                 }
@@ -620,10 +574,8 @@ namespace TelsaNia {
                 // SMTPTimeOut is in seconds. Non-numeric input, or values outside 100 to 1000,
                 // fall back to 600, so the client timeout is always 100000 to 1000000 ms. For
                 // example, "50" gives 600000 ms and "300" gives 300000 ms.
-                bool flag14 = Versioned.IsNumeric(SMTPTimeOut);
-                if (flag14) {
-                    bool flag15 = Conversions.ToInteger(SMTPTimeOut) < 100 | Conversions.ToInteger(SMTPTimeOut) > 1000;
-                    if (flag15)
+                if (Versioned.IsNumeric(SMTPTimeOut)) {
+                    if (Conversions.ToInteger(SMTPTimeOut) < 100 | Conversions.ToInteger(SMTPTimeOut) > 1000)
                         SMTPTimeOut = "600";
                 } else {
                     SMTPTimeOut = "600";
