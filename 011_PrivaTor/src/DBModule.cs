@@ -33,7 +33,6 @@ namespace PrivaTor {
         /// </summary>
         public bool SQLDB_Open(string DB_Error_String, string strDBName, string strSerName, string strUserName, string strPassword) {
             string DB_Error_String2 = default;
-            string text;
             bool result;
             try {
                 // A non-empty user name adds uid and password to the connection string and leaves
@@ -69,16 +68,15 @@ namespace PrivaTor {
                 DB_Error_String2 = "";
                 // Collects every error in the SqlException, not just the first. The text holds the
                 // literal characters \n, not newlines, because the string is verbatim.
-                for (int num = 0; num <= ex2.Errors.Count - 1; num = checked(num + 1)) {
+                for (int iLoop = 0; iLoop <= ex2.Errors.Count - 1; iLoop = checked(iLoop + 1)) {
                     DB_Error_String2 = DB_Error_String2
                         + "Index #"
-                        + Conversions.ToString(num) + @"\nError: "
-                        + ex2.Errors[num].ToString() + @"\n";
+                        + Conversions.ToString(iLoop) + @"\nError: "
+                        + ex2.Errors[iLoop].ToString() + @"\n";
                 }
 
                 DB_Error_String = DB_Error_String2;
-                text = ("Error on DB_Open(). Err. : " + ex2.Message.ToString());
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error on DB_Open(). Err. : " + ex2.Message.ToString());
                 result = false;
                 ProjectData.ClearProjectError();
             }
@@ -91,9 +89,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error on SQLDB_Close(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error on SQLDB_Close(). Err. : " + ex.Message.ToString());
                 ProjectData.ClearProjectError();
             }
         }
@@ -109,9 +105,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error on SQLDB_Begin_Transaction(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error on SQLDB_Begin_Transaction(). Err. : " + ex.Message.ToString());
                 ProjectData.ClearProjectError();
             }
         }
@@ -127,9 +121,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error on SQLDB_Commit(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error on SQLDB_Commit(). Err. : " + ex.Message.ToString());
                 ProjectData.ClearProjectError();
             }
         }
@@ -140,9 +132,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error on SQLDB_RollBack(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error on SQLDB_RollBack(). Err. : " + ex.Message.ToString());
                 ProjectData.ClearProjectError();
             }
         }
@@ -153,8 +143,8 @@ namespace PrivaTor {
         /// </summary>
         public int SQLDB_Execute_Non_Query(string DB_SP_Name, int DB_Total_Parameters, string DB_Error_String, SqlParameter[] DB_Param_Array) {
             var sqlcomm = new SqlCommand();
-            int num = 0;
-            int num2 = 0;
+            int iTotalParams = 0;
+            int iAffectedRows = 0;
             sqlcomm.Connection = DB_SQL_Connection;
             sqlcomm.CommandTimeout = 15;
             sqlcomm.Transaction = mySQLtransaction;
@@ -164,36 +154,35 @@ namespace PrivaTor {
             // Only the first DB_Total_Parameters entries are added. This lets callers pass a
             // one-slot array holding null with a count of 0.
             if (DB_Total_Parameters > 0) {
-                for (num = 0; num <= DB_Total_Parameters - 1; num = checked(num + 1)) {
-                    sqlcomm.Parameters.Add(DB_Param_Array[num]);
+                for (iTotalParams = 0; iTotalParams <= DB_Total_Parameters - 1; iTotalParams = checked(iTotalParams + 1)) {
+                    sqlcomm.Parameters.Add(DB_Param_Array[iTotalParams]);
                 }
             }
             int result;
             try {
-                num2 = sqlcomm.ExecuteNonQuery();
+                iAffectedRows = sqlcomm.ExecuteNonQuery();
                 // Dispose runs here and again in finally. Disposing twice is harmless for
                 // SqlCommand.
                 sqlcomm.Dispose();
                 DB_Error_String = "";
-                result = num2;
+                result = iAffectedRows;
                 return result;
             }
             catch (SqlException ex) {
                 ProjectData.SetProjectError(ex);
                 SqlException ex2 = ex;
-                string text = "";
-                for (int num4 = 0; num4 <= ex2.Errors.Count - 1; num4 = checked(num4 + 1)) {
-                    text = text
+                string strException = "";
+                for (int iLoop = 0; iLoop <= ex2.Errors.Count - 1; iLoop = checked(iLoop + 1)) {
+                    strException = strException
                         + "Index #"
-                        + Conversions.ToString(num4)
+                        + Conversions.ToString(iLoop)
                         + @"\nError: "
-                        + ex2.Errors[num4].ToString() + @"\n";
+                        + ex2.Errors[iLoop].ToString() + @"\n";
                 }
-                DB_Error_String = text;
-                num2 = -1;
-                string text2 = "Error on DB_Execute_Non_Query(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text2);
-                result = num2;
+                DB_Error_String = strException;
+                iAffectedRows = -1;
+                objGen.WriteLog("Error on DB_Execute_Non_Query(). Err. : " + ex2.Message.ToString());
+                result = iAffectedRows;
                 ProjectData.ClearProjectError();
                 return result;
             }
@@ -209,39 +198,38 @@ namespace PrivaTor {
         /// </summary>
         public string SQLDB_Execute_Query_Scalar(string DB_SP_Name, int DB_Total_Parameters, string DB_Error_String, SqlParameter[] DB_Param_Array) {
             var sqlcomm = new SqlCommand();
-            string text = "";
+            string strValue = "";
             string result;
             try {
-                int num = 0;
+                int iTotalParams = 0;
                 sqlcomm.Connection = DB_SQL_Connection;
                 sqlcomm.CommandTimeout = 15;
                 sqlcomm.CommandType = CommandType.Text;
                 sqlcomm.CommandText = DB_SP_Name;
                 if (DB_Total_Parameters > 0) {
-                    for (num = 0; num <= DB_Total_Parameters - 1; num = checked(num + 1)) {
-                        sqlcomm.Parameters.Add(DB_Param_Array[num]);
+                    for (iTotalParams = 0; iTotalParams <= DB_Total_Parameters - 1; iTotalParams = checked(iTotalParams + 1)) {
+                        sqlcomm.Parameters.Add(DB_Param_Array[iTotalParams]);
                     }
                 }
-                text = Convert.ToString(sqlcomm.ExecuteScalar());
+                strValue = Convert.ToString(sqlcomm.ExecuteScalar());
                 DB_Error_String = "";
-                result = text;
+                result = strValue;
             }
             catch (SqlException ex) {
                 ProjectData.SetProjectError(ex);
                 SqlException ex2 = ex;
-                string text2 = "";
-                for (int num3 = 0; num3 <= ex2.Errors.Count - 1; num3 = checked(num3 + 1)) {
-                    text2 = text2
+                string strException = "";
+                for (int iLoop = 0; iLoop <= ex2.Errors.Count - 1; iLoop = checked(iLoop + 1)) {
+                    strException = strException
                         + "Index #"
-                        + Conversions.ToString(num3)
+                        + Conversions.ToString(iLoop)
                         + @"\nError: "
-                        + ex2.Errors[num3].ToString() + @"\n";
+                        + ex2.Errors[iLoop].ToString() + @"\n";
                 }
-                text = "Error";
-                DB_Error_String = text2;
-                string text3 = "Error on DB_Execute_Query_Scalar(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text3);
-                result = text;
+                strValue = "Error";
+                DB_Error_String = strException;
+                objGen.WriteLog("Error on DB_Execute_Query_Scalar(). Err. : " + ex2.Message.ToString());
+                result = strValue;
                 ProjectData.ClearProjectError();
             }
             finally {
@@ -257,48 +245,46 @@ namespace PrivaTor {
         /// </summary>
         public int SQLDB_Execute_Non_Query_Delete(string DB_SP_Name, int DB_Total_Parameters, string DB_Error_String, SqlParameter[] DB_Param_Array) {
             var sqlComm = new SqlCommand();
-            int num = 0;
-            int num2 = 0;
+            int iTotalParams = 0;
+            int iAffectedRows = 0;
             sqlComm.Connection = DB_SQL_Connection;
             sqlComm.CommandTimeout = 15;
             sqlComm.CommandType = CommandType.Text;
             sqlComm.CommandText = DB_SP_Name;
             if (DB_Total_Parameters > 0) {
-                for (num = 0; num <= DB_Total_Parameters - 1; num = checked(num + 1)) {
-                    sqlComm.Parameters.Add(DB_Param_Array[num]);
+                for (iTotalParams = 0; iTotalParams <= DB_Total_Parameters - 1; iTotalParams = checked(iTotalParams + 1)) {
+                    sqlComm.Parameters.Add(DB_Param_Array[iTotalParams]);
                 }
             }
             int result;
             try {
-                num2 = sqlComm.ExecuteNonQuery();
+                iAffectedRows = sqlComm.ExecuteNonQuery();
                 sqlComm.Dispose();
                 DB_Error_String = "";
-                result = num2;
+                result = iAffectedRows;
                 return result;
             }
             catch (SqlException ex) {
                 ProjectData.SetProjectError(ex);
                 SqlException ex2 = ex;
-                string text = "";
-                for (int num4 = 0; num4 <= ex2.Errors.Count - 1; num4 = checked(num4 + 1)) {
-                    text = text
+                string strException = "";
+                for (int iLoop = 0; iLoop <= ex2.Errors.Count - 1; iLoop = checked(iLoop + 1)) {
+                    strException = strException
                         + "Index #"
-                        + Conversions.ToString(num4)
+                        + Conversions.ToString(iLoop)
                         + @"\nError: "
-                        + ex2.Errors[num4].ToString() + @"\n";
+                        + ex2.Errors[iLoop].ToString() + @"\n";
                 }
-                DB_Error_String = text;
-                num2 = -1;
+                DB_Error_String = strException;
+                iAffectedRows = -1;
                 if (ex2.Number == 547) {
-                    string text2 = "Error on DB_Execute_Non_Query_Delete(). Err. : Cannot delete this record." 
-                        + Environment.NewLine + " First remove dependencies...";
-                    objGen.WriteLog(text2);
+                    objGen.WriteLog("Error on DB_Execute_Non_Query_Delete(). Err. : Cannot delete this record." 
+                        + Environment.NewLine + " First remove dependencies...");
                 }
                 else {
-                    string text3 = "Error on DB_Execute_Non_Query_Delete(). Err. : " + ex2.Message.ToString();
-                    objGen.WriteLog(text3);
+                    objGen.WriteLog("Error on DB_Execute_Non_Query_Delete(). Err. : " + ex2.Message.ToString());
                 }
-                result = num2;
+                result = iAffectedRows;
                 ProjectData.ClearProjectError();
                 return result;
             }
@@ -317,14 +303,14 @@ namespace PrivaTor {
             SqlDataReader sqlDataReader = null;
             SqlDataReader result;
             try {
-                int num = 0;
+                int iTotalParams = 0;
                 sqlComm.Connection = DB_SQL_Connection;
                 sqlComm.CommandTimeout = 15;
                 sqlComm.CommandType = CommandType.StoredProcedure;
                 sqlComm.CommandText = DB_SP_Name;
                 if (DB_Total_Parameters > 0) {
-                    for (num = 0; num <= DB_Total_Parameters - 1; num = checked(num + 1)) {
-                        sqlComm.Parameters.Add(DB_Param_Array[num]);
+                    for (iTotalParams = 0; iTotalParams <= DB_Total_Parameters - 1; iTotalParams = checked(iTotalParams + 1)) {
+                        sqlComm.Parameters.Add(DB_Param_Array[iTotalParams]);
                     }
                 }
                 // The command is disposed in finally while the reader is still open. The reader
@@ -336,18 +322,17 @@ namespace PrivaTor {
             catch (SqlException ex) {
                 ProjectData.SetProjectError(ex);
                 SqlException ex2 = ex;
-                string text = "";
-                for (int num3 = 0; num3 <= ex2.Errors.Count - 1; num3 = checked(num3 + 1)) {
-                    text = text
+                string strException = "";
+                for (int iLoop = 0; iLoop <= ex2.Errors.Count - 1; iLoop = checked(iLoop + 1)) {
+                    strException = strException
                         + "Index #"
-                        + Conversions.ToString(num3)
+                        + Conversions.ToString(iLoop)
                         + @"\nError: "
-                        + ex2.Errors[num3].ToString() + @"\n";
+                        + ex2.Errors[iLoop].ToString() + @"\n";
                 }
                 sqlDataReader = null;
-                DB_Error_String = text;
-                string text2 = "Error on DB_Execute_Query_Reader(). Err. : " + Conversions.ToString(DB_Error_String.ToString());
-                objGen.WriteLog(text2);
+                DB_Error_String = strException;
+                objGen.WriteLog("Error on DB_Execute_Query_Reader(). Err. : " + Conversions.ToString(DB_Error_String.ToString()));
                 result = sqlDataReader;
                 ProjectData.ClearProjectError();
             }
@@ -363,14 +348,14 @@ namespace PrivaTor {
         /// </summary>
         public DataSet SQLDB_Execute_Dataset(string DB_SP_Name, int DB_Total_Parameters, string DB_Error_String, SqlParameter[] DB_Param_Array) {
             var sqlcomm = new SqlCommand();
-            int num = 0;
+            int iTotalParams = 0;
             sqlcomm.Connection = DB_SQL_Connection;
             sqlcomm.CommandTimeout = 15;
             sqlcomm.CommandType = CommandType.Text;
             sqlcomm.CommandText = DB_SP_Name;
             if (DB_Total_Parameters > 0) {
-                for (num = 0; num <= DB_Total_Parameters - 1; num = checked(num + 1)) {
-                    sqlcomm.Parameters.Add(DB_Param_Array[num]);
+                for (iTotalParams = 0; iTotalParams <= DB_Total_Parameters - 1; iTotalParams = checked(iTotalParams + 1)) {
+                    sqlcomm.Parameters.Add(DB_Param_Array[iTotalParams]);
                 }
             }
             DB_Error_String = "";
@@ -400,9 +385,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error in InsertRecordstoSQLDB(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error in InsertRecordstoSQLDB(). Err. : " + ex.Message.ToString());
                 result = SQLAffectedRows;
                 ProjectData.ClearProjectError();
             }
@@ -414,40 +397,38 @@ namespace PrivaTor {
         /// any failure.
         /// </summary>
         public int InsertRecordstoOLEDB(string sQuery, string strDBPath, string strDBName) {
-            int num = 0;
+            int iAffectedRows = 0;
             string value = null;
-            num = 0;
+            iAffectedRows = 0;
             int result;
             try {
                 // AppendBS presumably ensures a trailing separator between the folder and the file
                 // name. For example, "C:\Data" with "a.mdb" should give "C:\Data\a.mdb".
                 value = "Provider=Microsoft.Jet.Oledb.4.0;Data Source=" + objGen.AppendBS(strDBPath) + strDBName;
                 using (OleDbConnection oleDbConnection = new OleDbConnection(value)) {
-                    string text = sQuery;
-                    objGen.WriteLog("query : " + Conversions.ToString(text));
+                    string strQuery = sQuery;
+                    objGen.WriteLog("query : " + Conversions.ToString(strQuery));
                     oleDbConnection.Open();
-                    using (var oleDbCommand = new OleDbCommand(text, oleDbConnection)) {
+                    using (var oleDbCommand = new OleDbCommand(strQuery, oleDbConnection)) {
                         try {
-                            num = oleDbCommand.ExecuteNonQuery();
-                            result = num;
+                            iAffectedRows = oleDbCommand.ExecuteNonQuery();
+                            result = iAffectedRows;
                             return result;
                         }
                         catch (Exception ex) {
                             ProjectData.SetProjectError(ex);
-                            Exception ex2 = ex;
-                            objGen.WriteLog("Error in InsertRecordstoOLEDB(). Err. : " + Conversions.ToString(ex2.Message.ToString()));
-                            result = num;
+                            objGen.WriteLog("Error in InsertRecordstoOLEDB(). Err. : " + Conversions.ToString(ex.Message.ToString()));
+                            result = iAffectedRows;
                             ProjectData.ClearProjectError();
                             return result;
                         }
                     }
                 }
             }
-            catch (Exception ex3) {
-                ProjectData.SetProjectError(ex3);
-                Exception ex4 = ex3;
-                objGen.WriteLog("Error in InsertRecordstoOLEDB(). Err. : " + Conversions.ToString(ex4.Message.ToString()));
-                result = num;
+            catch (Exception ex) {
+                ProjectData.SetProjectError(ex);
+                objGen.WriteLog("Error in InsertRecordstoOLEDB(). Err. : " + Conversions.ToString(ex.Message.ToString()));
+                result = iAffectedRows;
                 ProjectData.ClearProjectError();
             }
             return result;
@@ -539,9 +520,7 @@ namespace PrivaTor {
             }
             catch (Exception ex) {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                string text = "Error in UpdateRecordstoSQLDB(). Err. : " + ex2.Message.ToString();
-                objGen.WriteLog(text);
+                objGen.WriteLog("Error in UpdateRecordstoSQLDB(). Err. : " + ex.Message.ToString());
                 result = SQLAffectedRows;
                 ProjectData.ClearProjectError();
             }
@@ -577,9 +556,9 @@ namespace PrivaTor {
         /// can only produce digits and a minus sign.
         /// </summary>
         public int UpdatePreparedFiles_OLDB(long ID, long SetNameID, string sValue, string strDBPath, string strDBName) {
-            int num = 0;
+            int iAffectedRows = 0;
             string value = null;
-            num = 0;
+            iAffectedRows = 0;
             int result;
             try {
                 value = "Provider=Microsoft.Jet.Oledb.4.0;Data Source=" + objGen.AppendBS(strDBPath) + strDBName;
@@ -590,26 +569,25 @@ namespace PrivaTor {
                     queryParts[2] = Conversions.ToString(SetNameID);
                     queryParts[3] = " And [ID] = ";
                     queryParts[4] = Conversions.ToString(ID);
-                    string text = string.Concat(queryParts);
+                    string strQuery = string.Concat(queryParts);
 
-                    objGen.WriteLog("query : " + Conversions.ToString(text));
+                    objGen.WriteLog("query : " + Conversions.ToString(strQuery));
                     oleDbConnection.Open();
 
-                    var oleDbCommand = new OleDbCommand(text, oleDbConnection);
+                    var oleDbCommand = new OleDbCommand(strQuery, oleDbConnection);
                     // OleDb binds parameters by position to the ? marker, not by name, so the name
                     // given here is ignored. A null stage is stored as an empty string.
                     oleDbCommand.Parameters.AddWithValue("@ProcessStage", sValue ?? "");
                     try {
-                        num = oleDbCommand.ExecuteNonQuery();
-                        result = num;
+                        iAffectedRows = oleDbCommand.ExecuteNonQuery();
+                        result = iAffectedRows;
                         return result;
                     }
                     catch (Exception ex) {
                         ProjectData.SetProjectError(ex);
-                        Exception ex2 = ex;
                         objGen.WriteLog("Error in UpdatePreparedFiles_OLDB(). Err. : "
-                            + Conversions.ToString(ex2.Message.ToString()));
-                        result = num;
+                            + Conversions.ToString(ex.Message.ToString()));
+                        result = iAffectedRows;
                         ProjectData.ClearProjectError();
                         return result;
                     }
@@ -622,12 +600,11 @@ namespace PrivaTor {
                     }
                 }
             }
-            catch (Exception ex3) {
-                ProjectData.SetProjectError(ex3);
-                Exception ex4 = ex3;
+            catch (Exception ex) {
+                ProjectData.SetProjectError(ex);
                 objGen.WriteLog("Error in UpdatePreparedFiles_OLDB(). Err. : "
-                    + Conversions.ToString(ex4.Message.ToString()));
-                result = num;
+                    + Conversions.ToString(ex.Message.ToString()));
+                result = iAffectedRows;
                 ProjectData.ClearProjectError();
             }
             return result;
