@@ -591,10 +591,10 @@ namespace garleRix
         public bool DoLogin_DR_Old(bool bPrompt, ref bool bOKToRun, string FTPTimeout, bool bForcePassie)
         {
             string[] strArray;
-            string str = null;
-            string str2 = null;
-            string item = null;
-            bool flag = false;
+            string strURL = null;
+            string strPort = null;
+            string strCurrentServer = null;
+            bool bLoggedIn = false;
             try
             {
                 this.miFailsafeIX = 0;
@@ -609,60 +609,60 @@ namespace garleRix
                 this.ftpClient.Timeout = 300;
                 rbManager.WriteLog("Connecting to server...", 0);
                 this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg117", "Connecting to server..."));
-                string item2 = this.CurrentServer(false);
+                string strServerCheck = this.CurrentServer(false);
                 Application.DoEvents();
-                int num = 0;
-                while (!flag)
+                int iAttempt = 0;
+                while (!bLoggedIn)
                 {
-                    num++;
+                    iAttempt++;
                     if (Manager.bsDRLog)
                     {
                         rbManager.WriteLog("DoLogin_DR() => while", 0);
-                        rbManager.WriteLog("DoLogin_DR() => inti : " + num.ToString(), 0);
+                        rbManager.WriteLog("DoLogin_DR() => inti : " + iAttempt.ToString(), 0);
                     }
-                    if ((item2 != null) && (item2 != ""))
+                    if ((strServerCheck != null) && (strServerCheck != ""))
                     {
                         // "host:port" is split at the colon. Without a colon, or with a colon at
                         // index 0, the whole entry is used as the host together with the
                         // configured port.
-                        if (item2.IndexOf(":") <= 0)
+                        if (strServerCheck.IndexOf(":") <= 0)
                         {
-                            str = item2;
-                            str2 = this.strFTPPort;
+                            strURL = strServerCheck;
+                            strPort = this.strFTPPort;
                         }
                         else
                         {
-                            strArray = item2.Split(':');
+                            strArray = strServerCheck.Split(':');
                             if (strArray.Length > 0)
                             {
-                                str = strArray.GetValue(0).ToString();
-                                str2 = strArray.GetValue(1).ToString();
+                                strURL = strArray.GetValue(0).ToString();
+                                strPort = strArray.GetValue(1).ToString();
                             }
                         }
                     }
                     else
                     {
-                        str = item2;
-                        str2 = this.strFTPPort;
+                        strURL = strServerCheck;
+                        strPort = this.strFTPPort;
                     }
                     if (Manager.bsDRLog)
                     {
-                        rbManager.WriteLog("Connecting to server..." + str, 0);
-                        rbManager.WriteLog("Connecting to Server, Address: " + str + " ,Port: " + str2, 0);
+                        rbManager.WriteLog("Connecting to server..." + strURL, 0);
+                        rbManager.WriteLog("Connecting to Server, Address: " + strURL + " ,Port: " + strPort, 0);
                     }
                     Application.DoEvents();
                     // Convert.ToInt32 throws on an empty or non-numeric port. The catch then ends
                     // the attempt as not connected.
-                    flag = this.ConnectToServer(str, Convert.ToInt32(str2), ref bOKToRun);
+                    bLoggedIn = this.ConnectToServer(strURL, Convert.ToInt32(strPort), ref bOKToRun);
                     if (Manager.bsDRLog)
                     {
-                        rbManager.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                        rbManager.WriteLog("Connected to server, Result: " + bLoggedIn.ToString(), 0);
                     }
-                    if (!flag)
+                    if (!bLoggedIn)
                     {
                         // CurrentServer(true) is taken to return the next configured server, or
                         // null when none is left.
-                        item = this.CurrentServer(true);
+                        strCurrentServer = this.CurrentServer(true);
                         // Reply code 530 is an FTP login failure. Changing servers would not help,
                         // so the loop stops at once. sFTPError must be at least 3 characters long,
                         // or Substring throws.
@@ -674,26 +674,26 @@ namespace garleRix
                                 rbManager.WriteLog(this.sFTPError, 0);
                             break;
                         }
-                        if (item != null)
+                        if (strCurrentServer != null)
                         {
                             // These prompt strings are built but never shown. With bPrompt, the
                             // loop simply stops.
-                            string text2 = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
-                            text2 = text2 + "Would you like to connect to the next configured server? \n\n";
-                            text2 = text2 + "Select Yes to connect to the next configured server, \n";
-                            text2 = text2 + "Select No to try the connection again to the current server\n";
-                            text2 = text2 + "Select Cancel to stop connecting to the server";
+                            string sNextServerMsg = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                            sNextServerMsg = sNextServerMsg + "Would you like to connect to the next configured server? \n\n";
+                            sNextServerMsg = sNextServerMsg + "Select Yes to connect to the next configured server, \n";
+                            sNextServerMsg = sNextServerMsg + "Select No to try the connection again to the current server\n";
+                            sNextServerMsg = sNextServerMsg + "Select Cancel to stop connecting to the server";
                             if (bPrompt)
                             {
                                 rbManager.WriteLog("Connection Failed", 0);
                                 break;
                             }
                             rbManager.WriteLog(this.sFTPError, 0);
-                            item2 = item;
+                            strServerCheck = strCurrentServer;
                             continue;
                         }
-                        string text = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
-                        text = text + "Would you like to try the connection again? \n";
+                        string sRetryMsg = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                        sRetryMsg = sRetryMsg + "Would you like to try the connection again? \n";
                         if (!bPrompt)
                         {
                             rbManager.WriteLog(this.sFTPError, 0);
@@ -710,15 +710,15 @@ namespace garleRix
             {
                 rbManager.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
             }
-            if (flag)
+            if (bLoggedIn)
             {
                 rbManager.WriteLog("Connected to server", 0);
                 this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg118", "Connected to server"));
-                return flag;
+                return bLoggedIn;
             }
             rbManager.WriteLog("Failed to connect to server", 0);
             this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg119", "Failed to connect to server"));
-            return flag;
+            return bLoggedIn;
         }
 
         /// <summary>
@@ -728,12 +728,12 @@ namespace garleRix
         /// </summary>
         public bool DoLogin_DR(bool bPrompt, ref bool bOKToRun, string FTPTimeout, bool bForcePassie)
         {
-            bool flag = false;
+            bool bLoggedIn = false;
             try
             {
                 if (this.ftpClient.Connected)
                 {
-                    flag = true;
+                    bLoggedIn = true;
                 }
                 else
                 {
@@ -748,71 +748,71 @@ namespace garleRix
                     }
                     rbManager.WriteLog("Connecting to server...", 0);
                     this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg117", "Connecting to server..."));
-                    string str = this.CurrentServer(false);
-                    string str2 = null;
-                    string str3 = null;
-                    while (!flag)
+                    string strServerCheck = this.CurrentServer(false);
+                    string strURL = null;
+                    string strPort = null;
+                    while (!bLoggedIn)
                     {
                         if (Manager.bsDRLog)
                         {
                             rbManager.WriteLog("ConnectHSFTP() --> While Begin()", 0);
                         }
-                        if ((str != null) && (str != ""))
+                        if ((strServerCheck != null) && (strServerCheck != ""))
                         {
                             // "host:port" is split at the colon. Without a colon, or with a colon
                             // at index 0, the configured port is used.
-                            if (str.IndexOf(":") > 0)
+                            if (strServerCheck.IndexOf(":") > 0)
                             {
-                                string[] strArray = str.Split(':');
+                                string[] strArray = strServerCheck.Split(':');
                                 if (strArray.Length > 0)
                                 {
-                                    str2 = strArray.GetValue(0).ToString();
-                                    str3 = strArray.GetValue(1).ToString();
+                                    strURL = strArray.GetValue(0).ToString();
+                                    strPort = strArray.GetValue(1).ToString();
                                 }
                             }
                             else
                             {
-                                str2 = str;
-                                str3 = this.strFTPPort;
+                                strURL = strServerCheck;
+                                strPort = this.strFTPPort;
                             }
                         }
                         else
                         {
-                            str2 = str;
-                            str3 = this.strFTPPort;
+                            strURL = strServerCheck;
+                            strPort = this.strFTPPort;
                         }
                         if (Manager.bsDRLog)
                         {
-                            rbManager.WriteLog("Connecting to server..." + str2, 0);
-                            rbManager.WriteLog("Connecting to Server, Address: " + str2 + " ,Port: " + str3, 0);
+                            rbManager.WriteLog("Connecting to server..." + strURL, 0);
+                            rbManager.WriteLog("Connecting to Server, Address: " + strURL + " ,Port: " + strPort, 0);
                         }
-                        bool flag2 = true;
-                        int num = 0;
+                        bool bWaiting = true;
+                        int iSeconds = 0;
                         // This waits a fixed 3 × 1000 ms before every connect attempt, including
                         // those made after switching servers. The UI does not pump messages during
                         // the wait.
-                        while (flag2)
+                        while (bWaiting)
                         {
                             Thread.Sleep(0x3e8);
-                            num++;
-                            if (num >= 3)
+                            iSeconds++;
+                            if (iSeconds >= 3)
                             {
-                                flag2 = false;
+                                bWaiting = false;
                             }
-                            if (!flag2)
+                            if (!bWaiting)
                             {
                                 break;
                             }
                         }
                         Application.DoEvents();
-                        flag = this.ConnectToServer(str2, Convert.ToInt32(str3), ref bOKToRun);
+                        bLoggedIn = this.ConnectToServer(strURL, Convert.ToInt32(strPort), ref bOKToRun);
                         if (Manager.bsDRLog)
                         {
-                            rbManager.WriteLog("Connected to server, Result: " + flag.ToString(), 0);
+                            rbManager.WriteLog("Connected to server, Result: " + bLoggedIn.ToString(), 0);
                         }
-                        if (!flag)
+                        if (!bLoggedIn)
                         {
-                            string str4 = this.CurrentServer(true);
+                            string strCurrentServer = this.CurrentServer(true);
                             // Reply code 530 is an FTP login failure, so no other server is tried.
                             // This assumes sFTPError holds at least 3 characters.
                             if (this.sFTPError.Substring(0, 3) == "530")
@@ -823,13 +823,13 @@ namespace garleRix
                                     rbManager.WriteLog(this.sFTPError, 0);
                                 break;
                             }
-                            if (str4 != null)
+                            if (strCurrentServer != null)
                             {
-                                string text2 = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
-                                text2 = text2 + "Would you like to connect to the next configured server? \n\n";
-                                text2 = text2 + "Select Yes to connect to the next configured server, \n";
-                                text2 = text2 + "Select No to try the connection again to the current server\n";
-                                text2 = text2 + "Select Cancel to stop connecting to the server";
+                                string sNextServerMsg = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                                sNextServerMsg = sNextServerMsg + "Would you like to connect to the next configured server? \n\n";
+                                sNextServerMsg = sNextServerMsg + "Select Yes to connect to the next configured server, \n";
+                                sNextServerMsg = sNextServerMsg + "Select No to try the connection again to the current server\n";
+                                sNextServerMsg = sNextServerMsg + "Select Cancel to stop connecting to the server";
                                 // With bPrompt, a failure stops the loop instead of moving on to
                                 // the next server. DoDisaster_Access always passes true.
                                 if (bPrompt)
@@ -838,11 +838,11 @@ namespace garleRix
                                     break;
                                 }
                                 rbManager.WriteLog(this.sFTPError, 0);
-                                str = str4;
+                                strServerCheck = strCurrentServer;
                                 continue;
                             }
-                            string text = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
-                            text = text + "Would you like to try the connection again? \n";
+                            string sRetryMsg = "Failed to establish connection to the server, Error: " + this.sFTPError + "\n";
+                            sRetryMsg = sRetryMsg + "Would you like to try the connection again? \n";
                             // Without a prompt and with no servers left, this retries the last
                             // server with no limit, pausing 3 seconds each time.
                             if (!bPrompt)
@@ -860,7 +860,7 @@ namespace garleRix
             {
                 rbManager.WriteLog("DoLogin() - " + exception.Message.ToString(), 0);
             }
-            if (flag)
+            if (bLoggedIn)
             {
                 rbManager.WriteLog("Connected to server", 0);
                 this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg118", "Connected to server"));
@@ -870,7 +870,7 @@ namespace garleRix
                 rbManager.WriteLog("Failed to connect to server", 0);
                 this.setDisplayText(getcultureText(rbManager.langfile, "DR", "sMsg119", "Failed to connect to server"));
             }
-            return flag;
+            return bLoggedIn;
         }
     }
 }
