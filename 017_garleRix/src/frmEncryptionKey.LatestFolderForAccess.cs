@@ -174,7 +174,7 @@ namespace garleRix
 
                                                         dtFileTime = Convert.ToDateTime(strtime);
                                                     }
-                                                    catch (Exception ex2)
+                                                    catch (Exception ex)
                                                     {
                                                         dtFileTime = DateTime.MinValue;
                                                     }
@@ -245,7 +245,7 @@ namespace garleRix
 
                                                     dtFileTime = Convert.ToDateTime(strtime);
                                                 }
-                                                catch (Exception ex2)
+                                                catch (Exception ex)
                                                 {
                                                     dtFileTime = DateTime.MinValue;
                                                 }
@@ -447,7 +447,7 @@ namespace garleRix
 
                                         dtFileTime = Convert.ToDateTime(strtime);
                                     }
-                                    catch (Exception ex2)
+                                    catch (Exception ex)
                                     {
                                         dtFileTime = DateTime.MinValue;
                                     }
@@ -671,9 +671,9 @@ namespace garleRix
                                 CopyConfigForCurrentUser(strConfigFile, strHelperConfigFile);
                                 Process.Start("rbDecrypt.exe", "REGIS");
                             }
-                            catch (Exception ex8)
+                            catch (Exception ex)
                             {
-                                if (ex8.Message.ToString() == "The system cannot find the file specified")
+                                if (ex.Message.ToString() == "The system cannot find the file specified")
                                 {
                                     string strExeDir = Path.GetDirectoryName(Application.ExecutablePath);
                                     strExeDir = rbManager.AppendBS(strExeDir) + "rbDecrypt.exe";
@@ -735,9 +735,9 @@ namespace garleRix
                                 if (File.Exists(strHelperConfigFile))
                                     File.Delete(strHelperConfigFile);
                             }
-                            catch (Exception ex9)
+                            catch (Exception ex)
                             {
-                                rbManager.WriteLog("DecompressFileDR() --> " + ex9.Message, 0);
+                                rbManager.WriteLog("DecompressFileDR() --> " + ex.Message, 0);
                             }
                         }
 
@@ -766,7 +766,7 @@ namespace garleRix
                                 }
                             }
                         }
-                        catch (Exception ex3)
+                        catch (Exception ex)
                         {
 
                         }

@@ -155,7 +155,7 @@ namespace garleRix
         private string CheckColumnExists(DataTable dTable, string colName)
         {
             string colValue = "";
-            int flag = 0;
+            int iFound = 0;
             try
             {
                 // This check is true even for an empty table, so the column list is examined
@@ -169,11 +169,11 @@ namespace garleRix
                         if (dcColumn.ColumnName == colName)
                         {
                             colValue = "";
-                            flag = 1;
+                            iFound = 1;
                         }
                     }
                 }
-                if (flag == 0)
+                if (iFound == 0)
                 {
                     colValue = null;
                 }
