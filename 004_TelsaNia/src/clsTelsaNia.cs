@@ -165,9 +165,9 @@ namespace TelsaNia {
                 SmtpClient smtp = new SmtpClient();
                 if (!(Attachments == null)) {
                     if (Enumerable.Count<string>(Attachments) > 0) {
-                        string[] array = Attachments;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string attachmentFilePath = array[i];
+                        string[] arrAttachments = Attachments;
+                        for (int i = 0; i < arrAttachments.Length; i = checked(i + 1)) {
+                            string attachmentFilePath = arrAttachments[i];
                             // Missing attachment files are skipped silently rather than failing
                             // the whole send.
                             if (File.Exists(attachmentFilePath))
@@ -181,9 +181,9 @@ namespace TelsaNia {
                 objMailMsg.Body = Body;
                 if (!(CC == null)) {
                     if (Enumerable.Count<string>(CC) > 0) {
-                        string[] array = CC;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string ccMail = array[i];
+                        string[] arrCC = CC;
+                        for (int i = 0; i < arrCC.Length; i = checked(i + 1)) {
+                            string ccMail = arrCC[i];
                             // Copies addressed to the sender are skipped, ignoring case.
                             if (!(Operators.CompareString(Strings.LCase(ccMail), Strings.LCase(FromAddress), false) == 0))
                                 objMailMsg.CC.Add(ccMail);
@@ -192,9 +192,9 @@ namespace TelsaNia {
                 }
                 if (!(BCC == null)) {
                     if (Enumerable.Count<string>(BCC) > 0) {
-                        string[] array = BCC;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string bccMail = array[i];
+                        string[] arrBCC = BCC;
+                        for (int i = 0; i < arrBCC.Length; i = checked(i + 1)) {
+                            string bccMail = arrBCC[i];
                             if (!(Operators.CompareString(Strings.LCase(bccMail), Strings.LCase(FromAddress), false) == 0))
                                 objMailMsg.Bcc.Add(bccMail);
                         }
@@ -271,9 +271,9 @@ namespace TelsaNia {
                 SmtpClient smtp = new SmtpClient();
                 if (!(Attachments == null)) {
                     if (Enumerable.Count<string>(Attachments) > 0) {
-                        string[] array = Attachments;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string attachmentFilePath = array[i];
+                        string[] arrAttachments = Attachments;
+                        for (int i = 0; i < arrAttachments.Length; i = checked(i + 1)) {
+                            string attachmentFilePath = arrAttachments[i];
                             // Empty entries come from the colon split and are skipped before the
                             // file check.
                             if (!string.IsNullOrEmpty(attachmentFilePath)) {
@@ -287,9 +287,9 @@ namespace TelsaNia {
                 }
                 if (!(CCUnique == null)) {
                     if (Enumerable.Count<string>(CCUnique) > 0) {
-                        string[] array = CCUnique;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string ccMail = array[i];
+                        string[] arrCC = CCUnique;
+                        for (int i = 0; i < arrCC.Length; i = checked(i + 1)) {
+                            string ccMail = arrCC[i];
                             if (!string.IsNullOrEmpty(ccMail)) {
                                 // This method drops CC entries equal to the To address. The async
                                 // variant compares against the From address instead.
@@ -514,9 +514,9 @@ namespace TelsaNia {
                 SmtpClient smtp = new SmtpClient();
                 if (!(Attachments == null)) {
                     if (Enumerable.Count<string>(Attachments) > 0) {
-                        string[] array = Attachments;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string attachmentFilePath = array[i];
+                        string[] arrAttachments = Attachments;
+                        for (int i = 0; i < arrAttachments.Length; i = checked(i + 1)) {
+                            string attachmentFilePath = arrAttachments[i];
                             if (!string.IsNullOrEmpty(attachmentFilePath)) {
                                 if (File.Exists(attachmentFilePath)) {
                                     WriteLog("Attachment FilePath: " + attachmentFilePath);
@@ -528,9 +528,9 @@ namespace TelsaNia {
                 }
                 if (!(CCUnique == null)) {
                     if (Enumerable.Count<string>(CCUnique) > 0) {
-                        string[] array = CCUnique;
-                        for (int i = 0; i < array.Length; i = checked(i + 1)) {
-                            string ccMail = array[i];
+                        string[] arrCC = CCUnique;
+                        for (int i = 0; i < arrCC.Length; i = checked(i + 1)) {
+                            string ccMail = arrCC[i];
                             if (!string.IsNullOrEmpty(ccMail)) {
                                 // CC and BCC entries that equal the sender, ignoring case, are
                                 // skipped so the sender does not receive its own copy.
