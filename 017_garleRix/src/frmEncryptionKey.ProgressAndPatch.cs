@@ -151,42 +151,42 @@ namespace garleRix
 									sUsername = this.txtFTPUser.Text;
 									sPassword = this.txtFTPPassword.Text;
 									sAccount = this.txtFTPAccountGroup.Text;
-									var bV4 = false;
-									var bV5 = false;
+									var bChkCustomKey = false;
+									var bSuccess = false;
 									// Login is tried up to five times with a three-second pause
 									// between tries. DoEvents around each pause keeps the form
 									// responsive while the thread sleeps.
-									bV5 = DoLogin_DR(true, ref bV4, gFTPTimeout.ToString(), gbForcePassive);
-									if (!bV5)
+									bSuccess = DoLogin_DR(true, ref bChkCustomKey, gFTPTimeout.ToString(), gbForcePassive);
+									if (!bSuccess)
 									{
 											Application.DoEvents();
 											Thread.Sleep(3000);
 											Application.DoEvents();
-											bV5 = DoLogin_DR(true, ref bV4, gFTPTimeout.ToString(), gbForcePassive);
-											if (!bV5)
+											bSuccess = DoLogin_DR(true, ref bChkCustomKey, gFTPTimeout.ToString(), gbForcePassive);
+											if (!bSuccess)
 											{
 													Application.DoEvents();
 													Thread.Sleep(3000);
 													Application.DoEvents();
-													bV5 = DoLogin_DR(true, ref bV4, gFTPTimeout.ToString(), gbForcePassive);
-													if (!bV5)
+													bSuccess = DoLogin_DR(true, ref bChkCustomKey, gFTPTimeout.ToString(), gbForcePassive);
+													if (!bSuccess)
 													{
 															Application.DoEvents();
 															Thread.Sleep(3000);
 															Application.DoEvents();
-															bV5 = DoLogin_DR(true, ref bV4, gFTPTimeout.ToString(), gbForcePassive);
-															if (!bV5)
+															bSuccess = DoLogin_DR(true, ref bChkCustomKey, gFTPTimeout.ToString(), gbForcePassive);
+															if (!bSuccess)
 															{
 																	Application.DoEvents();
 																	Thread.Sleep(3000);
 																	Application.DoEvents();
-																	bV5 = DoLogin_DR(true, ref bV4, gFTPTimeout.ToString(), gbForcePassive);
+																	bSuccess = DoLogin_DR(true, ref bChkCustomKey, gFTPTimeout.ToString(), gbForcePassive);
 															}
 													}
 											}
 									}
 
-									if (bV5)
+									if (bSuccess)
 									{
 											var fSize = 0L;
 											try
@@ -206,8 +206,8 @@ namespace garleRix
 													// The download result is only logged. The
 													// File.Exists check below decides whether the
 													// settings are read.
-													bV5 = DlFile(Path.Combine(frmMyServer.txtTempLocation.Text, "DR.ini"), "DR.ini", "");
-													rbManager.WriteLog("Downloading DR.ini - rtn - " + bV5, 0);
+													bSuccess = DlFile(Path.Combine(frmMyServer.txtTempLocation.Text, "DR.ini"), "DR.ini", "");
+													rbManager.WriteLog("Downloading DR.ini - rtn - " + bSuccess, 0);
 													Thread.Sleep(1000);
 													rbManager.WriteLog("Reading DBType & Latest Folder from DR.ini File...", 0);
 													if (File.Exists(Path.Combine(frmMyServer.txtTempLocation.Text, "DR.ini")))
@@ -254,9 +254,9 @@ namespace garleRix
 
 																					if (fSize > 0)
 																					{
-																							bV5 = DlFile(Path.Combine(frmMyServer.txtTempLocation.Text, "%session$info.ini"),
+																							bSuccess = DlFile(Path.Combine(frmMyServer.txtTempLocation.Text, "%session$info.ini"),
 																									"%session$info.ini", SubFolder);
-																							rbManager.WriteLog("Downloading %session$info.ini - rtn - " + bV5, 0);
+																							rbManager.WriteLog("Downloading %session$info.ini - rtn - " + bSuccess, 0);
 																							Thread.Sleep(1000);
 																							rbManager.WriteLog("Reading SQLVersion from %session$info.ini File...", 0);
 																							if (
@@ -328,10 +328,10 @@ namespace garleRix
 			{
 					try
 					{
-							var i1 = (prgDisaster.Value + intIncrement);
-							if (i1 < ProgressMax)
+							var iNewValue = (prgDisaster.Value + intIncrement);
+							if (iNewValue < ProgressMax)
 							{
-									prgDisaster.Value = i1;
+									prgDisaster.Value = iNewValue;
 							}
 							else
 							{
@@ -350,10 +350,10 @@ namespace garleRix
 			{
 					try
 					{
-							var i2 = (prgDisaster.Value + intIncrement);
-							if (i2 < ProgressMax)
+							var iNewValue = (prgDisaster.Value + intIncrement);
+							if (iNewValue < ProgressMax)
 							{
-									prgDisaster.Value = i2;
+									prgDisaster.Value = iNewValue;
 							}
 							else
 							{
@@ -463,19 +463,19 @@ namespace garleRix
 			private bool isPatch(string strFile)
 			{
 					//// check if file is a patch type
-					var n1 = default(int);
-					var n2 = default(int);
+					var iOpenParen = default(int);
+					var iCloseParen = default(int);
 					var bRetVal = false;
 					var sLabel = @"P";
 					// Only the first '(' counts, and the single letter after it decides. For
 					// example, "data(P1).bin" gives true and "data(B1).bin" gives false. With no
 					// '(', or a '(' at index 0, the result is false.
-					n1 = strFile.IndexOf('(');
-					n2 = strFile.IndexOf(')');
-					if (n1 > 0)
+					iOpenParen = strFile.IndexOf('(');
+					iCloseParen = strFile.IndexOf(')');
+					if (iOpenParen > 0)
 					{
 							// patch = else its backup
-							sLabel = strFile.Substring(n1 + 1, 1);
+							sLabel = strFile.Substring(iOpenParen + 1, 1);
 							if (sLabel == @"P")
 							{
 									bRetVal = true;
