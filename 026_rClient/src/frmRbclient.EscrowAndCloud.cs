@@ -51,8 +51,7 @@ namespace rClient
                 sEncryptCode = Preferences.EncryptPW.Trim();
                 sASC = RKey.String2Hex(sEncryptCode);
                 sRecoveryText = "--- Escrow Information --- (10.0)" + Environment.NewLine;
-                string sRecoveryText2 = sRecoveryText;
-                sRecoveryText = sRecoveryText2 + "Username:  " + Preferences.FTPLogin.Trim() + Environment.NewLine;
+                sRecoveryText = sRecoveryText + "Username:  " + Preferences.FTPLogin.Trim() + Environment.NewLine;
                 sRecoveryText = sRecoveryText + "Password:  " + Preferences.FTPPassword.Trim() + Environment.NewLine;
                 sRecoveryText = sRecoveryText + "AccountGroup:  " + Preferences.Authentication.Trim() + Environment.NewLine;
                 sRecoveryText = sRecoveryText + "BackupServer:  " + Preferences.ServerURL.Trim() + Environment.NewLine;
