@@ -156,10 +156,10 @@ namespace VelreVel
                             }
 
                             var response = ftp.GetFile(file);
-                            var _temp = new System.IO.StreamWriter(localFile);
-                            // The bytes are decoded with the system default code page and then
-                            // written back out as text.
-                            _temp.Write(Encoding.Default.GetString(response.GetData()));
+                            var _temp = new System.IO.FileStream(localFile, System.IO.FileMode.Create);
+                            // The bytes are written out as they came from the server.
+                            byte[] data = response.GetData();
+                            _temp.Write(data, 0, data.Length);
 
                             _temp.Close();
                             _temp.Dispose();
