@@ -489,19 +489,17 @@ namespace CalbeZo
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        // No space is written before this AND. That works only
-                                        // because the date conditions above end in a space. When
-                                        // bAllDate is set, the text runs straight on from the set
-                                        // ID number.
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        // The space before AND keeps it apart from the set ID
+                                        // number when no date condition was written (bAllDate).
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                             }
