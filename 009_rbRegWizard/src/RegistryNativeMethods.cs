@@ -22,31 +22,31 @@ namespace rbRegWizard
         /// released with RegCloseKey.
         /// </summary>
         [DllImport("Advapi32.dll", EntryPoint = "RegOpenKeyEx")]
-        internal static extern uint RegOpenKeyEx(UIntPtr hKey, string lpSubKey, uint ulOptions, int samDesired, out int phkResult);
+        internal static extern uint RegOpenKeyEx(UIntPtr hKey, string lpSubKey, uint ulOptions, int samDesired, out UIntPtr phkResult);
 
         [DllImport("Advapi32.dll", EntryPoint = "RegCloseKey")]
-        internal static extern uint RegCloseKey(int hKey);
+        internal static extern uint RegCloseKey(UIntPtr hKey);
 
         /// <summary>
         /// This has no CharSet, so it binds to the ANSI entry point. lpcbData is the buffer size in
         /// bytes on input and the size written on output.
         /// </summary>
         [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
-		internal static extern int RegQueryValueEx(int hKey, string lpValueName, int lpReserved, ref RegistryValueKind lpType, StringBuilder lpData, ref uint lpcbData);
+		internal static extern int RegQueryValueEx(UIntPtr hKey, string lpValueName, int lpReserved, ref RegistryValueKind lpType, StringBuilder lpData, ref uint lpcbData);
 
 		/// <summary>
 		/// The byte[] overload binds to the Unicode entry point, so string data arrives as UTF-16
 		/// bytes.
 		/// </summary>
 		[DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx", CharSet = CharSet.Unicode)]
-		internal static extern int RegQueryValueEx(int hKey, string lpValueName, int lpReserved, ref RegistryValueKind lpType, [Out] byte[] lpData, ref uint lpcbData);
+		internal static extern int RegQueryValueEx(UIntPtr hKey, string lpValueName, int lpReserved, ref RegistryValueKind lpType, [Out] byte[] lpData, ref uint lpcbData);
 
 		/// <summary>
 		/// lpcValueName gives the buffer size in characters on input. On output it holds the name
 		/// length without the terminating null.
 		/// </summary>
 		[DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-		internal static extern uint RegEnumValue(int hKey, uint dwIndex, StringBuilder lpValueName, 
+		internal static extern uint RegEnumValue(UIntPtr hKey, uint dwIndex, StringBuilder lpValueName, 
 		ref uint lpcValueName, IntPtr lpReserved,IntPtr lpType, IntPtr lpData, IntPtr lpcbData);
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace rbRegWizard
         /// </summary>
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
         internal static extern int RegEnumKeyEx(
-        int hKey,
+        UIntPtr hKey,
         uint index,
         StringBuilder lpName,
         ref uint lpcbName,
@@ -70,7 +70,7 @@ namespace rbRegWizard
         /// RegEnumValue.
         /// </summary>
         [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        internal static extern int RegQueryInfoKey(int hkey,
+        internal static extern int RegQueryInfoKey(UIntPtr hkey,
         StringBuilder lpClass,
         IntPtr lpcbClass,
         IntPtr lpReserved,
