@@ -89,12 +89,12 @@ namespace System.Management
             // The one-second timeout covers only the call itself; long operations report
             // ReturnCode Started and carry on as a job.
             var invokeResult = theManagementObject.InvokeMethod(binder.Name, parameters, new InvokeMethodOptions { Timeout = TimeSpan.FromSeconds(1) });
-            // The Job cast needs a conversion from the raw out-parameter value; the Job type's own
-            // code decides whether it succeeds.
+            // The Job output, where the method declares one and it is set, is a WMI object path
+            // string, turned back into a live object here; otherwise Job stays null.
             result = new HyperV.InvokeResult 
             {
-                ReturnCode = (ReturnCode)invokeResult["ReturnCode"],
-                Job = (Job)invokeResult["Job"],
+                ReturnCode = (ReturnCode)invokeResult["ReturnValue"],
+                Job = invokeResult.Properties.Cast<PropertyData>().FirstOrDefault(p => p.Name == "Job")?.Value is string jobPath ? new Job(new ManagementObject(jobPath)) : null,
                 OutParameters = invokeResult.Properties
             };
             // Always true once the call returns, so WMI errors show only in ReturnCode or as
