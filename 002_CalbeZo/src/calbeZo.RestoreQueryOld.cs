@@ -489,28 +489,27 @@ namespace CalbeZo
                                     }
                                 }
                             }
-                            // These clauses start with "AND" and no leading space; the text before
-                            // them always ends in a space.
+                            // These clauses start with " AND", as the text before them may end in the set ID.
                             if (sBackupLocation != null)
                             {
                                 if (intDBType == 0)
                                 {
                                     if (sBackupLocation == "Local")
-                                        sQuery = sQuery + "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        sQuery = sQuery + " AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
                                     else if (sBackupLocation == "Cloud")
-                                        sQuery = sQuery + "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        sQuery = sQuery + " AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
                                     else if (sBackupLocation == "Server")
-                                        sQuery = sQuery + "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        sQuery = sQuery + " AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
 
                                 }
                                 else if (intDBType == 1)
                                 {
                                     if (sBackupLocation == "Local")
-                                        sQuery = sQuery + "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
+                                        sQuery = sQuery + " AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     else if (sBackupLocation == "Cloud")
-                                        sQuery = sQuery + "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
+                                        sQuery = sQuery + " AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     else if (sBackupLocation == "Server")
-                                        sQuery = sQuery + "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
+                                        sQuery = sQuery + " AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
 
                                 }
                             }

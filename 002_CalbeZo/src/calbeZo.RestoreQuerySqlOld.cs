@@ -315,30 +315,30 @@ namespace CalbeZo
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        sSQL = sSQL + "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        sSQL = sSQL + " AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                                 else if (intDBType == 1)
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        sSQL = sSQL + "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
+                                        sSQL = sSQL + " AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        sSQL = sSQL + "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
+                                        sSQL = sSQL + " AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        sSQL = sSQL + "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
+                                        sSQL = sSQL + " AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                             }

@@ -1405,30 +1405,30 @@ namespace CalbeZo
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                                 else if (intDBType == 1)
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        selWHERE2 = selWHERE2 + "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
+                                        selWHERE2 = selWHERE2 + " AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                             }

@@ -1594,15 +1594,15 @@ namespace garleRix
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
+                                        strSQL += " AND Mid(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
+                                        strSQL += " AND Mid(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        strSQL += "AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
+                                        strSQL += " AND Mid(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                             }
@@ -2400,30 +2400,30 @@ namespace garleRix
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                                 else if (intQueryMode == 1)
                                 {
                                     if (sBackupLocation == "Local")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,2,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Cloud")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,3,1)='1' ";
                                     }
                                     else if (sBackupLocation == "Server")
                                     {
-                                        strSQL += "AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
+                                        strSQL += " AND Substring(FullCatalog.BackupLocation,1,1)='1' ";
                                     }
                                 }
                             }
