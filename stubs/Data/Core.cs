@@ -199,6 +199,7 @@ namespace DataStandIn
                 s = Regex.Replace(s, @"#([^#\x01\x02\r\n]+)#", m => ParseDate(m.Groups[1].Value) is DateTime d ? Lit(lits, d.ToString(DateFormat, CultureInfo.InvariantCulture)) : m.Value);
                 s = Regex.Replace(s, @"(?<![\[\w])(TRUE|FALSE)(?![\]\w])", m => m.Value.ToUpper() == "TRUE" ? "-1" : "0", I);
                 s = s.Replace("&", "||");
+                s = Regex.Replace(s, @"\bMID\s*\(", "substr(", I);
                 s = Regex.Replace(s, @"^\s*CREATE\s+PROC(EDURE)?\b", "CREATE VIEW", I);
             }
             s = Regex.Replace(s, @"\[dbo\]\s*\.|\bdbo\s*\.", "", I);

@@ -3,7 +3,6 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Windows.Forms;
 using Delete.UIControls;
-using Mono.Data.Sqlite;
 using RBDeleteControl;
 using Xunit;
 using static Delete.Tests.DeleteSetup;
@@ -15,25 +14,7 @@ namespace Delete.Tests
     {
         readonly DeleteSetup setup = new DeleteSetup();
 
-        public DeleteSearchLocationTests()
-        {
-            lock (typeof(SqliteFunction)) SqliteFunction.RegisterFunction(typeof(FnMid));
-        }
-
         public void Dispose() { setup.Dispose(); }
-
-        /// <summary>Jet's Mid(text, start[, length]), which the SQLite stand-in of stubs/Data does not have.</summary>
-        [SqliteFunction(Name = "MID", Arguments = -1, FuncType = FunctionType.Scalar)]
-        sealed class FnMid : SqliteFunction
-        {
-            public override object Invoke(object[] a)
-            {
-                if (a[0] is DBNull) return null;
-                string s = Convert.ToString(a[0]);
-                int start = Math.Min(s.Length, Convert.ToInt32(a[1]) - 1);
-                return a.Length > 2 ? s.Substring(start, Math.Min(s.Length - start, Convert.ToInt32(a[2]))) : s.Substring(start);
-            }
-        }
 
         [Fact]
         public void Latest_of_one_set_on_all_dates_lists_only_the_files_kept_at_the_chosen_location()
