@@ -97,11 +97,11 @@ namespace SendDiagnostics
         [DllImport("kernel32", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "CreatePipe", SetLastError = true)]
         private static extern int CreatePipe(ref int phReadPipe, ref int phWritePipe, ref SECURITY_ATTRIBUTES lpPipeAttributes, int nSize);
         [DllImport("advapi32", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "RegOpenKeyExA", SetLastError = true)]
-        private static extern int RegOpenKeyEx(int hKey, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpSubKey, int ulOptions, int samDesired, ref int phkResult);
+        private static extern int RegOpenKeyEx(int hKey, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpSubKey, int ulOptions, int samDesired, ref IntPtr phkResult);
         [DllImport("advapi32", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "RegQueryValueExA", SetLastError = true)]
-        private static extern int RegQueryValueEx(int hKey, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpValueName, int lpReserved, ref int lpType, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpData, ref int lpcbData);
+        private static extern int RegQueryValueEx(IntPtr hKey, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpValueName, int lpReserved, ref int lpType, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpData, ref int lpcbData);
         [DllImport("advapi32", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "RegCloseKey", SetLastError = true)]
-        private static extern int RegCloseKey(int hKey);
+        private static extern int RegCloseKey(IntPtr hKey);
         [DllImport("advapi32.dll", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "RegOpenKeyA", SetLastError = true)]
         private static extern int RegOpenKey(int hKey, [MarshalAs(UnmanagedType.VBByRefStr)] ref string lpSubKey, ref int phkResult);
         [DllImport("advapi32.dll", CharSet = CharSet.Ansi, ExactSpelling = true, EntryPoint = "RegEnumKeyExA", SetLastError = true)]
@@ -781,7 +781,7 @@ namespace SendDiagnostics
             int KeyValSize;                             // Size Of Key Variable      
             int KeyValType = 0;
             string tmpKeyVal;                           // Tempory Storage For A Key Value
-            int hKey = 0;
+            IntPtr hKey = IntPtr.Zero;
             OpenKeyResult = RegOpenKeyEx(KeyRoot, ref KeyName, 0, Convert.ToInt32(KEY_ALL_ACCESS), ref hKey);
             if (OpenKeyResult == ERROR_SUCCESS)
             {
