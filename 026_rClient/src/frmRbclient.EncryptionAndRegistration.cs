@@ -218,7 +218,7 @@ namespace rClient
                                 string strWS = "";
                                 if (!string.IsNullOrEmpty(WS_Bucket))
                                 {
-                                    strWS = "[S3_AccessKey] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_Bucket)) + "', [S3_SecretKey] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_AE)) + "', [S3_BucketName] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_SEC)) + "', [S3_Region] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_RB)) + "' ";
+                                    strWS = "[WS_AccessKey] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_Bucket)) + "', [WS_SecretKey] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_AE)) + "', [WS_BucketName] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_SEC)) + "', [WS_Region] = " + identifier + "'" + Common.ReplaceSingleQuote(Crypto.StringEncrypt_DotNet(WS_RB)) + "' ";
                                 }
 
                                 string strDB = "";

@@ -376,6 +376,19 @@ public class rClientTests : IDisposable
         Assert.Equal("alice", rClient.Preferences.FTPLogin);
     }
 
+    // a catalog's S3 and web-storage keys, each moved to the current scheme in its own columns
+    [Fact]
+    public void UpdateDotNetEncryption_KeepsWebStorageKeysInTheirColumns()
+    {
+        Registered();
+        new DBModule().update_Data("UPDATE [Preferences] SET [S3_AccessKey] = 's3key', [WS_AccessKey] = 'wskey', [WS_SecretKey] = 'wssecret'");
+        rClient.Preferences.ENC_CHECK = 1;
+        using (frmRbclient f = new frmRbclient())
+            Call(f, "UpdateDotNetEncryption");
+        DataRow row = new DBModule().get_Data("SELECT [S3_AccessKey], [WS_AccessKey], [WS_SecretKey] FROM [Preferences]").Rows[0];
+        Assert.Equal(new[] { "s3key", "wskey", "wssecret" }.Select(Crypto.StringEncrypt_DotNet), row.ItemArray.Select(Convert.ToString));
+    }
+
     [Fact]
     public void DBModule_SaveSetUpdatesAndDeletesRows()
     {
