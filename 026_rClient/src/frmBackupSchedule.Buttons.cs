@@ -97,36 +97,36 @@ namespace rClient
                             dtpDate.Focus();
                             return;
                         }
-                        if (cmbBackupSet.Text.ToLower() == BMR.BackupSetNameBMR.ToLower())
+                    }
+                    if (cmbBackupSet.Text.ToLower() == BMR.BackupSetNameBMR.ToLower())
+                    {
+                        if (!cbSplit.Checked && chkServer.Checked)
                         {
-                            if (!cbSplit.Checked && chkServer.Checked)
+                            Logs.WriteLog("btnApply()..", 0, 0);
+                            DialogResult result = MessageBox.Show(objINI.IniReadValue("Schedule", "SplitFullImage", "Full Image Backup file needs to be chunked for online transfer"), objINI.IniReadValue("Schedule", "strMSG39", "Image Backup"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                            if (result == DialogResult.OK)
                             {
-                                Logs.WriteLog("btnApply()..", 0, 0);
-                                DialogResult result = MessageBox.Show(objINI.IniReadValue("Schedule", "SplitFullImage", "Full Image Backup file needs to be chunked for online transfer"), objINI.IniReadValue("Schedule", "strMSG39", "Image Backup"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                                if (result == DialogResult.OK)
-                                {
-                                    cbSplit.Checked = true;
-                                    lblChunkThresholdSize.Visible = true;
-                                    txtChunkThreshold.Visible = true;
-                                    txtChunkThreshold.Enabled = true;
-                                    lblChunkTo.Visible = true;
-                                    lblChunkSize.Visible = true;
-                                    txtChkSize.Visible = true;
-                                    txtChkSize.Enabled = true;
-                                }
-                                else
-                                {
-                                    chkServer.Checked = false;
-                                    lblChunkThresholdSize.Visible = false;
-                                    txtChunkThreshold.Visible = false;
-                                    txtChunkThreshold.Enabled = true;
-                                    lblChunkTo.Visible = false;
-                                    lblChunkSize.Visible = false;
-                                    txtChkSize.Visible = false;
-                                    txtChkSize.Enabled = true;
-                                }
-                                return;
+                                cbSplit.Checked = true;
+                                lblChunkThresholdSize.Visible = true;
+                                txtChunkThreshold.Visible = true;
+                                txtChunkThreshold.Enabled = true;
+                                lblChunkTo.Visible = true;
+                                lblChunkSize.Visible = true;
+                                txtChkSize.Visible = true;
+                                txtChkSize.Enabled = true;
                             }
+                            else
+                            {
+                                chkServer.Checked = false;
+                                lblChunkThresholdSize.Visible = false;
+                                txtChunkThreshold.Visible = false;
+                                txtChunkThreshold.Enabled = true;
+                                lblChunkTo.Visible = false;
+                                lblChunkSize.Visible = false;
+                                txtChkSize.Visible = false;
+                                txtChkSize.Enabled = true;
+                            }
+                            return;
                         }
                     }
                 }

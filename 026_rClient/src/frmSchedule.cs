@@ -104,27 +104,27 @@ namespace rClient
 							dtpDate.Focus();
 							return;
 						}
-						// For BMR
-						// Make chunk update only for BMR.
-						if (cmbBackupSet.Text.ToLower()==BMR.BackupSetNameBMR.ToLower())
-						{
-							if (!cbSplit.Checked && chkServer.Checked == true)
-							{
-								DialogResult msgboxresult = MessageBox.Show(objINI.IniReadValue("Schedule", "SplitFullImage", "Full Image Backup file needs to be chunked for online transfer"),objINI.IniReadValue("Schedule", "strMSG39", "Image Backup"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-								
-								if (msgboxresult == DialogResult.OK)
-								{
-									cbSplit.Checked = true;
-								}
-								else
-								{
-									chkServer.Checked = false;
-								}
-								return;
-							}
-						}
-						// For BMR
 					}
+					// For BMR
+					// Make chunk update only for BMR.
+					if (cmbBackupSet.Text.ToLower()==BMR.BackupSetNameBMR.ToLower())
+					{
+						if (!cbSplit.Checked && chkServer.Checked == true)
+						{
+							DialogResult msgboxresult = MessageBox.Show(objINI.IniReadValue("Schedule", "SplitFullImage", "Full Image Backup file needs to be chunked for online transfer"),objINI.IniReadValue("Schedule", "strMSG39", "Image Backup"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+							
+							if (msgboxresult == DialogResult.OK)
+							{
+								cbSplit.Checked = true;
+							}
+							else
+							{
+								chkServer.Checked = false;
+							}
+							return;
+						}
+					}
+					// For BMR
 				}
 				catch (Exception exp)
 				{

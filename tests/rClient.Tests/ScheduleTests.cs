@@ -397,6 +397,20 @@ public class ScheduleTests : IDisposable
         Assert.Equal(0, Rows("[ID]", "Schedule").Rows.Count);
     }
 
+    // an image set going to the server unsplit: Apply asks to split it before it saves
+    [Fact]
+    public void Schedule_ImageSetToServerUnsplit_ApplyAsksToSplit()
+    {
+        frmNewBackupset n = new frmNewBackupset();
+        n.cmbType.SelectedIndex = 3;   // Full Image Backup
+        Call(n, "btnOK_Click", null, EventArgs.Empty);
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Answering(() => { Get<CheckBox>(f, "chkServer").Checked = true; Get<CheckBox>(f, "cbSplit").Checked = false; });
+        Global.IsDirty = true;
+        Assert.Contains("Full Image Backup file needs to be chunked for online transfer", Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty)));
+        Assert.Empty(new DBModule().get_Data("SELECT [ID] FROM [Schedule]").Rows);
+    }
+
     // a chunk threshold the split checks cannot read (pasted with a thousands separator) stops Apply: no task, no schedule row
     [Fact]
     public void Schedule_SplitWithUnreadableThreshold_IsRefused()
