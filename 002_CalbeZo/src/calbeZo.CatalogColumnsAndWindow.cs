@@ -332,13 +332,14 @@ namespace CalbeZo
                 {
                     try
                     {
-                        query = "CREATE TABLE [LongPaths256]([LPathID] AUTOINCREMENT NOT NULL PRIMARY KEY ,[SourceFolder] MEMO NOT NULL ,[SourceFile] MEMO NOT NULL ,[DestFolder] MEMO NOT NULL ,[DestFile] MEMO NOT NULL)";
+                        query = "CREATE TABLE [LongPaths256]([LPathID] bigint IDENTITY(1,1) NOT NULL ,[SourceFolder] nvarchar(max) NOT NULL ,[SourceFile] nvarchar(max) NOT NULL ,[DestFolder] nvarchar(max) NOT NULL ,[DestFile] nvarchar(max) NOT NULL ,PRIMARY KEY ([LPathID]))";
                         Manager.WriteLog("QUERY(1) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
@@ -347,13 +348,14 @@ namespace CalbeZo
 
                     try
                     {
-                        query = "ALTER TABLE [Catalog] ADD COLUMN [LPathID] LONG";
+                        query = "ALTER TABLE [Catalog] ADD [LPathID] bigint";
                         Manager.WriteLog("QUERY(2) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
@@ -362,13 +364,14 @@ namespace CalbeZo
 
                     try
                     {
-                        query = "ALTER TABLE [Schedule] ADD COLUMN [BackupLocation] TEXT(255)";
+                        query = "ALTER TABLE [Schedule] ADD [BackupLocation] nvarchar(255)";
                         Manager.WriteLog("QUERY(3) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
@@ -377,13 +380,14 @@ namespace CalbeZo
 
                     try
                     {
-                        query = "ALTER TABLE [Schedule] ADD COLUMN [Purge] TEXT(100)";
+                        query = "ALTER TABLE [Schedule] ADD [Purge] nvarchar(100)";
                         Manager.WriteLog("QUERY(4) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
@@ -392,13 +396,14 @@ namespace CalbeZo
 
                     try
                     {
-                        query = "ALTER TABLE [Catalog] ADD COLUMN [PartialPurge] TEXT(1)";
+                        query = "ALTER TABLE [Catalog] ADD [PartialPurge] nvarchar(1)";
                         Manager.WriteLog("QUERY(5) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
@@ -407,13 +412,14 @@ namespace CalbeZo
 
                     try
                     {
-                        query = "ALTER TABLE [Catalog] ADD COLUMN [BackupLocation] TEXT(255)";
+                        query = "ALTER TABLE [Catalog] ADD [BackupLocation] nvarchar(255)";
                         Manager.WriteLog("QUERY(6) - " + query);
                         using (var conn = new SqlConnection(_ConnString))
                         {
                             var command = new SqlCommand(query, conn);
                             command.CommandTimeout = 0;
                             conn.Open();
+                            command.ExecuteNonQuery();
                             conn.Close();
                             command = null;
                         }
