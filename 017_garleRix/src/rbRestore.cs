@@ -1014,16 +1014,16 @@ namespace garleRix
                 {
                     try
                     {
-                        // In the SQL Server branch the command is built and the connection opened,
-                        // but ExecuteNonQuery is never called. This block therefore changes
-                        // nothing in the database.
-                        sQuery = "CREATE TABLE [LongPaths256]([LPathID] AUTOINCREMENT NOT NULL PRIMARY KEY ,[SourceFolder] MEMO NOT NULL ,[SourceFile] MEMO NOT NULL ,[DestFolder] MEMO NOT NULL ,[DestFile] MEMO NOT NULL)";
+                        // The same steps in T-SQL: IDENTITY gives the key, nvarchar(max) holds the
+                        // long path parts.
+                        sQuery = "CREATE TABLE [LongPaths256]([LPathID] bigint IDENTITY(1,1) NOT NULL ,[SourceFolder] nvarchar(max) NOT NULL ,[SourceFile] nvarchar(max) NOT NULL ,[DestFolder] nvarchar(max) NOT NULL ,[DestFile] nvarchar(max) NOT NULL ,PRIMARY KEY ([LPathID]))";
                         Manager.WriteLog("QUERY(1) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -1032,13 +1032,14 @@ namespace garleRix
                     { }
                     try
                     {
-                        sQuery = "ALTER TABLE [Catalog] ADD COLUMN [LPathID] LONG";
+                        sQuery = "ALTER TABLE [Catalog] ADD [LPathID] bigint";
                         Manager.WriteLog("QUERY(2) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -1047,13 +1048,14 @@ namespace garleRix
                     { }
                     try
                     {
-                        sQuery = "ALTER TABLE [Schedule] ADD COLUMN [BackupLocation] TEXT(255)";
+                        sQuery = "ALTER TABLE [Schedule] ADD [BackupLocation] nvarchar(255)";
                         Manager.WriteLog("QUERY(3) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -1062,13 +1064,14 @@ namespace garleRix
                     { }
                     try
                     {
-                        sQuery = "ALTER TABLE [Schedule] ADD COLUMN [Purge] TEXT(100)";
+                        sQuery = "ALTER TABLE [Schedule] ADD [Purge] nvarchar(100)";
                         Manager.WriteLog("QUERY(4) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -1077,13 +1080,14 @@ namespace garleRix
                     { }
                     try
                     {
-                        sQuery = "ALTER TABLE [Catalog] ADD COLUMN [PartialPurge] TEXT(1)";
+                        sQuery = "ALTER TABLE [Catalog] ADD [PartialPurge] nvarchar(1)";
                         Manager.WriteLog("QUERY(5) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }
@@ -1092,13 +1096,14 @@ namespace garleRix
                     { }
                     try
                     {
-                        sQuery = "ALTER TABLE [Catalog] ADD COLUMN [BackupLocation] TEXT(255)";
+                        sQuery = "ALTER TABLE [Catalog] ADD [BackupLocation] nvarchar(255)";
                         Manager.WriteLog("QUERY(6) - " + sQuery);
                         using (SqlConnection myConnection = new SqlConnection(_ConnString))
                         {
                             SqlCommand myCommand = new SqlCommand(sQuery, myConnection);
                             myCommand.CommandTimeout = 0;
                             myConnection.Open();
+                            myCommand.ExecuteNonQuery();
                             myConnection.Close();
                             myCommand = null;
                         }

@@ -424,5 +424,33 @@ namespace garleRix.Tests
                 Assert.Equal(Path.Combine(folder, "001", "backup!mdb{1}(B).001"), args[1]);
             }
         }
+
+        // the schema upgrade on a SQL Server catalog (the stand-in's RBBACKUP.mdf) creates LongPaths256 and the added columns
+        [Fact]
+        public void CreateLongPaths256AddsTheTableAndColumnsOnSqlServer()
+        {
+            string db = Path.Combine(root, "sqlserver", "RBBACKUP.mdf");
+            Directory.CreateDirectory(Path.GetDirectoryName(db));
+            Query(db, "CREATE TABLE [Catalog]([ID] INTEGER); CREATE TABLE [Schedule]([ID] INTEGER)");
+            SqliteConnection.ClearAllPools();
+            Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", Path.GetDirectoryName(db));
+            try
+            {
+                Restore.UIControls.Manager.DBType = 1;
+                Restore.UIControls.Manager.DBServer = "(local)";
+                Restore.UIControls.Manager.DBName = "RBBACKUP";
+                Restore.UIControls.Manager.DBUser = Restore.UIControls.Manager.DBPass = "";
+                new rbRestore().CreateLongPaths256();
+            }
+            finally
+            {
+                Restore.UIControls.Manager.DBType = 0;
+                Environment.SetEnvironmentVariable("RB_SQLSERVER_DIR", null);
+            }
+            // the wizard's rbRestore keeps its connection open, so the file is read in its WAL mode
+            Assert.Equal("1", Query(db + ";Journal Mode=Wal", "SELECT COUNT(*) FROM sqlite_master WHERE name = 'LongPaths256'"));
+            Assert.Equal("0", Query(db + ";Journal Mode=Wal", "SELECT COUNT([LPathID]) + COUNT([PartialPurge]) + COUNT([BackupLocation]) FROM [Catalog]"));
+            Assert.Equal("0", Query(db + ";Journal Mode=Wal", "SELECT COUNT([BackupLocation]) + COUNT([Purge]) FROM [Schedule]"));
+        }
     }
 }
