@@ -87,10 +87,10 @@ namespace ZalroVel
                                                         oCmd.Parameters.AddWithValue("@DateStamp", dt.Rows[i]["DateStamp"].ToString());
                                                         // Every numeric column follows one rule: an empty
                                                         // value becomes 0, and anything else must parse as
-                                                        // an Int32. Non-numeric text throws FormatException,
-                                                        // and a value above 2,147,483,647 throws
-                                                        // OverflowException. Either one is caught below,
-                                                        // which skips only this record.
+                                                        // an Int32 (the two sizes as an Int64). Non-numeric
+                                                        // text throws FormatException, and a value out of
+                                                        // range throws OverflowException. Either one is
+                                                        // caught below, which skips only this record.
                                                         if (dt.Rows[i]["SetNameID"].ToString() == "")
                                                             oCmd.Parameters.AddWithValue("@SetNameID", 0);
                                                         else
@@ -123,18 +123,15 @@ namespace ZalroVel
                                                 oCmd.Parameters.AddWithValue("@LongPathID", Convert.ToInt32(dt.Rows[i]["LongPathID"].ToString()));
 
 
-                                            // OrigSize goes through Convert.ToInt32, so a size of
-                                            // 3,000,000,000 throws OverflowException and this
-                                            // record is not copied into Catalog.
                                             if (dt.Rows[i]["OrigSize"].ToString() == "")
                                                 oCmd.Parameters.AddWithValue("@OrigSize", 0);
                                             else
-                                                oCmd.Parameters.AddWithValue("@OrigSize", Convert.ToInt32(dt.Rows[i]["OrigSize"].ToString()));
+                                                oCmd.Parameters.AddWithValue("@OrigSize", Convert.ToInt64(dt.Rows[i]["OrigSize"].ToString()));
 
                         if (dt.Rows[i]["PrepSize"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PrepSize", 0);
                         else
-                            oCmd.Parameters.AddWithValue("@PrepSize", Convert.ToInt32(dt.Rows[i]["PrepSize"].ToString()));
+                            oCmd.Parameters.AddWithValue("@PrepSize", Convert.ToInt64(dt.Rows[i]["PrepSize"].ToString()));
 
                         if (dt.Rows[i]["PrepResult"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PrepResult", 0);
@@ -383,12 +380,12 @@ namespace ZalroVel
                                             if (dt.Rows[i]["OrigSize"].ToString() == "")
                                                 oCmd.Parameters.AddWithValue("@OrigSize", 0);
                                             else
-                                                oCmd.Parameters.AddWithValue("@OrigSize", Convert.ToInt32(dt.Rows[i]["OrigSize"].ToString()));
+                                                oCmd.Parameters.AddWithValue("@OrigSize", Convert.ToInt64(dt.Rows[i]["OrigSize"].ToString()));
 
                         if (dt.Rows[i]["PrepSize"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PrepSize", 0);
                         else
-                            oCmd.Parameters.AddWithValue("@PrepSize", Convert.ToInt32(dt.Rows[i]["PrepSize"].ToString()));
+                            oCmd.Parameters.AddWithValue("@PrepSize", Convert.ToInt64(dt.Rows[i]["PrepSize"].ToString()));
 
                         if (dt.Rows[i]["PrepResult"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PrepResult", 0);
