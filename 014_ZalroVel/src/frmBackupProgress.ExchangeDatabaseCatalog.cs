@@ -705,9 +705,10 @@ namespace ZalroVel
         }
 
         /// <summary>
-        /// Runs ADBackup for this machine into sFilepath, zips the result and passes it to
-        /// Append_Catalog_File_by_File. When ADBackup returns false or zipping fails, nothing is
-        /// cataloged. Exceptions are logged, not thrown.
+        /// Runs ADBackup for this machine into the Active Directory temp folder, zips that folder
+        /// to sFilepath, removes the folder and passes the zip to Append_Catalog_File_by_File.
+        /// When ADBackup returns false or zipping fails, nothing is cataloged. Exceptions are
+        /// logged, not thrown.
         /// </summary>
         private void Process_ActiveDirectory_Files(string sFilepath)
         {
@@ -720,7 +721,7 @@ namespace ZalroVel
 
                 String adFolder = AppendBS(BackupSet_Info.Temp_Folder) + "RBackup\\Active Directory";
 
-                if (ADBackup(machinename, sFilepath))
+                if (ADBackup(machinename, adFolder))
                 {
                     log.WriteLog("AD" + " - step 2", LOG0, SESSION_LOG, "");
                     XceedZipLib.xcdError zipResult;
@@ -728,7 +729,7 @@ namespace ZalroVel
                     // ProcessSubfolders with FilesToProcess "*" takes every file under BasePath,
                     // subfolders included.
                     zip.ProcessSubfolders = true;
-                    zip.BasePath = sFilepath;
+                    zip.BasePath = adFolder;
                     zip.FilesToProcess = "*";
                     zip.ZipFilename = sFilepath;
                     zip.License("YOUR-XCEED-ZIP-LICENSE-KEY");
@@ -739,8 +740,8 @@ namespace ZalroVel
                     if (zipResult == XceedZipLib.xcdError.xcdNoError)
                     {
                         log.WriteLog("AD" + " - step 3", LOG0, SESSION_LOG, "");
-                        if (System.IO.File.Exists(sFilepath))
-                            System.IO.File.Delete(sFilepath);
+                        if (System.IO.Directory.Exists(adFolder))
+                            System.IO.Directory.Delete(adFolder, true);
 
                         // Both fields are set to Full on every AD run, and nothing here restores
                         // their earlier values.
