@@ -835,6 +835,9 @@ namespace ZalroVel
                         break;
                     }
 
+                    // Read before the log step moves FilePath to the archive: as in the agent
+                    // path, a backup whose output never appeared is not catalogued.
+                    bool bBackupMade = File.Exists(objSQLPlugin.FilePath);
                     icount = 0;
                     // The log backup goes beside the database backup in the per-database
                     // subfolder. A full gets an "F-" name and a differential a "D-" name, for
@@ -912,7 +915,11 @@ namespace ZalroVel
                         log.WriteLog("=> Zip File not exist - " + objSQLPlugin.ZipPath, LOG0, BACKUP_LOG, "S");
                     }
 
-                    if (BackupSet_Info.BackupType != 4)
+                    if (!bBackupMade)
+                    {
+                        Counter.Files_Inserted_Excp++;
+                    }
+                    else if (BackupSet_Info.BackupType != 4)
                     {
                         // The size checked and catalogued here is the database backup file's,
                         // measured before the log and archive were added. If the limit is exceeded
