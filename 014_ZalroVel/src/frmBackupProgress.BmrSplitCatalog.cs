@@ -102,7 +102,10 @@ namespace ZalroVel
                                                 // The two-second pause happens on every attempt
                                                 // while the connection is held open.
                                                 Thread.Sleep(2000);
-                                                string sPrepPath = "";
+                                                // A split or multi-destination image is written to
+                                                // the FullImageBackup folder under the temp path,
+                                                // with no subfolder.
+                                                string sPrepPath = AppendBS(Preferences.TempPath) + "FullImageBackup";
                                                 // Paths over 255 characters are stored through the
                                                 // long-path table: the row gets the LPathID and a
                                                 // short name instead of the full path. Short paths
@@ -237,7 +240,7 @@ namespace ZalroVel
                                                         // it is renamed to .rbx in phase 5. Moving that
                                                         // rename earlier would point this lookup at a
                                                         // different file.
-                                                        string sPreparedFile = AppendBS(sPrepPath) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName;
+                                                        string sPreparedFile = AppendBS(sPrepPath) + sStoreName;
                                                         this.log.WriteLog(string.Concat(new string[]
                                                         {
                                                             "(Append_Catalog_BMR_Split) - Phase - ",

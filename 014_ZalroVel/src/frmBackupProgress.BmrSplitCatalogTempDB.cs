@@ -75,7 +75,9 @@ namespace ZalroVel
 
                                 System.Threading.Thread.Sleep(2000);
 
-                                string tmpTargetPath = "";
+                                // A split or multi-destination image is written to the
+                                // FullImageBackup folder under the temp path, with no subfolder.
+                                string tmpTargetPath = AppendBS(Preferences.TempPath) + "FullImageBackup";
 
                                 // Paths longer than 255 characters go through long-path handling.
                                 // That step yields an LPathID and a short name, and later the
@@ -101,7 +103,7 @@ namespace ZalroVel
                                 // and 1000, IncrementFolder runs because intIncCount is already
                                 // above 0. The intScanSize > 0 guard keeps the modulo from
                                 // dividing by zero. This step must run before Next_SubFolder is
-                                // read for the store path and the @SubFolder value.
+                                // read for the @SubFolder value.
                                 if (intScanSize > 0)
                                 {
                                     if (Counter.Files_Inserted % intScanSize == 0)
@@ -199,7 +201,7 @@ namespace ZalroVel
 
 										log.WriteLog("(Append_Catalog_BMR_Split_SQLTDB) - Phase - " + iPhase + " :: " + sFilename + " => Selected Size: " + lFileSize.ToString(), LOG0, SESSION_LOG, "S");
 
-										string sNewStoreName = (AppendBS(tmpTargetPath) + AppendBS(BackupSet_Info.Next_SubFolder) + sStoreName);
+										string sNewStoreName = (AppendBS(tmpTargetPath) + sStoreName);
 
 										log.WriteLog("(Append_Catalog_BMR_Split_SQLTDB) - Phase - " + iPhase + " :: " + sFilepath + " => Filepath: " + sNewStoreName.ToString(), LOG0, SESSION_LOG, "S");
                                         
@@ -263,8 +265,7 @@ namespace ZalroVel
                                     cmdBkup.Parameters.AddWithValue("@BackupLocation", Sch_Prop.BackupLocation);
                                     cmdBkup.Parameters.AddWithValue("@ModifiedDate", DateTime.Now.ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
                                     cmdBkup.Parameters.AddWithValue("@ProcessStage", "0");
-                                    // SubFolder is stored with a leading "/", while the store path
-                                    // above joins the same folder with a backslash.
+                                    // SubFolder is stored with a leading "/".
                                     cmdBkup.Parameters.AddWithValue("@SubFolder","/" + BackupSet_Info.Next_SubFolder);
                                     cmdBkup.Parameters.AddWithValue("@Patch", 0);
                                     cmdBkup.Parameters.AddWithValue("@FullPFolder", "Full");
