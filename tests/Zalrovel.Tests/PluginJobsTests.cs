@@ -119,6 +119,25 @@ namespace Zalrovel.Tests
             Assert.Equal(new[] { ext, ext }, dt.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
         }
 
+        /// <summary>The session's catalog batch (InsertPrimaryCatalogforTransBatch_MDB): a Catalog_Temp row of a file over 2 GB reaches the
+        /// Catalog with its sizes.</summary>
+        [Fact]
+        public void CatalogBatchKeepsAFileOver2GB()
+        {
+            StartSession("gen_Trans_DB");
+            using (OleDbConnection c = new OleDbConnection(DBConn.ConnString_TransDB))
+            {
+                c.Open();
+                new OleDbCommand("INSERT INTO [Catalog_Temp]([DateStamp], [SetNameID], [Extension], [File], [Status], [Filename], [StoreMethod], [StoreName], [OrigSize], [PrepSize], "
+                    + "[SubFolder], [FullPFolder], [ModifiedDate], [ProcessStage], [DrateRelModule]) VALUES ('" + DateTime.Now + "', 1, '" + BackupSet_Info.Next_Extension
+                    + "', 'C:\\DATA\\BIG.VHD', 2, 'C:\\data\\big.vhd', 1, 'big.rbx', 3000000000, 3000000001, '/" + BackupSet_Info.Next_SubFolder + "', 'Full', '" + DateTime.Now + "', '0', 0)", c).ExecuteNonQuery();
+            }
+            Assert.True((bool)Call("InsertPrimaryCatalogforTransBatch_MDB", DBConn.ConnString_TransDB), Logs());
+            DataRow row = new rClient.DBModule().get_Data("SELECT [OrigSize], [PrepSize] FROM [Catalog] WHERE [StoreName] = 'big.rbx'").Rows.Cast<DataRow>().SingleOrDefault();
+            Assert.True(row != null, Logs());
+            Assert.Equal(new[] { 3000000000L, 3000000001L }, new[] { Convert.ToInt64(row["OrigSize"]), Convert.ToInt64(row["PrepSize"]) });
+        }
+
         /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
         string Installed(string exe)
         {
