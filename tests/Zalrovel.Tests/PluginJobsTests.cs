@@ -199,9 +199,9 @@ namespace Zalrovel.Tests
             rClient.Global.IsDirty = true;
             s.GetType().GetMethod("btnApply_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s, new object[] { null, EventArgs.Empty });
             s.Dispose();
-            // a chunked image is catalogued after Append_Catalog_BMR_Split's five-minute wait for a prepared size
+            // a chunked image is catalogued with the prepared size of the image it wrote, with no five-minute wait for one
             using (System.Diagnostics.Process p = env.Start("2", "N"))
-                if (!p.WaitForExit(900000)) p.Kill();
+                if (!p.WaitForExit(240000)) p.Kill();
             DataRow row = new rClient.DBModule().get_Data("SELECT [Filename], [StoreName], [SubFolder], [PrepSize] FROM [Catalog] WHERE [Status] = 2 AND [Plugin] = 'Full Image Backup'")
                 .Rows.Cast<DataRow>().SingleOrDefault();
             Assert.True(row != null, env.Logs());
