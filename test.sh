@@ -12,7 +12,7 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.cons
 # a WinForms process's first form does (libgdiplus opens and closes the display, then Mono opens it again).
 tests=$(dotnet sln All.sln list | tr '\\' / | grep '^tests/.*\.Tests\.csproj$' | sed 's|^\(.*\)/\([^/]*\)\.csproj$|\1/bin/Debug/net48/\2.dll|')
 python3 - "$runner" $tests -- "$@" <<'PY'
-import os, signal, subprocess, sys, threading
+import os, signal, subprocess, sys, threading, time
 runner, args = sys.argv[1], sys.argv[2:]
 dlls, extra = args[:args.index("--")], args[args.index("--") + 1:]
 passed = failed = 0
@@ -22,7 +22,9 @@ for dll in dlls:
                             stdin=subprocess.DEVNULL, stdout=subprocess.PIPE, stderr=subprocess.STDOUT, start_new_session=True,
                             text=True, errors="replace")
     end = lambda: proc.poll() is None and os.killpg(proc.pid, signal.SIGKILL)
-    timers = [threading.Timer(3600, end)]
+    # a hung assembly: Mono prints every thread's stack on SIGQUIT, so the log shows where it waits
+    dump = lambda: proc.poll() is None and (subprocess.run(["pkill", "-QUIT", "-g", str(proc.pid), "-x", "mono"]), time.sleep(10), end())
+    timers = [threading.Timer(3600, dump)]
     timers[0].start()
     started = finished = False
     for line in proc.stdout:
