@@ -295,8 +295,7 @@ namespace VelreVel
 							if (File.Exists(strSourcePath))
 							{
 								// IDs collect into a comma-separated list across the whole batch,
-								// for example "12,15,18". Duplicates are not filtered out, so a
-								// paused row that is revisited can be added again.
+								// for example "12,15,18". Duplicates are not filtered out.
 								if (String.IsNullOrEmpty(ST_FileID)) {
 									ST_FileID = iFileID.ToString();
 								} else {
@@ -508,14 +507,9 @@ namespace VelreVel
 										}
 										break;
 									}
-									// Pause button is pressed - STAY IN THIS LOOP UNTIL USER CLICKS ON THE RESUME BUTTON
-									else if (BackupProgressStatus == "Pause")
-									{
-										// The index is stepped back here too, so after a pause the
-										// failed row is retried from the top. The failure
-										// bookkeeping below still runs first.
-										i--;
-									}
+									// A pause that arrives after a failed upload lets this row's
+									// failure be recorded below (row i) and holds the next row at
+									// the loop's top.
 
 									IsFileTransferred = false;
 									ClearCatalogTempforServerTransfer_MDB(strConnStr, iFileID, bFlag);

@@ -276,6 +276,35 @@ namespace VelreVel.Tests
         }
 
         [Fact]
+        public void PauseWhileAnUploadFailsRecordsThatFileOnly()
+        {
+            // a folder where S2 should go: its uploads fail; the window's Pause reaches the loop while they are tried
+            Directory.CreateDirectory(Path.Combine(storage, "alice", "set1", "S2.rbz"));
+            string mdb = Path.Combine(client, "backup.mdb");
+            setup = t =>
+            {
+                t.ST_OverrideNGTransfer = true;
+                t.bOverrideTransfer = true;
+                t.ST_IntegrityMaxRetry = 0;
+                t.FTPFileRetry = 2;
+                t.FTPFileRetryAfter = 1;
+            };
+            during = t =>
+            {
+                Stopwatch sw = Stopwatch.StartNew();
+                while (!Log.Contains(@"for File = C:\data\f2.txt") && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(10);
+                t.BackupProgressStatus = "Pause";
+                while (Query(mdb, "SELECT * FROM [BackupAuditLog]").Rows.Count == 0 && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(100);
+                t.BackupProgressStatus = "Resume";
+            };
+            TransferLibrary tl = Batch(2, 1, 2);
+            Assert.Equal(new object[] { "S1.rbz" }, Query(mdb, "SELECT [StoreName] FROM [Catalog]").Rows.Cast<DataRow>().Select(r => r[0]));
+            DataRow ex = Query(mdb, "SELECT [Filename], [ExcepCode] FROM [BackupAuditLog]").Rows.Cast<DataRow>().Single();
+            Assert.Equal(@"C:\data\f2.txt 604", ex[0] + " " + ex[1]);
+            Assert.Equal(1, tl.FilesTransferred);
+        }
+
+        [Fact]
         public void IntegrityRetryOfASizeThatNeverMatchesEnds()
         {
             // the prepared file is 15 bytes, its row says 10: the server size never matches
