@@ -99,9 +99,9 @@ namespace ScanLibrary
                 return;
             }
 
-            // Tracks how far the method got: 1 after the compressed item is fetched, 2 after the
-            // byte totals, 3 before the catalog work, 4 after encComplete, and 5 at the end. The
-            // outer catch writes it to the log as the "Phase".
+            // Tracks how far the method got: 1 after the compressed item is fetched, 2 before the
+            // encryption method, 3 before the catalog work, 4 after encComplete, and 5 at the end.
+            // The outer catch writes it to the log as the "Phase".
             int intExpCode = 0;
             try
             {
@@ -147,21 +147,6 @@ namespace ScanLibrary
                     {
                         iSNo = iSNo - 1;
                     }
-                    if (mcPrepSet != null)
-                    {
-                        mcPrepSet.IncrementFilesPrepared();
-                    }
-
-                    if ((strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True"))
-                    {
-                        clsLog.WriteLog("[Debug-Prep] - EncFinished: [FilesPrepared] " + mcPrepSet.FilesPrepared.ToString() + " [BatchFilesProcessed] " + mcPrepSet.BatchFilesProcessed.ToString(), 0, 2);
-                    }
-                    // Byte totals grow before the catalog write and are never rolled back. A later
-                    // failure therefore still counts this file's size here, and the outer catch
-                    // also adds the size to lngSkippedBytes.
-                    mlngBytesPrepared = mlngBytesPrepared + size;
-                    lngBytesPrepared = mlngBytesPrepared;
-                    lngCBytesPrepared = lngCBytesPrepared + cbytes;
                     // Never set to true in this method. It is only passed on to encComplete as the
                     // string "False".
                     bool bIsNetworkConnectivityFailure = false;
@@ -910,6 +895,22 @@ namespace ScanLibrary
                             WriteBackupErrorinSessioninfo(sPrep_DBError);
                         }
                     }
+
+                    if (mcPrepSet != null)
+                    {
+                        mcPrepSet.IncrementFilesPrepared();
+                    }
+
+                    if ((strNpLog == "Prep" || strNpLog == "PrepP" || strNpLog == "True"))
+                    {
+                        clsLog.WriteLog("[Debug-Prep] - EncFinished: [FilesPrepared] " + mcPrepSet.FilesPrepared.ToString() + " [BatchFilesProcessed] " + mcPrepSet.BatchFilesProcessed.ToString(), 0, 2);
+                    }
+                    // The file and its bytes are counted as prepared only after the catalog work, so
+                    // a failure there that reaches the outer catch counts the file only as not
+                    // prepared, and its size only in lngSkippedBytes.
+                    mlngBytesPrepared = mlngBytesPrepared + size;
+                    lngBytesPrepared = mlngBytesPrepared;
+                    lngCBytesPrepared = lngCBytesPrepared + cbytes;
 
                     // The "ENCRYPTED" line is written only for server transfers or when there is
                     // more than one destination, and never for encryption method 10.
