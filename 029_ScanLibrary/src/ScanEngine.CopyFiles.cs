@@ -858,8 +858,9 @@ namespace ScanLibrary
                             try
                             {
                                 // The lines below read Rows[0] without a row check. When objNewdt
-                                // is empty they throw, and the catch around this section skips the
-                                // catalog write and the temp-row delete for this file.
+                                // is empty they throw, and the catch around this section passes
+                                // the failure on to the outer handler, which counts the file as
+                                // not prepared.
                                 sOnlyOrgFile = objNewdt.Rows[0]["BBOrigName"].ToString();
                             }
                             catch (Exception innerEx)
@@ -1235,6 +1236,7 @@ namespace ScanLibrary
                             sPrep_DBError = ex.Message.ToString();
                             WriteBackupErrorinSessioninfo(sPrep_DBError);
                         }
+                        throw;
                     }
                     #endregion
 

@@ -516,9 +516,9 @@ namespace ScanLibrary
                                 {
                                     // Each of these reads throws when objNewdt has no rows, for
                                     // example when the select found nothing. Only the BBOrigName
-                                    // read is guarded, so the Extension read then sends control to
-                                    // the catch, and the working row is neither copied nor
-                                    // deleted.
+                                    // read is guarded, so the Extension read then sends control
+                                    // through the catch to the outer one, which counts the file as
+                                    // not prepared.
                                     sBBorigName = objNewdt.Rows[0]["BBOrigName"].ToString();
                                 }
                                 catch (Exception)
@@ -894,6 +894,7 @@ namespace ScanLibrary
                             sPrep_DBError = ex.Message.ToString();
                             WriteBackupErrorinSessioninfo(sPrep_DBError);
                         }
+                        throw;
                     }
 
                     if (mcPrepSet != null)
