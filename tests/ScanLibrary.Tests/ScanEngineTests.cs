@@ -329,6 +329,32 @@ namespace ScanLibrary.Tests
             Assert.Equal(new[] { "store1.rbx" }, Query(Path.Combine(dir, "app", "Trans", "Trans.mdb"), "SELECT [StoreName] FROM [Catalog_Temp]").Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToArray());
         }
 
+        [Theory]
+        [InlineData(1, 1)]   // copied as is
+        [InlineData(4, 0)]   // compressed and encrypted
+        public void File_whose_queued_row_has_no_path_id_is_not_prepared(int encryptMethod, int catalogMethod)
+        {
+            string dir = Path.Combine(Work, "nopathid" + encryptMethod);
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            string a = Path.Combine(dir, "src", "a.txt");
+            File.WriteAllText(a, "queued");
+
+            // a row already queued in Catalog_Temp without an LPathID: it cannot be copied to the main catalog
+            var engine = Prepare(dir, encryptMethod, catalogMethod, true, new string[0], (e, mdb) =>
+            {
+                AddScanned(mdb, a, "store1.rbx", catalogMethod, table: "Catalog_Temp");
+                using (var db = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdb))
+                {
+                    db.Open();
+                    new OleDbCommand("UPDATE [Catalog_Temp] SET [LPathID] = NULL", db).ExecuteNonQuery();
+                }
+            });
+
+            Assert.Equal(0, engine.FilesPrepared);
+            Assert.Equal(1, engine.FilesNotPrepared);
+            Assert.Equal(0, engine.BA_CBytesPrepared);
+        }
+
         [Fact]
         public void Google_Drive_transfer_uploads_the_store_and_records_its_file_id()
         {
