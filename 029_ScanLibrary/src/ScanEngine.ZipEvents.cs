@@ -552,7 +552,7 @@ namespace ScanLibrary
                             {
                                 if (oleDB.State != ConnectionState.Open)
                                 {
-                                    oleDB.Open();
+                                    Initiate_TempDB_Connection();
                                 }
 
                                 OleDbCommand oleDBcmd = new OleDbCommand();
