@@ -498,9 +498,9 @@ namespace VelreVel
         private bool InsertPrimaryCatalogforTransBatch_MDB(string sBatchConnString, int setID, string sTransConnString)
         {
             // Inserts each ready row into Catalog and then deletes it from Catalog_Temp, one row
-            // at a time. Returns true whenever ready rows were found, even if individual inserts
-            // failed. Returns false when none were ready or on an error outside the per-row
-            // handling.
+            // at a time. Returns true when ready rows were found and all were inserted. Returns
+            // false when none were ready, when a row's insert failed, or on an error outside the
+            // per-row handling.
             if (strNpLog == "True" || strNpLog == "Trans")
             {
                 WriteLogFile("Calling InsertPrimaryCatalogforTransBatch_MDB().", 0, 1);
@@ -521,6 +521,7 @@ namespace VelreVel
                     
                     if (dtCatTemp != null && dtCatTemp.Rows.Count > 0)
                     {
+                        bool bAllInserted = true;
                         for (int arrCatCnt = 0; arrCatCnt < dtCatTemp.Rows.Count; arrCatCnt++)
                         {
                             query = "";
@@ -747,6 +748,7 @@ namespace VelreVel
                                 {
                                     // The failure is logged and the loop goes on to the next
                                     // row; the temp row stays.
+                                    bAllInserted = false;
                                     WriteLogFile("Excp(InsertPrimaryCatalogforTransBatch_MDB()). Ex -- " + ex.Message.ToString(), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_MDB() --> Trans ConnString : " + MaskConnStringPassword(sTransConnString), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_MDB() --> Batch ConnString : " + MaskConnStringPassword(sBatchConnString), 0, 1);
@@ -783,9 +785,9 @@ namespace VelreVel
                         }
                         
 
-                        // True here means ready rows were processed, not that every insert
+                        // True here means ready rows were processed and every insert
                         // succeeded.
-                        return true;
+                        return bAllInserted;
                     }
                     else
                     {

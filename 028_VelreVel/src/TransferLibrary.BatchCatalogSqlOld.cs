@@ -38,6 +38,7 @@ namespace VelreVel
                     string strCatalogQuery = "";
                     if ((dtPrimaryCatalog != null) && (dtPrimaryCatalog.Rows.Count > 0))
                     {
+                        bool bAllInserted = true;
                         for (int i = 0; i < dtPrimaryCatalog.Rows.Count; i++)
                         {
                             // Open requires a closed connection. The Close near the end of each
@@ -263,6 +264,7 @@ namespace VelreVel
                                 }
                                 catch (Exception ex)
                                 {
+                                    bAllInserted = false;
                                     WriteLogFile("Excp(InsertPrimaryCatalogforTransBatch_SQL()). Ex -- " + ex.Message.ToString(), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_SQL() --> Trans ConnString : " + MaskConnStringForLog(sTransConnectionString), 0, 1);
                                     WriteLogFile("InsertPrimaryCatalogforTransBatch_SQL() --> Batch ConnString : " + MaskConnStringForLog(sBatchConnString), 0, 1);
@@ -293,9 +295,9 @@ namespace VelreVel
                             dtPrimaryCatalog.Dispose();
                         }
                         catch (Exception) { }
-                        // True means there were staged rows and the loop reached its end, not that
-                        // every row was inserted.
-                        return true;
+                        // True means there were staged rows and every one was inserted; a failed
+                        // row stays staged and makes the result false.
+                        return bAllInserted;
                     }
                     else
                     {
