@@ -154,9 +154,9 @@ namespace RBSyncPurge
         }
 
         /// <summary>
-        /// Starts from "unmarked", so a file matched by no row, an empty table, or an exception
-        /// anywhere outside the inner try blocks all return true and leave the file eligible. Only
-        /// a matching row can set the result to false.
+        /// Starts from "unmarked", so a file matched by no row or an empty table returns true and
+        /// leaves the file eligible. An exception outside the inner try blocks returns false, so the
+        /// file is kept rather than purged. Otherwise only a matching row can set the result to false.
         /// </summary>
         private bool check_If_File_Unmarked(string sFilepath)
         {
@@ -183,7 +183,7 @@ namespace RBSyncPurge
                 log.WriteLog("QUERY     :" + Query, LOG3, DEBUG_LOG, "SP");
                 dtBSInfo = RBSyncPurgeDAL.get_Data(Query, "Marked");
                 // Rows.Count is read before the null test below, so a null table throws here and
-                // is caught by the outer handler, which returns true.
+                // is caught by the outer handler, which returns false.
                 log.WriteLog("Marked Count - " + dtBSInfo.Rows.Count, LOG3, DEBUG_LOG, "SP");
 
                 if (dtBSInfo != null)
@@ -303,6 +303,7 @@ namespace RBSyncPurge
             catch (Exception ex)
             {
                 log.WriteLog("Excp(check_If_File_Unmarked) - " + ex.Message.ToString(), LOG0, DEBUG_LOG, "SP");
+                bUnmarked = false;
             }
             return bUnmarked;
         }

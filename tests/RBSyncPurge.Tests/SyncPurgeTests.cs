@@ -173,6 +173,21 @@ namespace RBSyncPurge.Tests
         }
 
         [Fact]
+        public void PurgeIfDeletedKeepsTheVersionsOfAFileOnDiskWhenTheSelectionCannotBeRead()
+        {
+            // purge if deleted after a backup S2 that did not copy kept.txt again; the catalog's BackupSet (the selection)
+            // cannot be read, and kept.txt is still on disk
+            Schedule("1, 0, 10, 'Only Server', 1, '1000', 2");
+            Sql("DROP TABLE [BackupSet]");
+            Directory.CreateDirectory(Path.Combine(client, "data"));
+            File.WriteAllText(Path.Combine(client, "data", "kept.txt"), "here");
+            Versions(1, client + "\\data\\kept.txt");
+            Assert.True(new RBSyncPurge().Start_Sync(1, "S2"));
+            Assert.Equal(new[] { "F1.rbz" }, CatalogFiles());
+            Assert.Equal(new[] { "F1.rbz" }, ServerFiles());
+        }
+
+        [Fact]
         public void RenameModeRenamesOnServerInsteadOfDeleting()
         {
             File.WriteAllText(Path.Combine(client, "BackupSetUp.ini"), "[NGClient]\r\nRenameInSync=True\r\n");
