@@ -1084,7 +1084,7 @@ namespace CalbeZo
                     var sqlConn = new SqlClient.SqlConnection(_ConnString);
                     var sqlComm = new SqlClient.SqlCommand(sQuerySql, sqlConn);
                     sqlConn.Open();
-                    SqlClient.SqlDataReader sqlDR = sqlComm.ExecuteReader();
+                    SqlClient.SqlDataReader sqlDR = sqlComm.ExecuteReader(CommandBehavior.CloseConnection);
                     rsData = sqlDR;
                 }
                 catch (Exception ex)
@@ -1885,7 +1885,7 @@ namespace CalbeZo
                         var sqlComm = new SqlClient.SqlCommand(sQueryText, sqlConn);
                         sqlComm.CommandTimeout = 0;
                         sqlConn.Open();
-                        rsData = sqlComm.ExecuteReader();
+                        rsData = sqlComm.ExecuteReader(CommandBehavior.CloseConnection);
                     }
                     catch (Exception ex)
                     {
