@@ -477,8 +477,8 @@ namespace PrivaTor {
 
         /// <summary>
         /// Returns null when the open fails, because the empty DataSet has no tables. SQL errors
-        /// from SQLDB_Execute_Dataset land in the catch below, which skips SQLDB_Close. The shared
-        /// connection stays open until the next SQLDB_Open closes it.
+        /// from SQLDB_Execute_Dataset land in the catch below, which closes the shared connection
+        /// too.
         /// </summary>
         public DataTable GetData_SQL(string sSQL, string sServerName, string sUserName, string sPassword, string sDBName) {
             DataTable result = null;
@@ -499,6 +499,7 @@ namespace PrivaTor {
                 Exception ex2 = ex;
                 result = null;
                 objGen.WriteLog("Error on GetData_SQL : " + Conversions.ToString(ex2.Message.ToString()));
+                SQLDB_Close();
                 ProjectData.ClearProjectError();
             }
             return result;

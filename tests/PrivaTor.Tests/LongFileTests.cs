@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
@@ -94,6 +95,15 @@ namespace PrivaTor.Tests
                 cmd.Parameters.AddWithValue("@f", deep + Path.DirectorySeparatorChar);
                 Assert.Equal(1, cmd.ExecuteScalar());
             }
+        }
+
+        [Fact]
+        public void GetData_SQL_closes_the_connection_after_a_query_that_fails()
+        {
+            // a SQL Server database without the LongPaths256 table, through the SQL Server stand-in
+            var db = new DBModule();
+            Assert.Null(db.GetData_SQL("Select * from [LongPaths256] Where SetNameID = 1", "(local)", "", "", "master"));
+            Assert.Equal(ConnectionState.Closed, db.DB_SQL_Connection.State);
         }
     }
 }
