@@ -271,10 +271,10 @@ namespace RBSyncPurge
                                     log.WriteLog("sBS_Folder - " + sBS_Folder, LOG3, DEBUG_LOG, "SP");
                                     log.WriteLog("sF_Folder - " + sF_Folder, LOG3, DEBUG_LOG, "SP");
 
-                                    // The match is a plain substring test, not a prefix test. A
-                                    // stored "C:\Data" therefore also matches "C:\Data2" and any
-                                    // folder containing that text anywhere.
-                                    if (sBS_Folder.Length <= sF_Folder.Length && sF_Folder.Contains(sBS_Folder))
+                                    // The match is a substring test on whole folder names, not a
+                                    // prefix test. A stored "C:\Data" matches "C:\Data" and
+                                    // "C:\Data\Sub", but not "C:\Data2".
+                                    if (sBS_Folder.Length <= sF_Folder.Length && (sF_Folder + "\\").Contains(sBS_Folder.TrimEnd('\\') + "\\"))
                                     {
                                         log.WriteLog("Case - 1", LOG3, DEBUG_LOG, "SP");
                                         if (sStatus == "1")

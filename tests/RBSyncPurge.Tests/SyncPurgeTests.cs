@@ -188,6 +188,20 @@ namespace RBSyncPurge.Tests
         }
 
         [Fact]
+        public void PurgeIfDeletedKeepsAFileOfAMarkedFolderWhoseNameStartsWithAnUnmarkedOne()
+        {
+            // client\data is unmarked, client\data2 marked; data2\kept.txt is on disk and the backup S2 did not copy it again
+            Schedule("1, 0, 10, 'Only Server', 1, '1000', 2");
+            Sql("INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data', '2', '1')",
+                "INSERT INTO [BackupSet]([SetNameID], [FilePath], [FileName], [Type], [Status]) VALUES (1, '" + client + "', 'data2', '2', '2')");
+            Directory.CreateDirectory(Path.Combine(client, "data2"));
+            File.WriteAllText(Path.Combine(client, "data2", "kept.txt"), "here");
+            Versions(1, client + "\\data2\\kept.txt");
+            Assert.True(new RBSyncPurge().Start_Sync(1, "S2"));
+            Assert.Equal(new[] { "F1.rbz" }, CatalogFiles());
+        }
+
+        [Fact]
         public void RenameModeRenamesOnServerInsteadOfDeleting()
         {
             File.WriteAllText(Path.Combine(client, "BackupSetUp.ini"), "[NGClient]\r\nRenameInSync=True\r\n");
