@@ -85,6 +85,7 @@ namespace CalbeZo
 			{
 				lRcdID = cRestCopy.RcdID;
 				bFullDeviceName = cRestCopy.bPathID;
+				lPathID = cRestCopy.LPathID;
 				sFileName = cRestCopy.FileName;
 				sFile = cRestCopy.File;
 				sExt = cRestCopy.Ext;

@@ -189,6 +189,35 @@ namespace Restore.Tests
         }
 
         [Fact]
+        public void A_marked_differential_stored_by_path_ID_takes_the_full_backup_of_that_path_ID_as_its_base()
+        {
+            Open();
+            // the FullCatalog query the base is looked up in, as the window's search of the catalog makes it
+            ((IDisposable)Call(window, "RestoreQuery", 1L, true, "", DateTime.Today, DateTime.Today, false, true, "All", ""))?.Dispose();
+            long full, diff;
+            using (var db = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setup.Mdb))
+            {
+                db.Open();
+                // a full backup (Patch 1) and a differential (Patch 2) of one file whose name is kept by path ID 7
+                Func<int, long> add = patch =>
+                {
+                    var ins = new System.Data.OleDb.OleDbCommand("INSERT INTO [Catalog]([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [Filename], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [EncryptMethod], [SubFolder], [Patch], [LPathID]) " +
+                        "VALUES (?, 1, 'x01', 'deep.txt', 0, 2, '32', 'deep.txt', 1, ?, 7, 10, 10, 7, '/set1', ?, 7)", db);
+                    foreach (object v in new object[] { new DateTime(2026, 12, 6), "P" + patch + ".x01", patch })
+                        ins.Parameters.AddWithValue("?", v);
+                    ins.ExecuteNonQuery();
+                    return Convert.ToInt64(new System.Data.OleDb.OleDbCommand("SELECT MAX([ID]) FROM [Catalog]", db).ExecuteScalar());
+                };
+                full = add(1);
+                diff = add(2);
+            }
+            Call(window, "RBrestoreUI_Checked", ui, new FileIDEventArgs(diff, true));
+            var marked = (List<cRestore>)Call(ui, "MarkedFiles");
+            var info = (cRestore)Call(window, "PopulateRestore_Old", marked.Single());
+            Assert.Equal(new[] { full, 7 }, new[] { info.BaseRcdID, info.LPathID });
+        }
+
+        [Fact]
         public void Search_by_name_and_date_lists_only_the_matching_versions()
         {
             Open();
