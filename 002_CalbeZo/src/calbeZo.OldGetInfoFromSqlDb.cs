@@ -77,6 +77,7 @@ namespace CalbeZo
 
                 iRcd = cRestCopy.RcdID; //catalogID
                 bPathID = cRestCopy.bPathID;
+                LongPathID = cRestCopy.LPathID;
                 msFileName = cRestCopy.FileName; //from catalog file
                 msFile = cRestCopy.File; //from catalog plus sub
                 msExt = cRestCopy.Ext;
@@ -142,8 +143,6 @@ namespace CalbeZo
                 {
                     if (FullPFolder != "")
                     {
-                        // LongPathID here is the local that starts at 0 and is never assigned from
-                        // cRestCopy, so path-ID lookups filter on LongPathID = 0.
                         if (bPathID)
                             SQLCommand.CommandText = "SELECT * FROM FullCatalog WHERE LongPathID = " + LongPathID + " AND SetNameID = " + iSNID + " AND SubFolder LIKE '" + FullPFolder.Replace("'", "''") + "' AND Patch = 1 ORDER BY DateStamp DESC";
                         else
