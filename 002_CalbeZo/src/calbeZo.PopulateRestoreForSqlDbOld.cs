@@ -63,8 +63,7 @@ namespace CalbeZo {
 			
 			bool hasDependent = false;
 			long ID_Dependent = 0;
-			// This stays 0 throughout, so every LongPathID query below matches LongPathID = 0, and
-			// the value is also passed into the returned record.
+			// The record's long path ID, which the LongPathID queries below match.
 			long tFullPath = 0;
 			string toUse = null;
 			
@@ -78,6 +77,7 @@ namespace CalbeZo {
 				tCmdx.Connection = sqlConn;
 				RCDid = cRestCopy.RcdID;
 				tPathID = cRestCopy.bPathID;
+				tFullPath = cRestCopy.LPathID;
 				FileName = cRestCopy.FileName;
 				sFile = cRestCopy.File;
 				Ext = cRestCopy.Ext;
