@@ -742,7 +742,7 @@ namespace garleRix
                                                 if (lstEnt.TimeStamp.IndexOf(":") > 0)
                                                 {
                                                     strArrayTime = lstEnt.TimeStamp.Split(' ');
-                                                    if (strArrayTime.Length >= 2)
+                                                    if (strArrayTime.Length >= 3)
                                                     {
                                                         strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + DateTime.Now.Year.ToString() + " " + strArrayTime[2];
                                                         if (Convert.ToDateTime(strDate) > DateTime.Now.AddDays(1))
@@ -801,7 +801,7 @@ namespace garleRix
                                                 if (lstEnt.TimeStamp.IndexOf(":") > 0)
                                                 {
                                                     strArrayTime = lstEnt.TimeStamp.Split(' ');
-                                                    if (strArrayTime.Length >= 2)
+                                                    if (strArrayTime.Length >= 3)
                                                     {
                                                         strDate = strArrayTime[0] + " " + strArrayTime[1] + " " + DateTime.Now.Year.ToString() + " " + strArrayTime[2];
                                                         if (Convert.ToDateTime(strDate) > DateTime.Now.AddDays(1))

@@ -88,10 +88,9 @@ namespace garleRix
                                                 if (lstFile.TimeStamp.IndexOf(":") > 0)
                                                 {
                                                     sTimeStamp = lstFile.TimeStamp.Split(' ');
-                                                    // The check allows a length of 2, but index 2 is
-                                                    // read below, so a two-part stamp throws and is
-                                                    // caught, leaving dtCurrent at DateTime.MinValue.
-                                                    if (sTimeStamp.Length >= 2)
+                                                    // Index 2 is read below, so a stamp of fewer than
+                                                    // three parts takes the fixed old date instead.
+                                                    if (sTimeStamp.Length >= 3)
                                                     {
                                                         // A time-bearing stamp looks like "Mar 05 14:30"
                                                         // with no year, so the current year (the previous one
@@ -168,7 +167,7 @@ namespace garleRix
                                                 if (lstFile.TimeStamp.IndexOf(":") > 0)
                                                 {
                                                     sTimeStamp = lstFile.TimeStamp.Split(' ');
-                                                    if (sTimeStamp.Length >= 2)
+                                                    if (sTimeStamp.Length >= 3)
                                                     {
                                                         sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + DateTime.Now.Year.ToString() + " " + sTimeStamp[2];
                                                         if (Convert.ToDateTime(sConTime) > DateTime.Now.AddDays(1))
@@ -347,7 +346,7 @@ namespace garleRix
                                     if (lstFile.TimeStamp.IndexOf(":") > 0)
                                     {
                                         sTimeStamp = lstFile.TimeStamp.Split(' ');
-                                        if (sTimeStamp.Length >= 2)
+                                        if (sTimeStamp.Length >= 3)
                                         {
                                             sConTime = sTimeStamp[0] + " " + sTimeStamp[1] + " " + DateTime.Now.Year.ToString() + " " + sTimeStamp[2];
                                             if (Convert.ToDateTime(sConTime) > DateTime.Now.AddDays(1))

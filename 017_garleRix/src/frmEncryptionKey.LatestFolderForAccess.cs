@@ -160,7 +160,7 @@ namespace garleRix
                                                         if ((lstFile.TimeStamp.IndexOf(":") > 0))
                                                         {
                                                             arrtime = lstFile.TimeStamp.Split(' ');
-                                                            if (arrtime.Length >= 2)
+                                                            if (arrtime.Length >= 3)
                                                             {
                                                                 strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
                                                                 if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
@@ -231,7 +231,7 @@ namespace garleRix
                                                     if ((lstFile.TimeStamp.IndexOf(":") > 0))
                                                     {
                                                         arrtime = lstFile.TimeStamp.Split(' ');
-                                                        if (arrtime.Length >= 2)
+                                                        if (arrtime.Length >= 3)
                                                         {
                                                             strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
                                                             if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
@@ -433,7 +433,7 @@ namespace garleRix
                                         if ((lstFile.TimeStamp.IndexOf(":") > 0))
                                         {
                                             arrtime = lstFile.TimeStamp.Split(' ');
-                                            if (arrtime.Length >= 2)
+                                            if (arrtime.Length >= 3)
                                             {
                                                 strtime = arrtime[0] + " " + arrtime[1] + " " + DateTime.Now.Year.ToString() + " " + arrtime[2];
                                                 if (Convert.ToDateTime(strtime) > DateTime.Now.AddDays(1))
