@@ -784,36 +784,33 @@ namespace garleRix
 
                         if (!rtn)
                         {
-                            if (Manager.bsDRLog)
+                            oEvents.ByteProgression += new ByteProgressionEventHandler(zEvents_ByteProgression);
+                            oEvents.ItemProgression += new ItemProgressionEventHandler(zEvents_ItemProgression);
+                            oEvents.ItemException += new ItemExceptionEventHandler(zEvents_ItemException);
+                            bBasenew = bBase;
+
+                            try
                             {
-                                oEvents.ByteProgression += new ByteProgressionEventHandler(zEvents_ByteProgression);
-                                oEvents.ItemProgression += new ItemProgressionEventHandler(zEvents_ItemProgression);
-                                oEvents.ItemException += new ItemExceptionEventHandler(zEvents_ItemException);
-                                bBasenew = bBase;
+                                loZipArchive = new ZipArchive(new DiskFile(strSource));
+                                loZipArchive.DefaultDecryptionPassword = strKey;
 
-                                try
+                                oDiskFolder = new DiskFolder(strDestPath);
+
+                                sZipComments = loZipArchive.Comment;
+                                foreach (ZippedFile currentFile in loZipArchive.GetFiles(true))
                                 {
-                                    loZipArchive = new ZipArchive(new DiskFile(strSource));
-                                    loZipArchive.DefaultDecryptionPassword = strKey;
-
-                                    oDiskFolder = new DiskFolder(strDestPath);
-
-                                    sZipComments = loZipArchive.Comment;
-                                    foreach (ZippedFile currentFile in loZipArchive.GetFiles(true))
-                                    {
-                                        currentFile.CopyTo(oEvents, bBasenew, oDiskFolder, true);
-                                        sUnZipFile = currentFile.Comment;
-                                        strDest = Manager.AppendBS(strDestPath) + currentFile.Name;
-                                    }
+                                    currentFile.CopyTo(oEvents, bBasenew, oDiskFolder, true);
+                                    sUnZipFile = currentFile.Comment;
+                                    strDest = Manager.AppendBS(strDestPath) + currentFile.Name;
                                 }
-                                catch (Exception ex)
+                            }
+                            catch (Exception ex)
+                            {
+                                if (Manager.bsDRLog)
                                 {
-                                    if (Manager.bsDRLog)
-                                    {
-                                        rbManager.WriteLog("DecompressFileDR()(5) => Error in decompressing file, File: " + strSource + "Error: " + ex.Message, 0);
-                                    }
-                                    return false;
+                                    rbManager.WriteLog("DecompressFileDR()(5) => Error in decompressing file, File: " + strSource + "Error: " + ex.Message, 0);
                                 }
+                                return false;
                             }
 
                             if (File.Exists(strDest))
