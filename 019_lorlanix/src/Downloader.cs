@@ -24,20 +24,22 @@ namespace lorlanix
 
 
         /// <summary>
-        /// Blocks until the file on disk has lngFileSize bytes, retries run out, or an error
-        /// outside the retry path is logged. existingLength is the number of bytes already at
+        /// Blocks until the file on disk has lngFileSize bytes, retries run out, StopDownload is
+        /// called, or an error outside the retry path is logged. existingLength is the number of bytes already at
         /// filePath.
         /// </summary>
         public void DownloadFileHTTP2(string downloadLink, string filePath, long lngFileSize, long existingLength)
         {
             int retryCounter = 0;
+            // Cleared once for the call, so a StopDownload made before it does not carry over,
+            // and one made during it is not undone by a retry.
+            stop = false;
             while (true)
             {
                 try
                 {
-                    // Cleared at the start of every attempt, so a StopDownload made before or
-                    // between attempts does not carry over.
-                    stop = false;
+                    if (stop)
+                        break;
                     bool readFailed = false;
                     FileInfo fileInfo = new FileInfo(filePath);
                     // Nothing left to fetch. This returns without raising Completed.

@@ -150,8 +150,9 @@ public class DownloaderTests
         {
             var d = new Downloader();
             bool completed = false;
-            // a caller cancelling once 8 KB are on disk; each retry clears the flag, so it stops each attempt again
-            d.ProgressChanged += (s, e) => { if (e.BytesReceived >= 8192) d.StopDownload(); };
+            // a caller cancelling once, when 8 KB are on disk
+            bool stopped = false;
+            d.ProgressChanged += (s, e) => { if (e.BytesReceived >= 8192 && !stopped) { stopped = true; d.StopDownload(); } };
             d.Completed += (s, e) => completed = true;
 
             d.DownloadFileHTTP2(server.Url, path, data.Length, 0);
@@ -160,8 +161,8 @@ public class DownloaderTests
             byte[] got = File.ReadAllBytes(path);
             Assert.InRange(got.Length, 8192, data.Length / 2);
             Assert.Equal(data.Take(got.Length), got);
-            // the first attempt and HttpRetryCount + 1 retries, each resuming where the last one stopped
-            Assert.Equal(lorlanix.lorlanix.HttpRetryCount + 2, server.Ranges.Count);
+            // the short file is not retried: a retry would resume the download the caller stopped
+            Assert.Equal(new[] { "bytes=0-" }, server.Ranges);
         }
         File.Delete(path);
     }
