@@ -75,7 +75,7 @@ namespace VelreVel
                     FtpTransfer throwAway;
                     while (transferQueue.TryDequeue(out throwAway)) ;
 
-                    string[] remote_files = ftp.GetNameList(this.remotePath);
+                    string[] remote_files = ftp.GetNameList(remotePath);
 
                     // A null listing ends the task outright, even if more directories remain.
                     if (remote_files == null) return;
@@ -103,7 +103,7 @@ namespace VelreVel
 
                             // Quotes are doubled so that names containing an apostrophe stay
                             // inside the SQL string literals.
-                            DataSet dsFiles = database.DBGetDataSet("Select FileID, PreZipJobs from Files where DirectoryPath = '" + (this.remotePath ?? "").Replace("'", "''") + "' and filename = '" + (file ?? "").Replace("'", "''") + "'");
+                            DataSet dsFiles = database.DBGetDataSet("Select FileID, PreZipJobs from Files where DirectoryPath = '" + (remotePath ?? "").Replace("'", "''") + "' and filename = '" + (file ?? "").Replace("'", "''") + "'");
 
                             if (dsFiles != null)
                             {
@@ -142,7 +142,7 @@ namespace VelreVel
                                     // The route counts as scheduled only when both the local and
                                     // the remote folder equal the scheduled ones exactly, case
                                     // included.
-                                    if ((localPath == sSchedDirLoc) && (this.remotePath == sSchedRemDirLoc))
+                                    if ((localPath == sSchedDirLoc) && (remotePath == sSchedRemDirLoc))
                                     {
                                         sIsSchedRmt = "Y";
                                     }
@@ -168,12 +168,12 @@ namespace VelreVel
 
                     // Every directory except the root waits five seconds before the next one is
                     // chosen.
-                    if (this.remotePath != "/")
+                    if (remotePath != "/")
                     {
                         Thread.Sleep(5000);
                     }
 
-                } while (advanceToNextDirectory = database.advanceDirectory(this.remotePath));
+                } while (advanceToNextDirectory = database.advanceDirectory(remotePath));
 
             });
 
