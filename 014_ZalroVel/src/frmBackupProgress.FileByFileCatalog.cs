@@ -761,14 +761,13 @@ namespace ZalroVel
                     log.WriteLog("ExitCode - " + exitCode, LOG3, DEBUG_LOG, "S");
                     // A run counts as failed only when stderr has text and the exit code is
                     // non-zero. Otherwise success is judged by the expected output file existing.
+                    // mysqldump writes its password warning on every run, so a failed run's
+                    // output holds it too and is logged whole.
                     if (!String.IsNullOrEmpty(e_Output) && exitCode != 0)
                     {
                         try
                         {
-                            if (!e_Output.Contains("Using a password on the command line interface can be insecure") && exitCode != 0)
-                            {
-                                log.WriteLog("Excp(Process_Other_SQL_Plugins) - " + e_Output, LOG0, SESSION_LOG, "S");
-                            }
+                            log.WriteLog("Excp(Process_Other_SQL_Plugins) - " + e_Output, LOG0, SESSION_LOG, "S");
                         }
                         catch { }
                     }
