@@ -138,6 +138,21 @@ namespace Zalrovel.Tests
             Assert.Equal(new[] { 3000000000L, 3000000001L }, new[] { Convert.ToInt64(row["OrigSize"]), Convert.ToInt64(row["PrepSize"]) });
         }
 
+        /// <summary>A MySQL database whose dump fails (Process_Other_SQL_Plugins): MySQL's mysqldump, given the password on its command
+        /// line, writes its password warning before the error on stderr; the error is logged.</summary>
+        [Fact]
+        public void FailedMySqlDumpHasItsErrorLogged()
+        {
+            StartSession();
+            string tool = Path.Combine(work, "mysqldump.exe");
+            File.WriteAllText(tool, "#!/bin/sh\necho 'mysqldump: [Warning] Using a password on the command line interface can be insecure.' >&2\n"
+                + "echo \"mysqldump: Got error: 1049: Unknown database 'crm' when selecting the database\" >&2\nexit 2\n");
+            DbServers.Run("chmod", "+x \"" + tool + "\"");
+            BackupSet_Info.MySQL_EXE_Path = tool;
+            Call("Process_Other_SQL_Plugins", Path.Combine(work, "crm.sql"), true);
+            Assert.Contains("Unknown database 'crm'", Logs());
+        }
+
         /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
         string Installed(string exe)
         {
