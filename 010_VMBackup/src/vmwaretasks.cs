@@ -412,12 +412,12 @@ namespace VMBackup
 				WriteLog(strLastErrMsg);
 				WriteLog("FullSnapshotClone() => strPathName : " + strPathName);
 				WriteLog("FullSnapshotClone() => strClonePath : " + strClonePath);
-				VMStatus = "Error";
 				VMProgress = 0;
 				strVMError = ex.Message.ToString();
 				WriteLog("FullSnapshotClone() => strVMError : " + strVMError);
 				VMError = ex.Message.ToString();
 				WriteLog("FullSnapshotClone() => VMError : " + VMError);
+				VMStatus = "Error";
 				
 				objINI.IniWriteValue("VM", "BackupStatus", VMStatus.ToString());
 				objINI.IniWriteValue("VM", "ErrorMessage", strVMError.ToString());
