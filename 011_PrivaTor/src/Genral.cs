@@ -438,6 +438,7 @@ namespace PrivaTor
                         }
                         else
                         {
+                            strFName = sname;
                             Microsoft.Experimental.IO.LongPathFile.Copy(AppendBS(Path) + FilesArray[h].ToString(), AppendBS(strTempLocation) + sname, true);
                         }
 
@@ -452,9 +453,8 @@ namespace PrivaTor
 
 			strarray = new string[2];
 			strarray[0] = strFileToCopy;
-			// strFName is set only when a name clash occurred. Without a clash it keeps its
-			// earlier value, so slot 1 is not always the copy's name.
-			strarray[1] = AppendBS(strTempLocation) + strFName;
+			// strFName holds the name the copy got; slot 1 is empty when nothing was copied.
+			strarray[1] = strFileToCopy == "" ? "" : AppendBS(strTempLocation) + strFName;
 			return strarray;
 		}
 

@@ -75,6 +75,16 @@ namespace PrivaTor.Tests
         }
 
         [Fact]
+        public void GetLongFileName_gives_the_copy_path_in_slot_1_or_empty_when_nothing_is_copied()
+        {
+            string src = Folder("src5", "a.txt", "b.txt"), temp = Path.Combine(ClientDB, "temp5");
+            Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (5, 'x04', '" + Path.Combine(src, "a.txt") + "')");
+            Assert.Equal(Path.Combine(temp, "b.txt"), new Genral().GetLongFileName(src, "x04", 5, temp, 8)[1]);
+            Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (5, 'x04', '" + Path.Combine(src, "b.txt") + "')");
+            Assert.Equal("", new Genral().GetLongFileName(src, "x04", 5, temp, 8)[1]);
+        }
+
+        [Fact]
         public void GetAll256FilesfromDir_records_each_path_over_255_characters_once()
         {
             string deep = Path.Combine(Folder("scan", "short.txt"), new string('d', 200), new string('e', 40));
