@@ -314,6 +314,8 @@ namespace PrivaTor
 				OleDbCommand Command;
 				string sQuery;
 				string strTempPath = "";
+				if (bDBOpen)
+					CloseDB();
 				db = new OleDbConnection();
 				db.ConnectionString = connstring;
 
@@ -524,6 +526,9 @@ namespace PrivaTor
 		{
 			OleDbCommand Command;
 			DataTable dtFilenameNPath = new DataTable();
+			// Closes the connection that Initialize opened before db is replaced.
+			if (bDBOpen)
+				CloseDB();
 			db = new OleDbConnection();
 			db.ConnectionString = connstring;
 			WriteLog("Calling GetFilesfromDB()...");

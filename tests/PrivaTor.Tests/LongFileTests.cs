@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Win32;
 using PrivaTor;
 using Xunit;
@@ -82,6 +83,16 @@ namespace PrivaTor.Tests
             Assert.Equal(Path.Combine(temp, "b.txt"), new Genral().GetLongFileName(src, "x04", 5, temp, 8)[1]);
             Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (5, 'x04', '" + Path.Combine(src, "b.txt") + "')");
             Assert.Equal("", new Genral().GetLongFileName(src, "x04", 5, temp, 8)[1]);
+        }
+
+        [Fact]
+        public void GetFilesfromDB_closes_the_connection_that_Initialize_opened()
+        {
+            var g = new Genral();
+            g.Initialize();
+            var db = (IDbConnection)typeof(Genral).GetField("db", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g);
+            g.GetFilesfromDB(ClientDB, "x05", 6);
+            Assert.Equal(ConnectionState.Closed, db.State);
         }
 
         [Fact]
