@@ -483,8 +483,7 @@ namespace PrivaTor
 
 		/// <summary>
 		/// Finds a free name by adding "(n)" before the extension and calling itself until no file
-		/// exists at that name. This version adds a suffix only when the name is longer than
-		/// intFileNameLength.
+		/// exists at that name. A name longer than intFileNameLength is cut to that length first.
 		/// </summary>
 		private string FileNameCreation(string strFolderName, string strFileName, long intFileNameLength)
 		{
@@ -505,12 +504,12 @@ namespace PrivaTor
 					if (strFileName.Length > intFileNameLength)
 					{
 						strFileName = strFileName.Substring(0, Convert.ToInt32(intFileNameLength));
-						// Replace removes every copy of the extension text, not only the last one.
-						sname = string.IsNullOrEmpty(Extension) ? strFileName : strFileName.Replace(Extension, "");
-                        intFleCNT = intFleCNT + 1;
-						strFName = sname + "(" + intFleCNT + ")" + Extension;
-						FileNameCreation(strFolderName, strFName, intFileNameLength);
 					}
+					// Replace removes every copy of the extension text, not only the last one.
+					sname = string.IsNullOrEmpty(Extension) ? strFileName : strFileName.Replace(Extension, "");
+                    intFleCNT = intFleCNT + 1;
+					strFName = sname + "(" + intFleCNT + ")" + Extension;
+					FileNameCreation(strFolderName, strFName, intFileNameLength);
 				}
 				else
 				{

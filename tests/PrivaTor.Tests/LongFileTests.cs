@@ -86,6 +86,14 @@ namespace PrivaTor.Tests
         }
 
         [Fact]
+        public void GetLongFileName_copies_a_short_name_taken_in_the_temp_folder_under_a_numbered_name()
+        {
+            string src = Folder("src7", "a.txt", "b.txt"), temp = Folder("temp7", "b.txt");
+            Sql("INSERT INTO [Catalog] ([SetNameID], [Extension], [Filename]) VALUES (7, 'x06', '" + Path.Combine(src, "a.txt") + "')");
+            Assert.Equal(Path.Combine(temp, "b(1).txt"), new Genral().GetLongFileName(src, "x06", 7, temp, 8)[1]);
+        }
+
+        [Fact]
         public void GetFilesfromDB_closes_the_connection_that_Initialize_opened()
         {
             var g = new Genral();
