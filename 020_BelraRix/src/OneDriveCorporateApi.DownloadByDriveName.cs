@@ -341,6 +341,7 @@ namespace BelraRix
                                                                 {
                                                                     try { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; } catch (Exception eSecurity) { }
                                                                     WriteLog("Current chunk: " + i + "(of)" + loops, 0, 0, "DownloadItemAndSaveAs_Temp");
+                                                                    int chunkRetryCount = 0;
 
                                                                 loopdownload_N:
                                                                     try
@@ -426,7 +427,7 @@ namespace BelraRix
                                                                     catch (Exception e)
                                                                     {
                                                                         string sErrMessage = e.Message.ToString();
-                                                                        if (sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException")))
+                                                                        if ((sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException"))) && chunkRetryCount++ < 2)
                                                                         {
                                                                             WriteLog("Excp(2) - " + iProcess + " - " + sErrMessage.ToString(), 0, 0, "DownloadItemAndSaveAs_Temp");
                                                                             bLoopAgain = true;
@@ -689,6 +690,7 @@ namespace BelraRix
                                         // created.
                                         try { ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12; } catch (Exception eSecurity) { }
                                         WriteLog("Current chunk: " + i + "(of)" + loops, 0, 0, "DownloadItemAndSaveAs_Temp");
+                                        int chunkRetryCount = 0;
 
                                     loopdownload:
                                         try
@@ -764,13 +766,13 @@ namespace BelraRix
                                         catch (Exception e)
                                         {
                                             string sErrMessage = e.Message.ToString();
-                                            if ( sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException")))
+                                            if ((sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException"))) && chunkRetryCount++ < 2)
                                             {
                                                 WriteLog("Excp(2) - " + iProcess + " - " + sErrMessage.ToString(), 0, 0, "DownloadItemAndSaveAs_Temp");
                                                 bLoopAgain = true;
                                                 // Only the listed transient messages retry the
-                                                // chunk. Other errors are logged and the loop moves
-                                                // on to the next chunk.
+                                                // chunk, at most twice. Other errors are logged and
+                                                // the loop moves on to the next chunk.
                                                 goto loopdownload;
                                             }
                                             else
@@ -811,9 +813,10 @@ namespace BelraRix
 
                         // using normal routine
                         WriteLog("File downloading using normal routine. file name: " + sFilePath + ", file size: " + item.Size.Value, 0, 0, "DownloadItemAndSaveAs_Temp");
+                        int noChunkRetryCount = 0;
 
                     // Target for transient failures. The content request and the local write are
-                    // both repeated, each after a 2 s pause.
+                    // both repeated, each after a 2 s pause, at most twice in all.
                     retry:
                         try
                         {
@@ -863,7 +866,7 @@ namespace BelraRix
                             catch(Exception e)
                             {
                                 string sErrMessage = e.Message.ToString();
-                                if (sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException")))
+                                if ((sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException"))) && noChunkRetryCount++ < 2)
                                 {
                                     WriteLog("Excp(1) - " + iProcess + " - " + sErrMessage.ToString(), 0, 0, "DownloadItemAndSaveAs_Temp");
                                     System.Threading.Thread.Sleep(2000);
@@ -885,7 +888,7 @@ namespace BelraRix
                         catch (Exception e)
                         {
                             string sErrMessage = e.Message.ToString();
-                            if (sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException")))
+                            if ((sErrMessage.Contains("Error while copying content to a stream") || (sErrMessage.Contains("A task was canceled")) || (sErrMessage.Contains("System.OutOfMemoryException"))) && noChunkRetryCount++ < 2)
                             {
                                 WriteLog("Excp(3) - " + iProcess + " - " + sErrMessage.ToString(), 0, 0, "DownloadItemAndSaveAs_Temp");
                                 System.Threading.Thread.Sleep(2000);
