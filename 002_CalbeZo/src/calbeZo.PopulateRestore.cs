@@ -296,9 +296,12 @@ namespace CalbeZo
 							}
 
 							// Store method 0 stores the file under its own name plus the caller's
-							// extension (vExt), not the base row's Extension.
+							// extension (vExt), not the base row's Extension. A long-path row has no
+							// Filename, so its name is taken from LongPaths below.
 							if (vStoreMethod == 0) {
-								vStoreName = oleReader1.GetString(oleReader1.GetOrdinal("Filename")) + "." + vExt;
+								if (vFilename != null) {
+									vStoreName = vFilename + "." + vExt;
+								}
 							} else {
 								vStoreName = oleReader1.GetString(oleReader1.GetOrdinal("StoreName"));
 							}
@@ -341,6 +344,9 @@ namespace CalbeZo
 
 									if (oleReader2.Read()) {
 										vFilename = oleReader2.GetString(oleReader2.GetOrdinal("LongPath"));
+										if (vStoreMethod == 0 && vStoreName == null) {
+											vStoreName = vFilename + "." + vExt;
+										}
 									}
 
 									oleReader2.Close();
@@ -555,8 +561,11 @@ namespace CalbeZo
 							vBackupLocation = Convert.ToString(oleReader1["BackupLocation"]);
 						}
 
+						// A long-path row has no Filename: its store name is set from LongPaths below.
 						if (vStoreMethod == 0) {
-							vStoreName = oleReader1.GetString(oleReader1.GetOrdinal("Filename")) + "." + vExt;
+							if (vFilename != null) {
+								vStoreName = vFilename + "." + vExt;
+							}
 						} else {
 							vStoreName = oleReader1.GetString(oleReader1.GetOrdinal("StoreName"));
 						}
@@ -588,6 +597,9 @@ namespace CalbeZo
 							oleReader2 = oleDb.ExecuteReader();
 							if (oleReader2.Read()) {
 								vFilename = oleReader2.GetString(oleReader2.GetOrdinal("LongPath"));
+								if (vStoreMethod == 0) {
+									vStoreName = vFilename + "." + vExt;
+								}
 							}
 							oleReader2.Close();
 						}

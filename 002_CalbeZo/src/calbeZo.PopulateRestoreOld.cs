@@ -300,7 +300,8 @@ namespace CalbeZo
 							}
 
 							// Store method 0 means the base is stored under its Filename plus the
-							// selected file's extension (sExt), not the base's own Extension.
+							// selected file's extension (sExt), not the base's own Extension. A
+							// long-path row has no Filename; its name is set after query 4 below.
 							if (iBaseStoreMethod == 0)
 							{
 								sBaseStoreName = sBackupSetName + "." + sExt;
@@ -365,6 +366,10 @@ namespace CalbeZo
 								if (oldreader.Read())
 								{
 									sBackupSetName = oldreader.GetString(oldreader.GetOrdinal("LongPath"));
+									if (iBaseStoreMethod == 0)
+									{
+										sBaseStoreName = sBackupSetName + "." + sExt;
+									}
 								}
 								oldreader.Close();
 							}

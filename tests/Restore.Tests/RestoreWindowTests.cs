@@ -218,6 +218,36 @@ namespace Restore.Tests
         }
 
         [Fact]
+        public void A_marked_patch_whose_full_backup_is_named_in_LongPaths_takes_that_name_for_the_base_store_file()
+        {
+            Open();
+            ((IDisposable)Call(window, "RestoreQuery", 1L, true, "", DateTime.Today, DateTime.Today, false, true, "All", ""))?.Dispose();
+            string longName = Original("docs/" + new string('d', 300) + ".txt");
+            long patch;
+            using (var db = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setup.Mdb))
+            {
+                db.Open();
+                var lp = new System.Data.OleDb.OleDbCommand("INSERT INTO [LongPaths]([LongPath]) VALUES (?)", db);
+                lp.Parameters.AddWithValue("?", longName);
+                lp.ExecuteNonQuery();
+                long pathID = Convert.ToInt64(new System.Data.OleDb.OleDbCommand("SELECT MAX([PathID]) FROM [LongPaths]", db).ExecuteScalar());
+                // a full backup (Patch 1, store method 0) and a patch (Patch 2) of a file kept by its long path only (no Filename)
+                foreach (int p in new[] { 1, 2 })
+                {
+                    var ins = new System.Data.OleDb.OleDbCommand("INSERT INTO [Catalog]([DateStamp], [SetNameID], [Extension], [File], [Restore], [Status], [Attributes], [StoreMethod], [StoreName], [LongPathID], [OrigSize], [PrepSize], [EncryptMethod], [SubFolder], [Patch], [LPathID]) " +
+                        "VALUES (?, 1, 'x01', 'DEEP.TXT', 0, 2, '32', ?, 'P2.x01', ?, 10, 10, 7, '/set1', ?, ?)", db);
+                    foreach (object v in new object[] { new DateTime(2026, 12, 6), p - 1, pathID, p, pathID })
+                        ins.Parameters.AddWithValue("?", v);
+                    ins.ExecuteNonQuery();
+                }
+                patch = Convert.ToInt64(new System.Data.OleDb.OleDbCommand("SELECT MAX([ID]) FROM [Catalog]", db).ExecuteScalar());
+            }
+            Call(window, "RBrestoreUI_Checked", ui, new FileIDEventArgs(patch, true));
+            var info = (cRestore)Call(window, "PopulateRestore", ((List<cRestore>)Call(ui, "MarkedFiles")).Single());
+            Assert.Equal(new object[] { 1, longName + ".x01" }, new object[] { info.HasFullInformation, info.BaseStoreName });
+        }
+
+        [Fact]
         public void Search_by_name_and_date_lists_only_the_matching_versions()
         {
             Open();
