@@ -215,9 +215,12 @@ namespace CalbeZo
                                 StoreMethod = drPatch2.GetInt32(drPatch2.GetOrdinal("StoreMethod"));
                             // With StoreMethod 0 the stored name is the Filename column plus the
                             // extension of the entry being restored (msExt), not the base row's
-                            // own Extension.
+                            // own Extension. A long-path row takes its name from query 4 below.
                             if (StoreMethod == 0)
-                                StoreName = drPatch2.GetString(drPatch2.GetOrdinal("Filename"))  + "." + msExt;
+                            {
+                                if (FileName != null)
+                                    StoreName = FileName + "." + msExt;
+                            }
                             else
                                 StoreName = drPatch2.GetString(drPatch2.GetOrdinal("StoreName"));
                             if (drPatch2.GetValue(drPatch2.GetOrdinal("EncryptMethod")) == System.DBNull.Value)
@@ -262,7 +265,11 @@ namespace CalbeZo
                                     SQLCommand.Connection.Open();
                                 System.Data.SqlClient.SqlDataReader drPatch3 = SQLCommand.ExecuteReader();
                                 if (drPatch3.Read())
+                                {
                                     FileName = drPatch3.GetString(drPatch3.GetOrdinal("LongPath"));
+                                    if (StoreMethod == 0)
+                                        StoreName = FileName + "." + msExt;
+                                }
                                 drPatch3.Close();
                                 if (FileName != null)
                                     sName = FileName.Length > 255 ? FileName.Substring(0, 250) : FileName;
@@ -376,8 +383,12 @@ namespace CalbeZo
                             StoreMethod = 0;
                         else
                             StoreMethod = drPatch2a.GetInt32(drPatch2a.GetOrdinal("StoreMethod"));
+                        // A long-path row has no Filename and keeps StoreName null.
                         if (StoreMethod == 0)
-                            StoreName = drPatch2a.GetString(drPatch2a.GetOrdinal("Filename")) + "." + msExt;
+                        {
+                            if (FileName != null)
+                                StoreName = FileName + "." + msExt;
+                        }
                         else
                             StoreName = drPatch2a.GetString(drPatch2a.GetOrdinal("StoreName"));
                         if (drPatch2a.GetValue(drPatch2a.GetOrdinal("EncryptMethod")) == System.DBNull.Value)

@@ -429,10 +429,14 @@ namespace CalbeZo
                                 }
                                 // StoreMethod 0 stores the base under its file name plus the
                                 // extension of the file being restored, not the base's own
-                                // Extension. Other methods keep an explicit StoreName.
+                                // Extension. Other methods keep an explicit StoreName. A long-path
+                                // row has no Filename, so its name is taken from LongPaths below.
                                 if (BaseStoreMethod == 0)
                                 {
-                                    BaseStoreName = sqlReader.GetString(sqlReader.GetOrdinal("Filename")) + "." + Ext;
+                                    if (sqlReader["Filename"] != System.DBNull.Value)
+                                    {
+                                        BaseStoreName = sqlReader.GetString(sqlReader.GetOrdinal("Filename")) + "." + Ext;
+                                    }
                                 }
                                 else
                                 {
@@ -478,6 +482,10 @@ namespace CalbeZo
                                         if (sqlReader1.Read())
                                         {
                                             BaseFile = sqlReader1.GetString(sqlReader1.GetOrdinal("LongPath"));
+                                            if (BaseStoreMethod == 0 && BaseStoreName == null)
+                                            {
+                                                BaseStoreName = BaseFile + "." + Ext;
+                                            }
                                         }
                                         sqlReader1.Close();
                                     }
@@ -757,9 +765,14 @@ namespace CalbeZo
                             {
                                 DeviceLocation = Convert.ToString(sqlReader["BackupLocation"]);
                             }
+                            // A long-path row has no Filename, and this branch does not look it up in
+                            // LongPaths, so its BaseStoreName stays null.
                             if (BaseStoreMethod == 0)
                             {
-                                BaseStoreName = sqlReader.GetString(sqlReader.GetOrdinal("Filename")) + "." + Ext;
+                                if (sqlReader["Filename"] != System.DBNull.Value)
+                                {
+                                    BaseStoreName = sqlReader.GetString(sqlReader.GetOrdinal("Filename")) + "." + Ext;
+                                }
                             }
                             else
                             {

@@ -232,8 +232,11 @@ namespace CalbeZo {
 								if (StoreMethodF == 0) {
 									// For StoreMethod 0, the stored object's name is built from
 									// the catalog file name plus the extension of the file being
-									// restored, not the extension of the full backup.
-									StoreNameF = czReaderx.GetString(czReaderx.GetOrdinal("Filename")) + "." + Ext;
+									// restored, not the extension of the full backup. A long-path
+									// row takes its name from query 4 below.
+									if (ExtPath != null) {
+										StoreNameF = ExtPath + "." + Ext;
+									}
 								} else {
 									StoreNameF = czReaderx.GetString(czReaderx.GetOrdinal("StoreName"));
 								}
@@ -275,6 +278,9 @@ namespace CalbeZo {
 									try {
 										if (czReaderx4.Read()) {
 											ExtPath = czReaderx4.GetString(czReaderx4.GetOrdinal("LongPath"));
+											if (StoreMethodF == 0) {
+												StoreNameF = ExtPath + "." + Ext;
+											}
 										}
 										czReaderx4.Close();
 									} catch (System.Exception) {
@@ -425,8 +431,11 @@ namespace CalbeZo {
 								} else {
 									StoreMethodF = czReader2x.GetInt32(czReader2x.GetOrdinal("StoreMethod"));
 								}
+								// A long-path row has no Filename and keeps StoreNameF null.
 								if (StoreMethodF == 0) {
-									StoreNameF = czReader2x.GetString(czReader2x.GetOrdinal("Filename")) + "." + Ext;
+									if (ExtPath != null) {
+										StoreNameF = ExtPath + "." + Ext;
+									}
 								} else {
 									StoreNameF = czReader2x.GetString(czReader2x.GetOrdinal("StoreName"));
 								}

@@ -310,9 +310,9 @@ namespace CalbeZo
 								lType_base = cReader.GetInt32(cReader.GetOrdinal("StoreMethod"));
 							}
 							if (lType_base == 0) {
-								// The stored name of the base file uses this row's extension, not
-								// the base row's extension.
-								sStore_base = cReader.GetString(cReader.GetOrdinal("Filename")) + "." + sExtension;
+								// The stored name of the base file (or of its LongPaths name) uses
+								// this row's extension, not the base row's extension.
+								sStore_base = sName + "." + sExtension;
 							} else {
 								sStore_base = cReader.GetString(cReader.GetOrdinal("StoreName"));
 							}
