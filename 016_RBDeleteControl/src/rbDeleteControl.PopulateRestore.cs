@@ -326,9 +326,9 @@ namespace RBDeleteControl
                             }
                             if (baseStoreMethod == 0)
                             {
-                                // The base backup file name is built from the base Filename plus
-                                // this entry's own extension, not baseExtension.
-                                baseBackupFile = sqlDataReader.GetString(sqlDataReader.GetOrdinal("Filename")) + "." + extension;
+                                // The base backup file name is built from the base Filename (or its
+                                // LongPaths name) plus this entry's own extension, not baseExtension.
+                                baseBackupFile = baseName + "." + extension;
                             }
                             else
                             {
