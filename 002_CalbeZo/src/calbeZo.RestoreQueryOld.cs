@@ -103,11 +103,10 @@ namespace CalbeZo
                         }
                         else if (intDBType == 1)
                         {
-                            // SQL Server form: IsNull(a,b) takes the place of IIF(IsNull()). A
-                            // CAST to nvarchar with no length gives 30 characters, so OrigName
-                            // here holds at most the first 30 characters of the path. Mask
-                            // matching and grouping by name work on that value.
-                            sQuery = "SELECT FullCatalog.ID, FullCatalog.DateStamp, FullCatalog.SetNameID, FullCatalog.Extension, FullCatalog.[File], FullCatalog.[Restore], FullCatalog.Status, FullCatalog.Attributes, FullCatalog.Filename, FullCatalog.StoreMethod, FullCatalog.StoreName, FullCatalog.LongPathID, FullCatalog.OrigSize, FullCatalog.PrepSize, FullCatalog.TrfResult, FullCatalog.PrepResult, FullCatalog.Patch, FullCatalog.FullPFolder, LongPaths.LongPath, CAST(IsNull(LongPaths.[LongPath],FullCatalog.[Filename])  AS nvarchar) AS OrigName, SetNames.Name AS SetName, FullCatalog.SubFolder, FullCatalog.EncryptMethod, FullCatalog.Plugin, FullCatalog.ModifiedDate, FullCatalog.PatchName, FullCatalog.DependentFolder, FullCatalog.BackupLocation, FullCatalog.LPathID ";
+                            // SQL Server form: IsNull(a,b) takes the place of IIF(IsNull()). The
+                            // CAST gives nvarchar(max), so OrigName holds the whole path for mask
+                            // matching and grouping by name.
+                            sQuery = "SELECT FullCatalog.ID, FullCatalog.DateStamp, FullCatalog.SetNameID, FullCatalog.Extension, FullCatalog.[File], FullCatalog.[Restore], FullCatalog.Status, FullCatalog.Attributes, FullCatalog.Filename, FullCatalog.StoreMethod, FullCatalog.StoreName, FullCatalog.LongPathID, FullCatalog.OrigSize, FullCatalog.PrepSize, FullCatalog.TrfResult, FullCatalog.PrepResult, FullCatalog.Patch, FullCatalog.FullPFolder, LongPaths.LongPath, CAST(IsNull(LongPaths.[LongPath],FullCatalog.[Filename])  AS nvarchar(max)) AS OrigName, SetNames.Name AS SetName, FullCatalog.SubFolder, FullCatalog.EncryptMethod, FullCatalog.Plugin, FullCatalog.ModifiedDate, FullCatalog.PatchName, FullCatalog.DependentFolder, FullCatalog.BackupLocation, FullCatalog.LPathID ";
                         }
                         // The RIGHT JOIN keeps catalog rows that have no LongPaths entry; those
                         // fall back to Filename as OrigName. The INNER JOIN drops rows whose
@@ -424,7 +423,7 @@ namespace CalbeZo
                             }
                             else if (intDBType == 1)
                             {
-                                sQuery = "SELECT FullCatalog.ID, FullCatalog.DateStamp, FullCatalog.SetNameID, FullCatalog.Extension, FullCatalog.[File], FullCatalog.[Restore], FullCatalog.Status, FullCatalog.Attributes, FullCatalog.Filename, FullCatalog.StoreMethod, FullCatalog.StoreName, FullCatalog.LongPathID, FullCatalog.OrigSize, FullCatalog.PrepSize, FullCatalog.TrfResult, FullCatalog.PrepResult, FullCatalog.Patch, FullCatalog.FullPFolder, LongPaths.LongPath, CAST(IsNull(LongPaths.[LongPath],FullCatalog.[Filename])  AS nvarchar) AS OrigName, SetNames.Name AS SetName, FullCatalog.SubFolder, FullCatalog.EncryptMethod, FullCatalog.Plugin, FullCatalog.ModifiedDate, FullCatalog.PatchName, FullCatalog.DependentFolder ";
+                                sQuery = "SELECT FullCatalog.ID, FullCatalog.DateStamp, FullCatalog.SetNameID, FullCatalog.Extension, FullCatalog.[File], FullCatalog.[Restore], FullCatalog.Status, FullCatalog.Attributes, FullCatalog.Filename, FullCatalog.StoreMethod, FullCatalog.StoreName, FullCatalog.LongPathID, FullCatalog.OrigSize, FullCatalog.PrepSize, FullCatalog.TrfResult, FullCatalog.PrepResult, FullCatalog.Patch, FullCatalog.FullPFolder, LongPaths.LongPath, CAST(IsNull(LongPaths.[LongPath],FullCatalog.[Filename])  AS nvarchar(max)) AS OrigName, SetNames.Name AS SetName, FullCatalog.SubFolder, FullCatalog.EncryptMethod, FullCatalog.Plugin, FullCatalog.ModifiedDate, FullCatalog.PatchName, FullCatalog.DependentFolder ";
                             }
                             sQuery = sQuery + "FROM SetNames INNER JOIN (LongPaths RIGHT JOIN [FullCatalog] ON LongPaths.PathID = FullCatalog.LongPathID) ON SetNames.ID = FullCatalog.SetNameID;";
 
