@@ -184,7 +184,7 @@ namespace rClient
             if (cbAfterBackup.Checked) File.WriteAllText(sPost, txtAfterBackup.Text); else if (File.Exists(sPost)) File.Delete(sPost);
         }
 
-        /// <summary>The backup window of an existing Schedule row (SaveScheduleCtls writes it only on insert).</summary>
+        /// <summary>The backup window of an existing Schedule row (SaveScheduleCtls, run after it, writes it too).</summary>
         private void savebackupwindow(bool bShow)
         {
             int iBackupWindow = cbbackupwindow.Checked ? 23 - cmbBackupWindow.SelectedIndex : 0;

@@ -12,8 +12,8 @@ namespace rClient
         /// none exists. It then marks the set as full or archiving, refreshes archived file
         /// designations if Permanent changed, and rebuilds the "rb-" + strTaskName triggers.
         /// Exceptions are logged and not rethrown, so the caller cannot tell whether the save
-        /// succeeded. Window and BackupWindow are written only on insert; a new row is inserted and
-        /// then updated, so it also gets the columns only the update writes.
+        /// succeeded. A new row is inserted and then updated, so it also gets the columns only the
+        /// update writes.
         /// </summary>
         public void SaveScheduleCtls(long buSetID,
                                     ref int intoptFreq,
@@ -142,7 +142,9 @@ namespace rClient
                             "[StartTime] = '" + setTime.TimeOfDay + "', " +
                             "[ServerTime] = '" + setTime.TimeOfDay + "', " +
                             "[SetsOnServer] = " + setSetsOnServer + ", " +
-                            "[StoreMethod] = " + setStoreMethod + ", ";
+                            "[StoreMethod] = " + setStoreMethod + ", " +
+                            "[Window] = " + setWindow + ", " +
+                            "[BackupWindow] = " + BackupWindow + ", ";
 
                         // On update Permanent is written as a bare number. On insert it is written
                         // quoted, for example '1'.
@@ -203,7 +205,9 @@ namespace rClient
                             "[StartTime] = '" + setTime.TimeOfDay + "', " +
                             "[ServerTime] = '" + setTime.TimeOfDay + "', " +
                             "[SetsOnServer] = " + setSetsOnServer + ", " +
-                            "[StoreMethod] = " + setStoreMethod + ", ";
+                            "[StoreMethod] = " + setStoreMethod + ", " +
+                            "[Window] = " + setWindow + ", " +
+                            "[BackupWindow] = " + BackupWindow + ", ";
 
                         sSQL += "[Permanent] = " + Convert.ToString(setPermanent) +
                              ", [PurgeDays] = " + setPurgeDays +

@@ -147,6 +147,21 @@ public class ScheduleTests : IDisposable
         }
     }
 
+    // an attempt window set on a schedule that already stands is saved with the next Apply
+    [Fact]
+    public void Schedule_AttemptWindowChangedOnAStandingSchedule_IsSaved()
+    {
+        frmBackupSchedule f = Open<frmBackupSchedule>();
+        Get<CheckBox>(f, "chkServer").Checked = true;
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Get<CheckBox>(f, "cbAttemptWindow").Checked = true;
+        Get<ComboBox>(f, "cmbAttemptWindow").SelectedIndex = 20;   // 3 hours
+        Global.IsDirty = true;
+        Answering(() => Call(f, "btnApply_Click", null, EventArgs.Empty));
+        Assert.Equal(3, Convert.ToInt32(Rows("[Window]", "Schedule").Rows[0][0]));
+    }
+
     /// <summary>The Schedule menu's dialog, shown modeless over the main window.</summary>
     static frmBackupSchedule OpenSchedule(frmRbclient main)
     {
