@@ -673,12 +673,14 @@ namespace garleRix
                             }
                             catch (Exception ex)
                             {
-                                if (ex.Message.ToString() == "The system cannot find the file specified")
+                                if (ex is System.ComponentModel.Win32Exception wex && wex.NativeErrorCode == 2)
                                 {
                                     string strExeDir = Path.GetDirectoryName(Application.ExecutablePath);
                                     strExeDir = rbManager.AppendBS(strExeDir) + "rbDecrypt.exe";
                                     Process.Start(strExeDir, "REGIS");
                                 }
+                                else
+                                    rbManager.WriteLog("DecompressFileDR() --> " + ex.Message, 0);
                             }
 
                             rbManager.WriteLog("DecompressFileDR() --> Process.End()...", 0);
