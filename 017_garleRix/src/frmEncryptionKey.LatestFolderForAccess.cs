@@ -666,10 +666,11 @@ namespace garleRix
                             rbManager.WriteLog("DecompressFileDR() --> Process.Start()...", 0);
 
                             string strHelperConfigFile = "C:\\\\" + "rbDecrypt.ini";
+                            Process oHelper = null;
                             try
                             {
                                 CopyConfigForCurrentUser(strConfigFile, strHelperConfigFile);
-                                Process.Start("rbDecrypt.exe", "REGIS");
+                                oHelper = Process.Start("rbDecrypt.exe", "REGIS");
                             }
                             catch (Exception ex)
                             {
@@ -677,7 +678,7 @@ namespace garleRix
                                 {
                                     string strExeDir = Path.GetDirectoryName(Application.ExecutablePath);
                                     strExeDir = rbManager.AppendBS(strExeDir) + "rbDecrypt.exe";
-                                    Process.Start(strExeDir, "REGIS");
+                                    oHelper = Process.Start(strExeDir, "REGIS");
                                 }
                                 else
                                     rbManager.WriteLog("DecompressFileDR() --> " + ex.Message, 0);
@@ -692,13 +693,14 @@ namespace garleRix
                                 Application.DoEvents();
                                 System.Threading.Thread.Sleep(500);
                                 Application.DoEvents();
+                                bool bHelperEnded = oHelper == null || oHelper.HasExited;
                                 string strstatus = "";
                                 if (File.Exists(strConfigFile))
                                 {
                                     strstatus = aIniFile.IniReadValue("Restore", "Status");
                                 }
 
-                                if (strstatus.ToLower() != "running")
+                                if ((strstatus.ToLower() != "running" && strstatus != "") || bHelperEnded)
                                     bfirst = false;
                                 else
                                     bfirst = true;
