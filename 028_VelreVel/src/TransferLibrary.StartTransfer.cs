@@ -118,8 +118,8 @@ namespace VelreVel
 					else {
 						ST_TransferStatus = "Disconnected";
 					}
-					// A null table skips the queue loop, so the status set here is the last one
-					// written before "Completed" below.
+					// A null table skips the queue loop, and a "Disconnected" set here is kept by
+					// the "Completed" step below.
 					objDTtransfer = null;
 				}
 
@@ -793,9 +793,10 @@ namespace VelreVel
 				catch
 				{
 				}
-				// This runs whenever the try block ends without throwing. That overwrites any
-				// "Disconnected" set earlier, including from the failed reconnect inside the loop.
-				ST_TransferStatus = "Completed";
+				// This runs whenever the try block ends without throwing. A "Disconnected" set
+				// earlier, including from the failed reconnect inside the loop, stays.
+				if (ST_TransferStatus != "Disconnected")
+					ST_TransferStatus = "Completed";
 				sTransferProgress = "";
 			}
 			catch (Exception e)

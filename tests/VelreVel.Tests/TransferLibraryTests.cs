@@ -111,6 +111,18 @@ namespace VelreVel.Tests
         }
 
         [Fact]
+        public void LoopThatCannotConnectEndsDisconnected()
+        {
+            // no server to connect to: ConnectHSFTP gives up at once
+            TransferLibrary t = NewTransfer();
+            t.serverURL = "";
+            Assert.True(t.TransferProcess());
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!Log.Contains("StartTransfer(). --> End") && sw.Elapsed.TotalSeconds < 30) Thread.Sleep(100);
+            Assert.Equal("Disconnected", t.ST_TransferStatus);
+        }
+
+        [Fact]
         public void LoginTokenStaysOutOfTheLog()
         {
             Put("BackupSetUp.ini", "[NGClient]\r\nToken=tok4711\r\n");
