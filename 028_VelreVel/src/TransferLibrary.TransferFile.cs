@@ -767,7 +767,7 @@ namespace VelreVel
                     catch (Exception ex)
                     {
                         // Only a message that exactly equals this text triggers the second start.
-                        // Any other start failure is swallowed and polling begins anyway.
+                        // Any other start failure is rethrown, so polling does not begin.
                         if (ex.Message.ToString() == "The system cannot find the file specified")
                         {
                             ProcessStartInfo procInfo = new ProcessStartInfo();
@@ -786,6 +786,10 @@ namespace VelreVel
                                 StartInfo = procInfo
                             };
                             proc1.Start();
+                        }
+                        else
+                        {
+                            throw;
                         }
                     }
                 }

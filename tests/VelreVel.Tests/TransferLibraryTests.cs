@@ -317,6 +317,20 @@ namespace VelreVel.Tests
         }
 
         [Fact]
+        public void HelperThatCannotStartLeavesTheFileNotTransferred()
+        {
+            // a stage-5 row without OverrideTransfer goes to the velreVel.exe helper, which is not here
+            setup = t =>
+            {
+                t.ST_OverrideNGTransfer = true;
+                t.ST_VerifyFileinServer = false;
+            };
+            TransferLibrary tl = Batch(1, 1);
+            Assert.Equal(0, Query(Path.Combine(client, "backup.mdb"), "SELECT [StoreName] FROM [Catalog]").Rows.Count);
+            Assert.Equal(0, tl.FilesTransferred);
+        }
+
+        [Fact]
         public void IntegrityRetryOfASizeThatNeverMatchesEnds()
         {
             // the prepared file is 15 bytes, its row says 10: the server size never matches
