@@ -223,6 +223,7 @@ namespace VelreVel
 
                                     if (!ftp.Connected)
                                     {
+                                        transferQueue.Enqueue(currentOperation);
                                         return;
                                     }
                                 }
