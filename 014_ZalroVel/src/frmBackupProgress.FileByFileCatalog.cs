@@ -739,8 +739,9 @@ namespace ZalroVel
                         p.StartInfo.Arguments = sCMD_Args;
                         p.StartInfo.Verb = "runas";
                         p.Start();
-                        p.WaitForExit(int.MaxValue);
-                        int exitCode = p.ExitCode;
+                        // stdout is drained as it comes and stderr read to its end before the wait, so a
+                        // tool that writes more than a pipe holds is not left blocked while this waits
+                        p.BeginOutputReadLine();
 
                         string e_Output = string.Empty;
                         // Each line is wrapped in <p> tags and appended. On each pass the whole
@@ -758,6 +759,8 @@ namespace ZalroVel
                             }
                             catch { }
                         }
+                        p.WaitForExit(int.MaxValue);
+                        int exitCode = p.ExitCode;
                     log.WriteLog("ExitCode - " + exitCode, LOG3, DEBUG_LOG, "S");
                     // A run counts as failed only when stderr has text and the exit code is
                     // non-zero. Otherwise success is judged by the expected output file existing.

@@ -153,6 +153,21 @@ namespace Zalrovel.Tests
             Assert.Contains("Unknown database 'crm'", Logs());
         }
 
+        /// <summary>A dump tool that writes more than a pipe holds to stdout and stderr (Process_Other_SQL_Plugins): the dump ends
+        /// and its error is logged.</summary>
+        [Fact]
+        public void DumpToolWithLongOutputEnds()
+        {
+            StartSession();
+            string tool = Path.Combine(work, "mysqldump.exe");
+            File.WriteAllText(tool, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' x\nhead -c 200000 /dev/zero | tr '\\0' y >&2\n"
+                + "echo >&2\necho \"mysqldump: Got error: 1049: Unknown database 'crm' when selecting the database\" >&2\nexit 2\n");
+            DbServers.Run("chmod", "+x \"" + tool + "\"");
+            BackupSet_Info.MySQL_EXE_Path = tool;
+            Assert.True(System.Threading.Tasks.Task.Run(() => Call("Process_Other_SQL_Plugins", Path.Combine(work, "crm.sql"), true)).Wait(60000));
+            Assert.Contains("Unknown database 'crm'", Logs());
+        }
+
         /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
         string Installed(string exe)
         {
