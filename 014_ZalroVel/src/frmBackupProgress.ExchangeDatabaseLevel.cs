@@ -710,16 +710,17 @@ namespace ZalroVel
                         try { Directory.Delete(strTempFolder, true); }
                         catch { }
                     }
-                    else if (vssLib.BackupSuccess == false)
+                    // with no Exchange Server key no client was started: the item fails as a failed backup does
+                    else if (vssLib == null || vssLib.BackupSuccess == false)
                     {
-                        if (vssLib.IntegrityCheckFailed)
+                        if (vssLib != null && vssLib.IntegrityCheckFailed)
                             log.WriteLog("Backup succeeded, but integrity check failed. Error: " + vssLib.GetSessionError() + " in VSS plugin backup", LOG0, BACKUP_LOG, "S");
                         else
-                            log.WriteLog("Error(" + vssLib.GetSessionError() + ") in VSS plugin backup", LOG0, BACKUP_LOG, "S");
+                            log.WriteLog("Error(" + vssLib?.GetSessionError() + ") in VSS plugin backup", LOG0, BACKUP_LOG, "S");
 
                         // Same retry rule as the 64-bit path: only a failed differential check on
                         // a non-full run is retried.
-                        if ((strBackupType.ToLower() != "full") && (vssLib.DifferentialCheckFailed))
+                        if ((strBackupType.ToLower() != "full") && (vssLib != null && vssLib.DifferentialCheckFailed))
                         {
                             log.WriteLog("Retry full backup...", LOG0, BACKUP_LOG, "S");
                             strBackupType = "Full";

@@ -271,5 +271,16 @@ namespace Zalrovel.Tests
             using (System.IO.Compression.ZipArchive zip = System.IO.Compression.ZipFile.OpenRead((string)row["Filename"]))
                 Assert.Equal(new[] { "E00.log", "Mailbox Database.edb" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
         }
+
+        /// <summary>Exchange database level with no Exchange Server plug-in key (no VSS client started): the item is counted as an error.</summary>
+        [Fact]
+        public void ExchangeDatabaseWithoutItsPluginKeyCountsAnError()
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Quantum Tech, Inc.\Remote Backup\Plugins\Exchange Server", false);
+            long errors = Counter.Scan_ExcpCount;
+            DBConn.ConnString_TransDB = ""; // a new session's: no transaction database (the item catalogues nothing)
+            RunPlugin("C:\\Exchange Server(VSS)\\ExchangeDB.rbexvss", ".rbexvss");
+            Assert.True(Counter.Scan_ExcpCount == errors + 1, Logs());
+        }
     }
 }
