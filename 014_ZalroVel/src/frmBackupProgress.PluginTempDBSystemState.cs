@@ -621,7 +621,7 @@ TryAgain:
                                     { }
                                     objCmd.Parameters.AddWithValue("@ModifiedDate", d.ToString());
 
-                                    objCmd.Parameters.AddWithValue("@Plugin", "SQL Server");
+                                    objCmd.Parameters.AddWithValue("@Plugin", "System State");
                                     objCmd.Parameters.AddWithValue("@DependentFolder", "Full");
                                     objCmd.Parameters.AddWithValue("@DependentSN", "");
 

@@ -177,7 +177,7 @@ namespace Zalrovel.Tests
 
         /// <summary>System State (get_Included_Plugins' .rbss branch, Process_SystemState_Plugin_Files): the node ticked in rbClient's
         /// folder tree; Zalrovel.exe, as rbService starts it, has rdll.exe of the client folder collect the state into the item's
-        /// folder, zips that folder into the .rbss, sends it and catalogues it.</summary>
+        /// folder, zips that folder into the .rbss, sends it and catalogues it as System State.</summary>
         [Fact]
         public void SystemStateTickedInRbClientIsCollectedByRdllZippedSentAndCatalogued()
         {
@@ -196,7 +196,7 @@ namespace Zalrovel.Tests
             }
             finally { if (images != null) Directory.Delete(images, true); }
             string log = (string)typeof(BackupJobTests).GetMethod("Run", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(env, new object[] { new[] { "1", "N" } });
-            string rbss = new rClient.DBModule().get_Data("SELECT [Filename] FROM [Catalog] WHERE [Status] = 2 AND [Filename] LIKE '%.rbss'").Rows.Cast<DataRow>()
+            string rbss = new rClient.DBModule().get_Data("SELECT [Filename] FROM [Catalog] WHERE [Status] = 2 AND [Filename] LIKE '%.rbss' AND [Plugin] = 'System State'").Rows.Cast<DataRow>()
                 .Select(r => (string)r["Filename"]).SingleOrDefault();
             Assert.True(rbss != null && rbss.Replace('\\', '/').EndsWith("/System State/System State.rbss"), log);
             Assert.Equal(new rClient.DBModule().get_Data("SELECT [ID] FROM [Catalog] WHERE [Status] = 2").Rows.Count,
