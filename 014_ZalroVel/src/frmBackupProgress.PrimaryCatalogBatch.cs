@@ -339,14 +339,14 @@ namespace ZalroVel
                                                 {
                                                     try
                                                     {
-                                                        // DateStamp is parsed with Convert.ToDateTime under
-                                                        // the current culture and sent back as text. The
-                                                        // text is month first, then day, then an hour
-                                                        // without a leading zero and an AM/PM designator. An
+                                                        // DateStamp is sent as a date: the temp table's date
+                                                        // as it is, or its text parsed with Convert.ToDateTime
+                                                        // under the current culture, so neither this culture
+                                                        // nor the server's date format changes it. An
                                                         // empty or unparsable value throws here rather than
                                                         // defaulting, and the per-row catch skips that
                                                         // record.
-                                                        oCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dt.Rows[i]["DateStamp"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+                                                        oCmd.Parameters.AddWithValue("@DateStamp", Convert.ToDateTime(dt.Rows[i]["DateStamp"]));
                                                         if (dt.Rows[i]["SetNameID"].ToString() == "")
                                                             oCmd.Parameters.AddWithValue("@SetNameID", 0);
                                                         else
@@ -419,10 +419,10 @@ namespace ZalroVel
 
                         oCmd.Parameters.AddWithValue("@DependentFolder", dt.Rows[i]["DependentFolder"].ToString());
                         oCmd.Parameters.AddWithValue("@DependentSN", dt.Rows[i]["DependentSN"].ToString());
-                        // ModifiedDate gets the same parse and reformat as DateStamp. An empty
+                        // ModifiedDate is sent as a date as DateStamp is. An empty
                         // value throws, so the record is skipped instead of being written with a
                         // blank date.
-                        oCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dt.Rows[i]["ModifiedDate"].ToString()).ToString("MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture));
+                        oCmd.Parameters.AddWithValue("@ModifiedDate", Convert.ToDateTime(dt.Rows[i]["ModifiedDate"]));
 
                         if (dt.Rows[i]["PatchResult"].ToString() == "")
                             oCmd.Parameters.AddWithValue("@PatchResult", 0);
