@@ -143,13 +143,7 @@ namespace Zalrovel.Tests
         [Fact]
         public void FailedMySqlDumpHasItsErrorLogged()
         {
-            StartSession();
-            string tool = Path.Combine(work, "mysqldump.exe");
-            File.WriteAllText(tool, "#!/bin/sh\necho 'mysqldump: [Warning] Using a password on the command line interface can be insecure.' >&2\n"
-                + "echo \"mysqldump: Got error: 1049: Unknown database 'crm' when selecting the database\" >&2\nexit 2\n");
-            DbServers.Run("chmod", "+x \"" + tool + "\"");
-            BackupSet_Info.MySQL_EXE_Path = tool;
-            Call("Process_Other_SQL_Plugins", Path.Combine(work, "crm.sql"), true);
+            FailingDump("echo 'mysqldump: [Warning] Using a password on the command line interface can be insecure.' >&2\n");
             Assert.Contains("Unknown database 'crm'", Logs());
         }
 
@@ -158,14 +152,21 @@ namespace Zalrovel.Tests
         [Fact]
         public void DumpToolWithLongOutputEnds()
         {
+            FailingDump("head -c 200000 /dev/zero | tr '\\0' x\nhead -c 200000 /dev/zero | tr '\\0' y >&2\necho >&2\n");
+            Assert.Contains("Unknown database 'crm'", Logs());
+        }
+
+        /// <summary>Process_Other_SQL_Plugins on a MySQL database in a new session, with a mysqldump in the work folder that runs the
+        /// given lines, then fails with an unknown database; the call must end within a minute.</summary>
+        void FailingDump(string lines)
+        {
             StartSession();
             string tool = Path.Combine(work, "mysqldump.exe");
-            File.WriteAllText(tool, "#!/bin/sh\nhead -c 200000 /dev/zero | tr '\\0' x\nhead -c 200000 /dev/zero | tr '\\0' y >&2\n"
-                + "echo >&2\necho \"mysqldump: Got error: 1049: Unknown database 'crm' when selecting the database\" >&2\nexit 2\n");
+            File.WriteAllText(tool, "#!/bin/sh\n" + lines
+                + "echo \"mysqldump: Got error: 1049: Unknown database 'crm' when selecting the database\" >&2\nexit 2\n");
             DbServers.Run("chmod", "+x \"" + tool + "\"");
             BackupSet_Info.MySQL_EXE_Path = tool;
             Assert.True(System.Threading.Tasks.Task.Run(() => Call("Process_Other_SQL_Plugins", Path.Combine(work, "crm.sql"), true)).Wait(60000));
-            Assert.Contains("Unknown database 'crm'", Logs());
         }
 
         /// <summary>A program of the project (a stand-in built beside the tests) where its installer puts it, in the client folder.</summary>
